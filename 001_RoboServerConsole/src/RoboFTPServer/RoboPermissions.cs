@@ -1,0 +1,24 @@
+using System.Runtime.InteropServices;
+
+namespace RoboFTPServer;
+
+[TypeIdentifier("1F562E8C-E3D2-4459-8613-1CEAD4B24545", "RoboFTPServer.RoboPermissions")]
+public enum RoboPermissions
+{
+    /// <summary>
+    /// Each right is a distinct bit, so rights combine with bitwise OR.
+    /// </summary>
+    PermissionList = 1,
+    PermissionDownload = 2,
+    PermissionUpload = 4,
+    PermissionModify = 8,
+    PermissionDeleteFile = 0x10,
+    PermissionDeleteDir = 0x20,
+    PermissionCreateDir = 0x40,
+    PermissionPost = 0x80,
+    PermissionShare = 0x100,
+    /// <summary>
+    /// All sets every low 16 bits, including bits no named right uses.
+    /// </summary>
+    PermissionsAll = 0xFFFF
+}

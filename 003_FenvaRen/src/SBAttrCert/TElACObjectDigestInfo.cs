@@ -1,0 +1,194 @@
+using System;
+using System.Runtime.InteropServices;
+using SBUtils;
+using SBAESFipsAdapt;
+using SBBigNumConst;
+using SBBlockCipher;
+using SBHMAC;
+using SBMD5;
+using SBPKCS5Base;
+using SBProvider;
+using SBRandom;
+using SBRijndael;
+using SBSHA;
+using SBSHA2;
+using SBSHA3;
+using SBTiger;
+using SBOldCert;
+using SBMemoryStream;
+using SBDES;
+using SBKeyGenerator;
+using SBBlowfish;
+using SBCAST128;
+using SBHMACCommon;
+using SBPIKE;
+using SBMARCER;
+using SBDSABase;
+using SBRFC;
+using SBStrUtils;
+using SBDSA;
+using SBBase64;
+using SBMACGenerationAlgorithms;
+using SBPEM;
+using SBAES;
+using SBRC2;
+using SBConsts;
+using SBMD2;
+using SBIDEA;
+using SBSEED;
+using SBRC4;
+using SBRC4Utils;
+using SBRC5;
+using SBRC5Utils;
+using SBRC6;
+using SBRC6DES;
+using SBX509Ext;
+using SBSkein;
+using SBSkeinCSP;
+using SBTiger2;
+using SBCRC32;
+using SBKMACGenerationAlgorithms;
+using SBAlgorithmIdentifier;
+using SBHash;
+using SBBigNumbers;
+using SBSHAKE;
+using SBWhirlpool;
+using SBStreebog;
+using SBPBKDF;
+using SBCryptoProv;
+using SBCertValidator;
+using SBJWK;
+using SBBlum;
+
+
+namespace SBAttrCert
+{
+	//
+	//  TElACObjectDigestInfo
+	//
+	[ComVisible(true)]
+	public class TElACObjectDigestInfo : SBUtils.TSBDisposableBase
+	{
+		protected internal TSBDigestedObjectType FDigestedObjType;
+		protected internal SBAlgorithmIdentifier.TElAlgorithmIdentifier FDigestAlg;
+		protected internal byte[] FObjDigest;
+
+
+		public TElACObjectDigestInfo() : base()
+		{
+			FDigestedObjType = TSBDigestedObjectType.dotUnknown;
+			FObjDigest = SBUtils.__Global.EmptyArray();
+		}
+
+		public override void Destroy()
+		{
+			object obj;
+			obj = FDigestAlg;
+			SBUtils.__Global.FreeAndNil(ref obj);
+			FDigestAlg = (SBAlgorithmIdentifier.TElAlgorithmIdentifier)obj;
+			SBUtils.__Global.ReleaseArray(ref FObjDigest);
+			base.Destroy();
+		}
+
+		public void LoadFromTag(SBASN1Tree.TElASN1ConstrainedTag Tag)
+		{
+			SBASN1Tree.TElASN1SimpleTag SimpleTag;
+			SBASN1Tree.TElASN1ConstrainedTag ConstrainedTag;
+			int AsInteger;
+			if (Tag.Count < 3)
+			{
+				throw new EElAttrCertificateError(__Global.SB_ATTRCER_ERROR_WRONG_FORMAT, "Wrong attribute certificate format");
+			}
+			SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0));
+			if ( !SimpleTag.CheckType(10, false) )
+			{
+				throw new EElAttrCertificateError(__Global.SB_ATTRCER_ERROR_WRONG_FORMAT, "Wrong attribute certificate format");
+			}
+			AsInteger = SBASN1Tree.__Global.ASN1ReadInteger(SimpleTag);
+			switch ( AsInteger )
+			{
+				case 1:
+					FDigestedObjType = TSBDigestedObjectType.dotPublicKey;
+					break;
+				case 2:
+					FDigestedObjType = TSBDigestedObjectType.dotPublicKeyCert;
+					break;
+				default:
+					throw new EElAttrCertificateError(__Global.SB_ATTRCER_ERROR_WRONG_FORMAT, "Wrong attribute certificate format");
+			}
+			ConstrainedTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(1));
+			FDigestAlg = SBAlgorithmIdentifier.TElAlgorithmIdentifier.CreateFromTag(ConstrainedTag);
+			SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(2));
+			if (!SimpleTag.CheckType(3, false))
+			{
+				throw new EElAttrCertificateError(__Global.SB_ATTRCER_ERROR_WRONG_FORMAT, "Wrong attribute certificate format");
+			}
+			FObjDigest = SBAttrCert.__Global.ACReadBitString(SimpleTag.Content);
+		}
+
+		public void SaveToTag(SBASN1Tree.TElASN1ConstrainedTag Tag)
+		{
+			SBASN1Tree.TElASN1SimpleTag SimpleTag;
+			SBASN1Tree.TElASN1ConstrainedTag ConstrainedTag;
+			Tag.TagId = 48;
+			SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+			SimpleTag.TagId = 10;
+			switch ( FDigestedObjType )
+			{
+				case TSBDigestedObjectType.dotPublicKey:
+					SimpleTag.Content = SBUtils.__Global.GetByteArrayFromByte(1);
+					break;
+				case TSBDigestedObjectType.dotPublicKeyCert:
+					SimpleTag.Content = SBUtils.__Global.GetByteArrayFromByte(2);
+					break;
+				default:
+					throw new EElAttrCertificateError(__Global.SB_ATTRCER_ERROR_WRONG_FIELD, "Wrong certificate field value");
+			}
+			if (FDigestAlg == null)
+			{
+				throw new EElAttrCertificateError(__Global.SB_ATTRCER_ERROR_FIELD_MISSING, "Mandatory certificate field is missing");
+			}
+			ConstrainedTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+			FDigestAlg.SaveToTag(ConstrainedTag);
+			SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+			SimpleTag.TagId = 3;
+			SimpleTag.Content = SBAttrCert.__Global.ACWriteBitString(FObjDigest);
+		}
+
+		public TSBDigestedObjectType DigestedObjType
+		{
+			get
+			{
+				return FDigestedObjType;
+			}
+			set
+			{
+				FDigestedObjType = value;
+			}
+		}
+
+		public SBAlgorithmIdentifier.TElAlgorithmIdentifier DigestAlg
+		{
+			get
+			{
+				return FDigestAlg;
+			}
+			set
+			{
+				FDigestAlg = value;
+			}
+		}
+
+		public byte[] ObjDigest
+		{
+			get
+			{
+				return FObjDigest;
+			}
+			set
+			{
+				FObjDigest = value;
+			}
+		}
+	}
+}

@@ -1,0 +1,182 @@
+using System;
+using System.Web;
+using SBMath;
+using SBSymmetric;
+using SBSymmetricKey;
+using SBRandom;
+using SBX509;
+using SBUtils;
+using SBAlgorithmIdentifier;
+using SBPKCS5;
+using SBStrUtils;
+using SBConstants;
+using SBASN1Tree;
+using SBAlgorithmIdentifierDecoding;
+
+
+namespace SBCryptoProvBuiltInSym {
+  internal class TElBuiltInDESSymmetricCrypto : TElBuiltInSymmetricCrypto {
+    // standard .NET metaclass support
+    public class MetaClass : TElBuiltInSymmetricCrypto.MetaClass
+    {
+      // singleton
+      internal static readonly SBCryptoProvBuiltInSym.TElBuiltInDESSymmetricCrypto.MetaClass fInstance = 
+        new SBCryptoProvBuiltInSym.TElBuiltInDESSymmetricCrypto.MetaClass();
+      
+      public static SBCryptoProvBuiltInSym.TElBuiltInDESSymmetricCrypto.MetaClass Instance { get { return fInstance; } }
+      
+      public MetaClass()
+      {
+      }
+
+      public override Type ActualType  // in actual type
+      {
+        get 
+        {
+          return typeof(SBCryptoProvBuiltInSym.TElBuiltInDESSymmetricCrypto);
+        }
+      }
+
+      protected internal override bool IsAlgorithmSupported(int AlgID)  // in actual type
+      {
+        bool result;
+        if (AlgID == 28674)
+            result = true;
+        else
+            result = false;
+        return result;
+      }
+
+      protected internal override bool IsAlgorithmSupported(int AlgID, int MacAlgID)  // in actual type
+      {
+        bool result;
+        if (AlgID == 28674)
+            result = true;
+        else
+            result = false;
+        return result;
+      }
+
+      protected internal override bool IsAlgorithmSupported(Byte[] AlgOID)  // in actual type
+      {
+        return SBUtils.__Global.CompareContent(AlgOID, SBConstants.__Global.SB_OID_DES_CBC);
+      }
+
+      protected internal override void GetDefaultKeyAndBlockLengths(int AlgID, ref int KeyLen, ref int BlockLen)  // in actual type
+      {
+        KeyLen = 8;
+        BlockLen = 8;
+      }
+
+      protected internal override void GetDefaultKeyAndBlockLengths(Byte[] OID, ref int KeyLen, ref int BlockLen)  // in actual type
+      {
+        KeyLen = 8;
+        BlockLen = 8;
+      }
+
+      public override object @new(int AlgID, SBCryptoProvBuiltInSym.TSBBuiltInSymmetricCryptoMode Mode)
+      {
+        return new SBCryptoProvBuiltInSym.TElBuiltInDESSymmetricCrypto(AlgID, Mode);
+      }
+
+      public override object @new(Byte[] AlgOID, SBCryptoProvBuiltInSym.TSBBuiltInSymmetricCryptoMode Mode)
+      {
+        return new SBCryptoProvBuiltInSym.TElBuiltInDESSymmetricCrypto(AlgOID, Mode);
+      }
+
+      public override object @new(SBCryptoProvBuiltInSym.TSBBuiltInSymmetricCryptoMode Mode)
+      {
+        return new SBCryptoProvBuiltInSym.TElBuiltInDESSymmetricCrypto(Mode);
+      }
+    }
+
+    // static methods
+    protected internal new static bool IsAlgorithmSupported(int AlgID) { return MetaClass.Instance.IsAlgorithmSupported(AlgID); }
+
+    protected internal new static bool IsAlgorithmSupported(int AlgID, int MacAlgID) { return MetaClass.Instance.IsAlgorithmSupported(AlgID, MacAlgID); }
+
+    protected internal new static bool IsAlgorithmSupported(Byte[] AlgOID) { return MetaClass.Instance.IsAlgorithmSupported(AlgOID); }
+
+    protected internal new static void GetDefaultKeyAndBlockLengths(int AlgID, ref int KeyLen, ref int BlockLen) { MetaClass.Instance.GetDefaultKeyAndBlockLengths(AlgID, ref KeyLen, ref BlockLen); }
+
+    protected internal new static void GetDefaultKeyAndBlockLengths(Byte[] OID, ref int KeyLen, ref int BlockLen) { MetaClass.Instance.GetDefaultKeyAndBlockLengths(OID, ref KeyLen, ref BlockLen); }
+    protected UInt32[] FKey;
+        protected override void SetKeyMaterial(SBCryptoProv.TElCustomCryptoKey Material) {
+        if (Material.IV == null || (((System.Array)(Material.IV)).Length == 0) || (((System.Array)(Material.IV)).Length == 8)) {
+        }
+        else
+            throw new EElSymmetricCryptoError(88070, "Invalid key material");
+        if (Material.Value == null || ((System.Array)(Material.Value)).Length != 8)
+            throw new EElSymmetricCryptoError(88070, "Invalid key material");
+        base.SetKeyMaterial(Material);
+      }
+
+        protected override void EncryptBlock8(ref UInt32 B0, ref UInt32 B1) {
+            SBDES.__Global.Encrypt(ref B0, ref B1, this.FKey);
+        }
+
+        protected override void DecryptBlock8(ref UInt32 B0, ref UInt32 B1) {
+            SBDES.__Global.Encrypt(ref B0, ref B1, this.FKey);
+        }
+
+        protected override void ExpandKeyForEncryption()
+      {
+          SBDES.__Global.ExpandKeyForEncryption(FKeyMaterial.Value, ref FKey);
+      }
+
+      protected override void ExpandKeyForDecryption()
+      {
+          SBDES.__Global.ExpandKeyForDecryption(FKeyMaterial.Value, ref FKey);
+      }
+
+      public TElBuiltInDESSymmetricCrypto(int AlgID, SBCryptoProvBuiltInSym.TSBBuiltInSymmetricCryptoMode Mode = SBCryptoProvBuiltInSym.TSBBuiltInSymmetricCryptoMode.cmDefault) : base(Mode)
+      {
+        if (AlgID == 28674)
+        {
+          FBlockSize = 8;
+          FKeySize = 8;
+        }
+        else
+          throw new EElSymmetricCryptoError(88081, "Unsupported algorithm ({0})", AlgID);
+
+      }
+
+
+      public TElBuiltInDESSymmetricCrypto(Byte[] AlgOID, SBCryptoProvBuiltInSym.TSBBuiltInSymmetricCryptoMode Mode = SBCryptoProvBuiltInSym.TSBBuiltInSymmetricCryptoMode.cmDefault) : base(AlgOID, Mode)
+      {
+        if (SBUtils.__Global.CompareContent(AlgOID, SBConstants.__Global.SB_OID_DES_CBC))
+        {
+          switch (Mode)
+          {
+            case TSBBuiltInSymmetricCryptoMode.cmDefault:
+            case TSBBuiltInSymmetricCryptoMode.cmCBC:
+              {
+                break;
+              }
+
+            default:
+              {
+                throw new EElSymmetricCryptoError(88076, "Invalid cipher mode of operation");
+              }
+          }	// switch
+
+          FOID = AlgOID;
+          FBlockSize = 8;
+          FKeySize = 8;
+        }
+        else
+          throw new EElSymmetricCryptoError(88081, "Unsupported algorithm ({0})", SBStrUtils.__Global.OIDToStr(AlgOID));
+
+      }
+
+
+      public TElBuiltInDESSymmetricCrypto(SBCryptoProvBuiltInSym.TSBBuiltInSymmetricCryptoMode Mode = SBCryptoProvBuiltInSym.TSBBuiltInSymmetricCryptoMode.cmDefault) : this(28674, Mode)
+      {
+      }
+
+
+      public override TElBuiltInSymmetricCrypto.MetaClass GetMetaClass() {
+        return TElBuiltInDESSymmetricCrypto.MetaClass.fInstance;
+      }
+  }  // TElBuiltInDESSymmetricCrypto
+}

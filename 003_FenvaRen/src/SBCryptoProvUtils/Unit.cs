@@ -1,0 +1,55 @@
+using System.Runtime.InteropServices;
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+using SBSharedResource;
+
+using SBMD5;
+using SBPKCS8;
+using SBPKCS11;
+using SBPKCS12;
+using SBPKCS12_8;
+using SBPointerObjects;
+using SBPublicKeyAlgNET;
+using SBSPKI;
+using SBSharedMsgs;
+
+
+using SBUtils;
+
+using System.Security.Cryptography.X509Certificates;
+
+
+#pragma warning disable 1591
+
+namespace SBCryptoProvUtils
+{
+	/// <summary>
+	/// Shared helper unit for the crypto providers, which takes all of its members from SBUtils.
+	/// </summary>
+	[System.Runtime.InteropServices.ComVisible(true)]
+	public class Unit : SBUtils.__Global
+	{
+	}
+}

@@ -1,0 +1,13 @@
+namespace SBDES
+{
+	/// <summary>
+	/// Empty unit class that only exposes the inherited globals.
+	/// </summary>
+	[System.Runtime.InteropServices.ComVisible(true)]
+	public class Unit : __Global
+	{
+		public Unit()
+		{
+		}
+	}
+}

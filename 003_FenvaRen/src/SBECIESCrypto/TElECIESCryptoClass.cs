@@ -1,0 +1,7 @@
+namespace SBECIESCrypto
+{
+internal static class TElECIESCryptoClass
+{
+  public static SBECIESCrypto.TElECIESCrypto.MetaClass Value;
+}
+}

@@ -1,0 +1,11 @@
+using System.Runtime.InteropServices;
+
+using SBECIESCrypto;
+
+namespace SBECIESCrypto
+{
+	[ComVisible(true)]
+	public class Unit : __Global
+	{
+	}
+}

@@ -1,0 +1,42 @@
+using System;
+using System.Runtime.InteropServices;
+
+using SBAsyncInvoke;
+using SBConstants;
+using SBTimer;
+using SBUtils;
+
+using SBAsyncInvoke = SBAsyncInvoke;
+using SBConstants = SBConstants;
+using SBTimer = SBTimer;
+using SBUtils = SBUtils;
+
+
+namespace SBExprEval
+{
+  /// <summary>
+  /// Expression callbacks resolve function calls and variable access through the host. Index and
+  /// Arguments carry any subscripts or call arguments.
+  /// </summary>
+  [ComVisible(true)]
+  public delegate object TElExprFunctionCallEvent(object Sender, string ObjectName, string Name, object[] Arguments);
+
+  [ComVisible(true)]
+  public delegate object TElExprGetVariableEvent(object Sender, string ObjectName, string Name, object[] Index);
+
+  /// <summary>
+  /// Operators of the expression evaluator; opNone marks the absence of an operator.
+  /// </summary>
+  [ComVisible(true)]
+  public enum TElExprOperation
+  {
+    opEQ, opNE, 
+    opGE, opLE, opGT, opLT,
+    opNot, opAnd, opOr,
+    opMinus, opAdd, opSub, opMul, opDiv, opMod,
+    opConcat, opNone
+  }
+
+  [ComVisible(true)]
+  public delegate void TElExprSetVariableEvent(object Sender, string ObjectName, string Name, object[] Index, object Value);
+}

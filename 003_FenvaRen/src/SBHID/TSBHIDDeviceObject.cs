@@ -1,0 +1,7 @@
+namespace SBHID
+{
+internal static class TSBHIDDeviceObject
+{
+  public static object Value;
+}
+}

@@ -1,0 +1,7 @@
+namespace SBJWCrypto
+{
+internal static class TSBJWKeyAlgorithms
+{
+  public static SBJWCrypto.TSBJWKeyAlgorithm[] Value;
+}
+}

@@ -1,0 +1,7 @@
+namespace SBOTPServer
+{
+internal static class TElOTPUserClass
+{
+  public static SBOTPServer.TElOTPUser.MetaClass Value;
+}
+}

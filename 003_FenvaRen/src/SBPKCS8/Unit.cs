@@ -1,0 +1,24 @@
+namespace SBPKCS8 {
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using System.Drawing.Design;
+using SBPublicKeyCrypto;
+using SBConstants;
+using SBMath;
+using SBUtils;
+using SBASN1;
+using SBASN1Tree;
+using SBRandom;
+using SBRSA;
+using SBSHA;
+using SBDSA;
+using SBX509;
+using SBPKCS9;
+using SBPKCS7;
+using SBSimpleBaseStorage;
+using SBPKCS8;
+
+	[ComVisible(true)]
+  public class Unit : SBPKCS8.__Global {
+}
+}

@@ -1,0 +1,27 @@
+namespace SBPKICommon {
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using System.Drawing.Design;
+using SBPublicKeyCrypto;
+using SBConstants;
+using SBMath;
+using SBUtils;
+using SBASN1;
+using SBASN1Tree;
+using SBRandom;
+using SBRSA;
+using SBSHA;
+using SBDSA;
+using SBX509;
+using SBPKCS9;
+using SBPKCS7;
+using SBPKICommon;
+using SBSimpleBaseStorage;
+
+	/// <summary>
+	/// Exposes the shared constants through the inherited __Global.
+	/// </summary>
+	[ComVisible(true)]
+  public class Unit : SBPKICommon.__Global {
+}
+}

@@ -1,0 +1,91 @@
+using System;
+using System.Windows;
+using SBUtils;
+using SBConstants;
+using SBChSCnst;
+using SBKOIUtils;
+using SBChConv;
+using SBChSConv;
+using ElSBChSCnv_3789A5BD;
+using csMetaCharset;
+using SBChSConvBase;
+
+namespace csCP737
+{
+[System.Runtime.InteropServices.ComVisible(true)]
+public class TPlCP737 : TPlASCII
+{
+     /// <summary>
+     /// Runs once, on first use of this type, so the charset is registered only after something
+     /// touches the class.
+     /// </summary>
+     static TPlCP737()
+     {
+        __Global.RegisterCharset(MetaClass.Instance);
+     }
+     /// <summary>
+     /// Comma-separated names with no spaces; each entry is a name this charset can be looked up
+     /// by.
+     /// </summary>
+     protected internal override string GetAliases()
+     {
+        return "ibm737,ibm-737,cp737,737";
+     }
+     public override string GetCategory()
+     {
+        return "South European";
+     }
+     public override string GetDescription()
+     {
+        return "Greek (IBM-737)";
+     }
+     /// <summary>
+     /// Declared virtual rather than override, so a call through a base-typed reference does not
+     /// reach this method.
+     /// </summary>
+     public virtual MetaClass GetMetaClass()
+     {
+        return TPlCP737.MetaClass.fInstance;
+     }
+	public TPlCP737()
+	{ }
+	public TPlCP737(Int32 Shift) : base (Shift)
+	{ }
+	public TPlCP737(Boolean NoInit) : base (NoInit)
+	{ }
+    /// <summary>
+    /// Shared factory; the static field below is created before Instance is first read by the
+    /// registration.
+    /// </summary>
+    new public class MetaClass : TPlASCII.MetaClass
+    {
+        public MetaClass() {}
+        static internal readonly MetaClass fInstance = new MetaClass();
+        static public MetaClass Instance
+        {
+            get
+            {
+                return fInstance;
+            }
+        }
+        public virtual Type ActualType
+        {
+            get
+            {
+                return typeof(TPlCP737);
+            }
+        }
+        /// <summary>
+        /// Each overload passes its argument straight to the matching constructor.
+        /// </summary>
+        public override Object @new()
+        { return new TPlCP737();}
+        public override Object @new(Int32 Shift)
+        { return new TPlCP737(Shift);}
+        public override Object @new(Boolean NoInit)
+        { return new TPlCP737(NoInit);}
+    }
+
+}//TPlCP737
+
+}//namespace csCP737
