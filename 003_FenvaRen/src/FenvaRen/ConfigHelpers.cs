@@ -6,18 +6,12 @@ using System.IO;
 using System.Management;
 using System.ServiceProcess;
 using System.Data;
-using System.Data.SqlServerCe;
-using Oracle.ManagedDataAccess.Client;
 using System.Security.Principal;
 using System.Security.AccessControl;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Microsoft.Win32.SafeHandles;
 using System.Text;
-using RoboClient;
-using Robo;
-using RoboClient.Generic;
-using RoboClient.Registry;
 using Common.Logging;
 using FenvaRen;
 using System.Text.RegularExpressions;
@@ -57,7 +51,7 @@ namespace FenvaRen
                 }
                 catch (System.Exception)
                 {
-                    strInstallDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), c_strAppName);
+                    strInstallDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), c_strAppName) + "\\";
                 }
             }
 

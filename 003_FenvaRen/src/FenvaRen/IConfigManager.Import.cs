@@ -1,0 +1,14 @@
+namespace FenvaRen
+{
+    /// <summary>
+    /// The member of IConfigManager that takes ImportSettingsResults, apart so the rest of the
+    /// interface builds while ImportSettingsResults does not.
+    /// </summary>
+    public partial interface IConfigManager
+    {
+        /// <summary>
+        /// Imports the settings of a prior version named by InitVersions into the store of Scope.
+        /// </summary>
+        void ImportVersion(string strVersion, out ImportSettingsResults results);
+    }
+}
