@@ -1994,7 +1994,7 @@ namespace RoboServerConsole
                                 if (revisions[i].StartsWith("Robo-FTP Server 3.3"))
                                 {
                                     worker.ReportProgress(1000, "Importing settings from " + revisions[i]);
-                                    Registry.ImportVersion(revisions[i], ref hOld);
+                                    Registry.ImportVersion(revisions[i], out hOld);
                                 }
                             }
                         }
@@ -2005,7 +2005,7 @@ namespace RoboServerConsole
                                 if (revisions[i].StartsWith("Robo-FTP Server 3.2.5"))
                                 {
                                     worker.ReportProgress(1000, "Importing settings from " + revisions[i]);
-                                    Registry.ImportVersion(revisions[i], ref hOld);
+                                    Registry.ImportVersion(revisions[i], out hOld);
                                 }
                             }
                         }
@@ -2016,7 +2016,7 @@ namespace RoboServerConsole
                                 if (revisions[i].StartsWith("Robo-FTP Server 3.2.6"))
                                 {
                                     worker.ReportProgress(1000, "Importing settings from " + revisions[i]);
-                                    Registry.ImportVersion(revisions[i], ref hOld);
+                                    Registry.ImportVersion(revisions[i], out hOld);
                                 }
                             }
                         }
@@ -2027,7 +2027,7 @@ namespace RoboServerConsole
                                 if (revisions[i] != null && revisions[i].StartsWith("Robo-FTP Server"))
                                 {
                                     worker.ReportProgress(1000, "Importing settings from " + revisions[i]);
-                                    Registry.ImportVersion(revisions[i], ref hOld);
+                                    Registry.ImportVersion(revisions[i], out hOld);
                                 }
                             }
                         }
