@@ -8,7 +8,6 @@ namespace RoboFTPServer;
 /// them breaks late-bound calls.
 /// </summary>
 [ComImport]
-[TypeIdentifier]
 [Guid("63BD7CDA-2AAD-4093-98EB-84C023B460D9")]
 public interface IRSVirtualFolder
 {

@@ -2,7 +2,6 @@ using System.Runtime.InteropServices;
 
 namespace RoboFTPServer;
 
-[TypeIdentifier("1F562E8C-E3D2-4459-8613-1CEAD4B24545", "RoboFTPServer.UserAuth")]
 public enum UserAuth
 {
     /// <summary>
