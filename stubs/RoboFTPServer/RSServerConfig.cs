@@ -105,7 +105,16 @@ public class RSServerConfig : IRSServerConfig
     {
         using (TcpClient probe = new TcpClient())
         {
-            if (!probe.ConnectAsync(host, port).Wait(timeoutSeconds * 1000) || !probe.Connected)
+            bool connected;
+            try
+            {
+                connected = probe.ConnectAsync(host, port).Wait(timeoutSeconds * 1000);
+            }
+            catch (AggregateException)
+            {
+                connected = false;
+            }
+            if (!connected)
                 throw new Exception("Connection error: 1150 (" + host + ":" + port + ")");
         }
         string root = Path.GetDirectoryName(Path.GetFullPath(localPath).TrimEnd(Path.DirectorySeparatorChar));
