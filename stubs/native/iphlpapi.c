@@ -106,7 +106,8 @@ uint32_t GetExtendedTcpTable(void *pTcpTable, int32_t *pdwSize, int32_t bOrder, 
     if (pdwSize == NULL || ulAf != AF_INET_WIN || TableClass != TCP_TABLE_OWNER_PID_ALL || Reserved != 0)
         return ERROR_INVALID_PARAMETER;
     size_t n = read_rows(&rows);
-    int32_t needed = (int32_t)(sizeof(uint32_t) + n * sizeof(MIB_TCPROW_OWNER_PID));
+    /* Room for at least one row, as the table structure declares one. */
+    int32_t needed = (int32_t)(sizeof(uint32_t) + (n > 0 ? n : 1) * sizeof(MIB_TCPROW_OWNER_PID));
     if (pTcpTable == NULL || *pdwSize < needed) {
         *pdwSize = needed;
         free(rows);
