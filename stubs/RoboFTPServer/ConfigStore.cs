@@ -14,7 +14,7 @@ internal static class ConfigStore
     {
         foreach (PropertyInfo property in item.GetType().GetProperties())
         {
-            if (!property.CanWrite || property.GetSetMethod() == null || property.GetIndexParameters().Length > 0)
+            if (!property.CanRead || !property.CanWrite || property.GetSetMethod() == null || property.GetIndexParameters().Length > 0)
                 continue;
             object value = property.GetValue(item, null);
             if (value is string)
@@ -36,7 +36,7 @@ internal static class ConfigStore
     {
         foreach (PropertyInfo property in item.GetType().GetProperties())
         {
-            if (!property.CanWrite || property.GetSetMethod() == null || property.GetIndexParameters().Length > 0)
+            if (!property.CanRead || !property.CanWrite || property.GetSetMethod() == null || property.GetIndexParameters().Length > 0)
                 continue;
             object value;
             if (property.PropertyType == typeof(string))

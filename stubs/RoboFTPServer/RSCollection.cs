@@ -31,6 +31,8 @@ public class RSUserCollection : RSCollection<RSUserConfig> { }
 
 public class RSVirtualFolderCollection : RSCollection<RSVirtualFolder> { }
 
+public class RSFolderShareCollection : RSCollection<RSFolderShare> { }
+
 public class RSSessionCollection : RSCollection<RSSession> { }
 
 public class RSStringCollection : RSCollection<string> { }

@@ -5,6 +5,7 @@
 // RoboFTPServer service has been started anew, as the server does when it starts. It holds no licence.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using FenvaRen;
 using ServiceManager;
 
@@ -79,6 +80,12 @@ public class RSGlobalConfig
                 ConfigStore.Write(k, user, user.events);
                 ConfigStore.WriteList(k, "PublicKeys", user.PublicKeys, (kk, publicKey) => kk.Write("Value", publicKey));
                 ConfigStore.WriteList(k, "VirtualFolders", user.VirtualFolders, (kk, folder) => ConfigStore.Write(kk, folder, null));
+                ConfigStore.WriteList(k, "Shares", user.Shares, (kk, share) =>
+                {
+                    kk.Write("Path", share.Path);
+                    kk.Write("Expires", share.Expires.ToOADate().ToString(CultureInfo.InvariantCulture));
+                    kk.Write("Permissions", share.Permissions);
+                });
             });
         }
     }
@@ -103,6 +110,12 @@ public class RSGlobalConfig
                     RSVirtualFolder folder = new RSVirtualFolder();
                     ConfigStore.Read(kk, folder, null);
                     return folder;
+                });
+                ConfigStore.ReadList(k, "Shares", user.Shares, kk => new RSFolderShare
+                {
+                    Path = kk.Read("Path", ""),
+                    Expires = DateTime.FromOADate(double.Parse(kk.Read("Expires", "0"), CultureInfo.InvariantCulture)),
+                    Permissions = kk.Read("Permissions", 0)
                 });
                 return user;
             });

@@ -1,8 +1,10 @@
-// Stand-in for the server program's RSUserConfig, RSVirtualFolder and RSSession: a user account of one
-// server, its virtual folders, SSH public keys and per-user event scripts, and its connected sessions
-// (none: no client can connect to the stand-in).
+// Stand-in for the server program's RSUserConfig, RSVirtualFolder, RSFolderShare and RSSession: a user
+// account of one server, its virtual folders, shared folders, SSH public keys and per-user event scripts,
+// and its connected sessions (none: no client can connect to the stand-in).
 using System;
 using System.Collections.Generic;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace RoboFTPServer;
 
@@ -17,6 +19,16 @@ public class RSUserConfig : IRSUserConfig
 
     public string Name { get; set; } = "";
     public string PasswordHash { get; set; } = "";
+
+    /// <summary>Sets the password; the server keeps only its hash (SHA-256 of the UTF-8 text, hex).</summary>
+    public string Password
+    {
+        set
+        {
+            using (SHA256 sha = SHA256.Create())
+                PasswordHash = BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes(value))).Replace("-", "");
+        }
+    }
     public UserAuth Auth { get; set; }
     public string Domain { get; set; } = "";
     public string Home { get; set; } = "";
@@ -27,6 +39,8 @@ public class RSUserConfig : IRSUserConfig
     public RSStringCollection PublicKeys { get; } = new RSStringCollection();
     public RSVirtualFolderCollection VirtualFolders { get; } = new RSVirtualFolderCollection();
     public RSSessionCollection Sessions { get; } = new RSSessionCollection();
+    /// <summary>Sub-folders of the home folder the user shares.</summary>
+    public RSFolderShareCollection Shares { get; } = new RSFolderShareCollection();
 
     /// <summary>The script run on the event for this user, "" for none.</summary>
     public string this[ServerEvents serverEvent]
@@ -42,6 +56,15 @@ public class RSVirtualFolder : IRSVirtualFolder
     public string Relative { get; set; } = "";
     public string Resolved { get; set; } = "";
     public int Permissions { get; set; } = (int)RoboPermissions.PermissionsAll;
+}
+
+/// <summary>A shared sub-folder: its path, when the share ends (DateTime.FromOADate(0) = never) and the
+/// RoboPermissions it grants.</summary>
+public class RSFolderShare
+{
+    public string Path { get; set; } = "";
+    public DateTime Expires { get; set; } = DateTime.FromOADate(0);
+    public int Permissions { get; set; }
 }
 
 public class RSSession
