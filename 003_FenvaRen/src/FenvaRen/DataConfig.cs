@@ -1,6 +1,5 @@
 namespace FenvaRen
 {
-    using FenvaRen.Utilities.WindowsService;
     using System;
     using System.Collections.Specialized;
     using System.Configuration;
@@ -17,12 +16,8 @@ namespace FenvaRen
     using System.Web.Configuration;
     using System.Web.Hosting;
     using Quartz;
-    using Quartz.Collection;
     using Quartz.Impl;
-    using Quartz.Jobs;
     using Quartz.Simpl;
-    using Quartz.Xml;
-    using FenvaRen.ActivityLogger;
     using FenvaRen.Schedule;
 
     public static class ConfigurationSectionExtensions
@@ -102,7 +97,7 @@ namespace FenvaRen
             logger.InfoFormat("Attempting to bind remote scheduler at {0}",remoteSchedLocation);
             // Don't want to pull factory from context since we're creating a new Scheduler instance
             ISchedulerFactory sf = new StdSchedulerFactory(props);
-            return sf.GetScheduler();
+            return sf.GetScheduler().GetAwaiter().GetResult();
         }
 
         public IScheduler Scheduler

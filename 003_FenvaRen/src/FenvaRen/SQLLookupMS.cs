@@ -8,8 +8,8 @@ namespace FenvaRen
     /// <summary>
     /// SQL Server script set, keyed by SQLLookupQ. Each entry is an ordered array of statements or
     /// query texts. The create entries must run in array order, since their constraints and indexes
-    /// refer to tables created earlier in the same array. db_create322 adds a foreign key from
-    /// Robo311_RUN to Robo311_JOB_DETAILS, so the tables from db_create321 must exist before it
+    /// refer to tables created earlier in the same array. CREATE_SCHEDULER311 adds a foreign key from
+    /// Robo311_RUN to Robo311_JOB_DETAILS, so the tables from CREATE_QUARTZ26 must exist before it
     /// runs.
     /// </summary>
     public class SQLLookupMS : SQLLookup
@@ -51,7 +51,7 @@ namespace FenvaRen
         }
 
         /// <summary>
-        /// For entries that hold a single statement, such as db_check or db_now. Any further
+        /// For entries that hold a single statement, such as GET_CONFIG_DBVERSION or SELECT_TIMESTAMP. Any further
         /// elements of a multi-statement entry are ignored. Every entry here has at least one
         /// element, so index 0 always exists.
         /// </summary>
@@ -67,26 +67,26 @@ namespace FenvaRen
          * */
         private SQLLookupMS() {
             // Migrate from Robo321 to Robo322
-            table[SQLLookupQ.db_migrate321to322] = new String[] { 
+            table[SQLLookupQ.CREATE_DBVERS] = new String[] { 
                 @"CREATE TABLE [config]( [key] NVARCHAR(64) NOT NULL PRIMARY KEY, [value] NTEXT );",
                 @"INSERT INTO [config] VALUES ('dbversion', '03.11.00');"
             };
 
            // This UPDATE raises no error when the 'dbversion' row is missing; it simply affects
-           // zero rows. It relies on the config table and row created by db_migrate321to322, and
+           // zero rows. It relies on the config table and row created by CREATE_DBVERS, and
            // writes the same value that script inserts.
-           table[SQLLookupQ.config_dbupdate321to322] = new String[] { 
+           table[SQLLookupQ.UPDATE_DBVERS] = new String[] { 
                 @"UPDATE [config] set [value] = '03.11.00' where [key] = 'dbversion'"
             };
 
 
             // Migrate from Robo322 to Robo323
-            table[SQLLookupQ.db_migrate322to323] = new String[] { 
+            table[SQLLookupQ.UPDATE_QUARTZ25TO26] = new String[] { 
                 @"alter table [Robo310_SIMPROP_TRIGGERS] ADD [TIME_ZONE_ID] NVARCHAR(80)"
             };
 
             // Full create script for 3.2.1
-            table[SQLLookupQ.db_create321] = new String[] { 
+            table[SQLLookupQ.CREATE_QUARTZ26] = new String[] { 
                 // Quartz #1
                 @"CREATE TABLE [Robo311_CALENDARS] (
                             [SCHED_NAME] [NVARCHAR] (100)  NOT NULL ,
@@ -346,7 +346,7 @@ namespace FenvaRen
             };
             
             // Full create script for 3.2.2
-            table[SQLLookupQ.db_create322] = new String[] 
+            table[SQLLookupQ.CREATE_SCHEDULER311] = new String[] 
             { 
                 @"CREATE TABLE Robo311_RUN (
 	                        [ID] [int] IDENTITY(1,1) NOT NULL PRIMARY KEY,
@@ -417,36 +417,36 @@ namespace FenvaRen
             };
 
             // SQL for getting DB version
-            table[SQLLookupQ.db_check] = new String[] { 
+            table[SQLLookupQ.GET_CONFIG_DBVERSION] = new String[] { 
                 "SELECT value from config where [key] = 'dbversion'"
             };
 
             // Select orig DB for migration
-            table[SQLLookupQ.db_origdb] = new String[] { 
+            table[SQLLookupQ.GET_CONFIG_ORIGDB] = new String[] { 
                 @"SELECT value from config where [key] = 'origdb'"
             };
 
             // Delete orig DB for migration
-            table[SQLLookupQ.db_deleteorigdb] = new String[] { 
+            table[SQLLookupQ.CLEAR_CONFIG_ORIGDB] = new String[] { 
                 @"DELETE from config where [key] = 'origdb'"
             };
 
             // A single-row, single-column query returning the database server's clock. Values
             // compared against it reflect the server's time, not the client machine's.
-            table[SQLLookupQ.db_now] = new String[] { 
+            table[SQLLookupQ.SELECT_TIMESTAMP] = new String[] { 
                 @"SELECT GETDATE()"
             };
 
             // A bare expression, not a statement. It cannot be executed on its own and is meant to
             // be embedded in other SQL text.
-            table[SQLLookupQ.db_now321] = new String[] { 
+            table[SQLLookupQ.TIMESTAMP_FUNCTION] = new String[] { 
                 @"GetDate()"
             };
 
             // Format string: {0} is the job name and {1} the job group. Both already sit inside
             // quotes, so callers pass the bare values. Only runs for scheduler 'RoboScheduler0311'
             // that have a start time are returned, at most the 100 most recent by start.
-            table[SQLLookupQ.job_last_runs] = new String[] { 
+            table[SQLLookupQ.SELECT_JOBHISTORY_FORMAT] = new String[] { 
                 @"SELECT TOP 100 started, ended, result FROM Robo311_RUN WHERE SCHED_NAME = 'RoboScheduler0311' AND JOB_NAME = '{0}' AND JOB_GROUP = '{1}' AND started is not null ORDER BY started DESC "
             };
 
@@ -460,7 +460,7 @@ namespace FenvaRen
             // message comes from the newest dashboard row with a non-null status for that run.
             // Status uses that dashboard status only while the run is unfinished. A job that never
             // ran, or whose latest run has result 0, shows 'Good'. Any other result shows 'Bad'.
-            table[SQLLookupQ.job_status_index] = new String[] { 
+            table[SQLLookupQ.DEFAULT_PAGE_GET_JOBS] = new String[] { 
                  @"select job.job_name as Name, job.JOB_GROUP as GroupName,
 CASE WHEN run.id IS NOT NULL AND run.ended IS NULL THEN 'Running' ELSE '' END as NextTime,
 CASE WHEN run.id IS NOT NULL AND run.ended IS NULL THEN 'Running' 
@@ -483,10 +483,10 @@ where job.JOB_CLASS_NAME = 'FenvaRen.Schedule.FrameWorkJob, FenvaRen' order by j
             // SCHED_NAME is not checked. Runs are ordered by newest start first, with ties broken
             // by the higher ID. SQL Server sorts NULL lowest, so runs with no start time come
             // last. The message comes from each run's newest dashboard row whatever its status,
-            // unlike job_status_index, which skips rows with a null status. Duration counts second
+            // unlike DEFAULT_PAGE_GET_JOBS, which skips rows with a null status. Duration counts second
             // boundaries crossed: a start at 10:00:00.900 and an end at 10:00:01.100 give '1
             // seconds' for 0.2 s elapsed. If ended is set but started is null, Duration is NULL.
-            table[SQLLookupQ.job_status_jobs] = new String[] { 
+            table[SQLLookupQ.LISTRUNS_PAGE_GET_RUNS] = new String[] { 
                 @"SELECT r.ID AS [id],
 r.started AS [Started], 
 CASE 

@@ -1,4 +1,3 @@
-using FenvaRen.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,13 +11,13 @@ namespace FenvaRen
 
         private SQLLookupOracle()
         {
-            table[SQLLookupQ.InitDB] = new string[] { "CREATE TABLE config( key VARCHAR2(64) NOT NULL PRIMARY KEY, value LONG )",
+            table[SQLLookupQ.CREATE_DBVERS] = new string[] { "CREATE TABLE config( key VARCHAR2(64) NOT NULL PRIMARY KEY, value LONG )",
                                       "INSERT INTO config VALUES ('dbversion', '03.11.00')" };
-            table[SQLLookupQ.UpdateDBVersion] = new string[] { "UPDATE config set value = '03.11.00' where key = 'dbversion'" };
-            table[SQLLookupQ.UpdateDBVersion1] = new string[] { "alter table Robo310_SIMPROP_TRIGGERS add TIME_ZONE_ID VARCHAR2(80)" };
+            table[SQLLookupQ.UPDATE_DBVERS] = new string[] { "UPDATE config set value = '03.11.00' where key = 'dbversion'" };
+            table[SQLLookupQ.UPDATE_QUARTZ25TO26] = new string[] { "alter table Robo310_SIMPROP_TRIGGERS add TIME_ZONE_ID VARCHAR2(80)" };
 
 
-            table[SQLLookupQ.UpdateDBVersion2] = new string[] {
+            table[SQLLookupQ.CREATE_QUARTZ26] = new string[] {
 
                             @"CREATE TABLE Robo311_job_details
                               (
@@ -191,7 +190,7 @@ namespace FenvaRen
         };
 
             // ------------------------ Robo311 Tables ------------------------
-            table[SQLLookupQ.CreateInitialTables] = new string[] {
+            table[SQLLookupQ.CREATE_SCHEDULER311] = new string[] {
                     @"CREATE TABLE Robo311_RUN (
                             ID NUMBER(10) GENERATED ALWAYS AS IDENTITY PRIMARY KEY,
                             SCHED_NAME VARCHAR2(100) NOT NULL,
@@ -251,17 +250,17 @@ namespace FenvaRen
                 @"INSERT INTO Robo311_JOB_GROUPS (job_group, prune_old_data, email_from, email_to, message_subject, message_body, attach_log_files) values ('Default', '-12 months', '', '', '%job_name & "" failed at "" & %step_name', '%job_name & "" failed at "" & %step_name & %crlf & %error_string &  %crlf & %job_details', 1)"
             };
 
-            table[SQLLookupQ.GetDatabaseVersion] = new string[] { "SELECT value from config where key = 'dbversion'" };
-            table[SQLLookupQ.GetOriginalDBFromTempTable] = new string[] { "SELECT value from config where key = 'origdb'" };
-            table[SQLLookupQ.DeleteOriginalDBFromTempTable] = new string[] { "DELETE from config where key = 'origdb'" };
-            table[SQLLookupQ.GetCurrentTimeSQLServer] = new string[] { "SELECT SYSTIMESTAMP FROM DUAL" };
-            table[SQLLookupQ.CurrentTimeHelper] = new string[] { "SYSTIMESTAMP" };
+            table[SQLLookupQ.GET_CONFIG_DBVERSION] = new string[] { "SELECT value from config where key = 'dbversion'" };
+            table[SQLLookupQ.GET_CONFIG_ORIGDB] = new string[] { "SELECT value from config where key = 'origdb'" };
+            table[SQLLookupQ.CLEAR_CONFIG_ORIGDB] = new string[] { "DELETE from config where key = 'origdb'" };
+            table[SQLLookupQ.SELECT_TIMESTAMP] = new string[] { "SELECT SYSTIMESTAMP FROM DUAL" };
+            table[SQLLookupQ.TIMESTAMP_FUNCTION] = new string[] { "SYSTIMESTAMP" };
 
-            table[SQLLookupQ.RefreshStats] = new string[] {
+            table[SQLLookupQ.SELECT_JOBHISTORY_FORMAT] = new string[] {
             "SELECT * FROM (SELECT started, ended, result FROM Robo311_RUN WHERE SCHED_NAME = 'RoboScheduler0311' AND JOB_NAME = '{0}' AND JOB_GROUP = '{1}' AND started is not null FETCH FIRST 100 ROWS ONLY) ORDER BY started DESC "
             };
 
-            table[SQLLookupQ.RefreshJobs] = new string[] { @"select
+            table[SQLLookupQ.DEFAULT_PAGE_GET_JOBS] = new string[] { @"select
     job.job_name as Name,
     job.JOB_GROUP as GroupName,    
     CASE WHEN run.id IS NOT NULL AND run.ended IS NULL THEN 'Running'
@@ -284,7 +283,7 @@ namespace FenvaRen
     left join ROBO311_dashboard dash on dash.id = dash_join.id
     WHERE job.JOB_CLASS_NAME = 'FenvaRen.Schedule.FrameWorkJob, FenvaRen' order by job.job_group, job.job_name " };
 
-            table[SQLLookupQ.RefreshHistory] = new string[] { @"SELECT ROBO311_RUN.ID AS id,
+            table[SQLLookupQ.LISTRUNS_PAGE_GET_RUNS] = new string[] { @"SELECT ROBO311_RUN.ID AS id,
 ROBO311_RUN.started AS Started, 
 CASE 
     WHEN ROBO311_RUN.ended IS NULL THEN 'Running' 

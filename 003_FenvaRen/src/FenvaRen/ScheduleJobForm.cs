@@ -47,7 +47,7 @@ namespace FenvaRen
         {
           m_JobKey = myJobKey;
 
-          IJobDetail myJob = m_scheduler.GetJobDetail(m_JobKey);
+          IJobDetail myJob = m_scheduler.GetJobDetail(m_JobKey).GetAwaiter().GetResult();
 
           JobName_textBox.Text = myJob.Key.Name;
           JobName_textBox.Enabled = false;
@@ -188,14 +188,14 @@ namespace FenvaRen
           RoboSchedulerProxyFactory.SchedulerExtensions.RenameJob(m_JobKey, newKey);
           m_JobKey = newKey;
         }
-        myJob = m_scheduler.GetJobDetail(m_JobKey);
+        myJob = m_scheduler.GetJobDetail(m_JobKey).GetAwaiter().GetResult();
 
         // Editing removes every existing trigger, then clears the job data below. This lets a
         // changed schedule type leave no stale triggers or "uistate" behind.
-        IList<ITrigger> triggers = m_scheduler.GetTriggersOfJob(m_JobKey);
+        IList<ITrigger> triggers = new List<ITrigger>(m_scheduler.GetTriggersOfJob(m_JobKey).GetAwaiter().GetResult());
         for (int i = 0; i < triggers.Count; ++i)
         {
-          m_scheduler.UnscheduleJob(triggers[i].Key);
+          m_scheduler.UnscheduleJob(triggers[i].Key).GetAwaiter().GetResult();
         }
 
           // Do a little cleanup in case we've switched schedule types.
@@ -312,7 +312,7 @@ namespace FenvaRen
       }
       var trigger = (ICalendarIntervalTrigger)triggerBuilder.Build();
       // Tell quartz to schedule the job using our trigger
-      m_scheduler.ScheduleJob(trigger);
+      m_scheduler.ScheduleJob(trigger).GetAwaiter().GetResult();
     }
     
     private string MonthlyCronExpression(string strMinute, string strHour)
@@ -416,7 +416,7 @@ namespace FenvaRen
 
         // AddJob with replace set to true overwrites the stored job, which now holds the new data
         // map. It must run before ScheduleJob, because the trigger refers to the job by key.
-        m_scheduler.AddJob(job, true);
+        m_scheduler.AddJob(job, true).GetAwaiter().GetResult();
 
         DateTime dt = GetStartDate(Once_monthCalendar);
         var triggerBuilder = TriggerBuilder.Create()
@@ -431,7 +431,7 @@ namespace FenvaRen
           triggerBuilder = triggerBuilder.ModifiedByCalendar(calendarName);
         }
         var trigger = (ISimpleTrigger)triggerBuilder.Build();
-        m_scheduler.ScheduleJob(trigger);
+        m_scheduler.ScheduleJob(trigger).GetAwaiter().GetResult();
         result = true;
       }
       else if (Interval_radioButton.Checked)		// Interval trigger
@@ -439,7 +439,7 @@ namespace FenvaRen
         var serializedSchedule = new JobScheduleInterval(checkBoxExcludeHolidays.Checked, GetRepeatInterval(), IntervalCount_TextBox.Text, Interval_monthCalendar.SelectionStart, StartHour_TextBox.Text, StartMinute_TextBox.Text, PMStart_RadioButton.Checked);
         job.JobDataMap.Add("uistate", serializedSchedule.Serialize());
 
-        m_scheduler.AddJob(job, true);
+        m_scheduler.AddJob(job, true).GetAwaiter().GetResult();
 
         DateTime dt = GetStartDate(Interval_monthCalendar);
         var triggerBuilder = TriggerBuilder.Create()
@@ -460,7 +460,7 @@ namespace FenvaRen
           triggerBuilder = triggerBuilder.ModifiedByCalendar(calendarName);
         }
         var trigger = (ICalendarIntervalTrigger)triggerBuilder.Build();
-        m_scheduler.ScheduleJob(trigger);
+        m_scheduler.ScheduleJob(trigger).GetAwaiter().GetResult();
         result = true;
       }
       else if (Weekly_radioButton.Checked)		// Do these days weekly
@@ -468,7 +468,7 @@ namespace FenvaRen
         var serializedSchedule = new JobScheduleWeekly(checkBoxExcludeHolidays.Checked, GetWeeklyDays(), WeekCount_TextBox.Text, Weekly_monthCalendar.SelectionStart, StartHour_TextBox.Text, StartMinute_TextBox.Text, PMStart_RadioButton.Checked);
         job.JobDataMap.Add("uistate", serializedSchedule.Serialize());
 
-        m_scheduler.AddJob(job, true);
+        m_scheduler.AddJob(job, true).GetAwaiter().GetResult();
 
         int RepeatWeeks = int.Parse(WeekCount_TextBox.Text);
         // A one-week repeat uses a single cron trigger for all days. Longer repeats cannot be
@@ -500,7 +500,7 @@ namespace FenvaRen
             triggerBuilder = triggerBuilder.ModifiedByCalendar(calendarName);
           }
           var trigger = (ICronTrigger)triggerBuilder.Build();
-          m_scheduler.ScheduleJob(trigger);
+          m_scheduler.ScheduleJob(trigger).GetAwaiter().GetResult();
         }
         else
         {
@@ -544,7 +544,7 @@ namespace FenvaRen
 
         job.JobDataMap.Add("uistate", serializedSchedule.Serialize());
 
-        m_scheduler.AddJob(job, true);
+        m_scheduler.AddJob(job, true).GetAwaiter().GetResult();
 
         // An empty month list becomes "*". Unlike MonthlyCronExpression, a list of all twelve
         // months is written out in full, which matches the same months.
@@ -566,7 +566,7 @@ namespace FenvaRen
             triggerBuilder = triggerBuilder.ModifiedByCalendar(calendarName);
           }
           var trigger = (ICronTrigger)triggerBuilder.Build();
-          m_scheduler.ScheduleJob(trigger);
+          m_scheduler.ScheduleJob(trigger).GetAwaiter().GetResult();
         }
 
           // RUN ON LAST WEEKDAY OF MONTH
@@ -583,7 +583,7 @@ namespace FenvaRen
             triggerBuilder = triggerBuilder.ModifiedByCalendar(calendarName);
           }
           var trigger = (ICronTrigger)triggerBuilder.Build();
-          m_scheduler.ScheduleJob(trigger);
+          m_scheduler.ScheduleJob(trigger).GetAwaiter().GetResult();
         }
         
           // RUN ON DAY OR NEAREST WEEKDAY, OR DAY OF THE WEEK/WEEK OF THE MONTH, OF A MONTH
@@ -595,7 +595,7 @@ namespace FenvaRen
           triggerBuilder1 = triggerBuilder1.ModifiedByCalendar(calendarName);
         }
         var trigger1 = (ICronTrigger)triggerBuilder1.Build();
-        m_scheduler.ScheduleJob(trigger1);
+        m_scheduler.ScheduleJob(trigger1).GetAwaiter().GetResult();
 
         result = true;
       }
@@ -604,7 +604,7 @@ namespace FenvaRen
         var serializedSchedule = new JobScheduleCron(checkBoxExcludeHolidays.Checked, CronLine_textBox.Text);
         job.JobDataMap.Add("uistate", serializedSchedule.Serialize());
 
-        m_scheduler.AddJob(job, true);
+        m_scheduler.AddJob(job, true).GetAwaiter().GetResult();
         var triggerBuilder = TriggerBuilder.Create()
                   .WithDescription(System.Threading.Thread.CurrentPrincipal.Identity.Name)
                   .WithIdentity("cron_" + job.Key.Name, job.Key.Group).WithCronSchedule(CronLine_textBox.Text.Trim(), x => x.WithMisfireHandlingInstructionDoNothing()).ForJob(job);
@@ -614,7 +614,7 @@ namespace FenvaRen
           triggerBuilder = triggerBuilder.ModifiedByCalendar(calendarName);
         }
         var trigger = (ICronTrigger)triggerBuilder.Build();
-        m_scheduler.ScheduleJob(trigger);
+        m_scheduler.ScheduleJob(trigger).GetAwaiter().GetResult();
         result = true;
       }
       else if (Continuously_radioButton.Checked)
@@ -622,7 +622,7 @@ namespace FenvaRen
         var serializedSchedule = new JobScheduleContinuously(checkBoxExcludeHolidays.Checked);
         job.JobDataMap.Add("uistate", serializedSchedule.Serialize());
 
-        m_scheduler.AddJob(job, true);
+        m_scheduler.AddJob(job, true).GetAwaiter().GetResult();
         var triggerBuilder = TriggerBuilder.Create()
                   .WithDescription(System.Threading.Thread.CurrentPrincipal.Identity.Name)
                   .WithIdentity("Continuously_" + job.Key.Name, job.Key.Group).WithCronSchedule("* * * ? * *", x => x.WithMisfireHandlingInstructionDoNothing()).ForJob(job);
@@ -632,7 +632,7 @@ namespace FenvaRen
           triggerBuilder = triggerBuilder.ModifiedByCalendar(calendarName);
         }
         var trigger = (ICronTrigger)triggerBuilder.Build();
-        m_scheduler.ScheduleJob(trigger);
+        m_scheduler.ScheduleJob(trigger).GetAwaiter().GetResult();
         result = true;
       }
       else if (OnDemand_radioButton.Checked)
@@ -641,7 +641,7 @@ namespace FenvaRen
         var serializedSchedule = new JobScheduleNone();
         job.JobDataMap.Add("uistate", serializedSchedule.Serialize());
 
-        m_scheduler.AddJob(job, true);
+        m_scheduler.AddJob(job, true).GetAwaiter().GetResult();
         result = true;
       }
 
@@ -662,7 +662,7 @@ namespace FenvaRen
     {
       if (m_JobKey != null)
       {
-        IJobDetail myJob = m_scheduler.GetJobDetail(m_JobKey);
+        IJobDetail myJob = m_scheduler.GetJobDetail(m_JobKey).GetAwaiter().GetResult();
         object myState;
         if (myJob.JobDataMap.TryGetValue("uistate",out myState))
         {
@@ -1206,7 +1206,7 @@ namespace FenvaRen
     {
       if (m_JobKey!=null)
       {
-        IJobDetail myJob = m_scheduler.GetJobDetail(m_JobKey);
+        IJobDetail myJob = m_scheduler.GetJobDetail(m_JobKey).GetAwaiter().GetResult();
 
         string val;
 
@@ -1583,7 +1583,7 @@ namespace FenvaRen
       {
         if (ProcessUtils.IsEnterpriseOrEval() != 0)
         {
-          if (!ScheduleStore.Store.Scheduler.GetCalendarNames().Contains("holidaySchedule"))
+          if (!ScheduleStore.Store.Scheduler.GetCalendarNames().GetAwaiter().GetResult().Contains("holidaySchedule"))
           {
             MessageBox.Show("No holidays have been defined. First add holiday dates through the \"Holiday\" tab.", "No holidays defined", MessageBoxButtons.OK, MessageBoxIcon.Error);
             return;

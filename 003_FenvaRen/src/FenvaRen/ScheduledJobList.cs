@@ -12,7 +12,6 @@ using System.Management;
 using System.IO;
 using System.Security.Principal;
 using System.Collections;
-using FenvaRen.Configurator;
 using Quartz.Impl.Matchers;
 using System.Text.RegularExpressions;
 
@@ -142,7 +141,7 @@ namespace FenvaRen
         /// </summary>
         public void UpdateList(Object state)
         {
-            IList<string> jobGroups = state as IList<string>;
+            IReadOnlyCollection<string> jobGroups = state as IReadOnlyCollection<string>;
 
             HashSet<JobKey> currentKeys = new HashSet<JobKey>();
             Dictionary<JobKey, DataGridViewRow> knownKeys = new Dictionary<JobKey, DataGridViewRow>();
@@ -158,10 +157,10 @@ namespace FenvaRen
                     // several groups; currentKeys is a set and the knownKeys check is made, so a
                     // duplicate is ignored only if its row already existed.
                     GroupMatcher<JobKey> matcher = GroupMatcher<JobKey>.GroupContains(group);
-                    Quartz.Collection.ISet<JobKey> jobKeys = m_sched.GetJobKeys(matcher);
+                    IReadOnlyCollection<JobKey> jobKeys = m_sched.GetJobKeys(matcher).GetAwaiter().GetResult();
                     foreach (JobKey key in jobKeys)
                     {
-                        IJobDetail job = m_sched.GetJobDetail(key);
+                        IJobDetail job = m_sched.GetJobDetail(key).GetAwaiter().GetResult();
                         // Only RoboJob jobs are listed; other job types in the same scheduler are
                         // left out.
                         if (job.JobType.FullName == "FenvaRen.Schedule.RoboJob")
@@ -197,7 +196,7 @@ namespace FenvaRen
                 {
                     // The group names are fetched on the calling thread, so socket and IO errors
                     // reach the caller; the per-job lookups then run in the background.
-                    ThreadPool.QueueUserWorkItem(UpdateList, m_sched.GetJobGroupNames());
+                    ThreadPool.QueueUserWorkItem(UpdateList, m_sched.GetJobGroupNames().GetAwaiter().GetResult());
                 }
                 else
                 {
@@ -302,7 +301,7 @@ namespace FenvaRen
                     JobKey key = CurrentKey(row);
                     if (DialogResult.OK == MessageBox.Show(this, "are you sure you wish to delete job " + key.Name, strProgramTitle, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning))
                     {
-                        m_sched.DeleteJob(key);
+                        m_sched.DeleteJob(key).GetAwaiter().GetResult();
                         dataGridJobs.Rows.Remove(row);
                         UInt32 maxCopies;
                         if (ProcessUtils.GetMaxNumberCopies(out maxCopies))
@@ -313,7 +312,7 @@ namespace FenvaRen
                             {
                                 if (MessageBox.Show(this, "Job count now at required level. Enable scheduling?", strProgramTitle, MessageBoxButtons.YesNo) == DialogResult.Yes)
                                 {
-                                    m_sched.Start();
+                                    m_sched.Start().GetAwaiter().GetResult();
                                 }
                             }
                         }
@@ -339,7 +338,7 @@ namespace FenvaRen
                     {
                         DataGridViewRow row = dataGridJobs.CurrentRow;
                         JobKey key = CurrentKey(row);
-                        m_sched.Interrupt(key);
+                        m_sched.Interrupt(key).GetAwaiter().GetResult();
                         Run_button.Text = "Run";
                         ResetList();
                     }
@@ -355,7 +354,7 @@ namespace FenvaRen
                     {
                         DataGridViewRow row = dataGridJobs.CurrentRow;
                         JobKey key = CurrentKey(row);
-                        IJobDetail job = m_sched.GetJobDetail(key);
+                        IJobDetail job = m_sched.GetJobDetail(key).GetAwaiter().GetResult();
                         // A one-off trigger starting now, named "ondemand_" plus the job name in
                         // the job's own group. The second WithDescription replaces the first, so
                         // the description kept is Environment.UserName.
@@ -365,7 +364,7 @@ namespace FenvaRen
                             WithDescription(Thread.CurrentPrincipal.Identity.Name).
                             StartNow().
                             WithDescription(Environment.UserName).
-                            Build());
+                            Build()).GetAwaiter().GetResult();
                         Run_button.Text = "Stop";
                         ResetList();
                     }

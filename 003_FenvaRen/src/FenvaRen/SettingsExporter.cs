@@ -340,7 +340,7 @@ namespace FenvaRen
                                     // Falls back to a separate sandbox scheduler instance when the
                                     // live store cannot be reached.
                                     var schedulerFactory = new Quartz.Impl.StdSchedulerFactory(ImportExport.SandboxQuartzConfig);
-                                    var sched = (Quartz.Impl.StdScheduler)schedulerFactory.GetScheduler();
+                                    var sched = (Quartz.Impl.StdScheduler)schedulerFactory.GetScheduler().GetAwaiter().GetResult();
                                     try
                                     {
                                         ImportExport.ExportSchedulerToDB(sched, ScheduleStore.Store.InstallDir,
@@ -348,7 +348,7 @@ namespace FenvaRen
                                     }
                                     finally
                                     {
-                                        sched.Dispose();
+                                        sched.Shutdown().GetAwaiter().GetResult();
                                     }
                                 }
                                 logger.Info("Scheduler data exported successfully");

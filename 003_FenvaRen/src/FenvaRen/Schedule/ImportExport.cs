@@ -8,7 +8,6 @@ using System.Configuration;
 using System.Collections.Specialized;
 using System.IO;
 using System.Data.Common;
-using Quartz.Collection;
 using System.Data;
 using Quartz.Impl.AdoJobStore;
 using System.Threading;
@@ -125,7 +124,7 @@ namespace FenvaRen.Schedule
             catch
             {
                 var factory = new StdSchedulerFactory(SandboxQuartzConfig);
-                return factory.GetScheduler();
+                return factory.GetScheduler().GetAwaiter().GetResult();
             }
         }
 
@@ -184,7 +183,7 @@ namespace FenvaRen.Schedule
             }
 
             var factory = new StdSchedulerFactory(dict);
-            var rv = factory.GetScheduler();
+            var rv = factory.GetScheduler().GetAwaiter().GetResult();
             if(rv==null)
             {
                 throw new ConfigurationErrorsException(String.Format("Could not load scheduler with prefix {0} from {1} using {2}",prefix,connectionString, providerName));
@@ -195,7 +194,7 @@ namespace FenvaRen.Schedule
         /// <summary>
         /// Does nothing for an empty set, so no scheduler and no database connection are opened.
         /// </summary>
-        public static void PutDBSchedulerData(string strInstallDir, string instance, string prefix, string connectionString, string providerName, Dictionary<Quartz.IJobDetail, Quartz.Collection.ISet<Quartz.ITrigger>> jobsAndTriggers)
+        public static void PutDBSchedulerData(string strInstallDir, string instance, string prefix, string connectionString, string providerName, Dictionary<Quartz.IJobDetail, HashSet<Quartz.ITrigger>> jobsAndTriggers)
         {
             if (jobsAndTriggers.Count > 0)
             {
@@ -208,7 +207,7 @@ namespace FenvaRen.Schedule
                 {
                     if (scheduler is StdScheduler)
                     {
-                        (scheduler as StdScheduler).Dispose();
+                        (scheduler as StdScheduler).Shutdown().GetAwaiter().GetResult();
                     }
                 }
             }
@@ -219,20 +218,20 @@ namespace FenvaRen.Schedule
         /// trigger with the same key. It then pauses all of that job's triggers, so imported jobs
         /// never fire until they are resumed.
         /// </summary>
-        public static void PutSchedulerData(string oldinst, string newinst, Dictionary<Quartz.IJobDetail, Quartz.Collection.ISet<Quartz.ITrigger>> jobsAndTriggers, IScheduler nscheduler)
+        public static void PutSchedulerData(string oldinst, string newinst, Dictionary<Quartz.IJobDetail, HashSet<Quartz.ITrigger>> jobsAndTriggers, IScheduler nscheduler)
         {
             foreach (var pair in jobsAndTriggers)
             {
                 IJobDetail job = pair.Key;
-                Quartz.Collection.ISet<ITrigger> triggers = pair.Value;
+                HashSet<ITrigger> triggers = pair.Value;
                 if (job.JobDataMap.Contains("script"))
                 {
                     job.JobDataMap["script"] = job.JobDataMap["script"].ToString().Replace(oldinst, newinst);
                 }
-                nscheduler.ScheduleJob(job, triggers, true);
-                foreach (var t in nscheduler.GetTriggersOfJob(job.Key))
+                nscheduler.ScheduleJob(job, triggers, true).GetAwaiter().GetResult();
+                foreach (var t in nscheduler.GetTriggersOfJob(job.Key).GetAwaiter().GetResult())
                 {
-                    nscheduler.PauseTrigger(t.Key);
+                    nscheduler.PauseTrigger(t.Key).GetAwaiter().GetResult();
                 }
             }
         }
@@ -241,7 +240,7 @@ namespace FenvaRen.Schedule
         /// The ROBO310_ tables are first upgraded in place to the schema Quartz expects before the
         /// scheduler reads them.
         /// </summary>
-        public static Dictionary<IJobDetail, Quartz.Collection.ISet<ITrigger>> GetDBSchedulerData(string instance, string prefix, string connectionString, string providerName)
+        public static Dictionary<IJobDetail, HashSet<ITrigger>> GetDBSchedulerData(string instance, string prefix, string connectionString, string providerName)
         {
             if (prefix == "ROBO310_")
             {
@@ -264,7 +263,7 @@ namespace FenvaRen.Schedule
             {
                 if (orig_scheduler is StdScheduler)
                 {
-                    (orig_scheduler as StdScheduler).Dispose();
+                    (orig_scheduler as StdScheduler).Shutdown().GetAwaiter().GetResult();
                 }
             }
         }
@@ -273,21 +272,21 @@ namespace FenvaRen.Schedule
         /// Collects every job with its triggers, keyed by the job detail. A job already present is
         /// logged and skipped, so its triggers are not merged.
         /// </summary>
-        public static Dictionary<Quartz.IJobDetail, Quartz.Collection.ISet<Quartz.ITrigger>> GetSchedulerData(IScheduler oscheduler)
+        public static Dictionary<Quartz.IJobDetail, HashSet<Quartz.ITrigger>> GetSchedulerData(IScheduler oscheduler)
         {
-            var rv = new Dictionary<IJobDetail, Quartz.Collection.ISet<ITrigger>>();
-            foreach (var group in oscheduler.GetJobGroupNames())
+            var rv = new Dictionary<IJobDetail, HashSet<ITrigger>>();
+            foreach (var group in oscheduler.GetJobGroupNames().GetAwaiter().GetResult())
 
             {
                 var matcher = Quartz.Impl.Matchers.GroupMatcher<JobKey>.GroupContains(group);
-                foreach (var jobkey in oscheduler.GetJobKeys(matcher))
+                foreach (var jobkey in oscheduler.GetJobKeys(matcher).GetAwaiter().GetResult())
                 {
-                    IJobDetail job = oscheduler.GetJobDetail(jobkey);
+                    IJobDetail job = oscheduler.GetJobDetail(jobkey).GetAwaiter().GetResult();
                     if (rv.ContainsKey(job))
                     {
                         try
                         {
-                            var conflict = rv.Where<KeyValuePair<IJobDetail, Quartz.Collection.ISet<ITrigger>>>((pair) => pair.Key == job).Select<KeyValuePair<IJobDetail, Quartz.Collection.ISet<ITrigger>>, IJobDetail>((pair) => pair.Key).First();
+                            var conflict = rv.Where<KeyValuePair<IJobDetail, HashSet<ITrigger>>>((pair) => pair.Key == job).Select<KeyValuePair<IJobDetail, HashSet<ITrigger>>, IJobDetail>((pair) => pair.Key).First();
                             LogManager.GetLogger("ImportExport").WarnFormat("unexpected duplicate: job {0} from {1} already in collection with {2}", job.Key, jobkey, conflict.Key);
                         }
                         catch
@@ -297,8 +296,8 @@ namespace FenvaRen.Schedule
                     }
                     else
                     {
-                        rv.Add(job, new Quartz.Collection.HashSet<ITrigger>());
-                        foreach (var trigger in oscheduler.GetTriggersOfJob(jobkey))
+                        rv.Add(job, new HashSet<ITrigger>());
+                        foreach (var trigger in oscheduler.GetTriggersOfJob(jobkey).GetAwaiter().GetResult())
                         {
                             rv[job].Add(trigger);
                         }

@@ -101,7 +101,7 @@ namespace FenvaRen.Schedule
     protected void UpdateWithResult()
     {
 
-      IJobDetail jobDetail = scheduler.GetJobDetail(key);
+      IJobDetail jobDetail = scheduler.GetJobDetail(key).GetAwaiter().GetResult();
       if (jobDetail != null) // may be job we don't know anymore... not scheduled
       {
         DateTime? NextTime = NextFireTime(key);
@@ -339,7 +339,7 @@ namespace FenvaRen.Schedule
       // time are ignored.
       DateTimeOffset earliest = DateTimeOffset.MaxValue;
 
-      IList<ITrigger> triggers = scheduler.GetTriggersOfJob(jobKey);
+      IReadOnlyCollection<ITrigger> triggers = scheduler.GetTriggersOfJob(jobKey).GetAwaiter().GetResult();
       foreach (ITrigger trigger in triggers)
       {
         DateTimeOffset? nextTime = trigger.GetNextFireTimeUtc();

@@ -314,7 +314,7 @@ namespace FenvaRen.Schedule {
             throw new NotImplementedException("Clear is disabled by Robo-FTP wrapper");
         }
 
-        public IList<IJobExecutionContext> CurrentlyExecutingJobs {
+        public IReadOnlyCollection<IJobExecutionContext> CurrentlyExecutingJobs {
             get {
                 return FilterAllowed(
                     Permission.Read,
@@ -642,6 +642,13 @@ namespace FenvaRen.Schedule {
                 x => x.ResumeTrigger(triggerKey));
         }
 
+        public void ResetTriggerFromErrorState(TriggerKey triggerKey) {
+            IfAllowed(
+                Permission.Execute,
+                triggerKey,
+                x => x.ResetTriggerFromErrorState(triggerKey));
+        }
+
         public void ResumeTriggers(GroupMatcher<TriggerKey> matcher) {
             IfAllowed(
                 Permission.Execute,
@@ -649,7 +656,7 @@ namespace FenvaRen.Schedule {
                 (x, y) => { x.ResumeTrigger(y); });
         }
 
-        public Quartz.Collection.ISet<String> GetPausedTriggerGroups() {
+        public IReadOnlyCollection<String> GetPausedTriggerGroups() {
             return FilterAllowed(
                 Permission.Read, 
                 x => x.GetPausedTriggerGroups()
@@ -677,21 +684,21 @@ namespace FenvaRen.Schedule {
             IfAdmin( x => x.ResumeAll() );
         }
 
-        public IList<String> GetJobGroupNames() {
+        public IReadOnlyCollection<String> GetJobGroupNames() {
             return FilterAllowed(
                 Permission.Read, 
                 x => x.GetJobGroupNames()
             );
         }
 
-        public Quartz.Collection.ISet<JobKey> GetJobKeys(GroupMatcher<JobKey> matcher) {
+        public IReadOnlyCollection<JobKey> GetJobKeys(GroupMatcher<JobKey> matcher) {
             return FilterAllowed(
                 Permission.Read,
                 x => x.GetJobKeys(matcher), 
                 x => m_sched.GetJobDetail(x));
         }
         
-        public IList<ITrigger> GetTriggersOfJob(JobKey jobKey) {
+        public IReadOnlyCollection<ITrigger> GetTriggersOfJob(JobKey jobKey) {
             return FilterAllowed(
                 Permission.Read,
                 x => x.GetTriggersOfJob(jobKey),
@@ -699,11 +706,11 @@ namespace FenvaRen.Schedule {
             );
         }
         
-        public IList<String> GetTriggerGroupNames() {
+        public IReadOnlyCollection<String> GetTriggerGroupNames() {
             return IfAdmin(x => x.GetTriggerGroupNames());
         }
 
-        public Quartz.Collection.ISet<TriggerKey> GetTriggerKeys(GroupMatcher<TriggerKey> matcher) {
+        public IReadOnlyCollection<TriggerKey> GetTriggerKeys(GroupMatcher<TriggerKey> matcher) {
             return FilterAllowed(
                 Permission.Read,
                 x => x.GetTriggerKeys(matcher),
@@ -757,7 +764,7 @@ namespace FenvaRen.Schedule {
         /// from quartz implementation
         /// </summary>
         /// <returns></returns>
-        public IList<String> GetCalendarNames() {
+        public IReadOnlyCollection<String> GetCalendarNames() {
             return m_sched.GetCalendarNames();
         }
 
@@ -788,7 +795,7 @@ namespace FenvaRen.Schedule {
             );
         }
         
-        public bool DeleteJobs(IList<JobKey> jobKeys) {
+        public bool DeleteJobs(IReadOnlyCollection<JobKey> jobKeys) {
             var allowed = FilterAllowed(
                 Permission.Delete,
                 x => jobKeys,
@@ -799,20 +806,20 @@ namespace FenvaRen.Schedule {
             return m_sched.DeleteJobs(allowed);
         }
     
-        public void ScheduleJobs(IDictionary<IJobDetail, Quartz.Collection.ISet<ITrigger>> triggersAndJobs, bool replace) {
+        public void ScheduleJobs(IReadOnlyDictionary<IJobDetail, IReadOnlyCollection<ITrigger>> triggersAndJobs, bool replace) {
             foreach(var kv in triggersAndJobs) {
                 this.ScheduleJob(kv.Key, kv.Value, replace);
             }
         }
 
-        public void ScheduleJob(IJobDetail jobDetail, Quartz.Collection.ISet<ITrigger> triggersForJob, bool replace) {
+        public void ScheduleJob(IJobDetail jobDetail, IReadOnlyCollection<ITrigger> triggersForJob, bool replace) {
             IfAllowed(
                 Permission.Execute,
                 jobDetail,
                 x => x.ScheduleJob(jobDetail, triggersForJob, replace));
         }
 
-        public bool UnscheduleJobs(IList<TriggerKey> triggerKeys) {
+        public bool UnscheduleJobs(IReadOnlyCollection<TriggerKey> triggerKeys) {
             var allowed = FilterAllowed(
                 Permission.Write,
                 x => triggerKeys,
@@ -947,11 +954,11 @@ namespace FenvaRen.Schedule {
                 x => {
                     if (IsAllowed(Permission.Write, key.Group)) {
                         // don't overwright
-                        if (ScheduleStore.Store.Scheduler.CheckExists(key)) {
+                        if (ScheduleStore.Store.Scheduler.CheckExists(key).GetAwaiter().GetResult()) {
                             throw new ObjectAlreadyExistsException(m_sched.GetJobDetail(key));
                         }
 
-                        foreach (var it in ScheduleStore.Store.Scheduler.GetCurrentlyExecutingJobs()) {
+                        foreach (var it in ScheduleStore.Store.Scheduler.GetCurrentlyExecutingJobs().GetAwaiter().GetResult()) {
                             if (it.JobDetail.Key.Equals(old)) {
                                 throw new InvalidOperationException("Can't rename running job");
                             }
@@ -1177,7 +1184,7 @@ namespace FenvaRen.Schedule {
                     // standby
                     var restartSched = !ScheduleStore.Store.Scheduler.InStandbyMode;
                     if (restartSched) {
-                        ScheduleStore.Store.Scheduler.Standby();
+                        ScheduleStore.Store.Scheduler.Standby().GetAwaiter().GetResult();
                     }
                     var ret = new HashSet<JobKey>();
                     try {
@@ -1191,11 +1198,11 @@ namespace FenvaRen.Schedule {
                                 // are rewritten to this install's folder.
                                 jd.JobDataMap["script"] = script.Replace(strOldInstallDir, ScheduleStore.Store.InstallDir);
                             }
-                            ScheduleStore.Store.Scheduler.ScheduleJob(jd, ts, true);
-                            foreach (var t in ScheduleStore.Store.Scheduler.GetTriggersOfJob(jd.Key)) {
+                            ScheduleStore.Store.Scheduler.ScheduleJob(jd, ts, true).GetAwaiter().GetResult();
+                            foreach (var t in ScheduleStore.Store.Scheduler.GetTriggersOfJob(jd.Key).GetAwaiter().GetResult()) {
                                 // Every imported trigger is paused, so nothing runs until someone
                                 // resumes it.
-                                ScheduleStore.Store.Scheduler.PauseTrigger(t.Key);
+                                ScheduleStore.Store.Scheduler.PauseTrigger(t.Key).GetAwaiter().GetResult();
                             }
                             ret.Add(jd.Key);
                         }
@@ -1206,7 +1213,7 @@ namespace FenvaRen.Schedule {
                     }
                     finally {
                         if (restartSched) {
-                            ScheduleStore.Store.Scheduler.Start();
+                            ScheduleStore.Store.Scheduler.Start().GetAwaiter().GetResult();
                         }
                     }
                 }
@@ -1322,7 +1329,7 @@ namespace FenvaRen.Schedule {
         /// These overloads return only the items whose owning job or group passes the check. Denied
         /// items are dropped silently and no exception is thrown.
         /// </summary>
-        protected IList<T> FilterAllowed<T>(Permission required, Func<IRemotableQuartzScheduler, IList<T>> selector, Func<T, IJobDetail> jobber) {
+        protected IReadOnlyCollection<T> FilterAllowed<T>(Permission required, Func<IRemotableQuartzScheduler, IReadOnlyCollection<T>> selector, Func<T, IJobDetail> jobber) {
             var ret = new List<T>();
             foreach (var it in selector(m_sched)) {
                 if (IsAllowed(required, jobber(it))) { ret.Add(it); }
@@ -1330,23 +1337,7 @@ namespace FenvaRen.Schedule {
             return ret;
         }
 
-        protected Quartz.Collection.ISet<T> FilterAllowed<T>(Permission required, Func<IRemotableQuartzScheduler, Quartz.Collection.ISet<T>> selector, Func<T, IJobDetail> jobber) {
-            var ret = new Quartz.Collection.HashSet<T>();
-            foreach (var it in selector(m_sched)) {
-                if (IsAllowed(required, jobber(it))) { ret.Add(it); }
-            }
-            return ret;
-        }
-
-        protected Quartz.Collection.ISet<string> FilterAllowed(Permission required, Func<IRemotableQuartzScheduler, Quartz.Collection.ISet<string>> selector) {
-            var ret = new Quartz.Collection.HashSet<string>();
-            foreach (var it in selector(m_sched)) {
-                if (IsAllowed(required, it)) { ret.Add(it); }
-            }
-            return ret;
-        }
-
-        protected IList<string> FilterAllowed(Permission required, Func<IRemotableQuartzScheduler, IList<string>> selector) {
+        protected IReadOnlyCollection<string> FilterAllowed(Permission required, Func<IRemotableQuartzScheduler, IReadOnlyCollection<string>> selector) {
             var ret = new List<string>();
             foreach (var it in selector(m_sched)) {
                 if (IsAllowed(required, it)) { ret.Add(it); }

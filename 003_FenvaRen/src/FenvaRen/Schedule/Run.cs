@@ -39,7 +39,7 @@ namespace FenvaRen.Schedule
     {
       get
       {
-        return m_Store.Scheduler.GetJobDetail(this.m_JobKey);
+        return m_Store.Scheduler.GetJobDetail(this.m_JobKey).GetAwaiter().GetResult();
       }
     }
 

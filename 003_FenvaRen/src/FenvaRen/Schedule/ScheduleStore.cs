@@ -19,14 +19,12 @@ using System.Threading;
 using Microsoft.Win32;
 using Quartz;
 using Quartz.Impl;
-using Quartz.Collection;
 using Quartz.Spi;
 using Quartz.Impl.AdoJobStore;
 using Quartz.Impl.AdoJobStore.Common;
 using Quartz.Simpl;
 using Quartz.Util;
 using Common.Logging;
-using FenvaRen.TaskItems;
 
 namespace FenvaRen.Schedule
 {
@@ -374,8 +372,8 @@ namespace FenvaRen.Schedule
                             // The trigger description records the identity of the account running
                             // the import.
                             ICronTrigger trigger = TriggerBuilder.Create().WithIdentity("dummy_" + key.Name, key.Group).WithDescription(Thread.CurrentPrincipal.Identity.Name).WithCronSchedule("0 * * * * ? ", x => x.WithMisfireHandlingInstructionDoNothing()).StartAt(DateTimeOffset.Now.AddMinutes(5)).Build() as ICronTrigger;
-                            scheduler.ScheduleJob(detail, new Quartz.Collection.HashSet<ITrigger>(new ITrigger[] { trigger }), true);
-                            scheduler.PauseTrigger(trigger.Key);
+                            scheduler.ScheduleJob(detail, new HashSet<ITrigger>(new ITrigger[] { trigger }), true).GetAwaiter().GetResult();
+                            scheduler.PauseTrigger(trigger.Key).GetAwaiter().GetResult();
                         }
                         else
                         {
@@ -389,15 +387,15 @@ namespace FenvaRen.Schedule
                                 
                                 // The replace flag is true, so rerunning the import overwrites an
                                 // existing job and trigger with the same key instead of failing.
-                                scheduler.ScheduleJob(detail, new Quartz.Collection.HashSet<ITrigger>(new ITrigger[] { trigger }), true);
-                                scheduler.PauseTrigger(trigger.Key);
+                                scheduler.ScheduleJob(detail, new HashSet<ITrigger>(new ITrigger[] { trigger }), true).GetAwaiter().GetResult();
+                                scheduler.PauseTrigger(trigger.Key).GetAwaiter().GetResult();
                             }
                             catch (Exception exc)
                             {
                                 log.WarnFormat("Could not import schedule {0}, creating dummy", exc, newCron);
                                 ICronTrigger trigger = TriggerBuilder.Create().WithIdentity("dummy_" + key.Name, key.Group).WithDescription(Thread.CurrentPrincipal.Identity.Name).WithCronSchedule("0 * * * * ? ", x => x.WithMisfireHandlingInstructionDoNothing()).StartAt(DateTimeOffset.Now.AddMinutes(5)).Build() as ICronTrigger;
-                                scheduler.ScheduleJob(detail, new Quartz.Collection.HashSet<ITrigger>(new ITrigger[] { trigger }), true);
-                                scheduler.PauseTrigger(trigger.Key);
+                                scheduler.ScheduleJob(detail, new HashSet<ITrigger>(new ITrigger[] { trigger }), true).GetAwaiter().GetResult();
+                                scheduler.PauseTrigger(trigger.Key).GetAwaiter().GetResult();
                             }
                         }
 
@@ -796,7 +794,7 @@ namespace FenvaRen.Schedule
             throw new NotImplementedException( String.Format("data import from {0}.{1} not implemented", major, minor) );
         }
 
-        private void Convert310JobsTo311(Dictionary<IJobDetail, Quartz.Collection.ISet<ITrigger>>.KeyCollection keyCollection)
+        private void Convert310JobsTo311(Dictionary<IJobDetail, HashSet<ITrigger>>.KeyCollection keyCollection)
         {
             foreach (IJobDetail key_detail in keyCollection)
             {
