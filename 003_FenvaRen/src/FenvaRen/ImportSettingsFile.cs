@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using Common.Logging;
 using FileDialogExtenders;
 using System.IO;
-using FenvaRen.ExternalPrograms;
 using FenvaRen.Schedule;
 using System.Security;
 using System.Security.Principal;

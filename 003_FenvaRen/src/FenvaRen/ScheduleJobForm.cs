@@ -10,6 +10,7 @@ using System.Text.RegularExpressions;
 using Common.Logging;
 using Quartz.Impl.Calendar;
 using System.Collections.Generic;
+using System.Linq;
 using FenvaRen.Schedule;
 
 #endregion

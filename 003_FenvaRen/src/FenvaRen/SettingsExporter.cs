@@ -10,7 +10,6 @@ namespace FenvaRen
     using ICSharpCode.SharpZipLib.Zip;
     using Microsoft.Win32;
     using FenvaRen.Schedule;
-    using SBUtils;
 
     /// <summary>
     /// Builds the export archive as an outer zip. Each entry is itself a zip of one configuration
