@@ -51,7 +51,17 @@ namespace System.Data.SqlServerCe
             }
         }
 
-        protected override DbCommand CreateDbCommand() { return new SqlCeCommand { Connection = this }; }
+        /// <summary>
+        /// Like SQLite's own, the command joins the connection's pending transaction.
+        /// </summary>
+        public override SqliteCommand CreateCommand()
+        {
+            using (SqliteCommand plain = base.CreateCommand())
+            {
+                return new SqlCeCommand { Connection = this, Transaction = plain.Transaction };
+            }
+        }
+        protected override DbCommand CreateDbCommand() { return CreateCommand(); }
     }
 
     public class SqlCeCommand : SqliteCommand
@@ -92,6 +102,11 @@ namespace System.Data.SqlServerCe
     {
         public SqlCeParameter() { }
         public SqlCeParameter(string name, object value) : base(name, value) { }
+    }
+
+    public class SqlCeException : SqliteException
+    {
+        public SqlCeException(string message, int errorCode) : base(message, errorCode) { }
     }
 
     public class SqlCeEngine : IDisposable

@@ -53,7 +53,7 @@ namespace FenvaRen.Schedule
                         }
                     }
                     rv["quartz.scheduler.exporter.type"] = typeof(RoboSchedulerExporter).AssemblyQualifiedName;
-                    return rv;
+                    return Quartz3Settings(rv);
                 }
                 catch
                 {
@@ -74,9 +74,41 @@ namespace FenvaRen.Schedule
                     rv["quartz.dataSource.default.connectionString"] = @"Data source = ""|DataDirectory|SchedulerService.sdf""";
                     rv["quartz.dataSource.default.provider"] = "SqlServerCe-400";
                     rv["quartz.scheduler.exporter.type"] = "FenvaRen.Schedule.RoboSchedulerExporter, FenvaRen";
-                    return rv;
+                    return Quartz3Settings(rv);
                 }
             }
+        }
+
+        /// <summary>
+        /// Quartz 3 no longer ships the SQL Server Compact provider that the settings name, so it
+        /// is described once here.
+        /// </summary>
+        static ImportExport()
+        {
+            var ce = new Quartz.Impl.AdoJobStore.Common.DbMetadata();
+            ce.ProductName = "Microsoft SQL Server Compact Edition 4.0";
+            ce.AssemblyName = typeof(System.Data.SqlServerCe.SqlCeConnection).Assembly.FullName;
+            ce.ConnectionType = typeof(System.Data.SqlServerCe.SqlCeConnection);
+            ce.CommandType = typeof(System.Data.SqlServerCe.SqlCeCommand);
+            ce.ParameterType = typeof(System.Data.SqlServerCe.SqlCeParameter);
+            ce.ParameterDbType = typeof(DbType);
+            ce.ParameterDbTypePropertyName = "DbType";
+            ce.ParameterNamePrefix = "@";
+            ce.ExceptionType = typeof(System.Data.SqlServerCe.SqlCeException);
+            ce.UseParameterNamePrefixInParameterCollection = true;
+            ce.BindByName = true;
+            ce.DbBinaryTypeName = "Binary";
+            ce.Init();
+            Quartz.Impl.AdoJobStore.Common.DbProvider.RegisterDbMetadata("SqlServerCe-400", ce);
+        }
+
+        /// <summary>
+        /// Quartz 3 needs the job data serializer named.
+        /// </summary>
+        private static NameValueCollection Quartz3Settings(NameValueCollection rv)
+        {
+            rv["quartz.serializer.type"] = "binary";
+            return rv;
         }
 
         /// <summary>
