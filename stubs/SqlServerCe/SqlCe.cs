@@ -39,15 +39,23 @@ namespace System.Data.SqlServerCe
         public SqlCeConnection(string connectionString) { ConnectionString = connectionString; }
 
         /// <summary>
-        /// Only the database file is carried over; SQLite has no use for the other keywords.
+        /// Only the database file is carried over; SQLite has no use for the other keywords. As in
+        /// SQL Server Compact, |DataDirectory| is the application domain's DataDirectory and a
+        /// backslash separates folders.
         /// </summary>
         public override string ConnectionString
         {
             get { return base.ConnectionString; }
             set
             {
-                string file = String.IsNullOrEmpty(value) ? "" : new SqlCeConnectionStringBuilder(value).DataSource;
-                base.ConnectionString = new SqliteConnectionStringBuilder { DataSource = file.Trim() }.ToString();
+                string file = String.IsNullOrEmpty(value) ? "" : new SqlCeConnectionStringBuilder(value).DataSource.Trim();
+                if (file.StartsWith("|DataDirectory|", StringComparison.OrdinalIgnoreCase))
+                {
+                    string dataDirectory = AppDomain.CurrentDomain.GetData("DataDirectory") as string ?? AppDomain.CurrentDomain.BaseDirectory;
+                    file = dataDirectory.TrimEnd('\\', '/') + "\\" + file.Substring("|DataDirectory|".Length).TrimStart('\\', '/');
+                }
+                file = file.Replace('\\', IO.Path.DirectorySeparatorChar);
+                base.ConnectionString = new SqliteConnectionStringBuilder { DataSource = file }.ToString();
             }
         }
 
