@@ -7,7 +7,7 @@ using System.IO;
 using System.Management;
 using Common.Logging;
 using System.Diagnostics;
-using Tulpep.ActiveDirectoryObjectPicker;
+using FenvaRen.DirectoryObjectPicker;
 using System.DirectoryServices.ActiveDirectory;
 using RoboFTPServer;
 using FenvaRen;

@@ -10,7 +10,6 @@ namespace FenvaRen
     using ICSharpCode.SharpZipLib.Zip;
     using Microsoft.Win32;
     using FenvaRen.Schedule;
-    using SBUtils;
 
     /// <summary>
     /// Builds the export archive as an outer zip. Each entry is itself a zip of one configuration
@@ -340,7 +339,7 @@ namespace FenvaRen
                                     // Falls back to a separate sandbox scheduler instance when the
                                     // live store cannot be reached.
                                     var schedulerFactory = new Quartz.Impl.StdSchedulerFactory(ImportExport.SandboxQuartzConfig);
-                                    var sched = (Quartz.Impl.StdScheduler)schedulerFactory.GetScheduler();
+                                    var sched = (Quartz.Impl.StdScheduler)schedulerFactory.GetScheduler().GetAwaiter().GetResult();
                                     try
                                     {
                                         ImportExport.ExportSchedulerToDB(sched, ScheduleStore.Store.InstallDir,
@@ -348,7 +347,7 @@ namespace FenvaRen
                                     }
                                     finally
                                     {
-                                        sched.Dispose();
+                                        sched.Shutdown().GetAwaiter().GetResult();
                                     }
                                 }
                                 logger.Info("Scheduler data exported successfully");

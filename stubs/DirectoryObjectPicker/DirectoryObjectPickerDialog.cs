@@ -1,12 +1,40 @@
-// Stand-in for the AD object picker library (Tulpep.ActiveDirectoryObjectPicker). The real dialog
-// is Windows' object picker (objsel COM); this one asks for the object name the way that dialog's
+// Stand-in for the Windows object picker dialog (IDsObjectPicker, COM), which FenvaRen's
+// DirectoryObjectPicker interop types describe but which cannot be had here; the console's AD object
+// picker is the same dialog. Plain: a small window that asks for the object name the way that dialog's
 // "Enter the object name" box does: "name" (this computer), "DOMAIN\name" or "name@domain".
 using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace Tulpep.ActiveDirectoryObjectPicker
+namespace FenvaRen.DirectoryObjectPicker
 {
+    public class DirectoryObject
+    {
+        public DirectoryObject(string name, string path, string schemaClassName, string upn, string ntName)
+        {
+            Name = name;
+            Path = path;
+            SchemaClassName = schemaClassName;
+            Upn = upn;
+            NTName = ntName;
+        }
+
+        public string Name { get; private set; }
+        /// <summary>
+        /// ADsPath, e.g. "WinNT://MACHINE/name".
+        /// </summary>
+        public string Path { get; private set; }
+        public string SchemaClassName { get; private set; }
+        /// <summary>
+        /// User principal name ("name@domain"), "" when the object has none.
+        /// </summary>
+        public string Upn { get; private set; }
+        /// <summary>
+        /// "DOMAIN\name".
+        /// </summary>
+        public string NTName { get; private set; }
+    }
+
     public class DirectoryObjectPickerDialog : CommonDialog
     {
         public ObjectTypes AllowedObjectTypes { get; set; }
@@ -66,12 +94,13 @@ namespace Tulpep.ActiveDirectoryObjectPicker
             int at = entered.IndexOf('@');
             if (at > 0)
             {
-                return new DirectoryObject(entered.Substring(0, at), "WinNT://" + entered.Substring(at + 1) + "/" + entered.Substring(0, at), schema, entered);
+                string user = entered.Substring(0, at), upnDomain = entered.Substring(at + 1);
+                return new DirectoryObject(user, "WinNT://" + upnDomain + "/" + user, schema, entered, upnDomain + "\\" + user);
             }
             int slash = entered.IndexOf('\\');
             string domain = (slash > 0) ? entered.Substring(0, slash) : Environment.MachineName;
             string name = entered.Substring(slash + 1);
-            return new DirectoryObject(name, "WinNT://" + domain + "/" + name, schema, "");
+            return new DirectoryObject(name, "WinNT://" + domain + "/" + name, schema, "", domain + "\\" + name);
         }
     }
 }
