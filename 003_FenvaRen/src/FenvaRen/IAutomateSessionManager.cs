@@ -1,5 +1,4 @@
 using System;
-using RoboCollections = Robo.Collections;
 
 using ROBOFTPAUTOMATIONLib;
 
