@@ -396,8 +396,11 @@ namespace FenvaRen
                 {
                     foreach (string strName in software.GetSubKeyNames())
                     {
-                        if (strName.StartsWith(ConfigHelpers.c_strApp + " ") && strName != ConfigHelpers.c_strAppName)
-                            versions.Add(strName);
+                        // Key names compare without case, as the registry does; the product part
+                        // is given in the product's own spelling.
+                        string strVersion = ConfigHelpers.c_strApp + strName.Substring(Math.Min(strName.Length, ConfigHelpers.c_strApp.Length));
+                        if (strName.StartsWith(ConfigHelpers.c_strApp + " ", StringComparison.OrdinalIgnoreCase) && strVersion != ConfigHelpers.c_strAppName)
+                            versions.Add(strVersion);
                     }
                 }
             }
