@@ -11,10 +11,10 @@ namespace FenvaRen
 	{
 		private IAutomate s_robo = null;
 
-		public Boolean RoboCreateSession()
+		public Boolean LorbetorCreateSession()
 		{
 			// Ends any previous session first so a repeat call does not leave one open.
-			RoboEndSession();
+			LorbetorEndSession();
 			s_robo = new ROBOFTPAUTOMATIONLib.Automate() as IAutomate; 
 			int nTestResult = s_robo.RoboStartSession("", 1 /* Client */, 1 /* Secure */, "-m -h" );
 			// Start succeeds only on -1; any other result leaves no session.
@@ -28,7 +28,7 @@ namespace FenvaRen
 
 		}
 
-		public void RoboEndSession()
+		public void LorbetorEndSession()
 		{
 			if (s_robo != null)
 			{
@@ -63,7 +63,7 @@ namespace FenvaRen
 			}
 		}
 
-		public int RoboRunCommand(string strCommand, bool bThrow, int timeout)
+		public int LorbetorRunCommand(string strCommand, bool bThrow, int timeout)
 		{
 			var commErr = s_robo.RoboSendCommand(strCommand, timeout );
 			// Positive codes read %lasterrormsg, -5 is a timeout, and other values below -1 are

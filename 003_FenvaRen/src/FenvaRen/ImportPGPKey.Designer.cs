@@ -1,15 +1,6 @@
 using System;
 using System.Windows.Forms;
-using Quartz;
-using System.Linq.Expressions;
-
-using Common.Logging;
-using System.Runtime.Remoting;
-using System.Runtime.Remoting.Channels;
-using System.Runtime.Remoting.Channels.Tcp;
 using System.IO;
-
-using System.Data.SqlServerCe;
 
 namespace FenvaRen
 {
