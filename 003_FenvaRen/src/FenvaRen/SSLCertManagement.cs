@@ -45,7 +45,7 @@ namespace FenvaRen
         /// <param name="strCertKeyName">File name of the key if one is used (can be null)</param>
         /// <param name="strCertPassword">Password used to encrypt file</param>
         /// <returns></returns>
-        public static TElX509Certificate LoadCertFromFile(string strCertFileName, string strCertKeyName, string strCertPassword)
+        public static TElX509Certificate LoadCertFromFile(string strCertFileName, string strCertKeyName = null, string strCertPassword = "")
         {
             TElX509Certificate cert = new TElX509Certificate();            
             // The stream allows other readers with FileShare.Read, so the format detection, which
