@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Text;
 using System.Windows.Forms;
 
@@ -58,8 +59,22 @@ namespace FenvaRen
                 try
                 {
                     string file = sslRegistry.GetLoadFilePath("SSL Certificates", info.name);
-                    SSLCertManagement.LoadCertFromFile(file, null, sslRegistry.ReadPassword("", info.name));
-                    info.success = true;
+                    string password = sslRegistry.ReadPassword("", info.name);
+                    if (info.name.EndsWith(".key"))
+                    {
+                        // The private key of a signing request.
+                        using (FileStream fs = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.Read))
+                        {
+                            info.success = new SBX509.TElX509Certificate().LoadKeyFromStreamPEM(fs, password, (int)fs.Length) == 0;
+                        }
+                        if (!info.success)
+                            info.errmsg = "Could not load key, check passphrase";
+                    }
+                    else
+                    {
+                        SSLCertManagement.LoadCertFromFile(file, null, password);
+                        info.success = true;
+                    }
                 }
                 catch (Exception e)
                 {
