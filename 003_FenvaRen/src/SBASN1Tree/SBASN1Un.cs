@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 
 using SBUtils;
 
-using SBAlgorithm;
 
 namespace SBASN1Tree
 {

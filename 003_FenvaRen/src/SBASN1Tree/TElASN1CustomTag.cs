@@ -1,9 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using SBUtils;
-using SBUtilsCore;
-using SBSHAUtils;
-using SBAlgorithm;
 using SBConstants;
 using System.IO;
 using System.Security.Cryptography;

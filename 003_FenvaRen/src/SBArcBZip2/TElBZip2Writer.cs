@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
-using SBBZip2;
-using SBArchive;
 using SBStrUtils;
 using SBConstants;
 using SBSharedResource;

@@ -1,6 +1,5 @@
 using System.Runtime.InteropServices;
 using SBUtils;
-using SBBlackboxCommon;
 using SBArcCommon;
 using SBArcBase;
 using SBBzip2;

@@ -6,19 +6,15 @@ using System.IO;
 using System.Text;
 using System.Runtime.InteropServices;
 using SBUtils;
-using SBBlackboxCommon;
 using SBStrUtils;
 using SBTypes;
 using SBArcBase;
 using SBArcCommon;
 using SBTar;
-using SBGZip;
 using SBChSConv;
 using SBCustomFSAdapter;
 using SBDiskFSAdapter;
 
-public delegate void TSBGZipArchiveErrorEvent(System.Object Sender, int ErrorCode, string ErrorMessage, ref bool TryContinue);
-public delegate void TSBGZipProgressEvent(System.Object Sender, ulong Processed, ulong Total, ref bool Cancel);
     [ToolboxItem(true)]
     [PopulateAsyncMethods(true)]
     [ComVisible(true)]

@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using SBTypes;
 using SBUtils;
 using SBConstants;
-using SBArchive;
 using SBArcBase;
 
 using SBStrUtils;

@@ -9,7 +9,6 @@ using SBStrUtils;
 using SBUtils;
 using SBConstants;
 using SBDictionary;
-using SBUserProgressEvent;
 using System.Collections.Generic;
 using SBTarUtils;
 

@@ -7,7 +7,6 @@ namespace SBArcZip
     using System.Runtime.InteropServices;
     using SBAlgorithmIdentifier;
     using SBArcBase;
-    using SBArcConsts;
     using SBChSConv;
     using SBCryptoProv;
     using SBCustomCertStorage;
@@ -15,14 +14,12 @@ namespace SBArcZip
     using SBDiskFSAdapter;
     using SBHashFunction;
     using SBPublicKeyCrypto;
-    using SBQueue;
     using SBRandom;
     using SBStreams;
     using SBStrUtils;
     using SBTypes;
     using SBUtils;
     using SBX509;
-    using SBZIPCommon;
     using SBZipEntities;
     using SBZIPSFXMaker;
     using SBZipUtils;

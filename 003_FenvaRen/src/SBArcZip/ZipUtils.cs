@@ -2,10 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using SBUtils;
 using SBPKCS12;
-using SBZipCommon;
-using SBZLib;
 using SBStrUtils;
-using SBZipConst;
 using SBCRC;
 
 namespace SBArcZip

@@ -7,7 +7,6 @@ using SBUtils;
 using SBStrUtils;
 using SBPublicKeyCrypto;
 using SBAttrCert;
-using SBAttributes;
 using SBPKCS7;
 using SBUniversalCertStorage;
 

@@ -1,6 +1,4 @@
 using SBPKCS11Common;
-using SBPKCS11Mapper;
-using SBPKCS11Params;
 using SBUtils;
 using System;
 using System.Security.Cryptography.X509Certificates;

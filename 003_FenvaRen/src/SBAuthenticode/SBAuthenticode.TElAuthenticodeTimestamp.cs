@@ -2,22 +2,17 @@ using System;
 using SBAlgorithmIdentifier;
 using SBASN1;
 using SBASN1Tree;
-using SBBlackbox;
 using SBCMS;
 using SBConstants;
 using SBCustomCertStorage;
-using SBHTTP;
 using SBPKCS7;
 using SBPKCS7Utils;
 using SBPKICommon;
 using SBRDN;
-using SBSMIME;
 using SBStrUtils;
-using SBTimestamp;
 using SBTSPCommon;
 using SBTSPServer;
 using SBUtils;
-using SBWinCertStore;
 using SBX509;
 
 namespace SBAuthenticode

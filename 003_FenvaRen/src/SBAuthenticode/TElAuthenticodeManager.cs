@@ -12,26 +12,18 @@ using SBUtils;
 using SBMessages;
 using SBSHA;
 using SBHashFunction;
-using SBHashCommon;
 using SBStreams;
 using SBRandom;
-using SBRandomCommon;
 using SBX509;
-using SBX520Fields;
 using SBPublicKeyCrypto;
 using SBRSA;
-using SBRSACommon;
 using SBPKCS7;
 using SBPKCS7Utils;
 using SBASN1Tree;
 using SBASN1;
-using SBDSAUtils;
 using SBRC4;
 using SBConstants;
-using SBCPTypes;
 using SBCryptoProv;
-using SBEncryptionAlgorithms;
-using SBEncryptionCommon;
 
 namespace SBAuthenticode
 {

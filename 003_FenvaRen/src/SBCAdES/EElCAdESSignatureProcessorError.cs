@@ -1,5 +1,4 @@
 using System;
-using SBCAdESCommon;
 using SBASN1Tree;
 using SBPKCS7Utils;
 using SBCMS;

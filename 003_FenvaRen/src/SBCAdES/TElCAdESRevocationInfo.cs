@@ -12,7 +12,6 @@ using SBEncoding;
 using SBOCSPClient;
 using SBPKICommon;
 using SBRandom;
-using SBSimpleASN1;
 using SBStreams;
 using SBStrUtils;
 using SBUtils;

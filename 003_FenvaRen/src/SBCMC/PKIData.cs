@@ -3,7 +3,6 @@ using System.Collections;
 using SBASN1Tree;
 using SBConstants;
 using SBTypes;
-using SBAsn1;
 using SBRDN;
 using SBX509;
 using SBUtils;

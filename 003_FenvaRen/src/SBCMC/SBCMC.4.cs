@@ -15,7 +15,6 @@ using SBCRLStorage;
 using SBStreams;
 using SBPKCS10;
 using SBMessages;
-using SBSimpleASN1;
 using Utils = SBUtils.__Global;
 using StreamOp = SBStreams.__Global;
 

@@ -7,32 +7,20 @@ using System.Security.Cryptography;
 using SBRandom;
 using SBUtils;
 using SBConstants;
-using SBBinUtils;
-using SBAttributes;
 
 using SBPKCS10;
-using SBPKCS9;
 using SBASN1;
-using SBConvert;
 using SBASN1Tree;
 using SBPKCS7;
 using SBCustomCertStorage;
 using SBStrUtils;
 using SBX509;
 
-using SBCRLCommon;
 using SBX509Ext;
-using SBAlgorithm;
 using SBAttrCert;
 
 using SBRDN;
-using SBOIDUtils;
-using SBHTTP;
-using SBMIMECommon;
 using SBPEM;
-using SBSMIMECommon;
-using SBSMIMEDefinitions;
-using SBPDUMessage;
 
 using System.Linq;
 

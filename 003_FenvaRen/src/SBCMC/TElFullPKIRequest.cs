@@ -10,22 +10,18 @@ using Microsoft.Win32;
 using System.Security.Cryptography;
 using System.Drawing;
 
-using SBArrayList;
 using SBConstants;
 using SBUtils;
 using SBX509;
 using SBX509Ex;
-using SBPKCS15;
 using SBRDN;
 using SBTypes;
 using SBPKCS10;
 using SBPKCS7Utils;
 using SBASN1;
 using SBHashFunction;
-using SBPKIType;
 using SBCustomCertStorage;
 using SBCryptoProv;
-using SBAttrValueData;
 
 namespace SBCMC
 {

@@ -8,7 +8,6 @@ using SBPKCS7;
 using SBCustomCertStorage;
 using SBCRLStorage;
 using SBOCSPStorage;
-using SBName;
 using SBX509;
 using SBCRL;
 using SBCMSUtils;

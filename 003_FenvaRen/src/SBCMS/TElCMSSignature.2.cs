@@ -4,7 +4,6 @@ namespace SBCMS
 	using System;
 	
 	using SBUtils;
-	using SBSMIMECore;
 	using SBPKCS7;
 	using SBPublicKeyCrypto;
 	
@@ -19,17 +18,11 @@ namespace SBCMS
 	using SBDC;
 	using SBDCDef;
 	using SBDCSec;
-	using SBDCUtils;
-	using SBSignum;
-	using SBLDAP;
 	using SBRDN;
-	using SBSMIMEUtils;
 	using SBAES;
 	using SBCustomCertStorage;
 	using SBTypes;
 	using SBCryptoProv;
-	using SBSMIMECore;
-	using TypHelpers;
 
 	public partial class TElCMSSignature : TSBDisposableBase 
 	{

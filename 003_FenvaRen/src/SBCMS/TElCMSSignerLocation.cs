@@ -5,11 +5,9 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
 using SBConstants;
-using SBCMSCustomAttribute;
 using SBUtils;
 using SBASN1;
 using SBASN1Tree;
-using SBCMSCustomAttribute;
 using SBCustomCertStorage;
 using SBStrUtils;
 using SBX509;

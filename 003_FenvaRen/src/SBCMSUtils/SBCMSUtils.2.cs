@@ -3,11 +3,9 @@ using SBASN1Tree;
 using SBCMS;
 using SBPublicKeyCrypto;
 using SBUtils;
-using SBUtils.Unicode;
 using SBX509;
 using System.Runtime.InteropServices;
 using SBPKCS7;
-using Unit;
 using SBCustomCertStorage;
 
 

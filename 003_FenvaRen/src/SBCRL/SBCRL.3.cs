@@ -6,13 +6,8 @@ using SBConstants;
 using SBX509;
 using SBX509Ext;
 using SBPublicKeyCrypto;
-using SBRTCPkgs;
-using SBLDAPUtils;
-using SBSimpleSSLClient;
-using SBBinarySplitStream;
 using System.Runtime.InteropServices;
 using SBECDSA;
-using SBMail;
 
 
 namespace SBCRL {

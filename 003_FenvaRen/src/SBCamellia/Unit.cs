@@ -10,7 +10,6 @@ using System.ServiceProcess;
 using System.Web;
 
 using SBStrUtils;
-using SBCamelliaTypes;
 
 namespace SBCamellia
 {

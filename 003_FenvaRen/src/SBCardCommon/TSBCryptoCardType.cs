@@ -3,7 +3,6 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using SBX509;
 using SBUtils;
-using Unit;
 
 
 namespace SBCardCommon {

@@ -3,12 +3,7 @@ using SBUtils;
 using SBCustomCertStorage;
 using SBX509;
 using SBX509Ext;
-using SBLDAPUtils;
-using SBSimpleSSLClient;
-using SBTCP;
-using SBPDFStructures;
 using SBCRL;
-using SBHTTPUtils;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 

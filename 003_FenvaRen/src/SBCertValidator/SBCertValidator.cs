@@ -1,27 +1,16 @@
 using System.Security.Cryptography;
-using SBDistributionPoints;
 using SBCRL;
 using SBCRLStorage;
-using SBPKIUtils;
-using SBHTTPClient;
-using SBLDAPCRLRetriever;
-using SBLDAPUtils;
 using SBX509;
 using SBX509Ext;
-using SBSimpleSSLClient;
-using SBLDAPClient;
 using SBASN1;
 using SBUtils;
 using SBASN1Tree;
-using SBLDAPUtils;
 using SBCustomCertStorage;
-using SBMessageDigest;
 using SBRSA;
 using SBDSA;
 using SBConstants;
-using SBFileCRLStorage;
 using System.Runtime.InteropServices;
-using Unit;
 using System.Security.Cryptography.X509Certificates;
 
 

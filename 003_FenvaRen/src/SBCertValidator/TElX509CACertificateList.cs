@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 using SBUtils;
 using SBX509;
 
-using SBX509Common;
 using SBASN1Tree;
 
 namespace SBCertValidator

@@ -1,8 +1,5 @@
 using System;
 using SBX509;
-using SBSimpleList;
-using SBSharedCRLAndOCSPRoutines;
-using SBLog;
 using SBUtils;
 using SBStrUtils;
 
@@ -11,7 +8,6 @@ namespace SBCertValidator
 	using SBCRL;
 	using SBUtils;
 	using SBX509;
-	using SBSimpleList;
 	using System.Runtime.InteropServices;
 
 	[ComVisible(true)]

@@ -2,9 +2,7 @@ using System;
 
 using SBConstants;
 using SBUtils;
-using SBUtils.Unicode;
 using SBChSConvBase;
-using SBChSConvIntf;
 
 namespace SBChSCJK
 {

@@ -1,7 +1,6 @@
 using System;
 using SBChSCJK;
 using SBChSConvBase;
-using SBConvertConst;
 using SBStrUtils;
 using SBUtils;
 namespace SBChSCJK

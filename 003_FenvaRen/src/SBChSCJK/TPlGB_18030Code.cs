@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using SBChSConvBase;
-using SBConvertConst;
 using SBConstants;
 using SBStrUtils;
 using SBUtils;

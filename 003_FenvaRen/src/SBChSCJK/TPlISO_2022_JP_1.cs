@@ -1,6 +1,5 @@
 using System;
 using SBChSConvBase;
-using SBConvertConst;
 using SBConstants;
 using SBStrUtils;
 namespace SBChSCJK

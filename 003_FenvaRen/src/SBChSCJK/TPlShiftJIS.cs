@@ -1,6 +1,5 @@
 using System;
 using SBChSConvBase;
-using SBConvertConst;
 using SBStrUtils;
 using SBUtils;
 namespace SBChSCJK

@@ -1,7 +1,6 @@
 using SBChSConvBase;
 using SBUtils;
 using System.Runtime.InteropServices;
-using Unit;
 
 
 namespace SBChSConv {

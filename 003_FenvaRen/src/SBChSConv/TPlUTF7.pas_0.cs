@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using SBChSConvBase;
-using ae;
 
 namespace SBChSConv {
   [ComVisible(true)]

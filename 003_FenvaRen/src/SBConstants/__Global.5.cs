@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using Oracle.ManagedDataAccess.Client;
 using System.DirectoryServices;
 using System.DirectoryServices.ActiveDirectory;
 

@@ -7,7 +7,7 @@ namespace SBConstants
   /// Holds only constants, so nothing here needs an instance.
   /// </summary>
   [ComVisibleAttribute(true)]
-  public class __Global
+  public partial class __Global
   { 
     // CR LF
     public const string CRLFStr = "\r\n";

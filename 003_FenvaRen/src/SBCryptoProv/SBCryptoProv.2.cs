@@ -3,7 +3,6 @@ using SBConstants;
 using SBUtils;
 using SBX509;
 using System.Runtime.InteropServices;
-using SBJWT;
 using System.Security.Cryptography.X509Certificates;
 
 

@@ -7,8 +7,6 @@ using SBCryptoProv;
 using SBStrUtils;
 using SBSharedResource;
 using SBStringList;
-using SBSHA1;
-using SBMD5;
 using SBSHA2;
 using static SBUtils.__Global;
 using static SBStrUtils.__Global;

@@ -7,29 +7,16 @@ using SBConstants;
 using SBX509;
 using SBRandom;
 using SBPKCS8;
-using SBRSAAlgorithms;
-using SBRSAKeyStructure;
 using SBRSA;
 using SBPublicKeyCrypto;
 using SBASN1Tree;
 using SBAES;
-using SBInteger;
-using SBDSAKeyStructure;
 using SBDSA;
 using SBRDN;
 using SBPKCS5;
 using SBECDSA;
-using SBECDSAKeyStructure;
-using SBECNamedCurves;
-using SBDH;
-using SBPKCS5Algorithms;
-using SBECNamedCurvesRegistry;
 using SBPKCS12;
-using SBDSAUtils;
-using SBX520BaseTypes;
 using SBPKCS7Utils;
-using SBX520AttributeCertificate;
-using SBBinaryTreeTraversers;
 
 namespace SBCryptoProvBuiltIn
 {

@@ -2,21 +2,15 @@ using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using SBConstants;
 using SBCryptoProv;
-using SBSymmetricalUtils;
 using SBASN1Tree;
 using SBRSA;
 using SBDSA;
 using SBECDSA;
 using SBX509;
 using SBUtils;
-using SBUtilsBasic;
 using SBHashFunction;
 using SBMath;
 using SBCustomCertStorage;
-using SBAsymmetricKeyUtils;
-using Unit;
-using SBSP800_56a;
-using SBECIES;
 
 
 namespace SBCryptoProvBuiltIn {

@@ -8,13 +8,7 @@ using SBSharedResource;
 
 using SBASN1;
 using SBASN1Tree;
-using SBBinaryTreeRead;
-using SBBinaryTreeWrite;
-using SBCMSCommon;
-using SBTreeCommon;
 
-using SBSPKI;
-using SBSharedMsgs;
 
 
 

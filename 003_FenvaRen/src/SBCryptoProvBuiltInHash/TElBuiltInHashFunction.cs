@@ -4,7 +4,6 @@ using SBUtils;
 using SBSHA2;
 using SBCryptoProvUtils;
 using SBBLAKE2;
-using SBCommonIntf;
 using SBMD;
 using SBGOST2814789;
 using SBUMAC;

@@ -5,19 +5,13 @@ using SBDSA;
 using SBECDSA;
 using SBUtils;
 using System.Runtime.InteropServices;
-using SBUtilsBasic;
-using SBPublicCryptoUtils;
 using SBPublicKeyCrypto;
 using SBX509;
-using SBKdf;
-using SBAEAD;
 using SBCryptoProv;
 using SBHashFunction;
 using SBConstants;
-using SBSymmetricalUtils;
 using SBMath;
 using SBCryptoProvBuiltIn;
-using SBECIES;
 
 
 namespace SBCryptoProvBuiltInPKI {

@@ -12,8 +12,6 @@ using SBAlgorithmIdentifier;
 using SBCustomCertStorage;
 using SBCryptoProvBuiltIn;
 using SBElgamal;
-using SBCustomCertStorageBase;
-using SBPKCS1;
 using SBPKCS12;
 using SBPKCS8;
 using SBUtils;

@@ -8,16 +8,12 @@ namespace SBCryptoProvBuiltInPKI
 	using SBASN1;
 	using SBCryptoProv;
 	using SBPEM;
-	using SBBase64;
 	using SBPKCS7Utils;
 	using SBX509;
 	using System.Security;
 	using System.Security.Cryptography;
-	using SBSimpleBuffer;
-	using SBSharedCore;
 	using SBStringList;
 	using System.Runtime.InteropServices;
-	using SBMemoryStream;
 
 	[ComVisible(true)]
 	public static class __Global

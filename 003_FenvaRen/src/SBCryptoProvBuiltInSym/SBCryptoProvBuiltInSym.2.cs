@@ -4,19 +4,14 @@ using SBUtils;
 using SBConstants;
 using System.Runtime.InteropServices;
 using SBCryptoProvBuiltIn;
-using SBAsymmetricKeyUtils;
 using System.Security.Cryptography;
-using SBUtilsBasic;
 using SBX509;
-using SBSymmetricalUtils;
 using SBASN1Tree;
 using SBRSA;
 using SBECDSA;
 using SBDSA;
 using SBMath;
-using SBKdf;
 using SBHashFunction;
-using SBAEAD;
 
 
 namespace SBCryptoProvBuiltInSym {

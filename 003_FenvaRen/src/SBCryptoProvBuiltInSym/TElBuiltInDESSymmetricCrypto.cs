@@ -1,8 +1,6 @@
 using System;
 using System.Web;
 using SBMath;
-using SBSymmetric;
-using SBSymmetricKey;
 using SBRandom;
 using SBX509;
 using SBUtils;
@@ -11,7 +9,6 @@ using SBPKCS5;
 using SBStrUtils;
 using SBConstants;
 using SBASN1Tree;
-using SBAlgorithmIdentifierDecoding;
 
 
 namespace SBCryptoProvBuiltInSym {

@@ -1,7 +1,5 @@
 using System;
 using SBMath;
-using SBSymmetric;
-using SBSymmetricKey;
 using SBRandom;
 using SBX509;
 using SBUtils;
@@ -11,7 +9,6 @@ using System.Web;
 using SBStrUtils;
 using SBConstants;
 using SBASN1Tree;
-using SBAlgorithmIdentifierDecoding;
 
 
 namespace SBCryptoProvBuiltInSym {

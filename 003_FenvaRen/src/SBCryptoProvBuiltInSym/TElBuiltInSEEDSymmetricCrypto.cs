@@ -5,7 +5,6 @@ using SBUtils;
 using SBASN1Tree;
 using SBConstants;
 using SBStrUtils;
-using SBSymmetricCryptoProv;
 using SBSeed;
 
 namespace SBCryptoProvBuiltInSym

@@ -7,13 +7,10 @@ using SBEncoding;
 using SBStrUtils;
 using SBSymmetricCrypto;
 using SBCryptoProv;
-using SBRijndael;
 using SBTwofish;
 using SBBlowfish;
 using SBAES;
 using SBCustomCrypto;
-using SBDecimalUtils;
-using SBIDEACipher;
 using SBCryptoProvBuiltIn;
 
 namespace SBCryptoProvBuiltInSym

@@ -18,8 +18,6 @@ using SBCryptoProv;
 
 namespace SBCryptoProvCard
 {
-	[ComVisible(true)]
-  	public delegate void TSBSmartCardCryptoProviderAttributesPreparedEvent(System.Object Sender);
 
 
 	#region -----> TElSmartCardCryptoProvider <-----

@@ -2,14 +2,11 @@ using System;
 using System.Security.Cryptography.X509Certificates;
 using SBUtils;
 using SBX509;
-using SBLDAPCommon;
 using SBPKCS11;
 using SBPKCS11Manager;
 using SBTypes;
 using SBConstants;
 using SBPKCS11Base;
-using SBPKCS15;
-using SBPKCS11Types;
 using SBCryptoProv;
 using SBPublicKeyCrypto;
 using SBBlowfish;
@@ -17,7 +14,6 @@ using SBHMAC;
 using SBDES;
 using System.Runtime.CompilerServices;
 using SBASN1;
-using SBX509Utils;
 using System.Security;
 
 namespace SBCryptoProvCardPIV

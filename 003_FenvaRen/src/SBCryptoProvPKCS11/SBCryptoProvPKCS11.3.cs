@@ -7,16 +7,10 @@ using SBConstants;
 using SBX509;
 using SBPKCS11Base;
 using SBPKCS11Defs;
-using SBCryptoProvBase;
-using SBCryptoProvSPI;
 using SBPKCS11;
-using SBPKCS11Utils;
 using SBHashFunction;
-using SBBase64;
 using SBASN1;
 using SBASN1Tree;
-using SBCommon;
-using SBAsymmetricKeyCrypto;
 using SBTypes;
 using SBPublicKeyCrypto;
 namespace SBCryptoProvPKCS11

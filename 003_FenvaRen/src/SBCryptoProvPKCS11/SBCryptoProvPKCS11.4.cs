@@ -1,6 +1,5 @@
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
-using SBSymmetricalUtils;
 using SBCryptoProv;
 using SBCustomCertStorage;
 using SBPKCS11;
@@ -11,14 +10,11 @@ using SBRSA;
 using SBASN1Tree;
 using SBDSA;
 using SBECDSA;
-using SBSUtils;
 using SBConstants;
 using SBSHA;
 using SBSHA2;
 using SBX509;
 using SBHashFunction;
-using SBUtilsBasic;
-using SBAEAD;
 
 
 namespace SBCryptoProvPKCS11 {

@@ -6,28 +6,17 @@ using SBPublicKeyCrypto;
 using SBCryptoProv;
 using SBRandom;
 using SBCustomCrypto;
-using SBLargeInteger;
 using SBRSA;
 using SBDSA;
-using SBDH;
 using SBGOSTCommon;
 using SBSHA2;
-using SBSHA512;
-using SBMD2;
 using SBRC2;
-using SBMD5;
-using SBMD4;
 using SBSHA;
-using SBSHA1;
-using SBRC5;
-using SBRC4CryptoAPI;
 using SBRC4;
 using SBDES;
-using SBSHA256;
 
 using SBPKCS11Base;
 using SBPKCS11;
-using SBPKCS11CPConsts;
 
 namespace SBCryptoProvPKCS11
 {

@@ -25,15 +25,9 @@ using System.Runtime.InteropServices;
 
 using SBSharedResource;
 
-using SBMD5;
 using SBPKCS8;
 using SBPKCS11;
 using SBPKCS12;
-using SBPKCS12_8;
-using SBPointerObjects;
-using SBPublicKeyAlgNET;
-using SBSPKI;
-using SBSharedMsgs;
 
 
 using SBUtils;

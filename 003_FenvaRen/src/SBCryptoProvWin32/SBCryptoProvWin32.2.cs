@@ -5,25 +5,17 @@ using System.Security.Cryptography;
 using SBASN1;
 using SBASN1Tree;
 using SBConstants;
-using SBConverter;
-using SBCrypto;
 using SBCryptoProv;
 using SBPublicKeyCrypto;
 using SBSymmetricCrypto;
 using SBUtils;
-using SBWin32;
-using SBWin32CSP12;
 
 using SBASN1Tree = SBASN1Tree;
 using SBConstants = SBConstants;
-using SBConverter = SBConverter;
-using SBCrypto = SBCrypto;
 using SBCryptoProv = SBCryptoProv;
 using SBPublicKeyCrypto = SBPublicKeyCrypto;
 using SBSymmetricCrypto = SBSymmetricCrypto;
 using SBUtils = SBUtils;
-using SBWin32 = SBWin32;
-using SBWin32CSP12 = SBWin32CSP12;
 
 
 

@@ -3,7 +3,6 @@ using System.Security;
 using Microsoft.Win32;
 using System.Runtime.InteropServices;
 using SBUtils;
-using SBWinCHelper;
 using SBWinCrypt;
 using SBRSA;
 using SBCryptoProv;

@@ -8,17 +8,14 @@ using SBUtils;
 using SBWinCrypt;
 using SBCustomCertStorage;
 using SBX509;
-using SBDSAUtils;
 using SBASN1;
 using SBASN1Tree;
-using SBRSAUtils;
 using SBMath;
 using SBConstants;
 using SBPKCS7;
 using SBDSA;
 using SBCryptoProvWin32;
 using SBCryptoProv;
-using TypInfo;
 
 namespace SBCryptoProvWin32
 {

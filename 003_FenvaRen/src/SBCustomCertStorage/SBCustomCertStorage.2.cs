@@ -1,5 +1,4 @@
 using System.Security.Cryptography;
-using SBKeyStorage;
 using SBX509;
 using SBTypes;
 using SBStringList;

@@ -2,16 +2,10 @@ using System.Runtime.InteropServices;
 
 
 using SBUtils;
-using SBConverter;
 using SBConstants;
-using SBAttributeSelector;
-using SBBinaryTreeRoot;
 using SBX509;
 
-using SBAttributeSelector = SBAttributeSelector;
-using SBBinaryTreeRoot = SBBinaryTreeRoot;
 using SBConstants = SBConstants;
-using SBConverter = SBConverter;
 using SBCustomCertStorage = SBCustomCertStorage;
 using SBUtils = SBUtils;
 using SBX509 = SBX509;

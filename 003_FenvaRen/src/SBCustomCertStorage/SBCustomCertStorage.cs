@@ -6,9 +6,7 @@ using SBConstants;
 using SBRDN;
 using SBX509;
 using SBUtils;
-using SBDN;
 using SBStrUtils;
-using SBDNUtil;
 using SBX509Ext;
 [ComVisible(true)]
 public class Unit : CustomCertStorage

@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using SBPEM;
 using SBPKCS10;
 using SBSharedResource;
-using SBDL;
 using SBUtils;
 using SBStrUtils;
 using SBCustomCertStorage;

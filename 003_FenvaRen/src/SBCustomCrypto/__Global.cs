@@ -1,20 +1,14 @@
 using System.Runtime.InteropServices;
 
 using SBASN1;
-using SBCrypto;
 using SBConstants;
 using SBRandom;
 using SBUtils;
 using SBPublicKeyCrypto;
-using SBDSAMath;
-using SBECDSAMath;
 using SBRSA;
 
 using SBASN1 = SBASN1;
 using SBConstants = SBConstants;
-using SBDSAMath = SBDSAMath;
-using SBECDSAMath = SBECDSAMath;
-using SBCrypto = SBCrypto;
 using SBPublicKeyCrypto = SBPublicKeyCrypto;
 using SBRandom = SBRandom;
 using SBRSA = SBRSA;

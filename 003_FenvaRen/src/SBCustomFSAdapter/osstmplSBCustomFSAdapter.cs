@@ -3,7 +3,6 @@ namespace SBCustomFSAdapter {
     using SBConstants;
     using SBStrUtils;
     using SBUtils;
-    using SBVirtualFSAdapter;
 
     [System.Runtime.InteropServices.ComVisible(true)]
     public class __Global

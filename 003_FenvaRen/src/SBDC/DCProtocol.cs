@@ -5,7 +5,6 @@ using SBUtils;
 using SBDCEnc;
 using SBRDN;
 using SBCustomCertStorage;
-using SBRDNUtil;
 using SBX509;
 
 

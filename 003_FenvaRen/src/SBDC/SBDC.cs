@@ -1,26 +1,20 @@
 using System.Runtime.InteropServices;
-using HTTPU;
 
 using SBASN1;
 using SBASN1Tree;
 using SBConstants;
-using SBX509Extensions;
-using SBCrypto;
 using SBPublicKeyCrypto;
 using SBDC;
 using System.Security.Cryptography;
 using SBUtils;
 using SBPKCS7;
 using SBSymmetricCrypto;
-using SBBinaryTreeRoot;
 using SBDCDef;
 using SBDCSec;
 using SBX509;
 
 using SBASN1Tree = SBASN1Tree;
-using SBBinaryTreeRoot = SBBinaryTreeRoot;
 using SBConstants = SBConstants;
-using SBCrypto = SBCrypto;
 using SBDC = SBDC;
 using SBDCDef = SBDCDef;
 using SBDCSec = SBDCSec;
@@ -29,7 +23,6 @@ using SBPublicKeyCrypto = SBPublicKeyCrypto;
 using SBSymmetricCrypto = SBSymmetricCrypto;
 using SBUtils = SBUtils;
 using SBX509 = SBX509;
-using SBX509Extensions = SBX509Extensions;
 
 
 namespace SBDC

@@ -8,8 +8,6 @@ using System.Runtime.InteropServices;
 
 using SBDCEnc;
 using SBUtils;
-using SBAsn1;
-using SBAsn1Tree;
 using SBX509;
 using SBX509Ext;
 using SBConstants;

@@ -1,5 +1,4 @@
 using SBConstants;
-using SBSHA256;
 using SBStrUtils;
 using SBUtils;
 namespace SBDC

@@ -5,19 +5,15 @@ using SBUtils;
 using SBSRP;
 using SBX509;
 using SBConstants;
-using SBSMIMECore;
 using SBHashFunction;
 using SBDC;
 using SBRandom;
 using SBASN1Tree;
 using SBDCEnc;
 using SBCMS;
-using SBHTTP;
 using SBASN1;
 using SBWinCertStorage;
-using SBCertValidation;
 using SBDCCanonEnc;
-using SBMWUtils;
 
 namespace SBDCCanonEnc
 {

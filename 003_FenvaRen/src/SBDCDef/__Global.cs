@@ -1,10 +1,6 @@
 using SBASN1;
-using SBBinaryReader;
-using SBBinaryWriter;
-using SBMemoryStream;
 using SBUtils;
 using SBConstants;
-using SBSimpleBuffer;
 using System.Runtime.InteropServices;
 
 namespace SBDCDef

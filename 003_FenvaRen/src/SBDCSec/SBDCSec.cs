@@ -6,33 +6,24 @@ using SBStrUtils;
 using SBStringList;
 using SBRandom;
 using SBMath;
-using SBDSAUtils;
-using SBECUtils;
 using SBAES;
 using SBHashFunction;
 using SBRSA;
 using SBPublicKeyCrypto;
 using SBHMAC;
 using SBGOSTCommon;
-using SBGOSTCipher;
 using SBRC2;
 using SBRC4;
-using SBRC5;
 using SBTwofish;
 using SBPKCS12;
 using SBRDN;
 using SBPEM;
-using ASN1ConstantsUnit;
-using SBECC_REC1;
-using SBECC_P;
-using SBECC_EC;
 using SBASN1Tree;
 using SBDC;
 using SBDCEnc;
 using SBDCASN1Enc;
 using SBDCSec;
 using System.Runtime.InteropServices;
-using SBGOSTUtils;
 
 namespace SBDCSec
 {

@@ -1,11 +1,8 @@
 using System;
 using SBDC;
 using SBHashFunction;
-using SBMD5;
 using SBPublicKeyCrypto;
 using SBRSA;
-using SBSHA1;
-using SBSHA256;
 using SBStrUtils;
 using SBUtils;
 

@@ -1,15 +1,11 @@
 using System.Runtime.InteropServices;
-using HTTPU;
 
 
-using SBSession;
 using SBConstants;
 using System.IO;
 using SBUtils;
-using SBDCStateDef;
 
 using SBConstants = SBConstants;
-using SBSession = SBSession;
 using SBUtils = SBUtils;
 
 

@@ -2,23 +2,11 @@ using System;
 using System.Runtime.InteropServices;
 using System.Net.Sockets;
 
-using SBConverter;
-using SBExtNameResolverAPI;
 using SBTimer;
 using SBUtils;
-using SBDNSSECAdd;
-using SBDNSSECConstants;
-using SBDNSSECNamePosition;
 using SBDNSSECTypes;
-using SBDNSSECTypes2;
 
-using SBConverter = SBConverter;
-using SBDNSSECAdd = SBDNSSECAdd;
-using SBDNSSECConstants = SBDNSSECConstants;
-using SBDNSSECNamePosition = SBDNSSECNamePosition;
 using SBDNSSECTypes = SBDNSSECTypes;
-using SBDNSSECTypes2 = SBDNSSECTypes2;
-using SBExtNameResolverAPI = SBExtNameResolverAPI;
 using SBUtils = SBUtils;
 
 
@@ -35,23 +23,6 @@ namespace SBDNSSEC
   /// </summary>
   [ComVisible(true)]
   public delegate void TSBDNSClientTimeoutEvent(object Sender, ref bool Wait);
-
-  [ComVisible(true)]
-  public delegate void TSBDNSResolverErrorEvent(object Sender, int ErrorCode, string ErrorMessage);
-
-  /// <summary>
-  /// Called before a query is issued, receiving the chosen server name, address and port along with
-  /// the criteria and the record type.
-  /// </summary>
-  [ComVisible(true)]
-  public delegate void TSBDNSResolverPrepareEvent(object Sender, string ServerName, string ServerAddress,
-    ushort ServerPort, string Criteria, TSBDNSResourceType InfoType);
-
-  [ComVisible(true)]
-  public delegate void TSBDNSResolverRequestEvent(object Sender, TElDNSMessage Request);
-
-  [ComVisible(true)]
-  public delegate void TSBDNSResolverResponseEvent(object Sender, TElDNSMessage Response);
 
 }
 

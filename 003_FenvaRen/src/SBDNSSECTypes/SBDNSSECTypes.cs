@@ -8,47 +8,34 @@ using System.Runtime.InteropServices;
 
 using SBUtils;
 
-using SBSimpleStructures;
 
-using SBBitVector;
 
-using SBDNS;
 
 using SBConstants;
 
-using SBBase32;
 
 using SBHMAC;
 
-using SBMD5;
 
 using SBSHA;
 
-using SBDSAUtils;
 
 using SBRSA;
 
-using SBSMath;
 
 using SBASN1Tree;
 
 using SBASN1;
 
-using SBDH;
 
 using SBPublicKeyCrypto;
 
-using SBSLHDSA;
 
-using SBSLHDSAConst;
 
 using SBDSA;
 
-using SBSLHDSAMDF;
 
-using SBGFP;
 
-using SBECC;
 
 using SBDNSSECUtils;
 

@@ -7,11 +7,9 @@ using SBRandom;
 using SBTypes;
 using SBUtils;
 using SBStrUtils;
-using SBDHParam;
 using SBASN1;
 using SBASN1Tree;
 using SBX509;
-using SBX520Common;
 namespace SBDSA
 {
 	[ComVisible(true)]

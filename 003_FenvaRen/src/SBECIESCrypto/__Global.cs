@@ -1,23 +1,14 @@
 using System.Runtime.InteropServices;
 
-using SBBlockCipher;
-using SBCustomCipher;
 using SBTypes;
 using SBConstants;
 using SBSharedResource;
 using SBStrUtils;
-using SBECIES;
 using SBRandom;
-using SBRijndael;
-using SBMD2;
-using SBMD5;
 using SBRC4;
 using SBBlowfish;
-using SBCipher;
 using SBRC2;
-using SBDSAUtils;
 using SBDES;
-using SBRC5;
 using SBUtils;
 
 namespace SBECIESCrypto

@@ -1,12 +1,10 @@
 using System;
 using System.Runtime.InteropServices;
 
-using SBAsyncInvoke;
 using SBConstants;
 using SBTimer;
 using SBUtils;
 
-using SBAsyncInvoke = SBAsyncInvoke;
 using SBConstants = SBConstants;
 using SBTimer = SBTimer;
 using SBUtils = SBUtils;

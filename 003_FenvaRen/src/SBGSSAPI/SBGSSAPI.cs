@@ -4,7 +4,6 @@ using SBX509;
 using SBConstants;
 using SBTypes;
 using SBRandom;
-using SBAlgorithm;
 using SBSymmetricCrypto;
 
 namespace SBGSSAPI

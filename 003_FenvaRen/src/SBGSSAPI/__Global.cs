@@ -10,10 +10,6 @@ using SBStrUtils;
 using SBMath;
 using SBASN1;
 using SBSharedResource;
-using SBSharedCRLAndOCSPRoutines;
-using SBSimpleBuffer;
-using SBDataBuf;
-using SBDataBufInt;
 
 using SBX509;
 
@@ -26,15 +22,7 @@ namespace SBGSSAPI
 	using SBASN1;
 	using SBMath;
 	using SBStrUtils;
-	using SBBinaryReader;
-	using SBBinaryWriter;
-	using SBMemoryStream;
-	using SBMemoryInternals;
 	using SBSSPI;
-	using SBSimpleBuffer;
-	using SBDataBuf;
-	using SBDataBufInt;
-	using SBSharedCRLAndOCSPRoutines;
 
 	using System.Security;
 

@@ -1,6 +1,4 @@
 using SBUtils;
-using SBSimpleBuffer;
-using SBDataBuf;
 using System.Runtime.InteropServices;
 
 namespace SBGSSAPIBase

@@ -2,7 +2,6 @@ using System.Runtime.InteropServices;
 
 using SBGSSAPI;
 using SBSSPI;
-using SBWinsock;
 using SBUtils;
 
 

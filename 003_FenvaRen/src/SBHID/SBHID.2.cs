@@ -1,9 +1,6 @@
 using System.Runtime.InteropServices;
 using System.Management;
 
-using SBDevCommon;
-using SBHIDDefs;
-using SBThreadObject;
 using SBUtils;
 
 

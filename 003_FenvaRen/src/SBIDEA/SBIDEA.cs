@@ -1,4 +1,3 @@
-using SBSecureBlackbox;
 using SBStrUtils;
 using SBUtils;
 using SBCryptoProv;

@@ -7,10 +7,7 @@ using Microsoft.Win32;
 using System.DirectoryServices.AccountManagement;
 using System.Management;
 using System.Xml.XPath;
-using System.Data.SqlServerCe;
 using System.Data.SqlClient;
-using Oracle.ManagedDataAccess.Client;
-using Oracle.ManagedDataAccess.Types;
 
 namespace SBLzma
 {

@@ -1,4 +1,3 @@
-using SBSharedTypes;
 using SBUtils;
 
 namespace SBLzmaEnc

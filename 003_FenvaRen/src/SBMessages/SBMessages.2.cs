@@ -1,8 +1,6 @@
 using System.Security.Permissions;
 using SBCustomCertStorage;
 using SBPKCS7;
-using SBSMIME;
-using SBKeyStorage;
 using SBUtils;
 using SBX509;
 using SBTypes;

@@ -12,20 +12,14 @@ using SBConstants;
 using SBX509;
 using SBPKCS7;
 using SBRDN;
-using SBMIME;
 using SBRandom;
 using SBStrUtils;
 using SBHashFunction;
 using SBCustomCertStorage;
 using SBASN1Tree;
-using SBPhysicalPacker;
-using SBBlackBoxPacker;
-using SBPhysicalPackerMIME;
-using SBMIMECommon;
 using SBTSPClient;
 using System.Runtime.InteropServices;
 
-using SBPacker;
 
 #pragma warning disable 429, 618, 219, 162
 using HttpUtility = System.Web.HttpUtility;

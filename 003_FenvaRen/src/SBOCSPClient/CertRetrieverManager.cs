@@ -7,9 +7,6 @@ namespace SBOCSPClient
 	using SBConstants;
 	using SBCustomCertStorage;
 	using SBHashFunction;
-	using SBHTTPCommon;
-	using SBHTTPClient;
-	using SBHTTPSClient;
 	using SBOCSPCommon;
 	using SBPKCS7Utils;
 	using SBSHA;

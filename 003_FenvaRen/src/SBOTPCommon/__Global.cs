@@ -3,7 +3,6 @@ using SBASN1Tree;
 using SBConstants;
 using SBHMAC;
 using SBSHA;
-using SBMD5;
 using SBUtils;
 
 namespace SBOTPCommon

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using SBOTPCommon;
-using SBOTPServerCore;
 using SBRandom;
 using SBUtils;
 using SBTypes;

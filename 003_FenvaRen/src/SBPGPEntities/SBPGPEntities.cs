@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using SBPGPUtils;
 using SBPGPExceptions;
-using SBPGPGlobal;
 using System.IO;
 using SBUtils;
 

@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 using SBUtils;
 using SBConstants;
 using SBStrUtils;
-using SBProviderInterfaces;
 using SBPublicKeyCrypto;
 using SBRSA;
 using SBDSA;

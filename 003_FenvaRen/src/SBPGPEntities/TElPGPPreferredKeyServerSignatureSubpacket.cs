@@ -1,7 +1,6 @@
 using System;
 using SBPGPConstants;
 using SBPGPExceptions;
-using SBPGPInterfaces;
 using SBUtils;
 using SBStrUtils;
 

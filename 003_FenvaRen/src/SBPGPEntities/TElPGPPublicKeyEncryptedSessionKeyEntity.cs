@@ -1,18 +1,8 @@
 using System;
-using SBESEC;
-using SBHashSumsProv;
-using SBPGPCrypt;
 using SBPGPUtils;
-using SBSPPCC;
 using SBCryptoProv;
-using SBHash;
 using SBUtils;
-using LicUtils;
-using SBRemoteStorage;
-using SBPGPConsts;
 using SBPGPExceptions;
-using SBFSTree;
-using SBVCITypes;
 using SBASN1Tree;
 using SBASN1;
 

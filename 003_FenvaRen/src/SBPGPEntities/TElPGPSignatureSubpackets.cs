@@ -2,7 +2,6 @@ using System;
 
 using SBPGPConstants;
 using SBPGPExceptions;
-using SBPGPInterfaces;
 
 namespace SBPGPEntities
 {

@@ -1,7 +1,6 @@
 using System.IO.IsolatedStorage;
 
 using SBPGPConstants;
-using SBPGPTypes;
 using SBPGPUtils;
 using SBHashFunction;
 using Microsoft.Win32;

@@ -2,18 +2,9 @@ using System.Runtime.InteropServices;
 
 
 using SBPGP;
-using SBPGPProps;
-using SBpgpConst;
-using SBPGPConsts;
 using SBPGPUtils;
 using SBPGPEntities;
-using SBPGPTransform;
-using SBPGPCTL;
-using SBPGPNotifyers;
 using SBPGPExceptions;
-using SBSynchronization;
-using SBLDAP;
-using SBLDAPUtils;
 using SBStrUtils;
 using SBUtils;
 

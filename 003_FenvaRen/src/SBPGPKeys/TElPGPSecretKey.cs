@@ -8,7 +8,6 @@ using global::System.ComponentModel;
 using global::System.Diagnostics;
 using global::System.IO;
 using global::System.Text;
-using SBArrayTypes;
 using SBPGPEntities;
 using SBPGPExceptions;
 using SBPGPUtils;

@@ -1,7 +1,6 @@
 namespace SBPGPKeys
 {
 	using System;
-	using SBBlobArrayImplementations;
 	using SBPGPConstants;
 	using SBPGPEntities;
 	using SBPGPExceptions;

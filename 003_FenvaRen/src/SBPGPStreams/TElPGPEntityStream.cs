@@ -3,12 +3,8 @@ using System.Runtime.InteropServices;
 using SBPGPUtils;
 using SBPGPEntities;
 using SBPGPExceptions;
-using SBMD5;
-using SBSHA1;
 using SBSHA2;
 using SBRandom;
-using SBPGPASN1;
-using SBPGPGlobal;
 using SBUtils;
 
 namespace SBPGPStreams

@@ -9,10 +9,6 @@ using SBSocket;
 using SBX509;
 using SBASN1Tree;
 using SBASN1;
-using SBAlgorithmTranslation;
-using SBStateUtils;
-using SBLicKey;
-using SBLicUtils;
 using SBRandom;
 using SBPGPKeys;
 using SBPGPUtils;
@@ -23,7 +19,6 @@ using SBHashFunction;
 using SBPGPEntities;
 using SBPGPConstants;
 using SBPGPExceptions;
-using SBSecretPGPMessageStreams;
 
 namespace SBPGPStreams
 {

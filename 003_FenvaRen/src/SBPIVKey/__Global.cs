@@ -4,8 +4,6 @@ using System;
 using System.IO;
 
 using SBConstants;
-using SBArrayTypes;
-using SBSCUtils;
 using SBSCWin;
 using SBStrUtils;
 using SBUtils;

@@ -6,11 +6,7 @@ using SBConstants;
 using SBAlgorithmIdentifier;
 using SBCAdES;
 using SBMessages;
-using SBAttributeTypes; 
 using SBCustomCertStorage;
-using SBGeneralName;
-using SBEncryptedPrivateKeyInfo;
-using SBUtilityProvider;
 using SBX509;
 using SBPKCS10;
 

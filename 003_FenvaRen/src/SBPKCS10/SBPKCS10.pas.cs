@@ -1,4 +1,3 @@
-using SBPortingCommon;
 using SBUtils;
 using SBPKCS10;
 namespace SBPKCS10
@@ -13,9 +12,7 @@ using SBCustomCertStorage;
 
 using SBRSA;
 
-using SBSHA1;
 
-using Classes;
 
 using SBStrUtils;
 
@@ -23,11 +20,9 @@ using SBX509;
 
 using SBPEM;
 
-using SysUtils;
 
 using SBUtils;
 
-using RTLConsts;
 
 using SBMD;
 	

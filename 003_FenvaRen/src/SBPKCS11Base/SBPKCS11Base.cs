@@ -1,12 +1,8 @@
 using System;
-using SysUtils;
 using SBUtils;
-using SBProfiles;
-using SBHashTableCollectionsCore;
 using System.Security.Cryptography;
 using SBCryptoProv;
 using SBCustomCrypto;
-using SBNamedWaitables;
 using SBPublicKeyCrypto;
 
 using SBSharedResource; 

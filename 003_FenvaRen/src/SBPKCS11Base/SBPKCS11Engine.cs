@@ -1,8 +1,6 @@
 using SBCustomCertStorage;
 using SBDynStruct;
 using SBPKCS11Common;
-using SBPKCS11Interfaces;
-using SBPKCS11Lib;
 using SBSharedResource;
 using SBThreading;
 using SBUtils;

@@ -3,7 +3,6 @@ using System.Collections;
 using SBPKCS11Common;
 using SBSharedResource;
 using SBUtils;
-using SBSharedPK;
 using SBStrUtils;
 
 namespace SBPKCS11Base

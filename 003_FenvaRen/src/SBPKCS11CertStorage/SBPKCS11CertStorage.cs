@@ -14,11 +14,4 @@ namespace SBPKCS11CertStorage
 		csioKeyFirst = 2,
 		csioPublicKeyFirst = 3
 	}
-
-	[ComVisible(true)]
-	public enum TSBPKCS11StgCtxType : int
-	{
-		sctCertificate = 0,
-		sctKey = 1
-	}
 }

@@ -1,10 +1,8 @@
 using SBConstants;
 using SBUtils;
-using SBSimpleArrayList;
 using SBX509;
 using SBX509Ext;
 using SBCustomCertStorage;
-using SBCRLCommon;
 using SBPKCS12;
 using SBPublicKeyCrypto;
 

@@ -1,12 +1,10 @@
 using System;
-using SBPortingCommon;
 using SBDynStruct;
 using __Global = SBUtils.__Global;
 namespace SBPKCS11Common
 {
 	#region Unit SBPKCS11Common
 
-using SBMemory;
 
 using SBPKCS11Base;
 

@@ -10,8 +10,6 @@ using SBCRLStorage;
 using SBCustomCertStorage;
 using SBPKCS10;
 using SBPKCS7Utils;
-using SBSigningPolicyStorage;
-using SBSMIMEUtils;
 using SBUtils;
 using SBOCSPStorage;
 using SBOCSPCommon;

@@ -10,23 +10,12 @@ using SBASN1Tree;
 using SBX509;
 using SBPKCS7Utils;
 using SBPKCS12;
-using SBX520CertificateAttributes;
-using SBLDAP;
-using SBX509Extensions;
 using SBRDN;
 using SBSharedResource;
-using SBMIME;
-using SBRDNUtil;
-using SBSMIMEUtil;
-using SBHTTPConst;
 using SBPKCS10;
 using SBHashFunction;
-using SBCAPICrypt;
 using SBRandom;
-using SBBBSCipher;
 using SBPublicKeyCrypto;
-using SBRevocationCommon;
-using SBBitConverter;
 
 using System.ComponentModel;
 

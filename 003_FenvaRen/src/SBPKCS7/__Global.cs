@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 
 using SBSSHKeyStorage;
-using SBSecureBlackbox;
 using SBCustomCertStorage;
 using SBX509;
 using SBUtils;

@@ -14,9 +14,7 @@ using SBRSA;
 using SBSHA;
 using SBDSA;
 using SBX509;
-using SBPKCS9;
 using SBPKCS7;
-using SBSimpleBaseStorage;
 using SBStrUtils;
 
 	[ComVisible(true)]

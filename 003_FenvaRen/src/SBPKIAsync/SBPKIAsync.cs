@@ -6,13 +6,9 @@ using System.Threading;
 
 using SBMath;
 using SBUtils;
-using SBPublicKeyComputationCommon;
 using SBConstants;
-using SBConvert;
 using SBX509;
 using SBPKIAsync;
-using SBPublicKeyComputation;
-using SBPublicKeyComputationExt;
 using SBThreading;
 
 namespace SBPKIAsync

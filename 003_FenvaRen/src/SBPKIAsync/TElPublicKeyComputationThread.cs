@@ -12,13 +12,10 @@ using SBRSA;
 using SBSHA;
 using SBDSA;
 using SBX509;
-using SBPKCS9;
 using SBPKCS7;
 using SBCRL;
 using SBCustomCertStorage;
-using SBPublicKeyCert;
 using SBPKIAsync;
-using SBSimpleBaseStorage;
 using SBPEM;
 using SBStrUtils;
 

@@ -4,8 +4,6 @@ using SBPublicKeyCrypto;
 using SBSymmetricCrypto;
 using SBCustomCertStorage;
 using SBStrUtils;
-using SBProviders;
-using SBLicensing;
 using SBUtils;
 using SBMath;
 using SBRandom;
@@ -13,8 +11,6 @@ using SBASN1Tree;
 using SBRSA;
 using SBMessages;
 using SBDSA;
-using SBElGamal;
-using SBDH;
 namespace SBPKIAsync
 {
 	[System.Runtime.InteropServices.ComVisible(true)]

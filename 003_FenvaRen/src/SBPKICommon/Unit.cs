@@ -13,10 +13,8 @@ using SBRSA;
 using SBSHA;
 using SBDSA;
 using SBX509;
-using SBPKCS9;
 using SBPKCS7;
 using SBPKICommon;
-using SBSimpleBaseStorage;
 
 	/// <summary>
 	/// Exposes the shared constants through the inherited __Global.

@@ -13,9 +13,7 @@ using SBRSA;
 using SBSHA;
 using SBDSA;
 using SBX509;
-using SBPKCS9;
 using SBPKCS7;
-using SBSimpleBaseStorage;
 
 	[ComVisible(true)]
   public class __Global {

@@ -3,7 +3,6 @@ using System;
 using SBUtils;
 using SBX509;
 using SBASN1;
-using SBSPKI;
 using SBASN1Tree;
 using SBRandom;
 using SBConstants;
@@ -12,7 +11,6 @@ using SBPEM;
 using SBPKCS8;
 using SBCryptoProv;
 using SBAlgorithmIdentifier;
-using SBSimpleBigNumber;
 using SBTypes;
 
 namespace SBPublicKeyCrypto

@@ -3,7 +3,6 @@ using System.Security.Cryptography;
 using SBX509;
 using SBUtils;
 using SBConstants;
-using SBKeyStorage;
 using SBSymmetricCrypto;
 using SBCustomCertStorage;
 using SBTypes;

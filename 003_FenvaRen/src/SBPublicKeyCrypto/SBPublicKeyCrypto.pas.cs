@@ -1,11 +1,9 @@
-using SBPublicKeyCryptoGlob;
 using SBSymmetricCrypto;
 using System;
 
 namespace SBPublicKeyCrypto {
 	using SBAlgorithmIdentifier;
 	using SBASN1Tree;
-	using SBAsymmetricKeyContainer;
 	using TByteArray = System.Byte[];
 	using TMessageDigestName = System.String;
 	using TBigIntegerArray = System.UInt32[];

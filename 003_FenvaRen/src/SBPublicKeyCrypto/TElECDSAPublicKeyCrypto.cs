@@ -1,7 +1,6 @@
 using System;
 
 using System.Security.Cryptography;
-using SBCrypto;
 using SBUtils;
 
 using SBPublicKeyCrypto;
@@ -13,7 +12,6 @@ using SBStrUtils;
 using SBX509;
 using SBCustomCertStorage;
 using SBCryptoProv;
-using TypeRefs;
 
 namespace SBPublicKeyCrypto
 {

@@ -13,16 +13,10 @@ using SBConstants;
 using SBCustomCertStorage;
 
 using SBRDN;
-using SBX501;
-using SBCertValidation;
 
-using SBAppTools;
 
-using SBSignedFile;
 
-using SBUtilsCore;
 using SBStrUtils;
-using SBERMapper;
 using SBPublicKeyCrypto;
 using SBAlgorithmIdentifier;
 

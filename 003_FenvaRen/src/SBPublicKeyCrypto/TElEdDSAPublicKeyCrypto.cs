@@ -7,20 +7,11 @@ using SBPEM;
 using SBBlowfish;
 using SBAES;
 using SBCryptoProv;
-using SBCrypto;
 
 using SBRSA;
-using SBRSAKeyMaterial;
-using SBDSAKeyMaterial;
-using SBValueTypeKeyMaterial;
-using SBECDHex;
-using SBECCore;
 using SBDSA;
-using SBEd;
 using SBEdDSAKeyMaterial;
 using SBPublicKeyCrypto;
-using SBCommonCrypto;
-using SBPublicKey;
 
 namespace SBPublicKeyCrypto
 {

@@ -2,7 +2,6 @@ using System;
 
 
 using SBStrUtils;
-using SBPublicKeyCryptoTypes;
 using SBUtils;
 using SBTypes;
 using SBCryptoProv;

@@ -11,7 +11,6 @@ using SBAlgorithmIdentifier;
 using SBCryptoProv;
 using SBRSA;
 using SBDSA;
-using SBDiffieHellman;
 using SBUtils;
 using SBCustomCrypto;
 

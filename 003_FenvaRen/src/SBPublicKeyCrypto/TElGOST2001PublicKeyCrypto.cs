@@ -5,30 +5,20 @@ namespace SBPublicKeyCrypto
 	using System;
 	using SBTypes;
 	using System.Runtime.InteropServices;
-	using SBTypeInfo;
 	using SBUtils;
 	using SBConstants;
 	using SBRDN;
 	using SBX509;
 	using SBX509Ext;
-	using SBX509Crl;
-	using SBNameConstraints;
-	using SBCPCommon;
 	using SBAlgorithmIdentifier;
 	using SBCRL;
-	using SBECNamedCurves;
-	using SBCustomCryptoProvider;
 	using SBASN1;
 	using SBCryptoProv;
 	using SBMath;
-	using SBPublicKeyAlgorithms;
-	using SBSSLCommon;
-	using SBSSLConstants;
 	using SBRandom;
 	using SBStrUtils;
 	using SBCustomCertStorage;
 	using SBWinCertStorage;
-	using SBCryptoProvCommon;
 	
 	[SBTypes.PopulateAsyncMethods(true)]
 	[System.Runtime.InteropServices.ComVisible(true)]

@@ -12,10 +12,8 @@ using SBAlgorithmIdentifier;
 using SBCryptoProv;
 using SBRSA;
 using SBDSA;
-using SBDiffieHellman;
 using SBUtils;
 using SBEncoding;
-using SBPasswordBasedCrypto;
 using SBCustomCrypto;
 
 namespace SBPublicKeyCrypto

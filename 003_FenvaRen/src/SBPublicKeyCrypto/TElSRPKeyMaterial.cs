@@ -2,7 +2,6 @@ using System;
 
 
 using SBSRP;
-using SBPublicKeyCryptoTypes;
 using SBUtils;
 using SBMath;
 using SBTypes;

@@ -5,7 +5,6 @@ using SBRandom;
 using SBMath;
 using SBASN1Tree;
 using SBX509;
-using SBAlgorithm;
 using SBEncoding;
 using integer = System.Int32;
 using word = System.UInt16;

@@ -1,7 +1,6 @@
 using System.Runtime.InteropServices;
 using SBUtils;
 using SBConstants;
-using SBPlatform;
 
 namespace SBPunycode
 {

@@ -4,29 +4,18 @@ namespace SBRDN
 {
 using SBUtils;
 using SBConstants;
-using SBSelCrt;
 using SBCustomCertStorage;
 using SBX509;
-using SBHexUtils;
 using SBPEM;
 using SBPGPKeys;
-using SBSPKI;
 using SBPGP;
-using SBStringUtils;
 using SBASN1Tree;
 using SBASN1;
 using SBStrUtils;
-using SBPVK;
-using SBBinaryTreeUtils;
 using SBPKCS10;
 using SBPKCS12;
-using SBX509Utils;
 using SBPKCS7Utils;
 using SBPKCS7;
-using SBBlackboxCommon;
-using SBCertificateGeneration;
-using SBWinCertStorageBase;
-using SBOIDUtils;
 using SBStringList;
 
 

@@ -13,7 +13,6 @@ using SBTypes;
 using SBSSHCommon;
 using SBStringList;
 using SBSSHTerm;
-using SBMSSPINative;
 
 namespace SBSSHCommon
 {

@@ -17,14 +17,10 @@ using SBWinCertStorage;
 using SBDSA;
 using SBECDSA;
 using SBStringList;
-using SBConvert;
 using SBMessages;
 using SBCustomCertStorage;
 using SBPGPKeys;
-using SBPGPKeysUtils;
 using SBPGP;
-using SBX509Utils;
-using SBWinCertStorageUtils;
 using SBSSHKeyStorage;
 using SBSSHCommon;
 //exception class for silent connection termination

@@ -8,7 +8,7 @@ namespace SBSSHConstants
     // Global constants 
     // Used in most files
     [System.Runtime.InteropServices.ComVisible(true)]
-    public class __Global
+    public partial class __Global
     {
         #region Constants
 

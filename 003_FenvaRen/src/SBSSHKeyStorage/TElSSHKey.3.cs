@@ -4,7 +4,6 @@ using System.Management;
 using System.Web;
 using System.Web.Services;
 using System.Windows.Forms;
-using Oracle.ManagedDataAccess.Client;
 
 namespace SBSSHKeyStorage
 {

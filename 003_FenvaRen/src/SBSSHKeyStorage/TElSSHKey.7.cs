@@ -6,7 +6,6 @@ using SBStrUtils;
 using SBSSHUtils;
 using SBPublicKeyCrypto;
 using SBSymmetricCrypto;
-using SBCryptoUtils;
 using SBEncoding;
 using SBHashFunction;
 using SBCryptoProv;

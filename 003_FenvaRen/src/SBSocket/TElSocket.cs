@@ -9,10 +9,8 @@ using System.Threading;
 using System.Web;
 
 using SBConstants;
-using SBCrypto;
 using SBDNSSECTypes;
 using SBEncoding;
-using SBError;
 using SBHTTPAuth;
 using SBPunycode;
 using SBRandom;

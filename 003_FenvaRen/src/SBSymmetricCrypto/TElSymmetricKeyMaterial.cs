@@ -4,9 +4,7 @@ using System.Runtime.InteropServices;
 using SBConstants;
 using SBUtils;
 using SBTypes;
-using SBExceptions;
 using SBCryptoProv;
-using SBBlockCipher;
 using SBStrUtils;
 
 

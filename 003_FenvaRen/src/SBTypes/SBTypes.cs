@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Security;
-using SBExclusiveInterlocked;
 using cardinal = System.UInt32;
 using ansichar = System.Byte;
 using dword = System.UInt32;
@@ -13,22 +12,6 @@ using SBUtils;
 
 namespace SBTypes
 {
-	internal static class Int32
-	{
-		public static integer Value;
-	}
-	internal static class UInt32
-	{
-		public static cardinal Value;
-	}
-	internal static class Int16
-	{
-		public static smallint Value;
-	}
-	internal static class UInt16
-	{
-		public static word Value;
-	}
 	internal static class UnicodeString
 	{
 		public static string Value;

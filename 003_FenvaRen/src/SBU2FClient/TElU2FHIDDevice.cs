@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
-using SBClientTypes;
 using SBUtils;
 using SBHID;
 using SBU2FHID;

@@ -5,11 +5,9 @@ using SBPEM;
 using SBASN1;
 using SBASN1Tree;
 using SBConstants;
-using SBCrypto;
 using SBPublicKeyCrypto;
 using SBCustomCertStorage;
 using SBX509;
-using SBECC;
 using SBSHA;
 
 namespace SBU2FCommon

@@ -4,7 +4,6 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using SBSharedResource;
 using SBUtils;
-using SBArrayUtils;
 using SBConstants;
 using SBUsers;
 

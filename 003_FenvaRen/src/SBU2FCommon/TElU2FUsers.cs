@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using SBSharedResource;
 using SBUtils;
-using SBArrayUtils;
 using SBConstants;
 using SBUsers;
 

@@ -161,7 +161,6 @@ namespace SBCardManager
 	using System.Runtime.InteropServices;
 	using SBUtils;
 	using System;
-	using SBSHA256;
 	using SBStrUtils;
 	using SBCardCommon;
 

@@ -3,8 +3,6 @@ using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
 using System.Collections;
 using System.Net.Mail;
-using System.Data.SqlServerCe;
-using Oracle.ManagedDataAccess.Client;
 using Microsoft.Win32;
 using System.Web.Services;
 using System.DirectoryServices;

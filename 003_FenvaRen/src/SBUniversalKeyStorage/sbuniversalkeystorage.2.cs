@@ -3,7 +3,6 @@
 using System;
 using System.Runtime;
 using System.ComponentModel;
-using SBAttributes;
 using SBConstants;
 using SBPublicKeyCrypto;
 using SBStrUtils;
@@ -11,7 +10,6 @@ using SBSymmetricCrypto;
 using SBUtils;
 using SBCryptoProv;
 using SBSharedResource;
-using SBEvent;
 using SBCustomCrypto;
 using static SBConstants.__Global;
 using static SBUtils.__Global;

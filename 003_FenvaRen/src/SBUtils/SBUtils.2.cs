@@ -5,7 +5,6 @@ using dword = System.UInt32;
 using integer = System.Int32;
 using word = System.UInt16;
 using cardinal = System.UInt32;
-using SBExclusiveInterlocked;
 using SBStringList;
 using SBASN1;
 using SBCryptoProv;

@@ -1,12 +1,9 @@
 using System;
 using System.Runtime.InteropServices;
-using SBWinStructs;
-using SBWinStorageCore;
 using System.Security;
 using SBStringList;
 using SBX509;
 using SBUtils;
-using SBSystemUtils;
 using System.ServiceProcess;
 using System.Management;
 using SBTypes;

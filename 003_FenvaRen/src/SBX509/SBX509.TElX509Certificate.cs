@@ -3,7 +3,6 @@ using SBUtils;
 using SBPEM;
 using SBConstants;
 using SBStrUtils;
-using SBCRLCommon;
 using SBASN1;
 using SBASN1Tree;
 using SBEncoding;
@@ -13,17 +12,11 @@ using SBPublicKeyCrypto;
 using SBRSA;
 using SBDSA;
 using SBMSKeyBlob;
-using SBSHA1;
-using SBMD5;
 using SBX509;
 using SBPKCS12;
 using SBPKCS7;
 using SBPKCS7Utils;
-using SBPrivateKeyInfo;
-using SBPEMKeyPair;
 using SBCustomCertStorage;
-using SBHDKeys;
-using SBHWPKI;
 using SBCryptoProv;
 
 

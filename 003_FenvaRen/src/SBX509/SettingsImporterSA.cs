@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using SBStrUtils;
 using SBUtils;
 
-using SBCipher;
 using SBCustomCertStorage;
 using SBRC4;
 using SBTypes;

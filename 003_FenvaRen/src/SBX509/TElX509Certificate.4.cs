@@ -1,14 +1,11 @@
 using System;
-using SBDNUtils;
 using SBUtils;
 using SBSharedResource;
 using SBConstants;
 using SBTypes;
 using SBX509Ext;
-using SBBigNumbers;
 using SBHashFunction;
 using SBCryptoProv;
-using SBBinaryTreeUtils;
 using SBPublicKeyCrypto;
 using SBAlgorithmIdentifier;
 using SBRSA;

@@ -1,7 +1,6 @@
 using SBStringList;
 using SBConstants;
 using SBPKCS10;
-using SBX509Types;
 using SBTypes;
 using SBSocket;
 using SBUtils;

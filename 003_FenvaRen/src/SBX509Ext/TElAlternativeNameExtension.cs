@@ -1,10 +1,7 @@
-using ElSecureBlackbox;
 using SBUtils;
 using SBRDN;
 using SBX509;
-using SBRDNUtil;
 using SBASN1Tree;
-using SBAltNames;
 
 namespace SBX509Ext
 {

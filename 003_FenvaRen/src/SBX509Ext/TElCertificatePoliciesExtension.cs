@@ -1,16 +1,12 @@
 using System;
 using System.Collections;
-using ElDataUtils;
-using ElSecureBlackbox;
 using SBUtils;
 using SBSHA2;
 using SBRDN;
 using SBX509;
 using SBStrUtils;
-using SBMD5;
 using SBASN1Tree;
 using SBASN1;
-using SBSHA1;
 using SBConstants;
 
 namespace SBX509Ext

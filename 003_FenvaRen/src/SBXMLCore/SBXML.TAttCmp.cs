@@ -7,7 +7,6 @@ using SBStrUtils;
 namespace SBXMLCore
 {
 	using SBXMLDefs;
-	using SBXMLReader;
 
 	/// <summary>
 	/// Orders attributes for canonical output: xmlns-prefixed ones first, then by namespace URI,

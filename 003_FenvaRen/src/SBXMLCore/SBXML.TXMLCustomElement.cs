@@ -5,8 +5,6 @@ using SBStrUtils;
 namespace SBXMLCore
 {
 	using SBXMLDefs;
-	using SBXMLReader;
-	using SBXMLTriplexer;
 
 	/// <summary>
 	/// Base for elements that load from and save to a DOM element.

@@ -5,8 +5,6 @@ using SBStrUtils;
 namespace SBXMLCore
 {
 	using SBXMLDefs;
-	using SBXMLReader;
-	using SBXMLTriplexer;
 
 	/// <summary>
 	/// Base for output formatters; Push and Pop bracket the element currently being written.

@@ -3,7 +3,6 @@ using SBUtils;
 using SBStrUtils;
 namespace SBXMLCore
 {
-	using SBXMLReader;
 	using SBXMLDefs;
 
 	/// <summary>

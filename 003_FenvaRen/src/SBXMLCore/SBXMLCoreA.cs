@@ -4,17 +4,9 @@ using System.Security.Cryptography;
 using System.Net.Sockets;
 using SBXMLDefs;
 using SBUtils;
-using SBUtils.GenericList;
-using SBStringUtils;
-using SBBase64;
-using SBBaseEncoding;
-using SBBinaryUtils;
-using SBMD5;
 using SBSHA;
 using SBPEM;
 using SBPKCS5;
-using SBURIUtils;
-using SBX509SysUtils;
 using SBSHA3;
 
 namespace SBXMLCore

@@ -3,18 +3,12 @@ using System.Runtime;
 using System.Runtime.InteropServices;
 using SBUtils;
 using SBStrUtils;
-using SBUtilsBase;
-using SBMurmurHash;
 using SBHashFunction;
-using SBValueReference;
 using SBXMLDefs;
-using SBXMLParser;
 using SBCustomCertStorage;
 using SBCryptoProv;
 using SBXMLCharsets;
-using SBXMLImplDefs;
 using SBXMLUtils;
-using SBXML;
 
 namespace SBXMLCore
 {

@@ -1,6 +1,5 @@
 using System;
 using SBZipEntities;
-using SBArrayUtils;
 using SBUtils;
 using SBZipUtils;
 

@@ -2,12 +2,7 @@ using System;
 using System.Windows;
 using SBUtils;
 using SBConstants;
-using SBChSCnst;
-using SBKOIUtils;
-using SBChConv;
 using SBChSConv;
-using ElSBChSCnv_3789A5BD;
-using csMetaCharset;
 using SBChSConvBase;
 
 namespace csCP1253
