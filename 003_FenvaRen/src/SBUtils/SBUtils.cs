@@ -36,7 +36,7 @@ namespace SBUtils {
 
 	[System.Runtime.InteropServices.ComVisible(true)]
 	[ToolboxItem(false)]
-	public class TSBControlBase : Component
+	public partial class TSBControlBase : Component
 	{
   protected bool FDisposed;
 	private object FTag;
@@ -103,7 +103,7 @@ namespace SBUtils {
 
 	[System.Runtime.InteropServices.ComVisible(true)]
 	[ToolboxItem(false)]
-	public class TSBComponentBase : Component
+	public partial class TSBComponentBase : Component
 	{
   protected bool FDisposed;
 	private object FTag;
@@ -399,7 +399,7 @@ namespace SBUtils {
   #endif
 
 	[System.Runtime.InteropServices.ComVisible(true)]
-	public class ESecureBlackboxError : System.Exception
+	public partial class ESecureBlackboxError : System.Exception
 	{
 		protected int FErrorCode;
 		protected int FSupplErrorCode;
