@@ -47,9 +47,9 @@ namespace SBCustomFSAdapter
 		/// </summary>
 		public override void Destroy()
 		{
-			__Global.ReleaseString(ref FName);
-			__Global.ReleaseString(ref FFullName);
-			__Global.ReleaseString(ref FOwnerName);
+			SBUtils.__Global.ReleaseString(ref FName);
+			SBUtils.__Global.ReleaseString(ref FFullName);
+			SBUtils.__Global.ReleaseString(ref FOwnerName);
 			base.Destroy();
 		}
 		/// <summary>

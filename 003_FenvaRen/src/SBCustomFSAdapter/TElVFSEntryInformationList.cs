@@ -55,7 +55,7 @@ namespace SBCustomFSAdapter
 				}
 			}
 			object tempObject = FList;
-			__Global.FreeAndNil(ref tempObject);
+			SBUtils.__Global.FreeAndNil(ref tempObject);
 			FList = (ArrayList)tempObject;
 			base.Destroy();
 		}

@@ -111,9 +111,7 @@ namespace SBDictionary
       for (int i = 0; i < size; i++)
         FBuckets[i] = -1;
 
-      object entries = FEntries;
-      SBUtils.__Global.SetLength(ref entries, size);
-      FEntries = (TElDictionaryEntry[]) entries;
+      SBUtils.__Global.SetLength(ref FEntries, size);
       for (int i = 0; i < size; i++)
         FEntries[i] = null;
 
@@ -163,9 +161,7 @@ namespace SBDictionary
     {
       int OldSize = FBuckets == null ? 0 : FBuckets.Length;
       SBUtils.__Global.SetLength(ref FBuckets, NewSize);
-      object entries = FEntries;
-      SBUtils.__Global.SetLength(ref entries, NewSize);
-      FEntries = (TElDictionaryEntry[]) entries;
+      SBUtils.__Global.SetLength(ref FEntries, NewSize);
       for (int i = 0; i < NewSize; i++)
         FBuckets[i] = -1;
 
@@ -438,9 +434,7 @@ namespace SBDictionary
       else
       {
         SBUtils.__Global.SetLength(ref FBuckets, 0);
-        object entries = FEntries;
-        SBUtils.__Global.SetLength(ref entries, 0);
-        FEntries = (TElDictionaryEntry[]) entries;
+        SBUtils.__Global.SetLength(ref FEntries, 0);
       }
     } // Create
 
@@ -460,9 +454,7 @@ namespace SBDictionary
       }
 
       SBUtils.__Global.SetLength(ref FBuckets, 0);
-      object entries = FEntries;
-      SBUtils.__Global.SetLength(ref entries, 0);
-      FEntries = (TElDictionaryEntry[]) entries;
+      SBUtils.__Global.SetLength(ref FEntries, 0);
       FCount = 0;
       base.Destroy();
     } // Destroy

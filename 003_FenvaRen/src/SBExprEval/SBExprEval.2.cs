@@ -23,16 +23,17 @@ namespace SBExprEval
   public delegate object TElExprGetVariableEvent(object Sender, string ObjectName, string Name, object[] Index);
 
   /// <summary>
-  /// Operators of the expression evaluator; opNone marks the absence of an operator.
+  /// Operators of the expression evaluator; Unknown marks the absence of an operator.
   /// </summary>
   [ComVisible(true)]
   public enum TElExprOperation
   {
-    opEQ, opNE, 
-    opGE, opLE, opGT, opLT,
+    opEQ, opNotEqual,
+    opGreaterEqual, opLessEqual, opGreater, opLess,
     opNot, opAnd, opOr,
-    opMinus, opAdd, opSub, opMul, opDiv, opMod,
-    opConcat, opNone
+    opUnaryMinus, opPlus, opSubtract, opMultiply, opDivide, opDiv,
+    opStrCat, Unknown,
+    opEqual = opEQ
   }
 
   [ComVisible(true)]

@@ -62,7 +62,7 @@ namespace SBTimer
 			FEnabled = false;
 			base.Destroy();
 			object tmpO = FEvent;
-			__Global.FreeAndNil(ref tmpO);
+			SBUtils.__Global.FreeAndNil(ref tmpO);
 			FEvent = (AutoResetEvent)tmpO;
 		}
 		
@@ -311,7 +311,7 @@ namespace SBTimer
 			if (FTimerThread != null)
 				KillTimer();
 			object tmpO = FTimerThreadCS;
-			__Global.FreeAndNil(ref tmpO);
+			SBUtils.__Global.FreeAndNil(ref tmpO);
 			FTimerThreadCS = (TElSharedResource)tmpO;
 			base.Destroy();
 		}
