@@ -19,6 +19,20 @@ namespace SBConstants
 		public static readonly TByteArrayConst EqualCharByteArray = "=";
 		public static readonly TByteArrayConst CommaByteArray = ",";
 
+		public static readonly TByteArrayConst SpaceByteArray = " ";
+		public static readonly TByteArrayConst CRCRLFCRCRLFByteArray = "\r\r\n\r\r\n";
+		// PEM armour lines
+		public static readonly TByteArrayConst BeginLineByteArray = "-----BEGIN ";
+		public static readonly TByteArrayConst LFEndLineByteArray = "\n-----END ";
+		public static readonly TByteArrayConst CREndLineByteArray = "\r-----END ";
+		public static readonly string[] BooleanStrings = new string[] { "False", "True" };
+
+		public const int SB_ASN1_OBJECT = 0x06;
+		public const int SB_ASN1_SEQUENCE = 0x30;
+		// the RSA key code of the crypto providers, and the plain MGF1 code
+		public const int SB_ALGORITHM_CNT_RSA = SB_ALGORITHM_PK_RSA;
+		public const int SB_ALGORITHM_MGF1 = SB_CERT_MGF1;
+
 		public const int SB_CERT_ALGORITHM_AEAD_AES128_CCM = SB_ALGORITHM_AEAD_AES128_CCM;
 		public const int SB_CERT_ALGORITHM_AEAD_AES128_GCM = SB_ALGORITHM_AEAD_AES128_GCM;
 		public const int SB_CERT_ALGORITHM_AEAD_AES192_CCM = SB_ALGORITHM_AEAD_AES192_CCM;
@@ -416,5 +430,156 @@ namespace SBConstants
 		public static readonly TByteArrayConst SB_OID_UMAC64 = "\x2b\x06\x01\x04\x01\x81\xfd\x59\x01\x3b"; // 1.3.6.1.4.1.32473.1.59
 		public static readonly TByteArrayConst SB_OID_UMAC96 = "\x2b\x06\x01\x04\x01\x81\xfd\x59\x01\x3c"; // 1.3.6.1.4.1.32473.1.60
 		public static readonly TByteArrayConst SB_OID_WHIRLPOOL_RSAENCRYPTION_ELDOS = "\x2b\x06\x01\x04\x01\x81\xfd\x59\x01\x3d"; // 1.3.6.1.4.1.32473.1.61
+		public static readonly TByteArrayConst SB_CMC_OID_STATUS_INFO = "\x2b\x06\x01\x05\x05\x07\x07\x01"; // 1.3.6.1.5.5.7.7.1
+		public static readonly TByteArrayConst SB_CMC_OID_IDENTIFICATION = "\x2b\x06\x01\x05\x05\x07\x07\x02"; // 1.3.6.1.5.5.7.7.2
+		public static readonly TByteArrayConst SB_CMC_OID_IDENTITY_PROOF = "\x2b\x06\x01\x05\x05\x07\x07\x03"; // 1.3.6.1.5.5.7.7.3
+		public static readonly TByteArrayConst SB_CMC_OID_DATA_RETURN = "\x2b\x06\x01\x05\x05\x07\x07\x04"; // 1.3.6.1.5.5.7.7.4
+		public static readonly TByteArrayConst SB_CMC_OID_TRANSACTION_ID = "\x2b\x06\x01\x05\x05\x07\x07\x05"; // 1.3.6.1.5.5.7.7.5
+		public static readonly TByteArrayConst SB_CMC_OID_SENDER_NONCE = "\x2b\x06\x01\x05\x05\x07\x07\x06"; // 1.3.6.1.5.5.7.7.6
+		public static readonly TByteArrayConst SB_CMC_OID_RECIPIENT_NONCE = "\x2b\x06\x01\x05\x05\x07\x07\x07"; // 1.3.6.1.5.5.7.7.7
+		public static readonly TByteArrayConst SB_CMC_OID_ADD_EXTENSIONS = "\x2b\x06\x01\x05\x05\x07\x07\x08"; // 1.3.6.1.5.5.7.7.8
+		public static readonly TByteArrayConst SB_CMC_OID_ENCRYPTED_POP = "\x2b\x06\x01\x05\x05\x07\x07\x09"; // 1.3.6.1.5.5.7.7.9
+		public static readonly TByteArrayConst SB_CMC_OID_DECRYPTED_POP = "\x2b\x06\x01\x05\x05\x07\x07\x0a"; // 1.3.6.1.5.5.7.7.10
+		public static readonly TByteArrayConst SB_CMC_OID_LRA_POP_WITNESS = "\x2b\x06\x01\x05\x05\x07\x07\x0b"; // 1.3.6.1.5.5.7.7.11
+		public static readonly TByteArrayConst SB_CMC_OID_GET_CERT = "\x2b\x06\x01\x05\x05\x07\x07\x0f"; // 1.3.6.1.5.5.7.7.15
+		public static readonly TByteArrayConst SB_CMC_OID_GET_CRL = "\x2b\x06\x01\x05\x05\x07\x07\x10"; // 1.3.6.1.5.5.7.7.16
+		public static readonly TByteArrayConst SB_CMC_OID_REVOKE_REQUEST = "\x2b\x06\x01\x05\x05\x07\x07\x11"; // 1.3.6.1.5.5.7.7.17
+		public static readonly TByteArrayConst SB_CMC_OID_REG_INFO = "\x2b\x06\x01\x05\x05\x07\x07\x12"; // 1.3.6.1.5.5.7.7.18
+		public static readonly TByteArrayConst SB_CMC_OID_RESPONSE_INFO = "\x2b\x06\x01\x05\x05\x07\x07\x13"; // 1.3.6.1.5.5.7.7.19
+		public static readonly TByteArrayConst SB_CMC_OID_QUERY_PENDING = "\x2b\x06\x01\x05\x05\x07\x07\x15"; // 1.3.6.1.5.5.7.7.21
+		public static readonly TByteArrayConst SB_CMC_OID_POP_LINK_RANDOM = "\x2b\x06\x01\x05\x05\x07\x07\x16"; // 1.3.6.1.5.5.7.7.22
+		public static readonly TByteArrayConst SB_CMC_OID_POP_LINK_WITNESS = "\x2b\x06\x01\x05\x05\x07\x07\x17"; // 1.3.6.1.5.5.7.7.23
+		public static readonly TByteArrayConst SB_CMC_OID_CONFIRM_CERT_ACCEPTANCE = "\x2b\x06\x01\x05\x05\x07\x07\x18"; // 1.3.6.1.5.5.7.7.24
+		public static readonly TByteArrayConst SB_CMC_OID_STATUS_INFO_V2 = "\x2b\x06\x01\x05\x05\x07\x07\x19"; // 1.3.6.1.5.5.7.7.25
+		public static readonly TByteArrayConst SB_CMC_OID_TRUSTED_ANCHORS = "\x2b\x06\x01\x05\x05\x07\x07\x1a"; // 1.3.6.1.5.5.7.7.26
+		public static readonly TByteArrayConst SB_CMC_OID_AUTH_DATA = "\x2b\x06\x01\x05\x05\x07\x07\x1b"; // 1.3.6.1.5.5.7.7.27
+		public static readonly TByteArrayConst SB_CMC_OID_BATCH_REQUESTS = "\x2b\x06\x01\x05\x05\x07\x07\x1c"; // 1.3.6.1.5.5.7.7.28
+		public static readonly TByteArrayConst SB_CMC_OID_BATCH_RESPONSES = "\x2b\x06\x01\x05\x05\x07\x07\x1d"; // 1.3.6.1.5.5.7.7.29
+		public static readonly TByteArrayConst SB_CMC_OID_PUBLISH_CERT = "\x2b\x06\x01\x05\x05\x07\x07\x1e"; // 1.3.6.1.5.5.7.7.30
+		public static readonly TByteArrayConst SB_CMC_OID_MOD_CERT_TEMPLATE = "\x2b\x06\x01\x05\x05\x07\x07\x1f"; // 1.3.6.1.5.5.7.7.31
+		public static readonly TByteArrayConst SB_CMC_OID_CONTROL_PROCESSED = "\x2b\x06\x01\x05\x05\x07\x07\x20"; // 1.3.6.1.5.5.7.7.32
+		public static readonly TByteArrayConst SB_CMC_OID_POP_LINK_WITNESS_V2 = "\x2b\x06\x01\x05\x05\x07\x07\x21"; // 1.3.6.1.5.5.7.7.33
+		public static readonly TByteArrayConst SB_CMC_OID_IDENTITY_PROOF_V2 = "\x2b\x06\x01\x05\x05\x07\x07\x22"; // 1.3.6.1.5.5.7.7.34
+		public static readonly TByteArrayConst SB_CMC_OID_PKI_DATA = "\x2b\x06\x01\x05\x05\x07\x0c\x02"; // 1.3.6.1.5.5.7.12.2
+		public static readonly TByteArrayConst SB_CMC_OID_PKI_RESPONSE = "\x2b\x06\x01\x05\x05\x07\x0c\x03"; // 1.3.6.1.5.5.7.12.3
+		public static readonly TByteArrayConst SB_OID_ACCESS_METHOD_OCSP = "\x2b\x06\x01\x05\x05\x07\x30\x01"; // 1.3.6.1.5.5.7.48.1
+		public static readonly TByteArrayConst SB_OID_ACCESS_METHOD_CAISSUER = "\x2b\x06\x01\x05\x05\x07\x30\x02"; // 1.3.6.1.5.5.7.48.2
+		public static readonly TByteArrayConst SB_OID_ARCHIVETIMESTAMP = "\x2a\x86\x48\x86\xf7\x0d\x01\x09\x10\x02\x1b"; // 1.2.840.113549.1.9.16.2.27
+		public static readonly TByteArrayConst SB_OID_ARCHIVETIMESTAMP2 = "\x2a\x86\x48\x86\xf7\x0d\x01\x09\x10\x02\x30"; // 1.2.840.113549.1.9.16.2.48
+		public static readonly TByteArrayConst SB_OID_ARCHIVETIMESTAMP3 = "\x04\x00\x8d\x45\x02\x04"; // 0.4.0.1733.2.4
+		public static readonly TByteArrayConst SB_OID_ATSHASHINDEX = "\x04\x00\x8d\x45\x02\x05"; // 0.4.0.1733.2.5
+		public static readonly TByteArrayConst SB_OID_ATSHASHINDEXV2 = "\x04\x00\x81\x95\x32\x01\x05"; // 0.4.0.19122.1.5
+		public static readonly TByteArrayConst SB_OID_MIME_TYPE = "\x04\x00\x8d\x45\x02\x01"; // 0.4.0.1733.2.1
+		public static readonly TByteArrayConst SB_OID_SIGNER_ATTRIBUTESV2 = "\x04\x00\x81\x95\x32\x01\x01"; // 0.4.0.19122.1.1
+		public static readonly TByteArrayConst SB_OID_SIGNATURE_POLICY_STORE = "\x04\x00\x81\x95\x32\x01\x03"; // 0.4.0.19122.1.3
+		public static readonly TByteArrayConst SB_OID_CONTENT_HINTS = "\x2a\x86\x48\x86\xf7\x0d\x01\x09\x10\x02\x04"; // 1.2.840.113549.1.9.16.2.4
+		public static readonly TByteArrayConst SB_OID_CONTENT_IDENTIFIER = "\x2a\x86\x48\x86\xf7\x0d\x01\x09\x10\x02\x07"; // 1.2.840.113549.1.9.16.2.7
+		public static readonly TByteArrayConst SB_OID_CONTENT_REFERENCE = "\x2a\x86\x48\x86\xf7\x0d\x01\x09\x10\x02\x0a"; // 1.2.840.113549.1.9.16.2.10
+		public static readonly TByteArrayConst SB_OID_SIGNING_CERTIFICATE = "\x2a\x86\x48\x86\xf7\x0d\x01\x09\x10\x02\x0c"; // 1.2.840.113549.1.9.16.2.12
+		public static readonly TByteArrayConst SB_OID_TIMESTAMP_TOKEN = "\x2a\x86\x48\x86\xf7\x0d\x01\x09\x10\x02\x0e"; // 1.2.840.113549.1.9.16.2.14
+		public static readonly TByteArrayConst SB_OID_SIGNATURE_POLICY = "\x2a\x86\x48\x86\xf7\x0d\x01\x09\x10\x02\x0f"; // 1.2.840.113549.1.9.16.2.15
+		public static readonly TByteArrayConst SB_OID_COMMITMENT_TYPE = "\x2a\x86\x48\x86\xf7\x0d\x01\x09\x10\x02\x10"; // 1.2.840.113549.1.9.16.2.16
+		public static readonly TByteArrayConst SB_OID_SIGNER_LOCATION = "\x2a\x86\x48\x86\xf7\x0d\x01\x09\x10\x02\x11"; // 1.2.840.113549.1.9.16.2.17
+		public static readonly TByteArrayConst SB_OID_SIGNER_ATTRIBUTES = "\x2a\x86\x48\x86\xf7\x0d\x01\x09\x10\x02\x12"; // 1.2.840.113549.1.9.16.2.18
+		public static readonly TByteArrayConst SB_OID_CONTENT_TIMESTAMP = "\x2a\x86\x48\x86\xf7\x0d\x01\x09\x10\x02\x14"; // 1.2.840.113549.1.9.16.2.20
+		public static readonly TByteArrayConst SB_OID_CERTIFICATE_REFS = "\x2a\x86\x48\x86\xf7\x0d\x01\x09\x10\x02\x15"; // 1.2.840.113549.1.9.16.2.21
+		public static readonly TByteArrayConst SB_OID_REVOCATION_REFS = "\x2a\x86\x48\x86\xf7\x0d\x01\x09\x10\x02\x16"; // 1.2.840.113549.1.9.16.2.22
+		public static readonly TByteArrayConst SB_OID_CERTIFICATE_VALUES = "\x2a\x86\x48\x86\xf7\x0d\x01\x09\x10\x02\x17"; // 1.2.840.113549.1.9.16.2.23
+		public static readonly TByteArrayConst SB_OID_REVOCATION_VALUES = "\x2a\x86\x48\x86\xf7\x0d\x01\x09\x10\x02\x18"; // 1.2.840.113549.1.9.16.2.24
+		public static readonly TByteArrayConst SB_OID_ESCTIMESTAMP = "\x2a\x86\x48\x86\xf7\x0d\x01\x09\x10\x02\x19"; // 1.2.840.113549.1.9.16.2.25
+		public static readonly TByteArrayConst SB_OID_CERTCRLTIMESTAMP = "\x2a\x86\x48\x86\xf7\x0d\x01\x09\x10\x02\x1a"; // 1.2.840.113549.1.9.16.2.26
+		public static readonly TByteArrayConst SB_OID_SIGNING_CERTIFICATEV2 = "\x2a\x86\x48\x86\xf7\x0d\x01\x09\x10\x02\x2f"; // 1.2.840.113549.1.9.16.2.47
+		public static readonly TByteArrayConst SB_OID_TSTINFO = "\x2a\x86\x48\x86\xf7\x0d\x01\x09\x10\x01\x04"; // 1.2.840.113549.1.9.16.1.4
+		public static readonly TByteArrayConst SB_OID_PWRI_KEK = "\x2a\x86\x48\x86\xf7\x0d\x01\x09\x10\x03\x09"; // 1.2.840.113549.1.9.16.3.9
+		public static readonly TByteArrayConst SB_OID_SPQ_URI = "\x2a\x86\x48\x86\xf7\x0d\x01\x09\x10\x05\x01"; // 1.2.840.113549.1.9.16.5.1
+		public static readonly TByteArrayConst SB_OID_SPQ_UNOTICE = "\x2a\x86\x48\x86\xf7\x0d\x01\x09\x10\x05\x02"; // 1.2.840.113549.1.9.16.5.2
+		public static readonly TByteArrayConst SB_OID_CONTENT_TYPE = "\x2a\x86\x48\x86\xf7\x0d\x01\x09\x03"; // 1.2.840.113549.1.9.3
+		public static readonly TByteArrayConst SB_OID_MESSAGE_DIGEST = "\x2a\x86\x48\x86\xf7\x0d\x01\x09\x04"; // 1.2.840.113549.1.9.4
+		public static readonly TByteArrayConst SB_OID_SIGNING_TIME = "\x2a\x86\x48\x86\xf7\x0d\x01\x09\x05"; // 1.2.840.113549.1.9.5
+		public static readonly TByteArrayConst SB_OID_COUNTER_SIGNATURE = "\x2a\x86\x48\x86\xf7\x0d\x01\x09\x06"; // 1.2.840.113549.1.9.6
+		public static readonly TByteArrayConst SB_OID_CERT_EXTENSIONS = "\x2a\x86\x48\x86\xf7\x0d\x01\x09\x0e"; // 1.2.840.113549.1.9.14
+		public static readonly TByteArrayConst SB_OID_CERT_EXTENSIONS_MS = "\x2b\x06\x01\x04\x01\x82\x37\x02\x01\x0e"; // 1.3.6.1.4.1.311.2.1.14
+		public static readonly TByteArrayConst SB_OID_DATA = "\x2a\x86\x48\x86\xf7\x0d\x01\x07\x01"; // 1.2.840.113549.1.7.1
+		public static readonly TByteArrayConst SB_OID_PKCS7_DATA = "\x2a\x86\x48\x86\xf7\x0d\x01\x07\x01"; // 1.2.840.113549.1.7.1
+		public static readonly TByteArrayConst SB_OID_PKCS15 = "\x2a\x86\x48\x86\xf7\x0d\x01\x0f"; // 1.2.840.113549.1.15
+		public static readonly TByteArrayConst SB_OID_SERVER_AUTH = "\x2b\x06\x01\x05\x05\x07\x03\x01"; // 1.3.6.1.5.5.7.3.1
+		public static readonly TByteArrayConst SB_OID_CLIENT_AUTH = "\x2b\x06\x01\x05\x05\x07\x03\x02"; // 1.3.6.1.5.5.7.3.2
+		public static readonly TByteArrayConst SB_OID_CODE_SIGNING = "\x2b\x06\x01\x05\x05\x07\x03\x03"; // 1.3.6.1.5.5.7.3.3
+		public static readonly TByteArrayConst SB_OID_EMAIL_PROT = "\x2b\x06\x01\x05\x05\x07\x03\x04"; // 1.3.6.1.5.5.7.3.4
+		public static readonly TByteArrayConst SB_OID_TIME_STAMPING = "\x2b\x06\x01\x05\x05\x07\x03\x08"; // 1.3.6.1.5.5.7.3.8
+		public static readonly TByteArrayConst SB_OID_OCSP_SIGNING = "\x2b\x06\x01\x05\x05\x07\x03\x09"; // 1.3.6.1.5.5.7.3.9
+		public static readonly TByteArrayConst SB_OID_KEY_PURPOSE_CLIENT_AUTH = "\x2b\x06\x01\x05\x02\x03\x04"; // 1.3.6.1.5.2.3.4
+		public static readonly TByteArrayConst SB_OID_KEY_PURPOSE_KDC = "\x2b\x06\x01\x05\x02\x03\x05"; // 1.3.6.1.5.2.3.5
+		public static readonly TByteArrayConst SB_OID_SMART_CARD_LOGON = "\x2b\x06\x01\x04\x01\x82\x37\x14\x02\x02"; // 1.3.6.1.4.1.311.20.2.2
+		public static readonly TByteArrayConst SB_OID_QT_CPS = "\x2b\x06\x01\x05\x05\x07\x02\x01"; // 1.3.6.1.5.5.7.2.1
+		public static readonly TByteArrayConst SB_OID_QT_UNOTICE = "\x2b\x06\x01\x05\x05\x07\x02\x02"; // 1.3.6.1.5.5.7.2.2
+		public static readonly TByteArrayConst OID_SBCRYPTOTOOLS_CERT_EXTENSION_POLICY_CPSURI = "\x2b\x06\x01\x05\x05\x07\x02\x01"; // 1.3.6.1.5.5.7.2.1
+		public static readonly TByteArrayConst OID_SBCRYPTOTOOLS_CERT_EXTENSION_POLICY_UNOTICE = "\x2b\x06\x01\x05\x05\x07\x02\x02"; // 1.3.6.1.5.5.7.2.2
+		public static readonly TByteArrayConst SB_OID_EC_SECP192R1 = "\x2a\x86\x48\xce\x3d\x03\x01\x01"; // 1.2.840.10045.3.1.1
+		public static readonly TByteArrayConst SB_OID_EC_SECP224R1 = "\x2b\x81\x04\x00\x21"; // 1.3.132.0.33
+		public static readonly TByteArrayConst SB_OID_EC_SECP256R1 = "\x2a\x86\x48\xce\x3d\x03\x01\x07"; // 1.2.840.10045.3.1.7
+		public static readonly TByteArrayConst SB_OID_EC_SECP384R1 = "\x2b\x81\x04\x00\x22"; // 1.3.132.0.34
+		public static readonly TByteArrayConst SB_OID_EC_SECP521R1 = "\x2b\x81\x04\x00\x23"; // 1.3.132.0.35
+		public static readonly TByteArrayConst SB_OID_EC_SECT163K1 = "\x2b\x81\x04\x00\x01"; // 1.3.132.0.1
+		public static readonly TByteArrayConst SB_OID_EC_SECT233K1 = "\x2b\x81\x04\x00\x1a"; // 1.3.132.0.26
+		public static readonly TByteArrayConst SB_OID_EC_SECT233R1 = "\x2b\x81\x04\x00\x1b"; // 1.3.132.0.27
+		public static readonly TByteArrayConst SB_OID_EC_SECT283K1 = "\x2b\x81\x04\x00\x10"; // 1.3.132.0.16
+		public static readonly TByteArrayConst SB_OID_EC_SECT409K1 = "\x2b\x81\x04\x00\x24"; // 1.3.132.0.36
+		public static readonly TByteArrayConst SB_OID_EC_SECT409R1 = "\x2b\x81\x04\x00\x25"; // 1.3.132.0.37
+		public static readonly TByteArrayConst SB_OID_EC_SECT571K1 = "\x2b\x81\x04\x00\x26"; // 1.3.132.0.38
+		public static readonly TByteArrayConst SB_OID_EC_CURVE25519 = "\x2b\x65\x6e"; // 1.3.101.110
+		public static readonly TByteArrayConst SB_OID_EC_GOST_CP_TEST = "\x2a\x85\x03\x02\x02\x23\x00"; // 1.2.643.2.2.35.0
+		public static readonly TByteArrayConst SB_OID_EC_GOST_CP_A = "\x2a\x85\x03\x02\x02\x23\x01"; // 1.2.643.2.2.35.1
+		public static readonly TByteArrayConst SB_OID_EC_GOST_CP_B = "\x2a\x85\x03\x02\x02\x23\x02"; // 1.2.643.2.2.35.2
+		public static readonly TByteArrayConst SB_OID_EC_GOST_CP_C = "\x2a\x85\x03\x02\x02\x23\x03"; // 1.2.643.2.2.35.3
+		public static readonly TByteArrayConst SB_OID_EC_GOST_CP_XCHA = "\x2a\x85\x03\x02\x02\x24\x00"; // 1.2.643.2.2.36.0
+		public static readonly TByteArrayConst SB_OID_EC_GOST_CP_XCHB = "\x2a\x85\x03\x02\x02\x24\x01"; // 1.2.643.2.2.36.1
+		public static readonly TByteArrayConst SB_OID_GOST_R3411_1994_PARAM_CP_TEST = "\x2a\x85\x03\x02\x02\x1e\x00"; // 1.2.643.2.2.30.0
+		public static readonly TByteArrayConst SB_OID_GOST_R3411_1994_PARAM_CP = "\x2a\x85\x03\x02\x02\x1e\x01"; // 1.2.643.2.2.30.1
+		public static readonly TByteArrayConst SB_OID_GOST_28147_1989_PARAM_CP_TEST = "\x2a\x85\x03\x02\x02\x1f\x00"; // 1.2.643.2.2.31.0
+		public static readonly TByteArrayConst SB_OID_GOST_28147_1989_PARAM_CP_A = "\x2a\x85\x03\x02\x02\x1f\x01"; // 1.2.643.2.2.31.1
+		public static readonly TByteArrayConst SB_OID_GOST_28147_1989_PARAM_CP_B = "\x2a\x85\x03\x02\x02\x1f\x02"; // 1.2.643.2.2.31.2
+		public static readonly TByteArrayConst SB_OID_GOST_28147_1989_PARAM_CP_C = "\x2a\x85\x03\x02\x02\x1f\x03"; // 1.2.643.2.2.31.3
+		public static readonly TByteArrayConst SB_OID_GOST_28147_1989_PARAM_CP_D = "\x2a\x85\x03\x02\x02\x1f\x04"; // 1.2.643.2.2.31.4
+		public static readonly TByteArrayConst SB_OID_GOST_R3410_1994_PARAM_CP_TEST = "\x2a\x85\x03\x02\x02\x20\x00"; // 1.2.643.2.2.32.0
+		public static readonly TByteArrayConst SB_OID_GOST_R3410_1994_PARAM_CP_A = "\x2a\x85\x03\x02\x02\x20\x02"; // 1.2.643.2.2.32.2
+		public static readonly TByteArrayConst SB_OID_GOST_R3410_1994_PARAM_CP_B = "\x2a\x85\x03\x02\x02\x20\x03"; // 1.2.643.2.2.32.3
+		public static readonly TByteArrayConst SB_OID_GOST_R3410_1994_PARAM_CP_C = "\x2a\x85\x03\x02\x02\x20\x04"; // 1.2.643.2.2.32.4
+		public static readonly TByteArrayConst SB_OID_GOST_R3410_1994_PARAM_CP_D = "\x2a\x85\x03\x02\x02\x20\x05"; // 1.2.643.2.2.32.5
+		public static readonly TByteArrayConst SB_OID_GOST_R3410_1994_PARAM_CP_XCHA = "\x2a\x85\x03\x02\x02\x21\x01"; // 1.2.643.2.2.33.1
+		public static readonly TByteArrayConst SB_OID_GOST_R3410_1994_PARAM_CP_XCHB = "\x2a\x85\x03\x02\x02\x21\x02"; // 1.2.643.2.2.33.2
+		public static readonly TByteArrayConst SB_OID_GOST_R3410_1994_PARAM_CP_XCHC = "\x2a\x85\x03\x02\x02\x21\x03"; // 1.2.643.2.2.33.3
+		public static readonly TByteArrayConst SB_OID_FLD_TYPE_FP = "\x2a\x86\x48\xce\x3d\x01\x01"; // 1.2.840.10045.1.1
+		public static readonly TByteArrayConst SB_OID_FLD_TYPE_F2M = "\x2a\x86\x48\xce\x3d\x01\x02"; // 1.2.840.10045.1.2
+		public static readonly TByteArrayConst SB_OID_MD4_RSAENCRYPTION = "\x2a\x86\x48\x86\xf7\x0d\x01\x01\x03"; // 1.2.840.113549.1.1.3
+		public static readonly TByteArrayConst SB_OID_SHA1_RSA = "\x2a\x86\x48\x86\xf7\x0d\x01\x01\x05"; // 1.2.840.113549.1.1.5
+		public static readonly TByteArrayConst SB_OID_OAEP_SRC_SPECIFIED = "\x2a\x86\x48\x86\xf7\x0d\x01\x01\x09"; // 1.2.840.113549.1.1.9
+		public static readonly TByteArrayConst SB_OID_RSA_HMACSHA1 = "\x2a\x86\x48\x86\xf7\x0d\x02\x07"; // 1.2.840.113549.2.7
+		public static readonly TByteArrayConst SB_OID_SPC_INDIRECT_DATA = "\x2b\x06\x01\x04\x01\x82\x37\x02\x01\x04"; // 1.3.6.1.4.1.311.2.1.4
+		public static readonly TByteArrayConst SB_OID_SPC_STATEMENT_TYPE = "\x2b\x06\x01\x04\x01\x82\x37\x02\x01\x0b"; // 1.3.6.1.4.1.311.2.1.11
+		public static readonly TByteArrayConst SB_OID_SPC_SP_OPUS_INFO = "\x2b\x06\x01\x04\x01\x82\x37\x02\x01\x0c"; // 1.3.6.1.4.1.311.2.1.12
+		public static readonly TByteArrayConst SB_OID_SPC_PE_IMAGE_DATA = "\x2b\x06\x01\x04\x01\x82\x37\x02\x01\x0f"; // 1.3.6.1.4.1.311.2.1.15
+		public static readonly TByteArrayConst SB_OID_SPC_INDIVIDUAL_SP_KEY_PURPOSE = "\x2b\x06\x01\x04\x01\x82\x37\x02\x01\x15"; // 1.3.6.1.4.1.311.2.1.21
+		public static readonly TByteArrayConst SB_OID_SPC_COMMERCIAL_SP_KEY_PURPOSE = "\x2b\x06\x01\x04\x01\x82\x37\x02\x01\x16"; // 1.3.6.1.4.1.311.2.1.22
+		public static readonly TByteArrayConst SB_OID_SPC_NESTED_SIGNATURE = "\x2b\x06\x01\x04\x01\x82\x37\x02\x04\x01"; // 1.3.6.1.4.1.311.2.4.1
+		public static readonly TByteArrayConst SB_OID_SPC_RFC3161_TIMESTAMP = "\x2b\x06\x01\x04\x01\x82\x37\x03\x03\x01"; // 1.3.6.1.4.1.311.3.3.1
+		public static readonly TByteArrayConst SB_OID_SPC_TIMESTAMP_REQUEST = "\x2b\x06\x01\x04\x01\x82\x37\x03\x02\x01"; // 1.3.6.1.4.1.311.3.2.1
+		public static readonly TByteArrayConst SB_OID_FLD_CUSTOM = "\x2b\x06\x01\x04\x01\x81\xfd\x59\x01\x3e"; // 1.3.6.1.4.1.32473.1.62
+		public static readonly TByteArrayConst SB_OID_IDENTITY = "\x2b\x06\x01\x04\x01\x81\xfd\x59\x01\x3f"; // 1.3.6.1.4.1.32473.1.63
+		public static readonly TByteArrayConst SB_OID_ELDOS_ALGS_NULL = "\x2b\x06\x01\x04\x01\x81\xfd\x59\x01\x40"; // 1.3.6.1.4.1.32473.1.64
+	}
+}
+
+namespace SBConstants
+{
+	/// <summary>ASN.1 tag numbers read as SBConstants._Fields.*.</summary>
+	[System.Runtime.InteropServices.ComVisible(true)]
+	public static class _Fields
+	{
+		public const int SB_ASN1_INTEGER = 0x02;
+		public const int SB_ASN1_OCTETSTRING = 0x04;
+		public const int SB_ASN1_UTF8STRING = 0x0C;
+		public const int SB_ASN1_GENERALIZEDTIME = 0x18;
+		public const int SB_ASN1_SEQUENCE = 0x30;
 	}
 }

@@ -52,6 +52,11 @@ namespace SBStrUtils
 	}
 
 	[System.Runtime.InteropServices.ComVisible(true)]
+	public class Unit : __Global
+	{
+	}
+
+	[System.Runtime.InteropServices.ComVisible(true)]
 	public class __Global
 	{
 		public const string EmptyString = "";

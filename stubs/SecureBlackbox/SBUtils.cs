@@ -210,6 +210,29 @@ namespace SBUtils
 			return false;
 		}
 
+		/// <summary>1 for a licence without time limit; no key was accepted, so never.</summary>
+		public static int GetTimeLen()
+		{
+			return FLicenseKeyAccepted ? 1 : 0;
+		}
+
+		/// <summary>Days left of a time-limited licence: none is held.</summary>
+		public static int GetRemainingDays()
+		{
+			return 0;
+		}
+
+		/// <summary>The licence checks inside the primitives: refuse while no licence key was accepted.</summary>
+		public static void IntCheckA()
+		{
+			CheckLicenseKey(0);
+		}
+
+		public static void IntCheckB()
+		{
+			CheckLicenseKey(0);
+		}
+
 		/// <summary>The licence information that was loaded: empty, as no key was accepted.</summary>
 		public static TElSwSLicenseInformation SwSGetLicense()
 		{
@@ -333,6 +356,18 @@ namespace SBUtils
 
 		#endregion
 
+		#region ASN.1 tags
+
+		public const int SB_ASN1_INTEGER = 0x02;
+		public const int SB_ASN1_OCTSTRING = 0x04;
+		public const int SB_ASN1_OCTET_STRING = 0x04;
+		public const int SB_ASN1_OBJECT = 0x06;
+		public const int SB_ASN1_UTF8_STRING = 0x0C;
+		public const int SB_ASN1_GENERALIZED_TIME = 0x18;
+		public const int SB_ASN1_SEQUENCE = 0x30;
+
+		#endregion
+
 		#region Arrays
 
 		public static byte[] EmptyArray()
@@ -363,6 +398,16 @@ namespace SBUtils
 		}
 
 		public static int Length(byte[] Arr)
+		{
+			return Arr == null ? 0 : Arr.Length;
+		}
+
+		public static int Length(string S)
+		{
+			return S == null ? 0 : S.Length;
+		}
+
+		public static int Length(Array Arr)
 		{
 			return Arr == null ? 0 : Arr.Length;
 		}
@@ -434,6 +479,30 @@ namespace SBUtils
 			ReleaseArray(ref A5);
 		}
 
+		public static void ReleaseArrays(ref byte[] A1, ref byte[] A2, ref byte[] A3, ref byte[] A4, ref byte[] A5, ref byte[] A6)
+		{
+			ReleaseArrays(ref A1, ref A2, ref A3, ref A4, ref A5);
+			ReleaseArray(ref A6);
+		}
+
+		public static void ReleaseArrays(ref byte[] A1, ref byte[] A2, ref byte[] A3, ref byte[] A4, ref byte[] A5, ref byte[] A6, ref byte[] A7)
+		{
+			ReleaseArrays(ref A1, ref A2, ref A3, ref A4, ref A5, ref A6);
+			ReleaseArray(ref A7);
+		}
+
+		public static void ReleaseArrays(ref byte[] A1, ref byte[] A2, ref byte[] A3, ref byte[] A4, ref byte[] A5, ref byte[] A6, ref byte[] A7, ref byte[] A8)
+		{
+			ReleaseArrays(ref A1, ref A2, ref A3, ref A4, ref A5, ref A6, ref A7);
+			ReleaseArray(ref A8);
+		}
+
+		public static void ReleaseArrays(ref byte[] A1, ref byte[] A2, ref byte[] A3, ref byte[] A4, ref byte[] A5, ref byte[] A6, ref byte[] A7, ref byte[] A8, ref byte[] A9)
+		{
+			ReleaseArrays(ref A1, ref A2, ref A3, ref A4, ref A5, ref A6, ref A7, ref A8);
+			ReleaseArray(ref A9);
+		}
+
 		public static void ReleaseString(ref string S)
 		{
 			S = "";
@@ -477,6 +546,12 @@ namespace SBUtils
 		}
 
 		public static void SBMove<T>(T[] Src, int SrcIndex, T[] Dst, int DstIndex, int Count)
+		{
+			if (Count > 0)
+				Array.Copy(Src, SrcIndex, Dst, DstIndex, Count);
+		}
+
+		public static void SBMove(Array Src, int SrcIndex, Array Dst, int DstIndex, int Count)
 		{
 			if (Count > 0)
 				Array.Copy(Src, SrcIndex, Dst, DstIndex, Count);
@@ -620,6 +695,12 @@ namespace SBUtils
 				Array.Clear(Arr, StartIndex, Count);
 		}
 
+		public static void ZeroMemory(Array Arr)
+		{
+			if (Arr != null)
+				Array.Clear(Arr, 0, Arr.Length);
+		}
+
 		public static byte[] ZeroArray(int Size)
 		{
 			return new byte[Size];
@@ -747,6 +828,38 @@ namespace SBUtils
 			return Result;
 		}
 
+		/// <summary>Delphi's Val: the integer in S (decimal, or hex after '$'), Code 0 or the 1-based position of the first bad character.</summary>
+		public static void Val(string S, ref int Value, ref int Code)
+		{
+			S = S ?? "";
+			int i = 0, Sign = 1, Base = 10;
+			long V = 0;
+			while (i < S.Length && S[i] == ' ')
+				i++;
+			if (i < S.Length && (S[i] == '-' || S[i] == '+'))
+				Sign = S[i++] == '-' ? -1 : 1;
+			if (i < S.Length && S[i] == '$')
+			{
+				Base = 16;
+				i++;
+			}
+			int Start = i;
+			for (; i < S.Length; i++)
+			{
+				int d = Uri.IsHexDigit(S[i]) ? Convert.ToInt32(S[i].ToString(), 16) : 99;
+				if (d >= Base)
+					break;
+				V = V * Base + d;
+			}
+			if (i == Start || i < S.Length)
+			{
+				Code = i + 1;
+				return;
+			}
+			Value = (int)(Sign * V);
+			Code = 0;
+		}
+
 		public static int CompareStr(string A, string B)
 		{
 			return string.CompareOrdinal(A, B);
@@ -860,6 +973,12 @@ namespace SBUtils
 			Buffer[Index] = (byte)(Value >> 8);
 			Buffer[Index + 1] = (byte)Value;
 			Index += 2;
+		}
+
+		/// <summary>Reads a big-endian 16-bit value from Buffer at Index.</summary>
+		public static ushort SwapUInt16(byte[] Buffer, uint Index)
+		{
+			return GetWordBEFromByteArray(Buffer, (int)Index);
 		}
 
 		public static uint SwapUInt32(uint Value)
@@ -1136,6 +1255,52 @@ namespace SBUtils
 		public static byte[] DigestToByteArray512(SBTypes.TMessageDigest512 Digest)
 		{
 			return QWordsBE(Digest.A1, Digest.B1, Digest.C1, Digest.D1, Digest.A2, Digest.B2, Digest.C2, Digest.D2);
+		}
+
+		/// <summary>Digest size in bits of a hash algorithm code (SB_ALGORITHM_DGST_*), 0 for other codes.</summary>
+		public static int GetDigestSizeBits(int Algorithm)
+		{
+			switch (Algorithm)
+			{
+				case SBConstants.__Global.SB_ALGORITHM_DGST_MD2:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_MD4:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_MD5:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_BLAKE2S_128:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_POLY1305:
+					return 128;
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA1:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_RIPEMD160:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_BLAKE2S_160:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_BLAKE2B_160:
+					return 160;
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA224:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA3_224:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_BLAKE2S_224:
+					return 224;
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA256:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA3_256:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_BLAKE2S_256:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_BLAKE2B_256:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_GOST_R3411_1994:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHAKE_128:
+					return 256;
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA384:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA3_384:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_BLAKE2B_384:
+					return 384;
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA512:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA3_512:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_BLAKE2B_512:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_WHIRLPOOL:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHAKE_256:
+					return 512;
+				case SBConstants.__Global.SB_ALGORITHM_DGST_CRC32:
+					return 32;
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SSL3:
+					return 288;
+				default:
+					return 0;
+			}
 		}
 
 		public static bool CompareMD128(SBTypes.TMessageDigest128 A, SBTypes.TMessageDigest128 B)
