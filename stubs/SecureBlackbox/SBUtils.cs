@@ -366,6 +366,13 @@ namespace SBUtils
 		public const int SB_ASN1_GENERALIZED_TIME = 0x18;
 		public const int SB_ASN1_SEQUENCE = 0x30;
 
+		public static void FreeAndNil<T>(ref T Obj) where T : class
+		{
+			object Tmp = Obj;
+			FreeAndNil(ref Tmp);
+			Obj = null;
+		}
+
 		#endregion
 
 		#region Arrays
@@ -413,6 +420,11 @@ namespace SBUtils
 		}
 
 		public static int GetLength(byte[] Arr)
+		{
+			return Arr == null ? 0 : Arr.Length;
+		}
+
+		public static int GetLength(Array Arr)
 		{
 			return Arr == null ? 0 : Arr.Length;
 		}
@@ -513,6 +525,22 @@ namespace SBUtils
 			S = "";
 		}
 
+		public static void ReleaseString(ref byte[] S)
+		{
+			S = EmptyArray();
+		}
+
+		public static void ReleaseString(ref byte[] S, bool Zeroize)
+		{
+			ReleaseArray(ref S, Zeroize);
+		}
+
+		public static void ReleaseArray(ref Array Arr)
+		{
+			if (Arr != null)
+				Arr = Array.CreateInstance(Arr.GetType().GetElementType(), 0);
+		}
+
 		public static byte[] CloneArray(byte[] Arr)
 		{
 			if (Arr == null)
@@ -532,6 +560,15 @@ namespace SBUtils
 		public static T[] CloneArray<T>(T[] Arr)
 		{
 			return Arr == null ? new T[0] : (T[])Arr.Clone();
+		}
+
+		public static T[] CloneArray<T>(T[] Arr, int StartIndex, int Count)
+		{
+			if (Arr == null || Count <= 0)
+				return new T[0];
+			T[] Result = new T[Count];
+			Array.Copy(Arr, StartIndex, Result, 0, Count);
+			return Result;
 		}
 
 		public static byte[] SubArray(byte[] Arr, int StartIndex, int Count)
@@ -793,6 +830,12 @@ namespace SBUtils
 			for (int i = 0; i < Count; i++)
 				Sb.Append((char)Arr[StartIndex + i]);
 			return Sb.ToString();
+		}
+
+		/// <summary>A string that already holds one byte per character.</summary>
+		public static string StringOfBytes(string S)
+		{
+			return S ?? "";
 		}
 
 		public static byte[] CreateByteArrayConst(string S)
@@ -1512,9 +1555,9 @@ namespace SBUtils
 			return (uint)Environment.TickCount;
 		}
 
-		public static int TickDiff(uint Previous, uint Current)
+		public static uint TickDiff(uint Previous, uint Current)
 		{
-			return (int)unchecked(Current - Previous);
+			return unchecked(Current - Previous);
 		}
 
 		public static int GetCurrentThreadID()
