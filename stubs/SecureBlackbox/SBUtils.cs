@@ -152,6 +152,15 @@ namespace SBUtils
 		}
 	}
 
+	public partial class TElSet
+	{
+		/// <summary>Adds an element to the set (Delphi's Include).</summary>
+		public void Add(object Obj)
+		{
+			Include(Obj);
+		}
+	}
+
 	public partial class TSBComponentBase
 	{
 		protected internal ArrayList FProcessingUnits = new ArrayList();

@@ -1243,7 +1243,7 @@ namespace SBUtils
 #region TElSet
 
     [global::System.Runtime.InteropServices.ComVisible(true)]
-    public class TElSet : TSBDisposableBase
+    public partial class TElSet : TSBDisposableBase
     {
         /// <summary>
         /// Элементы.
