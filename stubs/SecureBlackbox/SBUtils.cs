@@ -806,6 +806,93 @@ namespace SBUtils
 			return Bits;
 		}
 
+		/// <summary>Delphi's High(): the last index of the array.</summary>
+		public static int getHigh(Array Arr)
+		{
+			return (Arr == null ? 0 : Arr.Length) - 1;
+		}
+
+		/// <summary>DSA/ECDSA signature as DER SEQUENCE { INTEGER r, INTEGER s }. BlobSize: capacity in, size needed out.</summary>
+		public static bool EncodeDSASignature(byte[] R, byte[] S, ref byte[] Blob, ref int BlobSize)
+		{
+			byte[] IR = DerInteger(R), IS = DerInteger(S);
+			byte[] Body = SBConcatArrays(IR, IS);
+			byte[] Result = SBConcatArrays(SBConcatArrays(new byte[] { 0x30 }, DerLength(Body.Length)), Body);
+			bool Fits = BlobSize >= Result.Length && Length(Blob) >= Result.Length;
+			if (Fits)
+				SBMove(Result, 0, Blob, 0, Result.Length);
+			BlobSize = Result.Length;
+			return Fits;
+		}
+
+		/// <summary>r and s of a DER DSA/ECDSA signature, without leading zero bytes. RSize/SSize: capacity in, size out.</summary>
+		public static bool DecodeDSASignature(byte[] Blob, ref byte[] R, ref int RSize, ref byte[] S, ref int SSize)
+		{
+			int Pos = 0;
+			int Len;
+			if (!DerHeader(Blob, ref Pos, 0x30, out Len))
+				return false;
+			byte[] VR, VS;
+			if (!DerIntegerValue(Blob, ref Pos, out VR) || !DerIntegerValue(Blob, ref Pos, out VS))
+				return false;
+			bool Fits = RSize >= VR.Length && SSize >= VS.Length && Length(R) >= VR.Length && Length(S) >= VS.Length;
+			if (Fits)
+			{
+				SBMove(VR, 0, R, 0, VR.Length);
+				SBMove(VS, 0, S, 0, VS.Length);
+			}
+			RSize = VR.Length;
+			SSize = VS.Length;
+			return Fits;
+		}
+
+		private static byte[] DerLength(int Len)
+		{
+			if (Len < 0x80)
+				return new byte[] { (byte)Len };
+			byte[] L = TrimLeadingZeros(GetByteArrayFromDWordBE((uint)Len));
+			return SBConcatArrays((byte)(0x80 | L.Length), L);
+		}
+
+		private static byte[] DerInteger(byte[] Value)
+		{
+			byte[] V = Length(Value) == 0 ? new byte[] { 0 } : TrimLeadingZeros(Value);
+			if ((V[0] & 0x80) != 0)
+				V = SBConcatArrays((byte)0, V);
+			return SBConcatArrays(SBConcatArrays(new byte[] { 0x02 }, DerLength(V.Length)), V);
+		}
+
+		private static bool DerHeader(byte[] Blob, ref int Pos, byte Tag, out int Len)
+		{
+			Len = 0;
+			if (Pos + 2 > Length(Blob) || Blob[Pos] != Tag)
+				return false;
+			int L = Blob[Pos + 1];
+			Pos += 2;
+			if ((L & 0x80) != 0)
+			{
+				int n = L & 0x7F;
+				if (n == 0 || n > 4 || Pos + n > Blob.Length)
+					return false;
+				L = 0;
+				for (int i = 0; i < n; i++)
+					L = (L << 8) | Blob[Pos++];
+			}
+			Len = L;
+			return Pos + Len <= Blob.Length;
+		}
+
+		private static bool DerIntegerValue(byte[] Blob, ref int Pos, out byte[] Value)
+		{
+			int Len;
+			Value = null;
+			if (!DerHeader(Blob, ref Pos, 0x02, out Len) || Len == 0)
+				return false;
+			Value = TrimLeadingZeros(CloneArray(Blob, Pos, Len));
+			Pos += Len;
+			return true;
+		}
+
 		public static byte[] GetMemoryStreamBuffer(System.IO.MemoryStream Stream)
 		{
 			return Stream.ToArray();
