@@ -22,7 +22,7 @@ namespace SBStreams
 			Stream.Position = Position;
 		}
 
-		public static void SetStreamPosition(Stream Stream, int Position)
+		public static void SetStreamPosition(Stream Stream, long Position)
 		{
 			Stream.Position = Position;
 		}
