@@ -1,17 +1,28 @@
 // Stand-in for Windows' service database: one file per installed service, Services\NAME.txt under the
-// install folder (the programs' own folder), holding "Key=Value" lines (Account, StartMode, State,
-// Started; the native advapi32 stand-in adds Description and FailureActions). No file, no service.
+// install folder, holding "Key=Value" lines (Account, StartMode, State, Started; the native advapi32
+// stand-in adds Description and FailureActions). No file, no service.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Microsoft.Win32;
 
 namespace ServiceManager
 {
     public static class ServiceRecords
     {
+        /// <summary>Services under the install folder, found as the programs find it (ConfigHelpers.GetInstallDir).</summary>
         public static string Folder
         {
-            get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Services"); }
+            get
+            {
+                string installDir = null;
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey("Software\\Robo-FTP Server 3.5", false))
+                    if (key != null)
+                        installDir = key.GetValue("InstallDir") as string;
+                if (installDir == null)
+                    installDir = Path.Combine(Path.GetTempPath(), "Robo-FTP Server 3.5");
+                return Path.Combine(installDir.TrimEnd('\\', '/'), "Services");
+            }
         }
 
         static string FileOf(string service)

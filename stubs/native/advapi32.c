@@ -1,15 +1,13 @@
 /* Stand-in for the advapi32.dll calls of the console's jobs: the service-recovery calls (OpenSCManager,
    LockServiceDatabase, OpenService, ChangeServiceConfig2, UnlockServiceDatabase, CloseServiceHandle),
-   which act on the service stand-in's records (Services/NAME.txt beside this library), and the
+   which act on the service stand-in's records (Services/NAME.txt under the install folder), and the
    account-rights calls (LookupAccountName on this machine's accounts, LsaOpenPolicy,
-   LsaAddAccountRights, LsaClose, LsaNtStatusToWinError), which record granted rights in the
-   AccountRights.txt beside this library. Signatures follow the code's P/Invoke declarations; errors go to errno,
+   LsaAddAccountRights, LsaClose, LsaNtStatusToWinError), which record granted rights in
+   Services/AccountRights.lsa. Signatures follow the code's P/Invoke declarations; errors go to errno,
    which Mono hands to Marshal.GetLastWin32Error. */
 #define _GNU_SOURCE
 #include <ctype.h>
-#include <dlfcn.h>
 #include <errno.h>
-#include <libgen.h>
 #include <pwd.h>
 #include <stdint.h>
 #include <stdio.h>
@@ -55,14 +53,28 @@ static int is_handle(void *h, int kind)
     return h != NULL && ((HANDLE_DATA *)h)->kind == kind;
 }
 
-/* PATH of NAME in the Services folder beside this library. */
+/* PATH of NAME in the Services folder under the install folder, found as the programs find it: the
+   InstallDir value of HKLM\Software\Robo-FTP Server 3.5 in Mono's registry, else TEMP/Robo-FTP Server 3.5. */
 static void records_path(const char *name, char *path, size_t size)
 {
-    Dl_info info;
-    char self[4096] = ".";
-    if (dladdr((void *)records_path, &info) && info.dli_fname)
-        snprintf(self, sizeof self, "%s", info.dli_fname);
-    snprintf(path, size, "%s/Services/%s", dirname(self), name);
+    char file[4096], text[8192], dir[4096];
+    const char *root = getenv("MONO_REGISTRY_PATH"), *tmp = getenv("TMPDIR");
+    snprintf(file, sizeof file, "%s/LocalMachine/software/robo-ftp server 3.5/values.xml", root ? root : "/etc/mono/registry");
+    FILE *f = fopen(file, "r");
+    size_t n = f ? fread(text, 1, sizeof text - 1, f) : 0;
+    if (f)
+        fclose(f);
+    text[n] = 0;
+    char *value = strstr(text, "name=\"InstallDir\"");
+    char *start = value ? strchr(value, '>') : NULL;
+    char *end = start ? strchr(start, '<') : NULL;
+    if (end)
+        snprintf(dir, sizeof dir, "%.*s", (int)(end - start - 1), start + 1);
+    else
+        snprintf(dir, sizeof dir, "%s/Robo-FTP Server 3.5", tmp ? tmp : "/tmp");
+    for (size_t len = strlen(dir); len > 1 && (dir[len - 1] == '\\' || dir[len - 1] == '/'); len--)
+        dir[len - 1] = 0;
+    snprintf(path, size, "%s/Services/%s", dir, name);
 }
 
 /* Sets KEY=VALUE in the service's record, keeping its other lines. */
@@ -241,7 +253,7 @@ uint32_t LsaAddAccountRights(void *PolicyHandle, const uint8_t *Sid, const LSA_U
         memcpy(&s, Sid + 8 + 4 * i, 4);
         n += snprintf(sid + n, sizeof sid - n, "-%u", s);
     }
-    records_path("../AccountRights.txt", path, sizeof path);
+    records_path("AccountRights.lsa", path, sizeof path);
     for (uint32_t r = 0; r < CountOfRights; r++) {
         int len = snprintf(entry, sizeof entry, "%s ", sid);
         for (int c = 0; c < UserRights[r].Length / 2 && len < (int)sizeof entry - 2; c++)
