@@ -6,20 +6,18 @@ namespace FenvaRen
 {
     /// <summary>
     /// Asks where a PGP key is exported to: the folder, the file name without extension, and
-    /// whether the file is binary (.pgp) instead of ASCII-armored (.asc). The folder last used is
-    /// kept in the configuration as the next one offered.
+    /// whether the file is binary (.pgp) instead of ASCII-armored (.asc). The folder offered first
+    /// is the user's documents folder.
     /// </summary>
     public partial class ExportPGPKey : Form
     {
-        private IConfigManager m_Registry;
         private string strProgramTitle;
 
         public ExportPGPKey(IConfigManager registry, string ProgramTitle)
         {
             InitializeComponent();
-            m_Registry = registry;
             strProgramTitle = ProgramTitle;
-            textBoxFolder.Text = m_Registry.Read(@"PGPKeys\LastExportFolder", ProcessUtils.GetUserDocumentsDir());
+            textBoxFolder.Text = ProcessUtils.GetUserDocumentsDir();
         }
 
         public string ExportFilenamePrefix
@@ -61,7 +59,6 @@ namespace FenvaRen
                     MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
-            m_Registry.Write(@"PGPKeys\LastExportFolder", textBoxFolder.Text);
             DialogResult = DialogResult.OK;
             Close();
         }
