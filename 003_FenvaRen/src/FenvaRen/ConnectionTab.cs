@@ -96,9 +96,12 @@ namespace FenvaRen
 			// values are ignored, so only dwEntries decides what happens next.
 			RasEnumEntries(IntPtr.Zero, IntPtr.Zero, rasEntryNames, ref dwCB, ref dwEntries);
 			// With no dial-up entries, or when enumeration is refused, the combo box stays empty
-			// and nothing more is set up here.
+			// and only the stored settings are loaded.
 			if (dwEntries == 0)
+			{
+				LoadSettings();
 				return;
+			}
 
 			// now that we have a count, allocate an array of RASENTRYNAMEs and enumerate
 			var strArray = new string[dwEntries];
@@ -122,6 +125,7 @@ namespace FenvaRen
 				if (i == 0)
 					ComputerName_comboBox.SelectedItem = strArray[i];
 			}
+			LoadSettings();
 		} //ConnectionTab() - CTOR
 
 
