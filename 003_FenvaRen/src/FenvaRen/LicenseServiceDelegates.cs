@@ -3,6 +3,12 @@ using System.CodeDom.Compiler;
 namespace FenvaRen
 {
     [GeneratedCode("wsdl", "2.0.50727.3038")]
+    public delegate void ActivateLicenseCompletedEventHandler(object sender, ActivateLicenseCompletedEventArgs e);
+
+    [GeneratedCode("wsdl", "2.0.50727.3038")]
+    public delegate void GetUnitsCompletedEventHandler(object sender, GetUnitsCompletedEventArgs e);
+
+    [GeneratedCode("wsdl", "2.0.50727.3038")]
     public delegate void PrepTestCompletedEventHandler(object sender, PrepTestCompletedEventArgs e);
 
     [GeneratedCode("wsdl", "2.0.50727.3038")]

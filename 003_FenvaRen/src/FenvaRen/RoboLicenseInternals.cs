@@ -8,7 +8,7 @@ namespace FenvaRen
 {
     public class RoboLicenseInternals
     {
-        public enum RoboActivationType { Unknown = -1, None, Eval, EvalExtension, Standard, XE, Enterprise };
+        public enum RoboActivationType { Unknown = -1, None, Eval, EvalExtension, Standard, XE, Enterprise, CloudTerm, OnPremTerm, GrandFathered3 };
 
         Common.Logging.ILog logger = Common.Logging.LogManager.GetLogger<RoboLicenseInternals>();
 

@@ -16,7 +16,7 @@ namespace FenvaRen {
         private System.Threading.SendOrPostCallback SubmitReauthRequestOperationCompleted;
         
         public SubmitReauthRequestBinding() {
-            this.Url = "https://activation.example/activate_roboftp/soap-service-new.php";
+            this.Url = global::FenvaRen.Properties.Settings.Default.LicenseServiceUrl;
         }
         
         public event SubmitReauthRequestCompletedEventHandler SubmitReauthRequestCompleted;

@@ -20,5 +20,15 @@ namespace FenvaRen.Properties {
                 return ((string)(this["Database1ConnectionString"]));
             }
         }
+
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://activation.example/activate_roboftp/soap-service-new.php")]
+        public string LicenseServiceUrl {
+            get {
+                return ((string)(this["LicenseServiceUrl"]));
+            }
+        }
     }
 }
