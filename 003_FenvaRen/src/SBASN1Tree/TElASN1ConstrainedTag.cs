@@ -306,7 +306,7 @@ namespace SBASN1Tree
       if (Size > Count)
         Size = Count;
 
-      SBUtils.__Global.SBMove(TElASN1CustomTag.op_Implicit(FRootTag).FBuffer, (int) (FRootBufferOffset + FCurrBufferIndex), Buffer, 0, Size);
+      SBUtils.__Global.SBMove(TElASN1CustomTag.AsConstrainedTag(FRootTag).FBuffer, (int) (FRootBufferOffset + FCurrBufferIndex), Buffer, 0, Size);
       FCurrBufferIndex = FCurrBufferIndex + Size;
 	  
       if (FSingleLoad && FDataProcessed && (FSizeLeft > 0))
@@ -353,7 +353,7 @@ namespace SBASN1Tree
       // Without copied buffers the data lives in the root buffer at FRootBufferOffset, so the room
       // left is measured there; otherwise it is measured in FBuffer.
       if (!FCopyBuffers) {
-        Count = (long) SBUtils.__Global.Min((((TElASN1CustomTag.op_Implicit(FRootTag).FBuffer != null) ? TElASN1CustomTag.op_Implicit(FRootTag).FBuffer.Length : 0) - FCurrBufferIndex - FRootBufferOffset), Count);
+        Count = (long) SBUtils.__Global.Min((((TElASN1CustomTag.AsConstrainedTag(FRootTag).FBuffer != null) ? TElASN1CustomTag.AsConstrainedTag(FRootTag).FBuffer.Length : 0) - FCurrBufferIndex - FRootBufferOffset), Count);
 	  }
 	  else
 	  {
@@ -797,7 +797,7 @@ namespace SBASN1Tree
         {
           if (ct.GetField(I).IsConstrained)
             return result;
-          Count += ((TElASN1CustomTag.op_Implicit(ct.GetField(I)).Content != null) ? TElASN1CustomTag.op_Implicit(ct.GetField(I)).Content.Length : 0);
+          Count += ((TElASN1CustomTag.AsSimpleTag(ct.GetField(I)).Content != null) ? TElASN1CustomTag.AsSimpleTag(ct.GetField(I)).Content.Length : 0);
           I = I + 1;
         }
         while (I != I__1);
@@ -812,8 +812,8 @@ namespace SBASN1Tree
           I__1 = I__1 + 1;
           do
           {
-            int TempSize = ((TElASN1CustomTag.op_Implicit(ct.GetField(I)).Content != null) ? TElASN1CustomTag.op_Implicit(ct.GetField(I)).Content.Length : 0);
-            SBUtils.__Global.SBMove(TElASN1CustomTag.op_Implicit(ct.GetField(I)).Content, 0, Buffer, J, TempSize);
+            int TempSize = ((TElASN1CustomTag.AsSimpleTag(ct.GetField(I)).Content != null) ? TElASN1CustomTag.AsSimpleTag(ct.GetField(I)).Content.Length : 0);
+            SBUtils.__Global.SBMove(TElASN1CustomTag.AsSimpleTag(ct.GetField(I)).Content, 0, Buffer, J, TempSize);
             J = J + TempSize;
             I = I + 1;
           }
@@ -1062,8 +1062,8 @@ namespace SBASN1Tree
       int Index;
       int result;
       Index = ct.AddField(false);
-      TElASN1CustomTag.op_Implicit(ct.GetField(Index)).TagId = unchecked((byte) TagID);
-      TElASN1CustomTag.op_Implicit(ct.GetField(Index)).Content = Value;
+      TElASN1CustomTag.AsSimpleTag(ct.GetField(Index)).TagId = unchecked((byte) TagID);
+      TElASN1CustomTag.AsSimpleTag(ct.GetField(Index)).Content = Value;
       result = Index;
       return result;
     }
@@ -1077,8 +1077,8 @@ namespace SBASN1Tree
       int Index;
       int result;
       Index = ct.AddField(false);
-      TElASN1CustomTag.op_Implicit(ct.GetField(Index)).TagId = unchecked((byte) TagID);
-      TElASN1CustomTag.op_Implicit(ct.GetField(Index)).Content = SBUtils.__Global.CloneArray(Value, StartIndex, Count);
+      TElASN1CustomTag.AsSimpleTag(ct.GetField(Index)).TagId = unchecked((byte) TagID);
+      TElASN1CustomTag.AsSimpleTag(ct.GetField(Index)).Content = SBUtils.__Global.CloneArray(Value, StartIndex, Count);
       result = Index;
       return result;
     }
@@ -1148,7 +1148,7 @@ namespace SBASN1Tree
         do
         {
           if (ct.GetField(I) is TElASN1ConstrainedTag)
-            Temp = Temp + TElASN1CustomTag.op_Implicit(ct.GetField(I)).SaveToString(DisplayFormat);
+            Temp = Temp + TElASN1CustomTag.AsConstrainedTag(ct.GetField(I)).SaveToString(DisplayFormat);
           else
             Temp = Temp + ct.GetField(I).InternalToString(DisplayFormat) + "\r\n";
           I = I + 1;
@@ -1167,6 +1167,14 @@ namespace SBASN1Tree
         int result;
         result = ct.GetCount();
         return result;
+      }
+    }
+
+    public TElASN1CustomTag this[int Index]
+    {
+      get
+      {
+        return GetField(Index);
       }
     }
     public int MaxSimpleTagLength

@@ -293,7 +293,7 @@ namespace SBASN1Tree
 		/// Converting the wrong subclass throws only when G_StrictTypeChecksEnabled is set.
 		/// Otherwise it returns null, and null input always gives null.
 		/// </summary>
-		public static implicit operator TElASN1SimpleTag(TElASN1CustomTag Value)
+		public static TElASN1SimpleTag AsSimpleTag(TElASN1CustomTag Value)
 		{
 			if (!(Value is TElASN1SimpleTag))
 			{
@@ -311,7 +311,7 @@ namespace SBASN1Tree
 		/// <summary>
 		/// Follows the same rule as the simple-tag conversion, for the constructed type.
 		/// </summary>
-		public static implicit operator TElASN1ConstrainedTag(TElASN1CustomTag Value)
+		public static TElASN1ConstrainedTag AsConstrainedTag(TElASN1CustomTag Value)
 		{
 			if (!(Value is TElASN1ConstrainedTag))
 			{

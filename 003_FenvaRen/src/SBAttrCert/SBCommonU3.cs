@@ -259,9 +259,9 @@ namespace SBAttrCert
 			{
 				throw new EElAttrCertificateError(__Global.SB_ATTRCER_ERROR_WRONG_FORMAT, "Wrong attribute certificate format");
 			}
-			ConstrainedTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0));
+			ConstrainedTag = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0));
 			FIssuer.LoadFromTag(ConstrainedTag, false);
-			SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(1));
+			SimpleTag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(1));
 			if ( !SimpleTag.CheckType(2, false) )
 			{
 				throw new EElAttrCertificateError(__Global.SB_ATTRCER_ERROR_WRONG_FORMAT, "Wrong attribute certificate format");
@@ -269,7 +269,7 @@ namespace SBAttrCert
 			FSerial = SimpleTag.Content;
 			if ( Tag.Count == 3 )
 			{
-				SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(2));
+				SimpleTag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(2));
 				if ( !SimpleTag.CheckType(3, false) )
 				{
 					throw new EElAttrCertificateError(__Global.SB_ATTRCER_ERROR_WRONG_FORMAT, "Wrong attribute certificate format");
@@ -283,14 +283,14 @@ namespace SBAttrCert
 			SBASN1Tree.TElASN1ConstrainedTag ConstrainedTag;
 			SBASN1Tree.TElASN1SimpleTag SimpleTag;
 			Tag.TagId = 48;
-			ConstrainedTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+			ConstrainedTag = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Tag.AddField(true)));
 			FIssuer.SaveToTag(ConstrainedTag);
-			SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+			SimpleTag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(Tag.AddField(false)));
 			SimpleTag.TagId = 2;
 			SimpleTag.Content = FSerial;
 			if ((FIssuerUID == null ? 0 : (FIssuerUID.Length)) > 0)
 			{
-				SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+				SimpleTag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(Tag.AddField(false)));
 				SimpleTag.TagId = 3;
 				SimpleTag.Content = SBAttrCert.__Global.ACWriteBitString(FIssuerUID);
 			}

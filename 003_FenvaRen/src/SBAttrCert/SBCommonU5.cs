@@ -102,7 +102,7 @@ namespace SBAttrCert
 			{
 				throw new EElAttrCertificateError(__Global.SB_ATTRCER_ERROR_WRONG_FORMAT, "Wrong attribute certificate format");
 			}
-			SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0));
+			SimpleTag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(0));
 			if (!SimpleTag.CheckType(6, false))
 			{
 				throw new EElAttrCertificateError(__Global.SB_ATTRCER_ERROR_WRONG_FORMAT, "Wrong attribute certificate format");
@@ -176,13 +176,13 @@ namespace SBAttrCert
 			{
 				throw new EElAttrCertificateError(__Global.SB_ATTRCER_ERROR_WRONG_FORMAT, "Wrong attribute certificate format");
 			}
-			SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0));
+			SimpleTag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(0));
 			if (!SimpleTag.CheckType(6, false))
 			{
 				throw new EElAttrCertificateError(__Global.SB_ATTRCER_ERROR_WRONG_FORMAT, "Wrong attribute certificate format");
 			}
 			FType = SimpleTag.Content;
-			ConstrainedTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(1));
+			ConstrainedTag = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(1));
 			if (ConstrainedTag.TagId != 49 || ConstrainedTag.Count == 0)
 			{
 				throw new EElAttrCertificateError(__Global.SB_ATTRCER_ERROR_WRONG_FORMAT, "Wrong attribute certificate format");
@@ -190,7 +190,7 @@ namespace SBAttrCert
 			I = 0;
 			do
 			{
-				SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(ConstrainedTag.GetField(I));
+				SimpleTag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(ConstrainedTag.GetField(I));
 				Pos = 0;
 				SimpleTag.SaveToBuffer(ref Temp, 0, ref Pos);
 				SBUtils.__Global.SetLength(ref Temp, Pos);
@@ -212,15 +212,15 @@ namespace SBAttrCert
 				throw new EElAttrCertificateError(__Global.SB_ATTRCER_ERROR_FIELD_MISSING, "Mandatory certificate field is missing");
 			}
 			Tag.TagId = 48;
-			SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+			SimpleTag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(Tag.AddField(false)));
 			SimpleTag.TagId = 6;
 			SimpleTag.Content = FType;
-			ConstrainedTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+			ConstrainedTag = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Tag.AddField(true)));
 			ConstrainedTag.TagId = 49;
 			I = 0;
 			do
 			{
-				SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(ConstrainedTag.GetField(ConstrainedTag.AddField(false)));
+				SimpleTag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(ConstrainedTag.GetField(ConstrainedTag.AddField(false)));
 				SimpleTag.WriteHeader = false;
 				SimpleTag.Content = FValues[I];
 				I++;
@@ -329,7 +329,7 @@ namespace SBAttrCert
 					try
 					{
 						Target = new TElACTarget();
-						Target.LoadFromTag(SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(i_)));
+						Target.LoadFromTag((Tag.GetField(i_)));
 					}
 					catch (System.Exception)
 					{
@@ -358,7 +358,7 @@ namespace SBAttrCert
 				i++;
 				do
 				{
-					NewTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+					NewTag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(Tag.AddField(false)));
 					Target = FList[i_] as TElACTarget;
 					Target.SaveToTag(NewTag);
 					i_++;

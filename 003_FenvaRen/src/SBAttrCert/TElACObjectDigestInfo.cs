@@ -99,7 +99,7 @@ namespace SBAttrCert
 			{
 				throw new EElAttrCertificateError(__Global.SB_ATTRCER_ERROR_WRONG_FORMAT, "Wrong attribute certificate format");
 			}
-			SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0));
+			SimpleTag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(0));
 			if ( !SimpleTag.CheckType(10, false) )
 			{
 				throw new EElAttrCertificateError(__Global.SB_ATTRCER_ERROR_WRONG_FORMAT, "Wrong attribute certificate format");
@@ -116,9 +116,9 @@ namespace SBAttrCert
 				default:
 					throw new EElAttrCertificateError(__Global.SB_ATTRCER_ERROR_WRONG_FORMAT, "Wrong attribute certificate format");
 			}
-			ConstrainedTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(1));
+			ConstrainedTag = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(1));
 			FDigestAlg = SBAlgorithmIdentifier.TElAlgorithmIdentifier.CreateFromTag(ConstrainedTag);
-			SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(2));
+			SimpleTag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(2));
 			if (!SimpleTag.CheckType(3, false))
 			{
 				throw new EElAttrCertificateError(__Global.SB_ATTRCER_ERROR_WRONG_FORMAT, "Wrong attribute certificate format");
@@ -131,7 +131,7 @@ namespace SBAttrCert
 			SBASN1Tree.TElASN1SimpleTag SimpleTag;
 			SBASN1Tree.TElASN1ConstrainedTag ConstrainedTag;
 			Tag.TagId = 48;
-			SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+			SimpleTag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(Tag.AddField(false)));
 			SimpleTag.TagId = 10;
 			switch ( FDigestedObjType )
 			{
@@ -148,9 +148,9 @@ namespace SBAttrCert
 			{
 				throw new EElAttrCertificateError(__Global.SB_ATTRCER_ERROR_FIELD_MISSING, "Mandatory certificate field is missing");
 			}
-			ConstrainedTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+			ConstrainedTag = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Tag.AddField(true)));
 			FDigestAlg.SaveToTag(ConstrainedTag);
-			SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+			SimpleTag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(Tag.AddField(false)));
 			SimpleTag.TagId = 3;
 			SimpleTag.Content = SBAttrCert.__Global.ACWriteBitString(FObjDigest);
 		}

@@ -92,14 +92,14 @@ namespace SBAttrCertEx
 
 			// The first field is constrained, so it holds the attribute certificate info; the last
 			// field is simple, so it holds the signature bits.
-			AttrCertInfoTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+			AttrCertInfoTag = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Tag.AddField(true)));
 			FCertInfo.SaveToTag(AttrCertInfoTag);
 			FSignatureValue = this.CreateSignature(AttrCertInfoTag);
 
-			AttrCertInfoTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+			AttrCertInfoTag = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Tag.AddField(true)));
 			FSignatureAlg.SaveToTag(AttrCertInfoTag);
 
-			SignValue = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+			SignValue = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(Tag.AddField(false)));
 			SignValue.TagId = 3;
 			SignValue.Content = SBAttrCert.__Global.ACWriteBitString(FSignatureValue);
 		}

@@ -569,9 +569,9 @@ namespace SBCMC
 			try
 			{
 				ConstraintTag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
-				SBASN1Tree.TElASN1SimpleTag SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit( ConstraintTag.GetField( ConstraintTag.AddField( false ) ) );
+				SBASN1Tree.TElASN1SimpleTag SimpleTag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag( ConstraintTag.GetField( ConstraintTag.AddField( false ) ) );
 				this.FIssuerName.SaveToTag( SimpleTag );
-				SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit( ConstraintTag.GetField( ConstraintTag.AddField( false ) ) );
+				SimpleTag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag( ConstraintTag.GetField( ConstraintTag.AddField( false ) ) );
 				SBASN1Tree.__Global.ASN1WriteInteger( SimpleTag, this.FSerialNumber );
 				Result = ConstraintTag.SaveToBuffer( ref Buffer, StartIndex, ref Size );
 			}
@@ -608,7 +608,7 @@ namespace SBCMC
 					}
 					else
 					{
-						SBASN1Tree.TElASN1ConstrainedTag SourceTag = SBASN1Tree.TElASN1CustomTag.op_Implicit( ConstraintTag.GetField( 0 ) );
+						SBASN1Tree.TElASN1ConstrainedTag SourceTag = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag( ConstraintTag.GetField( 0 ) );
 						// Field 0 is not type-checked here because TElGeneralName.LoadFromTag
 						// decides whether it is a valid name and reports failure through its
 						// result.
@@ -627,7 +627,7 @@ namespace SBCMC
 							{
 								// The serial number is read into an int, so it is held as a 32-bit
 								// value.
-								this.FSerialNumber = SBASN1Tree.__Global.ASN1ReadInteger( SBASN1Tree.TElASN1CustomTag.op_Implicit( SourceTag.GetField( 1 ) ) );
+								this.FSerialNumber = SBASN1Tree.__Global.ASN1ReadInteger( SBASN1Tree.TElASN1CustomTag.AsSimpleTag( SourceTag.GetField( 1 ) ) );
 							}
 						}
 					}
@@ -795,11 +795,11 @@ namespace SBCMC
 			try
 			{
 				ConstraintTag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
-				SBASN1Tree.TElASN1SimpleTag SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit( ConstraintTag.GetField( ConstraintTag.AddField( false ) ) );
+				SBASN1Tree.TElASN1SimpleTag SimpleTag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag( ConstraintTag.GetField( ConstraintTag.AddField( false ) ) );
 				SBASN1Tree.__Global.ASN1WriteInteger( SimpleTag, this.FSeqNumber );
-				SBASN1Tree.TElASN1ConstrainedTag RecipientTag = SBASN1Tree.TElASN1CustomTag.op_Implicit( ConstraintTag.GetField( ConstraintTag.AddField( true ) ) );
+				SBASN1Tree.TElASN1ConstrainedTag RecipientTag = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag( ConstraintTag.GetField( ConstraintTag.AddField( true ) ) );
 				this.FHashAlgorithm.SaveToTag( RecipientTag );
-				RecipientTag = SBASN1Tree.TElASN1CustomTag.op_Implicit( ConstraintTag.GetField( ConstraintTag.AddField( true ) ) );
+				RecipientTag = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag( ConstraintTag.GetField( ConstraintTag.AddField( true ) ) );
 				RecipientTag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
 				// With no hashes, stop1 is -1 and the loop is skipped, leaving an empty inner
 				// SEQUENCE. Otherwise stop1 is raised to the count so the do-while runs once per
@@ -811,7 +811,7 @@ namespace SBCMC
 					stop1 = stop1 + 1;
 					do
 					{
-						SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit( RecipientTag.GetField( RecipientTag.AddField( false ) ) );
+						SimpleTag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag( RecipientTag.GetField( RecipientTag.AddField( false ) ) );
 						// WriteOctetString already returns a complete OCTET STRING with its own
 						// tag and length, so the field must not add another header. Without this
 						// line each hash would be wrapped twice.
@@ -847,7 +847,7 @@ namespace SBCMC
 				}
 				else
 				{
-					SBASN1Tree.TElASN1ConstrainedTag SourceTag = SBASN1Tree.TElASN1CustomTag.op_Implicit( ConstraintTag.GetField( 0 ) );
+					SBASN1Tree.TElASN1ConstrainedTag SourceTag = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag( ConstraintTag.GetField( 0 ) );
 					// Field 1 is not type-checked here; its contents are left to
 					// TElAlgorithmIdentifier.CreateFromTag.
 					if (  !SourceTag.CheckType( SBASN1.__Global.SB_ASN1_SEQUENCE, true ) || 3 != SourceTag.Count || !SourceTag.GetField( 0 ).CheckType( SBASN1.__Global.SB_ASN1_INTEGER, false ) || !SourceTag.GetField( 2 ).CheckType( SBASN1.__Global.SB_ASN1_SEQUENCE, true )  )
@@ -856,9 +856,9 @@ namespace SBCMC
 					}
 					else
 					{
-						this.FSeqNumber = SBASN1Tree.__Global.ASN1ReadInteger( SBASN1Tree.TElASN1CustomTag.op_Implicit( SourceTag.GetField( 0 ) ) );
-						this.FHashAlgorithm = SBAlgorithmIdentifier.TElAlgorithmIdentifier.CreateFromTag( SBASN1Tree.TElASN1CustomTag.op_Implicit( SourceTag.GetField( 1 ) ) );
-						SBASN1Tree.TElASN1ConstrainedTag HashSequence = SBASN1Tree.TElASN1CustomTag.op_Implicit( SourceTag.GetField( 2 ) );
+						this.FSeqNumber = SBASN1Tree.__Global.ASN1ReadInteger( SBASN1Tree.TElASN1CustomTag.AsSimpleTag( SourceTag.GetField( 0 ) ) );
+						this.FHashAlgorithm = SBAlgorithmIdentifier.TElAlgorithmIdentifier.CreateFromTag( SBASN1Tree.TElASN1CustomTag.AsConstrainedTag( SourceTag.GetField( 1 ) ) );
+						SBASN1Tree.TElASN1ConstrainedTag HashSequence = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag( SourceTag.GetField( 2 ) );
 						// The array is sized to the element count before filling, so an empty
 						// inner SEQUENCE leaves AnchorHashes with length zero.
 						SBUtils.__Global.SetLength( ref this.FAnchorHashes, HashSequence.Count );
@@ -869,7 +869,7 @@ namespace SBCMC
 							stop2 = stop2 + 1;
 							do
 							{
-								SBASN1Tree.TElASN1SimpleTag SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit( HashSequence.GetField( i ) );
+								SBASN1Tree.TElASN1SimpleTag SimpleTag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag( HashSequence.GetField( i ) );
 								// Every element must be a primitive OCTET STRING, and the first
 								// element that is not aborts the whole load.
 								if (  !SimpleTag.CheckType( SBASN1.__Global.SB_ASN1_OCTETSTRING, false )  )
@@ -1040,7 +1040,7 @@ namespace SBCMC
 				}
 				else
 				{
-					SBASN1Tree.TElASN1SimpleTag SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit( ConstraintTag.GetField( 0 ) );
+					SBASN1Tree.TElASN1SimpleTag SimpleTag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag( ConstraintTag.GetField( 0 ) );
 					if (  !SimpleTag.CheckType( SBASN1.__Global.SB_ASN1_INTEGER, false )  )
 					{
 						throw new SBPKCS10.EElCertificateRequestError( "Control attribute values is corrupted" );
@@ -1172,7 +1172,7 @@ namespace SBCMC
 					stop3 = stop3 + 1;
 					do
 					{
-						SBASN1Tree.TElASN1SimpleTag SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit( ConstraintTag.GetField( ConstraintTag.AddField( false ) ) );
+						SBASN1Tree.TElASN1SimpleTag SimpleTag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag( ConstraintTag.GetField( ConstraintTag.AddField( false ) ) );
 						SBASN1Tree.__Global.ASN1WriteInteger( SimpleTag, this.FBodyPartList[i] );
 						i = i + 1;
 					}
@@ -1204,7 +1204,7 @@ namespace SBCMC
 				}
 				else
 				{
-					SBASN1Tree.TElASN1ConstrainedTag SourceTag = SBASN1Tree.TElASN1CustomTag.op_Implicit( ConstraintTag.GetField( 0 ) );
+					SBASN1Tree.TElASN1ConstrainedTag SourceTag = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag( ConstraintTag.GetField( 0 ) );
 					if (  !SourceTag.CheckType( SBASN1.__Global.SB_ASN1_SEQUENCE, true )  )
 					{
 						throw new SBPKCS10.EElCertificateRequestError( "Control attribute values is corrupted" );
@@ -1221,7 +1221,7 @@ namespace SBCMC
 							stop4 = stop4 + 1;
 							do
 							{
-								SBASN1Tree.TElASN1SimpleTag SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit( SourceTag.GetField( i ) );
+								SBASN1Tree.TElASN1SimpleTag SimpleTag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag( SourceTag.GetField( i ) );
 								if (  !SimpleTag.CheckType( SBASN1.__Global.SB_ASN1_INTEGER, false )  )
 								{
 									throw new SBPKCS10.EElCertificateRequestError( "Control attribute values is corrupted" );

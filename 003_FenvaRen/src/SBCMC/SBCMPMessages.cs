@@ -80,7 +80,7 @@ namespace SBCMC
 
                         do
                         {
-                            T = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+                            T = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(Tag.AddField(false)));
                             SBASN1Tree.__Global.ASN1WriteInteger(T, FBodyPartList[I]);
                             I = I + 1;
                         }
@@ -120,7 +120,7 @@ namespace SBCMC
                     throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
                 }
 
-                A = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0));
+                A = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0));
                 if (!A.CheckType(48, true)) {
                     throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
                 }
@@ -133,7 +133,7 @@ namespace SBCMC
                     Cnt = Cnt + 1;
                     do
                     {
-                        T = SBASN1Tree.TElASN1CustomTag.op_Implicit(A.GetField(I));
+                        T = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(A.GetField(I));
                         // Only INTEGER (tag 2, primitive) elements are accepted as body part
                         // numbers.
                         if (!T.CheckType(2, false)) {
@@ -456,7 +456,7 @@ namespace SBCMC
                 throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
             }
 
-            SBASN1Tree.TElASN1SimpleTag T = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0));
+            SBASN1Tree.TElASN1SimpleTag T = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(0));
             FPubMethod = SBASN1Tree.__Global.ASN1ReadInteger(T);
             if (Tag.Count == 2)
             {
@@ -474,13 +474,13 @@ namespace SBCMC
             SBASN1Tree.TElASN1SimpleTag T;
 
             Tag.TagId = 48;
-            T = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+            T = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(Tag.AddField(false)));
             SBASN1Tree.__Global.ASN1WriteInteger(T, FPubMethod);
             // The location is written only when it is set, so a null PubLocation gives a one-field
             // SEQUENCE.
             if (FPubLocation != null)
             {
-                T = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+                T = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(Tag.AddField(false)));
                 FPubLocation.SaveToTag(T);
             }
         }
@@ -579,12 +579,12 @@ namespace SBCMC
                 throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
             }
 
-            SBASN1Tree.TElASN1SimpleTag T = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0));
+            SBASN1Tree.TElASN1SimpleTag T = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(0));
             FAction = SBASN1Tree.__Global.ASN1ReadInteger(T);
             if (Tag.Count == 2)
             {
 
-                SBASN1Tree.TElASN1ConstrainedTag List = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(1));
+                SBASN1Tree.TElASN1ConstrainedTag List = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(1));
                 int Cnt = List.Count - 1;
 
                 {
@@ -596,7 +596,7 @@ namespace SBCMC
 
                         do
                         {
-                            SBASN1Tree.TElASN1ConstrainedTag Item = SBASN1Tree.TElASN1CustomTag.op_Implicit(List.GetField(I));
+                            SBASN1Tree.TElASN1ConstrainedTag Item = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(List.GetField(I));
                             // Entries are appended to the ones already present; the existing list
                             // is not cleared before loading.
                             this.GetInfo(this.AddInfo()).LoadFromTag(Item);
@@ -617,14 +617,14 @@ namespace SBCMC
             int Cnt;
 
             Tag.TagId = 48;
-            T = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+            T = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(Tag.AddField(false)));
             SBASN1Tree.__Global.ASN1WriteInteger(T, FAction);
             // The entry list is written only when Action is non-zero and at least one entry
             // exists. Otherwise entries are left out even if present, and only the action INTEGER
             // is written.
             if (FAction != 0 && FPubInfos.Count > 0)
             {
-                A = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+                A = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Tag.AddField(true)));
                 A.TagId = 48;
                 {
                     Cnt = FPubInfos.Count - 1;
@@ -636,7 +636,7 @@ namespace SBCMC
 
                         do
                         {
-                            Item = SBASN1Tree.TElASN1CustomTag.op_Implicit(A.GetField(A.AddField(true)));
+                            Item = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(A.GetField(A.AddField(true)));
                             (FPubInfos[I] as TElSinglePubInfo).SaveToTag(Item);
                             I = I + 1;
                         }
@@ -848,9 +848,9 @@ namespace SBCMC
             try
             {
                 Tag.TagId = 48;
-                A = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+                A = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Tag.AddField(true)));
                 FHashAlgorithm.SaveToTag(A);
-                A = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+                A = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Tag.AddField(true)));
                 A.TagId = 48;
                 {
                     byte[][] Hashes = FCertHashes;
@@ -873,7 +873,7 @@ namespace SBCMC
 
                         do
                         {
-                            T = SBASN1Tree.TElASN1CustomTag.op_Implicit(A.GetField(A.AddField(false)));
+                            T = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(A.GetField(A.AddField(false)));
                             // The header is turned off because Content is set to a fully encoded
                             // OCTET STRING, tag and length included, which is written out as it
                             // is.
@@ -885,7 +885,7 @@ namespace SBCMC
                     }
                 }
 
-                A = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+                A = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Tag.AddField(true)));
                 // The publication info is always written as the third field, even when it holds
                 // only the action.
                 FPubInfo.SaveToTag(A);
@@ -917,15 +917,15 @@ namespace SBCMC
                     throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
                 }
 
-                A = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0));
+                A = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0));
                 // Exactly three fields are required, and the first two have to be SEQUENCEs. The
                 // third is checked inside the publication info's LoadFromTag.
                 if (!A.CheckType(48, true) || A.Count != 3 || !A.GetField(0).CheckType(48, true) || !A.GetField(1).CheckType(48, true)) {
                     throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
                 }
                 // A new algorithm object replaces the field; any earlier one is not freed here.
-                FHashAlgorithm = SBAlgorithmIdentifier.TElAlgorithmIdentifier.CreateFromTag(SBASN1Tree.TElASN1CustomTag.op_Implicit(A.GetField(0)));
-                H = SBASN1Tree.TElASN1CustomTag.op_Implicit(A.GetField(1));
+                FHashAlgorithm = SBAlgorithmIdentifier.TElAlgorithmIdentifier.CreateFromTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(A.GetField(0)));
+                H = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(A.GetField(1));
                 SBUtils.__Global.SetLength(ref FCertHashes, H.Count);
                 Cnt = H.Count - 1;
                 I = 0;
@@ -933,7 +933,7 @@ namespace SBCMC
                     Cnt = Cnt + 1;
                     do
                     {
-                        T = SBASN1Tree.TElASN1CustomTag.op_Implicit(H.GetField(I));
+                        T = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(H.GetField(I));
                         // Each hash has to be an OCTET STRING (tag 4). Its content bytes are
                         // stored without the header, so a load followed by a save wraps them
                         // again.
@@ -945,7 +945,7 @@ namespace SBCMC
                     }
                     while (I != Cnt);
                 }
-                H = SBASN1Tree.TElASN1CustomTag.op_Implicit(A.GetField(2));
+                H = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(A.GetField(2));
                 FPubInfo.LoadFromTag(H);
             }
             finally
@@ -1130,7 +1130,7 @@ namespace SBCMC
             try
             {
                 Tag.TagId = 48;
-                A = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+                A = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Tag.AddField(true)));
                 A.TagId = 48;
                 {
                     Cnt = FBodyList.Count - 1;
@@ -1148,12 +1148,12 @@ namespace SBCMC
                             // BodyListCount.
                             if (O is TElBodyPartID)
                             {
-                                T = SBASN1Tree.TElASN1CustomTag.op_Implicit(A.GetField(A.AddField(false)));
+                                T = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(A.GetField(A.AddField(false)));
                                 (O as TElBodyPartID).SaveToTag(T);
                             }
                             else if (O is TElBodyPartPath)
                             {
-                                H = SBASN1Tree.TElASN1CustomTag.op_Implicit(A.GetField(A.AddField(true)));
+                                H = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(A.GetField(A.AddField(true)));
                                 (O as TElBodyPartPath).SaveToTag(H);
                             }
                             I = I + 1;
@@ -1191,14 +1191,14 @@ namespace SBCMC
                     throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
                 }
 
-                A = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0));
+                A = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0));
                 // Only the first inner field is read; any further fields inside the outer SEQUENCE
                 // are not looked at.
                 if (!A.CheckType(48, true) || !A.GetField(0).CheckType(48, true)) {
                     throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
                 }
 
-                H = SBASN1Tree.TElASN1CustomTag.op_Implicit(A.GetField(0));
+                H = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(A.GetField(0));
                 if (H.Count == 0) {
                     throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
                 }
@@ -1214,14 +1214,14 @@ namespace SBCMC
                         // The element type decides the class: an INTEGER gives a body part id and
                         // a constructed SEQUENCE gives a path. Anything else fails the whole load.
                         if (H.GetField(I).CheckType(2, false)) {
-                            S = SBASN1Tree.TElASN1CustomTag.op_Implicit(H.GetField(I));
+                            S = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(H.GetField(I));
                             R = new TElBodyPartID();
                             (R as TElBodyPartID).LoadFromTag(S);
                             FBodyList.Add(R);
                         }
                         else if (H.GetField(I).CheckType(48, true)) {
                             R = new TElBodyPartPath();
-                            (R as TElBodyPartPath).LoadFromTag(SBASN1Tree.TElASN1CustomTag.op_Implicit(H.GetField(I)));
+                            (R as TElBodyPartPath).LoadFromTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(H.GetField(I)));
                             FBodyList.Add(R);
                         }
                         else {

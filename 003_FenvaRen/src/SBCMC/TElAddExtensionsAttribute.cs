@@ -99,25 +99,25 @@ namespace SBCMC
             {
                 value.TagId = (int)(SBASN1.__Global.ASN1_SEQUENCE);
                 // The first field is a simple tag holding the INTEGER body part reference.
-                tag = SBASN1Tree.TElASN1CustomTag.op_Implicit(value.GetField(value.AddField(false)));
+                tag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(value.GetField(value.AddField(false)));
                 SBASN1Tree.__Global.ASN1WriteInteger(tag, FPKIDataReference);
 
                 // The cert references go into a nested SEQUENCE. An empty or null array still
                 // writes an empty SEQUENCE, so the encoding always has three elements.
-                certRefsTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(value.GetField(value.AddField(true)));
+                certRefsTag = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(value.GetField(value.AddField(true)));
                 certRefsTag.TagId = (int)(SBASN1.__Global.ASN1_SEQUENCE);
                 // A null FCertReferences counts as zero entries, so the loop bound becomes -1 and
                 // the loop body never runs.
                 i__1 = ((FCertReferences != null) ? FCertReferences.Length : 0) - 1;
                 for (i = 0; i <= i__1; ++i)
                 {
-                    tag = SBASN1Tree.TElASN1CustomTag.op_Implicit(certRefsTag.GetField(certRefsTag.AddField(false)));
+                    tag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(certRefsTag.GetField(certRefsTag.AddField(false)));
                     SBASN1Tree.__Global.ASN1WriteInteger(tag, FCertReferences[i]);
                 } // for
 
                 // The extensions are already a complete DER encoding. WriteHeader is false so the
                 // tag emits those bytes as they are, without wrapping them in a second header.
-                tag = SBASN1Tree.TElASN1CustomTag.op_Implicit(value.GetField(value.AddField(false)));
+                tag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(value.GetField(value.AddField(false)));
                 tag.WriteHeader = false;
                 // The local copy is released only after it has been assigned to the tag's Content.
                 tag.Content = exts; SBUtils.__Global.ReleaseArray(ref exts);
@@ -165,7 +165,7 @@ namespace SBCMC
                     throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
                 } // if
 
-                seq = SBASN1Tree.TElASN1CustomTag.op_Implicit(value.GetField(0));
+                seq = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(value.GetField(0));
                 // Exactly three elements are required: the reference, the cert references and the
                 // extensions.
                 if (!seq.CheckType(SBASN1.__Global.ASN1_SEQUENCE, true) || seq.Count != 3)
@@ -173,7 +173,7 @@ namespace SBCMC
                     throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
                 } // if
 
-                tag = SBASN1Tree.TElASN1CustomTag.op_Implicit(seq.GetField(0));
+                tag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(seq.GetField(0));
                 if (!tag.CheckType(SBASN1.__Global.ASN1_INTEGER, false))
                 {
                     throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
@@ -187,7 +187,7 @@ namespace SBCMC
                     throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
                 } // if
 
-                cref = SBASN1Tree.TElASN1CustomTag.op_Implicit(seq.GetField(1));
+                cref = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(seq.GetField(1));
                 if (!cref.CheckType(SBASN1.__Global.ASN1_SEQUENCE, true))
                 {
                     throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
@@ -199,7 +199,7 @@ namespace SBCMC
                 i__1 = cref.Count - 1;
                 for (i = 0; i <= i__1; ++i)
                 {
-                    tag = SBASN1Tree.TElASN1CustomTag.op_Implicit(cref.GetField(i));
+                    tag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(cref.GetField(i));
                     if (!tag.CheckType(SBASN1.__Global.ASN1_INTEGER, false))
                     {
                         throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
@@ -214,7 +214,7 @@ namespace SBCMC
                 } // if
 
                 // The variable cref is reused here to hold the extensions SEQUENCE.
-                cref = SBASN1Tree.TElASN1CustomTag.op_Implicit(seq.GetField(2));
+                cref = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(seq.GetField(2));
                 if (!cref.CheckType(SBASN1.__Global.ASN1_SEQUENCE, true))
                 {
                     throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
@@ -234,7 +234,7 @@ namespace SBCMC
                             throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
                         } // if
 
-                        extTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(cref.GetField(i));
+                        extTag = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(cref.GetField(i));
                         if (!extTag.CheckType(SBASN1.__Global.ASN1_SEQUENCE, true))
                         {
                             throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
@@ -246,7 +246,7 @@ namespace SBCMC
                             throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
                         } // if
 
-                        tag = SBASN1Tree.TElASN1CustomTag.op_Implicit(extTag.GetField(0));
+                        tag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(extTag.GetField(0));
                         if (!tag.CheckType(SBASN1.__Global.ASN1_OBJECT, false))
                         {
                             throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
@@ -262,7 +262,7 @@ namespace SBCMC
                             {
                                 throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
                             } // if
-                            tag = SBASN1Tree.TElASN1CustomTag.op_Implicit(extTag.GetField(pos));
+                            tag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(extTag.GetField(pos));
 
                             // If no BOOLEAN is present, the element at pos is taken as the value
                             // and critical defaults to false. For example, the layout {OID, OCTET
@@ -282,7 +282,7 @@ namespace SBCMC
                             {
                                 throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
                             } // if
-                            tag = SBASN1Tree.TElASN1CustomTag.op_Implicit(extTag.GetField(pos));
+                            tag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(extTag.GetField(pos));
 
                             if (!tag.CheckType(SBASN1.__Global.ASN1_OCTETSTRING, false))
                             {

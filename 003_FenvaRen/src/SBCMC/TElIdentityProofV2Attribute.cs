@@ -93,15 +93,15 @@ namespace SBCMC
             try
             {
                 value.TagId = (int)(SBASN1.__Global.ASN1_SEQUENCE);
-                tag = SBASN1Tree.TElASN1CustomTag.op_Implicit(value.GetField(value.AddField(true)));
+                tag = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(value.GetField(value.AddField(true)));
                 FHashAlgID.SaveToTag(tag);
 
-                tag = SBASN1Tree.TElASN1CustomTag.op_Implicit(value.GetField(value.AddField(true)));
+                tag = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(value.GetField(value.AddField(true)));
                 FMacAlgID.SaveToTag(tag);
 
                 // WriteOctetString produces a full TLV. WriteHeader is false so the tag does not
                 // add another header around it.
-                witness = SBASN1Tree.TElASN1CustomTag.op_Implicit(value.GetField(value.AddField(false)));
+                witness = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(value.GetField(value.AddField(false)));
                 witness.WriteHeader = false;
                 witness.Content = SBASN1.__Global.WriteOctetString(FWitness);
 
@@ -142,7 +142,7 @@ namespace SBCMC
                     throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
                 } // if
 
-                seq = SBASN1Tree.TElASN1CustomTag.op_Implicit(value.GetField(0));
+                seq = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(value.GetField(0));
                 if (seq.Count != 3 ||
                     !seq.GetField(0).CheckType(SBASN1.__Global.ASN1_SEQUENCE, true) ||
                     !seq.GetField(1).CheckType(SBASN1.__Global.ASN1_SEQUENCE, true) ||
@@ -151,15 +151,15 @@ namespace SBCMC
                     throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
                 } // if
 
-                algTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(seq.GetField(0));
+                algTag = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(seq.GetField(0));
                 // A new identifier object replaces the field, and the previous object is not freed
                 // here.
                 FHashAlgID = SBAlgorithmIdentifier.TElAlgorithmIdentifier.CreateFromTag(algTag);
 
-                algTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(seq.GetField(1));
+                algTag = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(seq.GetField(1));
                 FMacAlgID = SBAlgorithmIdentifier.TElAlgorithmIdentifier.CreateFromTag(algTag);
 
-                witnessTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(seq.GetField(2));
+                witnessTag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(seq.GetField(2));
                 // The witness takes the tag's content bytes, which are the OCTET STRING body
                 // without its header.
                 FWitness = witnessTag.Content;

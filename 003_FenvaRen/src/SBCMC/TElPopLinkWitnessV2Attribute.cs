@@ -90,15 +90,15 @@ namespace SBCMC
             try
             {
                 value.TagId = (int)(SBASN1.__Global.ASN1_SEQUENCE);
-                tag = SBASN1Tree.TElASN1CustomTag.op_Implicit(value.GetField(value.AddField(true)));
+                tag = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(value.GetField(value.AddField(true)));
                 FKeyGenAlgID.SaveToTag(tag);
 
-                tag = SBASN1Tree.TElASN1CustomTag.op_Implicit(value.GetField(value.AddField(true)));
+                tag = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(value.GetField(value.AddField(true)));
                 FMacAlgID.SaveToTag(tag);
 
                 // The witness bytes are a complete OCTET STRING TLV, so the tag's own header is
                 // suppressed to avoid encoding it twice.
-                witness = SBASN1Tree.TElASN1CustomTag.op_Implicit(value.GetField(value.AddField(false)));
+                witness = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(value.GetField(value.AddField(false)));
                 witness.WriteHeader = false;
                 witness.Content = SBASN1.__Global.WriteOctetString(FWitness);
 
@@ -138,7 +138,7 @@ namespace SBCMC
                     throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
                 } // if
 
-                seq = SBASN1Tree.TElASN1CustomTag.op_Implicit(value.GetField(0));
+                seq = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(value.GetField(0));
                 if (seq.Count != 3 ||
                     !seq.GetField(0).CheckType(SBASN1.__Global.ASN1_SEQUENCE, true) ||
                     !seq.GetField(1).CheckType(SBASN1.__Global.ASN1_SEQUENCE, true) ||
@@ -147,15 +147,15 @@ namespace SBCMC
                     throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
                 } // if
 
-                algTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(seq.GetField(0));
+                algTag = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(seq.GetField(0));
                 // Creates a new identifier from the tag, replacing the reference held in the
                 // field.
                 FKeyGenAlgID = SBAlgorithmIdentifier.TElAlgorithmIdentifier.CreateFromTag(algTag);
 
-                algTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(seq.GetField(1));
+                algTag = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(seq.GetField(1));
                 FMacAlgID = SBAlgorithmIdentifier.TElAlgorithmIdentifier.CreateFromTag(algTag);
 
-                witnessTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(seq.GetField(2));
+                witnessTag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(seq.GetField(2));
                 // Stores the OCTET STRING body bytes, without the tag and length.
                 FWitness = witnessTag.Content;
             }

@@ -57,13 +57,13 @@ namespace SBCMS
             // empty SEQUENCE. Tags 160, 161 and 162 must match the ones SetValue checks for.
             if (__self.GetCRLCount() > 0)
             {
-              SubItem = SBASN1Tree.TElASN1CustomTag.op_Implicit(ASN1.GetField(ASN1.AddField(true)));
+              SubItem = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(ASN1.GetField(ASN1.AddField(true)));
               SubItem.TagId = 160;
-              SBASN1Tree.TElASN1ConstrainedTag SubItem2 = SBASN1Tree.TElASN1CustomTag.op_Implicit(SubItem.GetField(SubItem.AddField(true)));
+              SBASN1Tree.TElASN1ConstrainedTag SubItem2 = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(SubItem.GetField(SubItem.AddField(true)));
               SubItem2.TagId = SBConstants.__Global.SB_ASN1_SEQUENCE;
               for (i = 0; i <= __self.GetCRLCount() - 1; i++)
               {
-                Field = SBASN1Tree.TElASN1CustomTag.op_Implicit(SubItem2.GetField(SubItem2.AddField(false)));
+                Field = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SubItem2.GetField(SubItem2.AddField(false)));
                 // With the header off, the CRL's own encoding is inserted as it is, not wrapped in
                 // another tag.
                 Field.WriteHeader = false;
@@ -81,13 +81,13 @@ namespace SBCMS
 
             if (__self.GetOCSPResponseCount() > 0)
             {
-              SubItem = SBASN1Tree.TElASN1CustomTag.op_Implicit(ASN1.GetField(ASN1.AddField(true)));
+              SubItem = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(ASN1.GetField(ASN1.AddField(true)));
               SubItem.TagId = 161;
-              SBASN1Tree.TElASN1ConstrainedTag SubItem2 = SBASN1Tree.TElASN1CustomTag.op_Implicit(SubItem.GetField(SubItem.AddField(true)));
+              SBASN1Tree.TElASN1ConstrainedTag SubItem2 = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(SubItem.GetField(SubItem.AddField(true)));
               SubItem2.TagId = SBConstants.__Global.SB_ASN1_SEQUENCE;
               for (i = 0; i <= __self.GetOCSPResponseCount() - 1; i++)
               {
-                Field = SBASN1Tree.TElASN1CustomTag.op_Implicit(SubItem2.GetField(SubItem2.AddField(false)));
+                Field = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SubItem2.GetField(SubItem2.AddField(false)));
                 Field.WriteHeader = false;
                 Size = 0;
                 // Only the basic response part is written here, while SetValue loads each element
@@ -115,14 +115,14 @@ namespace SBCMS
             // a complete encoding.
             if (tmp_0 > 0)
             {
-              SubItem = SBASN1Tree.TElASN1CustomTag.op_Implicit(ASN1.GetField(ASN1.AddField(true)));
+              SubItem = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(ASN1.GetField(ASN1.AddField(true)));
               SubItem.TagId = 162;
-              SBASN1Tree.TElASN1ConstrainedTag SubItem2 = SBASN1Tree.TElASN1CustomTag.op_Implicit(SubItem.GetField(SubItem.AddField(true)));
+              SBASN1Tree.TElASN1ConstrainedTag SubItem2 = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(SubItem.GetField(SubItem.AddField(true)));
               SubItem2.TagId = SBConstants.__Global.SB_ASN1_SEQUENCE;
-              Field = SBASN1Tree.TElASN1CustomTag.op_Implicit(SubItem2.GetField(SubItem2.AddField(false)));
+              Field = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SubItem2.GetField(SubItem2.AddField(false)));
               Field.TagId = SBConstants.__Global.SB_ASN1_OBJECT;
               Field.Content = FOtherRevType ;
-              Field = SBASN1Tree.TElASN1CustomTag.op_Implicit(SubItem2.GetField(SubItem2.AddField(false)));
+              Field = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SubItem2.GetField(SubItem2.AddField(false)));
               Field.WriteHeader = false;
               Field.Content = FOtherRevValues ;
             }
@@ -177,7 +177,7 @@ namespace SBCMS
         }
 
         // let's traverse through the items
-        SBASN1Tree.TElASN1ConstrainedTag Tag = SBASN1Tree.TElASN1CustomTag.op_Implicit(ASN1.GetField((int)0));
+        SBASN1Tree.TElASN1ConstrainedTag Tag = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(ASN1.GetField((int)0));
         int i = 0;
 
         // The three optional blocks must come in the order CRLs, OCSP responses, other data, each
@@ -192,10 +192,10 @@ namespace SBCMS
         if (Tag.GetField(i).CheckType(160, true))
         {
           // parse CRL
-          SBASN1Tree.TElASN1ConstrainedTag Item = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(i));
+          SBASN1Tree.TElASN1ConstrainedTag Item = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(i));
           if ((Item.Count == 1) && Item.GetField((int)0).CheckType(SBConstants.__Global.SB_ASN1_SEQUENCE, true))
           {
-            Item = SBASN1Tree.TElASN1CustomTag.op_Implicit(Item.GetField((int)0));
+            Item = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Item.GetField((int)0));
             for (int j = 0; j <= Item.Count - 1; j++)
             {
               int Size = 0;
@@ -238,10 +238,10 @@ namespace SBCMS
         if (Tag.GetField(i).CheckType(161, true))
         {
           // parse ocsp response
-          SBASN1Tree.TElASN1ConstrainedTag Item = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(i));
+          SBASN1Tree.TElASN1ConstrainedTag Item = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(i));
           if ((Item.Count == 1) && Item.GetField((int)0).CheckType(SBConstants.__Global.SB_ASN1_SEQUENCE, true))
           {
-            Item = SBASN1Tree.TElASN1CustomTag.op_Implicit(Item.GetField((int)0));
+            Item = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Item.GetField((int)0));
             for (int j = 0; j <= Item.Count - 1; j++)
             {
               int Size = 0;
@@ -279,15 +279,15 @@ namespace SBCMS
         if (Tag.GetField(i).CheckType(162, true))
         {
           //parse other rev info
-          SBASN1Tree.TElASN1ConstrainedTag Item = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(i));
+          SBASN1Tree.TElASN1ConstrainedTag Item = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(i));
           if ((Item.Count == 1) && Item.GetField((int)0).CheckType(SBConstants.__Global.SB_ASN1_SEQUENCE, true))
           {
-            Item = SBASN1Tree.TElASN1CustomTag.op_Implicit(Item.GetField((int)0));
+            Item = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Item.GetField((int)0));
             // Other data is accepted only as exactly two elements with an OID first. Otherwise
             // both fields keep their earlier values, since Clear does not reset them.
             if ((Item.Count == 2) && Item.GetField((int)0).CheckType(SBConstants.__Global.SB_ASN1_OBJECT, false))
             {
-              FOtherRevType = SBASN1Tree.TElASN1CustomTag.op_Implicit(Item.GetField((int)0)).Content;
+              FOtherRevType = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Item.GetField((int)0)).Content;
               int Size = 0;
               Item.GetField(1).SaveToBuffer(ref StreamData , ref Size);
               SBUtils.__Global.SetLength(ref StreamData , Size);

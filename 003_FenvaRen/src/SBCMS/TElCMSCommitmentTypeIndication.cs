@@ -320,7 +320,7 @@ namespace SBCMS
 			try
 			{
 				Seq.TagId = 48;
-				TElASN1SimpleTag OGRN = TElASN1CustomTag.op_Implicit(Seq.GetField(Seq.AddField(false)));
+				TElASN1SimpleTag OGRN = TElASN1CustomTag.AsSimpleTag(Seq.GetField(Seq.AddField(false)));
 				OGRN.TagId = 6;
 				OGRN.Content = OID;
 				byte[] buf = null;
@@ -360,10 +360,10 @@ namespace SBCMS
 				{
 					return b;
 				}
-				TElASN1ConstrainedTag CT = TElASN1CustomTag.op_Implicit(Seq.GetField(0));
+				TElASN1ConstrainedTag CT = TElASN1CustomTag.AsConstrainedTag(Seq.GetField(0));
 				if (CT.Count>0 && CT.GetField(0).CheckType(6, false))
 				{
-					b = TElASN1CustomTag.op_Implicit(CT.GetField(0)).Content;
+					b = TElASN1CustomTag.AsSimpleTag(CT.GetField(0)).Content;
 				}
 			}
 			finally

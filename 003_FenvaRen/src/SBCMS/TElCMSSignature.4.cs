@@ -165,11 +165,11 @@ namespace SBCMS
 			{
 				Tag.TagId = 48;
 				SBASN1Tree.TElASN1SimpleTag InnerTag;
-				InnerTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+				InnerTag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(Tag.AddField(false)));
 				InnerTag.TagId = 4;
 				InnerTag.Content = SBUtils.__Global.CloneArray(SigID);
 
-				InnerTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+				InnerTag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(Tag.AddField(false)));
 				InnerTag.TagId = 4;
 				InnerTag.Content = SBUtils.__Global.CloneArray(ExternalData);
 
@@ -208,12 +208,12 @@ namespace SBCMS
 					// EElDCProcessingError.
 					if (Tag.LoadFromBuffer(EncodedData, 0,  SBUtils.__Global.ArrayLength(EncodedData)))
 						if (Tag.IsConstrained && Tag.GetField(0).CheckType(48, true) &&
-							(SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0)).Count == 2) &&
-							SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0)).GetField(0).CheckType(4, false) && 
-							SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0)).GetField(1).CheckType(4, false))
+							(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).Count == 2) &&
+							SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(0).CheckType(4, false) && 
+							SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(1).CheckType(4, false))
 						{
-							SigID = SBUtils.__Global.CloneArray(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0)).GetField(0)).Content);
-							ExternalData = SBUtils.__Global.CloneArray(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0)).GetField(1)).Content);
+							SigID = SBUtils.__Global.CloneArray(SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(0)).Content);
+							ExternalData = SBUtils.__Global.CloneArray(SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(1)).Content);
 							
 							Res = true;
 						}

@@ -51,7 +51,7 @@ namespace SBCMS
 					AuxSeq.TagId = 48;
 					if (!string.IsNullOrEmpty(FCountryName.FValue))
 					{
-						TElASN1SimpleTag TempBlock = TElASN1CustomTag.op_Implicit(AuxSeq.GetField(AuxSeq.AddField(false)));
+						TElASN1SimpleTag TempBlock = TElASN1CustomTag.AsSimpleTag(AuxSeq.GetField(AuxSeq.AddField(false)));
 						// 160, 161 and 162 are context tags [0], [1] and [2] that hold country,
 						// locality and postal address.
 						TempBlock.TagId = 160;
@@ -59,15 +59,15 @@ namespace SBCMS
 					}
 					if (!string.IsNullOrEmpty(FLocalityName.FValue))
 					{
-						TElASN1SimpleTag TempBlock = TElASN1CustomTag.op_Implicit(AuxSeq.GetField(AuxSeq.AddField(false)));
+						TElASN1SimpleTag TempBlock = TElASN1CustomTag.AsSimpleTag(AuxSeq.GetField(AuxSeq.AddField(false)));
 						TempBlock.TagId = 161;
 						TempBlock.Content = FLocalityName.Encode();
 					}
 					if (FPostalAddress.Count>0)
 					{
-						TElASN1ConstrainedTag TempContainer = TElASN1CustomTag.op_Implicit(AuxSeq.GetField(AuxSeq.AddField(true)));
+						TElASN1ConstrainedTag TempContainer = TElASN1CustomTag.AsConstrainedTag(AuxSeq.GetField(AuxSeq.AddField(true)));
 						TempContainer.TagId = 162;
-						TElASN1ConstrainedTag TempSeq = TElASN1CustomTag.op_Implicit(TempContainer.GetField(TempContainer.AddField(true)));
+						TElASN1ConstrainedTag TempSeq = TElASN1CustomTag.AsConstrainedTag(TempContainer.GetField(TempContainer.AddField(true)));
 						TempSeq.TagId = 48;
 						// At most six address lines are written: indexes 0 to Min(Count-1, 5).
 						// With 8 lines, only the first 6 are encoded and the rest are silently
@@ -75,7 +75,7 @@ namespace SBCMS
 						int TempVar = (int)SBUtils.__Global.Min(FPostalAddress.Count - 1, 5);
 						for (int i = 0; (i) <= (TempVar); i++)
     					{
-    						TElASN1SimpleTag TempBlock = TElASN1CustomTag.op_Implicit(TempSeq.GetField(TempSeq.AddField(false)));
+    						TElASN1SimpleTag TempBlock = TElASN1CustomTag.AsSimpleTag(TempSeq.GetField(TempSeq.AddField(false)));
     						// Each directory string encodes itself including its own tag, so the
     						// wrapper must not add another header.
     						TempBlock.WriteHeader = false;
@@ -129,7 +129,7 @@ namespace SBCMS
 				{
 					throw new EElCMSError(9238, "Invalid signer location");
 				}
-				TElASN1ConstrainedTag Fields = TElASN1CustomTag.op_Implicit(Seq.GetField(0));
+				TElASN1ConstrainedTag Fields = TElASN1CustomTag.AsConstrainedTag(Seq.GetField(0));
 				// At most three fields are allowed, one each for country, locality and postal
 				// address.
 				if (Fields.Count > 3)
@@ -145,7 +145,7 @@ namespace SBCMS
 				}
 				if (Fields.GetField(k).CheckType(160, true))
 				{
-					 TElASN1ConstrainedTag CT = TElASN1CustomTag.op_Implicit(Fields.GetField(k));
+					 TElASN1ConstrainedTag CT = TElASN1CustomTag.AsConstrainedTag(Fields.GetField(k));
 					if (CT.Count == 1 && !(CT.GetField(0).IsConstrained))
 					{
 						int len = 0;
@@ -168,7 +168,7 @@ namespace SBCMS
 					     Fields.GetField(k).TagId == 30 ||
 					     Fields.GetField(k).TagId == 12))
 					{
-						FCountryName.Decode(TElASN1CustomTag.op_Implicit(Fields.GetField(k)));
+						FCountryName.Decode(TElASN1CustomTag.AsSimpleTag(Fields.GetField(k)));
 						k = k + 1;
 					}
 				}
@@ -178,7 +178,7 @@ namespace SBCMS
 				}
 				if (Fields.GetField(k).CheckType(161, true))
 				{
-					 TElASN1ConstrainedTag CT = TElASN1CustomTag.op_Implicit(Fields.GetField(k));
+					 TElASN1ConstrainedTag CT = TElASN1CustomTag.AsConstrainedTag(Fields.GetField(k));
 					if (CT.Count == 1 && !(CT.GetField(0).IsConstrained))
 					{
 						int len = 0;
@@ -199,7 +199,7 @@ namespace SBCMS
 					     Fields.GetField(k).TagId == 30 ||
 					     Fields.GetField(k).TagId == 12))
 					{
-						FLocalityName.Decode(TElASN1CustomTag.op_Implicit(Fields.GetField(k)));
+						FLocalityName.Decode(TElASN1CustomTag.AsSimpleTag(Fields.GetField(k)));
 						k = k + 1;
 					}
 				}
@@ -211,10 +211,10 @@ namespace SBCMS
 				// Nested structured elements are skipped, and no six-line limit applies on read.
 				if (Fields.GetField(k).CheckType(162, true))
 				{
-					TElASN1ConstrainedTag CT = TElASN1CustomTag.op_Implicit(Fields.GetField(k));
+					TElASN1ConstrainedTag CT = TElASN1CustomTag.AsConstrainedTag(Fields.GetField(k));
 					if (CT.Count == 1 && CT.GetField(0).CheckType(48, true))
 					{
-						CT = TElASN1CustomTag.op_Implicit(CT.GetField(0));
+						CT = TElASN1CustomTag.AsConstrainedTag(CT.GetField(0));
 						for (int i = 0; (i) <= (CT.Count-1); i++)
 						{
 							if (!(CT.GetField(i).IsConstrained))
@@ -235,7 +235,7 @@ namespace SBCMS
 				{
 					if (Fields.GetField(k).CheckType(48, true))
 					{
-						TElASN1ConstrainedTag CT = TElASN1CustomTag.op_Implicit(Fields.GetField(k));
+						TElASN1ConstrainedTag CT = TElASN1CustomTag.AsConstrainedTag(Fields.GetField(k));
 						for (int i = 0; (i) <= (CT.Count-1); i++)
 						{
 							if (!(CT.GetField(i).IsConstrained))

@@ -50,7 +50,7 @@ namespace SBCMS
 				try
 				{
 					AuxSeq.TagId = 48;
-					TElASN1ConstrainedTag CertIDContainer = TElASN1CustomTag.op_Implicit(AuxSeq.GetField(AuxSeq.AddField(true)));
+					TElASN1ConstrainedTag CertIDContainer = TElASN1CustomTag.AsConstrainedTag(AuxSeq.GetField(AuxSeq.AddField(true)));
 					CertIDContainer.TagId = 48;
 					// Each identifier's encoding format is forced to match the attribute type
 					// before saving, so switching the type changes how every entry is written.
@@ -65,7 +65,7 @@ namespace SBCMS
 						// Each Save output is already a complete encoded element, hence the
 						// wrapper writes no header of its own.
 						byte[] tmp = l[i].Save();
-						TElASN1SimpleTag TempBlock = TElASN1CustomTag.op_Implicit(CertIDContainer.GetField(CertIDContainer.AddField(false)));
+						TElASN1SimpleTag TempBlock = TElASN1CustomTag.AsSimpleTag(CertIDContainer.GetField(CertIDContainer.AddField(false)));
 						TempBlock.WriteHeader = false;
 						TempBlock.Content = tmp;
 						SBUtils.__Global.ReleaseArray(ref tmp);
@@ -108,14 +108,14 @@ namespace SBCMS
 				{
 					throw new EElCMSError(9239, "Invalid signing certificate");
 				}
-				TElASN1ConstrainedTag CT = TElASN1CustomTag.op_Implicit(Seq.GetField(0));
+				TElASN1ConstrainedTag CT = TElASN1CustomTag.AsConstrainedTag(Seq.GetField(0));
 				// The outer SEQUENCE may hold one or two elements; only the first, the list of
 				// certificate IDs, is read.
 				if ((CT.Count < 1) || (CT.Count > 2) || !CT.GetField(0).CheckType(48, true))
 				{
 					throw new EElCMSError(9239, "Invalid signing certificate");
 				}
-				CT = TElASN1CustomTag.op_Implicit(CT.GetField(0));
+				CT = TElASN1CustomTag.AsConstrainedTag(CT.GetField(0));
 				for(int k = 0; (k)<=(CT.Count-1); k++)
 				{
 					int len = 0;

@@ -661,10 +661,10 @@ namespace SBCMS
 					// The GOST content parameters are SEQUENCE { OCTET STRING iv, OID paramSet }.
 					// ExtractGOSTKeyParameters expects exactly this layout.
 					SEQ.TagId = 0x30;
-					SBASN1Tree.TElASN1SimpleTag Ch = SBASN1Tree.TElASN1CustomTag.op_Implicit(SEQ.GetField(SEQ.AddField(false)));
+					SBASN1Tree.TElASN1SimpleTag Ch = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SEQ.GetField(SEQ.AddField(false)));
 					Ch.TagId = 0x04;
 					Ch.Content = IV;
-					Ch = SBASN1Tree.TElASN1CustomTag.op_Implicit(SEQ.GetField(SEQ.AddField(false)));
+					Ch = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SEQ.GetField(SEQ.AddField(false)));
 					Ch.TagId = 0x06;
 					Ch.Content = FGOSTParamSet;
 					
@@ -905,28 +905,28 @@ namespace SBCMS
 					// Layout: SEQUENCE { SEQUENCE { encryptedKey, mac }, [0] { encParamSet, [0] {
 					// algId, BIT STRING pub }, ukm } }. DecryptGOST2001 parses exactly this.
 					Tag.TagId = 0x30;
-					SBASN1Tree.TElASN1ConstrainedTag Sub = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+					SBASN1Tree.TElASN1ConstrainedTag Sub = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Tag.AddField(true)));
 					
 					Sub.TagId = 0x30;
-					SBASN1Tree.TElASN1SimpleTag Ch = SBASN1Tree.TElASN1CustomTag.op_Implicit(Sub.GetField(Sub.AddField(false)));
+					SBASN1Tree.TElASN1SimpleTag Ch = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Sub.GetField(Sub.AddField(false)));
 					Ch.TagId = 0x04;
 					Ch.Content = EncKey;
-					Ch = SBASN1Tree.TElASN1CustomTag.op_Implicit(Sub.GetField(Sub.AddField(false)));
+					Ch = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Sub.GetField(Sub.AddField(false)));
 					Ch.TagId = 0x04;
 					Ch.Content = CEKMAC;
 					
-					Sub = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+					Sub = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Tag.AddField(true)));
 					
 					Sub.TagId = 0xA0;
-					Ch = SBASN1Tree.TElASN1CustomTag.op_Implicit(Sub.GetField(Sub.AddField(false)));
+					Ch = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Sub.GetField(Sub.AddField(false)));
 					Ch.TagId = 0x06;
 					Ch.Content = (Certificate.KeyMaterial as SBPublicKeyCrypto.TElGOST2001KeyMaterial).EncryptionParamSet;
 					
-					SBASN1Tree.TElASN1ConstrainedTag TagX = SBASN1Tree.TElASN1CustomTag.op_Implicit(Sub.GetField(Sub.AddField(true)));
+					SBASN1Tree.TElASN1ConstrainedTag TagX = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Sub.GetField(Sub.AddField(true)));
 					TagX.TagId = 0xA0;
 					TagX.AddField(true);
-					Certificate.PublicKeyAlgorithmIdentifier.SaveToTag(SBASN1Tree.TElASN1CustomTag.op_Implicit(TagX.GetField(0)));
-					Ch = SBASN1Tree.TElASN1CustomTag.op_Implicit(TagX.GetField(TagX.AddField(false)));
+					Certificate.PublicKeyAlgorithmIdentifier.SaveToTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(TagX.GetField(0)));
+					Ch = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(TagX.GetField(TagX.AddField(false)));
 					Ch.TagId = 0x03;
 					
 					int PubLen;
@@ -948,7 +948,7 @@ namespace SBCMS
 					tmp1[1] = 0x04;
 					tmp1[2] = (byte) PubLen;
 					Ch.Content = tmp1;
-					Ch = SBASN1Tree.TElASN1CustomTag.op_Implicit(Sub.GetField(Sub.AddField(false)));
+					Ch = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Sub.GetField(Sub.AddField(false)));
 					Ch.TagId = 0x04;
 					Ch.Content = CloneArray(UKM);
 					
@@ -1124,14 +1124,14 @@ namespace SBCMS
 						return result;
 					}
 					
-					SBASN1Tree.TElASN1ConstrainedTag Sub = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0));
+					SBASN1Tree.TElASN1ConstrainedTag Sub = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0));
 					if (Sub.Count != 2 || !Sub.GetField(0).CheckType(0x30, true) || !Sub.GetField(1).CheckType(0xA0, true))
 					{
 						// Ошибка структуры обернутого ключа
 						return result;
 					}
 					
-					Sub = SBASN1Tree.TElASN1CustomTag.op_Implicit(Sub.GetField(0));
+					Sub = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Sub.GetField(0));
 					// The first inner sequence may hold two or three items. Only the first two,
 					// the wrapped key and its MAC, are read.
 					if (Sub.Count < 2 || Sub.Count > 3)
@@ -1146,16 +1146,16 @@ namespace SBCMS
 						return result;
 					}
 					
-					byte[] CEK = SBASN1Tree.TElASN1CustomTag.op_Implicit(Sub.GetField(0)).Content;
+					byte[] CEK = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Sub.GetField(0)).Content;
 					if (!Sub.GetField(1).CheckType(0x04, false))
 					{
 						// Ошибка структуры обернутого ключа
 						return result;
 					}
 					
-					byte[] CHK = SBASN1Tree.TElASN1CustomTag.op_Implicit(Sub.GetField(1)).Content;
+					byte[] CHK = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Sub.GetField(1)).Content;
 					
-					Sub = SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0)).GetField(1));
+					Sub = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(1));
 					if (Sub.Count != 3)
 					{
 						// Ошибка структуры обернутого ключа
@@ -1168,14 +1168,14 @@ namespace SBCMS
 						return result;
 					}
 					
-					byte[] ParamSet = SBASN1Tree.TElASN1CustomTag.op_Implicit(Sub.GetField(0)).Content;
+					byte[] ParamSet = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Sub.GetField(0)).Content;
 					if (!Sub.GetField(2).CheckType(0x04, false))
 					{
 						// Ошибка структуры обернутого ключа
 						return result;
 					}
 					
-					byte[] UKM = SBASN1Tree.TElASN1CustomTag.op_Implicit(Sub.GetField(2)).Content;
+					byte[] UKM = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Sub.GetField(2)).Content;
 					
 					if (!Sub.GetField(1).CheckType(0xA0, true))
 					{
@@ -1183,14 +1183,14 @@ namespace SBCMS
 						return result;
 					}
 					
-					Sub = SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0)).GetField(1)).GetField(1));
+					Sub = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(1)).GetField(1));
 					if (Sub.Count != 2 || !Sub.GetField(0).CheckType(0x30, true) || !Sub.GetField(1).CheckType(0x03, false))
 					{
 						// Ошибка структуры обернутого ключа
 						return result;
 					}
 					
-					SBAlgorithmIdentifier.TElAlgorithmIdentifier Ident = SBAlgorithmIdentifier.TElAlgorithmIdentifier.CreateFromTag(SBASN1Tree.TElASN1CustomTag.op_Implicit(Sub.GetField(0)));
+					SBAlgorithmIdentifier.TElAlgorithmIdentifier Ident = SBAlgorithmIdentifier.TElAlgorithmIdentifier.CreateFromTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Sub.GetField(0)));
 					if (Ident == null)
 					{
 						// Ошибка структуры обернутого ключа
@@ -1224,7 +1224,7 @@ namespace SBCMS
 					
 					// The BIT STRING's leading unused-bits zero is trimmed, and then the inner
 					// OCTET STRING is read. The result must be a 64-byte point.
-					byte[] EPK = SBUtils.__Global.TrimZeros(SBASN1Tree.TElASN1CustomTag.op_Implicit(Sub.GetField(1)).Content);
+					byte[] EPK = SBUtils.__Global.TrimZeros(SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Sub.GetField(1)).Content);
 					EPK = SBASN1Tree.__Global.ASN1ReadSimpleValue(EPK, ref Size);
 					
 					int EPKLen;
@@ -1306,15 +1306,15 @@ namespace SBCMS
 					return result;
 				}
 				
-				SBASN1Tree.TElASN1ConstrainedTag Sub = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0));
+				SBASN1Tree.TElASN1ConstrainedTag Sub = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0));
 				if (Sub.Count != 2 || !Sub.GetField(0).CheckType(4, false) || !Sub.GetField(1).CheckType(6, false))
 				{
 					// Ошибка структуры слоя симм. шифрования
 					return result;
 				}
 				
-				IV = SBASN1Tree.TElASN1CustomTag.op_Implicit(Sub.GetField(0)).Content;
-				ParamSet = SBASN1Tree.TElASN1CustomTag.op_Implicit(Sub.GetField(1)).Content;
+				IV = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Sub.GetField(0)).Content;
+				ParamSet = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Sub.GetField(1)).Content;
 				
 				result = true;
 			}

@@ -236,7 +236,7 @@ namespace SBCryptoProvBuiltInPKI
 							// point.
 							if (Tag.Count == 1 && Tag.GetField(0).CheckType(SBUtils.__Global.SB_ASN1_SEQUENCE, true))
 							{
-								SBASN1Tree.TElASN1ConstrainedTag PKI = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0));
+								SBASN1Tree.TElASN1ConstrainedTag PKI = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0));
 								if (PKI.Count == 3 &&
 									PKI.GetField(0).CheckType(SBUtils.__Global.SB_ASN1_SEQUENCE, true) &&
 									PKI.GetField(1).CheckType(SBUtils.__Global.SB_ASN1_SEQUENCE, true) &&
@@ -254,10 +254,10 @@ namespace SBCryptoProvBuiltInPKI
 									{
 										throw new EElBuiltInCryptoProviderError(88085, "Unsupported key format");
 									}
-									if (SBASN1Tree.TElASN1CustomTag.op_Implicit(PKI.GetField(1)).Count != 3 ||
-										!SBASN1Tree.TElASN1CustomTag.op_Implicit(PKI.GetField(1)).GetField(0).CheckType(SBUtils.__Global.SB_ASN1_OBJECT, false) ||
-										!SBASN1Tree.TElASN1CustomTag.op_Implicit(PKI.GetField(1)).GetField(1).CheckType(SBUtils.__Global.SB_ASN1_OBJECT, false) ||
-										!SBASN1Tree.TElASN1CustomTag.op_Implicit(PKI.GetField(1)).GetField(2).CheckType(SBUtils.__Global.SB_ASN1_OBJECT, false))
+									if (SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(PKI.GetField(1)).Count != 3 ||
+										!SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(PKI.GetField(1)).GetField(0).CheckType(SBUtils.__Global.SB_ASN1_OBJECT, false) ||
+										!SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(PKI.GetField(1)).GetField(1).CheckType(SBUtils.__Global.SB_ASN1_OBJECT, false) ||
+										!SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(PKI.GetField(1)).GetField(2).CheckType(SBUtils.__Global.SB_ASN1_OBJECT, false))
 									{
 										throw new EElBuiltInCryptoProviderError(88070, "Invalid key material");
 									}
@@ -265,10 +265,10 @@ namespace SBCryptoProvBuiltInPKI
                                     // list, so an unknown curve aborts the import. Note that it
                                     // sets only the domain CurveOID and leaves FParamSet as it
                                     // was.
-                                    LoadParamset(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(PKI.GetField(1)).GetField(0)).Content);
-									FDigestParamSet = SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(PKI.GetField(1)).GetField(1)).Content;
-									FEncryptionParamSet = SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(PKI.GetField(1)).GetField(2)).Content;
-									SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_Q, SBASN1Tree.TElASN1CustomTag.op_Implicit(PKI.GetField(2)).Content);
+                                    LoadParamset(SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(PKI.GetField(1)).GetField(0)).Content);
+									FDigestParamSet = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(PKI.GetField(1)).GetField(1)).Content;
+									FEncryptionParamSet = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(PKI.GetField(1)).GetField(2)).Content;
+									SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_Q, SBASN1Tree.TElASN1CustomTag.AsSimpleTag(PKI.GetField(2)).Content);
 								}
 								else
 								{
@@ -332,7 +332,7 @@ namespace SBCryptoProvBuiltInPKI
 						{
 							if (Tag.Count == 1 && Tag.GetField(0).CheckType(SBUtils.__Global.SB_ASN1_SEQUENCE, true))
 							{
-								SBASN1Tree.TElASN1ConstrainedTag PKI = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0));
+								SBASN1Tree.TElASN1ConstrainedTag PKI = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0));
 								// The secret layout is the public layout with a fourth OCTET
 								// STRING holding the private value.
 								if (PKI.Count == 4 &&
@@ -349,20 +349,20 @@ namespace SBCryptoProvBuiltInPKI
 									{
 										throw new EElBuiltInCryptoProviderError(88085, "Unsupported key format");
 									}
-									if (SBASN1Tree.TElASN1CustomTag.op_Implicit(PKI.GetField(1)).Count != 3 ||
-										!SBASN1Tree.TElASN1CustomTag.op_Implicit(PKI.GetField(1)).GetField(0).CheckType(SBUtils.__Global.SB_ASN1_OBJECT, false) ||
-										!SBASN1Tree.TElASN1CustomTag.op_Implicit(PKI.GetField(1)).GetField(1).CheckType(SBUtils.__Global.SB_ASN1_OBJECT, false) ||
-										!SBASN1Tree.TElASN1CustomTag.op_Implicit(PKI.GetField(1)).GetField(2).CheckType(SBUtils.__Global.SB_ASN1_OBJECT, false))
+									if (SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(PKI.GetField(1)).Count != 3 ||
+										!SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(PKI.GetField(1)).GetField(0).CheckType(SBUtils.__Global.SB_ASN1_OBJECT, false) ||
+										!SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(PKI.GetField(1)).GetField(1).CheckType(SBUtils.__Global.SB_ASN1_OBJECT, false) ||
+										!SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(PKI.GetField(1)).GetField(2).CheckType(SBUtils.__Global.SB_ASN1_OBJECT, false))
 									{
 										throw new EElBuiltInCryptoProviderError(88070, "Invalid key material");
 									}
-									LoadParamset(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(PKI.GetField(1)).GetField(0)).Content);
-									FDigestParamSet = SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(PKI.GetField(1)).GetField(1)).Content;
-									FEncryptionParamSet = SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(PKI.GetField(1)).GetField(2)).Content;
-									SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_Q, SBASN1Tree.TElASN1CustomTag.op_Implicit(PKI.GetField(2)).Content);
+									LoadParamset(SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(PKI.GetField(1)).GetField(0)).Content);
+									FDigestParamSet = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(PKI.GetField(1)).GetField(1)).Content;
+									FEncryptionParamSet = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(PKI.GetField(1)).GetField(2)).Content;
+									SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_Q, SBASN1Tree.TElASN1CustomTag.AsSimpleTag(PKI.GetField(2)).Content);
 									// The private value is stored as it appears in the structure,
 									// with no byte reversal, unlike the raw path.
-									SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_D, SBASN1Tree.TElASN1CustomTag.op_Implicit(PKI.GetField(3)).Content);
+									SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_D, SBASN1Tree.TElASN1CustomTag.AsSimpleTag(PKI.GetField(3)).Content);
 								}
 								else
 								{
@@ -431,21 +431,21 @@ namespace SBCryptoProvBuiltInPKI
 							Tag.TagId = SBUtils.__Global.SB_ASN1_SEQUENCE;
 							SBASN1Tree.TElASN1ConstrainedTag Tag2;
 							SBASN1Tree.TElASN1SimpleTag Tag3;
-							Tag2 = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+							Tag2 = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Tag.AddField(true)));
 							Tag2.TagId = SBUtils.__Global.SB_ASN1_SEQUENCE;
 							SBPKCS7Utils.__Global.SaveAlgorithmIdentifier(Tag2, SBConstants.__Global.SB_OID_GOST_R3410_2001, SBUtils.__Global.EmptyArray(), 0, true);
-							Tag2 = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+							Tag2 = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Tag.AddField(true)));
 							Tag2.TagId = SBUtils.__Global.SB_ASN1_SEQUENCE;
-							Tag3 = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag2.GetField(Tag2.AddField(false)));
+							Tag3 = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag2.GetField(Tag2.AddField(false)));
 							Tag3.TagId = SBUtils.__Global.SB_ASN1_OBJECT;
 							Tag3.Content = FParamSet;
-							Tag3 = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag2.GetField(Tag2.AddField(false)));
+							Tag3 = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag2.GetField(Tag2.AddField(false)));
 							Tag3.TagId = SBUtils.__Global.SB_ASN1_OBJECT;
 							Tag3.Content = FDigestParamSet;
-							Tag3 = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag2.GetField(Tag2.AddField(false)));
+							Tag3 = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag2.GetField(Tag2.AddField(false)));
 							Tag3.TagId = SBUtils.__Global.SB_ASN1_OBJECT;
 							Tag3.Content = FEncryptionParamSet;
-							Tag3 = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+							Tag3 = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(Tag.AddField(false)));
 							Tag3.TagId = SBUtils.__Global.SB_ASN1_OCTSTRING;
 							Tag3.Content = GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_Q, null);
 							if (!Tag.SaveToBuffer(ref Buffer, ref Size))
@@ -542,24 +542,24 @@ namespace SBCryptoProvBuiltInPKI
 							Tag.TagId = SBUtils.__Global.SB_ASN1_SEQUENCE;
 							SBASN1Tree.TElASN1ConstrainedTag Tag2;
 							SBASN1Tree.TElASN1SimpleTag Tag3;
-							Tag2 = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+							Tag2 = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Tag.AddField(true)));
 							Tag2.TagId = SBUtils.__Global.SB_ASN1_SEQUENCE;
 							SBPKCS7Utils.__Global.SaveAlgorithmIdentifier(Tag2, SBConstants.__Global.SB_OID_GOST_R3410_2001, SBUtils.__Global.EmptyArray(), 0, true);
-							Tag2 = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(true)));
+							Tag2 = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Tag.AddField(true)));
 							Tag2.TagId = SBUtils.__Global.SB_ASN1_SEQUENCE;
-							Tag3 = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag2.GetField(Tag2.AddField(false)));
+							Tag3 = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag2.GetField(Tag2.AddField(false)));
 							Tag3.TagId = SBUtils.__Global.SB_ASN1_OBJECT;
 							Tag3.Content = FParamSet;
-							Tag3 = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag2.GetField(Tag2.AddField(false)));
+							Tag3 = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag2.GetField(Tag2.AddField(false)));
 							Tag3.TagId = SBUtils.__Global.SB_ASN1_OBJECT;
 							Tag3.Content = FDigestParamSet;
-							Tag3 = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag2.GetField(Tag2.AddField(false)));
+							Tag3 = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag2.GetField(Tag2.AddField(false)));
 							Tag3.TagId = SBUtils.__Global.SB_ASN1_OBJECT;
 							Tag3.Content = FEncryptionParamSet;
-							Tag3 = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+							Tag3 = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(Tag.AddField(false)));
 							Tag3.TagId = SBUtils.__Global.SB_ASN1_OCTSTRING;
 							Tag3.Content = GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_Q, null);
-							Tag3 = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+							Tag3 = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(Tag.AddField(false)));
 							Tag3.TagId = SBUtils.__Global.SB_ASN1_OCTSTRING;
 							Tag3.Content = GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_D, null);
 							if (!Tag.SaveToBuffer(ref Buffer, ref Size))

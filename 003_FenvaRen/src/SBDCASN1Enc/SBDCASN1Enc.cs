@@ -66,13 +66,13 @@ namespace SBDCASN1Enc
 			int i = 0;
 			if (i < Elem.Count && Elem.GetField(i).CheckType(128, false))
 			{
-				Node.Name = SBStrUtils.__Global.UTF8ToStr(TElASN1CustomTag.op_Implicit(Elem.GetField(i)).Content);
+				Node.Name = SBStrUtils.__Global.UTF8ToStr(TElASN1CustomTag.AsSimpleTag(Elem.GetField(i)).Content);
 				i++;
 			}
 			
 			if (i < Elem.Count && Elem.GetField(i).CheckType(129, false))
 			{
-				Node.Value = SBStrUtils.__Global.UTF8ToStr(TElASN1CustomTag.op_Implicit(Elem.GetField(i)).Content);
+				Node.Value = SBStrUtils.__Global.UTF8ToStr(TElASN1CustomTag.AsSimpleTag(Elem.GetField(i)).Content);
 				i++;
 			}
 			
@@ -82,19 +82,19 @@ namespace SBDCASN1Enc
 			// string decodes as an empty value, giving "name=".
 			if (i < Elem.Count && Elem.GetField(i).CheckType(162, true))
 			{
-				tags = TElASN1CustomTag.op_Implicit(Elem.GetField(i));
+				tags = TElASN1CustomTag.AsConstrainedTag(Elem.GetField(i));
 				for (int last = tags.Count - 1, j = 0; j <= last; j++)
 				{
 					if (tags.GetField(j).CheckType(48, true))
 					{
-						TElASN1ConstrainedTag tag = TElASN1CustomTag.op_Implicit(tags.GetField(j));
+						TElASN1ConstrainedTag tag = TElASN1CustomTag.AsConstrainedTag(tags.GetField(j));
 						
 						if (tag.Count < 1 || tag.Count > 2 || !tag.GetField(0).CheckType(12, false))
 						{
 							throw new EElDCEncodingError(__Global.SInvalidNode);
 						}
 						
-						string name = SBStrUtils.__Global.UTF8ToStr(TElASN1CustomTag.op_Implicit(tag.GetField(0)).Content);
+						string name = SBStrUtils.__Global.UTF8ToStr(TElASN1CustomTag.AsSimpleTag(tag.GetField(0)).Content);
 						string val;
 						if (tag.Count == 2)
 						{
@@ -103,7 +103,7 @@ namespace SBDCASN1Enc
 								throw new EElDCEncodingError(__Global.SInvalidNode);
 							}
 							
-							val = SBStrUtils.__Global.UTF8ToStr(TElASN1CustomTag.op_Implicit(tag.GetField(1)).Content);
+							val = SBStrUtils.__Global.UTF8ToStr(TElASN1CustomTag.AsSimpleTag(tag.GetField(1)).Content);
 						}
 						else
 						{
@@ -123,7 +123,7 @@ namespace SBDCASN1Enc
 			
 			if (i < Elem.Count && Elem.GetField(i).CheckType(163, true))
 			{
-				tags = TElASN1CustomTag.op_Implicit(Elem.GetField(i));
+				tags = TElASN1CustomTag.AsConstrainedTag(Elem.GetField(i));
 				for (int last = tags.Count - 1, j = 0; j <= last; j++)
 				{
 					if (!tags.GetField(j).CheckType(48, true))
@@ -133,7 +133,7 @@ namespace SBDCASN1Enc
 					// Children decode recursively, so nesting depth is bounded only by the input
 					// and the stack.
 					int n = Node.AddNode();
-					LoadNode(TElASN1CustomTag.op_Implicit(tags.GetField(j)), Node[n]);
+					LoadNode(TElASN1CustomTag.AsConstrainedTag(tags.GetField(j)), Node[n]);
 				}
 				i++;
 			}
@@ -153,14 +153,14 @@ namespace SBDCASN1Enc
 			// as empty strings.
 			if ((Node.Name != null ? Node.Name.Length : 0) > 0)
 			{
-				TElASN1SimpleTag tag = TElASN1CustomTag.op_Implicit(Elem.GetField(Elem.AddField(false)));
+				TElASN1SimpleTag tag = TElASN1CustomTag.AsSimpleTag(Elem.GetField(Elem.AddField(false)));
 				tag.TagId = 128;
 				tag.Content = SBStrUtils.__Global.StrToUTF8(Node.Name);
 			}
 			
 			if ((Node.Value != null ? Node.Value.Length : 0) > 0)
 			{
-				TElASN1SimpleTag tag = TElASN1CustomTag.op_Implicit(Elem.GetField(Elem.AddField(false)));
+				TElASN1SimpleTag tag = TElASN1CustomTag.AsSimpleTag(Elem.GetField(Elem.AddField(false)));
 				tag.TagId = 129;
 				tag.Content = SBStrUtils.__Global.StrToUTF8(Node.Value);
 			}
@@ -169,7 +169,7 @@ namespace SBDCASN1Enc
 			TElASN1ConstrainedTag b;
 			if (Node.Params.Count > 0)
 			{
-				b = TElASN1CustomTag.op_Implicit(Elem.GetField(Elem.AddField(true)));
+				b = TElASN1CustomTag.AsConstrainedTag(Elem.GetField(Elem.AddField(true)));
 				b.TagId = 162;
 				for (int last = Node.Params.Count - 1, i = 0; i <= last; i++)
 				{
@@ -181,14 +181,14 @@ namespace SBDCASN1Enc
 					// Splits "name=value"; an empty value writes only the name string, which loads
 					// back as "name=".
 					SBStrUtils.__Global.StringSplitPV(par, out name, out val);
-					TElASN1ConstrainedTag tags = TElASN1CustomTag.op_Implicit(b.GetField(b.AddField(true)));
+					TElASN1ConstrainedTag tags = TElASN1CustomTag.AsConstrainedTag(b.GetField(b.AddField(true)));
 					tags.TagId = 48;
-					TElASN1SimpleTag tag = TElASN1CustomTag.op_Implicit(tags.GetField(tags.AddField(false)));
+					TElASN1SimpleTag tag = TElASN1CustomTag.AsSimpleTag(tags.GetField(tags.AddField(false)));
 					tag.TagId = 12;
 					tag.Content = SBStrUtils.__Global.StrToUTF8(name);
 					if ((val != null ? val.Length : 0) > 0)
 					{
-						tag = TElASN1CustomTag.op_Implicit(tags.GetField(tags.AddField(false)));
+						tag = TElASN1CustomTag.AsSimpleTag(tags.GetField(tags.AddField(false)));
 						tag.TagId = 12;
 						tag.Content = SBStrUtils.__Global.StrToUTF8(val);
 					}
@@ -200,11 +200,11 @@ namespace SBDCASN1Enc
 			// routine.
 			if (Node.NodeCount > 0)
 			{
-				b = TElASN1CustomTag.op_Implicit(Elem.GetField(Elem.AddField(true)));
+				b = TElASN1CustomTag.AsConstrainedTag(Elem.GetField(Elem.AddField(true)));
 				b.TagId = 163;
 				for (int last = Node.NodeCount - 1, i = 0; i <= last; i++)
 				{
-					TElASN1ConstrainedTag tags = TElASN1CustomTag.op_Implicit(b.GetField(b.AddField(true)));
+					TElASN1ConstrainedTag tags = TElASN1CustomTag.AsConstrainedTag(b.GetField(b.AddField(true)));
 					SaveNode(tags, Node[i]);
 				}
 			}
@@ -238,7 +238,7 @@ namespace SBDCASN1Enc
 				// otherwise Root stays untouched and no error is raised. Count is not used.
 				if (tag.Count > 0 && tag.GetField(0).CheckType(48, true))
 				{
-					LoadNode(TElASN1CustomTag.op_Implicit(tag.GetField(0)), Root);
+					LoadNode(TElASN1CustomTag.AsConstrainedTag(tag.GetField(0)), Root);
 				}
 			}
 			finally

@@ -331,20 +331,20 @@ namespace SBDSA
 			TElASN1ConstrainedTag Seq = TElASN1ConstrainedTag.CreateInstance();
 			// 48 is the DER SEQUENCE tag and 2 the INTEGER tag.
 			Seq.TagId = 48;
-			TElASN1SimpleTag I = TElASN1CustomTag.op_Implicit(Seq.GetField(Seq.AddField(false)));
+			TElASN1SimpleTag I = TElASN1CustomTag.AsSimpleTag(Seq.GetField(Seq.AddField(false)));
 			I.TagId = 2;
 			I.Content = SBUtils.__Global.GetByteArrayFromByte(0);
 			try
 			{
-				I = TElASN1CustomTag.op_Implicit(Seq.GetField(Seq.AddField(false)));
+				I = TElASN1CustomTag.AsSimpleTag(Seq.GetField(Seq.AddField(false)));
 				SBASN1Tree.__Global.asymWriteInteger(I, P);
-				I = TElASN1CustomTag.op_Implicit(Seq.GetField(Seq.AddField(false)));
+				I = TElASN1CustomTag.AsSimpleTag(Seq.GetField(Seq.AddField(false)));
 				SBASN1Tree.__Global.asymWriteInteger(I, Q);
-				I = TElASN1CustomTag.op_Implicit(Seq.GetField(Seq.AddField(false)));
+				I = TElASN1CustomTag.AsSimpleTag(Seq.GetField(Seq.AddField(false)));
 				SBASN1Tree.__Global.asymWriteInteger(I, G);
-				I = TElASN1CustomTag.op_Implicit(Seq.GetField(Seq.AddField(false)));
+				I = TElASN1CustomTag.AsSimpleTag(Seq.GetField(Seq.AddField(false)));
 				SBASN1Tree.__Global.asymWriteInteger(I, Y);
-				I = TElASN1CustomTag.op_Implicit(Seq.GetField(Seq.AddField(false)));
+				I = TElASN1CustomTag.AsSimpleTag(Seq.GetField(Seq.AddField(false)));
 				SBASN1Tree.__Global.asymWriteInteger(I, X);
 				// The sequence is freed in finally, so the output buffer must be produced before
 				// that.
@@ -549,7 +549,7 @@ namespace SBDSA
 				{
 					throw new ESecureBlackboxError(516, "");
 				}
-				TElASN1ConstrainedTag Seq1 = TElASN1CustomTag.op_Implicit(Seq.GetField(0));
+				TElASN1ConstrainedTag Seq1 = TElASN1CustomTag.AsConstrainedTag(Seq.GetField(0));
 				if (Seq1.Count != 6)
 				{
 					throw new ESecureBlackboxError(516, "");
@@ -562,7 +562,7 @@ namespace SBDSA
 						throw new ESecureBlackboxError(516, "");
 					}
 				}
-				IntBuf = TElASN1CustomTag.op_Implicit(Seq1.GetField(0)).Content;
+				IntBuf = TElASN1CustomTag.AsSimpleTag(Seq1.GetField(0)).Content;
 				// The version INTEGER must be exactly one byte of 0, otherwise the buffer is
 				// rejected.
 				if ((((IntBuf != null)?((System.Array) IntBuf).Length : 0) != 1) || (IntBuf[0] != 0))
@@ -573,7 +573,7 @@ namespace SBDSA
 				// that is stripped later. So a 129-byte P content whose first byte is 0 fits a
 				// 128-byte buffer. A 129-byte content with a nonzero first byte would also pass
 				// this test.
-				if (((((PSize < ((TElASN1CustomTag.op_Implicit(Seq1.GetField(1)).Content)).Length - 1) || (QSize < ((TElASN1CustomTag.op_Implicit(Seq1.GetField(2)).Content)).Length - 1)) || (GSize < ((TElASN1CustomTag.op_Implicit(Seq1.GetField(3)).Content)).Length - 1)) || (YSize < ((TElASN1CustomTag.op_Implicit(Seq1.GetField(4)).Content)).Length - 1)) || (XSize < ((TElASN1CustomTag.op_Implicit(Seq1.GetField(5)).Content)).Length - 1))
+				if (((((PSize < ((TElASN1CustomTag.AsSimpleTag(Seq1.GetField(1)).Content)).Length - 1) || (QSize < ((TElASN1CustomTag.AsSimpleTag(Seq1.GetField(2)).Content)).Length - 1)) || (GSize < ((TElASN1CustomTag.AsSimpleTag(Seq1.GetField(3)).Content)).Length - 1)) || (YSize < ((TElASN1CustomTag.AsSimpleTag(Seq1.GetField(4)).Content)).Length - 1)) || (XSize < ((TElASN1CustomTag.AsSimpleTag(Seq1.GetField(5)).Content)).Length - 1))
 				{
 					result = false;
 				}
@@ -583,18 +583,18 @@ namespace SBDSA
 				}
 				// Sizes are reported even when result is false, so the caller learns what to
 				// allocate. Data is copied only when every buffer was large enough.
-				PSize = ((TElASN1CustomTag.op_Implicit(Seq1.GetField(1)).Content)).Length;
-				QSize = ((TElASN1CustomTag.op_Implicit(Seq1.GetField(2)).Content)).Length;
-				GSize = ((TElASN1CustomTag.op_Implicit(Seq1.GetField(3)).Content)).Length;
-				YSize = ((TElASN1CustomTag.op_Implicit(Seq1.GetField(4)).Content)).Length;
-				XSize = ((TElASN1CustomTag.op_Implicit(Seq1.GetField(5)).Content)).Length;
+				PSize = ((TElASN1CustomTag.AsSimpleTag(Seq1.GetField(1)).Content)).Length;
+				QSize = ((TElASN1CustomTag.AsSimpleTag(Seq1.GetField(2)).Content)).Length;
+				GSize = ((TElASN1CustomTag.AsSimpleTag(Seq1.GetField(3)).Content)).Length;
+				YSize = ((TElASN1CustomTag.AsSimpleTag(Seq1.GetField(4)).Content)).Length;
+				XSize = ((TElASN1CustomTag.AsSimpleTag(Seq1.GetField(5)).Content)).Length;
 				// A leading zero byte is a DER sign pad. Skipping it makes each size the length of
 				// the bare magnitude.
-				int P1 = ((TElASN1CustomTag.op_Implicit(Seq1.GetField(1)).Content)[0] == 0) ? 1 : 0;
-				int Q1 = ((TElASN1CustomTag.op_Implicit(Seq1.GetField(2)).Content)[0] == 0) ? 1 : 0;
-				int G1 = ((TElASN1CustomTag.op_Implicit(Seq1.GetField(3)).Content)[0] == 0) ? 1 : 0;
-				int Y1 = ((TElASN1CustomTag.op_Implicit(Seq1.GetField(4)).Content)[0] == 0) ? 1 : 0;
-				int X1 = ((TElASN1CustomTag.op_Implicit(Seq1.GetField(5)).Content)[0] == 0) ? 1 : 0;
+				int P1 = ((TElASN1CustomTag.AsSimpleTag(Seq1.GetField(1)).Content)[0] == 0) ? 1 : 0;
+				int Q1 = ((TElASN1CustomTag.AsSimpleTag(Seq1.GetField(2)).Content)[0] == 0) ? 1 : 0;
+				int G1 = ((TElASN1CustomTag.AsSimpleTag(Seq1.GetField(3)).Content)[0] == 0) ? 1 : 0;
+				int Y1 = ((TElASN1CustomTag.AsSimpleTag(Seq1.GetField(4)).Content)[0] == 0) ? 1 : 0;
+				int X1 = ((TElASN1CustomTag.AsSimpleTag(Seq1.GetField(5)).Content)[0] == 0) ? 1 : 0;
 				PSize = PSize - P1;
 				QSize = QSize - Q1;
 				GSize = GSize - G1;
@@ -602,11 +602,11 @@ namespace SBDSA
 				XSize = XSize - X1;
 				if (result)
 				{
-					SBUtils.__Global.SBMove(TElASN1CustomTag.op_Implicit(Seq1.GetField(1)).Content, P1, P, 0, PSize);
-					SBUtils.__Global.SBMove(TElASN1CustomTag.op_Implicit(Seq1.GetField(2)).Content, Q1, Q, 0, QSize);
-					SBUtils.__Global.SBMove(TElASN1CustomTag.op_Implicit(Seq1.GetField(3)).Content, G1, G, 0, GSize);
-					SBUtils.__Global.SBMove(TElASN1CustomTag.op_Implicit(Seq1.GetField(4)).Content, Y1, Y, 0, YSize);
-					SBUtils.__Global.SBMove(TElASN1CustomTag.op_Implicit(Seq1.GetField(5)).Content, X1, X, 0, XSize);
+					SBUtils.__Global.SBMove(TElASN1CustomTag.AsSimpleTag(Seq1.GetField(1)).Content, P1, P, 0, PSize);
+					SBUtils.__Global.SBMove(TElASN1CustomTag.AsSimpleTag(Seq1.GetField(2)).Content, Q1, Q, 0, QSize);
+					SBUtils.__Global.SBMove(TElASN1CustomTag.AsSimpleTag(Seq1.GetField(3)).Content, G1, G, 0, GSize);
+					SBUtils.__Global.SBMove(TElASN1CustomTag.AsSimpleTag(Seq1.GetField(4)).Content, Y1, Y, 0, YSize);
+					SBUtils.__Global.SBMove(TElASN1CustomTag.AsSimpleTag(Seq1.GetField(5)).Content, X1, X, 0, XSize);
 				}
 			}
 			finally

@@ -241,12 +241,12 @@ namespace SBECDSA
 			try
 			{
 				ASN1Cont.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
-				SBASN1Tree.TElASN1SimpleTag ASN1Simple = SBASN1Tree.TElASN1CustomTag.op_Implicit(ASN1Cont.GetField(ASN1Cont.AddField(false)));
+				SBASN1Tree.TElASN1SimpleTag ASN1Simple = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(ASN1Cont.GetField(ASN1Cont.AddField(false)));
 				ASN1Simple.TagId = SBASN1.__Global.SB_ASN1_INTEGER;
 				ASN1Simple.Content = SBUtils.__Global.GetByteArrayFromByte(1);
 
 				// Encode D value.
-				ASN1Simple = SBASN1Tree.TElASN1CustomTag.op_Implicit(ASN1Cont.GetField(ASN1Cont.AddField(false)));
+				ASN1Simple = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(ASN1Cont.GetField(ASN1Cont.AddField(false)));
 				ASN1Simple.TagId = SBASN1.__Global.SB_ASN1_OCTETSTRING;
 
 				SBUtils.__Global.SetLength(ref Tmp, (D != null) ? ((System.Array)D).Length : 0);
@@ -255,11 +255,11 @@ namespace SBECDSA
 
 
 				// Add OID
-				SBASN1Tree.TElASN1ConstrainedTag ASN1InnerCont = SBASN1Tree.TElASN1CustomTag.op_Implicit(
+				SBASN1Tree.TElASN1ConstrainedTag ASN1InnerCont = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(
 					ASN1Cont.GetField(ASN1Cont.AddField(true)));
 				ASN1InnerCont.TagId = SBASN1.__Global.SB_ASN1_A0;
 
-				ASN1Simple = SBASN1Tree.TElASN1CustomTag.op_Implicit(ASN1InnerCont.GetField(ASN1InnerCont.AddField(false)));
+				ASN1Simple = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(ASN1InnerCont.GetField(ASN1InnerCont.AddField(false)));
 				ASN1Simple.TagId = SBASN1.__Global.SB_ASN1_OBJECT;
 
 				// The curve switch is split into three nested groups. A curve matched by none of
@@ -318,9 +318,9 @@ namespace SBECDSA
 				}
 
 				// Add PublicKey
-				ASN1InnerCont = SBASN1Tree.TElASN1CustomTag.op_Implicit(ASN1Cont.GetField(ASN1Cont.AddField(true)));
+				ASN1InnerCont = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(ASN1Cont.GetField(ASN1Cont.AddField(true)));
 				ASN1InnerCont.TagId = SBASN1.__Global.SB_ASN1_A1;
-				ASN1Simple = SBASN1Tree.TElASN1CustomTag.op_Implicit(ASN1InnerCont.GetField(ASN1InnerCont.AddField(false)));
+				ASN1Simple = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(ASN1InnerCont.GetField(ASN1InnerCont.AddField(false)));
 
 				// Two extra bytes come first. The leading 0 is the BIT STRING unused-bits count
 				// and the 4 marks an uncompressed point. With 32-byte Qx and Qy, Tmp is 66 bytes.
@@ -369,7 +369,7 @@ namespace SBECDSA
 					(!ASN1Cont.GetField(0).IsConstrained))
 					throw new SBUtils.EElBasicCryptoError("");
 				
-				SBASN1Tree.TElASN1ConstrainedTag ASN1InternalCont = SBASN1Tree.TElASN1CustomTag.op_Implicit(ASN1Cont.GetField(0));
+				SBASN1Tree.TElASN1ConstrainedTag ASN1InternalCont = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(ASN1Cont.GetField(0));
 
 				if ((!ASN1InternalCont.CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true)) || (ASN1InternalCont.Count < 2) ||
 					(!ASN1InternalCont.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_INTEGER, false)) ||
@@ -393,10 +393,10 @@ namespace SBECDSA
 						{
 							if (ASN1InternalCont.GetField(J).CheckType(SBASN1.__Global.SB_ASN1_A1, true))
 							{
-								ASN1InnerCont2 = SBASN1Tree.TElASN1CustomTag.op_Implicit(ASN1InternalCont.GetField(J));
+								ASN1InnerCont2 = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(ASN1InternalCont.GetField(J));
 								if (ASN1InnerCont2.Count != 0)
 								{
-									byte[] PubContent = (SBASN1Tree.TElASN1CustomTag.op_Implicit(ASN1InnerCont2.GetField(0))).Content;
+									byte[] PubContent = (SBASN1Tree.TElASN1CustomTag.AsSimpleTag(ASN1InnerCont2.GetField(0))).Content;
 									DataSize = (PubContent != null) ? ((System.Array)PubContent).Length : 0;
 									// Skips a leading zero byte, such as the unused-bits count of
 									// a BIT STRING, before looking for the 04 point marker.
@@ -423,9 +423,9 @@ namespace SBECDSA
 							}
 							if (ASN1InternalCont.GetField(J).CheckType(SBASN1.__Global.SB_ASN1_A0, true))
 							{
-								ASN1InnerCont = SBASN1Tree.TElASN1CustomTag.op_Implicit(ASN1InternalCont.GetField(J));
+								ASN1InnerCont = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(ASN1InternalCont.GetField(J));
 								if (ASN1InnerCont.Count != 0)
-									OffsetSize = ((SBASN1Tree.TElASN1CustomTag.op_Implicit(ASN1InnerCont.GetField(0))).Content != null) ? ((System.Array)(SBASN1Tree.TElASN1CustomTag.op_Implicit(ASN1InnerCont.GetField(0))).Content).Length : 0;
+									OffsetSize = ((SBASN1Tree.TElASN1CustomTag.AsSimpleTag(ASN1InnerCont.GetField(0))).Content != null) ? ((System.Array)(SBASN1Tree.TElASN1CustomTag.AsSimpleTag(ASN1InnerCont.GetField(0))).Content).Length : 0;
 								else
 									OffsetSize = 0;
 							}
@@ -436,7 +436,7 @@ namespace SBECDSA
 					}
 				}
 
-				byte[] DContent = (SBASN1Tree.TElASN1CustomTag.op_Implicit(ASN1InternalCont.GetField(1))).Content;
+				byte[] DContent = (SBASN1Tree.TElASN1CustomTag.AsSimpleTag(ASN1InternalCont.GetField(1))).Content;
 				int DLen = (DContent != null) ? ((System.Array)DContent).Length : 0;
 
 				int I1;
@@ -462,13 +462,13 @@ namespace SBECDSA
 				
 				if (result)
 				{
-					SBUtils.__Global.SBMove((SBASN1Tree.TElASN1CustomTag.op_Implicit(ASN1InternalCont.GetField(1))).Content, I1, D, 0, DSize);
+					SBUtils.__Global.SBMove((SBASN1Tree.TElASN1CustomTag.AsSimpleTag(ASN1InternalCont.GetField(1))).Content, I1, D, 0, DSize);
 					if (QxSize > 0)
 					{
-						SBUtils.__Global.SBMove((SBASN1Tree.TElASN1CustomTag.op_Implicit(ASN1InnerCont2.GetField(0))).Content,
+						SBUtils.__Global.SBMove((SBASN1Tree.TElASN1CustomTag.AsSimpleTag(ASN1InnerCont2.GetField(0))).Content,
 							Offset, Qx, 0, QxSize);
 						SBUtils.__Global.SBMove(
-							(SBASN1Tree.TElASN1CustomTag.op_Implicit(ASN1InnerCont2.GetField(0))).Content, Offset + QxSize, Qy, 0, QySize);
+							(SBASN1Tree.TElASN1CustomTag.AsSimpleTag(ASN1InnerCont2.GetField(0))).Content, Offset + QxSize, Qy, 0, QySize);
 					}
 
 					// Each OID is compared over its own constant length, so the first table entry
@@ -476,7 +476,7 @@ namespace SBECDSA
 					Curve = -1;
 					if (OffsetSize > 0)
 					{
-						byte[] Tmp = (SBASN1Tree.TElASN1CustomTag.op_Implicit(ASN1InnerCont.GetField(0))).Content;
+						byte[] Tmp = (SBASN1Tree.TElASN1CustomTag.AsSimpleTag(ASN1InnerCont.GetField(0))).Content;
 						if (SBUtils.__Global.CompareMem(SBUtils.__Global.BytesOfString(SBConstants.__Global.SB_OID_EC_SECP192R1), 0, Tmp, 0,
 								SBUtils.__Global.ConstLength(SBConstants.__Global.SB_OID_EC_SECP192R1)))
 							Curve = SB_EC_CURVE_SECP192R1;

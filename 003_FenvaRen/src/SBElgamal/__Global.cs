@@ -284,10 +284,10 @@ namespace SBElgamal
             try
             {
                 Result.TagId = 48;
-                Field = TElASN1CustomTag.op_Implicit(Result.GetField(Result.AddField(false)));
+                Field = TElASN1CustomTag.AsSimpleTag(Result.GetField(Result.AddField(false)));
                 Field.TagId = 2;
                 Field.Content = _lR;
-                Field = TElASN1CustomTag.op_Implicit(Result.GetField(Result.AddField(false)));
+                Field = TElASN1CustomTag.AsSimpleTag(Result.GetField(Result.AddField(false)));
                 Field.TagId = 2;
                 Field.Content = _lS;
                 __Self_1_Result = Result.SaveToBuffer(ref Blob, ref BlobSize);
@@ -323,7 +323,7 @@ namespace SBElgamal
                 {
                     return Result;
                 }
-                TElASN1ConstrainedTag Primitive__1 = TElASN1CustomTag.op_Implicit(Primitive.GetField(0));
+                TElASN1ConstrainedTag Primitive__1 = TElASN1CustomTag.AsConstrainedTag(Primitive.GetField(0));
                 if (Primitive__1.TagId != 48 || Primitive__1.Count != 2)
                 {
                     return Result;
@@ -332,8 +332,8 @@ namespace SBElgamal
                 {
                     return Result;
                 }
-                SrcR = TElASN1CustomTag.op_Implicit(Primitive__1.GetField(0)).Content;
-                SrcS = TElASN1CustomTag.op_Implicit(Primitive__1.GetField(1)).Content;
+                SrcR = TElASN1CustomTag.AsSimpleTag(Primitive__1.GetField(0)).Content;
+                SrcS = TElASN1CustomTag.AsSimpleTag(Primitive__1.GetField(1)).Content;
                 if (SrcR.Length > RSize || SrcS.Length > SSize)
                 {
                     RSize = SrcR.Length;
@@ -377,17 +377,17 @@ namespace SBElgamal
             try
             {
                 R.TagId = 48;
-                pb = TElASN1CustomTag.op_Implicit(R.GetField(R.AddField(true)));
+                pb = TElASN1CustomTag.AsConstrainedTag(R.GetField(R.AddField(true)));
                 pb.TagId = 48;
-                L = TElASN1CustomTag.op_Implicit(pb.GetField(pb.AddField(false)));
+                L = TElASN1CustomTag.AsSimpleTag(pb.GetField(pb.AddField(false)));
                 L.TagId = 6;
                 L.Content = SBStrUtils.__Global.StrToOID(SB_ELGAMAL_OID);
-                pb = TElASN1CustomTag.op_Implicit(pb.GetField(pb.AddField(true)));
+                pb = TElASN1CustomTag.AsConstrainedTag(pb.GetField(pb.AddField(true)));
                 pb.TagId = 48;
-                L = TElASN1CustomTag.op_Implicit(pb.GetField(pb.AddField(false)));
+                L = TElASN1CustomTag.AsSimpleTag(pb.GetField(pb.AddField(false)));
                 L.TagId = 2;
                 L.Content = FormatIntegerValue(P);
-                L = TElASN1CustomTag.op_Implicit(pb.GetField(pb.AddField(false)));
+                L = TElASN1CustomTag.AsSimpleTag(pb.GetField(pb.AddField(false)));
                 L.TagId = 2;
                 L.Content = FormatIntegerValue(G);
                 // Y is encoded in a standalone tag so that its full encoding can become the BIT
@@ -412,7 +412,7 @@ namespace SBElgamal
                     FreeAndNil(ref __Cleanup_3_pb);
                     L = (TElASN1SimpleTag)__Cleanup_3_pb;
                 }
-                L = TElASN1CustomTag.op_Implicit(R.GetField(R.AddField(false)));
+                L = TElASN1CustomTag.AsSimpleTag(R.GetField(R.AddField(false)));
                 L.TagId = 3;
                 // The leading zero is the BIT STRING count of unused bits.
                 L.Content = SBUtils.__Global.SBConcatArrays((byte)0, Lb);
@@ -456,38 +456,38 @@ namespace SBElgamal
                 {
                     return Result;
                 }
-                if ((R.Count != 1) || !R.GetField(0).CheckType(48, true) || (TElASN1CustomTag.op_Implicit(R.GetField(0)).Count != 2) || !TElASN1CustomTag.op_Implicit(R.GetField(0)).GetField(0).CheckType(48, true) || !TElASN1CustomTag.op_Implicit(R.GetField(0)).GetField(1).CheckType(3, false))
+                if ((R.Count != 1) || !R.GetField(0).CheckType(48, true) || (TElASN1CustomTag.AsConstrainedTag(R.GetField(0)).Count != 2) || !TElASN1CustomTag.AsConstrainedTag(R.GetField(0)).GetField(0).CheckType(48, true) || !TElASN1CustomTag.AsConstrainedTag(R.GetField(0)).GetField(1).CheckType(3, false))
                 {
                     return Result;
                 }
-                TElASN1ConstrainedTag SBUnused = TElASN1CustomTag.op_Implicit(TElASN1CustomTag.op_Implicit(R.GetField(0)).GetField(0));
+                TElASN1ConstrainedTag SBUnused = TElASN1CustomTag.AsConstrainedTag(TElASN1CustomTag.AsConstrainedTag(R.GetField(0)).GetField(0));
                 if ((SBUnused.Count != 2) || !SBUnused.GetField(0).CheckType(6, false) || !SBUnused.GetField(1).CheckType(48, true))
                 {
                     return Result;
                 }
-                TElASN1SimpleTag Primitive = TElASN1CustomTag.op_Implicit(SBUnused.GetField(0));
+                TElASN1SimpleTag Primitive = TElASN1CustomTag.AsSimpleTag(SBUnused.GetField(0));
                 if (!SBUtils.__Global.CompareContent(Primitive.Content, SBStrUtils.__Global.StrToOID(SB_ELGAMAL_OID)))
                 {
                     return Result;
                 }
-                SBUnused = TElASN1CustomTag.op_Implicit(SBUnused.GetField(1));
+                SBUnused = TElASN1CustomTag.AsConstrainedTag(SBUnused.GetField(1));
                 if ((SBUnused.Count != 2) || !SBUnused.GetField(0).CheckType(2, false) || !SBUnused.GetField(1).CheckType(2, false))
                 {
                     return Result;
                 }
                 // The sizes are checked before they are overwritten, so a caller whose buffers are
                 // too small still gets the exact lengths back with false.
-                bool __S_2 = TElASN1CustomTag.op_Implicit(SBUnused.GetField(0)).Content.Length > PSize || TElASN1CustomTag.op_Implicit(SBUnused.GetField(1)).Content.Length > GSize || TElASN1CustomTag.op_Implicit(TElASN1CustomTag.op_Implicit(R.GetField(0)).GetField(1)).Content.Length > YSize;
-                PSize = TElASN1CustomTag.op_Implicit(SBUnused.GetField(0)).Content.Length;
-                GSize = TElASN1CustomTag.op_Implicit(SBUnused.GetField(1)).Content.Length;
-                YSize = TElASN1CustomTag.op_Implicit(TElASN1CustomTag.op_Implicit(R.GetField(0)).GetField(1)).Content.Length;
+                bool __S_2 = TElASN1CustomTag.AsSimpleTag(SBUnused.GetField(0)).Content.Length > PSize || TElASN1CustomTag.AsSimpleTag(SBUnused.GetField(1)).Content.Length > GSize || TElASN1CustomTag.AsSimpleTag(TElASN1CustomTag.AsConstrainedTag(R.GetField(0)).GetField(1)).Content.Length > YSize;
+                PSize = TElASN1CustomTag.AsSimpleTag(SBUnused.GetField(0)).Content.Length;
+                GSize = TElASN1CustomTag.AsSimpleTag(SBUnused.GetField(1)).Content.Length;
+                YSize = TElASN1CustomTag.AsSimpleTag(TElASN1CustomTag.AsConstrainedTag(R.GetField(0)).GetField(1)).Content.Length;
                 if (__S_2)
                 {
                     return Result;
                 }
-                SBMove(TElASN1CustomTag.op_Implicit(SBUnused.GetField(0)).Content, 0, P, 0, PSize);
-                SBMove(TElASN1CustomTag.op_Implicit(SBUnused.GetField(1)).Content, 0, G, 0, GSize);
-                System.Byte[] LSrc = TElASN1CustomTag.op_Implicit(TElASN1CustomTag.op_Implicit(R.GetField(0)).GetField(1)).Content;
+                SBMove(TElASN1CustomTag.AsSimpleTag(SBUnused.GetField(0)).Content, 0, P, 0, PSize);
+                SBMove(TElASN1CustomTag.AsSimpleTag(SBUnused.GetField(1)).Content, 0, G, 0, GSize);
+                System.Byte[] LSrc = TElASN1CustomTag.AsSimpleTag(TElASN1CustomTag.AsConstrainedTag(R.GetField(0)).GetField(1)).Content;
                 System.Byte[] SBUnused__1 = LSrc;
                 // Drops the BIT STRING unused-bits byte, then reads the INTEGER inside to get Y.
                 // The final YSize is the inner value length, not the BIT STRING length.
@@ -529,20 +529,20 @@ namespace SBElgamal
             try
             {
                 R.TagId = 48;
-                pb = TElASN1CustomTag.op_Implicit(R.GetField(R.AddField(false)));
+                pb = TElASN1CustomTag.AsSimpleTag(R.GetField(R.AddField(false)));
                 pb.TagId = 2;
                 SBASN1Tree.__Global.ASN1WriteInteger(pb, 0);
-                L = TElASN1CustomTag.op_Implicit(R.GetField(R.AddField(true)));
+                L = TElASN1CustomTag.AsConstrainedTag(R.GetField(R.AddField(true)));
                 L.TagId = 48;
-                pb = TElASN1CustomTag.op_Implicit(L.GetField(L.AddField(false)));
+                pb = TElASN1CustomTag.AsSimpleTag(L.GetField(L.AddField(false)));
                 pb.TagId = 6;
                 pb.Content = SBStrUtils.__Global.StrToOID(SB_ELGAMAL_OID);
-                L = TElASN1CustomTag.op_Implicit(L.GetField(L.AddField(true)));
+                L = TElASN1CustomTag.AsConstrainedTag(L.GetField(L.AddField(true)));
                 L.TagId = 48;
-                pb = TElASN1CustomTag.op_Implicit(L.GetField(L.AddField(false)));
+                pb = TElASN1CustomTag.AsSimpleTag(L.GetField(L.AddField(false)));
                 pb.TagId = 2;
                 pb.Content = FormatIntegerValue(P);
-                pb = TElASN1CustomTag.op_Implicit(L.GetField(L.AddField(false)));
+                pb = TElASN1CustomTag.AsSimpleTag(L.GetField(L.AddField(false)));
                 pb.TagId = 2;
                 pb.Content = FormatIntegerValue(G);
                 pb = TElASN1SimpleTag.CreateInstance();
@@ -564,7 +564,7 @@ namespace SBElgamal
                     FreeAndNil(ref __Cleanup_3_pb);
                     pb = (TElASN1SimpleTag)__Cleanup_3_pb;
                 }
-                pb = TElASN1CustomTag.op_Implicit(R.GetField(R.AddField(false)));
+                pb = TElASN1CustomTag.AsSimpleTag(R.GetField(R.AddField(false)));
                 pb.TagId = 3;
                 pb.Content = SBUtils.__Global.SBConcatArrays((byte)0, Lb);
                 __Self_1_Result = R.SaveToBuffer(ref OutBuffer, ref OutSize);
@@ -605,42 +605,42 @@ namespace SBElgamal
                 {
                     return Result;
                 }
-                if (((R.Count != 1 || !R.GetField(0).CheckType(48, true)) || TElASN1CustomTag.op_Implicit(R.GetField(0)).Count != 3) || !TElASN1CustomTag.op_Implicit(R.GetField(0)).GetField(0).CheckType(2, false) || !TElASN1CustomTag.op_Implicit(R.GetField(0)).GetField(1).CheckType(48, true) || !TElASN1CustomTag.op_Implicit(R.GetField(0)).GetField(2).CheckType(3, false))
+                if (((R.Count != 1 || !R.GetField(0).CheckType(48, true)) || TElASN1CustomTag.AsConstrainedTag(R.GetField(0)).Count != 3) || !TElASN1CustomTag.AsConstrainedTag(R.GetField(0)).GetField(0).CheckType(2, false) || !TElASN1CustomTag.AsConstrainedTag(R.GetField(0)).GetField(1).CheckType(48, true) || !TElASN1CustomTag.AsConstrainedTag(R.GetField(0)).GetField(2).CheckType(3, false))
                 {
                     return Result;
                 }
-                if (SBASN1Tree.__Global.ASN1ReadInteger(TElASN1CustomTag.op_Implicit(TElASN1CustomTag.op_Implicit(R.GetField(0)).GetField(0))) != 0)
+                if (SBASN1Tree.__Global.ASN1ReadInteger(TElASN1CustomTag.AsSimpleTag(TElASN1CustomTag.AsConstrainedTag(R.GetField(0)).GetField(0))) != 0)
                 {
                     return Result;
                 }
-                TElASN1ConstrainedTag SBUnused = TElASN1CustomTag.op_Implicit(TElASN1CustomTag.op_Implicit(R.GetField(0)).GetField(1));
+                TElASN1ConstrainedTag SBUnused = TElASN1CustomTag.AsConstrainedTag(TElASN1CustomTag.AsConstrainedTag(R.GetField(0)).GetField(1));
                 if ((SBUnused.Count != 2) || !SBUnused.GetField(0).CheckType(6, false) || !SBUnused.GetField(1).CheckType(48, true))
                 {
                     return Result;
                 }
-                TElASN1SimpleTag Primitive = TElASN1CustomTag.op_Implicit(SBUnused.GetField(0));
+                TElASN1SimpleTag Primitive = TElASN1CustomTag.AsSimpleTag(SBUnused.GetField(0));
                 if (!SBUtils.__Global.CompareContent(Primitive.Content, SBStrUtils.__Global.StrToOID(SB_ELGAMAL_OID)))
                 {
                     return Result;
                 }
-                SBUnused = TElASN1CustomTag.op_Implicit(SBUnused.GetField(1));
+                SBUnused = TElASN1CustomTag.AsConstrainedTag(SBUnused.GetField(1));
                 if ((SBUnused.Count != 2) || !SBUnused.GetField(0).CheckType(2, false) || !SBUnused.GetField(1).CheckType(2, false))
                 {
                     return Result;
                 }
                 // The lengths are compared first and then written back, so an undersized caller
                 // learns the exact sizes required.
-                bool __S_2 = TElASN1CustomTag.op_Implicit(SBUnused.GetField(0)).Content.Length > PSize || TElASN1CustomTag.op_Implicit(SBUnused.GetField(1)).Content.Length > GSize || TElASN1CustomTag.op_Implicit(TElASN1CustomTag.op_Implicit(R.GetField(0)).GetField(2)).Content.Length > XSize;
-                PSize = TElASN1CustomTag.op_Implicit(SBUnused.GetField(0)).Content.Length;
-                GSize = TElASN1CustomTag.op_Implicit(SBUnused.GetField(1)).Content.Length;
-                XSize = TElASN1CustomTag.op_Implicit(TElASN1CustomTag.op_Implicit(R.GetField(0)).GetField(2)).Content.Length;
+                bool __S_2 = TElASN1CustomTag.AsSimpleTag(SBUnused.GetField(0)).Content.Length > PSize || TElASN1CustomTag.AsSimpleTag(SBUnused.GetField(1)).Content.Length > GSize || TElASN1CustomTag.AsSimpleTag(TElASN1CustomTag.AsConstrainedTag(R.GetField(0)).GetField(2)).Content.Length > XSize;
+                PSize = TElASN1CustomTag.AsSimpleTag(SBUnused.GetField(0)).Content.Length;
+                GSize = TElASN1CustomTag.AsSimpleTag(SBUnused.GetField(1)).Content.Length;
+                XSize = TElASN1CustomTag.AsSimpleTag(TElASN1CustomTag.AsConstrainedTag(R.GetField(0)).GetField(2)).Content.Length;
                 if (__S_2)
                 {
                     return Result;
                 }
-                SBMove(TElASN1CustomTag.op_Implicit(SBUnused.GetField(0)).Content, 0, P, 0, PSize);
-                SBMove(TElASN1CustomTag.op_Implicit(SBUnused.GetField(1)).Content, 0, G, 0, GSize);
-                System.Byte[] LSrc = TElASN1CustomTag.op_Implicit(TElASN1CustomTag.op_Implicit(R.GetField(0)).GetField(2)).Content;
+                SBMove(TElASN1CustomTag.AsSimpleTag(SBUnused.GetField(0)).Content, 0, P, 0, PSize);
+                SBMove(TElASN1CustomTag.AsSimpleTag(SBUnused.GetField(1)).Content, 0, G, 0, GSize);
+                System.Byte[] LSrc = TElASN1CustomTag.AsSimpleTag(TElASN1CustomTag.AsConstrainedTag(R.GetField(0)).GetField(2)).Content;
                 System.Byte[] SBUnused__1 = LSrc;
                 // Removes the unused-bits byte before reading the wrapped INTEGER holding X.
                 if (SBUnused__1 != null && SBUnused__1.Length > 0 && LSrc[0] == 0)

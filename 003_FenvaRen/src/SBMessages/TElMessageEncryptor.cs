@@ -376,10 +376,10 @@ using SBTypes;
 						try 
 						{
 							cgostDataParams.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
-							SBASN1Tree.TElASN1SimpleTag ivTag = (SBASN1Tree.TElASN1CustomTag.op_Implicit(cgostDataParams.GetField(cgostDataParams.AddField(false))));
+							SBASN1Tree.TElASN1SimpleTag ivTag = (SBASN1Tree.TElASN1CustomTag.AsSimpleTag(cgostDataParams.GetField(cgostDataParams.AddField(false))));
 							ivTag.TagId = SBASN1.__Global.SB_ASN1_OCTETSTRING;
 							ivTag.Content = IV;
-							SBASN1Tree.TElASN1SimpleTag gostParamSetTag = (SBASN1Tree.TElASN1CustomTag.op_Implicit(cgostDataParams.GetField(cgostDataParams.AddField(false))));
+							SBASN1Tree.TElASN1SimpleTag gostParamSetTag = (SBASN1Tree.TElASN1CustomTag.AsSimpleTag(cgostDataParams.GetField(cgostDataParams.AddField(false))));
 							gostParamSetTag.TagId = SBASN1.__Global.SB_ASN1_OBJECT;
 							gostParamSetTag.Content = FGOSTParamSet;
 							Int32 Size = 0;
@@ -423,10 +423,10 @@ using SBTypes;
 								try 
 								{
 									cotherParams.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
-									SBASN1Tree.TElASN1SimpleTag ivTag = (SBASN1Tree.TElASN1CustomTag.op_Implicit(cotherParams.GetField(cotherParams.AddField(false))));
+									SBASN1Tree.TElASN1SimpleTag ivTag = (SBASN1Tree.TElASN1CustomTag.AsSimpleTag(cotherParams.GetField(cotherParams.AddField(false))));
 									ivTag.TagId = SBASN1.__Global.SB_ASN1_OCTETSTRING;
 									ivTag.Content = Nonce;
-									SBASN1Tree.TElASN1SimpleTag gostParamSetTag = (SBASN1Tree.TElASN1CustomTag.op_Implicit(cotherParams.GetField(cotherParams.AddField(false))));
+									SBASN1Tree.TElASN1SimpleTag gostParamSetTag = (SBASN1Tree.TElASN1CustomTag.AsSimpleTag(cotherParams.GetField(cotherParams.AddField(false))));
 									gostParamSetTag.TagId = SBASN1.__Global.SB_ASN1_INTEGER;
 									gostParamSetTag.Content = SBUtils.__Global.GetByteArrayFromByte((byte) MacSize);
 									Int32 S = 0;

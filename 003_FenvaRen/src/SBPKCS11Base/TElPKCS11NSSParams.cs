@@ -73,7 +73,7 @@ namespace SBPKCS11Base
 			{
 				if ((Seq.LoadFromBuffer(Data)) && ((Seq.Count == 1) && (Seq.GetField(0).CheckType((byte)0x30, true))))
 				{
-					SBASN1Tree.TElASN1ConstrainedTag Items = SBASN1Tree.TElASN1CustomTag.op_Implicit(Seq.GetField(0));
+					SBASN1Tree.TElASN1ConstrainedTag Items = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Seq.GetField(0));
 					if (Items.Count < 7)
 						return Result;
 					int i = 0;
@@ -96,20 +96,20 @@ namespace SBPKCS11Base
 						}
 						while(!(i == stop));
 					}
-					FConfigDir = SBStrUtils.__Global.UTF8ToStr(SBASN1Tree.TElASN1CustomTag.op_Implicit(Items.GetField(0)).Content);
-					FCertPrefix = SBStrUtils.__Global.UTF8ToStr(SBASN1Tree.TElASN1CustomTag.op_Implicit(Items.GetField(1)).Content);
-					FKeyPrefix = SBStrUtils.__Global.UTF8ToStr(SBASN1Tree.TElASN1CustomTag.op_Implicit(Items.GetField(2)).Content);
-					FSecMod = SBStrUtils.__Global.UTF8ToStr(SBASN1Tree.TElASN1CustomTag.op_Implicit(Items.GetField(3)).Content);
-					FFlags = SBStrUtils.__Global.UTF8ToStr(SBASN1Tree.TElASN1CustomTag.op_Implicit(Items.GetField(4)).Content);
+					FConfigDir = SBStrUtils.__Global.UTF8ToStr(SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Items.GetField(0)).Content);
+					FCertPrefix = SBStrUtils.__Global.UTF8ToStr(SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Items.GetField(1)).Content);
+					FKeyPrefix = SBStrUtils.__Global.UTF8ToStr(SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Items.GetField(2)).Content);
+					FSecMod = SBStrUtils.__Global.UTF8ToStr(SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Items.GetField(3)).Content);
+					FFlags = SBStrUtils.__Global.UTF8ToStr(SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Items.GetField(4)).Content);
 					
 					// Field 5 must be a BOOLEAN, else false is returned after the five strings are
 					// already stored.
 					if (!Items.GetField(5).CheckType((byte)0x01, false))
 						return Result;
-					FUseNSSMode = SBASN1Tree.__Global.ASN1ReadBoolean(SBASN1Tree.TElASN1CustomTag.op_Implicit(Items.GetField(5)));
+					FUseNSSMode = SBASN1Tree.__Global.ASN1ReadBoolean(SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Items.GetField(5)));
 					if (!Items.GetField(6).CheckType((byte)0x04, false))
 						return Result;
-					FRawParamsStr = SBStrUtils.__Global.UTF8ToStr(SBASN1Tree.TElASN1CustomTag.op_Implicit(Items.GetField(6)).Content);
+					FRawParamsStr = SBStrUtils.__Global.UTF8ToStr(SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Items.GetField(6)).Content);
 					Result = true;
 				}
 			}
@@ -135,26 +135,26 @@ namespace SBPKCS11Base
 
 				SBASN1Tree.TElASN1SimpleTag SimpleTag;
 
-				SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Seq.GetField(Seq.AddField(false)));
+				SimpleTag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Seq.GetField(Seq.AddField(false)));
 				SimpleTag.TagId = (byte)0x04;
 				SimpleTag.Content = SBStrUtils.__Global.StrToUTF8(FConfigDir);
-				SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Seq.GetField(Seq.AddField(false)));
+				SimpleTag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Seq.GetField(Seq.AddField(false)));
 				SimpleTag.TagId = (byte)0x04;
 				SimpleTag.Content = SBStrUtils.__Global.StrToUTF8(FCertPrefix);
-				SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Seq.GetField(Seq.AddField(false)));
+				SimpleTag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Seq.GetField(Seq.AddField(false)));
 				SimpleTag.TagId = (byte)0x04;
 				SimpleTag.Content = SBStrUtils.__Global.StrToUTF8(FKeyPrefix);
-				SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Seq.GetField(Seq.AddField(false)));
+				SimpleTag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Seq.GetField(Seq.AddField(false)));
 				SimpleTag.TagId = (byte)0x04;
 				SimpleTag.Content = SBStrUtils.__Global.StrToUTF8(FSecMod);
-				SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Seq.GetField(Seq.AddField(false)));
+				SimpleTag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Seq.GetField(Seq.AddField(false)));
 				SimpleTag.TagId = (byte)0x04;
 				SimpleTag.Content = SBStrUtils.__Global.StrToUTF8(FFlags);
-				SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Seq.GetField(Seq.AddField(false)));
+				SimpleTag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Seq.GetField(Seq.AddField(false)));
 				SimpleTag.TagId = (byte)0x01;
 				SBASN1Tree.__Global.ASN1WriteBoolean(SimpleTag, FUseNSSMode);
 
-				SimpleTag = SBASN1Tree.TElASN1CustomTag.op_Implicit(Seq.GetField(Seq.AddField(false)));
+				SimpleTag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Seq.GetField(Seq.AddField(false)));
 				SimpleTag.TagId = (byte)0x04;
 				SimpleTag.Content = SBStrUtils.__Global.StrToUTF8(FRawParamsStr);
 

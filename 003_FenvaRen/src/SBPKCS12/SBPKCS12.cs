@@ -236,12 +236,12 @@ namespace SBPKCS12
 					return result;
 				if (!Tag.GetField(0).IsConstrained || Tag.GetField(0).TagId != SBASN1.__Global.SB_ASN1_SEQUENCE)
 					return result;
-				if (SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0)).Count != 2)
+				if (SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).Count != 2)
 					return result;
-				else if (SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0)).GetField(0).IsConstrained || SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0)).GetField(0).TagId != SBASN1.__Global.SB_ASN1_OCTETSTRING || SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0)).GetField(1).IsConstrained || SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0)).GetField(1).TagId != SBASN1.__Global.SB_ASN1_INTEGER)
+				else if (SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(0).IsConstrained || SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(0).TagId != SBASN1.__Global.SB_ASN1_OCTETSTRING || SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(1).IsConstrained || SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(1).TagId != SBASN1.__Global.SB_ASN1_INTEGER)
 					return result;
-				Salt = SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0)).GetField(0)).Content;
-			    Diversity = SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0)).GetField(1)).Content;
+				Salt = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(0)).Content;
+			    Diversity = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(1)).Content;
 				Iterations = BufToInt(Diversity);
 			}
 			finally
@@ -259,10 +259,10 @@ namespace SBPKCS12
 		{
 			Tag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
 			SBASN1Tree.TElASN1SimpleTag tmpField;
-			tmpField = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+			tmpField = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(Tag.AddField(false)));
 			tmpField.TagId = SBASN1.__Global.SB_ASN1_OCTETSTRING;
 			tmpField.Content = SBUtils.__Global.CloneArray(Salt);
-		    tmpField = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(Tag.AddField(false)));
+		    tmpField = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(Tag.AddField(false)));
 		    tmpField.TagId = SBASN1.__Global.SB_ASN1_INTEGER;
 		    tmpField.Content = IntToBuf(Iterations);
 			return true;

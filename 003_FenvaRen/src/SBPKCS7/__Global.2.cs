@@ -256,20 +256,20 @@ namespace SBPKCS7 {
             root = SBASN1Tree.TElASN1ConstrainedTag.CreateInstance();
             try {
                 root.TagId = 48;
-                tag = SBASN1Tree.TElASN1CustomTag.op_Implicit(root.GetField(root.AddField(false)));
+                tag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(root.GetField(root.AddField(false)));
                 // HashProtected is always written first; file name and media type follow only when
                 // non-empty, so their order in the SEQUENCE (tag 48) is fixed as boolean,
                 // UTF8String (12), IA5String (22).
                 SBASN1Tree.__Global.ASN1WriteBoolean(tag, inst.HashProtected);
                 if (((inst.FileName != null) 
                             && (((byte[])(inst.FileName)).Length > 0))) {
-                    tag = SBASN1Tree.TElASN1CustomTag.op_Implicit(root.GetField(root.AddField(false)));
+                    tag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(root.GetField(root.AddField(false)));
                     tag.TagId = 12;
                     tag.Content = inst.FileName;
                 }
                 if (((inst.MediaType != null) 
                             && (((byte[])(inst.MediaType)).Length > 0))) {
-                    tag = SBASN1Tree.TElASN1CustomTag.op_Implicit(root.GetField(root.AddField(false)));
+                    tag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(root.GetField(root.AddField(false)));
                     tag.TagId = 22;
                     tag.Content = inst.MediaType;
                 }
@@ -303,7 +303,7 @@ namespace SBPKCS7 {
             try {
                 // The field is added as a constrained tag so the timestamp's already-encoded bytes
                 // can be loaded as a whole structure.
-                field = SBASN1Tree.TElASN1CustomTag.op_Implicit(root.GetField(root.AddField(true)));
+                field = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(root.GetField(root.AddField(true)));
                 field.TagId = 48;
                 B = Ts.EncodedTimestamp;
                 // A null timestamp is loaded as a zero-length buffer rather than passing null
@@ -314,7 +314,7 @@ namespace SBPKCS7 {
                 if (((Ts.EncodedCRL != null) 
                             && (((byte[])(Ts.EncodedCRL)).Length > 0))) {
                     B = Ts.EncodedCRL;
-                    field = SBASN1Tree.TElASN1CustomTag.op_Implicit(root.GetField(root.AddField(true)));
+                    field = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(root.GetField(root.AddField(true)));
                     field.LoadFromBuffer(B, 0, ((B != null) ? B.Length : 0));
                 }
                 l = 0;

@@ -96,7 +96,7 @@ namespace SBSMIMESignatures
 					{
 						if (Tag.Count > 0 && Tag.GetField(0).IsConstrained)
 						{
-							SBASN1Tree.TElASN1ConstrainedTag Cast = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0));
+							SBASN1Tree.TElASN1ConstrainedTag Cast = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0));
 							int LenSum = 0;
 							int Len;
 							for (int i = 0; i <= Cast.Count - 1; i++)

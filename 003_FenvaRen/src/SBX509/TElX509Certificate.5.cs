@@ -370,27 +370,27 @@ namespace SBX509
                 if (!Seq.GetField(i).CheckType(0x31, true))
                     throw new SBX509Ext.EElCertificateError(20493, "Invalid certificate data");
 
-                SBASN1Tree.TElASN1ConstrainedTag set = SBASN1Tree.TElASN1CustomTag.op_Implicit(Seq.GetField(i));
+                SBASN1Tree.TElASN1ConstrainedTag set = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Seq.GetField(i));
                 int lastPair = set.Count - 1;
                 for (int l = 0; l <= lastPair; l++)
                 {
                     if (!set.GetField(l).CheckType(0x30, true))
                         throw new SBX509Ext.EElCertificateError(20493, "Invalid certificate data");
 
-                    SBASN1Tree.TElASN1ConstrainedTag pair = SBASN1Tree.TElASN1CustomTag.op_Implicit(set.GetField(l));
+                    SBASN1Tree.TElASN1ConstrainedTag pair = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(set.GetField(l));
                     // Each attribute must be a two-element SEQUENCE whose first element is an OID.
                     if (pair.Count != 2 || !pair.GetField(0).CheckType(0x06, false))
                         throw new SBX509Ext.EElCertificateError(20493, "Invalid certificate data");
 
-                    byte[] oid = SBASN1Tree.TElASN1CustomTag.op_Implicit(pair.GetField(0)).Content;
+                    byte[] oid = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(pair.GetField(0)).Content;
 
                     int n;
                     // A primitive value is stored with its own tag, so it can be written back with
                     // that tag.
                     if (!pair.GetField(1).IsConstrained)
                     {
-                        n = Name.Add(oid, SBASN1Tree.TElASN1CustomTag.op_Implicit(pair.GetField(1)).Content,
-                                SBASN1Tree.TElASN1CustomTag.op_Implicit(pair.GetField(1)).TagId);
+                        n = Name.Add(oid, SBASN1Tree.TElASN1CustomTag.AsSimpleTag(pair.GetField(1)).Content,
+                                SBASN1Tree.TElASN1CustomTag.AsSimpleTag(pair.GetField(1)).TagId);
                         Name.set_Groups(n, i);
                     }
                     else

@@ -133,17 +133,17 @@ namespace SBX509
                 // Certificate layout: tbsCertificate (SEQUENCE), signatureAlgorithm (SEQUENCE) and
                 // signatureValue (BIT STRING). A missing or extra child fails with the same error
                 // as unreadable data.
-                if (SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0)).Count != 3 ||
-                  !SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0)).GetField(0).CheckType((int)SBASN1.SB_ASN1_SEQUENCE, (bool)true) ||
-                  !SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0)).GetField(1).CheckType((int)SBASN1.SB_ASN1_SEQUENCE, (bool)true) ||
-                  !SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0)).GetField(2).CheckType((int)SBASN1.SB_ASN1_BIT_STRING, false))
+                if (SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).Count != 3 ||
+                  !SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(0).CheckType((int)SBASN1.SB_ASN1_SEQUENCE, (bool)true) ||
+                  !SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(1).CheckType((int)SBASN1.SB_ASN1_SEQUENCE, (bool)true) ||
+                  !SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(2).CheckType((int)SBASN1.SB_ASN1_BIT_STRING, false))
                     throw new SBX509Ext.EElCertificateError(20493, "Invalid certificate data");
 
                 // The TBS part is read before the key material is set up, because SetupKeyMaterial
                 // reads the subject public key info and subject RDN that this step fills in.
-                ReadtbsCertificate(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0)).GetField(0)));
-                ReadSignatureAlgorithm(SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0)).GetField(1)));
-                byte[] SV = SBASN1Tree.TElASN1CustomTag.op_Implicit(SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0)).GetField(2)).Content;
+                ReadtbsCertificate(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(0)));
+                ReadSignatureAlgorithm(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(1)));
+                byte[] SV = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(2)).Content;
 
                 // The first content byte of a DER BIT STRING holds the count of unused bits, so it
                 // is dropped. For example, 257 content bytes give a 256-byte signature. An empty
@@ -362,20 +362,20 @@ namespace SBX509
                                 // a SEQUENCE of four INTEGERs read in the order P, Q, G, Y. Any
                                 // other shape raises error 20496.
                                 if ((Tag.Count == 1) && (Tag.GetField(0).CheckType((int)SBASN1.SB_ASN1_INTEGER, false)))
-                                    ((SBPublicKeyCrypto.TElDSAKeyMaterial)FKeyMaterial).Y = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0)).Content;
+                                    ((SBPublicKeyCrypto.TElDSAKeyMaterial)FKeyMaterial).Y = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(0)).Content;
                                 else
                                 {
                                     if ((Tag.Count == 1) && (Tag.GetField(0).CheckType((int)SBASN1.SB_ASN1_SEQUENCE, (bool)true)))
                                     {
-                                        Tag1 = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0));
+                                        Tag1 = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0));
                                         if ((Tag1.Count == 4) && (Tag1.GetField(0).CheckType((int)SBASN1.SB_ASN1_INTEGER, false))
                                         && (Tag1.GetField(1).CheckType((int)SBASN1.SB_ASN1_INTEGER, false)) && (Tag1.GetField(2).CheckType((int)SBASN1.SB_ASN1_INTEGER, false))
                                         && (Tag1.GetField(3).CheckType((int)SBASN1.SB_ASN1_INTEGER, false)))
                                         {
-                                            ((SBPublicKeyCrypto.TElDSAKeyMaterial)FKeyMaterial).P = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag1.GetField(0)).Content;
-                                            ((SBPublicKeyCrypto.TElDSAKeyMaterial)FKeyMaterial).Q = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag1.GetField(1)).Content;
-                                            ((SBPublicKeyCrypto.TElDSAKeyMaterial)FKeyMaterial).G = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag1.GetField(2)).Content;
-                                            ((SBPublicKeyCrypto.TElDSAKeyMaterial)FKeyMaterial).Y = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag1.GetField(3)).Content;
+                                            ((SBPublicKeyCrypto.TElDSAKeyMaterial)FKeyMaterial).P = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag1.GetField(0)).Content;
+                                            ((SBPublicKeyCrypto.TElDSAKeyMaterial)FKeyMaterial).Q = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag1.GetField(1)).Content;
+                                            ((SBPublicKeyCrypto.TElDSAKeyMaterial)FKeyMaterial).G = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag1.GetField(2)).Content;
+                                            ((SBPublicKeyCrypto.TElDSAKeyMaterial)FKeyMaterial).Y = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag1.GetField(3)).Content;
                                         }
                                         else
                                             throw new EElX509Error(20496, "Invalid or unsupported public key in certificate <{0}>", DN);
@@ -416,7 +416,7 @@ namespace SBX509
                                         // Y.
                                         if ((Tag.Count == 1) && (Tag.GetField(0).CheckType((int)SBASN1.SB_ASN1_OCTETSTRING, false)))
                                             ((SBPublicKeyCrypto.TElGOST94KeyMaterial)FKeyMaterial).Y =
-                                              SBUtils.__Global.ChangeByteOrder(SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0)).Content);
+                                              SBUtils.__Global.ChangeByteOrder(SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(0)).Content);
                                         else
                                             throw new EElX509Error(20496, "Invalid or unsupported public key in certificate <{0}>", DN);
                                     }
@@ -438,7 +438,7 @@ namespace SBX509
                                             // STRING, but Q is stored in the byte order it was
                                             // read in, with no reversal.
                                             if ((Tag.Count == 1) && (Tag.GetField(0).CheckType((int)SBASN1.SB_ASN1_OCTETSTRING, false)))
-                                                ((SBPublicKeyCrypto.TElGOST2001KeyMaterial)FKeyMaterial).Q = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0)).Content;
+                                                ((SBPublicKeyCrypto.TElGOST2001KeyMaterial)FKeyMaterial).Q = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(0)).Content;
                                             else
                                                 throw new EElX509Error(20496, "Invalid or unsupported public key in certificate <{0}>", DN);
                                         }
@@ -459,7 +459,7 @@ namespace SBX509
                                                 // A DH public key must be a single INTEGER, which is
                                                 // stored as Y.
                                                 if ((Tag.Count == 1) && (Tag.GetField(0).CheckType((int)SBASN1.SB_ASN1_INTEGER, false)))
-                                                    ((SBPublicKeyCrypto.TElDHKeyMaterial)FKeyMaterial).Y = SBASN1Tree.TElASN1CustomTag.op_Implicit(Tag.GetField(0)).Content;
+                                                    ((SBPublicKeyCrypto.TElDHKeyMaterial)FKeyMaterial).Y = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(0)).Content;
                                                 else
                                                     throw new EElX509Error(20496, "Invalid or unsupported public key in certificate <{0}>", DN);
                                             }

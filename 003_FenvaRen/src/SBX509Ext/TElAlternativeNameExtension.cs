@@ -68,7 +68,7 @@ namespace SBX509Ext
 		        {
 			        // Requires exactly one top-level SEQUENCE, which is loaded as GeneralNames.
 			        if (Tag.Count == 1 && Tag.GetField(0).CheckType(secsequence, true))
-			            FContent.LoadFromTag(TElASN1CustomTag.op_Implicit(Tag.GetField(0)), false);
+			            FContent.LoadFromTag(TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)), false);
 			        else
 				        RaiseInvalidExtensionError();
 		        }

@@ -83,17 +83,17 @@ namespace SBX509Ext
 			        // SEQUENCE is rejected.
 			        if (Tag.Count == 1 && Tag.GetField(0).CheckType(secsequence, true))
 			        {
-                        TElASN1ConstrainedTag ExtTag = TElASN1ConstrainedTag.op_Implicit(Tag.GetField(0));
+                        TElASN1ConstrainedTag ExtTag = TElASN1ConstrainedTag.AsConstrainedTag(Tag.GetField(0));
 				        for (int i = 0; i <= ExtTag.Count - 1; i++)
 				        {
 					        if (ExtTag.GetField(i).CheckType(secsequence, true))
 					        {
-                                TElASN1ConstrainedTag InnerTag = TElASN1ConstrainedTag.op_Implicit(ExtTag.GetField(i));
+                                TElASN1ConstrainedTag InnerTag = TElASN1ConstrainedTag.AsConstrainedTag(ExtTag.GetField(i));
 						        int j = 0;
 						        Buffer = null;
 						        if (j < InnerTag.Count && InnerTag.GetField(j).CheckType(secoid,false))
 						        {
-							        Buffer = TElASN1CustomTag.op_Implicit(InnerTag.GetField(j)).Content;
+							        Buffer = TElASN1CustomTag.AsSimpleTag(InnerTag.GetField(j)).Content;
 							        j++;
 						        }
 						        else
@@ -107,12 +107,12 @@ namespace SBX509Ext
 						        ((TElSinglePolicyInformation)(FList[k])).PolicyIdentifier = Buffer;
 						        if (j < InnerTag.Count && InnerTag.GetField(j).CheckType(secsequence, true))
 						        {
-							        int QualifiersLast = TElASN1CustomTag.op_Implicit(InnerTag.GetField(j)).Count - 1;
+							        int QualifiersLast = TElASN1CustomTag.AsConstrainedTag(InnerTag.GetField(j)).Count - 1;
 							        for (int l = 0; l <= QualifiersLast; l++)
 							        {
-								        if (TElASN1CustomTag.op_Implicit(InnerTag.GetField(j)).GetField(l).CheckType(secsequence, true))
+								        if (TElASN1CustomTag.AsConstrainedTag(InnerTag.GetField(j)).GetField(l).CheckType(secsequence, true))
 								        {
-                                            TElASN1ConstrainedTag TempTag = TElASN1ConstrainedTag.op_Implicit(TElASN1CustomTag.op_Implicit(InnerTag.GetField(j)).GetField(l));
+                                            TElASN1ConstrainedTag TempTag = TElASN1ConstrainedTag.AsConstrainedTag(TElASN1CustomTag.AsConstrainedTag(InnerTag.GetField(j)).GetField(l));
 									        // Reuses j as the index inside the qualifier. The
 									        // qualifier loop reads InnerTag.GetField(j) again on
 									        // its next pass, so the value left in j here decides
@@ -120,7 +120,7 @@ namespace SBX509Ext
 									        j = 0;
 									        if (j < TempTag.Count && TempTag.GetField(j).CheckType(secoid, false))
 									        {
-										        Buffer = TElASN1CustomTag.op_Implicit(TempTag.GetField(j)).Content;
+										        Buffer = TElASN1CustomTag.AsSimpleTag(TempTag.GetField(j)).Content;
 										        j++;
                                             }
                                             else
@@ -135,13 +135,13 @@ namespace SBX509Ext
 										        if (SBUtils.__Global.CompareContent(Buffer, SBConstants.__Global.SB_OID_QT_CPS) && TempTag.GetField(j).CheckType(secia5string, false))
 										        {
                                                     TElSinglePolicyQualifier Qualifier = new TElSinglePolicyQualifier();
-											        Qualifier.FCPSURI = SBUtils.__Global.StringOfBytes(TElASN1CustomTag.op_Implicit(TempTag.GetField(j)).Content);
+											        Qualifier.FCPSURI = SBUtils.__Global.StringOfBytes(TElASN1CustomTag.AsSimpleTag(TempTag.GetField(j)).Content);
 											        ((TElSinglePolicyInformation)(FList[k])).FPolicyQualifiers.Add(Qualifier);
                                                 }
                                                 else if (SBUtils.__Global.CompareContent(Buffer, SBConstants.__Global.SB_OID_QT_UNOTICE) && TempTag.GetField(j).CheckType(secsequence, true))
                                                 {
                                                     TElSinglePolicyQualifier Qualifier = new TElSinglePolicyQualifier();
-                                                    ParseUserNotice(TElASN1CustomTag.op_Implicit(TempTag.GetField(j)), Qualifier.FUserNotice);
+                                                    ParseUserNotice(TElASN1CustomTag.AsConstrainedTag(TempTag.GetField(j)), Qualifier.FUserNotice);
                                                     ((TElSinglePolicyInformation)(FList[k])).FPolicyQualifiers.Add(Qualifier);
                                                 }
                                             }
@@ -266,7 +266,7 @@ namespace SBX509Ext
 
             if (i < Tag.Count && Tag.GetField(i).CheckType(secsequence, true))
             {
-                TElASN1ConstrainedTag TempTag = TElASN1ConstrainedTag.op_Implicit(Tag.GetField(i));
+                TElASN1ConstrainedTag TempTag = TElASN1ConstrainedTag.AsConstrainedTag(Tag.GetField(i));
                 i++;
                 // The NoticeReference is used only when it has exactly two parts: a primitive
                 // Visible, UTF8 or IA5 string, and a SEQUENCE of numbers. Otherwise it is ignored,
@@ -276,15 +276,15 @@ namespace SBX509Ext
                     && !TempTag.GetField(0).IsConstrained && TempTag.GetField(1).CheckType(secsequence, true))
                 {
 
-                    Notice.FOrganization = SBASN1Tree.__Global.ASN1ReadString(TElASN1CustomTag.op_Implicit(TempTag.GetField(0)).Content, TempTag.GetField(0).TagId);
-                    for (int j = 0; j <= TElASN1CustomTag.op_Implicit(TempTag.GetField(1)).Count - 1; j++)
+                    Notice.FOrganization = SBASN1Tree.__Global.ASN1ReadString(TElASN1CustomTag.AsSimpleTag(TempTag.GetField(0)).Content, TempTag.GetField(0).TagId);
+                    for (int j = 0; j <= TElASN1CustomTag.AsConstrainedTag(TempTag.GetField(1)).Count - 1; j++)
                     {
-                        if (TElASN1CustomTag.op_Implicit(TempTag.GetField(1)).GetField(j).CheckType(secinteger, false))
+                        if (TElASN1CustomTag.AsConstrainedTag(TempTag.GetField(1)).GetField(j).CheckType(secinteger, false))
                         {
                             // Grows the array one element at a time and treats a null array as
                             // length 0. Non-INTEGER elements are skipped.
                             SBUtils.__Global.SetLength(ref Notice.FNoticeNumbers, (Notice.FNoticeNumbers == null ? 0 : Notice.FNoticeNumbers.Length) + 1);
-                            Notice.FNoticeNumbers[((Notice.FNoticeNumbers == null ? 0 : Notice.FNoticeNumbers.Length) - 1)] = SBASN1Tree.__Global.ASN1ReadInteger(TElASN1CustomTag.op_Implicit(TElASN1CustomTag.op_Implicit(TempTag.GetField(1)).GetField(j)));
+                            Notice.FNoticeNumbers[((Notice.FNoticeNumbers == null ? 0 : Notice.FNoticeNumbers.Length) - 1)] = SBASN1Tree.__Global.ASN1ReadInteger(TElASN1CustomTag.AsSimpleTag(TElASN1CustomTag.AsConstrainedTag(TempTag.GetField(1)).GetField(j)));
                         }
                     }
                 }
@@ -293,7 +293,7 @@ namespace SBX509Ext
             // according to its tag id.
             if (i < Tag.Count && !Tag.GetField(i).IsConstrained)
             {
-                Notice.FExplicitText = SBASN1Tree.__Global.ASN1ReadString(TElASN1CustomTag.op_Implicit(Tag.GetField(i)).Content, Tag.GetField(i).TagId);
+                Notice.FExplicitText = SBASN1Tree.__Global.ASN1ReadString(TElASN1CustomTag.AsSimpleTag(Tag.GetField(i)).Content, Tag.GetField(i).TagId);
             }
         }
 	}

@@ -305,25 +305,25 @@ namespace SBX509Ext
 				{
 					if (ACPtr.Count == 1 && ACPtr.GetField(0).CheckType(48, true))
 					{
-						for (int i = 0; i < TElASN1CustomTag.op_Implicit(ACPtr.GetField(0)).Count; i++)
+						for (int i = 0; i < TElASN1CustomTag.AsConstrainedTag(ACPtr.GetField(0)).Count; i++)
 						{
 							
 							// An element that is not a SEQUENCE raises an error and stops the
 							// parse. Entries already added to FList stay there.
-							if (TElASN1CustomTag.op_Implicit(ACPtr.GetField(0)).GetField(i).CheckType(48, true))
+							if (TElASN1CustomTag.AsConstrainedTag(ACPtr.GetField(0)).GetField(i).CheckType(48, true))
 							{
 								
 								// A SEQUENCE element is accepted only if it has exactly two fields
 								// and the first is an OID (tag 6). Otherwise it is skipped
 								// silently, with no error.
-								if (TElASN1CustomTag.op_Implicit(TElASN1CustomTag.op_Implicit(ACPtr.GetField(0)).GetField(i)).Count == 2 && TElASN1CustomTag.op_Implicit(TElASN1CustomTag.op_Implicit(ACPtr.GetField(0)).GetField(i)).GetField(0).CheckType(6, false))
+								if (TElASN1CustomTag.AsConstrainedTag(TElASN1CustomTag.AsConstrainedTag(ACPtr.GetField(0)).GetField(i)).Count == 2 && TElASN1CustomTag.AsConstrainedTag(TElASN1CustomTag.AsConstrainedTag(ACPtr.GetField(0)).GetField(i)).GetField(0).CheckType(6, false))
 								{
 									
 									TElAccessDescription AD = new TElAccessDescription();
 									// The OID content is assigned directly here instead of going
 									// through SetAccessMethod, so it is not cloned.
-									AD.FAccessMethod = TElASN1CustomTag.op_Implicit(TElASN1CustomTag.op_Implicit(TElASN1CustomTag.op_Implicit(ACPtr.GetField(0)).GetField(i)).GetField(0)).Content;
-									AD.FGeneralName.LoadFromTag(TElASN1CustomTag.op_Implicit(TElASN1CustomTag.op_Implicit(ACPtr.GetField(0)).GetField(i)).GetField(1));
+									AD.FAccessMethod = TElASN1CustomTag.AsSimpleTag(TElASN1CustomTag.AsConstrainedTag(TElASN1CustomTag.AsConstrainedTag(ACPtr.GetField(0)).GetField(i)).GetField(0)).Content;
+									AD.FGeneralName.LoadFromTag(TElASN1CustomTag.AsConstrainedTag(TElASN1CustomTag.AsConstrainedTag(ACPtr.GetField(0)).GetField(i)).GetField(1));
 									// New entries are appended, so parsed descriptions follow any
 									// entries FList already holds.
 									FList.Add(AD);
@@ -471,14 +471,14 @@ namespace SBX509Ext
 					if (Tag1.Count == 1 && Tag1.GetField(0).CheckType(48, true))
 					{
 						
-						Tag2 = TElASN1CustomTag.op_Implicit(Tag1.GetField(0));
+						Tag2 = TElASN1CustomTag.AsConstrainedTag(Tag1.GetField(0));
 						for (int i = 0; i < Tag2.Count; i++)
 						{
 							
 							if (Tag2.GetField(i).CheckType(48, true))
 							{
 								
-								var tt = TElASN1CustomTag.op_Implicit(Tag2.GetField(i));
+								var tt = TElASN1CustomTag.AsConstrainedTag(Tag2.GetField(i));
 								// An attribute is taken only when it has exactly two fields: an
 								// OID (tag 6) for the type and a SET (tag 49) of values. Other
 								// SEQUENCE elements are skipped.
@@ -488,8 +488,8 @@ namespace SBX509Ext
 									// The count grows by one before the new slot is filled, so the
 									// new attribute is always at index Count - 1.
 									FAttributes.Count = FAttributes.Count + 1;
-									FAttributes[FAttributes.Count - 1] = TElASN1CustomTag.op_Implicit(tt.GetField(0)).Content;
-									var tst = TElASN1CustomTag.op_Implicit(tt.GetField(1));
+									FAttributes[FAttributes.Count - 1] = TElASN1CustomTag.AsSimpleTag(tt.GetField(0)).Content;
+									var tst = TElASN1CustomTag.AsConstrainedTag(tt.GetField(1));
 									for (int j = 0; j < tst.Count; j++)
 									{
 										// st starts at 0. The first SaveToBuffer call with that

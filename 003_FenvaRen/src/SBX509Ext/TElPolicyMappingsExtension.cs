@@ -162,11 +162,11 @@ namespace SBX509Ext
                 {
                     if (Tag.Count == 1 && Tag.GetField(0).CheckType(secsequence, true))
                     {
-                        for (int i = 0; i <= TElASN1CustomTag.op_Implicit(Tag.GetField(0)).Count - 1 ; i++)
+                        for (int i = 0; i <= TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).Count - 1 ; i++)
                         {
-                            if (TElASN1CustomTag.op_Implicit(Tag.GetField(0)).GetField(i).CheckType(secsequence, true))
+                            if (TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(i).CheckType(secsequence, true))
                             {
-                                TElASN1ConstrainedTag InnerTag = TElASN1ConstrainedTag.op_Implicit(TElASN1CustomTag.op_Implicit(Tag.GetField(0)).GetField(i));
+                                TElASN1ConstrainedTag InnerTag = TElASN1ConstrainedTag.AsConstrainedTag(TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(i));
                                 if (InnerTag.Count == 2 && InnerTag.GetField(0).CheckType(secoid, false) && InnerTag.GetField(1).CheckType(secoid, false))
                                 {
                                     // Grows the list through Count so the new slot is created
@@ -174,8 +174,8 @@ namespace SBX509Ext
                                     // the count becomes 3.
                                     int i1 = Count;
                                     Count = i1 +1;
-                                    this[i1].IssuerDomainPolicy = TElASN1CustomTag.op_Implicit(InnerTag.GetField(0)).Content;
-                                    this[i1].SubjectDomainPolicy = TElASN1CustomTag.op_Implicit(InnerTag.GetField(1)).Content;
+                                    this[i1].IssuerDomainPolicy = TElASN1CustomTag.AsSimpleTag(InnerTag.GetField(0)).Content;
+                                    this[i1].SubjectDomainPolicy = TElASN1CustomTag.AsSimpleTag(InnerTag.GetField(1)).Content;
                                 }
                                 else
                                     RaiseInvalidExtensionError();
