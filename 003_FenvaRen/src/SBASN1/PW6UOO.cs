@@ -13,7 +13,7 @@ namespace SBASN1 {
 /// </summary>
 [ComVisible(true)]
  
-public class __Global
+public partial class __Global
 {
  
   /// <summary>

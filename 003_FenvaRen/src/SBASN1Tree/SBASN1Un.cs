@@ -16,7 +16,7 @@ namespace SBASN1Tree
 	/// single ASN.1 values.
 	/// </summary>
 	[ComVisible(true)]
-	public class __Global
+	public partial class __Global
 	{
 	
 		/// <summary>

@@ -17,7 +17,7 @@ namespace SBASN1Tree
 	/// found while parsing, which the dump text uses.
 	/// </summary>
 	[ComVisible(true)]
-	public class TElASN1CustomTag : SBUtils.TSBDisposableBase
+	public partial class TElASN1CustomTag : SBUtils.TSBDisposableBase
 	{
 
 		#region Protected methods
