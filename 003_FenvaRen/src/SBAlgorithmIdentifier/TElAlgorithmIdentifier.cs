@@ -109,7 +109,7 @@ public class TElAlgorithmIdentifier : TSBDisposableBase
                 throw new EElAlgorithmIdentifierError("Invalid algorithm identifier");
             }
 
-            result = CreateFromTag((TElASN1CustomTag)(Tag.GetField(0)));
+            result = CreateFromTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)));
         }
         finally
         {
@@ -133,7 +133,7 @@ public class TElAlgorithmIdentifier : TSBDisposableBase
         {
             throw new EElAlgorithmIdentifierError("Invalid algorithm identifier");
         }
-        byte[] Content = ((TElASN1CustomTag)(Tag.GetField(0))).Content;
+        byte[] Content = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(0)).Content;
         TElAlgorithmIdentifier result = null;
 
         // This dispatch picks the concrete class from the OID. Its lists must stay in step with
@@ -394,7 +394,7 @@ public class TElAlgorithmIdentifier : TSBDisposableBase
 				throw new EElAlgorithmIdentifierError("Invalid algorithm identifier");
 			}
 
-			LoadFromTag((TElASN1CustomTag)(Tag.GetField(0)));
+			LoadFromTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)));
         }
         finally
         {
@@ -439,14 +439,14 @@ public class TElAlgorithmIdentifier : TSBDisposableBase
         // The type check is repeated here because LoadFromTag can be called on an instance created
         // directly, not only from CreateFromTag. An OID outside this class's family is rejected
         // before any parameters are read.
-        if (!CheckAlgorithmOID(((TElASN1CustomTag)(Tag.GetField(0))).Content))
+        if (!CheckAlgorithmOID(SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(0)).Content))
 		{
 			throw new EElAlgorithmIdentifierError("Unknown algorithm identifier");
 		}
 		// This assignment goes through SetAlgorithmOID, which clones the content and also updates
 		// the algorithm number. It is done before LoadParameters, so subclass parameter parsing
 		// can rely on AlgorithmOID already being set.
-		AlgorithmOID = ((TElASN1CustomTag)(Tag.GetField(0))).Content;
+		AlgorithmOID = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(0)).Content;
 		LoadParameters(Tag);
 	}
     
@@ -458,7 +458,7 @@ public class TElAlgorithmIdentifier : TSBDisposableBase
         Tag.TagId = (int)(SBASN1.__Global.SB_ASN1_SEQUENCE);
         Tag.AddField(false);
         Tag.GetField(0).TagId = (int)(SBASN1.__Global.SB_ASN1_OBJECT);
-        ((TElASN1CustomTag)(Tag.GetField(0))).Content = FAlgorithmOID;
+        SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(0)).Content = FAlgorithmOID;
         SaveParameters(Tag);
     }
     

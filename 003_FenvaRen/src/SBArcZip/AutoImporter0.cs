@@ -1298,7 +1298,7 @@ namespace SBArcZip
 					throw new SBZipUtils.EElZipError(124959, "Invalid signature data");
 				}
 
-				if (!FIssuer.LoadFromTag(IssuerTag.GetField(0), false)) {
+				if (!FIssuer.LoadFromTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(IssuerTag.GetField(0)), false)) {
 					throw new SBZipUtils.EElZipError(124959, "Invalid signature data");
 				}
 

@@ -109,7 +109,7 @@ namespace SBAttrCert
                 throw new EElAttrCertificateError(37377, "Wrong attribute certificate format");
             }
             int i = 0;
-            TElASN1SimpleTag t = Tag.GetField(i);
+            TElASN1SimpleTag t = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(i));
             i += 1;
             if ((t.TagId) != 6)
             {
@@ -120,7 +120,7 @@ namespace SBAttrCert
             // the value follows the OID directly and Critical keeps its current setting.
             if (Tag.Count == 3)
             {
-                t = Tag.GetField(i);
+                t = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(i));
                 i += 1;
                 if ((t.TagId) != 1)
                 {
@@ -128,7 +128,7 @@ namespace SBAttrCert
                 }
                 Critical = SBASN1Tree.__Global.ASN1ReadBoolean(t);
             }
-            t = Tag.GetField(i);
+            t = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(i));
             i += 1;
             if ((t.TagId) != 4)
             {
@@ -167,7 +167,7 @@ namespace SBAttrCert
             {
                 throw new EElAttrCertificateError(37377, "Wrong attribute certificate format");
             }
-            TElASN1SimpleTag t = Tag.GetField(0);
+            TElASN1SimpleTag t = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(0));
             if ((t.TagId) != 6)
             {
                 throw new EElAttrCertificateError(37377, "Wrong attribute certificate format");
@@ -296,7 +296,7 @@ namespace SBAttrCert
                     {
                         RaiseInvalidExtensionError();
                     }
-                    TElASN1ConstrainedTag Tag = OuterTag.GetField(0);
+                    TElASN1ConstrainedTag Tag = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(OuterTag.GetField(0));
                     FTargets.LoadFromTag(Tag);
                 }
                 else
@@ -499,7 +499,7 @@ namespace SBAttrCert
                     TElACTargets Targets = new TElACTargets();
                     try
                     {
-                        Targets.LoadFromTag(Tag.GetField(stop1));
+                        Targets.LoadFromTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(stop1)));
                         FTargets.Add(Targets);
                     }
                     catch (System.Exception)
@@ -524,7 +524,7 @@ namespace SBAttrCert
                 i1 = i1 + 1;
                 do
                 {
-                    TElASN1ConstrainedTag Target = Tag.GetField(Tag.AddField(true));
+                    TElASN1ConstrainedTag Target = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Tag.AddField(true)));
                     (FTargets[stop1] as TElACTargets).SaveToTag(Target);
                     stop1 += 1;
                 } while (!(stop1 == i1));
@@ -599,7 +599,7 @@ namespace SBAttrCert
                 {
                     // The tag type of each element is not checked, so any simple element's content
                     // is accepted as an OID.
-                    TElASN1SimpleTag Attr = Tag.GetField(stop1);
+                    TElASN1SimpleTag Attr = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(stop1));
                     FOIDs.Add(Attr.Content);
                     stop1 += 1;
                 } while (!(stop1 == i1));
@@ -618,7 +618,7 @@ namespace SBAttrCert
                 {
                     // Each element is added as a simple tag with only its content set; the tag id
                     // is left at the default of the tree library.
-                    TElASN1SimpleTag Attr = Tag.GetField(Tag.AddField(false));
+                    TElASN1SimpleTag Attr = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(Tag.AddField(false)));
                     Attr.Content = FOIDs[stop1];
                     stop1 += 1;
                 } while (!(stop1 == i1));
@@ -699,16 +699,16 @@ namespace SBAttrCert
             {
                 throw new EElAttrCertificateError(37377, "Wrong attribute certificate format");
             }
-            TElASN1ConstrainedTag T = Tag.GetField(0);
+            TElASN1ConstrainedTag T = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0));
             FACIssuer.LoadFromTag(T);
-            TElASN1SimpleTag t = Tag.GetField(1);
+            TElASN1SimpleTag t = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(1));
             if (!t.CheckType(2, false))
             {
                 throw new EElAttrCertificateError(37377, "Wrong attribute certificate format");
             }
             // The serial is kept as the raw INTEGER content bytes, not as a number.
             FACSerial = t.Content;
-            T = Tag.GetField(2);
+            T = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(2));
             if (!T.CheckType(48, true))
             {
                 throw new EElAttrCertificateError(37377, "Wrong attribute certificate format");
@@ -720,7 +720,7 @@ namespace SBAttrCert
                 i1 = i1 + 1;
                 do
                 {
-                    TElASN1ConstrainedTag Attr = T.GetField(stop1);
+                    TElASN1ConstrainedTag Attr = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(T.GetField(stop1));
                     TElACAttribute Attribute = new TElACAttribute();
                     try
                     {
@@ -742,16 +742,16 @@ namespace SBAttrCert
         public void SaveToTag(TElASN1ConstrainedTag Tag)
         {
             Tag.TagId = 48;
-            TElASN1SimpleTag T = Tag.GetField(Tag.AddField(false));
+            TElASN1SimpleTag T = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(Tag.AddField(false)));
             FACIssuer.SaveToTag(T);
-            T = Tag.GetField(Tag.AddField(false));
+            T = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(Tag.AddField(false)));
             T.TagId = 2;
             T.Content = FACSerial;
             // An empty attribute list is not written at all, so the output then has two fields and
             // LoadFromTag, which requires three, cannot read it back.
             if (FAttrs.Count > 0)
             {
-                TElASN1ConstrainedTag Attributes = Tag.GetField(Tag.AddField(true));
+                TElASN1ConstrainedTag Attributes = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Tag.AddField(true)));
                 Attributes.TagId = 48;
                 int i1 = FAttrs.Count - 1;
                 int stop1 = 0;
@@ -760,7 +760,7 @@ namespace SBAttrCert
                     i1 = i1 + 1;
                     do
                     {
-                        TElASN1ConstrainedTag Attr = Attributes.GetField(Attributes.AddField(true));
+                        TElASN1ConstrainedTag Attr = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Attributes.GetField(Attributes.AddField(true)));
                         (FAttrs[stop1] as TElACAttribute).SaveToTag(Attr);
                         stop1 += 1;
                     } while (!(stop1 == i1));
@@ -852,7 +852,7 @@ namespace SBAttrCert
             }
             // The last field is always read as the permit flag, so the loop below covers only the
             // fields before it.
-            TElASN1SimpleTag T = Tag.GetField(Tag.Count - 1);
+            TElASN1SimpleTag T = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(Tag.Count - 1));
             FPermitSpecified = SBASN1Tree.__Global.ASN1ReadBoolean(T);
             int i1 = Tag.Count - 2;
             int stop1 = 0;
@@ -864,7 +864,7 @@ namespace SBAttrCert
                     switch (Tag.GetField(stop1).TagId)
                     {
                         case 2:
-                            T = Tag.GetField(stop1);
+                            T = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(stop1));
                             FPathLenConstraint = SBASN1Tree.__Global.ASN1ReadInteger(T);
                             break;
                         // Tags 160 and 161 are the context-specific constructed tags [0] and [1].
@@ -872,7 +872,7 @@ namespace SBAttrCert
                             FPermittedAttrs = new TElACAttrSpec();
                             try
                             {
-                                FPermittedAttrs.LoadFromTag(Tag.GetField(stop1));
+                                FPermittedAttrs.LoadFromTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(stop1)));
                             }
                             catch (System.Exception)
                             {
@@ -886,7 +886,7 @@ namespace SBAttrCert
                             FExcludedAttrs = new TElACAttrSpec();
                             try
                             {
-                                FExcludedAttrs.LoadFromTag(Tag.GetField(stop1));
+                                FExcludedAttrs.LoadFromTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(stop1)));
                             }
                             catch (System.Exception)
                             {
@@ -911,21 +911,21 @@ namespace SBAttrCert
             // A negative path length is left out of the encoding.
             if (FPathLenConstraint >= 0)
             {
-                T = Tag.GetField(Tag.AddField(false));
+                T = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(Tag.AddField(false)));
                 SBASN1Tree.__Global.ASN1WriteInteger(T, FPathLenConstraint);
             }
             if (FPermittedAttrs != null)
             {
-                TElASN1ConstrainedTag CT = Tag.GetField(Tag.AddField(true));
+                TElASN1ConstrainedTag CT = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Tag.AddField(true)));
                 FPermittedAttrs.SaveToTag(CT);
             }
             if (FExcludedAttrs != null)
             {
-                TElASN1ConstrainedTag CT = Tag.GetField(Tag.AddField(true));
+                TElASN1ConstrainedTag CT = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Tag.AddField(true)));
                 FExcludedAttrs.SaveToTag(CT);
             }
             // The permit flag is always written, even when it holds the default value.
-            T = Tag.GetField(Tag.AddField(false));
+            T = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(Tag.AddField(false)));
             SBASN1Tree.__Global.ASN1WriteBoolean(T, FPermitSpecified);
         }
 
@@ -993,7 +993,7 @@ namespace SBAttrCert
             {
                 throw new EElAttrCertificateError(37377, "Wrong attribute certificate format");
             }
-            TElASN1SimpleTag T = Tag.GetField(0);
+            TElASN1SimpleTag T = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(0));
             if (!T.CheckType(128, false))
             {
                 throw new EElAttrCertificateError(37377, "Wrong attribute certificate format");
@@ -1025,9 +1025,9 @@ namespace SBAttrCert
         public void SaveToTag(TElASN1ConstrainedTag Tag)
         {
             Tag.TagId = 48;
-            TElASN1SimpleTag T = Tag.GetField(Tag.AddField(false));
+            TElASN1SimpleTag T = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(Tag.AddField(false)));
             T.Content = FType;
-            T = Tag.GetField(Tag.AddField(false));
+            T = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(Tag.AddField(false)));
             T.Content = FValue;
             // For a constructed value, FValue already holds its header, so the header is written
             // only for a simple value.

@@ -152,31 +152,31 @@ namespace SBAttrCert
 				throw new EElAttrCertificateError(37377, "Wrong attribute certificate format");
 			if (Tag.Count < 7)
 				throw new EElAttrCertificateError(37377, "Wrong attribute certificate format");
-			TElASN1SimpleTag aSN1Tag = Tag.GetField(0);
+			TElASN1SimpleTag aSN1Tag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(0));
 			this.FVersion = SBASN1Tree.__Global.ASN1ReadInteger(aSN1Tag);
 			// Only version value 1 is accepted; any other value is rejected as a format error.
 			if (this.FVersion != 1)
 				throw new EElAttrCertificateError(37377, "Wrong attribute certificate format");
-			TElASN1ConstrainedTag aSN1Tag1 = Tag.GetField(1);
+			TElASN1ConstrainedTag aSN1Tag1 = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(1));
 			this.FHolder.LoadFromTag(aSN1Tag1);
-			aSN1Tag1 = Tag.GetField(2);
+			aSN1Tag1 = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(2));
 			this.FIssuer.LoadFromTag(aSN1Tag1);
-			aSN1Tag1 = Tag.GetField(3);
+			aSN1Tag1 = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(3));
 			this.FSignature = TElAlgorithmIdentifier.CreateFromTag(aSN1Tag1);
-			aSN1Tag = Tag.GetField(4);
+			aSN1Tag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(4));
 			// The serial number keeps the raw INTEGER content bytes, with no conversion to a
 			// number, so leading zero bytes survive a save and reload.
 			this.FSerialNumber = aSN1Tag.Content;
-			aSN1Tag1 = Tag.GetField(5);
+			aSN1Tag1 = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(5));
 			this.FValidityPeriod.LoadFromTag(aSN1Tag1);
-			aSN1Tag1 = Tag.GetField(6);
+			aSN1Tag1 = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(6));
 			// An empty attributes sequence loads without error here, but SaveToTag later refuses
 			// to write a certificate with no attributes.
 			int i = aSN1Tag1.Count - 1;
 			int attrIdx = 0; if (attrIdx <= i) { i += 1;
 			do
 			{
-				TElASN1ConstrainedTag aSN1Tag4 = aSN1Tag1.GetField(attrIdx);
+				TElASN1ConstrainedTag aSN1Tag4 = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(aSN1Tag1.GetField(attrIdx));
 				byte[] attrType = TElACAttribute.ExtractOID(aSN1Tag4);
 				if (attrType == null || attrType.Length == 0)
 					throw new EElAttrCertificateError(37377, "Wrong attribute certificate format");
@@ -208,17 +208,17 @@ namespace SBAttrCert
 			{
 				if (Tag.GetField(fieldIdx).TagId == 3)
 				{
-					aSN1Tag = Tag.GetField(fieldIdx);
+					aSN1Tag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(fieldIdx));
 					this.FIssuerUniqueID = __Global.ACReadBitString(aSN1Tag.Content);
 				}
 				else if (Tag.GetField(fieldIdx).TagId == 48)
 				{
-					aSN1Tag1 = Tag.GetField(fieldIdx);
+					aSN1Tag1 = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(fieldIdx));
 					int j = aSN1Tag1.Count - 1;
 					int extIdx = 0; if (extIdx <= j) { j += 1;
 					do
 					{
-						TElASN1ConstrainedTag aSN1Tag3 = aSN1Tag1.GetField(extIdx);
+						TElASN1ConstrainedTag aSN1Tag3 = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(aSN1Tag1.GetField(extIdx));
 						byte[] extType = TElACExtension.ExtractOID(aSN1Tag3);
 						if (extType == null || extType.Length == 0)
 							throw new EElAttrCertificateError(37377, "Wrong attribute certificate format");
@@ -260,33 +260,33 @@ namespace SBAttrCert
 			// The field order written here must match the order LoadFromTag reads, or the saved
 			// structure will not parse back.
 			Tag.TagId = 48;
-			TElASN1SimpleTag aSN1Tag = Tag.GetField(Tag.AddField(false));
+			TElASN1SimpleTag aSN1Tag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(Tag.AddField(false)));
 			SBASN1Tree.__Global.ASN1WriteInteger(aSN1Tag, this.FVersion);
-			TElASN1ConstrainedTag aSN1Tag1 = Tag.GetField(Tag.AddField(true));
+			TElASN1ConstrainedTag aSN1Tag1 = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Tag.AddField(true)));
 			this.FHolder.SaveToTag(aSN1Tag1);
-			aSN1Tag1 = Tag.GetField(Tag.AddField(true));
+			aSN1Tag1 = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Tag.AddField(true)));
 			this.FIssuer.SaveToTag(aSN1Tag1);
-			aSN1Tag1 = Tag.GetField(Tag.AddField(true));
+			aSN1Tag1 = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Tag.AddField(true)));
 			// FSignature has to be set before saving; after the constructor alone it is null.
 			this.FSignature.SaveToTag(aSN1Tag1);
-			aSN1Tag = Tag.GetField(Tag.AddField(false));
+			aSN1Tag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(Tag.AddField(false)));
 			// Tag 2 marks the serial as an ASN.1 INTEGER; its content is written as stored,
 			// without normalisation.
 			aSN1Tag.TagId = 2;
 			aSN1Tag.Content = this.FSerialNumber;
-			aSN1Tag1 = Tag.GetField(Tag.AddField(true));
+			aSN1Tag1 = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Tag.AddField(true)));
 			this.FValidityPeriod.SaveToTag(aSN1Tag1);
 			// At least one attribute is required; with an empty list an error is thrown after the
 			// earlier fields have already been added to Tag.
 			if (this.FAttributes.Count > 0)
 			{
-				aSN1Tag1 = Tag.GetField(Tag.AddField(true));
+				aSN1Tag1 = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Tag.AddField(true)));
 				aSN1Tag1.TagId = 48;
 				int i = this.FAttributes.Count - 1;
 				int attrIdx = 0; if (attrIdx <= i) { i += 1;
 				do
 				{
-					TElASN1ConstrainedTag aSN1Tag2 = aSN1Tag1.GetField(aSN1Tag1.AddField(true));
+					TElASN1ConstrainedTag aSN1Tag2 = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(aSN1Tag1.GetField(aSN1Tag1.AddField(true)));
 					(this.FAttributes[attrIdx] as TElACAttribute).SaveToTag(aSN1Tag2);
 					attrIdx++;
 				} while (i != attrIdx); }
@@ -297,19 +297,19 @@ namespace SBAttrCert
 			// leaves the field out.
 			if (this.FIssuerUniqueID != null && this.FIssuerUniqueID.Length > 0)
 			{
-				aSN1Tag = Tag.GetField(Tag.AddField(false));
+				aSN1Tag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(Tag.AddField(false)));
 				aSN1Tag.TagId = 3;
 				aSN1Tag.Content = __Global.ACWriteBitString(this.FIssuerUniqueID);
 			}
 			if (this.FExtensions.Count > 0)
 			{
-				aSN1Tag1 = Tag.GetField(Tag.AddField(true));
+				aSN1Tag1 = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Tag.AddField(true)));
 				aSN1Tag1.TagId = 48;
 				int i = this.FExtensions.Count - 1;
 				int extIdx = 0; if (extIdx <= i) { i += 1;
 				do
 				{
-					TElASN1ConstrainedTag aSN1Tag3 = aSN1Tag1.GetField(aSN1Tag1.AddField(true));
+					TElASN1ConstrainedTag aSN1Tag3 = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(aSN1Tag1.GetField(aSN1Tag1.AddField(true)));
 					(this.FExtensions[extIdx] as TElACExtension).SaveToTag(aSN1Tag3);
 					extIdx++;
 				} while (i != extIdx); }
@@ -513,12 +513,12 @@ namespace SBAttrCert
 			SBUtils.__Global.CheckLicenseKey();
 			if (Tag.Count != 1)
 				throw new EElAttrCertificateError(37377, "Wrong attribute certificate format");
-			Tag = Tag.GetField(0);
+			Tag = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0));
 			if (!Tag.CheckType(48, true))
 				throw new EElAttrCertificateError(37377, "Wrong attribute certificate format");
 			if (Tag.Count != 3)
 				throw new EElAttrCertificateError(37377, "Wrong attribute certificate format");
-			TElASN1ConstrainedTag aSN1Tag = Tag.GetField(0);
+			TElASN1ConstrainedTag aSN1Tag = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0));
 			this.FCertInfo.LoadFromTag(aSN1Tag);
 			int sPos = 0;
 			// The first SaveToBuffer call uses the empty buffer to get the encoded size into sPos;
@@ -528,11 +528,11 @@ namespace SBAttrCert
 			SBUtils.__Global.SetLength(ref this.FData,sPos);
 			aSN1Tag.SaveToBuffer(ref this.FData, 0, ref sPos);
 			SBUtils.__Global.SetLength(ref this.FData,sPos);
-			aSN1Tag = Tag.GetField(1);
+			aSN1Tag = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(1));
 			// FSignatureAlg is kept for callers only; Validate checks against the signature
 			// algorithm stored inside CertInfo.
 			this.FSignatureAlg = TElAlgorithmIdentifier.CreateFromTag(aSN1Tag);
-			TElASN1SimpleTag aSN1Tag1 = Tag.GetField(2);
+			TElASN1SimpleTag aSN1Tag1 = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(2));
 			if (!aSN1Tag1.CheckType(3, false))
 				throw new EElAttrCertificateError(37377, "Wrong attribute certificate format");
 			this.FSignatureValue = __Global.ACReadBitString(aSN1Tag1.Content);

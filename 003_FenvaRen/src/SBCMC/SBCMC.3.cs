@@ -135,7 +135,7 @@ namespace SBCMC
                 FltagMain = TElASN1ConstrainedTag.CreateInstance();
                 FltagMain.TagId = (int)SB_ASN1_SEQUENCE;
 
-                ftagToken = FltagMain.GetField(FltagMain.AddField(false));
+                ftagToken = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(FltagMain.GetField(FltagMain.AddField(false)));
                 ASN1WriteInteger(ftagToken, FBodyPartId);
 
                 ftagTokens = FltagMain.GetField(FltagMain.AddField(true)) as TElASN1ConstrainedTag;
@@ -144,7 +144,7 @@ namespace SBCMC
                 // A null BodyIds array is written as an empty sequence rather than failing.
                 for (i = 0; i < (FBodyIds == null ? 0 : FBodyIds.Length); i++ )
 				{
-					ftagToken = ftagTokens.GetField(ftagTokens.AddField(false));
+					ftagToken = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(ftagTokens.GetField(ftagTokens.AddField(false)));
 					ASN1WriteInteger(ftagToken, FBodyIds[i]);                    
                 }
 
@@ -342,11 +342,11 @@ namespace SBCMC
                 FltagMain = TElASN1ConstrainedTag.CreateInstance();
                 FltagMain.TagId = (int)SB_ASN1_SEQUENCE;
 
-                FltagToken = FltagMain.GetField(FltagMain.AddField(false));
+                FltagToken = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(FltagMain.GetField(FltagMain.AddField(false)));
                 // IssuerName must be assigned before saving; it is dereferenced without a check.
                 FIssuerName.SaveToTag(FltagToken);
 
-                FltagToken = FltagMain.GetField(FltagMain.AddField(false));
+                FltagToken = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(FltagMain.GetField(FltagMain.AddField(false)));
                 ASN1WriteInteger(FltagToken, FSerialNumber);
 
                 SaveToBuffer = FltagMain.SaveToBuffer(ref Buffer, StartIndex, ref Size);
@@ -580,7 +580,7 @@ namespace SBCMC
                 // position directly after the issuer where the loader looks for it.
                 if(FCRLName != null)
                 {
-                    ftagToken = FltagMain.GetField(FltagMain.AddField(false));
+                    ftagToken = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(FltagMain.GetField(FltagMain.AddField(false)));
                     FCRLName.SaveToTag(ftagToken);
                 }
 
@@ -588,7 +588,7 @@ namespace SBCMC
                 // written, and after a load it reads back as unset.
                 if(FTime != DateTime.FromOADate(0))
                 {
-                    ftagToken = FltagMain.GetField(FltagMain.AddField(false));
+                    ftagToken = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(FltagMain.GetField(FltagMain.AddField(false)));
                     // With WriteHeader off the content is emitted as is, so the generalized time
                     // helper is expected to return a complete encoded element, tag and length
                     // included.
@@ -600,7 +600,7 @@ namespace SBCMC
                 // that finds no bit string leaves the value at 0.
                 if(FReasonFlags != 0)
                 {
-                    ftagToken = FltagMain.GetField(FltagMain.AddField(false));
+                    ftagToken = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(FltagMain.GetField(FltagMain.AddField(false)));
                     ftagToken.WriteHeader = false;
                     ftagToken.Content = WriteReasonFlags(FReasonFlags);
                 }
@@ -894,10 +894,10 @@ namespace SBCMC
                 // IssuerName must be assigned before saving; it is dereferenced without a check.
                 FIssuerName.SaveToTag(ftagIssuer);
 
-                ftagToken = FltagMain.GetField(FltagMain.AddField(false));
+                ftagToken = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(FltagMain.GetField(FltagMain.AddField(false)));
                 ASN1WriteInteger(ftagToken, FSerialNumber);                    
                     
-                ftagToken = FltagMain.GetField(FltagMain.AddField(false));
+                ftagToken = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(FltagMain.GetField(FltagMain.AddField(false)));
 				ASN1WriteInteger(ftagToken, FReason);                    
 				// The reason is written with the integer helper and then retagged as ENUMERATED,
 				// which the loader requires at position 2.
@@ -907,7 +907,7 @@ namespace SBCMC
                 // date, which marks it as unset.
                 if(FInvalidityDate != DateTime.FromOADate(0))
                 {
-                    ftagToken = FltagMain.GetField(FltagMain.AddField(false));
+                    ftagToken = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(FltagMain.GetField(FltagMain.AddField(false)));
                     ftagToken.WriteHeader = false;
                     ftagToken.Content = WriteGeneralizedTime(FInvalidityDate);
                 }
@@ -916,7 +916,7 @@ namespace SBCMC
                 // default.
                 if((FSharedSecret == null? 0 : FSharedSecret.Length) > 0)
                 {
-                    ftagToken = FltagMain.GetField(FltagMain.AddField(false));
+                    ftagToken = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(FltagMain.GetField(FltagMain.AddField(false)));
                     ftagToken.WriteHeader = false;
                     ftagToken.Content = WriteOctetString(FSharedSecret);
                 }
@@ -925,7 +925,7 @@ namespace SBCMC
                 // the empty default.
                 if((FComment == null? 0 : FComment.Length) > 0)
                 {
-                    ftagToken = FltagMain.GetField(FltagMain.AddField(false));
+                    ftagToken = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(FltagMain.GetField(FltagMain.AddField(false)));
                     ftagToken.WriteHeader = false;
                     ftagToken.Content = WriteUTF8String(FComment);
                 }

@@ -83,7 +83,7 @@ namespace SBCMC
                 {
                     __with3 = (SBASN1Tree.TElASN1CustomTag)Field.GetField(Field.AddField(true));
                     TaggedAttribute = (FControlSequence[i] as TElTaggedAttribute);
-                    TaggedAttribute.SaveToTag(__with3);
+                    TaggedAttribute.SaveToTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(__with3));
                 }
                 Field = (SBASN1Tree.TElASN1ConstrainedTag)Root.GetField(Root.AddField(true));
                 Field.TagId = (byte)SBConstants._Fields.SB_ASN1_SEQUENCE;
@@ -91,7 +91,7 @@ namespace SBCMC
                 {
                     __with3 = (SBASN1Tree.TElASN1CustomTag)Field.GetField(Field.AddField(true));
                     TaggedContentInfo = (FCMSSequence[i] as TElTaggedContentInfo);
-                    TaggedContentInfo.SaveToTag(__with3);
+                    TaggedContentInfo.SaveToTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(__with3));
                 }
                 Field = (SBASN1Tree.TElASN1ConstrainedTag)Root.GetField(Root.AddField(true));
                 Field.TagId = (byte)SBConstants._Fields.SB_ASN1_SEQUENCE;
@@ -99,7 +99,7 @@ namespace SBCMC
                 {
                     __with3 = (SBASN1Tree.TElASN1CustomTag)Field.GetField(Field.AddField(true));
                     OtherMsg = (FOtherMsgSequence[i] as TElOtherMsg);
-                    OtherMsg.SaveToTag(__with3);
+                    OtherMsg.SaveToTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(__with3));
                 }
                 // Size is handed through unchanged. Its meaning on input and output, and the
                 // result, are those of the tree's own SaveToBuffer.
@@ -154,7 +154,7 @@ namespace SBCMC
                         // If an element fails to load, only that element is freed and the
                         // exception is rethrown. Elements already added by earlier iterations stay
                         // in their list.
-                        TaggedAttribute.LoadFromTag((SBASN1Tree.TElASN1CustomTag)Field.GetField(I));
+                        TaggedAttribute.LoadFromTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Field.GetField(I)));
                         FControlSequence.Add(TaggedAttribute);
                     }
                     catch (System.Exception)
@@ -170,7 +170,7 @@ namespace SBCMC
                     TaggedContentInfo = new TElTaggedContentInfo();
                     try
                     {
-                        TaggedContentInfo.LoadFromTag((SBASN1Tree.TElASN1CustomTag)Field.GetField(I));
+                        TaggedContentInfo.LoadFromTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Field.GetField(I)));
                         FCMSSequence.Add(TaggedContentInfo);
                     }
                     catch (System.Exception)
@@ -186,7 +186,7 @@ namespace SBCMC
                     OtherMsg = new TElOtherMsg();
                     try
                     {
-                        OtherMsg.LoadFromTag((SBASN1Tree.TElASN1CustomTag)Field.GetField(I));
+                        OtherMsg.LoadFromTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Field.GetField(I)));
                         FOtherMsgSequence.Add(OtherMsg);
                     }
                     catch (System.Exception)

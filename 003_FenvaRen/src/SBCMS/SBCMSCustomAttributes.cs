@@ -30,7 +30,7 @@ namespace SBCMS
                 !Tag.GetField(0).CheckType(48, true))
                 throw new EElCMSError(9221, "Invalid OCSP responses ID");
             
-            FOCSPIdentifier.LoadFromTag(Tag.GetField(0));
+            FOCSPIdentifier.LoadFromTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)));
 
             // The optional second field may be a constructed SEQUENCE or a primitive OCTET STRING
             // (4). Both are handed to FOCSPHash, and any other type is ignored, leaving the hash
@@ -46,9 +46,9 @@ namespace SBCMS
             Tag.TagId = 48;
             // Both fields are always written, even when the hash was never set, so this output
             // always has two fields.
-            TElASN1ConstrainedTag V=Tag.GetField(Tag.AddField(true));
+            TElASN1ConstrainedTag V=SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Tag.AddField(true)));
             FOCSPIdentifier.SaveToTag(V);
-            V=Tag.GetField(Tag.AddField(true));
+            V=SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Tag.AddField(true)));
             FOCSPHash.SaveToTag(V);
         }
 
@@ -206,15 +206,15 @@ namespace SBCMS
             TElASN1ConstrainedTag V;
             if (Tag.GetField(Pos).CheckType(160, true))
             {
-                V = Tag.GetField(Pos);
+                V = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Pos));
                 // Each part must wrap exactly one SEQUENCE that wraps exactly one SEQUENCE of
                 // entries. Any other nesting is skipped without error and Pos still moves on.
                 if ((V.Count == 1) && V.GetField(0).CheckType(48, true))
                 {
-                    V = V.GetField(0);
+                    V = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(V.GetField(0));
                     if ((V.Count == 1) && V.GetField(0).CheckType(48, true))
                     {
-                        V = V.GetField(0);
+                        V = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(V.GetField(0));
                         int ICnt = V.Count - 1;
                         int I = 0;
                         if (I <= ICnt) do
@@ -225,7 +225,7 @@ namespace SBCMS
                                     int J = AddCRLID();
                                     try
                                     {
-                                        this[J].LoadFromTag(V.GetField(I));
+                                        this[J].LoadFromTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(V.GetField(I)));
                                     }
                                     catch (System.Exception E)
                                     {
@@ -254,13 +254,13 @@ namespace SBCMS
                 return;
             if (Tag.GetField(Pos).CheckType(161, true))
             {
-                V = Tag.GetField(Pos);
+                V = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Pos));
                 if ((V.Count == 1) && V.GetField(0).CheckType(48, true))
                 {
-                    V = V.GetField(0);
+                    V = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(V.GetField(0));
                     if ((V.Count == 1) && V.GetField(0).CheckType(48, true))
                     {
-                        V = V.GetField(0);
+                        V = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(V.GetField(0));
                         int ICnt = V.Count - 1;
                         int I = 0;
                         if (I <= ICnt) do
@@ -270,7 +270,7 @@ namespace SBCMS
                                     int J = AddOCSPID();
                                     try
                                     {
-                                        get_OCSPIDs(J).LoadFromTag(V.GetField(I));
+                                        get_OCSPIDs(J).LoadFromTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(V.GetField(I)));
                                     }
                                     catch (System.Exception E)
                                     {
@@ -293,10 +293,10 @@ namespace SBCMS
                 return;
             if (Tag.GetField(Pos).CheckType(162, true))
             {
-                V = Tag.GetField(Pos);
+                V = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Pos));
                 if ((V.Count == 1) && (V.GetField(0).CheckType(48, true)))
                 {
-                    V = V.GetField(0);
+                    V = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(V.GetField(0));
                     // The other-references part must be an OID (6) followed by one element. That
                     // element is kept whole, with its header, as encoded bytes.
                     if ((V.Count == 2) && (V.GetField(0).CheckType(6, false)))
@@ -329,11 +329,11 @@ namespace SBCMS
             // if it is empty or excluded by the write mode, leaving an empty inner SEQUENCE.
             if (((AddCRLs && (CRLIDCount > 0)) || AddASN1ExplicitTagsForEmptyRecords))
             {
-                V = Tag.GetField(Tag.AddField(true));
+                V = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Tag.AddField(true)));
                 V.TagId = 160;
-                S = V.GetField(V.AddField(true));
+                S = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(V.GetField(V.AddField(true)));
                 S.TagId = 48;
-                S = S.GetField(S.AddField(true));
+                S = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(S.GetField(S.AddField(true)));
                 S.TagId = 48;
                 if (AddCRLs)
                 {
@@ -341,7 +341,7 @@ namespace SBCMS
                     int I = 0;
                     if (I <= ICnt) do
                         {
-                            TElASN1ConstrainedTag RCRL = S.GetField(S.AddField(true));
+                            TElASN1ConstrainedTag RCRL = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(S.GetField(S.AddField(true)));
                             this[I].SaveToTag(RCRL);
                             ++I;
                         }
@@ -350,11 +350,11 @@ namespace SBCMS
             }
             if (((AddOCSPs && (OCSPIDCount > 0)) || AddASN1ExplicitTagsForEmptyRecords))
             {
-                V = Tag.GetField(Tag.AddField(true));
+                V = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Tag.AddField(true)));
                 V.TagId = 161;
-                S = V.GetField(V.AddField(true));
+                S = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(V.GetField(V.AddField(true)));
                 S.TagId = 48;
-                S = S.GetField(S.AddField(true));
+                S = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(S.GetField(S.AddField(true)));
                 S.TagId = 48;
                 if (AddOCSPs)
                 {
@@ -362,7 +362,7 @@ namespace SBCMS
                     int I = 0;
                     if (I <= ICnt) do
                         {
-                            TElASN1ConstrainedTag RCRL = S.GetField(S.AddField(true));
+                            TElASN1ConstrainedTag RCRL = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(S.GetField(S.AddField(true)));
                             get_OCSPIDs(I).SaveToTag(RCRL);
                             ++I;
                         }
@@ -373,14 +373,14 @@ namespace SBCMS
             // type OID is set.
             if ((WriteMode == TSBCMSRevocationRefsWriteMode.rrwmWriteAll) && (((FOtherRevType == null)?0:FOtherRevType.Length) > 0))
             {
-                V = Tag.GetField(Tag.AddField(true));
+                V = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Tag.AddField(true)));
                 V.TagId = 162;
-                S = V.GetField(V.AddField(true));
+                S = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(V.GetField(V.AddField(true)));
                 S.TagId = 48;
-                TElASN1SimpleTag ST = S.GetField(S.AddField(false));
+                TElASN1SimpleTag ST = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(S.GetField(S.AddField(false)));
                 ST.TagId = 6;
                 ST.Content = FOtherRevType;
-                ST = S.GetField(S.AddField(false));
+                ST = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(S.GetField(S.AddField(false)));
                 // The header is suppressed because FOtherRevRefs already holds a full encoded
                 // element as loaded above, and writing a header would wrap it a second time.
                 ST.WriteHeader = false;
@@ -638,7 +638,7 @@ namespace SBCMS
                     int I = 0;
                     if (I <= ICnt) do
                         {
-                            TElASN1ConstrainedTag R = Root.GetField(Root.AddField(true));
+                            TElASN1ConstrainedTag R = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Root.GetField(Root.AddField(true)));
                             this[I].SaveToTag(R, FAddASN1ExplicitTagsForEmptyRecords, FWriteMode);
                             ++I;
                         }
@@ -689,7 +689,7 @@ namespace SBCMS
                 {
                     throw new EElCMSError(9218, "Invalid revocation references");
                 }
-                TElASN1ConstrainedTag Rf = Root.GetField(0);
+                TElASN1ConstrainedTag Rf = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Root.GetField(0));
                 int ICnt = Rf.Count - 1;
                 int I = 0;
                 if (I <= ICnt) do
@@ -697,7 +697,7 @@ namespace SBCMS
                         if (Rf.GetField(I).IsConstrained)
                         {
                             int J = Add();
-                            this[J].LoadFromTag(Rf.GetField(I));
+                            this[J].LoadFromTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Rf.GetField(I)));
                         }
                         ++I;
                     }

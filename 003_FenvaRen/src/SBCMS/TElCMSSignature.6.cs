@@ -1033,10 +1033,10 @@ public partial class TElCMSSignature : SBUtils.TSBDisposableBase
 		try
 		{
 			seq.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
-			SBASN1Tree.TElASN1SimpleTag fld = seq.GetField(seq.AddField(false));
+			SBASN1Tree.TElASN1SimpleTag fld = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(seq.GetField(seq.AddField(false)));
 			fld.TagId = SBASN1.__Global.SB_ASN1_OBJECT_IDENTIFIER;
 			fld.Content = OID;
-			fld = seq.GetField(seq.AddField(false));
+			fld = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(seq.GetField(seq.AddField(false)));
 			fld.TagId = SBASN1.__Global.SB_ASN1_SET;
 			fld.Content = Value;
 			var bufferLength = 0;
@@ -1097,11 +1097,11 @@ public partial class TElCMSSignature : SBUtils.TSBDisposableBase
 		try
 		{
 			EncValAttributes.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
-			SBASN1Tree.TElASN1ConstrainedTag HashAlg = EncValAttributes.GetField(EncValAttributes.AddField(true));
+			SBASN1Tree.TElASN1ConstrainedTag HashAlg = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(EncValAttributes.GetField(EncValAttributes.AddField(true)));
 			// The algorithm identifier is written with empty parameters; the final argument
 			// decides how those empty parameters are encoded.
 			SBPKCS7Utils.__Global.SaveAlgorithmIdentifier(HashAlg, SBConstants.__Global.GetOIDByAlgorithm(HashAlgorithm), SBUtils.__Global.EmptyArray(), 0, true);
-			SBASN1Tree.TElASN1ConstrainedTag CertTag = EncValAttributes.GetField(EncValAttributes.AddField(true));
+			SBASN1Tree.TElASN1ConstrainedTag CertTag = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(EncValAttributes.GetField(EncValAttributes.AddField(true)));
 			CertTag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
 			var l_ = Msg.Certificates.Count - 1;
 			for (var i = 0; i <= l_; i++)
@@ -1115,13 +1115,13 @@ public partial class TElCMSSignature : SBUtils.TSBDisposableBase
 				// straight away so it can be reused by the next item.
 				hash = self.CalculateHash(buffer, 0, bufferLength, HashAlgorithm);
 				SBUtils.__Global.ReleaseArray(ref buffer);
-				SBASN1Tree.TElASN1SimpleTag fld = CertTag.GetField(CertTag.AddField(false));
+				SBASN1Tree.TElASN1SimpleTag fld = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(CertTag.GetField(CertTag.AddField(false)));
 				fld.TagId = SBASN1.__Global.SB_ASN1_OCTETSTRING;
 				fld.Content = hash;
 				SBUtils.__Global.ReleaseArray(ref hash);
 			}
 
-			SBASN1Tree.TElASN1ConstrainedTag CRLTag = EncValAttributes.GetField(EncValAttributes.AddField(true));
+			SBASN1Tree.TElASN1ConstrainedTag CRLTag = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(EncValAttributes.GetField(EncValAttributes.AddField(true)));
 			CRLTag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
 			l_ = Msg.CRLs.Count - 1;
 			for (var i = 0; i <= l_; i++)
@@ -1133,7 +1133,7 @@ public partial class TElCMSSignature : SBUtils.TSBDisposableBase
 				SBUtils.__Global.SetLength(ref buffer, bufferLength);
 				hash = self.CalculateHash(buffer, 0, bufferLength, HashAlgorithm);
 				SBUtils.__Global.ReleaseArray(ref buffer);
-				SBASN1Tree.TElASN1SimpleTag statusInfoCrlsrefOID = CRLTag.GetField(CRLTag.AddField(false));
+				SBASN1Tree.TElASN1SimpleTag statusInfoCrlsrefOID = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(CRLTag.GetField(CRLTag.AddField(false)));
 				statusInfoCrlsrefOID.TagId = SBASN1.__Global.SB_ASN1_OCTETSTRING;
 				statusInfoCrlsrefOID.Content = hash;
 				SBUtils.__Global.ReleaseArray(ref hash);
@@ -1148,10 +1148,10 @@ public partial class TElCMSSignature : SBUtils.TSBDisposableBase
 					// gets hashed. The same TmpSeq is reused for every response, with only the
 					// content replaced.
 					TmpSeq.TagId = 0xA1;
-					SBASN1Tree.TElASN1SimpleTag OCSPRefOID = TmpSeq.GetField(TmpSeq.AddField(false));
+					SBASN1Tree.TElASN1SimpleTag OCSPRefOID = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(TmpSeq.GetField(TmpSeq.AddField(false)));
 					OCSPRefOID.TagId = SBASN1.__Global.SB_ASN1_OBJECT_IDENTIFIER;
 					OCSPRefOID.Content = (byte[])SBOCSPCommon.__Global.SB_OID_OCSP_RESPONSE;
-					SBASN1Tree.TElASN1SimpleTag OCSPRef = TmpSeq.GetField(TmpSeq.AddField(false));
+					SBASN1Tree.TElASN1SimpleTag OCSPRef = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(TmpSeq.GetField(TmpSeq.AddField(false)));
 					// The response bytes are already full DER, so no extra header is written
 					// around them.
 					OCSPRef.WriteHeader = false;
@@ -1174,7 +1174,7 @@ public partial class TElCMSSignature : SBUtils.TSBDisposableBase
 						SBUtils.__Global.ReleaseArray(ref buffer);
 						// OCSP hashes go into the same sequence as the CRL hashes, after them, so
 						// the revocation section lists CRLs first and then OCSP responses.
-						SBASN1Tree.TElASN1SimpleTag statusInfoOCSPrefOID = CRLTag.GetField(CRLTag.AddField(false));
+						SBASN1Tree.TElASN1SimpleTag statusInfoOCSPrefOID = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(CRLTag.GetField(CRLTag.AddField(false)));
 						statusInfoOCSPrefOID.TagId = SBASN1.__Global.SB_ASN1_OCTETSTRING;
 						statusInfoOCSPrefOID.Content = hash;
 						SBUtils.__Global.ReleaseArray(ref hash);
@@ -1188,7 +1188,7 @@ public partial class TElCMSSignature : SBUtils.TSBDisposableBase
 				}
 			}
 
-			SBASN1Tree.TElASN1ConstrainedTag AttrTag = EncValAttributes.GetField(EncValAttributes.AddField(true));
+			SBASN1Tree.TElASN1ConstrainedTag AttrTag = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(EncValAttributes.GetField(EncValAttributes.AddField(true)));
 			AttrTag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
 			TmpAttrs = new SBPKCS7Utils.TElPKCS7Attributes();
 			try
@@ -1208,7 +1208,7 @@ public partial class TElCMSSignature : SBUtils.TSBDisposableBase
 				{
 					buffer = TmpAttrs.get_RawAttributeSequences(i);
 					hash = self.CalculateHash(buffer, 0, buffer != null ? ((System.Array)buffer).Length : 0, HashAlgorithm);
-					SBASN1Tree.TElASN1SimpleTag unsignedAttributesRefOID = AttrTag.GetField(AttrTag.AddField(false));
+					SBASN1Tree.TElASN1SimpleTag unsignedAttributesRefOID = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(AttrTag.GetField(AttrTag.AddField(false)));
 					unsignedAttributesRefOID.TagId = SBASN1.__Global.SB_ASN1_OCTETSTRING;
 					unsignedAttributesRefOID.Content = hash;
 					SBUtils.__Global.ReleaseArray(ref hash);

@@ -36,7 +36,7 @@ namespace SBCRL
 				return result;
 			if (Tag.Count != 1)
 				return result;
-			Certs = Tag.GetField(0);
+			Certs = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0));
 			if (!Certs.IsConstrained || Certs.TagId != SBPKIConstants.__Global.SB_ASN1_SEQUENCE || Certs.Count != 3)
 				return result;
 			if (Certs.GetField(0).IsConstrained == false)

@@ -42,7 +42,7 @@ namespace SBCRL
 							// extensions empty rather than raising an error.
 							if ((tmp.Count == 1) && tmp.GetField(0).CheckType((byte) 0x30, true))
 							{
-								FExtensions.LoadFromTag(tmp.GetField(0));
+								FExtensions.LoadFromTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(tmp.GetField(0)));
 							}
 						}
 					}
@@ -101,7 +101,7 @@ namespace SBCRL
 					{
 						throw new EElCRLError((int) 8705, "Invalid CRL entry");
 					}
-					TElASN1ConstrainedTag cert = item.GetField(0);
+					TElASN1ConstrainedTag cert = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(item.GetField(0));
 					// An entry with fewer than two fields is accepted and leaves the serial number
 					// and date unchanged.
 					if (cert.Count >= 2)
@@ -113,16 +113,16 @@ namespace SBCRL
 							throw new EElCRLError((int) 8705, "Invalid CRL entry");
 						}
 
-						FSerialNumber = cert.GetField(0).Content;
+						FSerialNumber = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(cert.GetField(0)).Content;
 						// The revocation date may be UTCTime (0x17) or GeneralizedTime (0x18); any
 						// other type rejects the entry.
 						if (!cert.GetField(1).IsConstrained && (cert.GetField(1).TagId == (byte) 0x17))
 						{
-							FRevocationDate = __Global.UTCTimeToDateTime((string) __Global.StringOfBytes(cert.GetField(1).Content), (bool) false);
+							FRevocationDate = __Global.UTCTimeToDateTime((string) __Global.StringOfBytes(SBASN1Tree.TElASN1CustomTag.AsSimpleTag(cert.GetField(1)).Content), (bool) false);
 						}
 						else if (!cert.GetField(1).IsConstrained && (cert.GetField(1).TagId == (byte) 0x18))
 						{
-							FRevocationDate = __Global.GeneralizedTimeToDateTime((string) __Global.StringOfBytes(cert.GetField(1).Content));
+							FRevocationDate = __Global.GeneralizedTimeToDateTime((string) __Global.StringOfBytes(SBASN1Tree.TElASN1CustomTag.AsSimpleTag(cert.GetField(1)).Content));
 						}
 						else
 						{
@@ -133,7 +133,7 @@ namespace SBCRL
 						// Extensions creates the collection if needed.
 						if (cert.Count == 3)
 						{
-							Extensions.LoadFromTag(cert.GetField(2));
+							Extensions.LoadFromTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(cert.GetField(2)));
 						}
 					}
 				}

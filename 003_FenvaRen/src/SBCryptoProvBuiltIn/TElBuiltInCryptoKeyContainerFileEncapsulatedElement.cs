@@ -130,7 +130,7 @@ namespace SBCryptoProvBuiltIn
 						// shape is treated as a failed unprotection.
 						if ((tag.Count == 1) && (tag.GetField(0).IsConstrained))
 						{
-							finnerElement.LoadFromTag(tag.GetField(0));
+							finnerElement.LoadFromTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(tag.GetField(0)));
 						}
 						else
 						{
@@ -415,7 +415,7 @@ namespace SBCryptoProvBuiltIn
 			}
 			if ((Tag.TagId == 160) && (Tag.Count == 2) && (Tag.GetField(0).CheckType(48, true)) && (Tag.GetField(1).IsConstrained))
 			{
-				FProtection.LoadFromTag(Tag.GetField(0), FInheritedProtection);
+				FProtection.LoadFromTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)), FInheritedProtection);
 				// Content stored without effective protection is parsed straight into a plaintext
 				// inner element. Otherwise it stays encrypted in FProtectedData until Unprotect is
 				// called.
@@ -425,7 +425,7 @@ namespace SBCryptoProvBuiltIn
 					try
 					{
 						innerElement.FInheritedProtection = FInheritedProtection;
-						innerElement.LoadFromTag(Tag.GetField(1));
+						innerElement.LoadFromTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(1)));
 						innerElement.FOuterElement = this;
 						FInnerElement = innerElement;
 					}
@@ -475,8 +475,8 @@ namespace SBCryptoProvBuiltIn
 			Tag.Clear();
 			if (FInnerElement != null || self.IsProtected)
 			{
-				FProtection.SaveToTag(Tag.GetField(Tag.AddField(true)));
-				TElASN1ConstrainedTag contentTag = Tag.GetField(Tag.AddField(true));
+				FProtection.SaveToTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Tag.AddField(true))));
+				TElASN1ConstrainedTag contentTag = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(Tag.AddField(true)));
 				// With no effective protection the content slot holds the inner element itself
 				// rather than ciphertext. This mirrors the test in LoadFromTag.
 				if (FProtection.FProtType == TElBuiltInCryptoKeyContainerFileProtectionType.ptNoProtection || ((FProtection.FProtType == TElBuiltInCryptoKeyContainerFileProtectionType.ptInherited) && (FInheritedProtection.FProtType == TElBuiltInCryptoKeyContainerFileProtectionType.ptNoProtection)))

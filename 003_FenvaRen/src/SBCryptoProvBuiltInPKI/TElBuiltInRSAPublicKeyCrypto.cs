@@ -205,7 +205,7 @@ namespace SBCryptoProvBuiltInPKI{
 							(customTag1.GetField(0).CheckType(48, true) && 
 						     customTag1.GetField(1).CheckType(4, false)))
 						{
-							resultBytes = customTag1.GetField(1).Content;
+							resultBytes = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(customTag1.GetField(1)).Content;
 							customTag = customTag1.GetField(0);
 							if (!(customTag is TElASN1ConstrainedTag))
 							{
@@ -217,7 +217,7 @@ namespace SBCryptoProvBuiltInPKI{
 							// parameter element.
 							if (customTag1.Count <= 2 && customTag1.GetField(0).CheckType(6, false))
 							{
-								HashAlg = customTag1.GetField(0).Content;
+								HashAlg = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(customTag1.GetField(0)).Content;
 								if (customTag1.Count == 2)
 								{
 									// The first SaveToBuffer call with an empty buffer reports the

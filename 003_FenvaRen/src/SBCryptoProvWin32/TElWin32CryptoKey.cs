@@ -160,7 +160,7 @@ namespace SBCryptoProvWin32
 								// empty.
 								if (Tag.Count == 1 && Tag.GetField(0).CheckType(SB_ASN1_INTEGER, false))
 								{
-									FDSAY = ((TElASN1CustomTag)Tag.GetField(0)).Content;
+									FDSAY = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(0)).Content;
 									Found = true;
 								}
 							}

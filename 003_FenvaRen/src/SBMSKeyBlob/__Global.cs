@@ -284,7 +284,7 @@ internal static bool EncodeRSAPublicKey(byte[] Modulus, byte[] Exponent, ref byt
         
         Pair = TElASN1ConstrainedTag.CreateInstance();
         Pair.TagId = SB_ASN1_SEQUENCE;
-        Tag = Pair.GetField(Pair.AddField(false));
+        Tag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Pair.GetField(Pair.AddField(false)));
         Tag.TagId = SB_ASN1_INTEGER;
         // An INTEGER whose top bit is set would read as negative, so a leading zero byte is added.
         // For example, a 256-byte modulus starting with 0xC3 is encoded as 257 bytes.
@@ -300,7 +300,7 @@ internal static bool EncodeRSAPublicKey(byte[] Modulus, byte[] Exponent, ref byt
         try {
             SBMove(Modulus, 0, buf, ArrayOffset, ((Array)(buf)).Length - ArrayOffset);
             Tag.Content = CloneArray(buf);
-            Tag = Pair.GetField(Pair.AddField(false));
+            Tag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Pair.GetField(Pair.AddField(false)));
             Tag.TagId = SB_ASN1_INTEGER;
             if (Exponent[0] < 0x80) {
                 SetLength(ref buf, ExponentLength);

@@ -323,7 +323,7 @@ namespace SBMessages
                     // with the certificate's public key AlgorithmIdentifier, so this child must
                     // stay the first field of algseq.
                     algseq.AddField(true);
-                    ((TElAlgorithmIdentifier)Certificate.PublicKeyAlgorithmIdentifier).SaveToTag((TElASN1CustomTag)algseq.GetField(0));
+                    ((TElAlgorithmIdentifier)Certificate.PublicKeyAlgorithmIdentifier).SaveToTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(algseq.GetField(0)));
                     tag = (TElASN1SimpleTag)algseq.GetField(algseq.AddField(false));
                     tag.TagId = Asn1BitString;
                     // The BIT STRING content is one unused-bits byte (0), followed by an OCTET
@@ -686,7 +686,7 @@ namespace SBMessages
                         return result;
                     
                     // sender's public key algorithm
-                    TElAlgorithmIdentifier alg = TElAlgorithmIdentifier.CreateFromTag((TElASN1CustomTag)keyAgreementDetails.GetField(0));
+                    TElAlgorithmIdentifier alg = TElAlgorithmIdentifier.CreateFromTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(keyAgreementDetails.GetField(0)));
                     if (alg == null)
                         return result;
 

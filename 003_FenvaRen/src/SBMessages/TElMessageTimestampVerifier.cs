@@ -94,7 +94,7 @@ namespace SBMessages
                             	// The first out value of ProcessAlgorithmIdentifier is the
                             	// algorithm OID, despite the local name.
                             	HashAlgOID = Error;
-	                            Hash = ((TElASN1CustomTag)(R2.GetField(1))).Content;
+	                            Hash = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(R2.GetField(1)).Content;
                                 result = true;
                             }
                         }

@@ -139,9 +139,9 @@ namespace SBOCSPClient
 			// The hash algorithm taken from the reply is later passed to GetOCSPCertID, so a local
 			// ID is hashed the same way before it is compared.
 			FHashAlgorithm = SBConstants.__Global.GetHashAlgorithmByOID(AlgorithmOID);
-			FIssuerNameHash = ((TElASN1CustomTag)curr.GetField(1)).Content;
-			FIssuerKeyHash = ((TElASN1CustomTag)curr.GetField(2)).Content;
-			FSerialNumber = ((TElASN1CustomTag)curr.GetField(3)).Content;
+			FIssuerNameHash = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(curr.GetField(1)).Content;
+			FIssuerKeyHash = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(curr.GetField(2)).Content;
+			FSerialNumber = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(curr.GetField(3)).Content;
 
 			// Only a primitive [0] makes the status good and a constructed [1] makes it revoked.
 			// Any other element in this position keeps the status unknown and does not raise an
@@ -161,7 +161,7 @@ namespace SBOCSPClient
 				// If the first element is not a GeneralizedTime, RevocationTime keeps whatever
 				// value it had before.
 				if (curr.GetField(0).CheckType((int)SB_ASN1_GENERALIZEDTIME, false))
-					FRevocationTime = SBUtils.__Global.GeneralizedTimeToDateTime(SBUtils.__Global.StringOfBytes(((TElASN1CustomTag)curr.GetField(0)).Content));
+					FRevocationTime = SBUtils.__Global.GeneralizedTimeToDateTime(SBUtils.__Global.StringOfBytes(SBASN1Tree.TElASN1CustomTag.AsSimpleTag(curr.GetField(0)).Content));
 
 				FRevocationReasons = 0;
 				if ((curr.Count > 1) && (curr.GetField(1).CheckType((int)SB_ASN1_CONTEXT_SPECIFIC | (int)SB_ASN1_CONSTRUCTED, true)))
@@ -223,7 +223,7 @@ namespace SBOCSPClient
 
 			if (!Tag.GetField(2).CheckType((int)SB_ASN1_GENERALIZEDTIME, false))
 				throw new EElOCSPError("Invalid single OCSP response");
-			FThisUpdate = SBUtils.__Global.GeneralizedTimeToDateTime(SBUtils.__Global.StringOfBytes(((TElASN1CustomTag)Tag.GetField(2)).Content));
+			FThisUpdate = SBUtils.__Global.GeneralizedTimeToDateTime(SBUtils.__Global.StringOfBytes(SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(2)).Content));
 
 			int k = 3;
 			// NextUpdate stays at FromOADate(0) when the optional [0] element is absent or is not
@@ -233,7 +233,7 @@ namespace SBOCSPClient
 			{
 				curr = (TElASN1ConstrainedTag)Tag.GetField(k);
 				if ((curr.Count == 1) && (curr.GetField(0).CheckType((int)SB_ASN1_GENERALIZEDTIME, false)))
-					FNextUpdate = SBUtils.__Global.GeneralizedTimeToDateTime(SBUtils.__Global.StringOfBytes(((TElASN1CustomTag)curr.GetField(0)).Content));
+					FNextUpdate = SBUtils.__Global.GeneralizedTimeToDateTime(SBUtils.__Global.StringOfBytes(SBASN1Tree.TElASN1CustomTag.AsSimpleTag(curr.GetField(0)).Content));
 			}
 		}
 

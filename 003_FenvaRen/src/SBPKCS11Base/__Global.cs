@@ -775,7 +775,7 @@ namespace SBPKCS11Base {
 					if ((SC.Count == 1)&&(SC.GetField(0).CheckType(0x30, true))) {
 						C = new SBRDN.TElRelativeDistinguishedName();
 						try {
-							C.LoadFromTag(SC.GetField(0),false);
+							C.LoadFromTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(SC.GetField(0)),false);
 							MethodName = SBStrUtils.__Global.UTF8ToStr(C.GetFirstValueByOID((byte[])SB_OID_PKCS11_LASTERRORMTD));
 							ErrorStr = SBStrUtils.__Global.UTF8ToStr(C.GetFirstValueByOID((byte[])SB_OID_PKCS11_LASTERRORSTR));
 							ErrorClassName = SBStrUtils.__Global.UTF8ToStr(C.GetFirstValueByOID((byte[])SB_OID_PKCS11_LASTERRORCLASS));

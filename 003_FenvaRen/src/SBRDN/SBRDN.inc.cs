@@ -260,7 +260,7 @@ using SBStringList;
 					{
 						return result;
 					}
-					TElASN1ConstrainedTag  ChildTag = Tag.GetField(k);
+					TElASN1ConstrainedTag  ChildTag = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(k));
 					int stop05 = ChildTag.Count - 1;
 					for (int j = 0; j <= stop05; j++)
 					{
@@ -268,7 +268,7 @@ using SBStringList;
 						{
 							return result;
 						}
-						TElASN1ConstrainedTag  Value = ChildTag.GetField(j);
+						TElASN1ConstrainedTag  Value = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(ChildTag.GetField(j));
 						if (Value.Count != 2)
 						{
 							return result;
@@ -277,7 +277,7 @@ using SBStringList;
 						{
 							return result;
 						}
-						byte[] OID = Value.GetField(0).Content;
+						byte[] OID = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Value.GetField(0)).Content;
 
 						int Offset = 0;
 						
@@ -369,7 +369,7 @@ using SBStringList;
 			// the constructed name itself.
 			if ((Tag.Count < 1) || (!Tag.GetField(0).IsConstrained))
 				return result;
-			result = LoadFromTag(Tag.GetField(0), IgnoreTopSequence);
+			result = LoadFromTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)), IgnoreTopSequence);
 		}
 		finally
 		{

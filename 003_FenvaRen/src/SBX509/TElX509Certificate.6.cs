@@ -214,7 +214,7 @@ namespace SBX509
 				if (Tag.Count == 2 && Tag.GetField(0).CheckType(48, true) && Tag.GetField(1).CheckType(3, false)) {
 					try {
 						try {
-							FtbsCertificate.FSubjectPublicKeyInfo.FAlgorithm = SBAlgorithmIdentifier.TElAlgorithmIdentifier.CreateFromTag((TElASN1CustomTag)(Tag.GetField(0)));
+							FtbsCertificate.FSubjectPublicKeyInfo.FAlgorithm = SBAlgorithmIdentifier.TElAlgorithmIdentifier.CreateFromTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)));
 						} catch (SBAlgorithmIdentifier.EElAlgorithmIdentifierError E) {
 							if (SBUtils.__Global.DefaultExceptionHandler(E)) {
 								throw;
@@ -327,7 +327,7 @@ namespace SBX509
 			if (!Tag.GetField(i).CheckType(48, true)) {
 				throw new SBX509Ext.EElCertificateError(20493, "Invalid certificate data");
 			}
-			FtbsCertificate.FSignatureIdentifier = SBAlgorithmIdentifier.TElAlgorithmIdentifier.CreateFromTag((TElASN1CustomTag)(Tag.GetField(i)));
+			FtbsCertificate.FSignatureIdentifier = SBAlgorithmIdentifier.TElAlgorithmIdentifier.CreateFromTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(i)));
 			i = i + 1;
 			if (i >= Tag.Count) {
 				throw new SBX509Ext.EElCertificateError(20493, "Invalid certificate data");
