@@ -1,6 +1,6 @@
 // Replacement for the crypto library's lost SBSHA unit: SHA-1 with the streaming context whose
-// fields its callers read. Digest words hold the digest bytes in memory order (a word written
-// little-endian gives four digest bytes), as the DigestToByteArray160 callers expect.
+// fields its callers read. Digest words are the state words, written big-endian by
+// DigestToByteArray160.
 using System;
 using System.Runtime.InteropServices;
 using SBTypes;
@@ -26,11 +26,6 @@ namespace SBSHA
 		static uint Rol(uint X, int N)
 		{
 			return (X << N) | (X >> (32 - N));
-		}
-
-		internal static uint Swap(uint X)
-		{
-			return (X >> 24) | ((X >> 8) & 0xFF00) | ((X << 8) & 0xFF0000) | (X << 24);
 		}
 
 		/// <summary>Compresses one 64-byte block taken from Chunk at Offset into A..E.</summary>
@@ -115,11 +110,11 @@ namespace SBSHA
 			for (int Offset = 0; Offset < Tail.Length; Offset += 64)
 				BlockSHA1(Tail, Offset, ref Context.A, ref Context.B, ref Context.C, ref Context.D, ref Context.E);
 			TMessageDigest160 Result = new TMessageDigest160();
-			Result.A = Swap(Context.A);
-			Result.B = Swap(Context.B);
-			Result.C = Swap(Context.C);
-			Result.D = Swap(Context.D);
-			Result.E = Swap(Context.E);
+			Result.A = Context.A;
+			Result.B = Context.B;
+			Result.C = Context.C;
+			Result.D = Context.D;
+			Result.E = Context.E;
 			Array.Clear(Context.Buffer, 0, Context.Buffer.Length);
 			Context.BufSize = 0;
 			return Result;

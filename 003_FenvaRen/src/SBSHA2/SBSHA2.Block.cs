@@ -1,5 +1,5 @@
-// Lost functions of SBSHA2 (block compression and finalization), written anew: digest words hold
-// the digest bytes in memory order, as the DigestToByteArray256/512 callers expect.
+// Lost functions of SBSHA2 (block compression and finalization), written anew: digest words are
+// the state words, written big-endian by DigestToByteArray256/512.
 using System;
 namespace SBSHA2
 {
@@ -15,16 +15,6 @@ static uint Ror32(uint X, int N)
 static ulong Ror64(ulong X, int N)
 {
 	return (X >> N) | (X << (64 - N));
-}
-
-static uint Swap32(uint X)
-{
-	return (X >> 24) | ((X >> 8) & 0xFF00) | ((X << 8) & 0xFF0000) | (X << 24);
-}
-
-static ulong Swap64(ulong X)
-{
-	return ((ulong)Swap32((uint)X) << 32) | Swap32((uint)(X >> 32));
 }
 
 /// <summary>
@@ -90,14 +80,14 @@ public static TMessageDigest256 FinalizeSHA256(ref TSHA256Context Context)
 	for (int Offset = 0; Offset < Tail.Length; Offset += 64)
 		BlockSHA256(Tail, Offset, ref Context, ref W);
 	TMessageDigest256 Result = new TMessageDigest256();
-	Result.A1 = Swap32(Context.A);
-	Result.B1 = Swap32(Context.B);
-	Result.C1 = Swap32(Context.C);
-	Result.D1 = Swap32(Context.D);
-	Result.A2 = Swap32(Context.E);
-	Result.B2 = Swap32(Context.F);
-	Result.C2 = Swap32(Context.G);
-	Result.D2 = Swap32(Context.H);
+	Result.A1 = Context.A;
+	Result.B1 = Context.B;
+	Result.C1 = Context.C;
+	Result.D1 = Context.D;
+	Result.A2 = Context.E;
+	Result.B2 = Context.F;
+	Result.C2 = Context.G;
+	Result.D2 = Context.H;
 	Context.BufSize = 0;
 	return Result;
 }
@@ -115,14 +105,14 @@ public static TMessageDigest512 FinalizeSHA512(ref TSHA512Context Context)
 	for (int Offset = 0; Offset < Tail.Length; Offset += 128)
 		BlockSHA512(Tail, Offset, ref Context, ref W);
 	TMessageDigest512 Result = new TMessageDigest512();
-	Result.A1 = Swap64(Context.A);
-	Result.B1 = Swap64(Context.B);
-	Result.C1 = Swap64(Context.C);
-	Result.D1 = Swap64(Context.D);
-	Result.A2 = Swap64(Context.E);
-	Result.B2 = Swap64(Context.F);
-	Result.C2 = Swap64(Context.G);
-	Result.D2 = Swap64(Context.H);
+	Result.A1 = Context.A;
+	Result.B1 = Context.B;
+	Result.C1 = Context.C;
+	Result.D1 = Context.D;
+	Result.A2 = Context.E;
+	Result.B2 = Context.F;
+	Result.C2 = Context.G;
+	Result.D2 = Context.H;
 	Context.BufSize = 0;
 	return Result;
 }
