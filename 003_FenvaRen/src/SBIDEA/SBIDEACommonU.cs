@@ -22,7 +22,7 @@ using SBWhirlpool;
 namespace SBIDEA
 {
 	[ComVisible(true)]
-	public class __Global
+	public partial class __Global
 	{
 		public static bool IdeaEnabled = true;
 		public const int TIDEAExpandedKeyLength = 52;

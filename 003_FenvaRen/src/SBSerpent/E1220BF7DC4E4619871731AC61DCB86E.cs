@@ -11,7 +11,7 @@ using SBConstants;
 namespace SBSerpent
 {
 	[ComVisible(true)]
-	public class __Global
+	public partial class __Global
     {
 		/// <summary>
 		/// 0x9E3779B9 is the golden-ratio constant used by the key schedule.
