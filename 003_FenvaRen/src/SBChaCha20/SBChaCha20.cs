@@ -163,13 +163,13 @@ namespace SBChaCha20
 			 // 1. Decryption must use the same counter 1.
 			 byte [] PolyKey = Poly1305KeyGen(Key, Nonce); byte[] XoredBlock = ChaCha20Encrypt(Key, Nonce, 1, Msg, MsgSize); uint auth_len;
 			int aadLen = AAD != null ? AAD.Length : 0;
-			if (Mode == SBPoly1305.TSBPoly1305Mode.mmChaCha20)
+			if (Mode == SBPoly1305.TSBPoly1305Mode.pmOpenSSH)
 			{
 				SBUtils.__Global.SetLength(ref AEADData, aadLen); SBUtils.__Global.SBMove(AAD, 0, AEADData, 0, aadLen);
 				auth_len = (uint)AEADData.Length;
 				SBUtils.__Global.SetLength(ref AEADData, (int)auth_len + XoredBlock.Length); SBUtils.__Global.SBMove(XoredBlock, 0, AEADData, (int)auth_len, XoredBlock.Length);
 			}
-			else if (Mode == SBPoly1305.TSBPoly1305Mode.mmAEAD)
+			else if (Mode == SBPoly1305.TSBPoly1305Mode.pmSSL)
 			{
 				SBUtils.__Global.SetLength(ref AEADData, aadLen); SBUtils.__Global.SBMove(AAD, 0, AEADData, 0, aadLen);
 				auth_len = (uint)AEADData.Length;
@@ -217,13 +217,13 @@ namespace SBChaCha20
 			byte[] AEADData = null; byte[] OutTag = new byte[TChaCha20StateSize]; int padLen; uint auth_len;
 			 byte [] PolyKey = Poly1305KeyGen(Key, Nonce);
 			int aadLen = AAD != null ? AAD.Length : 0;
-			if (Mode == SBPoly1305.TSBPoly1305Mode.mmChaCha20)
+			if (Mode == SBPoly1305.TSBPoly1305Mode.pmOpenSSH)
 			{
 				SBUtils.__Global.SetLength(ref AEADData, aadLen); SBUtils.__Global.SBMove(AAD, 0, AEADData, 0, aadLen);
 				auth_len = (uint)AEADData.Length;
 				SBUtils.__Global.SetLength(ref AEADData, (int)auth_len + EMsgSize); SBUtils.__Global.SBMove(EMsg, 0, AEADData, (int)auth_len, EMsgSize);
 			}
-			else if (Mode == SBPoly1305.TSBPoly1305Mode.mmAEAD)
+			else if (Mode == SBPoly1305.TSBPoly1305Mode.pmSSL)
 			{
 				SBUtils.__Global.SetLength(ref AEADData, aadLen); SBUtils.__Global.SBMove(AAD, 0, AEADData, 0, aadLen);
 				auth_len = (uint)AEADData.Length;

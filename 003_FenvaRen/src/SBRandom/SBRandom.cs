@@ -15,7 +15,7 @@ using SBConstants;
 namespace SBRandom
 {
     [ComVisible(true)]
-    public class __Global
+    public partial class __Global
     {
         public static bool G_UseSystemRandom = true;
 
