@@ -3,7 +3,7 @@ using System;
 namespace SBGOST341194
 {
   [global::System.Runtime.InteropServices.ComVisible(true)]
-	public class __Global
+	public partial class __Global
 	{
 		public const int c_GOST_DigestSize = 32;
 		internal const int c_GOST_DigestSize_1 = 31;

@@ -8,7 +8,7 @@ namespace SBGOST341194
   /// The GOST R 34.11 hash object.
   /// </summary>
   [global::System.Runtime.InteropServices.ComVisible(true)]
-  public class TElGOSTMD : SBGOSTCommon.TElGOSTBase
+  public partial class TElGOSTMD : SBGOSTCommon.TElGOSTBase
 	{
 		/// <summary> 
 		/// The hash value calculated.
