@@ -7,7 +7,6 @@ using SBZUncompressUnit;
 
 namespace SBZlib
 {
-    using TZlibContext = SBZCommonUnit.TZlibContext;
 
     [ComVisible(true)]
     public class __Global
