@@ -39,7 +39,7 @@ namespace SBStrUtils
 			return Source == null ? "" : Encoding.Unicode.GetString(Source);
 		}
 
-		public virtual void SetDefCharset(string Value)
+		protected internal virtual void SetDefCharset(string Value)
 		{
 			FDefCharset = Value;
 		}

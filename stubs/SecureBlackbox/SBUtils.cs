@@ -994,6 +994,11 @@ namespace SBUtils
 			return A < B ? A : B;
 		}
 
+		public static uint Min(uint A, uint B)
+		{
+			return A < B ? A : B;
+		}
+
 		public static int Max(int A, int B)
 		{
 			return A > B ? A : B;

@@ -1,6 +1,5 @@
 using SBStrUtils;
 using SBUtils;
-using SBCryptoProv;
 using integer = System.Int32;
 using word = System.UInt16;
 using dword = System.UInt32;

@@ -9,13 +9,10 @@ using SBDES;
 using SBBlowfish;
 using SBCAST128;
 using SBStrUtils;
-using SBDSA;
-using SBPEM;
 using SBAES;
 using SBRC2;
 using SBIDEA;
 using SBRC4;
-using SBX509Ext;
 using SBWhirlpool;
 
 

@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using SBUtils;
 using SBASN1;
 using SBASN1Tree;
-using SBX509;
 using SBRDN;
 using static SBUtils.__Global;
 namespace SBPKCS7Utils

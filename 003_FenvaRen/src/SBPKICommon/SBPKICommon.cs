@@ -1,5 +1,3 @@
-using SBX509;
-using SBCustomCertStorage;
 using SBTypes;
 using SBStringList;
 using SBConstants;

@@ -2,18 +2,13 @@ namespace SBPKICommon {
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.Drawing.Design;
-using SBPublicKeyCrypto;
 using SBConstants;
 using SBMath;
 using SBUtils;
 using SBASN1;
 using SBASN1Tree;
 using SBRandom;
-using SBRSA;
 using SBSHA;
-using SBDSA;
-using SBX509;
-using SBPKCS7;
 using SBPKICommon;
 
 	/// <summary>

@@ -4,18 +4,10 @@ namespace SBRDN
 {
 using SBUtils;
 using SBConstants;
-using SBCustomCertStorage;
-using SBX509;
-using SBPEM;
-using SBPGPKeys;
-using SBPGP;
 using SBASN1Tree;
 using SBASN1;
 using SBStrUtils;
-using SBPKCS10;
-using SBPKCS12;
 using SBPKCS7Utils;
-using SBPKCS7;
 using SBStringList;
 
 

@@ -10,16 +10,11 @@ using SBDES;
 using SBBlowfish;
 using SBCAST128;
 using SBStrUtils;
-using SBDSA;
-using SBPEM;
 using SBAES;
 using SBRC2;
 using SBIDEA;
 using SBRC4;
-using SBX509Ext;
 using SBWhirlpool;
-using SBCryptoProv;
-using SBCertValidator;
 
 
 namespace csCP1257
