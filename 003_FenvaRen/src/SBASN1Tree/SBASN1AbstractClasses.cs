@@ -396,7 +396,7 @@ namespace SBASN1Tree
 	
 	/// <exclude/>
 	[System.Runtime.InteropServices.ComVisible(true)]
-	public class TElASN1SimpleTag : TElASN1CustomTag
+	public partial class TElASN1SimpleTag : TElASN1CustomTag
 	{
 	    protected internal TElASN1DataSource FDataSource;
 

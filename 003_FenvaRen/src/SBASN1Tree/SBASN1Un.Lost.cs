@@ -48,10 +48,47 @@ namespace SBASN1Tree
 
 	public partial class TElASN1CustomTag
 	{
+		/// <summary>
+		/// Encodes the tag (as SaveToStream writes it) into Buffer at StartIndex. When Size, the
+		/// room given, is too small, nothing is written, Size gets the length needed and false is
+		/// returned, so callers measure first and then save.
+		/// </summary>
+		protected internal bool SaveThroughStream(ref byte[] Buffer, int StartIndex, ref int Size)
+		{
+			System.IO.MemoryStream Stream = new System.IO.MemoryStream();
+			SaveToStream(Stream);
+			int Needed = (int)Stream.Length;
+			if (Size < Needed || ((Buffer != null) ? Buffer.Length : 0) < StartIndex + Needed)
+			{
+				Size = Needed;
+				return false;
+			}
+			Stream.Position = 0;
+			Stream.Read(Buffer, StartIndex, Needed);
+			Size = Needed;
+			return true;
+		}
+
 		/// <summary>Identifier octet and definite length of this tag for Len content bytes.</summary>
 		protected internal byte[] ComposeHeader(long Len)
 		{
 			return __Global.ASN1WriteTagAndLength(FTagId, Len);
+		}
+	}
+
+	public partial class TElASN1ConstrainedTag
+	{
+		public override bool SaveToBuffer(ref byte[] Buffer, int StartIndex, ref int Size)
+		{
+			return SaveThroughStream(ref Buffer, StartIndex, ref Size);
+		}
+	}
+
+	public partial class TElASN1SimpleTag
+	{
+		public override bool SaveToBuffer(ref byte[] Buffer, int StartIndex, ref int Size)
+		{
+			return SaveThroughStream(ref Buffer, StartIndex, ref Size);
 		}
 	}
 }
