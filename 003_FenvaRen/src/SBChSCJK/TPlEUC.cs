@@ -5,7 +5,7 @@ namespace SBChSCJK
 	using SBChSConvBase;
 
 	[System.Runtime.InteropServices.ComVisible(true)]
-	public class __Global
+	public partial class __Global
 	{
 		public static void Initialize()
 		{

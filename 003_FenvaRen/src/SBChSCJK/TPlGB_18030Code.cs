@@ -11,7 +11,7 @@ namespace SBChSCJK
 	/// the GB_18030   encoding.</p>
 	/// </summary>
 	[System.Runtime.InteropServices.ComVisible(true)]
-	public class TPlGB_18030Code : TPlCharset
+	public partial class TPlGB_18030Code : TPlCharset
 	{
 		/// <summary>
 		/// Forwards to the metaclass, which always answers true.

@@ -8,7 +8,7 @@ namespace SBChSConv {
 /// marks the next byte to read or write.
 /// </summary>
 [System.Runtime.InteropServices.ComVisible(true)]
-public class TPlConvBuffer : SBChSConvBase.IPlConvBuffer
+public partial class TPlConvBuffer : SBChSConvBase.IPlConvBuffer
 {
   private byte[] fData;
   private int fPosition;

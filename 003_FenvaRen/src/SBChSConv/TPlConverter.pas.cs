@@ -36,7 +36,7 @@ namespace SBChSConv {
       PlCharset.SetBuffer(fInBuffer);
       fSrc = PlCharset;
     }
-    public TPlConverter() : this(__Global.GetSystemDefaultCharsetName(), __Global.GetSystemDefaultCharsetName())
+    public TPlConverter() : this(__Global.CreateCharset(__Global.GetSystemDefaultCharsetName()), __Global.CreateCharset(__Global.GetSystemDefaultCharsetName()))
     {
     }
     public TPlConverter(IPlCharset SrcCharset, IPlCharset DstCharset) 

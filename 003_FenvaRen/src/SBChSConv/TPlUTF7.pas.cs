@@ -39,7 +39,7 @@ namespace SBChSConv {
       uint result = 0;
       // Closing a base64 run pads the pending bits on the right with zeros to a full 6-bit group,
       // then writes '-' (0x2D) to go back to direct characters.
-      if (self.fState == TPlUTF7State.usDirectEscaped)
+      if (self.fState == TPlUTF7State.usBase64)
       {
         if (self.fTailBits > 0)
         {

@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using SBChSConvBase;
+using Axantum.TypeHelpers;
 
 namespace SBChSConv {
   [ComVisible(true)]

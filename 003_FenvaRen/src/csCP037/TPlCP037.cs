@@ -16,7 +16,7 @@ public class TPlCP037 : TPlTableCharset
      /// </summary>
      static TPlCP037()
      {
-        __Global.RegisterCharset(MetaClass.Instance);
+        SBChSConvBase.__Global.RegisterCharset(MetaClass.Instance);
      }
      /// <summary>
      /// Comma-separated names with no spaces; all thirteen entries name this one charset, so none

@@ -16,7 +16,7 @@ public class TPlCP1254 : TPlASCII
      /// </summary>
      static TPlCP1254()
      {
-        __Global.RegisterCharset(MetaClass.Instance);
+        SBChSConvBase.__Global.RegisterCharset(MetaClass.Instance);
      }
      /// <summary>
      /// Comma-separated names with no spaces; each entry is a name this charset can be looked up

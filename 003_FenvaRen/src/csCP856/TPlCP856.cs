@@ -16,7 +16,7 @@ public class TPlCP856 : TPlASCII
      /// </summary>
      static TPlCP856()
      {
-        __Global.RegisterCharset(MetaClass.Instance);
+        SBChSConvBase.__Global.RegisterCharset(MetaClass.Instance);
      }
      /// <summary>
      /// Comma-separated names with no spaces; each entry is a name this charset can be looked up
