@@ -13,15 +13,6 @@ namespace SBZCompressUnit
 	}
 
 	[ComVisible(true)]
-	public struct config_s
-	{
-		public ushort good_length;
-		public ushort max_lazy;
-		public ushort nice_length;
-		public ushort max_chain;
-	}
-
-	[ComVisible(true)]
 	public class __Global
 	{
 		public static int deflateInit_(ref TZStreamRec strm, int level, byte[] version)

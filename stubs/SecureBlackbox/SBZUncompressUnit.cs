@@ -8,13 +8,6 @@ using Z = SBZStreams.__Global;
 namespace SBZUncompressUnit
 {
 	[ComVisible(true)]
-	public enum inflate_mode
-	{
-		HEAD, FLAGS, TIME, OS, EXLEN, EXTRA, NAME, COMMENT, HCRC, DICTID, DICT, TYPE, TYPEDO, STORED, COPY,
-		TABLE, LENLENS, CODELENS, LEN, LENEXT, DIST, DISTEXT, MATCH, LIT, CHECK, LENGTH, DONE, BAD, MEM, SYNC
-	}
-
-	[ComVisible(true)]
 	public class __Global
 	{
 		// Window bits of each record, kept for inflateReset.

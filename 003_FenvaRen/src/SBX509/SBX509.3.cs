@@ -220,93 +220,6 @@ namespace SBXMLUtils
 
 }  // namespace SBXMLUtils
 
-namespace SBZCommonUnit 
-{
-// ************************* Pure structures and enums **************************
-
-  /// <summary>
-  /// Callback type.
-  /// </summary>
-  internal delegate void voidpf();
-
-  /// <summary>
-  /// Callback type.
-  /// </summary>
-  [ComVisible(true)]
-  public delegate byte[] TAlloc (byte[] AppData, int Items, int Size);
-
-  /// <summary>
-  /// Callback type.
-  /// </summary>
-  [ComVisible(true)]
-  public delegate void TFree (byte[] AppData, byte[] Block);
-
-  /// <summary>
-  /// A pair mapping an old offset to a new one; both are plain ints, not native pointers.
-  /// </summary>
-  [ComVisible(true)]
-  public struct ptr_table_s
-  {
-	  public int org_ptr;
-	  public int new_ptr;
-  }
-
-  [ComVisible(true)]
-  public struct static_tree_desc_s
-  {
-    /// <summary>
-    /// Either array may be null, as the field comments note, so readers must check before indexing;
-    /// extra_base offsets into extra_bits.
-    /// </summary>
-    public ct_data_s[] static_tree;  /* static tree or NULL */
-    public int[] extra_bits;      /* extra bits for each code or NULL */
-    public int extra_base;          /* base index for extra_bits */
-    public int elems;               /* max number of elements in the tree */
-    public int max_length;          /* max bit length for the codes */
-  }
-
-  [ComVisible(true)]
-  public struct tree_desc_s 
-  {
-    public ct_data_s[] dyn_tree;           /* the dynamic tree */
-    /// <summary>
-    /// max_code marks the highest used index of dyn_tree, so scans can stop there.
-    /// </summary>
-    public int max_code;            /* largest code with non zero frequency */
-    public static_tree_desc_s stat_desc;  /* the corresponding static tree */
-  }
-} // namespace SBZCommonUnit
-
-namespace SBZCompressUnit 
-{
-
-// ************************* Pure structures and enums **************************
- /* Values for max_lazy_match, good_match and max_chain_length, depending on
- * the desired pack level (0..9). The values given below have been tuned to
- * exclude worst case performance for pathological files. Better values may be
- * found for specific files.
- */
-  [ComVisible(true)]
-  public struct config_s 
-  {
-    /// <summary>
-    /// These three lengths form the lazy-matching thresholds; max_chain bounds how many hash chain
-    /// entries a search visits, and func picks the compression routine for the level.
-    /// </summary>
-    public ushort good_length; /* reduce lazy search above this match length */
-    public ushort max_lazy;    /* do not perform lazy search above this match length */
-    public ushort nice_length; /* quit search above this match length */
-    public ushort max_chain;
-    public compress_func func;
-  }
-
-  /// <summary>
-  /// Callback type.
-  /// </summary>
-  [ComVisible(true)]
-  public delegate byte compress_func(ref internal_state_s s, ref int flush);
-} // namespace SBZCompressUnit
-
 namespace SBZIPSFXMaker 
 {
 // ************************* Pure structures and enums **************************
@@ -380,49 +293,6 @@ public static class __Global
   public const string SErrCopyrightTooLong = "Copyright could not be more than 255 characters length";
 }
 } // namespace SBZIPSFXMaker
-
-namespace SBZUncompressUnit 
-{
-
-// ************************* Pure structures and enums **************************
-
-  internal enum codetype
-  {
-    CODES,
-    LENS,
-    DISTS
-  }
-
-  [ComVisible(true)]
-  public enum inflate_mode
-  {
-		/// <summary>
-		/// The order is the state machine order; DONE, BAD and MEM are terminal until a reset, so
-		/// new states must not be inserted between existing ones if values are stored.
-		/// </summary>
-		HEAD,       /* i: waiting for magic header */
-		DICTID,     /* i: waiting for dictionary check value */
-		DICT,       /* waiting for inflateSetDictionary() call */
-        TYPEB,      /* i: waiting for type bits, including last-flag bit */
-		TYPEDO,     /* i: same, but skip check to exit inflate on new block */
-		STORED,     /* i: waiting for stored size (length and dist) */
-		COPY,       /* i/o: waiting for input or output to copy stored block */
-		TABLE,      /* i: waiting for dynamic block table lengths */
-		LENLENS,    /* i: waiting for code length code lengths */
-		CODELENS,   /* i: waiting for length/lit and distance code lengths */
-		LEN,        /* i: waiting for length/lit code */
-		LENEXT,     /* i: waiting for length extra bits */
-		DIST,       /* i: waiting for distance code */
-		DISTEXT,    /* i: waiting for distance extra bits */
-		MATCH,      /* o: waiting for output space to copy string */
-		LIT,        /* o: waiting for output space to write literal */
-		CHECK,      /* i: waiting for 32-bit check value */
-		DONE,       /* finished check, done - remain here until reset */
-		BAD,        /* got a data error - remain here until reset */
-        MEM,        /* got an inflate() memory error - remain here until reset */
-        SYNC        /* looking for synchronization bytes to restart inflate() */
-	}
-} // namespace SBZUncompressUnit
 
 namespace SBZipEntities 
 {
@@ -518,29 +388,6 @@ public struct TSBZIPEncryptionContext
 	public UInt32 K2;
 } 
 } // namespace SBZipUtils
-
-namespace SBZlib 
-{
-// ************************* Pure structures and enums **************************
-
-  /// <summary>
-  /// Callback type.
-  /// </summary>
-  [ComVisible(true)]
-  public delegate bool TSBZLibOutputFunc (
-              byte[] Buffer, 
-              int Size, 
-              object Param);
-
-  [ComVisible(true)]
-  public struct TZlibContext
-  {
-    /// <summary>
-    /// The context wraps exactly one stream record.
-    /// </summary>
-    public SBZCommonUnit.TZStreamRec strm;
-  }
-} // namespace SBZlib
 
 namespace Win32Types
 {

@@ -1,37 +1,6 @@
-// Lost parts of SBZCommonUnit, written anew: the allocator delegates of the stream record, the
-// table records its alias holders name, and Adler-32 over a range (RFC 1950).
+// Lost part of SBZCommonUnit, written anew: Adler-32 over a range (RFC 1950).
 namespace SBZCommonUnit
 {
-  [System.Runtime.InteropServices.ComVisible(true)]
-  public delegate byte[] TAlloc(byte[] AppData, int Items, int Size);
-
-  [System.Runtime.InteropServices.ComVisible(true)]
-  public delegate void TFree(byte[] AppData, byte[] Block);
-
-  [System.Runtime.InteropServices.ComVisible(true)]
-  public struct ptr_table_s
-  {
-    public byte[] org_ptr;
-    public byte[] new_ptr;
-  }
-
-  [System.Runtime.InteropServices.ComVisible(true)]
-  public struct static_tree_desc_s
-  {
-    public ct_data_s[] static_tree;
-    public int extra_base;
-    public int elems;
-    public int max_length;
-  }
-
-  [System.Runtime.InteropServices.ComVisible(true)]
-  public struct tree_desc_s
-  {
-    public ct_data_s[] dyn_tree;
-    public int max_code;
-    public static_tree_desc_s stat_desc;
-  }
-
   public partial class __Global
   {
     public static uint adler32(uint adler, byte[] buf, uint index, uint len)
