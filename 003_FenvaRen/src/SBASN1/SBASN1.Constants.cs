@@ -6,6 +6,7 @@ namespace SBASN1
     public const byte SB_ASN1_BOOLEAN = 0x01;
     public const byte SB_ASN1_INTEGER = 0x02;
     public const byte SB_ASN1_BITSTRING = 0x03;
+    public const byte SB_ASN1_BIT_STRING = 0x03;
     public const byte SB_ASN1_OCTETSTRING = 0x04;
     public const byte SB_ASN1_NULL = 0x05;
     public const byte SB_ASN1_OBJECT = 0x06;
