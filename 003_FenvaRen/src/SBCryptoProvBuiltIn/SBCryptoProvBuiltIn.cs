@@ -51,10 +51,10 @@ namespace SBCryptoProvBuiltIn {
 	/// Separate from the operation, this tells which algorithm family a context holds.
 	/// </summary>
 	internal enum TSBBuiltInCryptoContextType : int {
-		cctUndefined = 0,
-		cctSymCrypto = 1,
-		cctPKICrypto = 2,
-		cctHash = 3,
+		ctUndefined = 0,
+		ctSymmetric = 1,
+		ctPublicKey = 2,
+		ctHash = 3,
 	}
 	#endregion
 
