@@ -173,6 +173,13 @@ namespace SBCryptoProvBuiltInHash
 		protected override void SetMode(int Value)
 		{
 		}
+		/// <summary>
+		/// The key length in bits is that of the raw key bytes.
+		/// </summary>
+		protected override int GetBits()
+		{
+			return (FValue != null ? FValue.Length : 0) << 3;
+		}
 
 		protected override byte [] GetIV()
 		{

@@ -60,6 +60,14 @@ namespace SBCryptoProvBuiltInPKI
         }
 
         /// <summary>
+        /// The key size is the bit length of the prime P.
+        /// </summary>
+        protected override int GetBits()
+        {
+            return SBCryptoProvBuiltInPKI.__Global.GetBitLength(FP);
+        }
+
+        /// <summary>
         /// This always throws, and ExternalGenerationSupported returns false to match it. Callers
         /// should check that method first.
         /// </summary>
@@ -114,6 +122,64 @@ namespace SBCryptoProvBuiltInPKI
             SBUtils.__Global.SetLength(ref FX, 0);
             FPublicKey = false;
             FSecretKey = false;
+        }
+
+        /// <summary>
+        /// Params are applied first. With PreserveGroupParams set and a group already present, only
+        /// a new key pair is drawn in that group; otherwise a new Bits-long prime P with generator
+        /// 2 is made as well. The secret X is random below P and Y = G^X mod P.
+        /// </summary>
+        public override void Generate(int Bits, SBCryptoProv.TElCPParameters Params = null, SBUtils.TSBProgressFunc ProgressFunc = null, object ProgressData = null)
+        {
+            if (Params != null)
+            {
+                for (int i = 0; i < Params.Count; i++)
+                    SetKeyProp(Params.get_OIDs(i), Params[i]);
+            }
+            if ((FCryptoProvider != null) && FCryptoProvider.Options.MaxPublicKeySize > 0 && Bits > FCryptoProvider.Options.MaxPublicKeySize)
+                throw new SBCryptoProvBuiltIn.EElBuiltInCryptoProviderError(88071, "Public key is too long");
+            bool KeepGroup = FPreserveGroupParams && (SBUtils.__Global.Length(FP) > 0) && (SBUtils.__Global.Length(FG) > 0);
+            SBMath.TLInt P, G, X, R, Y;
+            SBMath.__Global.LCreate(out P);
+            SBMath.__Global.LCreate(out G);
+            SBMath.__Global.LCreate(out X);
+            SBMath.__Global.LCreate(out R);
+            SBMath.__Global.LCreate(out Y);
+            try
+            {
+                if (KeepGroup)
+                {
+                    SBUtils.__Global.PointerToLInt(ref P, FP);
+                    SBUtils.__Global.PointerToLInt(ref G, FG);
+                }
+                else
+                {
+                    SBMath.__Global.LGenPrime(P, Bits >> 5, false, null, null, false);
+                    SBMath.__Global.LInit(ref G, "2");
+                }
+                SBMath.__Global.LGenerate(ref R, P.Length);
+                SBMath.__Global.LMod(R, P, ref X);
+                SBMath.__Global.LMModPower(G, X, P, ref Y, null, null, false);
+                SBUtils.__Global.SetLength(ref FP, P.Length * 4);
+                SBUtils.__Global.SetLength(ref FG, G.Length * 4);
+                SBUtils.__Global.SetLength(ref FX, X.Length * 4);
+                SBUtils.__Global.SetLength(ref FY, Y.Length * 4);
+                SBUtils.__Global.LIntToPointer(P, ref FP);
+                SBUtils.__Global.LIntToPointer(G, ref FG);
+                SBUtils.__Global.LIntToPointer(X, ref FX);
+                SBUtils.__Global.LIntToPointer(Y, ref FY);
+                SBUtils.__Global.SetLength(ref FPeerY, 0);
+                FPublicKey = true;
+                FSecretKey = true;
+            }
+            finally
+            {
+                SBMath.__Global.LDestroy(ref P);
+                SBMath.__Global.LDestroy(ref G);
+                SBMath.__Global.LDestroy(ref X);
+                SBMath.__Global.LDestroy(ref R);
+                SBMath.__Global.LDestroy(ref Y);
+            }
         }
 
         public override void ImportPublic(byte[] Buffer, int StartIndex, int Size, SBCryptoProv.TElCPParameters Params = null)

@@ -97,6 +97,18 @@ namespace SBCryptoProvBuiltInPKI
       return null;
     }
 
+    /// <summary>
+    /// The sizes Generate takes: 456 for the 57-byte Ed448 parts, 256 for Ed25519 (and for a key
+    /// with no material yet).
+    /// </summary>
+    protected override int GetBits()
+    {
+      if ((SBUtils.__Global.Length(FPublicKeyBlob) == 57) || (SBUtils.__Global.Length(FSecretKeyBlob) == 57))
+        return 456;
+      else
+        return 256;
+    }
+
     public TElBuiltInEdDSACryptoKey(TElCustomCryptoProvider CryptoProvider) : base(CryptoProvider)
     {
       // Strict validation is off by default. It can be enabled through SetKeyProp or Generate

@@ -84,6 +84,14 @@ namespace SBCryptoProvBuiltInPKI
 		/// <summary>
 		/// Keys of this class are never stored in a container.
 		/// </summary>
+		/// <summary>
+		/// The key size is the bit length of the prime P.
+		/// </summary>
+		protected override int GetBits()
+		{
+			return SBCryptoProvBuiltInPKI.__Global.GetBitLength(FP);
+		}
+
 		protected override TElCustomCryptoKeyContainer GetKeyContainer()
 		{
 			TElCustomCryptoKeyContainer Result = default(TElCustomCryptoKeyContainer);

@@ -60,6 +60,14 @@ namespace SBCryptoProvBuiltInPKI
     {
       return 29700;
     }
+    /// <summary>
+    /// The key size is the bit length of the prime P.
+    /// </summary>
+    protected override int GetBits()
+    {
+      return SBCryptoProvBuiltInPKI.__Global.GetBitLength(FP);
+    }
+
     protected override SBCryptoProv.TElCustomCryptoKeyContainer GetKeyContainer()
 	{
       return null;

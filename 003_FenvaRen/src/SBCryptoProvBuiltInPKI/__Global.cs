@@ -62,6 +62,26 @@ namespace SBCryptoProvBuiltInPKI
 			SBUtils.__Global.LIntToPointer(V, ref Arr);
 		}
 		
+		/// <summary>
+		/// Bit length of a big-endian unsigned value, e.g. a 128-byte modulus with its top bit set
+		/// gives 1024. Leading zero bytes do not count.
+		/// </summary>
+		internal static int GetBitLength(byte[] V)
+		{
+			int Len = V != null ? V.Length : 0;
+			for (int i = 0; i < Len; i++)
+			{
+				if (V[i] != 0)
+				{
+					int Bits = (Len - i - 1) * 8;
+					for (int b = V[i]; b != 0; b >>= 1)
+						Bits++;
+					return Bits;
+				}
+			}
+			return 0;
+		}
+
 		internal static readonly TByteArrayConst SB_KEYPROP_RSA_KEYFORMAT_PKCS1 = (TByteArrayConst)"pkcs#1";
 		internal static readonly TByteArrayConst SB_KEYPROP_RSA_KEYFORMAT_OAEP = (TByteArrayConst)"oaep";
 		internal static readonly TByteArrayConst SB_KEYPROP_RSA_KEYFORMAT_PSS = (TByteArrayConst)"pss";

@@ -82,6 +82,12 @@ namespace SBCryptoProvBuiltInSym
             return null;
         }
 
+
+        protected override int GetBits()
+        {
+            return SBUtils.__Global.Length(Value) << 3;
+        }
+
         /* 
         ** Constructors and destructors
         */
@@ -136,6 +142,39 @@ namespace SBCryptoProvBuiltInSym
         /// A symmetric key has one representation, so secret import and export share the public
         /// blob format.
         /// </summary>
+        /// <summary>
+        /// Reads the blob ExportPublic writes: algorithm, key and IV, each length-prefixed, then
+        /// the SHA-256 digest of everything before it, which must match.
+        /// </summary>
+        public override void ImportPublic(byte[] Buffer, int StartIndex, int Size, SBCryptoProv.TElCPParameters Params = null)
+        {
+            int skl, vl;
+            byte[] Hash = null;
+
+            try
+            {
+                if (Size < 38)
+                    throw new EElSymmetricCryptoError(88070, "Bad key material");
+                skl = (Buffer[StartIndex + 2] << 8) | Buffer[StartIndex + 3];
+                if (Size < 38 + skl)
+                    throw new EElSymmetricCryptoError(88070, "Bad key material");
+                vl = (Buffer[StartIndex + 4 + skl] << 8) | Buffer[StartIndex + 5 + skl];
+                if (Size != 38 + skl + vl)
+                    throw new EElSymmetricCryptoError(88070, "Bad key material");
+                Hash = SBUtils.__Global.DigestToByteArray256(SBSHA2.__Global.HashSHA256(Buffer, StartIndex, (uint)(Size - 32)));
+                if (!SBUtils.__Global.CompareMem(Hash, 0, Buffer, StartIndex + 6 + skl + vl, 32))
+                    throw new EElSymmetricCryptoError(88070, "Bad key material");
+                FAlgorithm = (Buffer[StartIndex] << 8) | Buffer[StartIndex + 1];
+                Value = SBUtils.__Global.CloneArray(Buffer, StartIndex + 4, skl);
+                IV = SBUtils.__Global.CloneArray(Buffer, StartIndex + 6 + skl, vl);
+            }
+            finally
+            {
+                SBUtils.__Global.ReleaseArray(ref Hash);
+            }
+        }
+
+
         public override void ImportSecret(byte[] Buffer, int StartIndex, int Size, SBCryptoProv.TElCPParameters Params = null)
         {
             ImportPublic(Buffer, StartIndex, Size, Params);
