@@ -459,19 +459,19 @@ namespace SBCryptoProvBuiltInPKI
 			int tSize = Self.KeyMaterial.Bits >> 3;
 			switch (Operation)
 			{
-				case TSBBuiltInPublicKeyOperation.BIPKO_ENCRYPT:
+				case TSBBuiltInPublicKeyOperation.pkoEncrypt:
 					Result = 0;
 					break;
-				case TSBBuiltInPublicKeyOperation.BIPKO_SIGN_FINAL:
+				case TSBBuiltInPublicKeyOperation.pkoSign:
 					Result = tSize;
 					break;
-				case TSBBuiltInPublicKeyOperation.BIPKO_SIGN_UPDATE:
+				case TSBBuiltInPublicKeyOperation.pkoSignDetached:
 					Result = tSize;
 					break;
-				case TSBBuiltInPublicKeyOperation.BIPKO_VERIFY_FINAL:
+				case TSBBuiltInPublicKeyOperation.pkoVerify:
 					Result = 0;
 					break;
-				case TSBBuiltInPublicKeyOperation.BIPKO_VERIFY_UPDATE:
+				case TSBBuiltInPublicKeyOperation.pkoVerifyDetached:
 					Result = 0;
 					break;
 				default:

@@ -22,6 +22,22 @@ namespace SBCryptoProvBuiltInSym
             }
             return Count;
         }
+
+        /// <summary>
+        /// Copies Src to Dest with the 24-bit big-endian counter in the last three bytes increased
+        /// by one, wrapping within those bytes (the CCM counter block).
+        /// </summary>
+        internal static void CCMInc24(ref byte[] Src, ref byte[] Dest)
+        {
+            byte[] Result = SBUtils.__Global.CloneArray(Src);
+            for (int i = Result.Length - 1; i >= Result.Length - 3; i--)
+            {
+                Result[i]++;
+                if (Result[i] != 0)
+                    break;
+            }
+            Dest = Result;
+        }
     }
 
     [ComVisible(true)]

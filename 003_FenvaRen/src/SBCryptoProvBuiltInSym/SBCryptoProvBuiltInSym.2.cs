@@ -44,6 +44,7 @@ namespace SBCryptoProvBuiltInSym {
 		cmCCM = 5,
 		cmGCM = 6,
 		cmAEADChaCha20Poly1305 = 7,
+		cmStream = 8,
 	}
 	#endregion
 

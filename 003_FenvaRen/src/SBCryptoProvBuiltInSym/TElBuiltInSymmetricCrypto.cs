@@ -151,13 +151,13 @@ namespace SBCryptoProvBuiltInSym
         throw new EElSymmetricCryptoError(88080, "Buffer too small");
       byte[] Result = (byte[]) null;
       // With no padding, the result is just the leftover bytes, possibly zero of them.
-      if (this.FPadding == TSBBuiltInSymmetricCipherPadding.goNone)
+      if (this.FPadding == TSBBuiltInSymmetricCipherPadding.cpNone)
       {
         SBUtils.__Global.SetLength(ref Result, Size);
         if (Size > 0)
           SBUtils.__Global.SBMove(Block, BlockIndex, Result, 0, Size);
       }
-      else if (this.FPadding == TSBBuiltInSymmetricCipherPadding.goPKCS7)
+      else if (this.FPadding == TSBBuiltInSymmetricCipherPadding.cpPKCS5)
       {
         // PKCS#7 fills every pad byte with the pad count. With 16-byte blocks and Size 11, five
         // bytes of 0x05 are appended. With Size 0, a whole block of 0x10 is produced.
@@ -169,7 +169,7 @@ namespace SBCryptoProvBuiltInSym
       }
       else
       {
-        if (this.FPadding != TSBBuiltInSymmetricCipherPadding.goANSIX923)
+        if (this.FPadding != TSBBuiltInSymmetricCipherPadding.cpANSIX923)
           throw new EElSymmetricCryptoError(88076, "Unrecognized padding mode");
         // ANSI X9.23 zero-fills the pad area and then writes Size into the last byte of the block.
         SBUtils.__Global.SetLength(ref Result, this.FBlockSize);
@@ -195,21 +195,21 @@ namespace SBCryptoProvBuiltInSym
         // Padding always adds between 1 and BlockSize bytes. With 16-byte blocks, an input of 20
         // gives 32, and an input of 16 also gives 32 because a whole extra block of padding is
         // added.
-        if (this.FPadding == TSBBuiltInSymmetricCipherPadding.goPKCS7)
+        if (this.FPadding == TSBBuiltInSymmetricCipherPadding.cpPKCS5)
           return InputSize + this.FBlockSize - InputSize % this.FBlockSize;
-        if (this.FPadding == TSBBuiltInSymmetricCipherPadding.goANSIX923)
+        if (this.FPadding == TSBBuiltInSymmetricCipherPadding.cpANSIX923)
           return InputSize + this.FBlockSize - InputSize % this.FBlockSize;
-        if (this.FPadding == TSBBuiltInSymmetricCipherPadding.goNone)
+        if (this.FPadding == TSBBuiltInSymmetricCipherPadding.cpNone)
           return InputSize;
         throw new EElSymmetricCryptoError(88076, "Unrecognized padding mode");
       }
       // On decryption the padded input is the upper bound, since stripping padding only makes the
       // output shorter.
-      if (this.FPadding == TSBBuiltInSymmetricCipherPadding.goPKCS7)
+      if (this.FPadding == TSBBuiltInSymmetricCipherPadding.cpPKCS5)
         return InputSize;
-      if (this.FPadding == TSBBuiltInSymmetricCipherPadding.goANSIX923)
+      if (this.FPadding == TSBBuiltInSymmetricCipherPadding.cpANSIX923)
         return InputSize;
-      if (this.FPadding == TSBBuiltInSymmetricCipherPadding.goNone)
+      if (this.FPadding == TSBBuiltInSymmetricCipherPadding.cpNone)
         return InputSize;
       throw new EElSymmetricCryptoError(88076, "Unrecognized padding mode");
     }
@@ -961,8 +961,8 @@ namespace SBCryptoProvBuiltInSym
       if (this.FMode == TSBBuiltInSymmetricCryptoMode.cmCTR || this.FMode == TSBBuiltInSymmetricCryptoMode.cmCFB8)
         this.FBytesLeft = this.FBlockSize;
       this.ExpandKeyForEncryption();
-      this.InternalEncryptInit();
       this.FOperation = TSBBuiltInSymmetricCryptoOperation.coEncryption;
+      this.InternalEncryptInit();
     }
 
     public virtual void InitializeDecryption()
@@ -980,8 +980,8 @@ namespace SBCryptoProvBuiltInSym
         this.ExpandKeyForDecryption();
       else
         this.ExpandKeyForEncryption();
-      this.InternalDecryptInit();
       this.FOperation = TSBBuiltInSymmetricCryptoOperation.coDecryption;
+      this.InternalDecryptInit();
     }
 
     /// <summary>
@@ -995,7 +995,7 @@ namespace SBCryptoProvBuiltInSym
     {
       // Without padding, ECB and CBC can only encrypt whole blocks, so an unaligned input is
       // rejected before any state changes.
-      if (!this.IsStreamCipher && InSize % this.FBlockSize != 0 && this.FPadding == TSBBuiltInSymmetricCipherPadding.goNone && (this.FMode == TSBBuiltInSymmetricCryptoMode.cmECB || this.FMode == TSBBuiltInSymmetricCryptoMode.cmCBC))
+      if (!this.IsStreamCipher && InSize % this.FBlockSize != 0 && this.FPadding == TSBBuiltInSymmetricCipherPadding.cpNone && (this.FMode == TSBBuiltInSymmetricCryptoMode.cmECB || this.FMode == TSBBuiltInSymmetricCryptoMode.cmCBC))
         throw new EElSymmetricCryptoError(88076, "Invalid symmetric cipher padding");
       int estimatedOutputSize = this.EstimatedOutputSize(InSize, true);
       if (OutBuffer == null || OutSize == 0)
@@ -1046,7 +1046,7 @@ namespace SBCryptoProvBuiltInSym
       try
       {
         int length1 = (int) (InStream.Length - InStream.Position);
-        if (!this.IsStreamCipher && length1 % this.FBlockSize != 0 && this.FPadding == TSBBuiltInSymmetricCipherPadding.goNone && (this.FMode == TSBBuiltInSymmetricCryptoMode.cmECB || this.FMode == TSBBuiltInSymmetricCryptoMode.cmCBC))
+        if (!this.IsStreamCipher && length1 % this.FBlockSize != 0 && this.FPadding == TSBBuiltInSymmetricCipherPadding.cpNone && (this.FMode == TSBBuiltInSymmetricCryptoMode.cmECB || this.FMode == TSBBuiltInSymmetricCryptoMode.cmCBC))
           throw new EElSymmetricCryptoError(88076, "Invalid symmetric cipher padding");
         SBUtils.__Global.SetLength(ref InBuffer, 16384);
         SBUtils.__Global.SetLength(ref OutBuffer, 16384);
@@ -1371,7 +1371,7 @@ namespace SBCryptoProvBuiltInSym
               // When padding is used, the block completed from the tail goes into FPadBytes. If
               // FPadBytes already held a decrypted block from an earlier call, that block is
               // written out first, because it is now known not to be the last one.
-              if (this.FPadding != TSBBuiltInSymmetricCipherPadding.goNone)
+              if (this.FPadding != TSBBuiltInSymmetricCipherPadding.cpNone)
               {
                 if ((this.FPadBytes == null ? 0 : ((System.Array) this.FPadBytes).Length) > 0)
                 {
@@ -1404,7 +1404,7 @@ namespace SBCryptoProvBuiltInSym
             }
             if (num2 > 0)
             {
-              if (this.FPadding != TSBBuiltInSymmetricCipherPadding.goNone)
+              if (this.FPadding != TSBBuiltInSymmetricCipherPadding.cpNone)
               {
                 if ((this.FPadBytes == null ? 0 : ((System.Array) this.FPadBytes).Length) > 0)
                 {

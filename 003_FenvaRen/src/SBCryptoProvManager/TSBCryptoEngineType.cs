@@ -11,7 +11,7 @@ namespace SBCryptoProvManager {
 
 	public enum TSBCryptoEngineType : int {
 		cetDefault = 0,
-		cetFIPS = 1,
+		cetFIPSCompliant = 1,
 		cetCustom = 2,
 	}
 	#endregion

@@ -49,6 +49,7 @@ namespace SBECIESCrypto
   public enum TSBECIESKDFType
   {
     ktKDF1,
-    ktKDF2
+    ktKDF2,
+    ktNone
   }
 }

@@ -173,13 +173,13 @@ namespace SBECIESCrypto
 				
 				switch (FKAType)
 				{
-					case TSBECIESKAType.katCoordinate : 
+					case TSBECIESKAType.katPoint : 
 						Result = SBUtils.__Global.SBConcatArrays(Z, Z2);
 						break;
-					case TSBECIESKAType.katXCoordinate : 
+					case TSBECIESKAType.katCoordinate : 
 						Result = SBUtils.__Global.CloneArray(Z);
 						break;
-					case TSBECIESKAType.katXORedCoordinate : 
+					case TSBECIESKAType.katHashPoint : 
 						TElHashFunction hash;
 						hash = new TElHashFunction(28929 /* SB_ALGORITHM_DGST_SHA1 */, null);
 						hash.Reset();
@@ -187,7 +187,7 @@ namespace SBECIESCrypto
 						hash.Update(Joined, 0, Joined != null ? Joined.Length : 0);
 						Result = hash.Finish();
 						break;
-					case TSBECIESKAType.katSHA1OfXCoordinate : 
+					case TSBECIESKAType.katHashCoordinate : 
 						hash = new TElHashFunction(28929 /* SB_ALGORITHM_DGST_SHA1 */, null);
 						hash.Reset();
 						hash.Update(Z, 0, Z != null ? Z.Length : 0);
@@ -359,7 +359,7 @@ namespace SBECIESCrypto
 			FTagSize = TElHashFunction.GetDigestSizeBits(FMACAlgorithm, null) >> 3;
 			FMACKeySize = FTagSize;
 			FPadding = TSBSymmetricCipherPadding.cpPKCS5;
-			FKAType = TSBECIESKAType.katCoordinate;
+			FKAType = TSBECIESKAType.katPoint;
 			FKDFType = TSBECIESKDFType.ktKDF1;
 			FKDFInterpretation = TSBECIESKDFInterpretation.kiEncMac;
 			FKDFOptionalInfo = SBUtils.__Global.EmptyArray();
@@ -408,7 +408,7 @@ namespace SBECIESCrypto
 			FTagSize = TElHashFunction.GetDigestSizeBits(FMACAlgorithm, null) >> 3;
 			FMACKeySize = FTagSize;
 			FPadding = TSBSymmetricCipherPadding.cpPKCS5;
-			FKAType = TSBECIESKAType.katCoordinate;
+			FKAType = TSBECIESKAType.katPoint;
 			FKDFType = TSBECIESKDFType.ktKDF1;
 			FKDFInterpretation = TSBECIESKDFInterpretation.kiEncMac;
 			FKDFOptionalInfo = SBUtils.__Global.EmptyArray();

@@ -49,7 +49,8 @@ namespace SBPublicKeyCrypto
 		pkoSignDetached = 3,
 		pkoVerify = 4,
 		pkoVerifyDetached = 5,
-		pkoDecryptKey = 6
+		pkoDecryptKey = 6,
+		pkoDeriveKey = 7
 	}
 
 	/// <summary>
@@ -79,7 +80,7 @@ namespace SBPublicKeyCrypto
 		rsapktPKCS1 = 0,
 		rsapktOAEP = 1,
 		rsapktPSS = 2,
-		rsapktSSL3 = 3
+		rsapktPure = 3
 	}
 
 	[ComVisible(true)]

@@ -44,67 +44,67 @@ namespace SBPublicKeyCrypto
 				// stream fields are ignored.
 				if (!FStreamInput)
 				{
-					if (FOperation == TSBPublicKeyOperation.ocEncrypt)
+					if (FOperation == TSBPublicKeyOperation.pkoEncrypt)
 					{
 						FOwner.InternalEncrypt();
 					}
 					else
-						if (FOperation == TSBPublicKeyOperation.ocDecrypt)
+						if (FOperation == TSBPublicKeyOperation.pkoDecrypt)
 					{
 						FOwner.InternalDecrypt();
 					}
 					else
-						if (FOperation == TSBPublicKeyOperation.ocSign)
+						if (FOperation == TSBPublicKeyOperation.pkoSign)
 					{
 						FOwner.InternalSign();
 					}
 					else
-						if (FOperation == TSBPublicKeyOperation.ocSignDetached)
+						if (FOperation == TSBPublicKeyOperation.pkoSignDetached)
 					{
 						FOwner.InternalSignDetached();
 					}
 					else
-						if (FOperation == TSBPublicKeyOperation.ocVerify)
+						if (FOperation == TSBPublicKeyOperation.pkoVerify)
 					{
 						// FVerificationResult is written only by the verify operations; for other
 						// operations it keeps its earlier value.
 						FVerificationResult = FOwner.InternalVerify();
 					}
 					else
-						if (FOperation == TSBPublicKeyOperation.ocVerifyDetached)
+						if (FOperation == TSBPublicKeyOperation.pkoVerifyDetached)
 					{
 						FVerificationResult = FOwner.InternalVerifyDetached();
 					}
 				}
 				else
-					if (FOperation == TSBPublicKeyOperation.ocEncrypt)
+					if (FOperation == TSBPublicKeyOperation.pkoEncrypt)
 				{
 					FOwner.InternalEncrypt(FInStream, FOutStream, FCount);
 				}
 				else
-					if (FOperation == TSBPublicKeyOperation.ocDecrypt)
+					if (FOperation == TSBPublicKeyOperation.pkoDecrypt)
 				{
 					FOwner.InternalDecrypt(FInStream, FOutStream, FCount);
 				}
 				else
-					if (FOperation == TSBPublicKeyOperation.ocSign)
+					if (FOperation == TSBPublicKeyOperation.pkoSign)
 				{
 					FOwner.InternalSign(FInStream, FOutStream, FCount);
 				}
 				else
-					if (FOperation == TSBPublicKeyOperation.ocSignDetached)
+					if (FOperation == TSBPublicKeyOperation.pkoSignDetached)
 				{
 					FOwner.InternalSignDetached(FInStream, FOutStream, FCount);
 				}
 				else
-					if (FOperation == TSBPublicKeyOperation.ocVerify)
+					if (FOperation == TSBPublicKeyOperation.pkoVerify)
 				{
 					// Attached verification reads from FInStream and writes to FOutStream, so
 					// FOutStream must be set for this operation too.
 					FVerificationResult = FOwner.InternalVerify(FInStream, FOutStream, FCount);
 				}
 				else
-					if (FOperation == TSBPublicKeyOperation.ocVerifyDetached)
+					if (FOperation == TSBPublicKeyOperation.pkoVerifyDetached)
 				{
 					// Detached verification reads the signature from FSigStream, limited to
 					// FSigCount bytes, and uses no output stream.

@@ -4,18 +4,18 @@ using SBMath;
 namespace SBSRP
 {
 	/// <summary>
-	/// Values are indices, not bit lengths: srppl1024 is 0 and srpp8192 is 6.
+	/// Values are indices, not bit lengths: pl1024 is 0 and pl8192 is 6.
 	/// </summary>
 	[ComVisible(true)]
 	public enum TSBSRPCredentialPrimeLen : int
 	{
-		srppl1024 = 0,
-		srpp1536 = 1,
-		srpp2048 = 2,
-		srpp3072 = 3,
-		srpp4096 = 4,
-		srpp6144 = 5,
-		srpp8192 = 6
+		pl1024 = 0,
+		pl1536 = 1,
+		pl2048 = 2,
+		pl3072 = 3,
+		pl4096 = 4,
+		pl6144 = 5,
+		pl8192 = 6
 	}
 
 	/// <summary>
