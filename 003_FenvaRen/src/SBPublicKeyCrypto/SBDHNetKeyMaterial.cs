@@ -130,6 +130,13 @@ namespace SBPublicKeyCrypto
 				SBCryptoProvUtils.__Global.GetBufferFromBool(Value));
 		}
 
+		/// <summary>
+		/// Uses the default provider of the global default manager.
+		/// </summary>
+		public TElDHKeyMaterial() : this((SBCryptoProv.TElCustomCryptoProvider)null)
+		{
+		}
+
 		public TElDHKeyMaterial(
 			SBCryptoProv.TElCustomCryptoProvider Prov
 		) : 
@@ -832,6 +839,13 @@ namespace SBPublicKeyCrypto
 			if (!(Material is TElDHKeyMaterial))
 				throw new EElPublicKeyCryptoError("Bad key material");
 			FKeyMaterial = Material;
+		}
+
+		/// <summary>
+		/// Uses the default provider of the global default manager.
+		/// </summary>
+		public TElDHPublicKeyCrypto() : this((SBCryptoProv.TElCustomCryptoProvider)null)
+		{
 		}
 
 		public TElDHPublicKeyCrypto(

@@ -241,6 +241,13 @@ namespace SBPublicKeyCrypto
 			}
 		}
 
+		/// <summary>
+		/// Uses the default provider of the global default manager.
+		/// </summary>
+		public TElDSAKeyMaterial() : this((SBCryptoProv.TElCustomCryptoProvider)null)
+		{
+		}
+
 		public TElDSAKeyMaterial(TElCustomCryptoProvider Prov) : base(Prov)
 		{
 			// Strict validation is set to off explicitly for each new key, so later reads of the

@@ -431,6 +431,13 @@ namespace SBPublicKeyCrypto
 		}
 		
 		/// <summary>
+		/// Uses the default provider of the global default manager.
+		/// </summary>
+		public TElECKeyMaterial() : this((SBCryptoProv.TElCustomCryptoProvider)null)
+		{
+		}
+
+		/// <summary>
 		/// Creates an instance of TElECKeyMaterial with Prov as its Crypto Provider.
 		/// </summary>
 		/// <param name="Prov">The provider.</param>

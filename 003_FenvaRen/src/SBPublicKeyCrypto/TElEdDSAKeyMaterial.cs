@@ -49,6 +49,13 @@ namespace SBPublicKeyCrypto
 			FCryptoKey.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EDDSA_SECRET_KEY, Value);
 		}
 
+		/// <summary>
+		/// Uses the default provider of the global default manager.
+		/// </summary>
+		public TElEdDSAKeyMaterial() : this((SBCryptoProv.TElCustomCryptoProvider)null)
+		{
+		}
+
 		public TElEdDSAKeyMaterial(TElCustomCryptoProvider Prov) :
 			base(Prov)
 		{

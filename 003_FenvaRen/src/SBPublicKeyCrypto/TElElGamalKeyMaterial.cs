@@ -87,6 +87,13 @@ namespace SBPublicKeyCrypto
 			return this.FCryptoKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_ELGAMAL_X, null);
 		}
 
+		/// <summary>
+		/// Uses the default provider of the global default manager.
+		/// </summary>
+		public TElElGamalKeyMaterial() : this((SBCryptoProv.TElCustomCryptoProvider)null)
+		{
+		}
+
 		public TElElGamalKeyMaterial(TElCustomCryptoProvider Prov)
 			: base(Prov)
 		{

@@ -163,6 +163,13 @@ namespace SBPublicKeyCrypto
 
   // Implements GOST R 34.10-2001 key material container.
 
+  /// <summary>
+  /// Uses the default provider of the global default manager.
+  /// </summary>
+  public TElGOST2001KeyMaterial() : this((SBCryptoProv.TElCustomCryptoProvider)null)
+  {
+  }
+
   public TElGOST2001KeyMaterial(TElCustomCryptoProvider Prov) : base(Prov)
   {
     Reset();

@@ -271,6 +271,13 @@ public partial class TElPublicKeyMaterial : SBCustomCrypto.TElKeyMaterial
 
 
     /// <summary>
+    /// Uses the default provider of the global default manager.
+    /// </summary>
+    public TElPublicKeyMaterial() : this((SBCryptoProv.TElCustomCryptoProvider)null)
+    {
+    }
+
+    /// <summary>
     /// A null provider falls back to the default provider of the global default manager.
     /// FProviderManager stays null in this constructor.
     /// </summary>

@@ -194,6 +194,13 @@ namespace SBPublicKeyCrypto
 		}
 
 		/// <summary>
+		/// Uses the default provider of the global default manager.
+		/// </summary>
+		public TElRSAKeyMaterial() : this((SBCryptoProv.TElCustomCryptoProvider)null)
+		{
+		}
+
+		/// <summary>
 		/// The three constructors set the same defaults. Those given a provider create an empty RSA
 		/// key; the key-wrapping constructor adopts the key and, when Prov is null, uses the key's
 		/// own provider.

@@ -87,6 +87,13 @@ namespace SBPublicKeyCrypto
 			return SBSRP.__Global.SrpLIntToBytesImplicit(FSRPContext.S);
 		}
 
+		/// <summary>
+		/// Uses the default provider of the global default manager.
+		/// </summary>
+		public TElSRPKeyMaterial() : this((SBCryptoProv.TElCustomCryptoProvider)null)
+		{
+		}
+
 		public TElSRPKeyMaterial(TElCustomCryptoProvider Prov) : base(Prov)
 		{
 			SBSRP.__Global.SrpInitContext(ref FSRPContext);

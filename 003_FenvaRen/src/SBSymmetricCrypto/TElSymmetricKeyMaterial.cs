@@ -65,6 +65,45 @@ namespace SBSymmetricCrypto
 			FCryptoKey.ChangeAlgorithm(Value);
 		}
 
+		/// <summary>
+		/// The key is created in the given provider, or in the default provider of the given (or
+		/// the global default) manager, as a generic symmetric key until an algorithm is set.
+		/// </summary>
+		public TElSymmetricKeyMaterial(TElCustomCryptoProvider Prov) : this(SBConstants.__Global.SB_ALGORITHM_CNT_SYMMETRIC, null, Prov)
+		{
+		}
+
+		public TElSymmetricKeyMaterial(TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider Prov = null) : this(SBConstants.__Global.SB_ALGORITHM_CNT_SYMMETRIC, Manager, Prov)
+		{
+		}
+
+		public TElSymmetricKeyMaterial(int Algorithm, TElCustomCryptoProvider Prov) : this(Algorithm, null, Prov)
+		{
+		}
+
+		public TElSymmetricKeyMaterial(int Algorithm, TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider Prov) : base()
+		{
+			if (Prov == null)
+			{
+				if (Manager == null)
+					Manager = SBCryptoProvManager.__Global.DefaultCryptoProviderManager();
+				Prov = Manager.DefaultCryptoProvider;
+			}
+			FProvider = Prov;
+			FCryptoKey = FProvider.CreateKey(Algorithm, 0, (TElCPParameters)null);
+		}
+
+		/// <summary>
+		/// Wraps an existing key; a null provider is taken from the key.
+		/// </summary>
+		public TElSymmetricKeyMaterial(TElCustomCryptoKey Key, TElCustomCryptoProvider Prov) : base(Key, Prov)
+		{
+		}
+
+		public TElSymmetricKeyMaterial(TElCustomCryptoKey Key, TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider Prov) : base(Key, Prov)
+		{
+		}
+
 		public override void Destroy()
 		{
 			// Reset runs before the key is released so that state is cleared while the key object
