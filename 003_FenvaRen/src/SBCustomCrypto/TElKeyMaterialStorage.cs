@@ -18,6 +18,7 @@ namespace SBCustomCrypto
 		public TElKeyMaterial this[int Index] { get { return GetKeys(Index); } }
 	
 
+		protected internal TSBDisposableObjectList FKeyList;
 		protected internal TElSharedResource FSharedResource;
 		/// <summary>
 		/// Reads the count without taking the shared-resource lock.
