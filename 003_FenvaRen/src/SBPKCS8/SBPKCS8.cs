@@ -353,7 +353,7 @@ namespace SBPKCS8
                             FEncryptedKeyInfo.FEncryptedData.Length               : 0, Data, 0, ref len, Password);
 						SetLength(ref Data, len);
                         FAlgorithm = PBE.Algorithm;
-						FUseNewFeatures = PBE.Version == PKCS5PBEVersion.pbev2;
+						FUseNewFeatures = PBE.Version == TSBPKCS5Version.sbP5v2;
                     }
                     finally
                     {
