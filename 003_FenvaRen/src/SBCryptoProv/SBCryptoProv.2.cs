@@ -1,7 +1,6 @@
 using SBASN1Tree;
 using SBConstants;
 using SBUtils;
-using SBX509;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography.X509Certificates;
 

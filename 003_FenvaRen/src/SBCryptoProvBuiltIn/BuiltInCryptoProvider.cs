@@ -4,7 +4,6 @@ using System.Security.Cryptography;
 using System.IO;
 using SBUtils;
 using SBConstants;
-using SBX509;
 using SBRandom;
 using SBPKCS8;
 using SBRSA;
@@ -15,7 +14,6 @@ using SBDSA;
 using SBRDN;
 using SBPKCS5;
 using SBECDSA;
-using SBPKCS12;
 using SBPKCS7Utils;
 
 namespace SBCryptoProvBuiltIn

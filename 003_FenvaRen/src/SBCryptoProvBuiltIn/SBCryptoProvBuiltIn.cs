@@ -6,11 +6,9 @@ using SBASN1Tree;
 using SBRSA;
 using SBDSA;
 using SBECDSA;
-using SBX509;
 using SBUtils;
 using SBHashFunction;
 using SBMath;
-using SBCustomCertStorage;
 
 
 namespace SBCryptoProvBuiltIn {

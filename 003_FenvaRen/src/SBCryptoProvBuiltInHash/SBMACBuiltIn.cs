@@ -13,7 +13,6 @@ using SBASN1Tree;
 
 
 using SBUtils;
-using SBX509;
 
 
 

@@ -6,7 +6,6 @@ using SBECDSA;
 using SBUtils;
 using System.Runtime.InteropServices;
 using SBPublicKeyCrypto;
-using SBX509;
 using SBCryptoProv;
 using SBHashFunction;
 using SBConstants;

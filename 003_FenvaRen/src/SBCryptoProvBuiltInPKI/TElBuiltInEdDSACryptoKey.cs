@@ -4,7 +4,6 @@ using System.Net.Sockets;
 using SBUtils;
 using SBConstants;
 using SBTypes;
-using SBX509;
 using SBCryptoProv;
 using SBCryptoProvBuiltIn;
 using SBEdDSA;

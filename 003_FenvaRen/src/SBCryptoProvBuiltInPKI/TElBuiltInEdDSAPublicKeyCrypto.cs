@@ -7,7 +7,6 @@ using SBStrUtils;
 using SBHashFunction;
 using SBRandom;
 using SBEdDSA;
-using SBX509;
 using SBPublicKeyCrypto;
 using SBCryptoProv;
 using SBCryptoProvBuiltIn;

@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using SBUtils;
 using SBStrUtils;
 using SBMath;
-using SBX509;
 using SBRSA;
 using SBDSA;
 using ElDSACert = SBX509.TElX509Certificate;

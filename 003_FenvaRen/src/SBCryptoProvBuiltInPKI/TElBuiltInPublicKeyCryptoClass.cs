@@ -1,5 +1,4 @@
 using System.Security.Cryptography;
-using SBCustomCertStorage;
 using SBTypes;
 using System.Runtime.CompilerServices;
 

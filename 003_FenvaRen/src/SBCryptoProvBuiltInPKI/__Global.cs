@@ -9,7 +9,6 @@ namespace SBCryptoProvBuiltInPKI
 	using SBCryptoProv;
 	using SBPEM;
 	using SBPKCS7Utils;
-	using SBX509;
 	using System.Security;
 	using System.Security.Cryptography;
 	using SBStringList;

@@ -5,7 +5,6 @@ using SBConstants;
 using System.Runtime.InteropServices;
 using SBCryptoProvBuiltIn;
 using System.Security.Cryptography;
-using SBX509;
 using SBASN1Tree;
 using SBRSA;
 using SBECDSA;

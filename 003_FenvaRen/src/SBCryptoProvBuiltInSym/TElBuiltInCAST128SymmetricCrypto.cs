@@ -1,7 +1,6 @@
 using System;
 using SBMath;
 using SBRandom;
-using SBX509;
 using SBUtils;
 using SBAlgorithmIdentifier;
 using SBPKCS5;

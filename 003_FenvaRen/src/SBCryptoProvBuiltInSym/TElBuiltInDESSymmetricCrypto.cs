@@ -2,7 +2,6 @@ using System;
 using System.Web;
 using SBMath;
 using SBRandom;
-using SBX509;
 using SBUtils;
 using SBAlgorithmIdentifier;
 using SBPKCS5;

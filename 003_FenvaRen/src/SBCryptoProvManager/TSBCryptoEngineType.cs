@@ -1,4 +1,3 @@
-using SBCustomCertStorage;
 using SBCryptoProv;
 using SBUtils;
 using System.Runtime.InteropServices;

@@ -26,8 +26,6 @@ using System.Runtime.InteropServices;
 using SBSharedResource;
 
 using SBPKCS8;
-using SBPKCS11;
-using SBPKCS12;
 
 
 using SBUtils;

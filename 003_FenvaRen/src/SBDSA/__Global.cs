@@ -9,7 +9,6 @@ using SBUtils;
 using SBStrUtils;
 using SBASN1;
 using SBASN1Tree;
-using SBX509;
 namespace SBDSA
 {
 	[ComVisible(true)]

@@ -15,8 +15,6 @@ using SBRandom;
 using SBRSA;
 using SBSHA;
 using SBDSA;
-using SBX509;
-using SBPKCS7;
 using SBPKCS8;
 
 	/// <summary>

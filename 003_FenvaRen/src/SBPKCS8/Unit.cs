@@ -12,8 +12,6 @@ using SBRandom;
 using SBRSA;
 using SBSHA;
 using SBDSA;
-using SBX509;
-using SBPKCS7;
 using SBPKCS8;
 
 	[ComVisible(true)]

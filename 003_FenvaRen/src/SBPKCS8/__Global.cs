@@ -13,8 +13,6 @@ using SBRandom;
 using SBRSA;
 using SBSHA;
 using SBDSA;
-using SBX509;
-using SBPKCS7;
 using SBStrUtils;
 
 	[ComVisible(true)]

@@ -7,7 +7,6 @@ using System.Threading;
 using SBMath;
 using SBUtils;
 using SBConstants;
-using SBX509;
 using SBPKIAsync;
 using SBThreading;
 

@@ -1,15 +1,12 @@
-using SBX509;
 
 using SBPublicKeyCrypto;
 using SBSymmetricCrypto;
-using SBCustomCertStorage;
 using SBStrUtils;
 using SBUtils;
 using SBMath;
 using SBRandom;
 using SBASN1Tree;
 using SBRSA;
-using SBMessages;
 using SBDSA;
 namespace SBPKIAsync
 {

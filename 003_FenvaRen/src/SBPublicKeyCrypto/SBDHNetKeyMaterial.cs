@@ -1,7 +1,6 @@
 using System;
 
 using SBUtils;
-using SBX509;
 using SBASN1;
 using SBASN1Tree;
 using SBRandom;

@@ -1,10 +1,8 @@
 using System.Security.Cryptography;
 
-using SBX509;
 using SBUtils;
 using SBConstants;
 using SBSymmetricCrypto;
-using SBCustomCertStorage;
 using SBTypes;
 using System.Runtime.CompilerServices;
 

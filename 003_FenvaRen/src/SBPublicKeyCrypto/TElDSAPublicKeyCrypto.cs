@@ -1,10 +1,7 @@
 using System;
 using SBCryptoProv;
 using SBPEM;
-using SBX509;
 using SBPKCS5;
-using SBPKCS10;
-using SBPKCS12;
 using SBHashFunction;
 using SBPKCS8;
 using SBAlgorithmIdentifier;

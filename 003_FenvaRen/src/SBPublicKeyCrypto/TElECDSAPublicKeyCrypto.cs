@@ -9,8 +9,6 @@ using SBASN1Tree;
 using SBASN1;
 using SBConstants;
 using SBStrUtils;
-using SBX509;
-using SBCustomCertStorage;
 using SBCryptoProv;
 
 namespace SBPublicKeyCrypto

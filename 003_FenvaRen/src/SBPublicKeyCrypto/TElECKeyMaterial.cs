@@ -10,7 +10,6 @@ using SBASN1Tree;
 using SBUtils;
 
 using SBConstants;
-using SBCustomCertStorage;
 
 using SBRDN;
 

@@ -10,7 +10,6 @@ using SBCryptoProv;
 
 using SBRSA;
 using SBDSA;
-using SBEdDSAKeyMaterial;
 using SBPublicKeyCrypto;
 
 namespace SBPublicKeyCrypto
@@ -221,7 +220,7 @@ namespace SBPublicKeyCrypto
                     break;
             }
 
-            if (!(this.KeyMaterial is SBEdDSAKeyMaterial.TElEdDSAKeyMaterial))
+            if (!(this.KeyMaterial is TElEdDSAKeyMaterial))
                 throw new SBPublicKeyCrypto.EElPublicKeyCryptoError("Invalid key material type");
             
             if (Operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkoSignDetached && !FKeyMaterial.SecretKey)
@@ -230,7 +229,7 @@ namespace SBPublicKeyCrypto
             int mlen;
             int result;
             if (Operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkoSignDetached) {
-                byte[] __temp_v6 = (FKeyMaterial as SBEdDSAKeyMaterial.TElEdDSAKeyMaterial).PublicShare;
+                byte[] __temp_v6 = (FKeyMaterial as TElEdDSAKeyMaterial).PublicShare;
                 int __temp_v7;
                 if (__temp_v6 != null)
                     __temp_v7 = __temp_v6.Length;
@@ -316,7 +315,7 @@ namespace SBPublicKeyCrypto
                 return;
 
             // Only EdDSA key material is accepted; other key types throw.
-            if (!(Material is SBEdDSAKeyMaterial.TElEdDSAKeyMaterial))
+            if (!(Material is TElEdDSAKeyMaterial))
                 throw new SBPublicKeyCrypto.EElPublicKeyCryptoError("Bad key material");
 
             FKeyMaterial = Material;

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using SBSharedResource;
 using SBASN1Tree;
-using SBPKCS11;
 using SBASN1;
 using SBConstants;
 using SBRandom;

@@ -8,17 +8,12 @@ namespace SBPublicKeyCrypto
 	using SBUtils;
 	using SBConstants;
 	using SBRDN;
-	using SBX509;
-	using SBX509Ext;
 	using SBAlgorithmIdentifier;
-	using SBCRL;
 	using SBASN1;
 	using SBCryptoProv;
 	using SBMath;
 	using SBRandom;
 	using SBStrUtils;
-	using SBCustomCertStorage;
-	using SBWinCertStorage;
 	
 	[SBTypes.PopulateAsyncMethods(true)]
 	[System.Runtime.InteropServices.ComVisible(true)]

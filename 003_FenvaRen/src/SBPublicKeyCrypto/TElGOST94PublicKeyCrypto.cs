@@ -1,9 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using SBSharedResource;
-using SBX509;
 using SBASN1Tree;
-using SBPKCS11;
 using SBASN1;
 using SBConstants;
 using SBRandom;

@@ -8,9 +8,7 @@ using SBStrUtils;
 
 using SBCryptoProv;
 using System.Security.Cryptography;
-using SBPKCS11;
 using SBConstants;
-using SBPKCS11Base;
 
 #endregion
 

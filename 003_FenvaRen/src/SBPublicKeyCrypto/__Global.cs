@@ -4,7 +4,6 @@ using SBUtils;
 using SBRandom;
 using SBMath;
 using SBASN1Tree;
-using SBX509;
 using SBEncoding;
 using integer = System.Int32;
 using word = System.UInt16;

@@ -1,5 +1,4 @@
 using System.Security.Cryptography;
-using SBCustomCertStorage;
 using SBUtils;
 using System.Runtime.CompilerServices;
 
