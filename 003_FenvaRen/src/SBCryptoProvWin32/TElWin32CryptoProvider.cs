@@ -1009,7 +1009,7 @@ namespace SBCryptoProvWin32
         {
             if (!((Context) is TElWin32CryptoContext))
                 throw new EElWin32CryptoProviderError(88074, "Invalid context");
-            if (((TElWin32CryptoContext)(Context)).FContextType == TSBWin32CryptoContextOperation.ccoSignDetached)
+            if (((TElWin32CryptoContext)(Context)).FOperation == TSBWin32CryptoContextOperation.ccoSignDetached)
                 if (OutBuffer != null)
                 {
                     TElWin32CryptoContext winCtx = (TElWin32CryptoContext)(Context);
@@ -1036,7 +1036,7 @@ namespace SBCryptoProvWin32
         {
             if (!((Context) is TElWin32CryptoContext))
                 throw new EElWin32CryptoProviderError(88074, "Invalid context");
-            if (((TElWin32CryptoContext)(Context)).FContextType == TSBWin32CryptoContextOperation.ccoSignDetached)
+            if (((TElWin32CryptoContext)(Context)).FOperation == TSBWin32CryptoContextOperation.ccoSignDetached)
                 if (OutBuffer != null)
                 {
                     TElWin32CryptoContext winCtx = (TElWin32CryptoContext)(Context);
@@ -1064,7 +1064,7 @@ namespace SBCryptoProvWin32
             byte[] hashBytes = null;
             if (!((Context) is TElWin32CryptoContext))
                 throw new EElWin32CryptoProviderError(88074, "Invalid context");
-            if (((TElWin32CryptoContext)(Context)).FContextType == TSBWin32CryptoContextOperation.ccoSignDetached)
+            if (((TElWin32CryptoContext)(Context)).FOperation == TSBWin32CryptoContextOperation.ccoSignDetached)
             {
                 TElWin32CryptoContext winCtx = (TElWin32CryptoContext)(Context);
                 if (((winCtx.FSignSource == null) ? 0 : ((System.Array)winCtx.FSignSource).Length) == 0)
@@ -1127,7 +1127,7 @@ namespace SBCryptoProvWin32
             if (!((Context) is TElWin32CryptoContext))
                 throw new EElWin32CryptoProviderError(88074, "Invalid context");
             int result;
-            if (((TElWin32CryptoContext)(Context)).FContextType == TSBWin32CryptoContextOperation.ccoSignDetached)
+            if (((TElWin32CryptoContext)(Context)).FOperation == TSBWin32CryptoContextOperation.ccoSignDetached)
             {
                 TElWin32CryptoContext winCtx = (TElWin32CryptoContext)(Context);
                 if (winCtx.FOperationDone)

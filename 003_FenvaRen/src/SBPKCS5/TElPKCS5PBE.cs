@@ -204,7 +204,7 @@ namespace SBPKCS5
 			{
 				do
 				{
-					if (SBUtils.Unit.CompareContent(Unit.SB_PKCS5_SUPPORTED_OIDs[i], OID))
+					if (SBUtils.Unit.CompareContent(__Global.SB_PKCS5_SUPPORTED_OIDs[i], OID))
 					{
 						Result = i;
 						break;
@@ -250,8 +250,8 @@ namespace SBPKCS5
 				Tag = (TElASN1ConstrainedTag)(refTag);
 			} // finally
 
-			FHashFunction = Unit.SB_PKCS5_HASH_FUNCTIONS[FIndex];
-			FAlgorithm = Unit.SB_PKCS5_BLOCK_FUNCTIONS[FIndex];
+			FHashFunction = __Global.SB_PKCS5_HASH_FUNCTIONS[FIndex];
+			FAlgorithm = __Global.SB_PKCS5_BLOCK_FUNCTIONS[FIndex];
 		}
 		
 		private void ProcessPBES2Params(byte[] Params)
@@ -322,7 +322,7 @@ namespace SBPKCS5
 					SCrypto = Factory.CreateInstance(FAlgorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmDefault);
 					if (SCrypto == null)
 					{
-						throw new EElPKCS5UnsupportedError(String.Format("Unsupported algorithm: %s", SBStrUtils.Unit.IntToStr(Unit.SB_PKCS5_BLOCK_FUNCTIONS[FIndex])));
+						throw new EElPKCS5UnsupportedError(String.Format("Unsupported algorithm: %s", SBStrUtils.Unit.IntToStr(__Global.SB_PKCS5_BLOCK_FUNCTIONS[FIndex])));
 					}
 					
 					KeyM.Key = TempKey;
@@ -380,7 +380,7 @@ namespace SBPKCS5
 						Factory.CreateInstance(FAlgorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmDefault);
 					if (SCrypto == null)
 					{
-						throw new EElPKCS5UnsupportedError(String.Format("Unsupported algorithm: %s", SBStrUtils.Unit.IntToStr(Unit.SB_PKCS5_BLOCK_FUNCTIONS[FIndex])));
+						throw new EElPKCS5UnsupportedError(String.Format("Unsupported algorithm: %s", SBStrUtils.Unit.IntToStr(__Global.SB_PKCS5_BLOCK_FUNCTIONS[FIndex])));
 					}
 
 					KeyM.Key = Key;
@@ -437,7 +437,7 @@ namespace SBPKCS5
 
 					if (SCrypto == null)
 					{
-						throw new EElPKCS5UnsupportedError(String.Format("Unsupported algorithm: %s", SBStrUtils.Unit.IntToStr(Unit.SB_PKCS5_BLOCK_FUNCTIONS[FIndex])));
+						throw new EElPKCS5UnsupportedError(String.Format("Unsupported algorithm: %s", SBStrUtils.Unit.IntToStr(__Global.SB_PKCS5_BLOCK_FUNCTIONS[FIndex])));
 					}
 
 					KeyM.Key = TempKey;
@@ -494,7 +494,7 @@ namespace SBPKCS5
 						Factory.CreateInstance(FAlgorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmDefault);
 					if (SCrypto == null)
 					{
-						throw new EElPKCS5UnsupportedError(String.Format("Unsupported algorithm: %s", SBStrUtils.Unit.IntToStr(Unit.SB_PKCS5_BLOCK_FUNCTIONS[FIndex])));
+						throw new EElPKCS5UnsupportedError(String.Format("Unsupported algorithm: %s", SBStrUtils.Unit.IntToStr(__Global.SB_PKCS5_BLOCK_FUNCTIONS[FIndex])));
 					}
 
 					KeyM.Key = Key;
@@ -826,12 +826,12 @@ namespace SBPKCS5
 			FEncryptionAlgorithm = OID;
 			FEncryptionAlgorithmParams = Params;
 
-			if (Unit.SB_PKCS5_PBES_FUNCTIONS[FIndex] == 29249)
+			if (__Global.SB_PKCS5_PBES_FUNCTIONS[FIndex] == 29249)
 			{
 				this.ProcessPBES1Params(Params);
 				this.FVersion = TSBPKCS5Version.sbP5v1;
 			} // if
-			else if (Unit.SB_PKCS5_PBES_FUNCTIONS[FIndex] == 29250)
+			else if (__Global.SB_PKCS5_PBES_FUNCTIONS[FIndex] == 29250)
 			{
 				this.ProcessPBES2Params(Params);
 				this.FVersion = TSBPKCS5Version.sbP5v2;
@@ -841,7 +841,7 @@ namespace SBPKCS5
 				throw new EElPKCS5UnsupportedError(
 					7169,
 					"Unsupported algorithm: %d",
-					Unit.SB_PKCS5_PBES_FUNCTIONS[FIndex]);
+					__Global.SB_PKCS5_PBES_FUNCTIONS[FIndex]);
 			} // else
 		}
 
@@ -930,7 +930,7 @@ namespace SBPKCS5
 					FVersion = TSBPKCS5Version.sbP5v1;
 				}
 
-				FEncryptionAlgorithm = Unit.SB_PKCS5_SUPPORTED_OIDs[FIndex];
+				FEncryptionAlgorithm = __Global.SB_PKCS5_SUPPORTED_OIDs[FIndex];
 
 				FIterationCount = 2048;
 				SBUtils.Unit.SetLength(ref FSalt, 8);
@@ -953,17 +953,17 @@ namespace SBPKCS5
 				{
 					OutCount = InCount;
 				}
-				else if (Unit.SB_PKCS5_PBES_FUNCTIONS[FIndex] == 29249)
+				else if (__Global.SB_PKCS5_PBES_FUNCTIONS[FIndex] == 29249)
 				{
 					DecryptPBES1(InBuffer, InStartIndex, InCount, OutBuffer, OutStartIndex, ref OutCount, Password);
 				} // else
-				else if (Unit.SB_PKCS5_PBES_FUNCTIONS[FIndex] == 29250)
+				else if (__Global.SB_PKCS5_PBES_FUNCTIONS[FIndex] == 29250)
 				{
 					DecryptPBES2(InBuffer, InStartIndex, InCount, OutBuffer, OutStartIndex, ref OutCount, Password);
 				} // else
 				else
 				{
-					throw new EElPKCS5UnsupportedError(String.Format("Unsupported algorithm: %s", SBStrUtils.Unit.IntToStr(Unit.SB_PKCS5_PBES_FUNCTIONS[FIndex])));
+					throw new EElPKCS5UnsupportedError(String.Format("Unsupported algorithm: %s", SBStrUtils.Unit.IntToStr(__Global.SB_PKCS5_PBES_FUNCTIONS[FIndex])));
 				} // else
 		}
 
@@ -975,17 +975,17 @@ namespace SBPKCS5
 				{
 					OutCount = InCount + 32;
 				}
-				else if (Unit.SB_PKCS5_PBES_FUNCTIONS[FIndex] == 29249)
+				else if (__Global.SB_PKCS5_PBES_FUNCTIONS[FIndex] == 29249)
 				{
 					EncryptPBES1(InBuffer, InStartIndex, InCount, OutBuffer, OutStartIndex, ref OutCount, Password);
 				} // else
-				else if (Unit.SB_PKCS5_PBES_FUNCTIONS[FIndex] == 29250)
+				else if (__Global.SB_PKCS5_PBES_FUNCTIONS[FIndex] == 29250)
 				{
 					EncryptPBES2(InBuffer, InStartIndex, InCount, OutBuffer, OutStartIndex, ref OutCount, Password);
 				} // else
 				else
 				{
-					throw new EElPKCS5UnsupportedError(String.Format("Unsupported algorithm: %s", SBStrUtils.Unit.IntToStr(Unit.SB_PKCS5_PBES_FUNCTIONS[FIndex])));
+					throw new EElPKCS5UnsupportedError(String.Format("Unsupported algorithm: %s", SBStrUtils.Unit.IntToStr(__Global.SB_PKCS5_PBES_FUNCTIONS[FIndex])));
 				} // else
 		}
 
@@ -1028,12 +1028,12 @@ namespace SBPKCS5
 		public bool IsPRFSupported(int Alg)
 		{
 			bool Result = false;
-			int lastAlg = Unit.SB_PKCS5_PR_FUNCTIONS != null ? Unit.SB_PKCS5_PR_FUNCTIONS.Length - 1 : -1, i = 0;
+			int lastAlg = __Global.SB_PKCS5_PR_FUNCTIONS != null ? __Global.SB_PKCS5_PR_FUNCTIONS.Length - 1 : -1, i = 0;
 			if (i <= lastAlg)
 			{
 			  do
 			  {
-				if (Alg == Unit.SB_PKCS5_PR_FUNCTIONS[i])
+				if (Alg == __Global.SB_PKCS5_PR_FUNCTIONS[i])
 				{
 				  Result = true;
 				  break;
@@ -1053,7 +1053,7 @@ namespace SBPKCS5
 			{
 			  do
 			  {
-				if (Alg == Unit.SB_PKCS5_SUPPORTED_ALGs[i])
+				if (Alg == __Global.SB_PKCS5_SUPPORTED_ALGs[i])
 				{
 				  Result = true;
 				  break;
@@ -1073,7 +1073,7 @@ namespace SBPKCS5
 			{
 			  do
 			  {
-				if (SBUtils.Unit.CompareContent(OID, Unit.SB_PKCS5_SUPPORTED_OIDs[i]))
+				if (SBUtils.Unit.CompareContent(OID, __Global.SB_PKCS5_SUPPORTED_OIDs[i]))
 				{
 				  Result = true;
 				  break;
@@ -1093,9 +1093,9 @@ namespace SBPKCS5
 			{
 			  do
 			  {
-				if (SBUtils.Unit.CompareContent(OID, Unit.SB_PKCS5_SUPPORTED_OIDs[i]))
+				if (SBUtils.Unit.CompareContent(OID, __Global.SB_PKCS5_SUPPORTED_OIDs[i]))
 				{
-				  Result = Unit.SB_PKCS5_SUPPORTED_ALGs[i];
+				  Result = __Global.SB_PKCS5_SUPPORTED_ALGs[i];
 				  break;
 				} // if
 				i++;
