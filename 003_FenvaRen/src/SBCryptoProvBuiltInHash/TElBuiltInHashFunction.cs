@@ -744,6 +744,14 @@ namespace SBCryptoProvBuiltInHash
         }
 		
 		/// <summary>
+		/// The hash algorithm given by its OID.
+		/// </summary>
+		public TElBuiltInHashFunction(byte[] OID, TElCPParameters Parameters = null, TElCustomCryptoKey Key = null)
+			: this(GetAlgorithmByOID(OID, true), Parameters, Key)
+		{
+		}
+
+		/// <summary>
 		/// Constructs the internal hash function object.
 		/// </summary>
 		/// <param name="Algorithm">Digest algorithm to use.</param>

@@ -893,12 +893,12 @@ namespace SBCryptoProvBuiltInSym
     /// </summary>
     public TElBuiltInSymmetricCrypto(int AlgID, TSBBuiltInSymmetricCryptoMode Mode = TSBBuiltInSymmetricCryptoMode.cmDefault)
     {
-      throw new EElSymmetricCryptoError(88081, "Unsupported algorithm ({0})", (object) AlgID);
+      throw new EElSymmetricCryptoError(88081, "Unsupported algorithm ({0})", AlgID);
     }
 
     public TElBuiltInSymmetricCrypto(byte[] AlgOID, TSBBuiltInSymmetricCryptoMode Mode = TSBBuiltInSymmetricCryptoMode.cmDefault)
     {
-      throw new EElSymmetricCryptoError(88081, "Unsupported algorithm ({0})", (object) SBStrUtils.__Global.OIDToStr(AlgOID));
+      throw new EElSymmetricCryptoError(88081, "Unsupported algorithm ({0})", SBStrUtils.__Global.OIDToStr(AlgOID));
     }
 
     /// <summary>

@@ -101,6 +101,13 @@ namespace SBPublicKeyCrypto {
 			FKeyMaterial = Material;
 		}
 
+		/// <summary>
+		/// Uses the default provider of the global default manager.
+		/// </summary>
+		public TElSRPPublicKeyCrypto() : this((SBCryptoProv.TElCustomCryptoProvider)null)
+		{
+		}
+
 		public /* constructor */ TElSRPPublicKeyCrypto(SBCryptoProv.TElCustomCryptoProvider CryptoProvider) : base(CryptoProvider) {
 		}
 

@@ -236,6 +236,13 @@ namespace SBPublicKeyCrypto
         }
 
         /// <summary>
+        /// Uses the default provider of the global default manager.
+        /// </summary>
+        public TElDSAPublicKeyCrypto() : this((SBCryptoProv.TElCustomCryptoProvider)null)
+        {
+        }
+
+        /// <summary>
         /// Builds on the plain DSA OID, whose signature algorithm gives no hash, and then sets the
         /// hash to 28929 explicitly.
         /// </summary>

@@ -219,6 +219,13 @@ namespace SBPublicKeyCrypto
 			FKeyMaterial = Material;
 		}
 
+		/// <summary>
+		/// Uses the default provider of the global default manager.
+		/// </summary>
+		public TElECDHPublicKeyCrypto() : this((SBCryptoProv.TElCustomCryptoProvider)null)
+		{
+		}
+
 		public TElECDHPublicKeyCrypto(TElCustomCryptoProvider CryptoProvider) :
 			base(CryptoProvider)
 		{

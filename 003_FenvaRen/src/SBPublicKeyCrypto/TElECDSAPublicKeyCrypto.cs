@@ -70,11 +70,11 @@ namespace SBPublicKeyCrypto
             SBCryptoProv.TElCustomCryptoProvider Provider = FContext.CryptoProvider;
             int Written = (int)(0);
             Provider.SignUpdate(FContext, Buffer, Index, Size, ref TempBuffer,(int) (0), ref Written,
-                (SBUtils.TSBProgressFunc)null, null, null);
+                null, (SBUtils.TSBProgressFunc)null, null);
             int Spooled = (FSpool == null) ? 0 : FSpool.Length;
             SBUtils.__Global.SetLength(ref FSpool, Spooled + Written);
             Provider.SignUpdate(FContext, Buffer, Index, Size, ref FSpool, Spooled, ref Written,
-                (SBUtils.TSBProgressFunc)null, null, null);
+                null, (SBUtils.TSBProgressFunc)null, null);
             // Trims FSpool to the count the second call actually wrote, which may be smaller than
             // the size reported by the first pass. Without the trim, unused zero bytes would end
             // up in the output.
@@ -91,11 +91,11 @@ namespace SBPublicKeyCrypto
             SBCryptoProv.TElCustomCryptoProvider Provider = FContext.CryptoProvider;
             int Written = (int)(0);
             Provider.SignFinal(FContext, ref TempBuffer,(int) (0), ref Written,
-                (SBUtils.TSBProgressFunc)null, null, null);
+                null, (SBUtils.TSBProgressFunc)null, null);
             int Spooled = (FSpool == null) ? 0 : FSpool.Length;
             SBUtils.__Global.SetLength(ref FSpool, Spooled + Written);
             Provider.SignFinal(FContext, ref FSpool, Spooled, ref Written,
-                (SBUtils.TSBProgressFunc)null, null, null);
+                null, (SBUtils.TSBProgressFunc)null, null);
             SBUtils.__Global.SetLength(ref FSpool, Spooled + Written);
             // The whole spool, including anything collected by the updates, goes out in one write.
             // If nothing was spooled, a length of zero is passed.
@@ -149,11 +149,11 @@ namespace SBPublicKeyCrypto
             SBCryptoProv.TElCustomCryptoProvider Provider = FContext.CryptoProvider;
             int Written = (int)(0);
             Provider.VerifyUpdate(FContext, Buffer, Index, Size, ref TempBuffer,(int) (0), ref Written,
-                (SBUtils.TSBProgressFunc)null, null, null);
+                null, (SBUtils.TSBProgressFunc)null, null);
             int Spooled = (FSpool == null) ? 0 : FSpool.Length;
             SBUtils.__Global.SetLength(ref FSpool, Spooled + Written);
             Provider.VerifyUpdate(FContext, Buffer, Index, Size, ref FSpool, Spooled, ref Written,
-                (SBUtils.TSBProgressFunc)null, null, null);
+                null, (SBUtils.TSBProgressFunc)null, null);
             SBUtils.__Global.SetLength(ref FSpool, Spooled + Written);
         }
 
@@ -169,11 +169,11 @@ namespace SBPublicKeyCrypto
             SBCryptoProv.TElCustomCryptoProvider Provider = FContext.CryptoProvider;
             int Written = (int)(0);
             Provider.VerifyFinal(FContext, ref TempBuffer,(int) (0), ref Written,
-                (SBUtils.TSBProgressFunc)null, null, null);
+                null, (SBUtils.TSBProgressFunc)null, null);
             int Spooled = (FSpool == null) ? 0 : FSpool.Length;
             SBUtils.__Global.SetLength(ref FSpool, Spooled + Written);
             switch (Provider.VerifyFinal(FContext, ref FSpool, Spooled, ref Written,
-                (SBUtils.TSBProgressFunc)null, null, null))
+                null, (SBUtils.TSBProgressFunc)null, null))
             {
                 case 0:
                     Result = SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrSuccess;
@@ -320,6 +320,13 @@ namespace SBPublicKeyCrypto
         {
         }
 
+        /// <summary>
+        /// Uses the default provider of the global default manager.
+        /// </summary>
+        public TElECDSAPublicKeyCrypto() : this((SBCryptoProv.TElCustomCryptoProvider)null)
+        {
+        }
+
         public TElECDSAPublicKeyCrypto(SBCryptoProv.TElCustomCryptoProvider CryptoProvider)
             : this((byte[])SBConstants.__Global.SB_OID_ECDSA_SHA1, CryptoProvider)
         {
@@ -341,6 +348,13 @@ namespace SBPublicKeyCrypto
             // The default hash comes from the OID's signature algorithm. LoadParameters, the
             // HashAlgorithm setter or the recommended-hash rule can later replace it.
             FHashAlg = SBConstants.__Global.GetHashAlgorithmBySigAlgorithm(SBConstants.__Global.GetSigAlgorithmByOID(OID));
+        }
+
+        /// <summary>
+        /// The algorithm code is read as its OID.
+        /// </summary>
+        public TElECDSAPublicKeyCrypto(int Alg, SBCryptoProv.TElCustomCryptoProviderManager Manager, SBCryptoProv.TElCustomCryptoProvider CryptoProvider) : this(SBConstants.__Global.GetOIDByAlgorithm(Alg), Manager, CryptoProvider)
+        {
         }
 
         public TElECDSAPublicKeyCrypto(SBCryptoProv.TElCustomCryptoProviderManager Manager, SBCryptoProv.TElCustomCryptoProvider CryptoProvider)

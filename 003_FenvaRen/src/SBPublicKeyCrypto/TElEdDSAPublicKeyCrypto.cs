@@ -345,6 +345,13 @@ namespace SBPublicKeyCrypto
             }
 
         /// <summary>
+        /// Uses the default provider of the global default manager.
+        /// </summary>
+        public TElEdDSAPublicKeyCrypto() : this((SBCryptoProv.TElCustomCryptoProvider)null)
+        {
+        }
+
+        /// <summary>
         /// With no OID given, the instance defaults to plain Ed25519.
         /// </summary>
         public TElEdDSAPublicKeyCrypto(SBCryptoProv.TElCustomCryptoProvider CryptoProvider) : this((byte[])(SBConstants.__Global.SB_OID_EDDSA_ED25519), CryptoProvider)
@@ -363,6 +370,13 @@ namespace SBPublicKeyCrypto
                 FOID = OID;
             }
             
+        /// <summary>
+        /// The algorithm code is read as its OID.
+        /// </summary>
+        public TElEdDSAPublicKeyCrypto(int Alg, SBCryptoProv.TElCustomCryptoProviderManager Manager, SBCryptoProv.TElCustomCryptoProvider CryptoProvider) : this(SBConstants.__Global.GetOIDByAlgorithm(Alg), Manager, CryptoProvider)
+        {
+        }
+
         public TElEdDSAPublicKeyCrypto(SBCryptoProv.TElCustomCryptoProviderManager Manager, SBCryptoProv.TElCustomCryptoProvider CryptoProvider) : this((byte[])(SBConstants.__Global.SB_OID_EDDSA_ED25519), Manager, CryptoProvider)
             {
             }

@@ -455,6 +455,13 @@ namespace SBPublicKeyCrypto
 		}
 
 		/// <summary>
+		/// Uses the default provider of the global default manager.
+		/// </summary>
+		public TElElGamalPublicKeyCrypto() : this((SBCryptoProv.TElCustomCryptoProvider)null)
+		{
+		}
+
+		/// <summary>
 		/// Uses algorithm 14 by default. Both 14 and 29699 pass the support check.
 		/// </summary>
 		public TElElGamalPublicKeyCrypto(TElCustomCryptoProvider CryptoProvider) : this(14, CryptoProvider)

@@ -569,6 +569,13 @@ namespace SBPublicKeyCrypto
 		}
 		
 		/// <summary>
+		/// Uses the default provider of the global default manager.
+		/// </summary>
+		public TElGOST2001PublicKeyCrypto() : this((SBCryptoProv.TElCustomCryptoProvider)null)
+		{
+		}
+
+		/// <summary>
 		/// With no algorithm given, the GOST 2001 sign id is used.
 		/// </summary>
 		public  TElGOST2001PublicKeyCrypto(SBCryptoProv.TElCustomCryptoProvider CryptoProvider) : this(SB_ALGORITHM_CNT_GOST3410_2001_SIGN, CryptoProvider)

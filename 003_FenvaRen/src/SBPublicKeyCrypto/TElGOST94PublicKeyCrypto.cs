@@ -399,6 +399,13 @@ namespace SBPublicKeyCrypto
   }
 
   /// <summary>
+  /// Uses the default provider of the global default manager.
+  /// </summary>
+  public TElGOST94PublicKeyCrypto() : this((SBCryptoProv.TElCustomCryptoProvider)null)
+  {
+  }
+
+  /// <summary>
   /// Uses algorithm 23 as the default.
   /// </summary>
   public TElGOST94PublicKeyCrypto(TElCustomCryptoProvider CryptoProvider) : this(23, CryptoProvider)

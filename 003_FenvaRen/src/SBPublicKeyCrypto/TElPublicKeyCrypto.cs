@@ -1208,6 +1208,13 @@ namespace SBPublicKeyCrypto
         }
 
         /// <summary>
+        /// Uses the default provider of the global default manager.
+        /// </summary>
+        public TElPublicKeyCrypto() : this((SBCryptoProv.TElCustomCryptoProvider)null)
+        {
+        }
+
+        /// <summary>
         /// Sets every state field to idle defaults: binary encodings, not busy, no worker and an
         /// empty error text.
         /// </summary>

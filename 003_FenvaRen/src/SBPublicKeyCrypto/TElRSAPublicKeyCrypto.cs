@@ -133,7 +133,7 @@ namespace SBPublicKeyCrypto
 			// so the provider reports in DestSize how many bytes it will emit, then again into the
 			// grown spool. Dropping the first call leaves FSpool too short for the provider's
 			// output.
-			prov0.SignUpdate(this.FContext, Buffer, Index, Size, ref Dest, 0, ref DestSize, (SBUtils.TSBProgressFunc)(null), null, null);
+			prov0.SignUpdate(this.FContext, Buffer, Index, Size, ref Dest, 0, ref DestSize, null, (SBUtils.TSBProgressFunc)(null), null);
 			int l = 0;
 			byte[] FSpool = this.FSpool;
 			if (FSpool != null)
@@ -142,7 +142,7 @@ namespace SBPublicKeyCrypto
 			// The spool is grown to fit the size reported by the sizing call, and the output is
 			// written starting at oldSize, so earlier chunks stay in front of the new one.
 			SBUtils.__Global.SetLength(ref this.FSpool, oldSize + DestSize);
-			prov0.SignUpdate(this.FContext, Buffer, Index, Size, ref this.FSpool, oldSize, ref DestSize, (SBUtils.TSBProgressFunc)(null), null, null);
+			prov0.SignUpdate(this.FContext, Buffer, Index, Size, ref this.FSpool, oldSize, ref DestSize, null, (SBUtils.TSBProgressFunc)(null), null);
 			// The second call may write fewer bytes than the sizing call reported, so the spool is
 			// trimmed to what was actually written. For example, with 10 bytes already spooled, 64
 			// reported and 0 written, the length goes from 74 back to 10.
@@ -161,14 +161,14 @@ namespace SBPublicKeyCrypto
 			int DestSize = 0;
 			// The sizing call runs before the real finalisation. The context must still be live
 			// here, because it is released only after the output has been written.
-			prov0.SignFinal(this.FContext, ref Dest, 0, ref DestSize, (SBUtils.TSBProgressFunc)(null), null, null);
+			prov0.SignFinal(this.FContext, ref Dest, 0, ref DestSize, null, (SBUtils.TSBProgressFunc)(null), null);
 			int l = 0;
 			byte[] FSpool = this.FSpool;
 			if (FSpool != null)
 				l = FSpool.Length;
 			int oldSize = l;
 			SBUtils.__Global.SetLength(ref this.FSpool, oldSize + DestSize);
-			prov0.SignFinal(this.FContext, ref this.FSpool, oldSize, ref DestSize, (SBUtils.TSBProgressFunc)(null), null, null);
+			prov0.SignFinal(this.FContext, ref this.FSpool, oldSize, ref DestSize, null, (SBUtils.TSBProgressFunc)(null), null);
 			SBUtils.__Global.SetLength(ref this.FSpool, oldSize + DestSize);
 			// The whole spool, holding all bytes from the update calls plus the final block, is
 			// written out in one piece, so no output reaches the caller until the final step.
@@ -215,14 +215,14 @@ namespace SBPublicKeyCrypto
 			byte[] Dest = null;
 			SBCryptoProv.TElCustomCryptoProvider prov1 = FContext.CryptoProvider;
 			int DestSize = 0;
-			prov1.EncryptUpdate(this.FContext, Buffer, Index, Size, ref Dest, 0, ref DestSize, (SBUtils.TSBProgressFunc)(null), null, null);
+			prov1.EncryptUpdate(this.FContext, Buffer, Index, Size, ref Dest, 0, ref DestSize, null, (SBUtils.TSBProgressFunc)(null), null);
 			int l = 0;
 			byte[] FSpool = this.FSpool;
 			if (FSpool != null)
 				l = FSpool.Length;
 			int oldSize = l;
 			SBUtils.__Global.SetLength(ref this.FSpool, oldSize + DestSize);
-			prov1.EncryptUpdate(this.FContext, Buffer, Index, Size, ref this.FSpool, oldSize, ref DestSize, (SBUtils.TSBProgressFunc)(null), null, null);
+			prov1.EncryptUpdate(this.FContext, Buffer, Index, Size, ref this.FSpool, oldSize, ref DestSize, null, (SBUtils.TSBProgressFunc)(null), null);
 			SBUtils.__Global.SetLength(ref this.FSpool, oldSize + DestSize);
 		}
 
@@ -236,14 +236,14 @@ namespace SBPublicKeyCrypto
 				progressFunc = null;
 			SBCryptoProv.TElCustomCryptoProvider prov2 = FContext.CryptoProvider;
 			int DestSize = 0;
-			prov2.EncryptFinal(this.FContext, ref Dest, 0, ref DestSize, (SBUtils.TSBProgressFunc)(null), null, null);
+			prov2.EncryptFinal(this.FContext, ref Dest, 0, ref DestSize, null, (SBUtils.TSBProgressFunc)(null), null);
 			int l = 0;
 			byte[] FSpool = this.FSpool;
 			if (FSpool != null)
 				l = FSpool.Length;
 			int oldSize = l;
 			SBUtils.__Global.SetLength(ref this.FSpool, oldSize + DestSize);
-			prov2.EncryptFinal(this.FContext, ref this.FSpool, oldSize, ref DestSize, (SBUtils.TSBProgressFunc)(null), null, null);
+			prov2.EncryptFinal(this.FContext, ref this.FSpool, oldSize, ref DestSize, null, (SBUtils.TSBProgressFunc)(null), null);
 			SBUtils.__Global.SetLength(ref this.FSpool, oldSize + DestSize);
 			this.WriteToOutput(this.FSpool, 0, oldSize + DestSize);
 			this.FContext.CryptoProvider.ReleaseCryptoContext(ref this.FContext);
@@ -288,14 +288,14 @@ namespace SBPublicKeyCrypto
 			byte[] Dest = null;
 			SBCryptoProv.TElCustomCryptoProvider prov3 = FContext.CryptoProvider;
 			int DestSize = 0;
-			prov3.DecryptUpdate(this.FContext, Buffer, Index, Size, ref Dest, 0, ref DestSize, (SBUtils.TSBProgressFunc)(null), null, null);
+			prov3.DecryptUpdate(this.FContext, Buffer, Index, Size, ref Dest, 0, ref DestSize, null, (SBUtils.TSBProgressFunc)(null), null);
 			int l = 0;
 			byte[] FSpool = this.FSpool;
 			if (FSpool != null)
 				l = FSpool.Length;
 			int oldSize = l;
 			SBUtils.__Global.SetLength(ref this.FSpool, oldSize + DestSize);
-			prov3.DecryptUpdate(this.FContext, Buffer, Index, Size, ref this.FSpool, oldSize, ref DestSize, (SBUtils.TSBProgressFunc)(null), null, null);
+			prov3.DecryptUpdate(this.FContext, Buffer, Index, Size, ref this.FSpool, oldSize, ref DestSize, null, (SBUtils.TSBProgressFunc)(null), null);
 			SBUtils.__Global.SetLength(ref this.FSpool, oldSize + DestSize);
 		}
 
@@ -309,14 +309,14 @@ namespace SBPublicKeyCrypto
 				progressFunc = null;
 			SBCryptoProv.TElCustomCryptoProvider prov4 = FContext.CryptoProvider;
 			int DestSize = 0;
-			prov4.DecryptFinal(this.FContext, ref Dest, 0, ref DestSize, (SBUtils.TSBProgressFunc)(null), null, null);
+			prov4.DecryptFinal(this.FContext, ref Dest, 0, ref DestSize, null, (SBUtils.TSBProgressFunc)(null), null);
 			int l = 0;
 			byte[] FSpool = this.FSpool;
 			if (FSpool != null)
 				l = FSpool.Length;
 			int oldSize = l;
 			SBUtils.__Global.SetLength(ref this.FSpool, oldSize + DestSize);
-			prov4.DecryptFinal(this.FContext, ref this.FSpool, oldSize, ref DestSize, (SBUtils.TSBProgressFunc)(null), null, null);
+			prov4.DecryptFinal(this.FContext, ref this.FSpool, oldSize, ref DestSize, null, (SBUtils.TSBProgressFunc)(null), null);
 			SBUtils.__Global.SetLength(ref this.FSpool, oldSize + DestSize);
 			this.WriteToOutput(this.FSpool, 0, oldSize + DestSize);
 			this.FContext.CryptoProvider.ReleaseCryptoContext(ref this.FContext);
@@ -361,14 +361,14 @@ namespace SBPublicKeyCrypto
 			byte[] Dest = null;
 			SBCryptoProv.TElCustomCryptoProvider prov5 = FContext.CryptoProvider;
 			int DestSize = 0;
-			prov5.VerifyUpdate(this.FContext, Buffer, Index, Size, ref Dest, 0, ref DestSize, (SBUtils.TSBProgressFunc)(null), null, null);
+			prov5.VerifyUpdate(this.FContext, Buffer, Index, Size, ref Dest, 0, ref DestSize, null, (SBUtils.TSBProgressFunc)(null), null);
 			int l = 0;
 			byte[] FSpool = this.FSpool;
 			if (FSpool != null)
 				l = FSpool.Length;
 			int oldSize = l;
 			SBUtils.__Global.SetLength(ref this.FSpool, oldSize + DestSize);
-			prov5.VerifyUpdate(this.FContext, Buffer, Index, Size, ref this.FSpool, oldSize, ref DestSize, (SBUtils.TSBProgressFunc)(null), null, null);
+			prov5.VerifyUpdate(this.FContext, Buffer, Index, Size, ref this.FSpool, oldSize, ref DestSize, null, (SBUtils.TSBProgressFunc)(null), null);
 			SBUtils.__Global.SetLength(ref this.FSpool, oldSize + DestSize);
 		}
 
@@ -382,7 +382,7 @@ namespace SBPublicKeyCrypto
 				progressFunc = null;
 			SBCryptoProv.TElCustomCryptoProvider prov6 = FContext.CryptoProvider;
 			int DestSize = 0;
-			prov6.VerifyFinal(this.FContext, ref Dest, 0, ref DestSize, (SBUtils.TSBProgressFunc)(null), null, null);
+			prov6.VerifyFinal(this.FContext, ref Dest, 0, ref DestSize, null, (SBUtils.TSBProgressFunc)(null), null);
 			int l = 0;
 			byte[] FSpool = this.FSpool;
 			if (FSpool != null)
@@ -392,7 +392,7 @@ namespace SBPublicKeyCrypto
 			// Only the second VerifyFinal call gives the verification code; the sizing call before
 			// it is used only to size the spool. Codes outside 0, 1 and 2 all map to pkvrFailure,
 			// so a new provider code is never reported as success.
-			int RetVal = prov6.VerifyFinal(this.FContext, ref this.FSpool, oldSize, ref DestSize, (SBUtils.TSBProgressFunc)(null), null, null);
+			int RetVal = prov6.VerifyFinal(this.FContext, ref this.FSpool, oldSize, ref DestSize, null, (SBUtils.TSBProgressFunc)(null), null);
 			// 0 maps to success, 1 to an invalid signature and 2 to a missing key.
 			TSBPublicKeyVerificationResult result; switch (RetVal) { case 0:  result = TSBPublicKeyVerificationResult.pkvrSuccess; break;  case 1:  result = TSBPublicKeyVerificationResult.pkvrInvalidSignature; break;  case 2:  result = TSBPublicKeyVerificationResult.pkvrKeyNotFound; break;  default:  result = TSBPublicKeyVerificationResult.pkvrFailure; break; }; 
 			this.FContext.CryptoProvider.ReleaseCryptoContext(ref this.FContext);
@@ -698,6 +698,13 @@ namespace SBPublicKeyCrypto
 
 		public TElRSAPublicKeyCrypto(int Alg, SBCryptoProv.TElCustomCryptoProvider CryptoProvider = null) : this(Alg, (SBCryptoProv.TElCustomCryptoProviderManager)null, CryptoProvider)
         {
+		}
+
+		/// <summary>
+		/// Uses the default provider of the global default manager.
+		/// </summary>
+		public TElRSAPublicKeyCrypto() : this((SBCryptoProv.TElCustomCryptoProvider)null)
+		{
 		}
 
 		/// <summary>

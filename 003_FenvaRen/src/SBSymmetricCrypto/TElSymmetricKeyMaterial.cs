@@ -67,6 +67,10 @@ namespace SBSymmetricCrypto
 		/// The key is created in the given provider, or in the default provider of the given (or
 		/// the global default) manager, as a generic symmetric key until an algorithm is set.
 		/// </summary>
+		public TElSymmetricKeyMaterial() : this((TElCustomCryptoProvider)null)
+		{
+		}
+
 		public TElSymmetricKeyMaterial(TElCustomCryptoProvider Prov) : this(SBConstants.__Global.SB_ALGORITHM_CNT_SYMMETRIC, null, Prov)
 		{
 		}
