@@ -6,11 +6,9 @@ using SBASN1Tree;
 using SBRSA;
 using SBDSA;
 using SBECDSA;
-using SBX509;
 using SBUtils;
 using SBHashFunction;
 using SBMath;
-using SBCustomCertStorage;
 
 
 namespace SBCryptoProvBuiltIn {
@@ -45,10 +43,10 @@ namespace SBCryptoProvBuiltIn {
 	/// Separate from the operation, this tells which algorithm family a context holds.
 	/// </summary>
 	internal enum TSBBuiltInCryptoContextType : int {
-		cctUndefined = 0,
-		cctSymCrypto = 1,
-		cctPKICrypto = 2,
-		cctHash = 3,
+		ctUndefined = 0,
+		ctSymmetric = 1,
+		ctPublicKey = 2,
+		ctHash = 3,
 	}
 	#endregion
 

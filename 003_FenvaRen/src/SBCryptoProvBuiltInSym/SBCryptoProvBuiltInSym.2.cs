@@ -5,7 +5,6 @@ using SBConstants;
 using System.Runtime.InteropServices;
 using SBCryptoProvBuiltIn;
 using System.Security.Cryptography;
-using SBX509;
 using SBASN1Tree;
 using SBRSA;
 using SBECDSA;
@@ -39,6 +38,7 @@ namespace SBCryptoProvBuiltInSym {
 		cmCCM = 5,
 		cmGCM = 6,
 		cmAEADChaCha20Poly1305 = 7,
+		cmStream = 8,
 	}
 	#endregion
 

@@ -1,4 +1,3 @@
-using SBCustomCertStorage;
 using SBCryptoProv;
 using SBUtils;
 using System.Runtime.InteropServices;
@@ -11,7 +10,7 @@ namespace SBCryptoProvManager {
 
 	public enum TSBCryptoEngineType : int {
 		cetDefault = 0,
-		cetFIPS = 1,
+		cetFIPSCompliant = 1,
 		cetCustom = 2,
 	}
 	#endregion

@@ -1,7 +1,6 @@
 using System;
 
 using SBUtils;
-using SBX509;
 using SBASN1;
 using SBASN1Tree;
 using SBRandom;
@@ -126,6 +125,13 @@ namespace SBPublicKeyCrypto
 		{
 			FCryptoKey.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_DH_PRESERVE_GROUP_PARAMS,
 				SBCryptoProvUtils.__Global.GetBufferFromBool(Value));
+		}
+
+		/// <summary>
+		/// Uses the default provider of the global default manager.
+		/// </summary>
+		public TElDHKeyMaterial() : this((SBCryptoProv.TElCustomCryptoProvider)null)
+		{
 		}
 
 		public TElDHKeyMaterial(
@@ -830,6 +836,13 @@ namespace SBPublicKeyCrypto
 			if (!(Material is TElDHKeyMaterial))
 				throw new EElPublicKeyCryptoError("Bad key material");
 			FKeyMaterial = Material;
+		}
+
+		/// <summary>
+		/// Uses the default provider of the global default manager.
+		/// </summary>
+		public TElDHPublicKeyCrypto() : this((SBCryptoProv.TElCustomCryptoProvider)null)
+		{
 		}
 
 		public TElDHPublicKeyCrypto(

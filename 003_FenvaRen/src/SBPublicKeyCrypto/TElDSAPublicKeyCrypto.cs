@@ -1,10 +1,7 @@
 using System;
 using SBCryptoProv;
 using SBPEM;
-using SBX509;
 using SBPKCS5;
-using SBPKCS10;
-using SBPKCS12;
 using SBHashFunction;
 using SBPKCS8;
 using SBAlgorithmIdentifier;
@@ -235,6 +232,13 @@ namespace SBPublicKeyCrypto
         }
 
         public TElDSAPublicKeyCrypto(int Alg, TElCustomCryptoProvider CryptoProvider = null) : this(Alg, (TElCustomCryptoProviderManager)null, CryptoProvider)
+        {
+        }
+
+        /// <summary>
+        /// Uses the default provider of the global default manager.
+        /// </summary>
+        public TElDSAPublicKeyCrypto() : this((SBCryptoProv.TElCustomCryptoProvider)null)
         {
         }
 

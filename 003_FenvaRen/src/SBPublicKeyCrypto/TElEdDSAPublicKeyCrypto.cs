@@ -10,7 +10,6 @@ using SBCryptoProv;
 
 using SBRSA;
 using SBDSA;
-using SBEdDSAKeyMaterial;
 using SBPublicKeyCrypto;
 
 namespace SBPublicKeyCrypto
@@ -221,7 +220,7 @@ namespace SBPublicKeyCrypto
                     break;
             }
 
-            if (!(this.KeyMaterial is SBEdDSAKeyMaterial.TElEdDSAKeyMaterial))
+            if (!(this.KeyMaterial is TElEdDSAKeyMaterial))
                 throw new SBPublicKeyCrypto.EElPublicKeyCryptoError("Invalid key material type");
             
             if (Operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkoSignDetached && !FKeyMaterial.SecretKey)
@@ -230,7 +229,7 @@ namespace SBPublicKeyCrypto
             int mlen;
             int result;
             if (Operation == SBPublicKeyCrypto.TSBPublicKeyOperation.pkoSignDetached) {
-                byte[] __temp_v6 = (FKeyMaterial as SBEdDSAKeyMaterial.TElEdDSAKeyMaterial).PublicShare;
+                byte[] __temp_v6 = (FKeyMaterial as TElEdDSAKeyMaterial).PublicShare;
                 int __temp_v7;
                 if (__temp_v6 != null)
                     __temp_v7 = __temp_v6.Length;
@@ -316,7 +315,7 @@ namespace SBPublicKeyCrypto
                 return;
 
             // Only EdDSA key material is accepted; other key types throw.
-            if (!(Material is SBEdDSAKeyMaterial.TElEdDSAKeyMaterial))
+            if (!(Material is TElEdDSAKeyMaterial))
                 throw new SBPublicKeyCrypto.EElPublicKeyCryptoError("Bad key material");
 
             FKeyMaterial = Material;
@@ -346,6 +345,13 @@ namespace SBPublicKeyCrypto
             }
 
         /// <summary>
+        /// Uses the default provider of the global default manager.
+        /// </summary>
+        public TElEdDSAPublicKeyCrypto() : this((SBCryptoProv.TElCustomCryptoProvider)null)
+        {
+        }
+
+        /// <summary>
         /// With no OID given, the instance defaults to plain Ed25519.
         /// </summary>
         public TElEdDSAPublicKeyCrypto(SBCryptoProv.TElCustomCryptoProvider CryptoProvider) : this((byte[])(SBConstants.__Global.SB_OID_EDDSA_ED25519), CryptoProvider)
@@ -364,6 +370,13 @@ namespace SBPublicKeyCrypto
                 FOID = OID;
             }
             
+        /// <summary>
+        /// The algorithm code is read as its OID.
+        /// </summary>
+        public TElEdDSAPublicKeyCrypto(int Alg, SBCryptoProv.TElCustomCryptoProviderManager Manager, SBCryptoProv.TElCustomCryptoProvider CryptoProvider) : this(SBConstants.__Global.GetOIDByAlgorithm(Alg), Manager, CryptoProvider)
+        {
+        }
+
         public TElEdDSAPublicKeyCrypto(SBCryptoProv.TElCustomCryptoProviderManager Manager, SBCryptoProv.TElCustomCryptoProvider CryptoProvider) : this((byte[])(SBConstants.__Global.SB_OID_EDDSA_ED25519), Manager, CryptoProvider)
             {
             }
