@@ -7,6 +7,10 @@ using FenvaRen;
 using Microsoft.Win32;
 using Xunit;
 
+// Mono's Windows Forms runs one message loop at a time: tests that show forms on parallel threads
+// crash or hang the test host, so the tests run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace System.Runtime.CompilerServices
 {
     [AttributeUsage(AttributeTargets.Method, Inherited = false)]
