@@ -63,7 +63,7 @@ namespace FenvaRen
             string userDir = Directory.GetParent(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData)).FullName;
             if (Environment.OSVersion.Version.Major >= 6)
                 userDir = Directory.GetParent(userDir).ToString();
-            string[] parts = userDir.Split('\\');
+            string[] parts = userDir.Split(Path.DirectorySeparatorChar);
             return parts[parts.Length - 1];
         }
 
