@@ -55,7 +55,7 @@ namespace RoboServerConsole
                 // If the configuration object cannot be created, Load returns here. That leaves
                 // the key file name empty and no size selected, so Create refuses until a name is
                 // typed.
-                Type types = Type.GetTypeFromCLSID(new Guid("65C6DABF-AF6E-4468-BF5F-948762FDD4CE")); // RoboFTPServer.RSGlobalConfig
+                Type types = typeof(RoboFTPServer.RSGlobalConfig);
                 object ocalc = Activator.CreateInstance(types);
                 RoboFTPServer.RSGlobalConfig config = (RoboFTPServer.RSGlobalConfig)ocalc;
                 strInstallDir = config.InstallDir;

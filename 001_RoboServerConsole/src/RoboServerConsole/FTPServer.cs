@@ -268,7 +268,7 @@ namespace RoboServerConsole {
 
                 try {
                     // Create instance of RoboFTPServer.RSGlobalConfig
-                    myGlobalConfig = (RSGlobalConfig)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("65C6DABF-AF6E-4468-BF5F-948762FDD4CE")));
+                    myGlobalConfig = (RSGlobalConfig)Activator.CreateInstance(typeof(RSGlobalConfig));
 
                     // Create instance of RoboFTPServer.RSServerConfig
                     myServerConfig = myGlobalConfig.Servers[1];
@@ -333,7 +333,7 @@ namespace RoboServerConsole {
 
         private bool SaveGeneralSettings() {
             // Create instance of RoboFTPServer.RSGlobalConfig
-            RSGlobalConfig myGlobalConfig = (RSGlobalConfig)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("65C6DABF-AF6E-4468-BF5F-948762FDD4CE")));
+            RSGlobalConfig myGlobalConfig = (RSGlobalConfig)Activator.CreateInstance(typeof(RSGlobalConfig));
 
             // Create instance of RoboFTPServer.RSServerConfig
             RSServerConfig myServerConfig = myGlobalConfig.Servers[1];
@@ -555,7 +555,7 @@ namespace RoboServerConsole {
         public void buttonStartFTP_Click(object sender, EventArgs e) {
             try {
                 // Create instance of RoboFTPServer.RSGlobalConfig
-                RSGlobalConfig myGlobalConfig = (RSGlobalConfig)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("65C6DABF-AF6E-4468-BF5F-948762FDD4CE")));
+                RSGlobalConfig myGlobalConfig = (RSGlobalConfig)Activator.CreateInstance(typeof(RSGlobalConfig));
 
                 // Create instance of RoboFTPServer.RSServerConfig
                 RSServerConfig myServerConfig = myGlobalConfig.Servers[1];
@@ -679,7 +679,7 @@ namespace RoboServerConsole {
                 try {
                     logger.Debug("Getting global configuration");
                     // Create instance of RoboFTPServer.RSGlobalConfig
-                    RSGlobalConfig myGlobalConfig = (RSGlobalConfig)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("65C6DABF-AF6E-4468-BF5F-948762FDD4CE")));
+                    RSGlobalConfig myGlobalConfig = (RSGlobalConfig)Activator.CreateInstance(typeof(RSGlobalConfig));
 
                     logger.Debug("Getting FTP Server configuration");
                     // Create instance of RoboFTPServer.RSServerConfig
@@ -768,7 +768,7 @@ namespace RoboServerConsole {
 
             try {
                 // Create instance of RoboFTPServer.RSGlobalConfig
-                RSGlobalConfig myGlobalConfig = (RSGlobalConfig)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("65C6DABF-AF6E-4468-BF5F-948762FDD4CE")));
+                RSGlobalConfig myGlobalConfig = (RSGlobalConfig)Activator.CreateInstance(typeof(RSGlobalConfig));
 
                 // Create instance of RoboFTPServer.RSServerConfig
                 RSServerConfig myServerConfig = myGlobalConfig.Servers[1];
@@ -957,7 +957,7 @@ namespace RoboServerConsole {
             if (!AdvancedCommit) {
                 try {
                     // Create instance of RoboFTPServer.RSGlobalConfig
-                    RSGlobalConfig myGlobalConfig = (RSGlobalConfig)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("65C6DABF-AF6E-4468-BF5F-948762FDD4CE")));
+                    RSGlobalConfig myGlobalConfig = (RSGlobalConfig)Activator.CreateInstance(typeof(RSGlobalConfig));
 
                     // Create instance of RoboFTPServer.RSServerConfig
                     RSServerConfig myServerConfig = myGlobalConfig.Servers[1];
@@ -1006,7 +1006,7 @@ namespace RoboServerConsole {
         private bool SaveAdvanced() {
             try {
                 // Create instance of RoboFTPServer.RSGlobalConfig
-                RSGlobalConfig myGlobalConfig = (RSGlobalConfig)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("65C6DABF-AF6E-4468-BF5F-948762FDD4CE")));
+                RSGlobalConfig myGlobalConfig = (RSGlobalConfig)Activator.CreateInstance(typeof(RSGlobalConfig));
 
                 // Create instance of RoboFTPServer.RSServerConfig
                 RSServerConfig myServerConfig = myGlobalConfig.Servers[1];

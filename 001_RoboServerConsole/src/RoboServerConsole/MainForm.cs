@@ -982,7 +982,7 @@ namespace RoboServerConsole
                         IConfigManager reg1 = Registry.DescendPath("FTP", false);
                         reg1.DeleteKey("Servers");
                     
-                        FenvaRen.ImportSettingsFile.Import(Registry, fullPathFilename, "", FenvaRen.ImportDestination.Local);
+                        FenvaRen.ImportSettingsFile.Import(Registry, fullPathFilename, "", FenvaRen.ImportDestination.LM);
                         // The file is deleted right after import so the next tick does not import
                         // it again.
                         File.Delete(fullPathFilename);

@@ -6,7 +6,6 @@ using System.Net.NetworkInformation;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
-using Robo;
 using Common.Logging;
 using FenvaRen;
 

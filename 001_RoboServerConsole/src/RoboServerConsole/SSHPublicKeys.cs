@@ -41,7 +41,7 @@ namespace RoboServerConsole {
                 case KeySuccess:
 #pragma warning disable 618
 
-                    key.KeyFormat = TSBSSHKeyFormat.sbOpenSSHPublicKey;
+                    key.KeyFormat = TSBSSHKeyFormat.kfOpenSSH;
 
 #pragma warning restore 618
 
