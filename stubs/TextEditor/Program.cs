@@ -1,6 +1,6 @@
 // Stand-in for the script editor Robo-EDIT.exe and for Windows' notepad.exe: a window that shows the
 // text file named on the command line (the whole command line, as notepad takes it) and saves it with
-// Ctrl+S. Started with no file, it opens empty and Ctrl+S asks where to save.
+// Ctrl+S. A file that does not exist yet opens empty; started with no file, Ctrl+S asks where to save.
 using System;
 using System.Drawing;
 using System.IO;
@@ -25,7 +25,7 @@ internal class EditorForm : Form
         ClientSize = new Size(640, 480);
         KeyPreview = true;
         KeyDown += EditorForm_KeyDown;
-        if (fileName != "")
+        if (File.Exists(fileName))
             textBox.Text = File.ReadAllText(fileName);
         Text = (fileName == "" ? "Untitled" : Path.GetFileName(fileName)) + " - " + Path.GetFileNameWithoutExtension(Application.ExecutablePath);
     }
