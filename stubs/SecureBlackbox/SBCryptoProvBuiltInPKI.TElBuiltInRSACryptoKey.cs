@@ -161,6 +161,8 @@ namespace SBCryptoProvBuiltInPKI
 				FD = LIntToBytes(D);
 				FPrime1 = LIntToBytes(P);
 				FPrime2 = LIntToBytes(Q);
+				// The PKCS#1 coefficient is Prime2^-1 mod Prime1.
+				SBMath.__Global.LGCD(Q, P, ref T, ref U);
 				FCoef = LIntToBytes(U);
 				SBMath.__Global.LInit(ref One, "1");
 				SBMath.__Global.LSub(P, One, ref T);

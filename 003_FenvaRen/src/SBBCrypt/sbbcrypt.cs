@@ -15,6 +15,84 @@ namespace SBBCrypt
 
 
     }
+
+    /// <summary>
+    /// Unit-level routines of SBBCrypt: the bcrypt flavour of Base64 used in "$2a$" strings.
+    /// Its alphabet is "./A-Za-z0-9" and it writes no padding, so 16 salt bytes give 22
+    /// characters and 23 hash bytes give 31.
+    /// </summary>
+    [ComVisible(true)]
+    public class __Global
+    {
+        private const string BCryptBase64Alphabet = "./ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789";
+
+        public static string Base64Encode(byte[] Data)
+        {
+            int Len = (Data != null) ? Data.Length : 0;
+            System.Text.StringBuilder Result = new System.Text.StringBuilder((Len * 4 + 2) / 3);
+            int I = 0;
+            while (I < Len)
+            {
+                int C1 = Data[I++];
+                Result.Append(BCryptBase64Alphabet[(C1 >> 2) & 0x3f]);
+                C1 = (C1 & 0x03) << 4;
+                if (I >= Len)
+                {
+                    Result.Append(BCryptBase64Alphabet[C1 & 0x3f]);
+                    break;
+                }
+                int C2 = Data[I++];
+                C1 |= (C2 >> 4) & 0x0f;
+                Result.Append(BCryptBase64Alphabet[C1 & 0x3f]);
+                C1 = (C2 & 0x0f) << 2;
+                if (I >= Len)
+                {
+                    Result.Append(BCryptBase64Alphabet[C1 & 0x3f]);
+                    break;
+                }
+                C2 = Data[I++];
+                C1 |= (C2 >> 6) & 0x03;
+                Result.Append(BCryptBase64Alphabet[C1 & 0x3f]);
+                Result.Append(BCryptBase64Alphabet[C2 & 0x3f]);
+            }
+            return Result.ToString();
+        }
+
+        private static int DecodeChar(char C)
+        {
+            int Result = BCryptBase64Alphabet.IndexOf(C);
+            if (Result < 0)
+                throw new EElBCryptException("Invalid encrypted password");
+            return Result;
+        }
+
+        /// <summary>
+        /// Decodes bcrypt Base64 text; a 22-character salt gives 16 bytes (the bits left over in
+        /// the last character are dropped). A character outside the alphabet throws
+        /// EElBCryptException.
+        /// </summary>
+        public static byte[] Base64Decode(string S)
+        {
+            int Len = (S != null) ? S.Length : 0;
+            System.IO.MemoryStream Result = new System.IO.MemoryStream(Len * 3 / 4);
+            int I = 0;
+            while (I < Len - 1)
+            {
+                int C1 = DecodeChar(S[I++]);
+                int C2 = DecodeChar(S[I++]);
+                Result.WriteByte((byte)((C1 << 2) | ((C2 & 0x30) >> 4)));
+                if (I >= Len)
+                    break;
+                int C3 = DecodeChar(S[I++]);
+                Result.WriteByte((byte)(((C2 & 0x0f) << 4) | ((C3 & 0x3c) >> 2)));
+                if (I >= Len)
+                    break;
+                int C4 = DecodeChar(S[I++]);
+                Result.WriteByte((byte)(((C3 & 0x03) << 6) | C4));
+            }
+            return Result.ToArray();
+        }
+    }
     
     [ComVisible(true)]
     public partial class TElBCrypt
@@ -213,7 +291,7 @@ namespace SBBCrypt
                 if (((R != null) ? R.Length : 0) < 2)
                     R = '0' + R;
 
-                return "$2a$" + R + '$' + Base64Encode(Salt) + Base64Encode(T);
+                return "$2a$" + R + '$' + __Global.Base64Encode(Salt) + __Global.Base64Encode(T);
             }
             finally
             {
@@ -287,7 +365,7 @@ namespace SBBCrypt
                 }
 
                 S = SBStrUtils.__Global.StringSubstring(EncryptedPassword, I + 3, 22);
-                FSalt = Base64Decode(S);
+                FSalt = __Global.Base64Decode(S);
                 S = SBStrUtils.__Global.StringSubstring(EncryptedPassword, I + 25, 31);
                 if (J)
                     C = SBStrUtils.__Global.StrToUTF8(Password + '\0');
@@ -298,7 +376,7 @@ namespace SBBCrypt
                 // from EncryptRaw.
                 C = EncryptRaw(Z, C, FSalt);
                 SBUtils.__Global.SetLength(ref C, ((C != null) ? C.Length : 0) - 1);
-                encPwd = Base64Encode(C);
+                encPwd = __Global.Base64Encode(C);
                 // Compares the recomputed hash text against the stored one. The salt part is not
                 // compared again.
                 Result = SBStrUtils.__Global.StringEquals(encPwd, S);

@@ -51,6 +51,49 @@ namespace SBCryptoProvBuiltInPKI
         internal bool FSpecifiedCurve;
         internal bool FStrictKeyValidation;
         internal int FHashAlgorithm;
+
+        /// <summary>
+        /// Encodes the point (X, Y) the SEC 1 way: 0x04 || X || Y, or 0x02/0x03 || X when
+        /// Compress is set, or 0x06/0x07 || X || Y when Hybrid is set (the low bit of the prefix is
+        /// the low bit of Y). X and Y are written at the field-element size of DomainParams. When
+        /// Size is below the encoded length, only Size is set to that length.
+        /// </summary>
+        internal static void PointToBuffer(byte[] X, byte[] Y, TElECDomainParameters DomainParams, ref byte[] Buffer, ref int Size, bool Compress, bool Hybrid)
+        {
+            int ElSize = (DomainParams.FieldBits + 7) >> 3;
+            int Needed = Compress ? ElSize + 1 : (ElSize << 1) + 1;
+            if ((Size < Needed) || (Buffer == null) || (Buffer.Length < Needed))
+            {
+                Size = Needed;
+                return;
+            }
+            int YLen = (Y == null) ? 0 : Y.Length;
+            bool YOdd = (YLen > 0) && ((Y[YLen - 1] & 1) != 0);
+            if (Compress)
+                Buffer[0] = (byte)(YOdd ? 3 : 2);
+            else if (Hybrid)
+                Buffer[0] = (byte)(YOdd ? 7 : 6);
+            else
+                Buffer[0] = 4;
+            WriteFieldElement(X, Buffer, 1, ElSize);
+            if (!Compress)
+                WriteFieldElement(Y, Buffer, 1 + ElSize, ElSize);
+            Size = Needed;
+        }
+
+        // Writes V right-aligned in ElSize bytes at Offset: leading zero bytes of V beyond ElSize
+        // are skipped, a shorter V is padded with zeros on the left.
+        private static void WriteFieldElement(byte[] V, byte[] Buffer, int Offset, int ElSize)
+        {
+            int Len = (V == null) ? 0 : V.Length;
+            int Start = 0;
+            while ((Len - Start > ElSize) && (V[Start] == 0))
+                Start++;
+            int Count = Math.Min(Len - Start, ElSize);
+            for (int I = 0; I < ElSize - Count; I++)
+                Buffer[Offset + I] = 0;
+            Array.Copy(V, Len - Count, Buffer, Offset + ElSize - Count, Count);
+        }
         /// <summary>
         /// The domain parameters object must exist before Reset, which calls its own Reset.
         /// </summary>
@@ -1154,7 +1197,11 @@ namespace SBCryptoProvBuiltInPKI
             TElECAlgorithmIdentifier AI = ExportECParameters();
             try
             {
-                return AI.EstimateOutputSize();
+                // A size query: SaveToBuffer with no buffer reports the encoded size.
+                byte[] Buf = null;
+                int Size = 0;
+                AI.SaveToBuffer(ref Buf, ref Size);
+                return Size;
             }
             finally
             {

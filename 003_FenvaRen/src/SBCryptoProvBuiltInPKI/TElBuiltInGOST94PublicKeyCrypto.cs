@@ -6,8 +6,6 @@ using SBStrUtils;
 using SBMath;
 using SBRSA;
 using SBDSA;
-using ElDSACert = SBX509.TElX509Certificate;
-using ElRSACert = SBX509.TElX509Certificate;
 using SBCryptoProv;
 using SBCryptoProvBuiltIn;
 using SBCryptoProvBuiltInPKI;

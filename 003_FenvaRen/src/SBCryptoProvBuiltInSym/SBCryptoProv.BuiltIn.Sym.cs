@@ -274,7 +274,7 @@ namespace SBCryptoProvBuiltInSym
             // Mode goes back to ECB and both the IV and the value are emptied after the base
             // reset.
             base.Reset();
-            FMode = TSBBuiltInSymmetricCryptoMode.cmECB;
+            FMode = (int)TSBBuiltInSymmetricCryptoMode.cmECB;
             SBUtils.__Global.SetLength(ref FIV, 0);
             SBUtils.__Global.SetLength(ref FValue, 0);
         }

@@ -137,6 +137,42 @@ public partial class TElBuiltInGOST28147SymmetricCrypto : TElBuiltInSymmetricCry
         base.SetKeyMaterial(Material);
     } /*TElBuiltInGOST28147SymmetricCrypto.SetKeyMaterial*/
 
+    // The CryptoPro key meshing constant C of RFC 4357, 2.3.2.
+    private static readonly byte[] KeyMeshingConstant = new byte[] {
+        0x69, 0x00, 0x72, 0x22, 0x64, 0xC9, 0x04, 0x23, 0x8D, 0x3A, 0xDB, 0x96, 0x46, 0xE9, 0x2A, 0xC4,
+        0x18, 0xFE, 0xAC, 0x94, 0x00, 0xED, 0x07, 0x12, 0xC0, 0x86, 0xDC, 0xC2, 0xEF, 0x4C, 0xA9, 0x2B
+    };
+
+    /// <summary>
+    /// CryptoPro key meshing (RFC 4357, 2.3.2): the new key is the meshing constant decrypted
+    /// in ECB mode under the current key, and the feedback register (B0, B1) is then encrypted
+    /// once under the new key.
+    /// </summary>
+    protected void DoKeyMeshing(ref uint B0, ref uint B1) {
+        byte[] NewKey = new byte[32];
+        for (int I = 0; I < 32; I += 8) {
+            uint N1 = ReadUInt32LE(KeyMeshingConstant, I);
+            uint N2 = ReadUInt32LE(KeyMeshingConstant, I + 4);
+            fGOST.DecryptBlock(ref N1, ref N2);
+            WriteUInt32LE(N1, NewKey, I);
+            WriteUInt32LE(N2, NewKey, I + 4);
+        }
+        fGOST.Key = NewKey;
+        SBUtils.__Global.ReleaseArray(ref NewKey);
+        fGOST.EncryptBlock(ref B0, ref B1);
+    } /*TElBuiltInGOST28147SymmetricCrypto.DoKeyMeshing*/
+
+    private static uint ReadUInt32LE(byte[] Buf, int Index) {
+        return (uint)(Buf[Index] | (Buf[Index + 1] << 8) | (Buf[Index + 2] << 16) | (Buf[Index + 3] << 24));
+    }
+
+    private static void WriteUInt32LE(uint Value, byte[] Buf, int Index) {
+        Buf[Index] = (byte)Value;
+        Buf[Index + 1] = (byte)(Value >> 8);
+        Buf[Index + 2] = (byte)(Value >> 16);
+        Buf[Index + 3] = (byte)(Value >> 24);
+    }
+
     /// <summary>
     /// When meshing is enabled, the key is remeshed after every 128 blocks, but only in CFB8 mode.
     /// The check comes before the counter increment, so the 129th call meshes first, restarts the

@@ -129,9 +129,7 @@ namespace SBCryptoProvBuiltInSym {
         protected override void ExpandKeyForEncryption()
       {
           {
-              object ArrayLengthTempVariable = FKey;
-              SBUtils.__Global.SetLength(ref ArrayLengthTempVariable, 64);
-              FKey = (ushort[]) ArrayLengthTempVariable;
+              System.Array.Resize(ref FKey, 64);
           }
           SBRC2.__Global.ExpandKey(FKeyMaterial.Value, out FKey);
       }
@@ -139,9 +137,7 @@ namespace SBCryptoProvBuiltInSym {
       protected override void ExpandKeyForDecryption()
       {
           {
-              object ArrayLengthTempVariable = FKey;
-              SBUtils.__Global.SetLength(ref ArrayLengthTempVariable, 64);
-              FKey = (ushort[]) ArrayLengthTempVariable;
+              System.Array.Resize(ref FKey, 64);
           }
           SBRC2.__Global.ExpandKey(FKeyMaterial.Value, out FKey);
       }

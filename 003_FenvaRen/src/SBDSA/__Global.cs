@@ -394,7 +394,7 @@ namespace SBDSA
 					result = false;
 					return result;
 				}
-				uint BC = SBMath.__Global.LBitCount(LP);
+				uint BC = (uint)SBMath.__Global.LBitCount(LP);
 				// P must be at least 512 bits and a multiple of 64 bits. A 1024-bit P passes,
 				// while 1000 bits fails.
 				if ((BC < 512u) || ((BC & 63u) != 0u))
@@ -613,6 +613,78 @@ namespace SBDSA
 				Seq = (TElASN1ConstrainedTag) __tmpSeq;
 			}
 			return result;
+		}
+
+		/// <summary>
+		/// The layout Java keystores use: a PKCS#8 PrivateKeyInfo, SEQUENCE { INTEGER 0,
+		/// SEQUENCE { OID, SEQUENCE { P, Q, G } }, OCTET STRING { INTEGER X } }. Y is not stored
+		/// there and is computed as G^X mod P. Sizes work as in DecodePrivateKeyClassic: they are
+		/// always reported, and the values copied only when every buffer is large enough.
+		/// </summary>
+		internal static bool DecodePrivateKeyJKS(byte[] Buffer, byte[] P, ref int PSize, ref byte[] Q, ref int QSize, ref byte[] G, ref int GSize, ref byte[] Y, ref int YSize, ref byte[] X, ref int XSize)
+		{
+			TElASN1ConstrainedTag Seq = TElASN1ConstrainedTag.CreateInstance();
+			TElASN1ConstrainedTag Inner = TElASN1ConstrainedTag.CreateInstance();
+			try
+			{
+				if (!Seq.LoadFromBuffer(Buffer) || (Seq.Count < 1) || (Seq.GetField(0).TagId != 48) || !Seq.GetField(0).IsConstrained)
+					throw new ESecureBlackboxError(516, "");
+				TElASN1ConstrainedTag Info = TElASN1CustomTag.AsConstrainedTag(Seq.GetField(0));
+				if ((Info.Count < 3) || (Info.GetField(0).TagId != 2) || (Info.GetField(1).TagId != 48) || !Info.GetField(1).IsConstrained || (Info.GetField(2).TagId != 4))
+					throw new ESecureBlackboxError(516, "");
+				TElASN1ConstrainedTag AlgId = TElASN1CustomTag.AsConstrainedTag(Info.GetField(1));
+				if ((AlgId.Count < 2) || (AlgId.GetField(1).TagId != 48) || !AlgId.GetField(1).IsConstrained)
+					throw new ESecureBlackboxError(516, "");
+				TElASN1ConstrainedTag Params = TElASN1CustomTag.AsConstrainedTag(AlgId.GetField(1));
+				if (Params.Count != 3)
+					throw new ESecureBlackboxError(516, "");
+				for (int i = 0; i < 3; i++)
+				{
+					if ((Params.GetField(i).TagId != 2) || Params.GetField(i).IsConstrained)
+						throw new ESecureBlackboxError(516, "");
+				}
+				if (!Inner.LoadFromBuffer(TElASN1CustomTag.AsSimpleTag(Info.GetField(2)).Content) || (Inner.Count < 1) || (Inner.GetField(0).TagId != 2) || Inner.GetField(0).IsConstrained)
+					throw new ESecureBlackboxError(516, "");
+				byte[] VP = TrimZero(TElASN1CustomTag.AsSimpleTag(Params.GetField(0)).Content);
+				byte[] VQ = TrimZero(TElASN1CustomTag.AsSimpleTag(Params.GetField(1)).Content);
+				byte[] VG = TrimZero(TElASN1CustomTag.AsSimpleTag(Params.GetField(2)).Content);
+				byte[] VX = TrimZero(TElASN1CustomTag.AsSimpleTag(Inner.GetField(0)).Content);
+				byte[] VY = new Org.BouncyCastle.Math.BigInteger(1, VG).ModPow(new Org.BouncyCastle.Math.BigInteger(1, VX), new Org.BouncyCastle.Math.BigInteger(1, VP)).ToByteArrayUnsigned();
+				bool result = (PSize >= VP.Length) && (QSize >= VQ.Length) && (GSize >= VG.Length) && (YSize >= VY.Length) && (XSize >= VX.Length);
+				PSize = VP.Length;
+				QSize = VQ.Length;
+				GSize = VG.Length;
+				YSize = VY.Length;
+				XSize = VX.Length;
+				if (result)
+				{
+					SBUtils.__Global.SBMove(VP, 0, P, 0, PSize);
+					SBUtils.__Global.SBMove(VQ, 0, Q, 0, QSize);
+					SBUtils.__Global.SBMove(VG, 0, G, 0, GSize);
+					SBUtils.__Global.SBMove(VY, 0, Y, 0, YSize);
+					SBUtils.__Global.SBMove(VX, 0, X, 0, XSize);
+				}
+				return result;
+			}
+			finally
+			{
+				object __tmpSeq = Seq;
+				SBUtils.__Global.FreeAndNil(ref __tmpSeq);
+				object __tmpInner = Inner;
+				SBUtils.__Global.FreeAndNil(ref __tmpInner);
+			}
+		}
+
+		// Drops the DER sign byte of an INTEGER's content.
+		private static byte[] TrimZero(byte[] V)
+		{
+			if ((V != null) && (V.Length > 1) && (V[0] == 0))
+			{
+				byte[] R = new byte[V.Length - 1];
+				System.Array.Copy(V, 1, R, 0, R.Length);
+				return R;
+			}
+			return V ?? new byte[0];
 		}
 	}
 }

@@ -542,5 +542,97 @@ namespace SBECDSA
 		{
 			throw new SBUtils.EElNotImplementedError("Method not implemented for the active platform: SBECDSA.IntExternalGenerate()");
 		}
+
+		// Builds the curve from the raw parameters: a prime field takes P as the modulus; a binary
+		// field takes P as the reduction polynomial, whose degree is m and whose other set bits
+		// (besides bit 0) give the trinomial or pentanomial exponents.
+		private static Org.BouncyCastle.Math.EC.ECCurve MakeCurve(byte[] A, byte[] B, byte[] N, byte[] P, int FldType)
+		{
+			Org.BouncyCastle.Math.BigInteger BA = new Org.BouncyCastle.Math.BigInteger(1, A);
+			Org.BouncyCastle.Math.BigInteger BB = new Org.BouncyCastle.Math.BigInteger(1, B);
+			Org.BouncyCastle.Math.BigInteger BN = new Org.BouncyCastle.Math.BigInteger(1, N);
+			Org.BouncyCastle.Math.BigInteger BP = new Org.BouncyCastle.Math.BigInteger(1, P);
+			if (FldType == SB_EC_FT_PRIME)
+				return new Org.BouncyCastle.Math.EC.FpCurve(BP, BA, BB, BN, Org.BouncyCastle.Math.BigInteger.One);
+			if (FldType == SB_EC_FT_BINARY)
+			{
+				int M = BP.BitLength - 1;
+				int[] Ks = new int[3];
+				int Count = 0;
+				for (int I = M - 1; I > 0; I--)
+				{
+					if (BP.TestBit(I))
+					{
+						if (Count == 3)
+							throw new SBECMath.EElECError(SUnsupportedField);
+						Ks[Count++] = I;
+					}
+				}
+				if (Count == 1)
+					return new Org.BouncyCastle.Math.EC.F2mCurve(M, Ks[0], BA, BB, BN, Org.BouncyCastle.Math.BigInteger.One);
+				if (Count == 3)
+					return new Org.BouncyCastle.Math.EC.F2mCurve(M, Ks[2], Ks[1], Ks[0], BA, BB, BN, Org.BouncyCastle.Math.BigInteger.One);
+			}
+			throw new SBECMath.EElECError(SUnsupportedField);
+		}
+
+		private static void WriteFixed(Org.BouncyCastle.Math.BigInteger Value, byte[] Dest, int Size)
+		{
+			byte[] V = Value.ToByteArrayUnsigned();
+			Array.Clear(Dest, 0, Size);
+			Array.Copy(V, 0, Dest, Size - V.Length, V.Length);
+		}
+
+		/// <summary>
+		/// ECDSA signature of Hash with the private scalar D over the curve (A, B, base point
+		/// (X, Y), order N, field P of type FldType). The hash is cut to the bit length of N as
+		/// X9.62 prescribes; Flags (1 for the plain BSI format, 0 for DER) only concerns how the
+		/// caller frames r and s, both of which are written at the byte length of N. When R or S is
+		/// missing or smaller than that, only RSize and SSize are set, and false is returned.
+		/// </summary>
+		public static bool SignEx(byte[] Hash, byte[] D, byte[] A, byte[] B, byte[] X, byte[] Y, byte[] N, byte[] P, int FldType, int Fld, int Flags, ref byte[] R, ref int RSize, ref byte[] S, ref int SSize)
+		{
+			int NLen = SBUtils.__Global.BufferBitCount(N, 0, (N != null) ? N.Length : 0) + 7 >> 3;
+			if ((R == null) || (S == null) || (R.Length < NLen) || (S.Length < NLen) || (RSize < NLen) || (SSize < NLen))
+			{
+				RSize = NLen;
+				SSize = NLen;
+				return false;
+			}
+			Org.BouncyCastle.Math.EC.ECCurve Curve = MakeCurve(A, B, N, P, FldType);
+			Org.BouncyCastle.Math.EC.ECPoint G = Curve.CreatePoint(new Org.BouncyCastle.Math.BigInteger(1, X), new Org.BouncyCastle.Math.BigInteger(1, Y));
+			Org.BouncyCastle.Crypto.Parameters.ECDomainParameters Domain = new Org.BouncyCastle.Crypto.Parameters.ECDomainParameters(Curve, G, new Org.BouncyCastle.Math.BigInteger(1, N));
+			Org.BouncyCastle.Crypto.Signers.ECDsaSigner Signer = new Org.BouncyCastle.Crypto.Signers.ECDsaSigner();
+			Signer.Init(true, new Org.BouncyCastle.Crypto.Parameters.ECPrivateKeyParameters(new Org.BouncyCastle.Math.BigInteger(1, D), Domain));
+			Org.BouncyCastle.Math.BigInteger[] RS = Signer.GenerateSignature(Hash ?? new byte[0]);
+			WriteFixed(RS[0], R, NLen);
+			WriteFixed(RS[1], S, NLen);
+			RSize = NLen;
+			SSize = NLen;
+			return true;
+		}
+
+		/// <summary>
+		/// Checks the ECDSA signature (R, S) of Hash against the public point (Qx, Qy) over the
+		/// curve described as for SignEx. A point off the curve or a malformed parameter gives
+		/// false.
+		/// </summary>
+		public static bool VerifyEx(byte[] Hash, byte[] Qx, byte[] Qy, byte[] R, byte[] S, byte[] A, byte[] B, byte[] X, byte[] Y, byte[] N, byte[] P, int FldType, int Fld, int Flags)
+		{
+			try
+			{
+				Org.BouncyCastle.Math.EC.ECCurve Curve = MakeCurve(A, B, N, P, FldType);
+				Org.BouncyCastle.Math.EC.ECPoint G = Curve.CreatePoint(new Org.BouncyCastle.Math.BigInteger(1, X), new Org.BouncyCastle.Math.BigInteger(1, Y));
+				Org.BouncyCastle.Crypto.Parameters.ECDomainParameters Domain = new Org.BouncyCastle.Crypto.Parameters.ECDomainParameters(Curve, G, new Org.BouncyCastle.Math.BigInteger(1, N));
+				Org.BouncyCastle.Math.EC.ECPoint Q = Curve.ValidatePoint(new Org.BouncyCastle.Math.BigInteger(1, Qx), new Org.BouncyCastle.Math.BigInteger(1, Qy));
+				Org.BouncyCastle.Crypto.Signers.ECDsaSigner Verifier = new Org.BouncyCastle.Crypto.Signers.ECDsaSigner();
+				Verifier.Init(false, new Org.BouncyCastle.Crypto.Parameters.ECPublicKeyParameters(Q, Domain));
+				return Verifier.VerifySignature(Hash ?? new byte[0], new Org.BouncyCastle.Math.BigInteger(1, R), new Org.BouncyCastle.Math.BigInteger(1, S));
+			}
+			catch (ArgumentException)
+			{
+				return false;
+			}
+		}
 	}
 }

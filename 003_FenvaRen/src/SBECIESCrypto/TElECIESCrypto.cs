@@ -181,14 +181,14 @@ namespace SBECIESCrypto
 						break;
 					case TSBECIESKAType.katHashPoint : 
 						TElHashFunction hash;
-						hash = new TElHashFunction(28929 /* SB_ALGORITHM_DGST_SHA1 */, null);
+						hash = new TElHashFunction(28929 /* SB_ALGORITHM_DGST_SHA1 */, (TElCustomCryptoProvider)null);
 						hash.Reset();
 						byte[] /*P_byte_array*/ Joined = SBUtils.__Global.SBConcatArrays(Z, Z2);
 						hash.Update(Joined, 0, Joined != null ? Joined.Length : 0);
 						Result = hash.Finish();
 						break;
 					case TSBECIESKAType.katHashCoordinate : 
-						hash = new TElHashFunction(28929 /* SB_ALGORITHM_DGST_SHA1 */, null);
+						hash = new TElHashFunction(28929 /* SB_ALGORITHM_DGST_SHA1 */, (TElCustomCryptoProvider)null);
 						hash.Reset();
 						hash.Update(Z, 0, Z != null ? Z.Length : 0);
 						Result = hash.Finish();
@@ -229,7 +229,7 @@ namespace SBECIESCrypto
 			
 			if (GetMetaClass().IsHashAlgorithmSupported(FHashAlgorithm))
 			{
-				hash = new TElHashFunction(FHashAlgorithm, null);
+				hash = new TElHashFunction(FHashAlgorithm, (TElCustomCryptoProvider)null);
 				try
 				{
 					Int32 DigestSize = (TElHashFunction.GetDigestSizeBits(FHashAlgorithm, null) - 1 >> 3) + 1;
@@ -578,6 +578,64 @@ namespace SBECIESCrypto
 				EphemeralKey = (TElECKeyMaterial) _temp_object_8;
 				SBUtils.__Global.ReleaseArrays(ref Key, ref IV, ref SharedMaterial, ref KM, ref Qx, ref Qy);
 			}
+		}
+
+		// Byte length of one coordinate of a point on the key's curve.
+		private Int32 CoordinateLength()
+		{
+			Int32 Bits = SBUtils.__Global.BufferBitCount(FKeyMaterial.P, 0, FKeyMaterial.P != null ? FKeyMaterial.P.Length : 0);
+			if (FKeyMaterial.FieldType == 24577)
+				return (Bits + 7) >> 3;
+			return (Bits + 7 - 1) >> 3;
+		}
+
+		/// <summary>
+		/// Upper bound of the output size. Encryption: the uncompressed ephemeral point, the input
+		/// padded to whole cipher blocks (one extra block allowed for padding) and the MAC tag.
+		/// Decryption: the input less the point and the tag.
+		/// </summary>
+		protected Int32 EstimatedOutputSize(Int32 InSize, bool Encrypt)
+		{
+			if (FKeyMaterial == null)
+				throw new EElECIESCryptoError("Key material is not set");
+			Int32 PubKeySize = 1 + (CoordinateLength() << 1);
+			if (!Encrypt)
+				return Math.Max(0, InSize - PubKeySize - FTagSize);
+			Int32 KeyLen = 0, BlockLen = 0;
+			TElSymmetricGarriTia Factory = new TElSymmetricGarriTia();
+			try
+			{
+				Factory.CryptoProvider = FCryptoProvider;
+				Factory.CryptoProviderManager = FCryptoProviderManager;
+				Factory.GetDefaultKeyAndBlockLengths(FEncAlgorithm, ref KeyLen, ref BlockLen);
+			}
+			finally
+			{
+				object _temp_object = Factory;
+				SBUtils.__Global.FreeAndNil(ref _temp_object);
+			}
+			if (BlockLen < 1)
+				BlockLen = 1;
+			return PubKeySize + (InSize / BlockLen + 1) * BlockLen + FTagSize;
+		}
+
+		/// <summary>
+		/// Prepares a decryption pass: the ephemeral point and the trailing MAC are collected
+		/// afresh from the input, and the symmetric engine is built once the point is complete.
+		/// </summary>
+		public void InitializeDecryption()
+		{
+			if (FKeyMaterial == null)
+				throw new EElECIESCryptoError("Key material is not set");
+			if (FSymmetricCrypto != null)
+			{
+				object _temp_object = FSymmetricCrypto;
+				SBUtils.__Global.FreeAndNil(ref _temp_object);
+				FSymmetricCrypto = (TElSymmetricCrypto) _temp_object;
+			}
+			SBUtils.__Global.SetLength(ref FPubKey, 0);
+			SBUtils.__Global.SetLength(ref FMAC, 0);
+			FPubKeySize = 1 + (CoordinateLength() << 1);
 		}
 
 		public void Encrypt(Stream InStream, Stream OutStream)

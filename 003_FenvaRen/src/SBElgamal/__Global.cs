@@ -62,6 +62,110 @@ namespace SBElgamal
         }
 		
         /// <summary>
+        /// Generates an Elgamal key: P a random prime of Bits bits (rounded down to whole 32-bit
+        /// digits), G a random base in 2..P-1, the secret X in 2..P-2 and the public Y = G^X mod P.
+        /// A progress callback that returns false cancels the generation, which then returns false.
+        /// </summary>
+        public static bool Generate(int Bits, TLInt P, TLInt G, TLInt X, TLInt Y, TSBMathProgressFunc ProgressFunc = null, object Data = null)
+        {
+            TLInt One;
+            TLInt PM1;
+            TLInt Temp;
+            bool Result;
+            IntCheckA();
+            LCreate(out One);
+            LCreate(out PM1);
+            LCreate(out Temp);
+            try
+            {
+                One.Digits[0] = 1;
+                LGenPrime(P, Bits >> 5, false, ProgressFunc, Data, true);
+                LSub(P, One, ref PM1);
+                // G is drawn as wide as P, reduced mod P, and redrawn while it is 0 or 1.
+                do
+                {
+                    LGenerate(ref Temp, P.Length);
+                    LModEx(Temp, P, ref G);
+                } while (!LGreater(G, One));
+                // X is reduced mod P-1 and redrawn while it is 0 or 1.
+                do
+                {
+                    LGenerate(ref Temp, P.Length);
+                    LModEx(Temp, PM1, ref X);
+                } while (!LGreater(X, One));
+                LMModPower(G, X, P, ref Y, ProgressFunc, Data, true);
+                Result = true;
+            }
+            catch (EElMathException)
+            {
+                Result = false;
+            }
+            finally
+            {
+                LDestroy(ref One);
+                LDestroy(ref PM1);
+                LDestroy(ref Temp);
+            }
+            return Result;
+        }
+
+        /// <summary>
+        /// Encrypts Src into the pair A = G^K mod P, B = Y^K * Src mod P, with a fresh K coprime to
+        /// P-1. Src, G or Y greater than P returns false before anything is computed.
+        /// </summary>
+        public static bool Encrypt(TLInt Src, TLInt P, TLInt G, TLInt Y, TLInt A, TLInt B)
+        {
+            TLInt RandK;
+            TLInt One;
+            TLInt PM1;
+            TLInt DestMod;
+            TLInt Mult;
+            bool Result;
+            IntCheckA();
+            if (LGreater(Src, P) || LGreater(G, P) || LGreater(Y, P))
+            {
+                Result = false;
+                return Result;
+            }
+            LCreate(out RandK);
+            LCreate(out One);
+            LCreate(out PM1);
+            LCreate(out DestMod);
+            LCreate(out Mult);
+            try
+            {
+                One.Digits[0] = 1;
+                LSub(P, One, ref PM1);
+                bool Coprime;
+                do
+                {
+                    LGenerate(ref RandK, P.Length);
+                    while (LGreater(RandK, PM1))
+                    {
+                        LShr(ref RandK);
+                    }
+                    LGCD(RandK, PM1, ref DestMod, ref Mult);
+                    Coprime = LGreater(RandK, One) && DestMod.Length == 1 && DestMod.Digits[0] == 1;
+                } while (!Coprime);
+                // A = G^K mod P; B = (Y^K mod P) * Src mod P.
+                LMModPower(G, RandK, P, ref A, null, null, false);
+                LMModPower(Y, RandK, P, ref DestMod, null, null, false);
+                LMult(DestMod, Src, ref Mult);
+                LModEx(Mult, P, ref B);
+                Result = true;
+            }
+            finally
+            {
+                LDestroy(ref RandK);
+                LDestroy(ref One);
+                LDestroy(ref PM1);
+                LDestroy(ref DestMod);
+                LDestroy(ref Mult);
+            }
+            return Result;
+        }
+
+        /// <summary>
         /// Always false here, matching IntExternalGenerate, which always throws.
         /// </summary>
         public static bool ExternalGenerationSupported()
@@ -135,6 +239,8 @@ namespace SBElgamal
             LCreate(out Gama);
             try
             {
+                // Gama is 1, so PM1 = P - 1, the order of the multiplicative group.
+                Gama.Digits[0] = 1;
                 LSub(P, Gama, ref PM1);
                 bool __S_1;
                 do

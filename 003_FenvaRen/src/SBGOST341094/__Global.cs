@@ -22,9 +22,7 @@ namespace SBGOST341094
           aPow2 = new TLInt[N + 1];
         else
         {
-          object boxed = aPow2;
-          SBUtils.__Global.SetLength(ref boxed, N + 1);
-          aPow2 = (TLInt[]) boxed;
+          System.Array.Resize(ref aPow2, N + 1);
         }
         // New slots start as null so the check below knows which powers are still uncomputed.
         for (int index = count; index <= N; ++index)
@@ -50,9 +48,7 @@ namespace SBGOST341094
           aPow2 = new TLInt[N + 1];
         else
         {
-          object boxed = aPow2;
-          SBUtils.__Global.SetLength(ref boxed, N + 1);
-          aPow2 = (TLInt[]) boxed;
+          System.Array.Resize(ref aPow2, N + 1);
         }
         for (int index = count; index <= N; ++index)
           aPow2[index] = null;
@@ -81,9 +77,7 @@ namespace SBGOST341094
           Arr = new TLInt[Size];
         else
         {
-          object boxed = Arr;
-          SBUtils.__Global.SetLength(ref boxed, Size);
-          Arr = (TLInt[]) boxed;
+          System.Array.Resize(ref Arr, Size);
         }
         for (int index = oldLength; index <= Size - 1; ++index)
           SBMath.__Global.LCreate(out Arr[index]);
@@ -93,9 +87,7 @@ namespace SBGOST341094
         // Destroy the tail first; after shrinking, those entries are no longer reachable.
         for (int index = Size; index <= oldLength - 1; ++index)
           SBMath.__Global.LDestroy(ref Arr[index]);
-        object boxed = Arr;
-        SBUtils.__Global.SetLength(ref boxed, Size);
-        Arr = (TLInt[]) boxed;
+        System.Array.Resize(ref Arr, Size);
       }
     }
 

@@ -277,9 +277,9 @@ internal static bool EncodeRSAPublicKey(byte[] Modulus, byte[] Exponent, ref byt
             ExponentLength = ((Array)(Exponent)).Length;
         
         Pair = TElASN1ConstrainedTag.CreateInstance();
-        Pair.TagId = SB_ASN1_SEQUENCE;
+        Pair.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
         Tag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Pair.GetField(Pair.AddField(false)));
-        Tag.TagId = SB_ASN1_INTEGER;
+        Tag.TagId = SBASN1.__Global.SB_ASN1_INTEGER;
         // An INTEGER whose top bit is set would read as negative, so a leading zero byte is added.
         // For example, a 256-byte modulus starting with 0xC3 is encoded as 257 bytes.
         if (Modulus[0] < 0x80) {
@@ -295,7 +295,7 @@ internal static bool EncodeRSAPublicKey(byte[] Modulus, byte[] Exponent, ref byt
             SBMove(Modulus, 0, buf, ArrayOffset, ((Array)(buf)).Length - ArrayOffset);
             Tag.Content = CloneArray(buf);
             Tag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Pair.GetField(Pair.AddField(false)));
-            Tag.TagId = SB_ASN1_INTEGER;
+            Tag.TagId = SBASN1.__Global.SB_ASN1_INTEGER;
             if (Exponent[0] < 0x80) {
                 SetLength(ref buf, ExponentLength);
                 ArrayOffset = 0;
@@ -374,26 +374,26 @@ internal static int WriteCPGOSTPrivateKey(byte[] Buffer, ref byte[] Dest, int Of
         Check[2] = 0;
         Check[3] = 0;
         Pair = TElASN1ConstrainedTag.CreateInstance();
-        Pair.TagId = SB_ASN1_SEQUENCE;
+        Pair.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
         try {
             // Layout: SEQUENCE { SEQUENCE { UKM, SEQUENCE { wrapped key, MAC }, [0] { BIT STRING,
             // [0] algorithm } }, check }.
             Pair.AddField(true);
             Pair.AddField(false);
             Tag = Pair.GetField(0) as TElASN1ConstrainedTag;
-            Tag.TagId = SB_ASN1_SEQUENCE;
+            Tag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
             Tag.AddField(false);
             Tag.AddField(true);
             Tag.AddField(true);
-            (Tag.GetField(0) as TElASN1SimpleTag).TagId = SB_ASN1_OCTETSTRING;
+            (Tag.GetField(0) as TElASN1SimpleTag).TagId = SBASN1.__Global.SB_ASN1_OCTETSTRING;
             (Tag.GetField(0) as TElASN1SimpleTag).Content = UKM;
             Tag = Tag.GetField(1) as TElASN1ConstrainedTag;
-            Tag.TagId = SB_ASN1_SEQUENCE;
+            Tag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
             Tag.AddField(false);
-            (Tag.GetField(0) as TElASN1SimpleTag).TagId = SB_ASN1_OCTETSTRING;
+            (Tag.GetField(0) as TElASN1SimpleTag).TagId = SBASN1.__Global.SB_ASN1_OCTETSTRING;
             (Tag.GetField(0) as TElASN1SimpleTag).Content = KeyWrapped;
             Tag.AddField(false);
-            (Tag.GetField(1) as TElASN1SimpleTag).TagId = SB_ASN1_OCTETSTRING;
+            (Tag.GetField(1) as TElASN1SimpleTag).TagId = SBASN1.__Global.SB_ASN1_OCTETSTRING;
             (Tag.GetField(1) as TElASN1SimpleTag).Content = Check2;
             Tag = ((Pair.GetField(0) as TElASN1ConstrainedTag).GetField(2) as TElASN1ConstrainedTag);
             Tag.TagId = 0xA0;
@@ -408,7 +408,7 @@ internal static int WriteCPGOSTPrivateKey(byte[] Buffer, ref byte[] Dest, int Of
             if ((Tag.GetField(1) as TElASN1ConstrainedTag).Count >= 2 && (((Tag.GetField(1) as TElASN1ConstrainedTag).GetField(1) as TElASN1ConstrainedTag).Count == 3))
                 ((Tag.GetField(1) as TElASN1ConstrainedTag).GetField(1) as TElASN1ConstrainedTag).RemoveField(2);
             
-            (Pair.GetField(1) as TElASN1SimpleTag).TagId = SB_ASN1_OCTETSTRING;
+            (Pair.GetField(1) as TElASN1SimpleTag).TagId = SBASN1.__Global.SB_ASN1_OCTETSTRING;
             (Pair.GetField(1) as TElASN1SimpleTag).Content = Check;
             // The first save, with size 0, only reports the length needed. The second save writes
             // the data into a buffer of exactly that length.

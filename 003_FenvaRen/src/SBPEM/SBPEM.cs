@@ -13,6 +13,41 @@ namespace SBPEM
 	[System.Runtime.InteropServices.ComVisible(true)]
 	public partial class __Global
 	{
+		/// <summary>
+		/// Decodes the hexadecimal text of a DEK-Info IV (ASCII bytes) into binary. Characters
+		/// that are not hex digits, such as a trailing line break, are skipped; an odd digit left
+		/// over at the end is dropped.
+		/// </summary>
+		internal static byte[] HexBufferToBuffer(byte[] Buffer)
+		{
+			int Len = (Buffer != null) ? Buffer.Length : 0;
+			byte[] Result = new byte[Len / 2];
+			int Count = 0;
+			int High = -1;
+			for (int I = 0; I < Len; I++)
+			{
+				int C = Buffer[I];
+				int V;
+				if (C >= '0' && C <= '9')
+					V = C - '0';
+				else if (C >= 'A' && C <= 'F')
+					V = C - 'A' + 10;
+				else if (C >= 'a' && C <= 'f')
+					V = C - 'a' + 10;
+				else
+					continue;
+				if (High < 0)
+					High = V;
+				else
+				{
+					Result[Count++] = (byte)((High << 4) | V);
+					High = -1;
+				}
+			}
+			SBUtils.__Global.SetLength(ref Result, Count);
+			return Result;
+		}
+
 		public const int PEM_DECODE_RESULT_OK = 0;
 
 		public const int PEM_DECODE_RESULT_INVALID_FORMAT = 7425;

@@ -77,7 +77,7 @@ namespace SBPKCS5
 			SBHashFunction.TElHashFunction Hash;
 			try
 			{
-				Hash = new SBHashFunction.TElHashFunction(FHashFunction, null);
+				Hash = new SBHashFunction.TElHashFunction(FHashFunction, (SBCryptoProv.TElCustomCryptoProvider)null);
 			}
 			catch (SBHashFunction.EElHashFunctionUnsupportedError E)
 			{
@@ -712,6 +712,97 @@ namespace SBPKCS5
 				ESParams = this.WriteES2Params();
 			}
 			return ESParams;
+		}
+
+		/// <summary>
+		/// PBES2-params (RFC 8018, A.4): SEQUENCE { AlgorithmIdentifier { PBKDF2, SEQUENCE { salt,
+		/// iterationCount, keyLength (RC2 only) } }, AlgorithmIdentifier { cipher OID, params } },
+		/// where the cipher params are RC2-CBC-Parameter for RC2 and the IV as an OCTET STRING
+		/// otherwise. The PRF is left at its default, HMAC-SHA1, the only one read back.
+		/// </summary>
+		private byte[] WriteES2Params()
+		{
+			byte[] Result = null;
+			byte[] KDFParams = null;
+			byte[] CipherParams = null;
+			TElASN1ConstrainedTag Tag = TElASN1ConstrainedTag.CreateInstance();
+			try
+			{
+				bool IsRC2 = FAlgorithm == SBConstants.Unit.SB_ALGORITHM_CNT_RC2;
+				// PBKDF2-params.
+				Tag.TagId = 48;
+				TElASN1SimpleTag K = (TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false)));
+				K.TagId = 4;
+				K.Content = FSalt;
+				K = (TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false)));
+				K.TagId = 2;
+				SBASN1Tree.Unit.ASN1WriteInteger(K, FIterationCount);
+				if (IsRC2)
+				{
+					K = (TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false)));
+					K.TagId = 2;
+					SBASN1Tree.Unit.ASN1WriteInteger(K, FKeyLength);
+				}
+				KDFParams = SaveTag(Tag);
+				Tag.Clear();
+				// Cipher parameters.
+				if (IsRC2)
+				{
+					int Bits = FKeyLength << 3;
+					Tag.TagId = 48;
+					K = (TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false)));
+					K.TagId = 2;
+					SBASN1Tree.Unit.ASN1WriteInteger(K, Bits == 40 ? 160 : Bits == 64 ? 120 : Bits == 128 ? 58 : Bits);
+					K = (TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false)));
+					K.TagId = 4;
+					K.Content = FIV;
+					CipherParams = SaveTag(Tag);
+				}
+				else
+				{
+					TElASN1SimpleTag IVTag = TElASN1SimpleTag.CreateInstance();
+					try
+					{
+						IVTag.TagId = 4;
+						IVTag.Content = FIV;
+						int L = 0;
+						IVTag.SaveToBuffer(ref CipherParams, ref L);
+						SBUtils.Unit.SetLength(ref CipherParams, L);
+						IVTag.SaveToBuffer(ref CipherParams, ref L);
+						SBUtils.Unit.SetLength(ref CipherParams, L);
+					}
+					finally
+					{
+						object refIV = IVTag;
+						SBUtils.Unit.FreeAndNil(ref refIV);
+					}
+				}
+				Tag.Clear();
+				Tag.TagId = 48;
+				SBPKCS7Utils.Unit.SaveAlgorithmIdentifier((TElASN1ConstrainedTag)Tag.GetField(Tag.AddField(true)), SBConstants.Unit.SB_OID_PBKDF2, KDFParams);
+				SBPKCS7Utils.Unit.SaveAlgorithmIdentifier((TElASN1ConstrainedTag)Tag.GetField(Tag.AddField(true)), FSymmetricAlgorithm, CipherParams);
+				Result = SaveTag(Tag);
+			}
+			finally
+			{
+				object refTag = Tag;
+				SBUtils.Unit.FreeAndNil(ref refTag);
+				Tag = (TElASN1ConstrainedTag)(refTag);
+				SBUtils.Unit.ReleaseArrays(ref KDFParams, ref CipherParams);
+			}
+
+			return Result;
+		}
+
+		private static byte[] SaveTag(TElASN1ConstrainedTag Tag)
+		{
+			byte[] Result = null;
+			int L = 0;
+			Tag.SaveToBuffer(ref Result, ref L);
+			SBUtils.Unit.SetLength(ref Result, L);
+			Tag.SaveToBuffer(ref Result, ref L);
+			SBUtils.Unit.SetLength(ref Result, L);
+			return Result;
 		}
 
 		private byte[] WriteES1Params()

@@ -269,6 +269,12 @@ namespace SBPublicKeyCrypto {
 			FCryptoKey.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_ENCRYPTION_PARAMSET, Value);
 		}
 
+		/// <summary>
+		/// Uses the default provider of the global default manager.
+		/// </summary>
+		public /* constructor */ TElGOST94KeyMaterial() : this((SBCryptoProv.TElCustomCryptoProvider)null) {
+		}
+
 		public /* constructor */ TElGOST94KeyMaterial(SBCryptoProv.TElCustomCryptoProvider Prov) : base(Prov) {
 			this.Reset();
 			// Every material built through this constructor gets a fresh, empty key of the GOST 94

@@ -488,18 +488,18 @@ namespace SBPublicKeyCrypto
 					    // holding an algorithm SEQUENCE and a BIT STRING. Anything else leaves
 					    // success false and ends in "Invalid public key".
 					    if ((asnTag.Count == 1) && 
-						    asnTag.GetField(0).CheckType(SB_ASN1_SEQUENCE, true) &&
+						    asnTag.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true) &&
 						    (((TElASN1ConstrainedTag)(asnTag.GetField(0))).Count == 2) &&
-						    ((TElASN1ConstrainedTag)(asnTag.GetField(0))).GetField(0).CheckType(SB_ASN1_SEQUENCE, true) &&
-						    ((TElASN1ConstrainedTag)(asnTag.GetField(0))).GetField(1).CheckType(SB_ASN1_BIT_STRING, false))
+						    ((TElASN1ConstrainedTag)(asnTag.GetField(0))).GetField(0).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true) &&
+						    ((TElASN1ConstrainedTag)(asnTag.GetField(0))).GetField(1).CheckType(SBASN1.__Global.SB_ASN1_BITSTRING, false))
 					    {
 						    TElASN1ConstrainedTag tmpSeq = ((TElASN1ConstrainedTag)(((TElASN1ConstrainedTag)(asnTag.GetField(0))).GetField(0)));
 						    // The algorithm SEQUENCE must carry the DSA OID followed by a
 						    // parameter SEQUENCE. Keys that give the OID without parameters are
 						    // rejected here.
 						    if ((tmpSeq.Count == 2) &&
-							    tmpSeq.GetField(0).CheckType(SB_ASN1_OBJECT, false) && 
-							    tmpSeq.GetField(1).CheckType(SB_ASN1_SEQUENCE, true) &&
+							    tmpSeq.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_OBJECT, false) && 
+							    tmpSeq.GetField(1).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true) &&
 							    CompareContent(((TElASN1SimpleTag)(tmpSeq.GetField(0))).Content, SB_OID_DSA))
 						    {
 							    tmpSeq = ((TElASN1ConstrainedTag)(tmpSeq.GetField(1)));
@@ -507,9 +507,9 @@ namespace SBPublicKeyCrypto
 							    // Q, G. Their contents are taken as they stand, so any leading
 							    // sign byte stays in the value.
 							    if ((tmpSeq.Count == 3) &&
-								    (tmpSeq.GetField(0).CheckType(SB_ASN1_INTEGER, false)) &&
-								    (tmpSeq.GetField(1).CheckType(SB_ASN1_INTEGER, false)) &&
-								    (tmpSeq.GetField(2).CheckType(SB_ASN1_INTEGER, false))
+								    (tmpSeq.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_INTEGER, false)) &&
+								    (tmpSeq.GetField(1).CheckType(SBASN1.__Global.SB_ASN1_INTEGER, false)) &&
+								    (tmpSeq.GetField(2).CheckType(SBASN1.__Global.SB_ASN1_INTEGER, false))
 								    )
 							    {
 								    p = ((TElASN1SimpleTag)(tmpSeq.GetField(0))).Content;
@@ -568,7 +568,7 @@ namespace SBPublicKeyCrypto
 						throw new EElPublicKeyCryptoError("Invalid public key");
 					}
 
-					if ((asnTag.Count != 1) || !asnTag.GetField(0).CheckType(SB_ASN1_INTEGER, false))
+					if ((asnTag.Count != 1) || !asnTag.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_INTEGER, false))
 					{
 						throw new EElPublicKeyCryptoError("Invalid public key");
 					}
@@ -591,7 +591,7 @@ namespace SBPublicKeyCrypto
 			TElASN1SimpleTag asnTag = TElASN1SimpleTag.CreateInstance();
 			try
 			{
-				asnTag.TagId = SB_ASN1_INTEGER;
+				asnTag.TagId = SBASN1.__Global.SB_ASN1_INTEGER;
 				byte[] SBTmpS16 = FCryptoKey.GetKeyProp(SB_KEYPROP_DSA_Y, null);
 				asnTag.Content = SBTmpS16;
 				int outLen = 0;
@@ -658,13 +658,13 @@ namespace SBPublicKeyCrypto
 						// P, Q and G go into the PKCS#8 algorithm parameters as a SEQUENCE of
 						// three INTEGERs. X goes in as the key material INTEGER, mirroring the
 						// public-key layout LoadPublic parses.
-						elements[0] = WriteInteger(P, SB_ASN1_INTEGER);
-						elements[1] = WriteInteger(Q, SB_ASN1_INTEGER);
-						elements[2] = WriteInteger(G, SB_ASN1_INTEGER);
+						elements[0] = WriteInteger(P, SBASN1.__Global.SB_ASN1_INTEGER);
+						elements[1] = WriteInteger(Q, SBASN1.__Global.SB_ASN1_INTEGER);
+						elements[2] = WriteInteger(G, SBASN1.__Global.SB_ASN1_INTEGER);
 						byte[] seq = WriteArraySequence(elements);
 						tmpPKCS8Key.KeyAlgorithm = SB_OID_DSA;
 						tmpPKCS8Key.KeyAlgorithmParams = seq;
-						tmpPKCS8Key.KeyMaterial = WriteInteger(X, SB_ASN1_INTEGER);
+						tmpPKCS8Key.KeyMaterial = WriteInteger(X, SBASN1.__Global.SB_ASN1_INTEGER);
 						bufLen = 0;
 						// The first SaveToBuffer call, with a zero length, only reports the needed
 						// size in bufLen. The second call writes into the buffer sized from it.
@@ -881,7 +881,7 @@ namespace SBPublicKeyCrypto
 				result = true;
 			}
 
-			SBUtils.__Global.ReleaseArrays(ref p, ref q, ref g, ref y, ref x, true);
+			SBUtils.__Global.ReleaseArray(ref p, true); SBUtils.__Global.ReleaseArray(ref q, true); SBUtils.__Global.ReleaseArray(ref g, true); SBUtils.__Global.ReleaseArray(ref y, true); SBUtils.__Global.ReleaseArray(ref x, true);
 			return result;
 		}
 
@@ -916,7 +916,7 @@ namespace SBPublicKeyCrypto
 				result = true;
 			}
 
-			SBUtils.__Global.ReleaseArrays(ref p, ref q, ref g, ref y, ref x, true);
+			SBUtils.__Global.ReleaseArray(ref p, true); SBUtils.__Global.ReleaseArray(ref q, true); SBUtils.__Global.ReleaseArray(ref g, true); SBUtils.__Global.ReleaseArray(ref y, true); SBUtils.__Global.ReleaseArray(ref x, true);
 			return result;
 		}
 

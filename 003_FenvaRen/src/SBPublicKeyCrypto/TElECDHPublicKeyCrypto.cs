@@ -230,6 +230,17 @@ namespace SBPublicKeyCrypto
 			base(CryptoProvider)
 		{
 		}
+		/// <summary>
+		/// ECDH has one algorithm, so the OID and algorithm forms only pick the provider.
+		/// </summary>
+		public TElECDHPublicKeyCrypto(byte[] OID, TElCustomCryptoProvider CryptoProvider) :
+			this(CryptoProvider)
+		{
+		}
+		public TElECDHPublicKeyCrypto(int Alg, TElCustomCryptoProvider CryptoProvider) :
+			this(CryptoProvider)
+		{
+		}
 		public TElECDHPublicKeyCrypto(byte[] OID, TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider CryptoProvider) :
 			this(Manager, CryptoProvider)
 		{

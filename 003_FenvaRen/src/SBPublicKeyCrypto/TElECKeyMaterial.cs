@@ -902,7 +902,7 @@ namespace SBPublicKeyCrypto
 				result = false;
 			// The copied private scalar and coordinates are released with the flag set to true,
 			// after the result is known, on both success and failure.
-			SBUtils.__Global.ReleaseArrays(ref LD, ref LQx, ref LQy, true);
+			SBUtils.__Global.ReleaseArray(ref LD, true); SBUtils.__Global.ReleaseArray(ref LQx, true); SBUtils.__Global.ReleaseArray(ref LQy, true);
 			
 			return result;
 		}
@@ -930,7 +930,7 @@ namespace SBPublicKeyCrypto
 			else
 				result = false;
 			
-			SBUtils.__Global.ReleaseArrays(ref LDSA, ref LQy, ref LQx, true);
+			SBUtils.__Global.ReleaseArray(ref LDSA, true); SBUtils.__Global.ReleaseArray(ref LQy, true); SBUtils.__Global.ReleaseArray(ref LQx, true);
 			
 			return result;
 		}

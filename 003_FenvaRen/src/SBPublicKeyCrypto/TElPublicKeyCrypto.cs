@@ -1191,7 +1191,7 @@ namespace SBPublicKeyCrypto
             {
                 throw new EElPublicKeyCryptoError("Key not found");
             }
-            if (__Global.G_CheckKeyIntegrityBeforeUse && (!FKeyMaterial.GetValid()))
+            if (__Global.G_CheckKeyIntegrityBeforeUse && (!FKeyMaterial.Valid))
             {
                 throw new EElPublicKeyCryptoError("The key is invalid");
             }

@@ -197,6 +197,21 @@ public partial class TElPublicKeyMaterial : SBCustomCrypto.TElKeyMaterial
 
 
     /// <summary>
+    /// Reads back the handle SetCNGKeyHandle stored as a 64-bit property; absent, it is zero.
+    /// </summary>
+    protected internal IntPtr GetCNGKeyHandle()
+    {
+        return new IntPtr(SBCryptoProvUtils.__Global.GetInt64PropFromBuffer(FCryptoKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_WIN32_CNG_KEY_HANDLE, SBUtils.__Global.EmptyArray()), 0));
+    }
+
+
+    protected internal IntPtr GetCNGProvHandle()
+    {
+        return new IntPtr(SBCryptoProvUtils.__Global.GetInt64PropFromBuffer(FCryptoKey.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_WIN32_CNG_PROV_HANDLE, SBUtils.__Global.EmptyArray()), 0));
+    }
+
+
+    /// <summary>
     /// The handle is narrowed to 32 bits before it is stored as Int64. On a 64-bit process this
     /// cast can throw OverflowException.
     /// </summary>

@@ -111,6 +111,8 @@ namespace SBRSA
         SBMath.__Global.LGenPrime(P, Bits >> 6, true, null, null, false);
         SBMath.__Global.LGenPrime(Q, Bits >> 6, true, null, null, false);
         SBMath.__Global.LMult(P, Q, ref R);
+        // R1 is 1 here, so A = P - 1 and R2 = Q - 1; their product is the group order.
+        SBMath.__Global.LInit(ref R1, "1");
         SBMath.__Global.LSub(P, R1, ref A);
         SBMath.__Global.LSub(Q, R1, ref R2);
         SBMath.__Global.LMult(A, R2, ref R1);
@@ -131,6 +133,92 @@ namespace SBRSA
       PrivateExponentSize = num;
       PublicExponentSize = num;
       return false;
+    }
+
+    /// <summary>
+    /// Generates an RSA key of Bits bits with public exponent 65537 and writes the modulus,
+    /// both exponents and the PKCS#1 RSAPrivateKey blob. When a buffer size is below what the
+    /// key needs, the needed sizes are written back and false is returned. A progress callback
+    /// that returns false cancels the generation, which also returns false.
+    /// </summary>
+    public static bool Generate(
+      int Bits,
+      ref byte[] PublicModulus,
+      ref int PublicModulusSize,
+      ref byte[] PublicExponent,
+      ref int PublicExponentSize,
+      ref byte[] PrivateExponent,
+      ref int PrivateExponentSize,
+      ref byte[] PrivateKeyBlob,
+      ref int PrivateKeyBlobSize,
+      SBMath.TSBMathProgressFunc ProgressFunc = null,
+      object Data = null)
+    {
+      SBUtils.__Global.IntCheckA();
+      int num = Bits >> 3;
+      int size = num * 4 + ((num >> 1) + 1) + 5 + 64;
+      if (PublicModulusSize < num || PrivateExponentSize < num || PublicExponentSize < 4 || PrivateKeyBlobSize < size)
+      {
+        PublicModulusSize = num;
+        PrivateExponentSize = num;
+        PublicExponentSize = num;
+        PrivateKeyBlobSize = size;
+        return false;
+      }
+      SBMath.TLInt LP;
+      SBMath.__Global.LCreate(out LP);
+      SBMath.TLInt LQ;
+      SBMath.__Global.LCreate(out LQ);
+      try
+      {
+        Org.BouncyCastle.Math.BigInteger E = Org.BouncyCastle.Math.BigInteger.ValueOf(65537);
+        Org.BouncyCastle.Math.BigInteger P, Q, P1, Q1;
+        // Primes are drawn until they differ and 65537 is invertible modulo both P-1 and Q-1.
+        do
+        {
+          SBMath.__Global.LGenPrime(LP, Bits >> 6, true, ProgressFunc, Data, true);
+          SBMath.__Global.LGenPrime(LQ, Bits >> 6, true, ProgressFunc, Data, true);
+          P = new Org.BouncyCastle.Math.BigInteger(SBMath.__Global.LToStr(LP), 16);
+          Q = new Org.BouncyCastle.Math.BigInteger(SBMath.__Global.LToStr(LQ), 16);
+          P1 = P.Subtract(Org.BouncyCastle.Math.BigInteger.One);
+          Q1 = Q.Subtract(Org.BouncyCastle.Math.BigInteger.One);
+        }
+        while (P.Equals(Q) || !E.Gcd(P1).Equals(Org.BouncyCastle.Math.BigInteger.One) || !E.Gcd(Q1).Equals(Org.BouncyCastle.Math.BigInteger.One));
+        if (P.CompareTo(Q) < 0)
+        {
+          Org.BouncyCastle.Math.BigInteger T = P; P = Q; Q = T;
+          T = P1; P1 = Q1; Q1 = T;
+        }
+        Org.BouncyCastle.Math.BigInteger N = P.Multiply(Q);
+        Org.BouncyCastle.Math.BigInteger D = E.ModInverse(P1.Multiply(Q1));
+        byte[] BN = N.ToByteArrayUnsigned();
+        byte[] BE = E.ToByteArrayUnsigned();
+        byte[] BD = D.ToByteArrayUnsigned();
+        PublicModulusSize = BN.Length;
+        PublicExponentSize = BE.Length;
+        PrivateExponentSize = BD.Length;
+        if (PublicModulus == null || PublicModulus.Length < BN.Length)
+          SBUtils.__Global.SetLength(ref PublicModulus, BN.Length);
+        if (PublicExponent == null || PublicExponent.Length < BE.Length)
+          SBUtils.__Global.SetLength(ref PublicExponent, BE.Length);
+        if (PrivateExponent == null || PrivateExponent.Length < BD.Length)
+          SBUtils.__Global.SetLength(ref PrivateExponent, BD.Length);
+        SBUtils.__Global.SBMove(BN, 0, PublicModulus, 0, BN.Length);
+        SBUtils.__Global.SBMove(BE, 0, PublicExponent, 0, BE.Length);
+        SBUtils.__Global.SBMove(BD, 0, PrivateExponent, 0, BD.Length);
+        return EncodePrivateKey(BN, BE, BD, P.ToByteArrayUnsigned(), Q.ToByteArrayUnsigned(),
+          D.Mod(P1).ToByteArrayUnsigned(), D.Mod(Q1).ToByteArrayUnsigned(), Q.ModInverse(P).ToByteArrayUnsigned(),
+          ref PrivateKeyBlob, ref PrivateKeyBlobSize);
+      }
+      catch (SBMath.EElMathException)
+      {
+        return false;
+      }
+      finally
+      {
+        SBMath.__Global.LDestroy(ref LP);
+        SBMath.__Global.LDestroy(ref LQ);
+      }
     }
 
     public static bool Generate(
@@ -165,6 +253,8 @@ namespace SBRSA
           SBMath.__Global.LCopy(ref Q, R);
         }
         SBMath.__Global.LMult(P, Q, ref PublicModulus);
+        // A is 1 here, so R1 = P - 1 and R2 = Q - 1.
+        SBMath.__Global.LInit(ref A, "1");
         SBMath.__Global.LSub(P, A, ref R1);
         SBMath.__Global.LSub(Q, A, ref R2);
         SBMath.__Global.LMult(R1, R2, ref A);

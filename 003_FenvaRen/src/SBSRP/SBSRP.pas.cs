@@ -318,7 +318,7 @@ namespace SBSRP
 					string TempStr = (FList[i] as TElSRPCredential).Save();
 					byte[] TmpBuff = SBStrUtils.__Global.StrToUTF8(TempStr);
 					Stream.Write((byte[])TmpBuff, 0, TmpBuff.Length);
-					Stream.Write(SBConstants.__Global.CRLFByteArray, 0, SBConstants.__Global.CRLFByteArray.Length);
+					Stream.Write((byte[])SBConstants.__Global.CRLFByteArray, 0, ((byte[])SBConstants.__Global.CRLFByteArray).Length);
 					SBUtils.__Global.ReleaseArray(ref TmpBuff);
 					
 						i++;

@@ -389,6 +389,50 @@ namespace SBSymmetricCrypto {
                 SBUtils.__Global.FillByteArray(Result, 166);
                 return Result;
             }
+
+            /// <summary>
+            /// AES key wrap (RFC 3394) of WrappedKey under KeyEncryptionKey, with IV as the
+            /// initial value (the default A6A6A6A6A6A6A6A6 when empty). A key whose length is not a
+            /// multiple of 8 is wrapped with padding (RFC 5649). The AES key size follows the
+            /// length of KeyEncryptionKey; Algorithm and Manager do not change the result.
+            /// </summary>
+            public virtual byte[] KeyWrapEncrypt(int Algorithm, byte[] WrappedKey, byte[] KeyEncryptionKey, byte[] IV, TElCustomCryptoProviderManager Manager) {
+                int Len = (WrappedKey != null) ? WrappedKey.Length : 0;
+                return RunKeyWrap(true, (Len % 8) != 0, WrappedKey, KeyEncryptionKey, IV);
+            }
+
+            /// <summary>
+            /// Unwraps a key wrapped by KeyWrapEncrypt. A wrong key or IV makes the integrity
+            /// check fail with EElSymmetricCryptoError.
+            /// </summary>
+            public virtual byte[] KeyWrapDecrypt(int Algorithm, byte[] EncryptedWrappedKey, byte[] KeyEncryptionKey, byte[] IV, TElCustomCryptoProviderManager Manager) {
+                try {
+                    return RunKeyWrap(false, false, EncryptedWrappedKey, KeyEncryptionKey, IV);
+                }
+                catch (EElSymmetricCryptoError) {
+                    // A failed check may mean the key was wrapped with padding.
+                    return RunKeyWrap(false, true, EncryptedWrappedKey, KeyEncryptionKey, IV);
+                }
+            }
+
+            private static byte[] RunKeyWrap(bool Wrap, bool Padded, byte[] Data, byte[] KeyEncryptionKey, byte[] IV) {
+                Org.BouncyCastle.Crypto.IWrapper Wrapper = Padded ? (Org.BouncyCastle.Crypto.IWrapper)new Org.BouncyCastle.Crypto.Engines.AesWrapPadEngine() : new Org.BouncyCastle.Crypto.Engines.AesWrapEngine();
+                Org.BouncyCastle.Crypto.ICipherParameters Params = new Org.BouncyCastle.Crypto.Parameters.KeyParameter(KeyEncryptionKey);
+                // The padded variant takes only its own 4-byte IV; an 8-byte one is left out.
+                if ((IV != null) && (IV.Length > 0) && (!Padded || IV.Length == 4))
+                    Params = new Org.BouncyCastle.Crypto.Parameters.ParametersWithIV(Params, IV);
+                try {
+                    Wrapper.Init(Wrap, Params);
+                    int Len = (Data != null) ? Data.Length : 0;
+                    return Wrap ? Wrapper.Wrap(Data ?? new byte[0], 0, Len) : Wrapper.Unwrap(Data ?? new byte[0], 0, Len);
+                }
+                catch (Org.BouncyCastle.Crypto.InvalidCipherTextException E) {
+                    throw new EElSymmetricCryptoError(E.Message);
+                }
+                catch (System.ArgumentException E) {
+                    throw new EElSymmetricCryptoError(E.Message);
+                }
+            }
         }
     }
     

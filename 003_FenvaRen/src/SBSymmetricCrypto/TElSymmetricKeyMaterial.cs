@@ -106,6 +106,16 @@ namespace SBSymmetricCrypto
 		{
 		}
 
+		/// <summary>
+		/// Clears the key value and IV held by the underlying crypto key; the key object itself
+		/// stays assigned.
+		/// </summary>
+		public virtual void Reset()
+		{
+			if (FCryptoKey != null)
+				FCryptoKey.Reset();
+		}
+
 		public override void Destroy()
 		{
 			// Reset runs before the key is released so that state is cleared while the key object
