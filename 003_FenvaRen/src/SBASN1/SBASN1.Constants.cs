@@ -10,7 +10,6 @@ namespace SBASN1
     public const byte SB_ASN1_BOOLEAN = 0x01;
     public const byte SB_ASN1_INTEGER = 0x02;
     public const byte SB_ASN1_BITSTRING = 0x03;
-    public const byte SB_ASN1_OCTETSTRING = 0x04;
     public const byte SB_ASN1_NULL = 0x05;
     public const byte SB_ASN1_OBJECT = 0x06;
     public const byte SB_ASN1_PRINTABLESTRING = 0x13;
@@ -26,6 +25,7 @@ namespace SBASN1
 
   public partial class __Global : TSBASN1TagIds
   {
+    public const byte SB_ASN1_OCTETSTRING = 0x04;
     public const byte SB_ASN1_BIT_STRING = 0x03;
     public const byte SB_ASN1_OBJECT_IDENTIFIER = 0x06;
     public const byte SB_ASN1_CONTEXT_SPECIFIC = 0x80;
