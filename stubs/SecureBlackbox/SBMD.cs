@@ -1,5 +1,5 @@
-// Replacement for the crypto library's lost SBMD unit: MD5 with streaming contexts, MD2
-// handed on to BouncyCastle.
+// Replacement for the crypto library's lost SBMD unit: MD5 and MD2 with streaming contexts (the
+// MD2 substitution table is taken from BouncyCastle's MD2 digest).
 // Digest words hold the digest bytes in memory order (little-endian words), as the
 // DigestToByteArray128 callers expect.
 using System;
@@ -23,7 +23,11 @@ namespace SBMD
 	[ComVisible(true)]
 	public struct TMD2Context
 	{
-		public Org.BouncyCastle.Crypto.Digests.MD2Digest Digest;
+		public long Size;
+		public byte[] Buffer;
+		public int BufSize;
+		public byte[] Checksum;
+		public byte[] State;
 	}
 
 	[ComVisible(true)]
@@ -150,25 +154,74 @@ namespace SBMD
 			return HashMD5(Buffer, (uint)(Buffer != null ? Buffer.Length : 0));
 		}
 
+		static readonly byte[] MD2S = (byte[])typeof(Org.BouncyCastle.Crypto.Digests.MD2Digest).GetField("S", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+
+		static void BlockMD2(ref TMD2Context Context, byte[] Block)
+		{
+			byte[] X = new byte[48];
+			Array.Copy(Context.State, X, 16);
+			for (int i = 0; i < 16; i++)
+			{
+				X[16 + i] = Block[i];
+				X[32 + i] = (byte)(Block[i] ^ X[i]);
+			}
+			int T = 0;
+			for (int j = 0; j < 18; j++)
+			{
+				for (int k = 0; k < 48; k++)
+				{
+					X[k] ^= MD2S[T];
+					T = X[k];
+				}
+				T = (T + j) & 0xFF;
+			}
+			Array.Copy(X, Context.State, 16);
+			int L = Context.Checksum[15];
+			for (int i = 0; i < 16; i++)
+			{
+				Context.Checksum[i] ^= MD2S[Block[i] ^ L];
+				L = Context.Checksum[i];
+			}
+		}
+
 		public static void InitializeMD2(ref TMD2Context Context)
 		{
-			Context.Digest = new Org.BouncyCastle.Crypto.Digests.MD2Digest();
+			Context.Size = 0;
+			Context.Buffer = new byte[16];
+			Context.BufSize = 0;
+			Context.Checksum = new byte[16];
+			Context.State = new byte[16];
 		}
 
 		public static void HashMD2(ref TMD2Context Context, byte[] Chunk, int StartIndex, int Count)
 		{
-			Context.Digest.BlockUpdate(Chunk, StartIndex, Count);
+			Context.Size += Count;
+			for (int i = 0; i < Count; i++)
+			{
+				Context.Buffer[Context.BufSize++] = Chunk[StartIndex + i];
+				if (Context.BufSize == 16)
+				{
+					BlockMD2(ref Context, Context.Buffer);
+					Context.BufSize = 0;
+				}
+			}
 		}
 
 		public static TMessageDigest128 FinalizeMD2(ref TMD2Context Context)
 		{
-			byte[] Digest = new byte[16];
-			Context.Digest.DoFinal(Digest, 0);
+			byte[] Last = new byte[16];
+			int Pad = 16 - Context.BufSize;
+			Array.Copy(Context.Buffer, Last, Context.BufSize);
+			for (int i = Context.BufSize; i < 16; i++)
+				Last[i] = (byte)Pad;
+			BlockMD2(ref Context, Last);
+			BlockMD2(ref Context, (byte[])Context.Checksum.Clone());
 			TMessageDigest128 Result = new TMessageDigest128();
-			Result.A = BitConverter.ToUInt32(Digest, 0);
-			Result.B = BitConverter.ToUInt32(Digest, 4);
-			Result.C = BitConverter.ToUInt32(Digest, 8);
-			Result.D = BitConverter.ToUInt32(Digest, 12);
+			Result.A = BitConverter.ToUInt32(Context.State, 0);
+			Result.B = BitConverter.ToUInt32(Context.State, 4);
+			Result.C = BitConverter.ToUInt32(Context.State, 8);
+			Result.D = BitConverter.ToUInt32(Context.State, 12);
+			Context.BufSize = 0;
 			return Result;
 		}
 	}
