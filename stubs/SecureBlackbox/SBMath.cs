@@ -134,10 +134,20 @@ namespace SBMath
 			LFromBig(C, LToBig(A) + LToBig(B));
 		}
 
+		public static void LAdd(TLInt A, uint B, ref TLInt C)
+		{
+			LFromBig(C, LToBig(A) + B);
+		}
+
 		/// <summary>C = A - B; a negative difference is stored as its magnitude with Sign false.</summary>
 		public static void LSub(TLInt A, TLInt B, ref TLInt C)
 		{
 			LFromBig(C, LToBig(A) - LToBig(B));
+		}
+
+		public static void LSub(TLInt A, uint B, ref TLInt C)
+		{
+			LFromBig(C, LToBig(A) - B);
 		}
 
 		public static void LInc(ref TLInt A)

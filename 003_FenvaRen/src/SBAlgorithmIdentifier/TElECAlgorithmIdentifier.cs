@@ -279,6 +279,15 @@ namespace SBAlgorithmIdentifier
 			FVersion = Src.FVersion;
 		}
 
+		/// <summary>Length of the DER encoding of this identifier.</summary>
+		public int EstimateOutputSize()
+		{
+			byte[] Buffer = null;
+			int Size = 0;
+			SaveToBuffer(ref Buffer, ref Size);
+			return Size;
+		}
+
 		public byte[] Curve { get { return FCurve; } set { FCurve = SBUtils.__Global.CloneArray(value); } }
 		public bool ImplicitCurve { get { return FImplicitCurve; } set { FImplicitCurve = value; } }
 		public bool SpecifiedCurve { get { return FSpecifiedCurve; } set { FSpecifiedCurve = value; } }
