@@ -86,4 +86,9 @@ namespace SBRDN
 			return Result.ToString();
 		}
 	}
+
+	[ComVisible(true)]
+	public class Unit : __Global
+	{
+	}
 }
