@@ -959,10 +959,14 @@ namespace SBCryptoProvBuiltInHash
 			InitializeBlake2S(ref result.FCtxBlake2S, FCtxBlake2S.HashLength, EmptyArray());
 			InitializeBlake2B(ref result.FCtxBlake2B, FCtxBlake2B.HashLength, EmptyArray());
 			InitializeRMD160(ref result.FCtxRMD160);
-			// The MD2, RIPEMD-160 and Whirlpool contexts each hold one running digest object,
-			// which is copied with its whole state.
-			if (FCtxMD2.Digest != null)
-				result.FCtxMD2.Digest = new Org.BouncyCastle.Crypto.Digests.MD2Digest(FCtxMD2.Digest);
+			result.FCtxMD2.Size = FCtxMD2.Size;
+			if (FCtxMD2.Buffer != null)
+				SBMove(FCtxMD2.Buffer, 0, result.FCtxMD2.Buffer, 0, 16);
+			result.FCtxMD2.BufSize = FCtxMD2.BufSize;
+			if (FCtxMD2.Checksum != null)
+				SBMove(FCtxMD2.Checksum, 0, result.FCtxMD2.Checksum, 0, 16);
+			if (FCtxMD2.State != null)
+				SBMove(FCtxMD2.State, 0, result.FCtxMD2.State, 0, 16);
 			result.FCtxMD5.Size = FCtxMD5.Size;
 			if (FCtxMD5.Buffer != null)
 				SBMove(FCtxMD5.Buffer, 0, result.FCtxMD5.Buffer, 0, 64);
@@ -980,8 +984,16 @@ namespace SBCryptoProvBuiltInHash
 			result.FCtxSHA1.C = FCtxSHA1.C;
 			result.FCtxSHA1.D = FCtxSHA1.D;
 			result.FCtxSHA1.E = FCtxSHA1.E;
-			if (FCtxRMD160.Digest != null)
-				result.FCtxRMD160.Digest = new Org.BouncyCastle.Crypto.Digests.RipeMD160Digest(FCtxRMD160.Digest);
+			if (FCtxRMD160.Buffer != null)
+				SBMove(FCtxRMD160.Buffer, 0, result.FCtxRMD160.Buffer, 0, 64);
+			result.FCtxRMD160.BufSize = FCtxRMD160.BufSize;
+			result.FCtxRMD160.MessageSizeLo = FCtxRMD160.MessageSizeLo;
+			result.FCtxRMD160.MessageSizeHi = FCtxRMD160.MessageSizeHi;
+			result.FCtxRMD160.h1 = FCtxRMD160.h1;
+			result.FCtxRMD160.h2 = FCtxRMD160.h2;
+			result.FCtxRMD160.h3 = FCtxRMD160.h3;
+			result.FCtxRMD160.h4 = FCtxRMD160.h4;
+			result.FCtxRMD160.h5 = FCtxRMD160.h5;
 			if (FCtxSHA256.Buffer != null)
 				SBMove(FCtxSHA256.Buffer, 0, result.FCtxSHA256.Buffer, 0, 64);
 			result.FCtxSHA256.Size = FCtxSHA256.Size;
@@ -1059,8 +1071,15 @@ namespace SBCryptoProvBuiltInHash
 			result.FCtxBlake2B.BufSize = FCtxBlake2B.BufSize;
 			result.FCtxBlake2B.HashLength = FCtxBlake2B.HashLength;
 			InitializeWhirlpool(ref result.FCtxWhirlpool);
-			if (FCtxWhirlpool.Digest != null)
-				result.FCtxWhirlpool.Digest = new Org.BouncyCastle.Crypto.Digests.WhirlpoolDigest(FCtxWhirlpool.Digest);
+			if (FCtxWhirlpool.Buffer != null)
+			{
+				SBMove(FCtxWhirlpool.BitsHashed, 0, result.FCtxWhirlpool.BitsHashed,
+				    0, FCtxWhirlpool.BitsHashed.Length);
+				SBMove(FCtxWhirlpool.Buffer, 0, result.FCtxWhirlpool.Buffer, 0, FCtxWhirlpool.Buffer.Length);
+				// Whirlpool state is 64-bit words, so the byte count is the word count times 8.
+				SBMove(FCtxWhirlpool.State, 0, result.FCtxWhirlpool.State, 0, FCtxWhirlpool.State.Length * 8);
+			}
+			result.FCtxWhirlpool.BufferSize = FCtxWhirlpool.BufferSize;
 			if (FCtxUMAC != null)
 			{
 				if (result.FCtxUMAC != null)
