@@ -9,17 +9,6 @@ namespace SBDiskFSAdapter
   using System.Windows.Forms;
   using SBUtils;
   using SBStrUtils;
-  using SBPEM;
-  using SBX509;
-  using SBPGP;
-  using SBBlowfish;
-  using SBPGPKeys;
-  using SBCustomCertStorage;
-  using SBPKCS12;
-  using SBPKCS5;
-  using SBPKCS8;
-  using SBRSA;
-  using SBMD;
   using SBASN1Tree;
   using SBASN1;
   using SBRandom;
@@ -206,16 +195,16 @@ namespace SBDiskFSAdapter
 			
 			switch (ShareMode)
 			{
-			    case TSBFileShareMode.sfsmNone :
+			    case TSBFileShareMode.ssmExclusive :
 			      ShareModeV = System.IO.FileShare.None;
 			      break;
-			    case TSBFileShareMode.sfsmWrite :
+			    case TSBFileShareMode.ssmDenyRead :
 			      ShareModeV = System.IO.FileShare.Write;
 			      break;
-			    case TSBFileShareMode.sfsmRead :
+			    case TSBFileShareMode.ssmDenyWrite :
 			      ShareModeV = System.IO.FileShare.Read;
 			      break;
-			    case TSBFileShareMode.sfsmReadWrite :
+			    case TSBFileShareMode.ssmNone :
 			      ShareModeV = System.IO.FileShare.ReadWrite;
 			      break;
 			}
@@ -329,16 +318,16 @@ namespace SBDiskFSAdapter
 
 			    switch (ShareMode)
 			    {
-			        case TSBFileShareMode.sfsmNone :
+			        case TSBFileShareMode.ssmExclusive :
 			          shareModev = 0;
 			          break;
-			        case TSBFileShareMode.sfsmWrite :
+			        case TSBFileShareMode.ssmDenyRead :
 			          shareModev = 2; // FILE_SHARE_WRITE
 			          break;
-			        case TSBFileShareMode.sfsmRead :
+			        case TSBFileShareMode.ssmDenyWrite :
 			          shareModev = 1; // FILE_SHARE_READ
 			          break;
-			        case TSBFileShareMode.sfsmReadWrite :
+			        case TSBFileShareMode.ssmNone :
 			          shareModev = 3; // FILE_SHARE_READ | FILE_SHARE_WRITE
 			          break;
                     default:
