@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using SBX509;
-using SSLRegedit;
 
 namespace FenvaRen
 {

@@ -673,10 +673,8 @@ namespace FenvaRen
                         strTemp += string.Format("Country:\t\t{0}\r\n", oCert.SubjectName.Country);
                         strTemp += string.Format("Organization:\t{0}\r\n", oCert.SubjectName.Organization);
                         strTemp += string.Format("Unit:\t\t{0}\r\n", oCert.SubjectName.OrganizationUnit);
-                        // strSubjectInfo holds the subject lines only; strIssueInfo continues the
-                        // same text, so it holds the subject lines followed by the issuer lines.
                         string strSubjectInfo = strTemp;
-                        strTemp += string.Format("CommonName:\t{0}\r\n", oCert.IssuerName.CommonName);
+                        strTemp = string.Format("CommonName:\t{0}\r\n", oCert.IssuerName.CommonName);
                         strTemp += string.Format("Email:\t\t{0}\r\n", oCert.IssuerName.EMailAddress);
                         strTemp += string.Format("City:\t\t{0}\r\n", oCert.IssuerName.Locality);
                         strTemp += string.Format("State:\t\t{0}\r\n", oCert.IssuerName.StateOrProvince);
@@ -963,7 +961,7 @@ namespace FenvaRen
 						strTemp += String.Format ( "Organization:\t{0}\r\n", oCert.SubjectName.Organization );
 						strTemp += String.Format ( "Unit:\t\t{0}\r\n", oCert.SubjectName.OrganizationUnit );
 						string strSubjectInfo = strTemp;
-						strTemp += String.Format ( "CommonName:\t{0}\r\n", oCert.IssuerName.CommonName );
+						strTemp = String.Format ( "CommonName:\t{0}\r\n", oCert.IssuerName.CommonName );
 						strTemp += String.Format ( "Email:\t\t{0}\r\n", oCert.IssuerName.EMailAddress );
 						strTemp += String.Format ( "City:\t\t{0}\r\n", oCert.IssuerName.Locality );
 						strTemp += String.Format ( "State:\t\t{0}\r\n", oCert.IssuerName.StateOrProvince );
