@@ -47,7 +47,7 @@ namespace FenvaRen
             this.KeyType_Text.Location = new System.Drawing.Point(12, 12);
             this.KeyType_Text.Name = "KeyType_Text";
             this.KeyType_Text.Size = new System.Drawing.Size(54, 13);
-            this.KeyType_Text.TabIndex = 0;
+            this.KeyType_Text.TabIndex = 6;
             this.KeyType_Text.Text = "Key type:";
             // 
             // groupBox1
@@ -123,7 +123,7 @@ namespace FenvaRen
             this.OK_button.Location = new System.Drawing.Point(160, 345);
             this.OK_button.Name = "OK_button";
             this.OK_button.Size = new System.Drawing.Size(100, 27);
-            this.OK_button.TabIndex = 6;
+            this.OK_button.TabIndex = 0;
             this.OK_button.Text = "OK";
             this.OK_button.UseVisualStyleBackColor = true;
             this.OK_button.Click += new System.EventHandler(this.OK_button_Click);
