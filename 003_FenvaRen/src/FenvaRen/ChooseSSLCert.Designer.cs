@@ -129,9 +129,7 @@ namespace FenvaRen
             // 
             // label5
             // 
-            this.label5.AutoSize = true;
             this.label5.Location = new System.Drawing.Point(15, 16);
-            this.label5.MaximumSize = new System.Drawing.Size(280, 100);
             this.label5.Name = "label5";
             this.label5.Size = new System.Drawing.Size(277, 39);
             this.label5.TabIndex = 0;
