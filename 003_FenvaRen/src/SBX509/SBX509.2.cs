@@ -20,19 +20,29 @@ namespace SBX509
     internal static class TSBCertificateValidityReason
     {
         /// <summary>
-        /// Validity reason and file formats are int codes.
+        /// Validity reason is an int code.
         /// </summary>
         public static int Value;
     }
 
-    internal static class TSBCertFileFormat
+    public enum TSBCertFileFormat
     {
-        public static int Value;
+        cfUnknown = 0,
+        cfDER = 1,
+        cfPEM = 2,
+        cfPFX = 3,
+        cfSPC = 4
     }
 
-    internal static class TSBX509KeyFileFormat
+    public enum TSBX509KeyFileFormat
     {
-        public static int Value;
+        kffUnknown = 0,
+        kffDER = 1,
+        kffPEM = 2,
+        kffPFX = 3,
+        kffPVK = 4,
+        kffNET = 5,
+        kffPKCS8 = 6
     }
 
     internal static class ElX509Certificate

@@ -695,11 +695,11 @@ namespace SBX509
         /// </summary>
         /// <param name="FileName"> The name of the file.</param>
         /// <returns> The format constant.</returns>
-        public static int DetectCertFileFormat(string FileName)
+        public static TSBCertFileFormat DetectCertFileFormat(string FileName)
         {
             // All static format-detection overloads forward to the shared metaclass instance. The
             // one constant returned depends only on the input and, for key files, the password.
-            return TElX509Certificate.MetaClass.fInstance.DetectCertFileFormat(FileName);
+            return (TSBCertFileFormat)TElX509Certificate.MetaClass.fInstance.DetectCertFileFormat(FileName);
         }
 
         /// <summary>
@@ -707,9 +707,9 @@ namespace SBX509
         /// </summary>
         /// <param name="Stream"> The stream to read the certificate from.</param>
         /// <returns> The format constant.</returns>
-        public static int DetectCertFileFormat(System.IO.Stream Stream)
+        public static TSBCertFileFormat DetectCertFileFormat(System.IO.Stream Stream)
         {
-            return TElX509Certificate.MetaClass.fInstance.DetectCertFileFormat(Stream);
+            return (TSBCertFileFormat)TElX509Certificate.MetaClass.fInstance.DetectCertFileFormat(Stream);
         }
 
         /// <summary>
@@ -719,9 +719,9 @@ namespace SBX509
         /// <param name="Index"> The position in the buffer where the certificate data starts.</param>
         /// <param name="Size"> The size of the certificate data.</param>
         /// <returns> The format constant.</returns>
-        public static int DetectCertFileFormat(byte[] Buffer, int Index, int Size)
+        public static TSBCertFileFormat DetectCertFileFormat(byte[] Buffer, int Index, int Size)
         {
-            return TElX509Certificate.MetaClass.fInstance.DetectCertFileFormat(Buffer, Index, Size);
+            return (TSBCertFileFormat)TElX509Certificate.MetaClass.fInstance.DetectCertFileFormat(Buffer, Index, Size);
         }
 
         /// <summary>
@@ -730,9 +730,9 @@ namespace SBX509
         /// <param name="Stream"> The stream containing certificate and key.</param>
         /// <param name="Password"> The password used to secure the certificate and key.</param>
         /// <returns> The format constant.</returns>
-        public static int DetectKeyFileFormat(System.IO.Stream Stream, string Password)
+        public static TSBX509KeyFileFormat DetectKeyFileFormat(System.IO.Stream Stream, string Password)
         {
-            return TElX509Certificate.MetaClass.fInstance.DetectKeyFileFormat(Stream, Password);
+            return (TSBX509KeyFileFormat)TElX509Certificate.MetaClass.fInstance.DetectKeyFileFormat(Stream, Password);
         }
 
         /// <summary>
@@ -741,9 +741,9 @@ namespace SBX509
         /// <param name="FileName"> The name of the file containing certificate and key.</param>
         /// <param name="Password"> The password used to secure the file.</param>
         /// <returns> The format constant.</returns>
-        public static int DetectKeyFileFormat(string FileName, string Password)
+        public static TSBX509KeyFileFormat DetectKeyFileFormat(string FileName, string Password)
         {
-            return TElX509Certificate.MetaClass.fInstance.DetectKeyFileFormat(FileName, Password);
+            return (TSBX509KeyFileFormat)TElX509Certificate.MetaClass.fInstance.DetectKeyFileFormat(FileName, Password);
         }
 
         /// <summary>
@@ -754,9 +754,9 @@ namespace SBX509
         /// <param name="Size"> The size of the certificate data in the buffer.</param>
         /// <param name="Password"> The password used to secure the data.</param>
         /// <returns> The format constant.</returns>
-        public static int DetectKeyFileFormat(byte[] Buffer, int Index, int Size, string Password)
+        public static TSBX509KeyFileFormat DetectKeyFileFormat(byte[] Buffer, int Index, int Size, string Password)
         {
-            return TElX509Certificate.MetaClass.fInstance.DetectKeyFileFormat(Buffer, Index, Size, Password);
+            return (TSBX509KeyFileFormat)TElX509Certificate.MetaClass.fInstance.DetectKeyFileFormat(Buffer, Index, Size, Password);
         }
 
 		/// <summary>

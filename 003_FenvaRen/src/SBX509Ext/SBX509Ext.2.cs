@@ -47,7 +47,7 @@ namespace SBX509Ext
         public static int Value;
     }
 
-    internal static class TElNetscapeCertType
+    internal static partial class TElNetscapeCertType
     {
         /// <summary>
         /// Cert type set stored as int.

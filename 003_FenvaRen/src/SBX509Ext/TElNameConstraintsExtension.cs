@@ -155,23 +155,23 @@ namespace SBX509Ext
 			bool ret = false;
 			if (Subtree.NameType == Name.NameType)
 			{
-				if (Subtree.NameType == TElGeneralNameType.gnUniformResourceIdentifier)
+				if (Subtree.NameType == TSBGeneralName.gnUniformResourceIdentifier)
 				{
 					ret = URICorresponds(Subtree.FUniformResourceIdentifier, Name.UniformResourceIdentifier);
 				}
-				else if (Subtree.NameType == TElGeneralNameType.gnRFC822Name)
+				else if (Subtree.NameType == TSBGeneralName.gnRFC822Name)
 				{
 					ret = EMailAddressCorresponds(Subtree.RFC822Name, Name.FRFC822Name);
 				}
-				else if (Subtree.NameType == TElGeneralNameType.gnDNSName)
+				else if (Subtree.NameType == TSBGeneralName.gnDNSName)
 				{
 					ret = DNSNameCorresponds(Subtree.FDNSName, Name.DNSName);
 				}
-				else if (Subtree.NameType == TElGeneralNameType.gnDirectoryName)
+				else if (Subtree.NameType == TSBGeneralName.gnDirectoryName)
 				{
 					ret = DirectoryNameCorresponds(Subtree.FDirectoryName, Name.FDirectoryName);
 				}
-				else if (Subtree.NameType == TElGeneralNameType.gnIPAddress)
+				else if (Subtree.NameType == TSBGeneralName.gnIPAddress)
 				{
 					ret = IPAddressCorresponds(Subtree.IpAddressBytes, Name.IpAddressBytes);
 				}
@@ -394,7 +394,7 @@ namespace SBX509Ext
 					{
 						// A directory-name exclusion is also tested against the subject name, not
 						// just the alternative names.
-						if (get_ExcludedSubtrees(i).FBase.NameType == TElGeneralNameType.gnDirectoryName)
+						if (get_ExcludedSubtrees(i).FBase.NameType == TSBGeneralName.gnDirectoryName)
 						{
 							Valid = !DirectoryNameCorresponds(get_ExcludedSubtrees(i).FBase.DirectoryName, Subj);
 						}
@@ -421,7 +421,7 @@ namespace SBX509Ext
 						}
 						if (!Valid)
 						{
-							if (this[i].FBase.NameType == TElGeneralNameType.gnDirectoryName)
+							if (this[i].FBase.NameType == TSBGeneralName.gnDirectoryName)
 							{
 								Valid = DirectoryNameCorresponds(this[i].FBase.DirectoryName, Subj);
 							}
@@ -439,7 +439,7 @@ namespace SBX509Ext
 				{
 					for (j = 0;j <= Subj.Count - 1;j++)
 					{
-						if ((get_ExcludedSubtrees(i).FBase.NameType == TElGeneralNameType.gnRFC822Name) && SBUtils.__Global.CompareContent(Subj.get_OIDs(j), SBConstants.__Global.SB_CERT_OID_EMAIL) && EMailAddressCorresponds(get_ExcludedSubtrees(i).FBase.FRFC822Name, SBRDN.__Global.GetRDNStringValue(Subj, j)))
+						if ((get_ExcludedSubtrees(i).FBase.NameType == TSBGeneralName.gnRFC822Name) && SBUtils.__Global.CompareContent(Subj.get_OIDs(j), SBConstants.__Global.SB_CERT_OID_EMAIL) && EMailAddressCorresponds(get_ExcludedSubtrees(i).FBase.FRFC822Name, SBRDN.__Global.GetRDNStringValue(Subj, j)))
 						{
 							Valid = false;
 							break;
@@ -447,7 +447,7 @@ namespace SBX509Ext
 					}
 					if (Valid)
 					{
-						if (get_ExcludedSubtrees(i).FBase.NameType == TElGeneralNameType.gnDirectoryName)
+						if (get_ExcludedSubtrees(i).FBase.NameType == TSBGeneralName.gnDirectoryName)
 						{
 							Valid = !DirectoryNameCorresponds(get_ExcludedSubtrees(i).FBase.DirectoryName, Subj);
 						}
@@ -464,7 +464,7 @@ namespace SBX509Ext
 					{
 						for (j = 0;j <= Subj.Count - 1;j++)
 						{
-							if ((this[i].FBase.NameType == TElGeneralNameType.gnRFC822Name) && SBUtils.__Global.CompareContent(Subj.get_OIDs(j), SBConstants.__Global.SB_CERT_OID_EMAIL) && EMailAddressCorresponds(this[i].FBase.FRFC822Name, SBRDN.__Global.GetRDNStringValue(Subj, j)))
+							if ((this[i].FBase.NameType == TSBGeneralName.gnRFC822Name) && SBUtils.__Global.CompareContent(Subj.get_OIDs(j), SBConstants.__Global.SB_CERT_OID_EMAIL) && EMailAddressCorresponds(this[i].FBase.FRFC822Name, SBRDN.__Global.GetRDNStringValue(Subj, j)))
 							{
 								Valid = true;
 								break;
@@ -472,7 +472,7 @@ namespace SBX509Ext
 						}
 						if (!Valid)
 						{
-							if (this[i].FBase.NameType == TElGeneralNameType.gnDirectoryName)
+							if (this[i].FBase.NameType == TSBGeneralName.gnDirectoryName)
 							{
 								Valid = DirectoryNameCorresponds(this[i].FBase.DirectoryName, Subj);
 							}
