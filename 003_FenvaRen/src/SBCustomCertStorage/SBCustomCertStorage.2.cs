@@ -16,7 +16,7 @@ namespace SBCustomCertStorage
         public static int Value;
     }
 
-    internal static class TSBLookupCriteria
+    internal static partial class TSBLookupCriteria
     {
         public static int Value;
     }
@@ -26,7 +26,7 @@ namespace SBCustomCertStorage
         public static short Value;
     }
 
-    internal static class TSBLookupOptions
+    internal static partial class TSBLookupOptions
     {
         public static short Value;
     }

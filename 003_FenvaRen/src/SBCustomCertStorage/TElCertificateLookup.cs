@@ -249,13 +249,13 @@ namespace SBCustomCertStorage
                     // check PK criteria
                     switch (FKeySizeLookupOption)
                     {
-                        case TSBKeySizeLookupOption.kdsLess:
+                        case TSBKeySizeLookupOption.ksloSmaller:
                             Result = (cert.GetPublicKeySize() <= FPublicKeySizeMin);
                             break;
-                        case TSBKeySizeLookupOption.kdsGreater:
+                        case TSBKeySizeLookupOption.ksloGreater:
                             Result = (cert.GetPublicKeySize() >= FPublicKeySizeMax);
                             break;
-                        case TSBKeySizeLookupOption.kdsInside:
+                        case TSBKeySizeLookupOption.ksloBetween:
                             Result = (cert.GetPublicKeySize() <= FPublicKeySizeMax)
                                 && (cert.GetPublicKeySize() >= FPublicKeySizeMin);
                             break;

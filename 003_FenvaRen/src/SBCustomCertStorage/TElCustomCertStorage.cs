@@ -17,7 +17,7 @@ namespace SBCustomCertStorage
     [PopulateAsyncMethods(true)]
     [ToolboxItem(false)]
     [ComVisible(true)]
-    public abstract class TElCustomCertStorage : TElBaseCertStorage
+    public abstract partial class TElCustomCertStorage : TElBaseCertStorage
     {
         private short FOptions;
 

@@ -169,7 +169,7 @@ namespace SBCustomCertStorage
                 if (!(System.IO.File.Exists(FileName)))
                     CreateEmptyStorage();
 
-                if (TSBFileCertStorageAccessType.atFullInMemory == FAccessType)
+                if (TSBFileCertStorageAccessType.csatImmediate == FAccessType)
                     Reload();
             }
         }
@@ -179,7 +179,7 @@ namespace SBCustomCertStorage
             if (FAccessType != Value)
             {
                 FAccessType = Value;
-                if ((TSBFileCertStorageAccessType.atFullInMemory == Value) && !(FLoaded))
+                if ((TSBFileCertStorageAccessType.csatImmediate == Value) && !(FLoaded))
                     LoadFromFile();
             }
         }

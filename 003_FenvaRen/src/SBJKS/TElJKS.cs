@@ -36,7 +36,7 @@ using SBPGPKeys;
 namespace SBJKS
 {
 	[System.Runtime.InteropServices.ComVisible(true)]
-	public class TElJKS : SBUtils.TSBDisposableBase
+	public partial class TElJKS : SBUtils.TSBDisposableBase
 	{
 		
 		private TJKSEntry[] FEntries;

@@ -7,7 +7,7 @@ using SBUtils;
 namespace SBJKS
 {
 	[ComVisible(true)]
-	public class __Global
+	public partial class __Global
     {
 		#region Error message codes
 		/// <summary>
