@@ -78,7 +78,7 @@ namespace SBMessages
 					}
 				}
 			}
-			if (Msg.ContentType == SBPKCS7.TSBPKCS7ContentType.ctAuthenticatedEnveloped)
+			if (Msg.ContentType == SBPKCS7.TSBPKCS7ContentType.ctAuthEnvelopedData)
 			{
 				for (int I = 0; I <= (Msg.AuthEnvelopedData.RecipientCount - 1); I++)
 				{
@@ -125,7 +125,7 @@ namespace SBMessages
 					FCertIDs.Add(Issuer);
 				}
 			}
-			if (Msg.ContentType == SBPKCS7.TSBPKCS7ContentType.ctAuthenticatedEnveloped)
+			if (Msg.ContentType == SBPKCS7.TSBPKCS7ContentType.ctAuthEnvelopedData)
 			{
 				for (int I = 0; I <= (Msg.AuthEnvelopedData.RecipientCount - 1); I++)
 				{
@@ -163,7 +163,7 @@ namespace SBMessages
 				// empties beforehand by setting Count to 0.
 				Msg.EnvelopedData.UnprotectedAttributes.Copy(FUnprotectedAttributes);
 			}
-			if (Msg.ContentType == SBPKCS7.TSBPKCS7ContentType.ctAuthenticatedEnveloped)
+			if (Msg.ContentType == SBPKCS7.TSBPKCS7ContentType.ctAuthEnvelopedData)
 			{
 				for (int I = 0; I <= (Msg.AuthEnvelopedData.OriginatorCertificates.Count - 1); I++)
 					FOriginatorCertificates.Add(Msg.AuthEnvelopedData.OriginatorCertificates[I], true);
@@ -365,7 +365,7 @@ namespace SBMessages
 					Result = 8198;
 				return Result;
 			}
-			if ((Msg.ContentType != SBPKCS7.TSBPKCS7ContentType.ctEnvelopedData) && (Msg.ContentType != SBPKCS7.TSBPKCS7ContentType.ctAuthenticatedEnveloped))
+			if ((Msg.ContentType != SBPKCS7.TSBPKCS7ContentType.ctEnvelopedData) && (Msg.ContentType != SBPKCS7.TSBPKCS7ContentType.ctAuthEnvelopedData))
 			{
 				Result = 8193;
 				object _obj = Msg;
@@ -379,7 +379,7 @@ namespace SBMessages
 			byte[] AuthenticatedAttributes = SBUtils.__Global.EmptyArray();
 			SBPKCS7.TElPKCS7EncryptedContent ec;
 			byte[] Mac;
-			if (Msg.ContentType == SBPKCS7.TSBPKCS7ContentType.ctAuthenticatedEnveloped)
+			if (Msg.ContentType == SBPKCS7.TSBPKCS7ContentType.ctAuthEnvelopedData)
 			{
 				ec = Msg.AuthEnvelopedData.AuthEncryptedContent;
 				Mac = Msg.AuthEnvelopedData.Mac;
@@ -655,7 +655,7 @@ namespace SBMessages
 				Result = 8198;
 				return Result;
 			}
-			if ((Msg.ContentType != SBPKCS7.TSBPKCS7ContentType.ctEnvelopedData) && (Msg.ContentType != SBPKCS7.TSBPKCS7ContentType.ctAuthenticatedEnveloped))
+			if ((Msg.ContentType != SBPKCS7.TSBPKCS7ContentType.ctEnvelopedData) && (Msg.ContentType != SBPKCS7.TSBPKCS7ContentType.ctAuthEnvelopedData))
 			{
 				Result = 8193;
 				object _obj = Msg;
@@ -666,7 +666,7 @@ namespace SBMessages
 			byte[] AuthenticatedAttributes = SBUtils.__Global.EmptyArray();
 			SBPKCS7.TElPKCS7EncryptedContent ec;
 			byte[] Mac;
-			if (Msg.ContentType == SBPKCS7.TSBPKCS7ContentType.ctAuthenticatedEnveloped)
+			if (Msg.ContentType == SBPKCS7.TSBPKCS7ContentType.ctAuthEnvelopedData)
 			{
 				ec = Msg.AuthEnvelopedData.AuthEncryptedContent;
 				Mac = Msg.AuthEnvelopedData.Mac;

@@ -999,13 +999,13 @@ public partial class TElX509Certificate : TSBControlBase
                 return ErrorInsufficientBuffer;
             }
 
-            vSalt = ana();
+            vSalt = GenerateSalt();
             vKey = __Global.PVK_DeriveKey(BytesOfString(Password), vSalt, !UseStrongEncryption);
 
             SetLength(ref vKeyBuffer, vLength - 8);
             SBMove(vBuffer, 8, vKeyBuffer, 0, vKeyBuffer.Length);
             
-            anb(vKey, ref vKeyBuffer);
+            Encrypt5ByteKey(vKey, ref vKeyBuffer);
             
             SBMove(vKeyBuffer, 0, vBuffer, 8, vLength - 8);
 

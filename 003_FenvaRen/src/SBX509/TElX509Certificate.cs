@@ -141,8 +141,8 @@ namespace SBX509
 
                 // The TBS part is read before the key material is set up, because SetupKeyMaterial
                 // reads the subject public key info and subject RDN that this step fills in.
-                ReadtbsCertificate(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(0)));
-                ReadSignatureAlgorithm(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(1)));
+                LoadCertificateBody(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(0)));
+                LoadSignatureAlgorithm(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(1)));
                 byte[] SV = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(2)).Content;
 
                 // The first content byte of a DER BIT STRING holds the count of unused bits, so it
