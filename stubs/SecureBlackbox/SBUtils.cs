@@ -152,6 +152,15 @@ namespace SBUtils
 		}
 	}
 
+	public partial class TElSet
+	{
+		/// <summary>Adds an element to the set (Delphi's Include).</summary>
+		public void Add(object Obj)
+		{
+			Include(Obj);
+		}
+	}
+
 	public partial class TSBComponentBase
 	{
 		protected internal ArrayList FProcessingUnits = new ArrayList();
@@ -208,6 +217,29 @@ namespace SBUtils
 		public static bool SwSPackageIncluded(int Package)
 		{
 			return false;
+		}
+
+		/// <summary>1 for a licence without time limit; no key was accepted, so never.</summary>
+		public static int GetTimeLen()
+		{
+			return FLicenseKeyAccepted ? 1 : 0;
+		}
+
+		/// <summary>Days left of a time-limited licence: none is held.</summary>
+		public static int GetRemainingDays()
+		{
+			return 0;
+		}
+
+		/// <summary>The licence checks inside the primitives: refuse while no licence key was accepted.</summary>
+		public static void IntCheckA()
+		{
+			CheckLicenseKey(0);
+		}
+
+		public static void IntCheckB()
+		{
+			CheckLicenseKey(0);
 		}
 
 		/// <summary>The licence information that was loaded: empty, as no key was accepted.</summary>
@@ -333,6 +365,25 @@ namespace SBUtils
 
 		#endregion
 
+		#region ASN.1 tags
+
+		public const int SB_ASN1_INTEGER = 0x02;
+		public const int SB_ASN1_OCTSTRING = 0x04;
+		public const int SB_ASN1_OCTET_STRING = 0x04;
+		public const int SB_ASN1_OBJECT = 0x06;
+		public const int SB_ASN1_UTF8_STRING = 0x0C;
+		public const int SB_ASN1_GENERALIZED_TIME = 0x18;
+		public const int SB_ASN1_SEQUENCE = 0x30;
+
+		public static void FreeAndNil<T>(ref T Obj) where T : class
+		{
+			object Tmp = Obj;
+			FreeAndNil(ref Tmp);
+			Obj = null;
+		}
+
+		#endregion
+
 		#region Arrays
 
 		public static byte[] EmptyArray()
@@ -367,7 +418,22 @@ namespace SBUtils
 			return Arr == null ? 0 : Arr.Length;
 		}
 
+		public static int Length(string S)
+		{
+			return S == null ? 0 : S.Length;
+		}
+
+		public static int Length(Array Arr)
+		{
+			return Arr == null ? 0 : Arr.Length;
+		}
+
 		public static int GetLength(byte[] Arr)
+		{
+			return Arr == null ? 0 : Arr.Length;
+		}
+
+		public static int GetLength(Array Arr)
 		{
 			return Arr == null ? 0 : Arr.Length;
 		}
@@ -434,6 +500,30 @@ namespace SBUtils
 			ReleaseArray(ref A5);
 		}
 
+		public static void ReleaseArrays(ref byte[] A1, ref byte[] A2, ref byte[] A3, ref byte[] A4, ref byte[] A5, ref byte[] A6)
+		{
+			ReleaseArrays(ref A1, ref A2, ref A3, ref A4, ref A5);
+			ReleaseArray(ref A6);
+		}
+
+		public static void ReleaseArrays(ref byte[] A1, ref byte[] A2, ref byte[] A3, ref byte[] A4, ref byte[] A5, ref byte[] A6, ref byte[] A7)
+		{
+			ReleaseArrays(ref A1, ref A2, ref A3, ref A4, ref A5, ref A6);
+			ReleaseArray(ref A7);
+		}
+
+		public static void ReleaseArrays(ref byte[] A1, ref byte[] A2, ref byte[] A3, ref byte[] A4, ref byte[] A5, ref byte[] A6, ref byte[] A7, ref byte[] A8)
+		{
+			ReleaseArrays(ref A1, ref A2, ref A3, ref A4, ref A5, ref A6, ref A7);
+			ReleaseArray(ref A8);
+		}
+
+		public static void ReleaseArrays(ref byte[] A1, ref byte[] A2, ref byte[] A3, ref byte[] A4, ref byte[] A5, ref byte[] A6, ref byte[] A7, ref byte[] A8, ref byte[] A9)
+		{
+			ReleaseArrays(ref A1, ref A2, ref A3, ref A4, ref A5, ref A6, ref A7, ref A8);
+			ReleaseArray(ref A9);
+		}
+
 		public static void ReleaseString(ref string S)
 		{
 			S = "";
@@ -442,6 +532,22 @@ namespace SBUtils
 		public static void ReleaseString(ref string S, bool Zeroize)
 		{
 			S = "";
+		}
+
+		public static void ReleaseString(ref byte[] S)
+		{
+			S = EmptyArray();
+		}
+
+		public static void ReleaseString(ref byte[] S, bool Zeroize)
+		{
+			ReleaseArray(ref S, Zeroize);
+		}
+
+		public static void ReleaseArray(ref Array Arr)
+		{
+			if (Arr != null)
+				Arr = Array.CreateInstance(Arr.GetType().GetElementType(), 0);
 		}
 
 		public static byte[] CloneArray(byte[] Arr)
@@ -465,6 +571,15 @@ namespace SBUtils
 			return Arr == null ? new T[0] : (T[])Arr.Clone();
 		}
 
+		public static T[] CloneArray<T>(T[] Arr, int StartIndex, int Count)
+		{
+			if (Arr == null || Count <= 0)
+				return new T[0];
+			T[] Result = new T[Count];
+			Array.Copy(Arr, StartIndex, Result, 0, Count);
+			return Result;
+		}
+
 		public static byte[] SubArray(byte[] Arr, int StartIndex, int Count)
 		{
 			return CloneArray(Arr, StartIndex, Count);
@@ -477,6 +592,12 @@ namespace SBUtils
 		}
 
 		public static void SBMove<T>(T[] Src, int SrcIndex, T[] Dst, int DstIndex, int Count)
+		{
+			if (Count > 0)
+				Array.Copy(Src, SrcIndex, Dst, DstIndex, Count);
+		}
+
+		public static void SBMove(Array Src, int SrcIndex, Array Dst, int DstIndex, int Count)
 		{
 			if (Count > 0)
 				Array.Copy(Src, SrcIndex, Dst, DstIndex, Count);
@@ -620,6 +741,12 @@ namespace SBUtils
 				Array.Clear(Arr, StartIndex, Count);
 		}
 
+		public static void ZeroMemory(Array Arr)
+		{
+			if (Arr != null)
+				Array.Clear(Arr, 0, Arr.Length);
+		}
+
 		public static byte[] ZeroArray(int Size)
 		{
 			return new byte[Size];
@@ -679,6 +806,93 @@ namespace SBUtils
 			return Bits;
 		}
 
+		/// <summary>Delphi's High(): the last index of the array.</summary>
+		public static int getHigh(Array Arr)
+		{
+			return (Arr == null ? 0 : Arr.Length) - 1;
+		}
+
+		/// <summary>DSA/ECDSA signature as DER SEQUENCE { INTEGER r, INTEGER s }. BlobSize: capacity in, size needed out.</summary>
+		public static bool EncodeDSASignature(byte[] R, byte[] S, ref byte[] Blob, ref int BlobSize)
+		{
+			byte[] IR = DerInteger(R), IS = DerInteger(S);
+			byte[] Body = SBConcatArrays(IR, IS);
+			byte[] Result = SBConcatArrays(SBConcatArrays(new byte[] { 0x30 }, DerLength(Body.Length)), Body);
+			bool Fits = BlobSize >= Result.Length && Length(Blob) >= Result.Length;
+			if (Fits)
+				SBMove(Result, 0, Blob, 0, Result.Length);
+			BlobSize = Result.Length;
+			return Fits;
+		}
+
+		/// <summary>r and s of a DER DSA/ECDSA signature, without leading zero bytes. RSize/SSize: capacity in, size out.</summary>
+		public static bool DecodeDSASignature(byte[] Blob, ref byte[] R, ref int RSize, ref byte[] S, ref int SSize)
+		{
+			int Pos = 0;
+			int Len;
+			if (!DerHeader(Blob, ref Pos, 0x30, out Len))
+				return false;
+			byte[] VR, VS;
+			if (!DerIntegerValue(Blob, ref Pos, out VR) || !DerIntegerValue(Blob, ref Pos, out VS))
+				return false;
+			bool Fits = RSize >= VR.Length && SSize >= VS.Length && Length(R) >= VR.Length && Length(S) >= VS.Length;
+			if (Fits)
+			{
+				SBMove(VR, 0, R, 0, VR.Length);
+				SBMove(VS, 0, S, 0, VS.Length);
+			}
+			RSize = VR.Length;
+			SSize = VS.Length;
+			return Fits;
+		}
+
+		private static byte[] DerLength(int Len)
+		{
+			if (Len < 0x80)
+				return new byte[] { (byte)Len };
+			byte[] L = TrimLeadingZeros(GetByteArrayFromDWordBE((uint)Len));
+			return SBConcatArrays((byte)(0x80 | L.Length), L);
+		}
+
+		private static byte[] DerInteger(byte[] Value)
+		{
+			byte[] V = Length(Value) == 0 ? new byte[] { 0 } : TrimLeadingZeros(Value);
+			if ((V[0] & 0x80) != 0)
+				V = SBConcatArrays((byte)0, V);
+			return SBConcatArrays(SBConcatArrays(new byte[] { 0x02 }, DerLength(V.Length)), V);
+		}
+
+		private static bool DerHeader(byte[] Blob, ref int Pos, byte Tag, out int Len)
+		{
+			Len = 0;
+			if (Pos + 2 > Length(Blob) || Blob[Pos] != Tag)
+				return false;
+			int L = Blob[Pos + 1];
+			Pos += 2;
+			if ((L & 0x80) != 0)
+			{
+				int n = L & 0x7F;
+				if (n == 0 || n > 4 || Pos + n > Blob.Length)
+					return false;
+				L = 0;
+				for (int i = 0; i < n; i++)
+					L = (L << 8) | Blob[Pos++];
+			}
+			Len = L;
+			return Pos + Len <= Blob.Length;
+		}
+
+		private static bool DerIntegerValue(byte[] Blob, ref int Pos, out byte[] Value)
+		{
+			int Len;
+			Value = null;
+			if (!DerHeader(Blob, ref Pos, 0x02, out Len) || Len == 0)
+				return false;
+			Value = TrimLeadingZeros(CloneArray(Blob, Pos, Len));
+			Pos += Len;
+			return true;
+		}
+
 		public static byte[] GetMemoryStreamBuffer(System.IO.MemoryStream Stream)
 		{
 			return Stream.ToArray();
@@ -714,6 +928,12 @@ namespace SBUtils
 			return Sb.ToString();
 		}
 
+		/// <summary>A string that already holds one byte per character.</summary>
+		public static string StringOfBytes(string S)
+		{
+			return S ?? "";
+		}
+
 		public static byte[] CreateByteArrayConst(string S)
 		{
 			return BytesOfString(S);
@@ -745,6 +965,38 @@ namespace SBUtils
 			for (int i = 0; i < Result.Length; i++)
 				Result[i] = (char)Arr[i];
 			return Result;
+		}
+
+		/// <summary>Delphi's Val: the integer in S (decimal, or hex after '$'), Code 0 or the 1-based position of the first bad character.</summary>
+		public static void Val(string S, ref int Value, ref int Code)
+		{
+			S = S ?? "";
+			int i = 0, Sign = 1, Base = 10;
+			long V = 0;
+			while (i < S.Length && S[i] == ' ')
+				i++;
+			if (i < S.Length && (S[i] == '-' || S[i] == '+'))
+				Sign = S[i++] == '-' ? -1 : 1;
+			if (i < S.Length && S[i] == '$')
+			{
+				Base = 16;
+				i++;
+			}
+			int Start = i;
+			for (; i < S.Length; i++)
+			{
+				int d = Uri.IsHexDigit(S[i]) ? Convert.ToInt32(S[i].ToString(), 16) : 99;
+				if (d >= Base)
+					break;
+				V = V * Base + d;
+			}
+			if (i == Start || i < S.Length)
+			{
+				Code = i + 1;
+				return;
+			}
+			Value = (int)(Sign * V);
+			Code = 0;
 		}
 
 		public static int CompareStr(string A, string B)
@@ -860,6 +1112,12 @@ namespace SBUtils
 			Buffer[Index] = (byte)(Value >> 8);
 			Buffer[Index + 1] = (byte)Value;
 			Index += 2;
+		}
+
+		/// <summary>Reads a big-endian 16-bit value from Buffer at Index.</summary>
+		public static ushort SwapUInt16(byte[] Buffer, uint Index)
+		{
+			return GetWordBEFromByteArray(Buffer, (int)Index);
 		}
 
 		public static uint SwapUInt32(uint Value)
@@ -1138,6 +1396,52 @@ namespace SBUtils
 			return QWordsBE(Digest.A1, Digest.B1, Digest.C1, Digest.D1, Digest.A2, Digest.B2, Digest.C2, Digest.D2);
 		}
 
+		/// <summary>Digest size in bits of a hash algorithm code (SB_ALGORITHM_DGST_*), 0 for other codes.</summary>
+		public static int GetDigestSizeBits(int Algorithm)
+		{
+			switch (Algorithm)
+			{
+				case SBConstants.__Global.SB_ALGORITHM_DGST_MD2:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_MD4:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_MD5:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_BLAKE2S_128:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_POLY1305:
+					return 128;
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA1:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_RIPEMD160:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_BLAKE2S_160:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_BLAKE2B_160:
+					return 160;
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA224:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA3_224:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_BLAKE2S_224:
+					return 224;
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA256:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA3_256:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_BLAKE2S_256:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_BLAKE2B_256:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_GOST_R3411_1994:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHAKE_128:
+					return 256;
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA384:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA3_384:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_BLAKE2B_384:
+					return 384;
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA512:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA3_512:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_BLAKE2B_512:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_WHIRLPOOL:
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SHAKE_256:
+					return 512;
+				case SBConstants.__Global.SB_ALGORITHM_DGST_CRC32:
+					return 32;
+				case SBConstants.__Global.SB_ALGORITHM_DGST_SSL3:
+					return 288;
+				default:
+					return 0;
+			}
+		}
+
 		public static bool CompareMD128(SBTypes.TMessageDigest128 A, SBTypes.TMessageDigest128 B)
 		{
 			return A.A == B.A && A.B == B.B && A.C == B.C && A.D == B.D;
@@ -1347,9 +1651,9 @@ namespace SBUtils
 			return (uint)Environment.TickCount;
 		}
 
-		public static int TickDiff(uint Previous, uint Current)
+		public static uint TickDiff(uint Previous, uint Current)
 		{
-			return (int)unchecked(Current - Previous);
+			return unchecked(Current - Previous);
 		}
 
 		public static int GetCurrentThreadID()
