@@ -957,7 +957,7 @@ namespace SBAuthenticode
 			{
 				throw new EElAuthenticodeError(9217, "Invalid algorithm or unsupported algorithm");
 			}
-			if (StatementType == TSBAuthenticodeStatementType.astUnknown)
+			if (StatementType == TSBAuthenticodeStatementType.acsUnknown)
 			{
 				throw new EElAuthenticodeError(9217, "Statement type cannot have \"unknown\" value");
 			}

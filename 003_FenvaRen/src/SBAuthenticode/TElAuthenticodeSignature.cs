@@ -201,7 +201,7 @@ namespace SBAuthenticode
 					case SBPKICommon.TSBCMSSignatureValidity.csvInvalid:
 						FValidity = TSBAuthenticodeValidity.acvInvalid;
 						break;
-					case SBPKICommon.TSBCMSSignatureValidity.csvNoSigner:
+					case SBPKICommon.TSBCMSSignatureValidity.csvSignerNotFound:
 						FValidity = TSBAuthenticodeValidity.acvNoSigner;
 						break;
 					default:
@@ -684,7 +684,7 @@ namespace SBAuthenticode
 				case SBPKICommon.TSBCMSSignatureValidity.csvInvalid:
 					FValidity = TSBAuthenticodeValidity.acvInvalid;
 					break;
-				case SBPKICommon.TSBCMSSignatureValidity.csvNoSigner:
+				case SBPKICommon.TSBCMSSignatureValidity.csvSignerNotFound:
 					FValidity = TSBAuthenticodeValidity.acvNoSigner;
 					break;
 				default:

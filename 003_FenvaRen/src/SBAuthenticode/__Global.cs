@@ -1,6 +1,6 @@
 namespace SBAuthenticode {
 [System.Runtime.InteropServices.ComVisible(true)]
-public static class __Global
+public static partial class __Global
 {
   public const SBAuthenticode.TSBAuthenticodeDigestAlgorithm acMD5 = SBAuthenticode.TSBAuthenticodeDigestAlgorithm.acdMD5; /* returns TSBAuthenticodeDigestAlgorithm */
   public const SBAuthenticode.TSBAuthenticodeDigestAlgorithm acSHA1 = SBAuthenticode.TSBAuthenticodeDigestAlgorithm.acdSHA1; /* returns TSBAuthenticodeDigestAlgorithm */

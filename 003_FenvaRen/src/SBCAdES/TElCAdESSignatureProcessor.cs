@@ -695,11 +695,11 @@ using static SBConstants.__Global;
             TElX509Certificate Result = null;
             TElCertificateLookup Lookup = new TElCertificateLookup(null);
             try {
-                if (Sig.Signer.IssuerType == TSBCMSIssuerType.csiIssuerAndSN) {
+                if (Sig.Signer.IssuerType == SBPKCS7Utils.TSBPKCS7IssuerType.itIssuerAndSerialNumber) {
                     Lookup.Criteria = 1025;
                     Lookup.IssuerRDN.Assign(Sig.Signer.Issuer);
                     Lookup.SerialNumber = CloneArray(Sig.Signer.SerialNumber);
-                } else if (Sig.Signer.IssuerType == TSBCMSIssuerType.csiSubjectKeyID) {
+                } else if (Sig.Signer.IssuerType == SBPKCS7Utils.TSBPKCS7IssuerType.itSubjectKeyIdentifier) {
                     Lookup.Criteria = 128;
                     Lookup.SubjectKeyIdentifier = CloneArray(Sig.Signer.SubjectKeyIdentifier);
                 }
@@ -798,7 +798,7 @@ using static SBConstants.__Global;
                     "No signature object found");
             }
             
-            if (FSignature.State == TSBCMSSignatureState.cpsSigned) {
+            if (FSignature.State == TSBCMSSignatureState.cssSigned) {
                 throw new EElCAdESSignatureProcessorError(9505, 
                     "Bad signature state");
             }
@@ -1096,7 +1096,7 @@ using static SBConstants.__Global;
         }
         
         public void CreateBES(TElX509Certificate Cert, TElCustomCertStorage Chain, byte[] ContentType) {
-            if (FSignature.State != TSBCMSSignatureState.cpsInitial) {
+            if (FSignature.State != TSBCMSSignatureState.cssUnsigned) {
                 throw new EElCAdESSignatureProcessorError(9505, 
                     "Bad signature state");
             }
@@ -1116,7 +1116,7 @@ using static SBConstants.__Global;
         }
         
         public void CreateEPES(TElX509Certificate Cert, TElCustomCertStorage Chain, byte[] ContentType, byte[] PolicyID, int PolicyHashAlg, byte[] PolicyHash, string URI, string UNOrganization, int[] UNNumbers, string ExplicitText) {
-            if (FSignature.State != TSBCMSSignatureState.cpsInitial) {
+            if (FSignature.State != TSBCMSSignatureState.cssUnsigned) {
                 throw new EElCAdESSignatureProcessorError(9505, 
                     "Bad signature state");
             }
@@ -1165,7 +1165,7 @@ using static SBConstants.__Global;
         }
         
         public void CreateT(TElX509Certificate Cert, TElCustomCertStorage Chain, byte[] ContentType, TElCustomTSPClient TSPClient) {
-            if (FSignature.State != TSBCMSSignatureState.cpsInitial) {
+            if (FSignature.State != TSBCMSSignatureState.cssUnsigned) {
                 throw new EElCAdESSignatureProcessorError(9505, 
                     "Bad signature state");
             }
@@ -1520,7 +1520,7 @@ using static SBConstants.__Global;
                     "No signature object found");
             }
             
-            if (FSignature.State != TSBCMSSignatureState.cpsSigned) {
+            if (FSignature.State != TSBCMSSignatureState.cssSigned) {
                 throw new EElCAdESSignatureProcessorError(9505, 
                     "Bad signature state");
             }
@@ -1557,7 +1557,7 @@ using static SBConstants.__Global;
                     "No signature object found");
             }
             
-            if (FSignature.State != TSBCMSSignatureState.cpsSigned) {
+            if (FSignature.State != TSBCMSSignatureState.cssSigned) {
                 throw new EElCAdESSignatureProcessorError(9505, 
                     "Bad signature state");
             }
@@ -1621,7 +1621,7 @@ using static SBConstants.__Global;
                     "No signature object found");
             }
             
-            if (FSignature.State != TSBCMSSignatureState.cpsSigned) {
+            if (FSignature.State != TSBCMSSignatureState.cssSigned) {
                 throw new EElCAdESSignatureProcessorError(9505, 
                     "Bad signature state");
             }
@@ -1659,7 +1659,7 @@ using static SBConstants.__Global;
                     "No signature object found");
             }
             
-            if (FSignature.State != TSBCMSSignatureState.cpsSigned) {
+            if (FSignature.State != TSBCMSSignatureState.cssSigned) {
                 throw new EElCAdESSignatureProcessorError(9505, 
                     "Bad signature state");
             }
@@ -1706,7 +1706,7 @@ using static SBConstants.__Global;
                     "No signature object found");
             }
             
-            if (FSignature.State != TSBCMSSignatureState.cpsSigned) {
+            if (FSignature.State != TSBCMSSignatureState.cssSigned) {
                 throw new EElCAdESSignatureProcessorError(9505, 
                     "Bad signature state");
             }
@@ -1729,7 +1729,7 @@ using static SBConstants.__Global;
                     "No signature object found");
             }
             
-            if (FSignature.State != TSBCMSSignatureState.cpsSigned) {
+            if (FSignature.State != TSBCMSSignatureState.cssSigned) {
                 throw new EElCAdESSignatureProcessorError(9505, 
                     "Bad signature state");
             }
@@ -1752,7 +1752,7 @@ using static SBConstants.__Global;
                     "No signature object found");
             }
             
-            if (FSignature.State != TSBCMSSignatureState.cpsSigned) {
+            if (FSignature.State != TSBCMSSignatureState.cssSigned) {
                 throw new EElCAdESSignatureProcessorError(9505, 
                     "Bad signature state");
             }
@@ -1791,7 +1791,7 @@ using static SBConstants.__Global;
                     "No signature object found");
             }
             
-            if (FSignature.State != TSBCMSSignatureState.cpsSigned) {
+            if (FSignature.State != TSBCMSSignatureState.cssSigned) {
                 throw new EElCAdESSignatureProcessorError(9505, 
                     "Bad signature state");
             }
@@ -1831,7 +1831,7 @@ using static SBConstants.__Global;
                     "No signature object found");
             }
             
-            if (FSignature.State != TSBCMSSignatureState.cpsSigned) {
+            if (FSignature.State != TSBCMSSignatureState.cssSigned) {
                 throw new EElCAdESSignatureProcessorError(9505, 
                     "Bad signature state");
             }
@@ -1891,7 +1891,7 @@ using static SBConstants.__Global;
                 throw new EElCAdESSignatureProcessorError(9474,
                     "No signature object found");
 
-            if (FSignature.State != TSBCMSSignatureState.cpsSigned)
+            if (FSignature.State != TSBCMSSignatureState.cssSigned)
                 throw new EElCAdESSignatureProcessorError(9505,
                     "Bad signature state");
             
@@ -1931,7 +1931,7 @@ using static SBConstants.__Global;
                     "No signature object found");
             }
             
-            if (FSignature.State != TSBCMSSignatureState.cpsSigned) {
+            if (FSignature.State != TSBCMSSignatureState.cssSigned) {
                 throw new EElCAdESSignatureProcessorError(9505, 
                     "Bad signature state");
             }
@@ -1966,7 +1966,7 @@ using static SBConstants.__Global;
                     "No signature object found");
             }
             
-            if (FSignature.State != TSBCMSSignatureState.cpsSigned) {
+            if (FSignature.State != TSBCMSSignatureState.cssSigned) {
                 throw new EElCAdESSignatureProcessorError(9505, 
                     "Bad signature state");
             }
@@ -1985,7 +1985,7 @@ using static SBConstants.__Global;
                     "No signature object found");
             }
             
-            if (FSignature.State != TSBCMSSignatureState.cpsSigned) {
+            if (FSignature.State != TSBCMSSignatureState.cssSigned) {
                 throw new EElCAdESSignatureProcessorError(9505, 
                     "Bad signature state");
             }
@@ -2004,7 +2004,7 @@ using static SBConstants.__Global;
                     "No signature object found");
             }
             
-            if (FSignature.State != TSBCMSSignatureState.cpsSigned) {
+            if (FSignature.State != TSBCMSSignatureState.cssSigned) {
                 throw new EElCAdESSignatureProcessorError(9505, 
                     "Bad signature state");
             }
@@ -2039,7 +2039,7 @@ using static SBConstants.__Global;
             
             bool Found = false;
             for (int i = 0; i <= FSignature.TimestampCount - 1; i++) {
-                if (FSignature.get_Timestamps(i).TimestampType == TSBCMSTimestampType.cvtSignature) {
+                if (FSignature.get_Timestamps(i).TimestampType == TSBCMSTimestampType.cvtGeneric) {
                     Found = true;
                     break;
                 }
@@ -2410,7 +2410,7 @@ using static SBConstants.__Global;
             
             bool Found = false;
             for (int i = 0; i <= FSignature.TimestampCount - 1; i++) {
-                if (FSignature.get_Timestamps(i).TimestampType == TSBCMSTimestampType.cvtSignature) {
+                if (FSignature.get_Timestamps(i).TimestampType == TSBCMSTimestampType.cvtGeneric) {
                     Found = true;
                     break;
                 }

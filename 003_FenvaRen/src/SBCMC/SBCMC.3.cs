@@ -655,7 +655,7 @@ namespace SBCMC
 					}
                     else if ((i == 1 || i == 2) && ftag.CheckType((int)SB_ASN1_GENERALIZED_TIME, false))
 						FTime = GeneralizedTimeToDateTime(StringOfBytes(((TElASN1SimpleTag)ftag).Content));
-					else if(ftag.CheckType((int)SB_ASN1_BIT_STRING, false))
+					else if(ftag.CheckType((int)SB_ASN1_BITSTRING, false))
 						FReasonFlags = ReadReasonFlags(((TElASN1SimpleTag)ftag).Content);
 					else
 						throw new EElCertificateRequestError("Control attribute values is corrupted");

@@ -27,7 +27,6 @@ using SBDSA;
 using SBSHA2;
 using SBECDSA;
 using SBMD;
-using SBExtension;
 using SBPKCS7Utils;
 using SBPKCS7;
 using SBRDN;
@@ -43,7 +42,7 @@ namespace SBCMC
 	/// Control attribute carrying the registration information as an opaque OCTET STRING.
 	/// </summary>
 	[System.Runtime.InteropServices.ComVisible(true)]
-	public class TElRegistrationInformationAttribute : SBExtension.TElControlAttribute
+	public class TElRegistrationInformationAttribute : TElControlAttribute
 	
 	{
 		protected override byte[] GetOID()
@@ -187,7 +186,7 @@ namespace SBCMC
 	/// Control attribute carrying the response information as an opaque OCTET STRING.
 	/// </summary>
 	[System.Runtime.InteropServices.ComVisible(true)]
-	public class TElResponseInformationAttribute : SBExtension.TElControlAttribute
+	public class TElResponseInformationAttribute : TElControlAttribute
 	
 	{
 		protected override byte[] GetOID()
@@ -321,7 +320,7 @@ namespace SBCMC
 	/// Control attribute carrying the pending-query data as an opaque OCTET STRING.
 	/// </summary>
 	[System.Runtime.InteropServices.ComVisible(true)]
-	public class TElQueryPendingAttribute : SBExtension.TElControlAttribute
+	public class TElQueryPendingAttribute : TElControlAttribute
 	
 	{
 		protected override byte[] GetOID()
@@ -455,7 +454,7 @@ namespace SBCMC
 	/// Control attribute that pairs an issuer general name with an integer serial number.
 	/// </summary>
 	[System.Runtime.InteropServices.ComVisible(true)]
-	public class TElConfirmCertAcceptanceAttribute : SBExtension.TElControlAttribute
+	public class TElConfirmCertAcceptanceAttribute : TElControlAttribute
 	
 	{
 		protected override byte[] GetOID()
@@ -667,7 +666,7 @@ namespace SBCMC
 	/// hashes.
 	/// </summary>
 	[System.Runtime.InteropServices.ComVisible(true)]
-	public class TElPublishTrustAnchorsAttribute : SBExtension.TElControlAttribute
+	public class TElPublishTrustAnchorsAttribute : TElControlAttribute
 	
 	{
 		protected override byte[] GetOID()
@@ -934,7 +933,7 @@ namespace SBCMC
 	/// Control attribute whose whole value is a single INTEGER.
 	/// </summary>
 	[System.Runtime.InteropServices.ComVisible(true)]
-	public class TElAuthenticatedDataAttribute : SBExtension.TElControlAttribute
+	public class TElAuthenticatedDataAttribute : TElControlAttribute
 	
 	{
 		protected override byte[] GetOID()
@@ -1072,7 +1071,7 @@ namespace SBCMC
 	/// Control attribute listing body part identifiers as integers.
 	/// </summary>
 	[System.Runtime.InteropServices.ComVisible(true)]
-	public class TElBatchRequestsAttribute : SBExtension.TElControlAttribute
+	public class TElBatchRequestsAttribute : TElControlAttribute
 	
 	{
 		protected override byte[] GetOID()

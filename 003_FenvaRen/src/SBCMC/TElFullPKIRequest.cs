@@ -74,7 +74,7 @@ namespace SBCMC
 			{
 				throw new ArgumentOutOfRangeException("Index out of range");
 			}
-			if (((TElTaggedRequest)(FPKIData.ReqSequence[Index])).RequestType == TSBFullPKIRequestType.fprPKCS10)
+			if (((TElTaggedRequest)(FPKIData.ReqSequence[Index])).RequestType == TSBTaggedRequestType.trtPKCS10)
 			{
 				result = ((TElTaggedRequest)(FPKIData.ReqSequence[Index])).TaggedCertificationRequest.CertificationRequest;
 			}
@@ -848,7 +848,7 @@ namespace SBCMC
 					{
 						// Only PKCS#10 entries are compared. Other request kinds are never
 						// matched.
-						if (((TElTaggedRequest)(FPKIData.ReqSequence[i])).RequestType == TSBFullPKIRequestType.fprPKCS10)
+						if (((TElTaggedRequest)(FPKIData.ReqSequence[i])).RequestType == TSBTaggedRequestType.trtPKCS10)
 						{
 							TElCertificateRequest Request = (TElCertificateRequest)(((TElTaggedRequest)(FPKIData.ReqSequence[i])).TaggedCertificationRequest.CertificationRequest);
 							SBUtils.__Global.SetLength(ref SeqValue, 0);

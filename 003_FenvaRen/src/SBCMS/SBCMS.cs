@@ -73,7 +73,7 @@ namespace SBCMS {
 				{
 					// This type takes either an AlgorithmIdentifier followed by an octet string
 					// (two elements), or a lone octet string that means SHA-256 (one element).
-					if (SignerIdentifierType == TSBCMSSignerIdentifierType.sitIssuerAndSerialNumber)
+					if (SignerIdentifierType == TSBCMSSignerIdentifierType.sitESSCertIDV2)
 					{
 						if (SubTag.GetField(0).CheckType(((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SB_ASN1_SEQUENCE)), true))
 						{
@@ -201,7 +201,7 @@ namespace SBCMS {
 				}
 				else
 				{
-					if (SignerIdentifierType == TSBCMSSignerIdentifierType.sitIssuerAndSerialNumber)
+					if (SignerIdentifierType == TSBCMSSignerIdentifierType.sitESSCertIDV2)
 					{
 						// SHA-256 is written as a bare octet string with no AlgorithmIdentifier,
 						// because Load gives a lone octet string SHA-256 for this type. Any other

@@ -321,8 +321,8 @@ namespace SBCMS
 
             // In a restricted write mode, a list is still written when the other list is empty.
             // For example, with rrwmWriteOCSPsOnly, CRL ids are written if there are no OCSP ids.
-            bool AddCRLs = ((WriteMode == TSBCMSRevocationRefsWriteMode.rrwmWriteAll) || (WriteMode == TSBCMSRevocationRefsWriteMode.rrwmWriteCRLsOnly) || (OCSPIDCount == 0));
-            bool AddOCSPs = ((WriteMode == TSBCMSRevocationRefsWriteMode.rrwmWriteAll) || (WriteMode == TSBCMSRevocationRefsWriteMode.rrwmWriteOCSPsOnly) || (CRLIDCount == 0));
+            bool AddCRLs = ((WriteMode == TSBCMSRevocationRefsWriteMode.rrwmWriteAll) || (WriteMode == TSBCMSRevocationRefsWriteMode.rrwmWriteCRLIfPresent) || (OCSPIDCount == 0));
+            bool AddOCSPs = ((WriteMode == TSBCMSRevocationRefsWriteMode.rrwmWriteAll) || (WriteMode == TSBCMSRevocationRefsWriteMode.rrwmWriteOCSPIfPresent) || (CRLIDCount == 0));
 
             TElASN1ConstrainedTag V, S;
             // When AddASN1ExplicitTagsForEmptyRecords is set, the tagged wrapper is written even

@@ -361,11 +361,11 @@ protected internal void AdjustAttributes()
 	{
 		// adding signing certificate reference
 		TempArr = FSigningCertificate.GetValue();
-		if (FSigningCertificate.SigningCertificateType == TSBCMSSigningCertificateType.sctCertificate)
+		if (FSigningCertificate.SigningCertificateType == TSBCMSSigningCertificateType.sctESSSigningCertificate)
 		{
 			AddAuthenticatedAttribute(SBConstants.__Global.SB_OID_SIGNING_CERTIFICATE, TempArr, ref k);
 		}
-		else if (FSigningCertificate.SigningCertificateType == TSBCMSSigningCertificateType.sctCertificateV2)
+		else if (FSigningCertificate.SigningCertificateType == TSBCMSSigningCertificateType.sctESSSigningCertificateV2)
 		{
 			AddAuthenticatedAttribute(SBConstants.__Global.SB_OID_SIGNING_CERTIFICATEV2, TempArr, ref k);
 		}

@@ -63,16 +63,16 @@ namespace SBCMS
 				sigVal = ip.InternalValidate(CertNeededHandler);
 				switch (sigVal)
 				{
-					case SBPKICommon.TSBCMSSignatureValidity.csvsValid:
+					case SBPKICommon.TSBCMSSignatureValidity.csvValid:
 						FLastValidationResult = SBPKICommon.TSBCMSAdvancedSignatureValidity.casvValid;
 						break;
-					case SBPKICommon.TSBCMSSignatureValidity.csvsCorrupted:
+					case SBPKICommon.TSBCMSSignatureValidity.csvInvalid:
 						FLastValidationResult = SBPKICommon.TSBCMSAdvancedSignatureValidity.casvSignatureCorrupted;
 						break;
-					case SBPKICommon.TSBCMSSignatureValidity.csvsSignerNotFound:
+					case SBPKICommon.TSBCMSSignatureValidity.csvSignerNotFound:
 						FLastValidationResult = SBPKICommon.TSBCMSAdvancedSignatureValidity.casvSignerNotFound;
 						break;
-					case SBPKICommon.TSBCMSSignatureValidity.csvsFailure:
+					case SBPKICommon.TSBCMSSignatureValidity.csvGeneralFailure:
 						FLastValidationResult = SBPKICommon.TSBCMSAdvancedSignatureValidity.casvFailure;
 						break;
 				}
@@ -355,7 +355,7 @@ namespace SBCMS
 
 			try
 			{
-				if (TimestampType == TSBCMSTimestampType.stValidationData)
+				if (TimestampType == TSBCMSTimestampType.cvtESC)
 				{
 					sigs = FPKCS7Signer.EncryptedDigest;
 					h.Update(sigs);
@@ -507,7 +507,7 @@ namespace SBCMS
 					h1 = h2;
 					h2 = hTemp;
 				}
-				else if (TimestampType == TSBCMSTimestampType.stCertsAndCRLsOnly)
+				else if (TimestampType == TSBCMSTimestampType.cvtCertsAndCRLs)
 				{
 					if ((FSigningOptions & 512) == 512)
 					{
@@ -589,7 +589,7 @@ namespace SBCMS
 					h1 = h2;
 					h2 = hTemp;
 				}
-				else if (TimestampType == TSBCMSTimestampType.stArchive)
+				else if (TimestampType == TSBCMSTimestampType.cvtArchive)
 				{
 					// Climbs through nested countersignatures to the message that owns the
 					// content. The loop ends on a signed or signed-and-enveloped message, or on
@@ -694,7 +694,7 @@ namespace SBCMS
 
 						for (i = 0; i <= sig.ValidationTimestampCount - 1; i++)
 						{
-							if (sig.get_ValidationTimestamps(i).TimestampType == TSBCMSTimestampType.stValidationData)
+							if (sig.get_ValidationTimestamps(i).TimestampType == TSBCMSTimestampType.cvtESC)
 							{
 								sigs = sig.get_ValidationTimestamps(i).Save();
 								sig.CalculateValidationTimestampImprintForOneAttribute(
@@ -712,7 +712,7 @@ namespace SBCMS
 						}
 						for (i = 0; i <= sig.ValidationTimestampCount - 1; i++)
 						{
-							if (sig.get_ValidationTimestamps(i).TimestampType == TSBCMSTimestampType.stCertsAndCRLsOnly)
+							if (sig.get_ValidationTimestamps(i).TimestampType == TSBCMSTimestampType.cvtCertsAndCRLs)
 							{
 								sigs = sig.get_ValidationTimestamps(i).Save();
 								sig.CalculateValidationTimestampImprintForOneAttribute(
@@ -734,7 +734,7 @@ namespace SBCMS
 						for (i = 0; i <= sig.ValidationTimestampCount - 1; i++)
 						{
 							if (Index != -1 && (i >= Index)) break;
-							if (sig.get_ValidationTimestamps(i).TimestampType == TSBCMSTimestampType.stArchive)
+							if (sig.get_ValidationTimestamps(i).TimestampType == TSBCMSTimestampType.cvtArchive)
 							{
 								sigs = sig.get_ValidationTimestamps(i).Save();
 								sig.CalculateValidationTimestampImprintForOneAttribute(
@@ -752,7 +752,7 @@ namespace SBCMS
 						}
 					}
 				}
-				else if (TimestampType == TSBCMSTimestampType.stArchive4)
+				else if (TimestampType == TSBCMSTimestampType.cvtArchive2)
 				{
 					signedData = sig.GetSignedData();
 					if (signedData == null)
@@ -833,8 +833,8 @@ namespace SBCMS
 											cnt2 = 0;
 											for (j = 0; j <= sig.ValidationTimestampCount - 1; j++)
 											{
-												if ((sig.get_ValidationTimestamps(j).TimestampType == TSBCMSTimestampType.stArchive4) ||
-													(sig.get_ValidationTimestamps(j).TimestampType == TSBCMSTimestampType.stArchive5))
+												if ((sig.get_ValidationTimestamps(j).TimestampType == TSBCMSTimestampType.cvtArchive2) ||
+													(sig.get_ValidationTimestamps(j).TimestampType == TSBCMSTimestampType.cvtArchive3))
 												{
 													if (cnt2 == cnt)
 													{
@@ -912,7 +912,7 @@ namespace SBCMS
 						}
 					}
 				}
-				else if (TimestampType == TSBCMSTimestampType.stArchive5)
+				else if (TimestampType == TSBCMSTimestampType.cvtArchive3)
 				{
 					signedData = sig.GetSignedData();
 					if (signedData == null)

@@ -211,7 +211,7 @@ namespace SBCMS
 					// PreSerialize receives this flag together with the message's FNew flag.
 					for (int i = 0, stop = (dd.ValidationTimestampCount - 1); i <= stop; i++)
 					{
-						if (dd.get_ValidationTimestamps(i).TimestampType == TSBCMSTimestampType.cvtArchive1 || 
+						if (dd.get_ValidationTimestamps(i).TimestampType == TSBCMSTimestampType.cvtArchive || 
 							dd.get_ValidationTimestamps(i).TimestampType == TSBCMSTimestampType.cvtArchive2)
 						{
 							isnew = false;
@@ -733,13 +733,13 @@ namespace SBCMS
 				case TSBCMSSignatureValidity.csvValid:
 					FLastValidationResult = TSBCMSAdvancedSignatureValidity.casvValid;
 					break;
-				case TSBCMSSignatureValidity.csvSignatureCorrupt:
+				case TSBCMSSignatureValidity.csvInvalid:
 					FLastValidationResult = TSBCMSAdvancedSignatureValidity.casvSignatureCorrupted;
 					break;
 				case TSBCMSSignatureValidity.csvSignerNotFound:
 					FLastValidationResult = TSBCMSAdvancedSignatureValidity.casvSignerNotFound;
 					break;
-				case TSBCMSSignatureValidity.csvFailure:
+				case TSBCMSSignatureValidity.csvGeneralFailure:
 					FLastValidationResult = TSBCMSAdvancedSignatureValidity.casvFailure;
 					break;
 			}
@@ -875,7 +875,7 @@ namespace SBCMS
 					{
 						cl.Options = (short)(cl.Options | 4);
 					}
-					if (FPKCS7Signer.Issuer.IssuerType == TSBPKCS7IssuerType.itIssuerAndSN)
+					if (FPKCS7Signer.Issuer.IssuerType == TSBPKCS7IssuerType.itIssuerAndSerialNumber)
 					{
 						cl.Criteria = 1025;
 						cl.IssuerRDN.Assign(FPKCS7Signer.Issuer.Issuer);

@@ -95,7 +95,7 @@ namespace SBCMS {
                     Lkup.Options = (short)(Lkup.Options | 4);
                 }
 
-                if (FPKCS7Signer.Issuer.IssuerType == TSBSignerIdentifierType.sitIssuerAndSN)
+                if (FPKCS7Signer.Issuer.IssuerType == TSBPKCS7IssuerType.itIssuerAndSerialNumber)
                 {
                     Lkup.IssuerRDN.Assign(FPKCS7Signer.Issuer.Issuer);
                     Lkup.SerialNumber = FPKCS7Signer.Issuer.SerialNumber;

@@ -56,7 +56,7 @@ namespace SBCMS
 					{
 						if (FSigningCertificateType == TSBCMSSigningCertificateType.sctESSSigningCertificate)
 							l[i].SignerIdentifierType = TSBCMSSignerIdentifierType.sitESSCertID;
-						else if (FSigningCertificateType == TSBCMSSigningCertificateType.sctSigningCertificateV2)
+						else if (FSigningCertificateType == TSBCMSSigningCertificateType.sctESSSigningCertificateV2)
 							l[i].SignerIdentifierType = TSBCMSSignerIdentifierType.sitESSCertIDV2;
 						else
 							l[i].SignerIdentifierType = TSBCMSSignerIdentifierType.sitOtherCertID;
@@ -126,7 +126,7 @@ namespace SBCMS
 					// is parsed. Set SigningCertificateType before calling SetValue.
 					if (m.SigningCertificateType == TSBCMSSigningCertificateType.sctESSSigningCertificate)
 						m[idx].FSignerIdentifierType = TSBCMSSignerIdentifierType.sitESSCertID;
-					else if (m.SigningCertificateType == TSBCMSSigningCertificateType.sctSigningCertificateV2)
+					else if (m.SigningCertificateType == TSBCMSSigningCertificateType.sctESSSigningCertificateV2)
 						m[idx].FSignerIdentifierType = TSBCMSSignerIdentifierType.sitESSCertIDV2;
 					else
 						m[idx].FSignerIdentifierType = TSBCMSSignerIdentifierType.sitOtherCertID;

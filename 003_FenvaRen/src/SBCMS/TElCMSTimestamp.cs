@@ -418,7 +418,7 @@ namespace SBCMS {
                         {
                             CalculatedResult2 = CalculateDigest(HashAlgOID, (FSubject as TElCMSSignature).FPKCS7Signer.EncryptedDigest);
                         }
-                        else if (TimestampType == TSBCMSTimestampType.cvtX969)
+                        else if (TimestampType == TSBCMSTimestampType.cvtContent)
                         {
                             object Container = FSubject;
                             // Walks up through nested signatures to the owning message. A subject

@@ -1981,7 +1981,7 @@ namespace SBCertValidator
 							if (!IgnoreValidity && (CertTrusted ? Self.CheckStrongAlgorithmForTrusted : true) && FWeakAlgorithmHandlingMode != TSBWeakAlgorithmHandlingMode.wahIgnore && !Self.IsStrongAlgorithm(CurrentCertificate, CurrentCertificate))
 							{
 								TotalCAsReason |= 16384;
-								if (FWeakAlgorithmHandlingMode == TSBWeakAlgorithmHandlingMode.wahFail)
+								if (FWeakAlgorithmHandlingMode == TSBWeakAlgorithmHandlingMode.wahError)
 								{
 									TotalCAsValidity = TSBCertificateValidity.cvInvalid;
 									if (!FValidateInvalidCertificates)

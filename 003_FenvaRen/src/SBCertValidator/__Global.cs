@@ -72,13 +72,13 @@ namespace SBCertValidator
 		{
 			switch (Strategy)
 			{
-				case TSBX509CrossCertificationValidationStrategy.ccvStrategyOptimistic:
+				case TSBX509CrossCertificationValidationStrategy.csvsOptimistic:
 					return "Optimistic";
-				case TSBX509CrossCertificationValidationStrategy.ccvStrategyPessimistic:
+				case TSBX509CrossCertificationValidationStrategy.csvsPessimistic:
 					return "Pessimistic";
-				case TSBX509CrossCertificationValidationStrategy.ccvStrategySmart:
+				case TSBX509CrossCertificationValidationStrategy.csvsSmart:
 					return "Smart";
-				case TSBX509CrossCertificationValidationStrategy.ccvNoCrossCertification:
+				case TSBX509CrossCertificationValidationStrategy.csvsNoCrossCertification:
 					return "No Cross Certification";
 				default:
 					return "Unknown";

@@ -101,8 +101,8 @@ public class TElDCDefaultRequestFactory
         R = vMDC.VerifyMDC(TargetMsg, MDCMsg, GetCurrentDCEpoch(), (uint) FRequestExpirationTime, FMDCKey);
         switch (R)
         {
-          case TSBDCMDCVerificationResult.rvrSuccess: Result = TSBDCResponseVerificationResult.rvrSuccess; break;
-          case TSBDCMDCVerificationResult.rvrExpired: Result = TSBDCResponseVerificationResult.rvrExpired; break;
+          case TSBDCMDCVerificationResult.mdcSuccess: Result = TSBDCResponseVerificationResult.rvrSuccess; break;
+          case TSBDCMDCVerificationResult.mdcExpired: Result = TSBDCResponseVerificationResult.rvrExpired; break;
           default: Result = TSBDCResponseVerificationResult.rvrBadSignature; break;
         }
       }

@@ -5,8 +5,6 @@ using System.Runtime.InteropServices;
 using SBUtils;
 using SBConstants;
 
-using TypesConst = SBOCSPCommon.TypesConst;
-using TypesProc = SBOCSPCommon.TypesProc;
 
 namespace SBOCSPClient
 {

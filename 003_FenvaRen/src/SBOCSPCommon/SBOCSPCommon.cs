@@ -9,7 +9,7 @@ using SBX509Ext;
 using SBUtils;
 
 [ComVisible(true)]
-public class Unit : OCSPCommon
+public class Unit : __Global
 {
     public Unit()
     {
@@ -17,7 +17,7 @@ public class Unit : OCSPCommon
 }
 
 [ComVisible(true)]
-public class OCSPCommon
+public class __Global
 {
     public const short oseSuccessful = 0;
     public const short oseMalformedRequest = 1;
@@ -43,10 +43,10 @@ public class OCSPCommon
     public const int SB_OCSP_ERROR_UNSUPPORTED_ALGORITHM = 79880/* (ERROR_OCSP + 8) */;
     public const int SB_OCSP_ERROR_INVALID_RESPONSE = 79881/* (ERROR_OCSP + 9) */;
     public const int SB_OCSP_ERROR_WRONG_HTTP_REPLY = 79882/* (ERROR_OCSP + 10) */;
-    public static readonly SBConstants.TByteArrayConst SB_OCSP_OID_BASIC_RESPONSE = (SBConstants.TByteArrayConst)"1.3.6.1.5.5.7.48.1.1";
-    public static readonly SBConstants.TByteArrayConst SB_OCSP_OID_NONCE = (SBConstants.TByteArrayConst)"1.3.6.1.5.5.7.48.1.2";
-    public static readonly SBConstants.TByteArrayConst SB_OCSP_OID_OCSP_RESPONSE = (SBConstants.TByteArrayConst)"1.3.6.1.5.5.7.48.1";
-    public static readonly SBConstants.TByteArrayConst SB_OID_OCSP_RESPONSE = (SBConstants.TByteArrayConst)"1.3.6.1.5.5.7.48.1";
+    public static readonly SBConstants.TByteArrayConst SB_OCSP_OID_BASIC_RESPONSE = SBStrUtils.__Global.StrToOID("1.3.6.1.5.5.7.48.1.1");
+    public static readonly SBConstants.TByteArrayConst SB_OCSP_OID_NONCE = SBStrUtils.__Global.StrToOID("1.3.6.1.5.5.7.48.1.2");
+    public static readonly SBConstants.TByteArrayConst SB_OCSP_OID_OCSP_RESPONSE = SBStrUtils.__Global.StrToOID("1.3.6.1.5.5.7.48.1");
+    public static readonly SBConstants.TByteArrayConst SB_OID_OCSP_RESPONSE = SBStrUtils.__Global.StrToOID("1.3.6.1.5.5.7.48.1");
     public static int ReasonFlagToEnum( int Value)
     {
         switch(Value)

@@ -107,7 +107,7 @@ namespace SBCMC
 namespace SBCMC
 {
 	[System.Runtime.InteropServices.ComVisible(true)]
-    public class __Global
+    public partial class __Global
     {
 		/// <summary>
 		/// Status codes, failure-info codes and publication constants are plain integers. Callers

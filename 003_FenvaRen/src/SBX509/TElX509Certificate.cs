@@ -126,7 +126,7 @@ namespace SBX509
                 FAllSize = SizeRead;
                 SBUtils.__Global.SetLength(ref FPData, FAllSize);
 
-                if (Tag.Count < 1 || !(Tag.GetField(0).CheckType((int)SBASN1.SB_ASN1_SEQUENCE, (bool)true)))
+                if (Tag.Count < 1 || !(Tag.GetField(0).CheckType((int)SBASN1.__Global.SB_ASN1_SEQUENCE, (bool)true)))
                     throw new SBX509Ext.EElCertificateError(20493, "Invalid certificate data");
 
                 // The outer SEQUENCE must have exactly three children, following the X.509
@@ -134,9 +134,9 @@ namespace SBX509
                 // signatureValue (BIT STRING). A missing or extra child fails with the same error
                 // as unreadable data.
                 if (SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).Count != 3 ||
-                  !SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(0).CheckType((int)SBASN1.SB_ASN1_SEQUENCE, (bool)true) ||
-                  !SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(1).CheckType((int)SBASN1.SB_ASN1_SEQUENCE, (bool)true) ||
-                  !SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(2).CheckType((int)SBASN1.SB_ASN1_BIT_STRING, false))
+                  !SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(0).CheckType((int)SBASN1.__Global.SB_ASN1_SEQUENCE, (bool)true) ||
+                  !SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(1).CheckType((int)SBASN1.__Global.SB_ASN1_SEQUENCE, (bool)true) ||
+                  !SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(2).CheckType((int)SBASN1.__Global.SB_ASN1_BITSTRING, false))
                     throw new SBX509Ext.EElCertificateError(20493, "Invalid certificate data");
 
                 // The TBS part is read before the key material is set up, because SetupKeyMaterial
@@ -361,16 +361,16 @@ namespace SBX509
                                 // A DSA key is accepted in two forms: a bare INTEGER holding Y, or
                                 // a SEQUENCE of four INTEGERs read in the order P, Q, G, Y. Any
                                 // other shape raises error 20496.
-                                if ((Tag.Count == 1) && (Tag.GetField(0).CheckType((int)SBASN1.SB_ASN1_INTEGER, false)))
+                                if ((Tag.Count == 1) && (Tag.GetField(0).CheckType((int)SBASN1.__Global.SB_ASN1_INTEGER, false)))
                                     ((SBPublicKeyCrypto.TElDSAKeyMaterial)FKeyMaterial).Y = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(0)).Content;
                                 else
                                 {
-                                    if ((Tag.Count == 1) && (Tag.GetField(0).CheckType((int)SBASN1.SB_ASN1_SEQUENCE, (bool)true)))
+                                    if ((Tag.Count == 1) && (Tag.GetField(0).CheckType((int)SBASN1.__Global.SB_ASN1_SEQUENCE, (bool)true)))
                                     {
                                         Tag1 = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0));
-                                        if ((Tag1.Count == 4) && (Tag1.GetField(0).CheckType((int)SBASN1.SB_ASN1_INTEGER, false))
-                                        && (Tag1.GetField(1).CheckType((int)SBASN1.SB_ASN1_INTEGER, false)) && (Tag1.GetField(2).CheckType((int)SBASN1.SB_ASN1_INTEGER, false))
-                                        && (Tag1.GetField(3).CheckType((int)SBASN1.SB_ASN1_INTEGER, false)))
+                                        if ((Tag1.Count == 4) && (Tag1.GetField(0).CheckType((int)SBASN1.__Global.SB_ASN1_INTEGER, false))
+                                        && (Tag1.GetField(1).CheckType((int)SBASN1.__Global.SB_ASN1_INTEGER, false)) && (Tag1.GetField(2).CheckType((int)SBASN1.__Global.SB_ASN1_INTEGER, false))
+                                        && (Tag1.GetField(3).CheckType((int)SBASN1.__Global.SB_ASN1_INTEGER, false)))
                                         {
                                             ((SBPublicKeyCrypto.TElDSAKeyMaterial)FKeyMaterial).P = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag1.GetField(0)).Content;
                                             ((SBPublicKeyCrypto.TElDSAKeyMaterial)FKeyMaterial).Q = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag1.GetField(1)).Content;
@@ -414,7 +414,7 @@ namespace SBX509
                                         // The key must be a single OCTET STRING. Its bytes are
                                         // reversed with ChangeByteOrder before they are stored as
                                         // Y.
-                                        if ((Tag.Count == 1) && (Tag.GetField(0).CheckType((int)SBASN1.SB_ASN1_OCTETSTRING, false)))
+                                        if ((Tag.Count == 1) && (Tag.GetField(0).CheckType((int)SBASN1.__Global.SB_ASN1_OCTETSTRING, false)))
                                             ((SBPublicKeyCrypto.TElGOST94KeyMaterial)FKeyMaterial).Y =
                                               SBUtils.__Global.ChangeByteOrder(SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(0)).Content);
                                         else
@@ -437,7 +437,7 @@ namespace SBX509
                                             // Like the branch above, this needs a single OCTET
                                             // STRING, but Q is stored in the byte order it was
                                             // read in, with no reversal.
-                                            if ((Tag.Count == 1) && (Tag.GetField(0).CheckType((int)SBASN1.SB_ASN1_OCTETSTRING, false)))
+                                            if ((Tag.Count == 1) && (Tag.GetField(0).CheckType((int)SBASN1.__Global.SB_ASN1_OCTETSTRING, false)))
                                                 ((SBPublicKeyCrypto.TElGOST2001KeyMaterial)FKeyMaterial).Q = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(0)).Content;
                                             else
                                                 throw new EElX509Error(20496, "Invalid or unsupported public key in certificate <{0}>", DN);
@@ -458,7 +458,7 @@ namespace SBX509
                                                 Tag.LoadFromBuffer(PKData, 0, ((Array)PKData).Length);
                                                 // A DH public key must be a single INTEGER, which is
                                                 // stored as Y.
-                                                if ((Tag.Count == 1) && (Tag.GetField(0).CheckType((int)SBASN1.SB_ASN1_INTEGER, false)))
+                                                if ((Tag.Count == 1) && (Tag.GetField(0).CheckType((int)SBASN1.__Global.SB_ASN1_INTEGER, false)))
                                                     ((SBPublicKeyCrypto.TElDHKeyMaterial)FKeyMaterial).Y = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(0)).Content;
                                                 else
                                                     throw new EElX509Error(20496, "Invalid or unsupported public key in certificate <{0}>", DN);
