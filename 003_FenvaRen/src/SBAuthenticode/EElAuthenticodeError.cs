@@ -1,4 +1,3 @@
-using SBPKCS11Common;
 using SBUtils;
 using System;
 using System.Security.Cryptography.X509Certificates;

@@ -1,6 +1,5 @@
 using SBUtils;
 using SBConstants;
-using SBPKCS11Base;
 using SBASN1;
 using SBASN1Tree;
 using SBX509;

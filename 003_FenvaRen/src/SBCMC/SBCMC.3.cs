@@ -116,13 +116,13 @@ namespace SBCMC
 			try 
 			{
                 FltagMain = TElASN1ConstrainedTag.CreateInstance();
-                FltagMain.TagId = (int)SB_ASN1_SEQUENCE;
+                FltagMain.TagId = (int)SBASN1.__Global.SB_ASN1_SEQUENCE;
 
                 ftagToken = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(FltagMain.GetField(FltagMain.AddField(false)));
                 ASN1WriteInteger(ftagToken, FBodyPartId);
 
                 ftagTokens = FltagMain.GetField(FltagMain.AddField(true)) as TElASN1ConstrainedTag;
-                ftagTokens.TagId = (int)SB_ASN1_SEQUENCE;
+                ftagTokens.TagId = (int)SBASN1.__Global.SB_ASN1_SEQUENCE;
 
                 // A null BodyIds array is written as an empty sequence rather than failing.
                 for (i = 0; i < (FBodyIds == null ? 0 : FBodyIds.Length); i++ )
@@ -165,10 +165,10 @@ namespace SBCMC
 				if (FltagMain.Count != 1 || !FltagMain.GetField(0).IsConstrained) 
 					throw new EElCertificateRequestError("Control attribute values is corrupted");
 				ftagToken = FltagMain.GetField(0) as TElASN1ConstrainedTag;
-				if(!ftagToken.CheckType((int)SB_ASN1_SEQUENCE, true) 
+				if(!ftagToken.CheckType((int)SBASN1.__Global.SB_ASN1_SEQUENCE, true) 
 					|| ftagToken.Count != 2 
-					|| !ftagToken.GetField(0).CheckType((int)SB_ASN1_INTEGER, false)
-					|| !ftagToken.GetField(1).CheckType((int)SB_ASN1_SEQUENCE, true))
+					|| !ftagToken.GetField(0).CheckType((int)SBASN1.__Global.SB_ASN1_INTEGER, false)
+					|| !ftagToken.GetField(1).CheckType((int)SBASN1.__Global.SB_ASN1_SEQUENCE, true))
 					throw new EElCertificateRequestError("Control attribute values is corrupted");
 
 
@@ -323,7 +323,7 @@ namespace SBCMC
 			try 
 			{
                 FltagMain = TElASN1ConstrainedTag.CreateInstance();
-                FltagMain.TagId = (int)SB_ASN1_SEQUENCE;
+                FltagMain.TagId = (int)SBASN1.__Global.SB_ASN1_SEQUENCE;
 
                 FltagToken = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(FltagMain.GetField(FltagMain.AddField(false)));
                 // IssuerName must be assigned before saving; it is dereferenced without a check.
@@ -358,9 +358,9 @@ namespace SBCMC
 					throw new EElCertificateRequestError("Control attribute values is corrupted");
 
                 ftagToken = FltagMain.GetField(0) as TElASN1ConstrainedTag;
-				if(!ftagToken.CheckType((int)SB_ASN1_SEQUENCE, true)
+				if(!ftagToken.CheckType((int)SBASN1.__Global.SB_ASN1_SEQUENCE, true)
 					|| ftagToken.Count != 2 
-					|| !ftagToken.GetField(1).CheckType((int)SB_ASN1_INTEGER, false))
+					|| !ftagToken.GetField(1).CheckType((int)SBASN1.__Global.SB_ASN1_INTEGER, false))
 					throw new EElCertificateRequestError("Control attribute values is corrupted");
 
                 // A fresh general name replaces any previous value on each load.
@@ -553,7 +553,7 @@ namespace SBCMC
 			try 
 			{
                 FltagMain = TElASN1ConstrainedTag.CreateInstance();
-                FltagMain.TagId = SB_ASN1_SEQUENCE;
+                FltagMain.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
 
                 ftagIssuer = FltagMain.GetField(FltagMain.AddField(true)) as TElASN1ConstrainedTag;
                 // IssuerName must be assigned before saving, since there is no null check here.
@@ -655,7 +655,7 @@ namespace SBCMC
 					}
                     else if ((i == 1 || i == 2) && ftag.CheckType((int)SB_ASN1_GENERALIZED_TIME, false))
 						FTime = GeneralizedTimeToDateTime(StringOfBytes(((TElASN1SimpleTag)ftag).Content));
-					else if(ftag.CheckType((int)SB_ASN1_BITSTRING, false))
+					else if(ftag.CheckType((int)SBASN1.__Global.SB_ASN1_BITSTRING, false))
 						FReasonFlags = ReadReasonFlags(((TElASN1SimpleTag)ftag).Content);
 					else
 						throw new EElCertificateRequestError("Control attribute values is corrupted");
@@ -871,7 +871,7 @@ namespace SBCMC
 			try 
 			{
                 FltagMain = TElASN1ConstrainedTag.CreateInstance();
-                FltagMain.TagId = SB_ASN1_SEQUENCE;                
+                FltagMain.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;                
 
                 ftagIssuer = FltagMain.GetField(FltagMain.AddField(true)) as TElASN1ConstrainedTag;
                 // IssuerName must be assigned before saving; it is dereferenced without a check.
@@ -959,7 +959,7 @@ namespace SBCMC
 					throw new EElCertificateRequestError("Control attribute values is corrupted");
                         
                 ftag = ftagIssuer.GetField(1);                    
-                if(!ftag.CheckType((int)SB_ASN1_INTEGER, false))
+                if(!ftag.CheckType((int)SBASN1.__Global.SB_ASN1_INTEGER, false))
 					throw new EElCertificateRequestError("Control attribute values is corrupted");
 
                 FSerialNumber = ASN1ReadInteger(ftag);                    

@@ -41,15 +41,15 @@ protected internal void SaveToTag(TElASN1ConstrainedTag Tag)
 byte[] StrContent = null;
 try
 {
-Tag.TagId = SB_ASN1_SEQUENCE;
+Tag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
 TElASN1SimpleTag _tag = (TElASN1SimpleTag)Tag.GetField(Tag.AddField(false));
-_tag.TagId = SB_ASN1_OBJECT;
+_tag.TagId = SBASN1.__Global.SB_ASN1_OBJECT;
 switch (FQualifierType)
 {
   case TSBSigPolicyQualifierType.spqtURI:
     _tag.Content = SB_OID_SPQ_URI;
     _tag = (TElASN1SimpleTag)Tag.GetField(Tag.AddField(false));
-    _tag.TagId = SB_ASN1_IA5STRING;
+    _tag.TagId = SBASN1.__Global.SB_ASN1_IA5STRING;
     {
       byte[] Content = BytesOfString(FURI);
       _tag.Content = Content;
@@ -62,14 +62,14 @@ switch (FQualifierType)
     // The user notice body is always a sequence, even when it ends up empty because there is no
     // reference and no explicit text.
     UN = (TElASN1ConstrainedTag)Tag.GetField(Tag.AddField(true));
-    UN.TagId = SB_ASN1_SEQUENCE;
+    UN.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
     // The notice reference is written only when there is an organization or at least one notice
     // number; if only numbers exist, an empty organization string is still written because the
     // reference always needs both fields.
     if (((FOrganization != null) ? FOrganization.Length : 0) > 0 || NoticeNumberCount > 0)
     {
       TElASN1ConstrainedTag NRField = (TElASN1ConstrainedTag)UN.GetField(UN.AddField(true));
-      NRField.TagId = SB_ASN1_SEQUENCE;
+      NRField.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
       _tag = (TElASN1SimpleTag)NRField.GetField(NRField.AddField(false));
       if (FUseUTF8)
       {
@@ -85,7 +85,7 @@ switch (FQualifierType)
       }
       _tag.Content = StrContent;
       TElASN1ConstrainedTag NSeq = (TElASN1ConstrainedTag)NRField.GetField(NRField.AddField(true));
-      NSeq.TagId = SB_ASN1_SEQUENCE;
+      NSeq.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
       // The do-while runs from 0 to count-1 and is entered only when count is at least one, so an
       // empty list writes an empty integer sequence.
       int i = NoticeNumberCount - 1;
@@ -96,7 +96,7 @@ switch (FQualifierType)
         do
         {
           _tag = (TElASN1SimpleTag)NSeq.GetField(NSeq.AddField(false));
-          _tag.TagId = SB_ASN1_INTEGER;
+          _tag.TagId = SBASN1.__Global.SB_ASN1_INTEGER;
           ASN1WriteInteger(_tag, this[i1]);
           i1 += 1;
         } while (i1 != i);
@@ -143,14 +143,14 @@ protected internal void LoadFromTag(TElASN1ConstrainedTag Tag)
 {
 TElCMSSigPolicyQualifier self = this;
 self.Clear();
-if (Tag.TagId != SB_ASN1_SEQUENCE || Tag.Count != 2 || !Tag.GetField(0).CheckType(SB_ASN1_OBJECT, false))
+if (Tag.TagId != SBASN1.__Global.SB_ASN1_SEQUENCE || Tag.Count != 2 || !Tag.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_OBJECT, false))
 {
   throw new EElCMSError(9234, "Invalid policy qualifier");
 }
 FID = ((TElASN1SimpleTag)(Tag.GetField(0))).Content;
 if (CompareContent(FID, SB_OID_SPQ_URI))
 {
-  if (!Tag.GetField(1).CheckType(SB_ASN1_IA5STRING, false))
+  if (!Tag.GetField(1).CheckType(SBASN1.__Global.SB_ASN1_IA5STRING, false))
   {
     throw new EElCMSError(9234, "Invalid policy qualifier");
   }
@@ -159,7 +159,7 @@ if (CompareContent(FID, SB_OID_SPQ_URI))
 }
 else if (CompareContent(FID, SB_OID_SPQ_UNOTICE))
 {
-  if (!Tag.GetField(1).CheckType(SB_ASN1_SEQUENCE, true))
+  if (!Tag.GetField(1).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true))
   {
     throw new EElCMSError(9234, "Invalid policy qualifier");
   }
@@ -169,12 +169,12 @@ else if (CompareContent(FID, SB_OID_SPQ_UNOTICE))
   // and the next primitive field is the explicit text.
   if (i < UN.Count && UN.GetField(i).IsConstrained)
   {
-    if (!UN.GetField(i).CheckType(SB_ASN1_SEQUENCE, true))
+    if (!UN.GetField(i).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true))
     {
       throw new EElCMSError(9234, "Invalid policy qualifier");
     }
     TElASN1ConstrainedTag Seq = (TElASN1ConstrainedTag)UN.GetField(i);
-    if (Seq.Count != 2 || Seq.GetField(0).IsConstrained || !Seq.GetField(1).CheckType(SB_ASN1_SEQUENCE, true))
+    if (Seq.Count != 2 || Seq.GetField(0).IsConstrained || !Seq.GetField(1).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true))
     {
       throw new EElCMSError(9234, "Invalid policy qualifier");
     }
@@ -205,7 +205,7 @@ else if (CompareContent(FID, SB_OID_SPQ_UNOTICE))
       do
       {
         // Non-integer entries in the notice number list are skipped silently rather than rejected.
-        if (Seq.GetField(i2).CheckType(SB_ASN1_INTEGER, false))
+        if (Seq.GetField(i2).CheckType(SBASN1.__Global.SB_ASN1_INTEGER, false))
         {
           int Index = self.AddNoticeNumber();
           self[Index] = ASN1ReadInteger(((TElASN1SimpleTag)(Seq.GetField(i2))));
@@ -444,9 +444,9 @@ if (FRecalculateValue)
     TElASN1ConstrainedTag Tag = TElASN1ConstrainedTag.CreateInstance();
     try
     {
-      Tag.TagId = SB_ASN1_SEQUENCE;
+      Tag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
       TElASN1SimpleTag _tag = (TElASN1SimpleTag)Tag.GetField(Tag.AddField(false));
-      _tag.TagId = SB_ASN1_OBJECT;
+      _tag.TagId = SBASN1.__Global.SB_ASN1_OBJECT;
       _tag.Content = FPolicyIdentifier;
       TElASN1ConstrainedTag PH;
       PH = (TElASN1ConstrainedTag)Tag.GetField(Tag.AddField(true));
@@ -454,7 +454,7 @@ if (FRecalculateValue)
       if (self.QualifierCount > 0)
       {
         TElASN1ConstrainedTag Quals = (TElASN1ConstrainedTag)Tag.GetField(Tag.AddField(true));
-        Quals.TagId = SB_ASN1_SEQUENCE;
+        Quals.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
         int i = self.QualifierCount - 1;
         int i1 = 0;
         if (i1 <= i)
@@ -486,7 +486,7 @@ if (FRecalculateValue)
   {
     // An implied policy is encoded as an ASN.1 NULL with zero length instead of a policy sequence.
     SetLength(ref bufTemp, 2);
-    bufTemp[0] = SB_ASN1_NULL;
+    bufTemp[0] = SBASN1.__Global.SB_ASN1_NULL;
     bufTemp[1] = 0;
   }
   FValue = CloneArray(bufTemp);
@@ -519,14 +519,14 @@ try
   {
     throw new EElCMSError(9235, "Invalid signature policy");
   }
-  FImplied = Tag.GetField(0).CheckType(SB_ASN1_NULL, false);
+  FImplied = Tag.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_NULL, false);
   if (FImplied)
   {
     // The early return still runs the finally block, but it skips clearing FRecalculateValue
     // below, so the value is re-encoded as NULL on the next read.
     return;
   }
-  if (!Tag.GetField(0).CheckType(SB_ASN1_SEQUENCE, true))
+  if (!Tag.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true))
   {
     throw new EElCMSError(9235, "Invalid signature policy");
   }
@@ -535,7 +535,7 @@ try
   {
     throw new EElCMSError(9235, "Invalid signature policy");
   }
-  if (!Seq.GetField(0).CheckType(SB_ASN1_OBJECT, false) || !Seq.GetField(1).CheckType(SB_ASN1_SEQUENCE, true))
+  if (!Seq.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_OBJECT, false) || !Seq.GetField(1).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true))
   {
     throw new EElCMSError(9235, "Invalid signature policy");
   }
@@ -543,7 +543,7 @@ try
   FPolicyHash.LoadFromTag((TElASN1ConstrainedTag)Seq.GetField(1));
   if (Seq.Count == 3)
   {
-    if (!Seq.GetField(2).CheckType(SB_ASN1_SEQUENCE, true))
+    if (!Seq.GetField(2).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true))
     {
       throw new EElCMSError(9235, "Invalid signature policy");
     }
@@ -555,7 +555,7 @@ try
       i += 1;
       do
       {
-        if (!Seq.GetField(i1).CheckType(SB_ASN1_SEQUENCE, true))
+        if (!Seq.GetField(i1).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true))
         {
           throw new EElCMSError(9235, "Invalid signature policy");
         }
@@ -743,7 +743,7 @@ if (FRecalculateValue)
   TElASN1ConstrainedTag Tag = TElASN1ConstrainedTag.CreateInstance();
   try
   {
-    Tag.TagId = SB_ASN1_SEQUENCE;
+    Tag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
     TElASN1SimpleTag _tag;
     // The description is optional and written only when it is non-empty. The content type OID is
     // always written, even if it is empty.
@@ -754,7 +754,7 @@ if (FRecalculateValue)
       _tag.Content = StrToUTF8(FContentDescription);
     }
     _tag = (TElASN1SimpleTag)Tag.GetField(Tag.AddField(false));
-    _tag.TagId = SB_ASN1_OBJECT;
+    _tag.TagId = SBASN1.__Global.SB_ASN1_OBJECT;
     _tag.Content = FContentType;
     int i = 0;
     Tag.SaveToBuffer(ref bufTemp, ref i);
@@ -793,7 +793,7 @@ try
 {
   if (Tag.LoadFromBuffer(Value))
   {
-    if (Tag.Count != 1 || !Tag.GetField(0).CheckType(SB_ASN1_SEQUENCE, true))
+    if (Tag.Count != 1 || !Tag.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true))
     {
       throw new EElCMSError(9236, "Invalid content hints");
     }
@@ -804,7 +804,7 @@ try
       FContentDescription = UTF8ToStr(((TElASN1SimpleTag)(Seq.GetField(i))).Content);
       i += 1;
     }
-    if (i < Seq.Count && Seq.GetField(i).CheckType(SB_ASN1_OBJECT, false))
+    if (i < Seq.Count && Seq.GetField(i).CheckType(SBASN1.__Global.SB_ASN1_OBJECT, false))
     {
       FContentType = ((TElASN1SimpleTag)(Seq.GetField(i))).Content;
     }
@@ -884,15 +884,15 @@ if (FRecalculateValue)
   TElASN1ConstrainedTag Tag = TElASN1ConstrainedTag.CreateInstance();
   try
   {
-    Tag.TagId = SB_ASN1_SEQUENCE;
+    Tag.TagId = SBASN1.__Global.SB_ASN1_SEQUENCE;
     TElASN1SimpleTag _tag = (TElASN1SimpleTag)Tag.GetField(Tag.AddField(false));
-    _tag.TagId = SB_ASN1_OBJECT;
+    _tag.TagId = SBASN1.__Global.SB_ASN1_OBJECT;
     _tag.Content = FContentType;
     _tag = (TElASN1SimpleTag)Tag.GetField(Tag.AddField(false));
-    _tag.TagId = SB_ASN1_OCTETSTRING;
+    _tag.TagId = SBASN1.__Global.SB_ASN1_OCTETSTRING;
     _tag.Content = FContentIdentifier;
     _tag = (TElASN1SimpleTag)Tag.GetField(Tag.AddField(false));
-    _tag.TagId = SB_ASN1_OCTETSTRING;
+    _tag.TagId = SBASN1.__Global.SB_ASN1_OCTETSTRING;
     _tag.Content = FOriginatorSignatureValue;
     int i = 0;
     Tag.SaveToBuffer(ref bufTemp, ref i);
@@ -929,12 +929,12 @@ try
   {
     throw new EElCMSError(9237, "Invalid content reference");
   }
-  if (Tag.Count != 1 || !Tag.GetField(0).CheckType(SB_ASN1_SEQUENCE, true))
+  if (Tag.Count != 1 || !Tag.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_SEQUENCE, true))
   {
     throw new EElCMSError(9237, "Invalid content reference");
   }
   TElASN1ConstrainedTag Seq = (TElASN1ConstrainedTag)Tag.GetField(0);
-  if (Seq.Count != 3 || !Seq.GetField(0).CheckType(SB_ASN1_OBJECT, false) || !Seq.GetField(1).CheckType(SB_ASN1_OCTETSTRING, false) || !Seq.GetField(2).CheckType(SB_ASN1_OCTETSTRING, false))
+  if (Seq.Count != 3 || !Seq.GetField(0).CheckType(SBASN1.__Global.SB_ASN1_OBJECT, false) || !Seq.GetField(1).CheckType(SBASN1.__Global.SB_ASN1_OCTETSTRING, false) || !Seq.GetField(2).CheckType(SBASN1.__Global.SB_ASN1_OCTETSTRING, false))
   {
     throw new EElCMSError(9237, "Invalid content reference");
   }

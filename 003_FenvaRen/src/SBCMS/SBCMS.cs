@@ -38,7 +38,7 @@ namespace SBCMS {
 					throw new EElCMSError(9222, "Invalid signer identifier");
 				}
 
-				if ((Tag.Count != 1) || (!Tag.GetField(0).CheckType(((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SB_ASN1_SEQUENCE)), true)))
+				if ((Tag.Count != 1) || (!Tag.GetField(0).CheckType(((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SBASN1.__Global.SB_ASN1_SEQUENCE)), true)))
 				{
 					throw new EElCMSError(9222, "Invalid signer identifier");
 				}
@@ -75,7 +75,7 @@ namespace SBCMS {
 					// (two elements), or a lone octet string that means SHA-256 (one element).
 					if (SignerIdentifierType == TSBCMSSignerIdentifierType.sitESSCertIDV2)
 					{
-						if (SubTag.GetField(0).CheckType(((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SB_ASN1_SEQUENCE)), true))
+						if (SubTag.GetField(0).CheckType(((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SBASN1.__Global.SB_ASN1_SEQUENCE)), true))
 						{
 							try
 							{
@@ -128,7 +128,7 @@ namespace SBCMS {
 					{
 						// Any other type takes a full hash structure. A bare octet string is also
 						// accepted and taken as SHA-1.
-						if (SubTag.GetField(0).CheckType(((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SB_ASN1_SEQUENCE)), true))
+						if (SubTag.GetField(0).CheckType(((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SBASN1.__Global.SB_ASN1_SEQUENCE)), true))
 						{
 							FHash.LoadFromTag((TElASN1ConstrainedTag)(SubTag.GetField(0)));
 						}
@@ -154,13 +154,13 @@ namespace SBCMS {
 				// issuer and serial stay as they were.
 				if (SubTag.Count - 1 == Position)
 				{
-					if (!SubTag.GetField(Position).CheckType(((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SB_ASN1_SEQUENCE)), true))
+					if (!SubTag.GetField(Position).CheckType(((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SBASN1.__Global.SB_ASN1_SEQUENCE)), true))
 					{
 						throw new EElCMSError(9222, "Invalid signer identifier");
 					}
 
 					TElASN1ConstrainedTag EnumTag = (TElASN1ConstrainedTag)(SubTag.GetField(Position));
-					if ((EnumTag.Count == 2) && (EnumTag.GetField(0).CheckType(((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SB_ASN1_SEQUENCE)), true)) && (EnumTag.GetField(1).CheckType(((int) (TSBBERTagClass.tcUniversal) | (int) (SB_ASN1_INTEGER)), false)))
+					if ((EnumTag.Count == 2) && (EnumTag.GetField(0).CheckType(((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SBASN1.__Global.SB_ASN1_SEQUENCE)), true)) && (EnumTag.GetField(1).CheckType(((int) (TSBBERTagClass.tcUniversal) | (int) (SBASN1.__Global.SB_ASN1_INTEGER)), false)))
 					{
 						TElASN1ConstrainedTag ASN1RDN = (TElASN1ConstrainedTag)EnumTag.GetField(0);
 						TElASN1SimpleTag IntTag = (TElASN1SimpleTag)EnumTag.GetField(1);
@@ -185,7 +185,7 @@ namespace SBCMS {
 			byte[] Result = default(byte[]);
 			try
 			{
-				OuterTag.TagId = ((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SB_ASN1_SEQUENCE));
+				OuterTag.TagId = ((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SBASN1.__Global.SB_ASN1_SEQUENCE));
 				if (SignerIdentifierType == TSBCMSSignerIdentifierType.sitESSCertID)
 				{
 					// ESSCertID has no algorithm field, so only a 20-byte SHA-1 value can be
@@ -220,7 +220,7 @@ namespace SBCMS {
 					else
 					{
 						TElASN1ConstrainedTag SubTag = (TElASN1ConstrainedTag)(OuterTag.GetField(OuterTag.AddField(true)));
-						SubTag.TagId = ((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SB_ASN1_SEQUENCE));
+						SubTag.TagId = ((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SBASN1.__Global.SB_ASN1_SEQUENCE));
 						FHash.SaveToTag(SubTag);
 					}
 				}
@@ -231,12 +231,12 @@ namespace SBCMS {
 				if (FIssuer.Count > 0)
 				{
 					TElASN1ConstrainedTag SeqTag = (TElASN1ConstrainedTag)(OuterTag.GetField(OuterTag.AddField(true)));
-					SeqTag.TagId = ((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SB_ASN1_SEQUENCE));
+					SeqTag.TagId = ((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SBASN1.__Global.SB_ASN1_SEQUENCE));
 
 					TElASN1ConstrainedTag ASN1RDN = (TElASN1ConstrainedTag)(SeqTag.GetField(SeqTag.AddField(true)));
 					InnerTag = (TElASN1SimpleTag)(SeqTag.GetField(SeqTag.AddField(false)));
 					FIssuer.SaveToTag(ASN1RDN);
-					InnerTag.TagId = (byte)((int) (TSBBERTagClass.tcUniversal) | (int) (SB_ASN1_INTEGER));
+					InnerTag.TagId = (byte)((int) (TSBBERTagClass.tcUniversal) | (int) (SBASN1.__Global.SB_ASN1_INTEGER));
 					InnerTag.Content = FSerialNumber;
 				}
 
@@ -448,7 +448,7 @@ namespace SBCMS {
 				TElASN1ConstrainedTag Tag = TElASN1ConstrainedTag.CreateInstance();
 				try
 				{
-					Tag.TagId = ((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SB_ASN1_SEQUENCE));
+					Tag.TagId = ((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SBASN1.__Global.SB_ASN1_SEQUENCE));
 					for (var I = 0; I < GetCertIDCount(); I++)
 					{
 						TElASN1SimpleTag Sub = (TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false)));
@@ -502,7 +502,7 @@ namespace SBCMS {
 					throw new EElCMSError(9217, "Invalid certificate references");
 				}
 
-				if ((Tag.Count != 1) || (!Tag.GetField(0).CheckType(((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SB_ASN1_SEQUENCE)), true)))
+				if ((Tag.Count != 1) || (!Tag.GetField(0).CheckType(((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SBASN1.__Global.SB_ASN1_SEQUENCE)), true)))
 				{
 					throw new EElCMSError(9217, "Invalid certificate references");
 				}
@@ -639,7 +639,7 @@ namespace SBCMS {
 		{
 			Clear();
 
-			if ((Tag.TagId != ((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SB_ASN1_SEQUENCE))) || (Tag.Count < 2) || (Tag.Count > 3) || (!Tag.GetField(0).CheckType(((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SB_ASN1_SEQUENCE)), true)) || (!Tag.GetField(1).CheckType(((int) (TSBBERTagClass.tcUniversal) | (int) (SB_ASN1_UTCTIME)), false)))
+			if ((Tag.TagId != ((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SBASN1.__Global.SB_ASN1_SEQUENCE))) || (Tag.Count < 2) || (Tag.Count > 3) || (!Tag.GetField(0).CheckType(((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SBASN1.__Global.SB_ASN1_SEQUENCE)), true)) || (!Tag.GetField(1).CheckType(((int) (TSBBERTagClass.tcUniversal) | (int) (SBASN1.__Global.SB_ASN1_UTCTIME)), false)))
 			{
 				throw new EElCMSError(9220, "Invalid CRL Identifier");
 			}
@@ -647,7 +647,7 @@ namespace SBCMS {
 			FIssuer.LoadFromTag((TElASN1ConstrainedTag)(Tag.GetField(0)), false);
 
 			FTime = UTCTimeToDateTime(StringOfBytes(((TElASN1SimpleTag)(Tag.GetField(1))).Content), false);
-			if ((Tag.Count == 3) && (Tag.GetField(2).CheckType(((int) (TSBBERTagClass.tcUniversal) | (int) (SB_ASN1_INTEGER)), false)))
+			if ((Tag.Count == 3) && (Tag.GetField(2).CheckType(((int) (TSBBERTagClass.tcUniversal) | (int) (SBASN1.__Global.SB_ASN1_INTEGER)), false)))
 			{
 				FNumber = ASN1ReadInteger(((TElASN1SimpleTag)(Tag.GetField(2))));
 			}
@@ -655,21 +655,21 @@ namespace SBCMS {
 		
 		protected internal void  SaveToTag(TElASN1ConstrainedTag Tag)
 		{
-			Tag.TagId = ((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SB_ASN1_SEQUENCE));
+			Tag.TagId = ((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SBASN1.__Global.SB_ASN1_SEQUENCE));
 
 			TElASN1ConstrainedTag SubTag = (TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true)));
-			SubTag.TagId = ((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SB_ASN1_SEQUENCE));
+			SubTag.TagId = ((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SBASN1.__Global.SB_ASN1_SEQUENCE));
 			FIssuer.SaveToTag(SubTag);
 
 			TElASN1SimpleTag STag = (TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false)));
-			STag.TagId = ((int) (TSBBERTagClass.tcUniversal) | (int) (SB_ASN1_UTCTIME));
+			STag.TagId = ((int) (TSBBERTagClass.tcUniversal) | (int) (SBASN1.__Global.SB_ASN1_UTCTIME));
 			STag.Content = BytesOfString(DateTimeToUTCTime(FTime, false));
 			// A negative number leaves the optional CRL number out, so -1 means "not present" when
 			// writing. Load cannot produce -1 and gives 0 instead.
 			if (FNumber >= 0)
 			{
 				STag = (TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false)));
-				STag.TagId = ((int) (TSBBERTagClass.tcUniversal) | (int) (SB_ASN1_INTEGER));
+				STag.TagId = ((int) (TSBBERTagClass.tcUniversal) | (int) (SBASN1.__Global.SB_ASN1_INTEGER));
 				ASN1WriteInteger(STag, FNumber);
 			}
 		}
@@ -739,14 +739,14 @@ namespace SBCMS {
 		protected internal TElCMSCRLIdentifier FCRLIdentifier;
 		protected internal void  LoadFromTag(TElASN1ConstrainedTag Tag)
 		{
-			if ((Tag.TagId != ((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SB_ASN1_SEQUENCE))) || (Tag.Count < 1) || (Tag.Count > 2))
+			if ((Tag.TagId != ((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SBASN1.__Global.SB_ASN1_SEQUENCE))) || (Tag.Count < 1) || (Tag.Count > 2))
 			{
 				throw new EElCMSError(9220, "Invalid CRL validated ID");
 			}
 
 			FCRLHash.LoadFromTag(Tag.GetField(0));
 			// A second element is read only if it is a SEQUENCE. Anything else there is ignored.
-			if ((Tag.Count > 1) && Tag.GetField(1).CheckType(((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SB_ASN1_SEQUENCE)), true))
+			if ((Tag.Count > 1) && Tag.GetField(1).CheckType(((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SBASN1.__Global.SB_ASN1_SEQUENCE)), true))
 			{
 				FCRLIdentifier.LoadFromTag((TElASN1ConstrainedTag)(Tag.GetField(1)));
 			}
@@ -754,7 +754,7 @@ namespace SBCMS {
 		
 		protected internal void  SaveToTag(TElASN1ConstrainedTag Tag)
 		{
-			Tag.TagId = ((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SB_ASN1_SEQUENCE));
+			Tag.TagId = ((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SBASN1.__Global.SB_ASN1_SEQUENCE));
 			TElASN1ConstrainedTag SubTag = (TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true)));
 			FCRLHash.SaveToTag(SubTag);
 
@@ -898,7 +898,7 @@ namespace SBCMS {
 		{
 			Clear();
 
-			if ((Tag.TagId != ((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SB_ASN1_SEQUENCE))) || (Tag.Count != 2) || (!Tag.GetField(0).IsConstrained) || (!Tag.GetField(1).CheckType(((int) (TSBBERTagClass.tcUniversal) | (int) (SB_ASN1_GENERALIZEDTIME)), false)))
+			if ((Tag.TagId != ((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SBASN1.__Global.SB_ASN1_SEQUENCE))) || (Tag.Count != 2) || (!Tag.GetField(0).IsConstrained) || (!Tag.GetField(1).CheckType(((int) (TSBBERTagClass.tcUniversal) | (int) (SBASN1.__Global.SB_ASN1_GENERALIZEDTIME)), false)))
 			{
 				throw new EElCMSError(9221, "Invalid OCSP Identifier");
 			}
@@ -909,7 +909,7 @@ namespace SBCMS {
 			// still read.
 			if (ConstrTag.CheckType(((int) (TSBBERTagClass.tcContext) | (int) (TSBBERTagClass.tcConstructed) | (int) (1)), true))
 			{
-				if ((ConstrTag.Count == 1) && (ConstrTag.GetField(0).CheckType(((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SB_ASN1_SEQUENCE)), true)))
+				if ((ConstrTag.Count == 1) && (ConstrTag.GetField(0).CheckType(((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SBASN1.__Global.SB_ASN1_SEQUENCE)), true)))
 				{
 					FResponderID.Name.LoadFromTag((TElASN1ConstrainedTag)(ConstrTag.GetField(0)), false);
 				}
@@ -931,7 +931,7 @@ namespace SBCMS {
 		
 		protected internal void  SaveToTag(TElASN1ConstrainedTag Tag)
 		{
-			Tag.TagId = ((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SB_ASN1_SEQUENCE));
+			Tag.TagId = ((int) (TSBBERTagClass.tcUniversal) | (int) (TSBBERTagClass.tcConstructed) | (int) (SBASN1.__Global.SB_ASN1_SEQUENCE));
 			TElASN1ConstrainedTag ConstrTag = (TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true)));
 			// A non-empty key hash takes priority. Otherwise the name form is written, even when
 			// the name is empty.
@@ -950,7 +950,7 @@ namespace SBCMS {
 			}
 
 			TElASN1SimpleTag STag = (TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false)));
-			STag.TagId = ((int) (TSBBERTagClass.tcUniversal) | (int) (SB_ASN1_GENERALIZEDTIME));
+			STag.TagId = ((int) (TSBBERTagClass.tcUniversal) | (int) (SBASN1.__Global.SB_ASN1_GENERALIZEDTIME));
 			STag.Content = BytesOfString(DateTimeToGeneralizedTime(FTime));
 		}
 		

@@ -18,7 +18,7 @@ namespace SBCRL
 		protected internal TElCRLEntryExtensions FExtensions;
 		protected internal void SetSerialNumber(byte[] V)
 		{
-			FSerialNumber = (byte[]) __Global.CloneArray(V);
+			FSerialNumber = (byte[]) SBUtils.__Global.CloneArray(V);
 		}
 
 		protected internal TElCRLEntryExtensions GetExtensions()
@@ -67,7 +67,7 @@ namespace SBCRL
 		public override void Destroy()
 		{
 			object extensions = FExtensions;
-			__Global.FreeAndNil(ref extensions);
+			SBUtils.__Global.FreeAndNil(ref extensions);
 			FExtensions = (TElCRLEntryExtensions) extensions;
 			base.Destroy();
 		}
@@ -80,7 +80,7 @@ namespace SBCRL
 			}
 
 			// The serial number is cloned so the copy does not share the source's array.
-			FSerialNumber = (byte[]) __Global.CloneArray(Source.FSerialNumber);
+			FSerialNumber = (byte[]) SBUtils.__Global.CloneArray(Source.FSerialNumber);
 			FRevocationDate = Source.FRevocationDate;
 			if (FExtensions == null)
 			{
@@ -118,11 +118,11 @@ namespace SBCRL
 						// other type rejects the entry.
 						if (!cert.GetField(1).IsConstrained && (cert.GetField(1).TagId == (byte) 0x17))
 						{
-							FRevocationDate = __Global.UTCTimeToDateTime((string) __Global.StringOfBytes(SBASN1Tree.TElASN1CustomTag.AsSimpleTag(cert.GetField(1)).Content), (bool) false);
+							FRevocationDate = SBUtils.__Global.UTCTimeToDateTime((string) SBUtils.__Global.StringOfBytes(SBASN1Tree.TElASN1CustomTag.AsSimpleTag(cert.GetField(1)).Content), (bool) false);
 						}
 						else if (!cert.GetField(1).IsConstrained && (cert.GetField(1).TagId == (byte) 0x18))
 						{
-							FRevocationDate = __Global.GeneralizedTimeToDateTime((string) __Global.StringOfBytes(SBASN1Tree.TElASN1CustomTag.AsSimpleTag(cert.GetField(1)).Content));
+							FRevocationDate = SBUtils.__Global.GeneralizedTimeToDateTime((string) SBUtils.__Global.StringOfBytes(SBASN1Tree.TElASN1CustomTag.AsSimpleTag(cert.GetField(1)).Content));
 						}
 						else
 						{

@@ -24,14 +24,12 @@ using SBBlowfish;
 using SBPEM;
 using SBStrUtils;
 using SBPublicKeyCrypto;
-using SBPKCS11;
 using SBPKCS7;
 using SBPKCS10;
 using SBCryptoProvUtils;
 using SBOCSPCommon;
 using SBCMS;
 using SBOCSPClient;
-using SBPGPKeys;
 
 namespace SBJKS
 {

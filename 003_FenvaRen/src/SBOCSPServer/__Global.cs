@@ -7,7 +7,6 @@ using SBCRL;
 using SBPublicKeyCrypto;
 using SBCryptoProv;
 using SBDSA;
-using SBXMLDefs;
 using SBOCSPCommon;
 using SBOCSPClient;
 using SBUtils;

@@ -1,6 +1,5 @@
 using System;
 
-using SBSocket;
 using SBConstants;
 using SBUtils;
 using SBCustomCertStorage;

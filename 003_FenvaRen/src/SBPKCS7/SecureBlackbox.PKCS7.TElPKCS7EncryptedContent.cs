@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using System.Collections;
 
-using SBSocket;
 using SBConstants;
 using SBUtils;
 using SBCustomCertStorage;

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 
-using SBSocket;
 using SBConstants;
 using SBUtils;
 using SBCustomCertStorage;

@@ -1,6 +1,5 @@
 using System.Runtime.InteropServices;
 
-using SBSocket;
 using SBConstants;
 using SBUtils;
 using SBCustomCertStorage;

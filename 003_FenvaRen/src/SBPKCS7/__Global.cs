@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 
-using SBSSHKeyStorage;
 using SBCustomCertStorage;
 using SBX509;
 using SBUtils;

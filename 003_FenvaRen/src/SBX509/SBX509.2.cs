@@ -8,7 +8,6 @@ using SBConstants;
 using SBPublicKeyCrypto;
 using SBStringList;
 using SBPKCS10;
-using SBSocket;
 using SBASN1Tree;
 using SBTypes;
 using SBUtils;

@@ -2,7 +2,6 @@ using SBStringList;
 using SBConstants;
 using SBPKCS10;
 using SBTypes;
-using SBSocket;
 using SBUtils;
 using System.Runtime.CompilerServices;
 
