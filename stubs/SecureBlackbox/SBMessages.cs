@@ -97,6 +97,24 @@ namespace SBMessages
 			}
 		}
 
+		internal static TElPKCS7Issuer ToIssuer(SignerID ID)
+		{
+			TElPKCS7Issuer Result = new TElPKCS7Issuer();
+			if (ID.SubjectKeyIdentifier != null)
+			{
+				Result.IssuerType = TSBPKCS7IssuerType.itSubjectKeyIdentifier;
+				Result.SubjectKeyIdentifier = Asn1OctetString.GetInstance(ID.SubjectKeyIdentifier).GetOctets();
+			}
+			else
+			{
+				Result.IssuerType = TSBPKCS7IssuerType.itIssuerAndSerialNumber;
+				byte[] Name = ID.Issuer.GetEncoded(Asn1Encodable.Der);
+				Result.Issuer.LoadFromBuffer(Name, 0, Name.Length);
+				Result.SerialNumber = ID.SerialNumber.ToByteArray();
+			}
+			return Result;
+		}
+
 		internal static int CopyOut(byte[] Data, ref byte[] OutBuffer, ref int OutSize)
 		{
 			int Len = (Data != null) ? Data.Length : 0;
@@ -264,7 +282,7 @@ namespace SBMessages
 		protected TElMemoryCertStorage FCertificates = new TElMemoryCertStorage(null);
 		protected TElPKCS7Attributes FAttributes = new TElPKCS7Attributes();
 		protected int FHashAlgorithm;
-		protected int FCertIDCount;
+		protected List<TElPKCS7Issuer> FCertIDs = new List<TElPKCS7Issuer>();
 		protected DateTime FSigningTime = SBUtils.__Global.EmptyDateTime();
 
 		public TElMessageVerifier() : this(null)
@@ -277,6 +295,7 @@ namespace SBMessages
 
 		public override void Destroy()
 		{
+			ClearCertIDs();
 			object Obj = FCertificates;
 			SBUtils.__Global.FreeAndNil(ref Obj);
 			Obj = FAttributes;
@@ -350,11 +369,12 @@ namespace SBMessages
 			foreach (BcCertificate Cert in Store.EnumerateMatches(null))
 				FCertificates.Add(TElMessageCMS.FromBc(Cert), true);
 			ICollection<SignerInformation> Signers = Signed.GetSignerInfos().GetSigners();
-			FCertIDCount = Signers.Count;
-			if (FCertIDCount == 0)
+			ClearCertIDs();
+			if (Signers.Count == 0)
 				return TElMessageCMS.ErrorNoSigner;
 			foreach (SignerInformation Signer in Signers)
 			{
+				FCertIDs.Add(TElMessageCMS.ToIssuer(Signer.SignerID));
 				BcCertificate Cert = null;
 				foreach (BcCertificate Found in Store.EnumerateMatches(Signer.SignerID))
 					Cert = Found;
@@ -395,9 +415,22 @@ namespace SBMessages
 			get { return FHashAlgorithm; }
 		}
 
+		private void ClearCertIDs()
+		{
+			foreach (TElPKCS7Issuer ID in FCertIDs)
+				ID.Free();
+			FCertIDs.Clear();
+		}
+
+		/// <summary>The signer identifiers of the last message verified.</summary>
+		public TElPKCS7Issuer this[int Index]
+		{
+			get { return FCertIDs[Index]; }
+		}
+
 		public int CertIDCount
 		{
-			get { return FCertIDCount; }
+			get { return FCertIDs.Count; }
 		}
 
 		public DateTime SigningTime

@@ -50,3 +50,42 @@ namespace SBX509
 		}
 	}
 }
+
+namespace SBX509
+{
+	public partial class TElX509Certificate
+	{
+		/// <summary>The CryptoAPI certificate context the key material carries, zero when there is none.</summary>
+		protected internal System.IntPtr GetCertHandle()
+		{
+			return (FKeyMaterial != null) ? FKeyMaterial.CertHandle : System.IntPtr.Zero;
+		}
+	}
+}
+
+namespace SBX509Ex
+{
+	public partial class TElX509CertificateEx
+	{
+		/// <summary>
+		/// Starts generating the certificate's key pair in the background (RSA or DSA); EndGenerate finishes the
+		/// certificate once AsyncOperationFinished is true.
+		/// </summary>
+		public void BeginGenerate(int Algorithm, int DWordsInEncryptKey)
+		{
+			SBUtils.__Global.CheckLicenseKey(5);
+			if (!SBUtils.__Global.SwSPackageIncluded(1))
+				throw new SBUtils.EElLicenseError("Your SecureBlackbox license key doesn't enable the requested functionality. Please check if you have a license for the components that you are trying to use.");
+			SetupAlgorithmIdentifiers(Algorithm);
+			if (!AlgorithmsCorrespond(FGenSigningKeyAlgorithm, FGenSignatureAlgorithm))
+				throw new SBX509.EElX509Error("Signature algorithm mismatch");
+			int Bits = DWordsInEncryptKey * 32;
+			if ((FGenPublicKeyAlgorithm is SBAlgorithmIdentifier.TElRSAAlgorithmIdentifier) || (FGenPublicKeyAlgorithm is SBAlgorithmIdentifier.TElRSAOAEPAlgorithmIdentifier) || (FGenPublicKeyAlgorithm is SBAlgorithmIdentifier.TElRSAPSSAlgorithmIdentifier))
+				FGenerationToken = SBPKIAsync.__Global.GetGlobalAsyncCalculator().BeginRSAGeneration(Bits);
+			else if (FGenPublicKeyAlgorithm is SBAlgorithmIdentifier.TElDSAAlgorithmIdentifier)
+				FGenerationToken = SBPKIAsync.__Global.GetGlobalAsyncCalculator().BeginDSAGeneration(Bits);
+			else
+				throw new SBX509.EElX509Error("Invalid public key algorithm");
+		}
+	}
+}

@@ -22,7 +22,7 @@ namespace SBMessages
 	[ToolboxItem(true)]
 	[PopulateAsyncMethods(true)]
 	[ComVisible(true)]
-    public class TElMessageTimestamper : TElMessageProcessor
+    public partial class TElMessageTimestamper : TElMessageProcessor
     {
 		private bool FUseUndefSize;
 		private bool FIncludeContent;

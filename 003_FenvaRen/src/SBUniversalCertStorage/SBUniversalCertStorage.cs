@@ -247,7 +247,7 @@ namespace SBUniversalCertStorage
 			if (KeyIndex < 0)
 			throw new EElUniversalCertStorageError(ERROR_KS_FAILED_TO_ADD_KEY, SFailedToAddKey);
 
-			byte[] KeyCertID = __self[KeyIndex].KeyID;
+			byte[] KeyCertID = __self.get_KeyIDs(KeyIndex);
 			TElCPParameters Params = new TElCPParameters();
 			try
 			{
