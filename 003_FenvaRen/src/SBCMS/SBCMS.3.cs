@@ -15,8 +15,6 @@ using SBConstants;
 using SBASN1Tree;
 using SBCustomCertStorage;
 using SBEncoding;
-using SBPKCS11;
-using SBPKCS11Base;
 using System.Runtime.InteropServices;
 using System.Security;
 

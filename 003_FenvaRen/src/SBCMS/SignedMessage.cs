@@ -85,7 +85,7 @@ namespace SBCMS
 					this[i].BeforeSave();
 					newIndex = FMessage.SignedData.AddSigner();
 					FMessage.SignedData[newIndex].Assign(this[i].FPKCS7Signer);
-					if (FMessage.SignedData[newIndex].Issuer.IssuerType != TSBPKCS7IssuerType.itIssuerAndSerialNumber)
+					if (FMessage.SignedData[newIndex].Issuer.IssuerType != SBPKCS7Utils.TSBPKCS7IssuerType.itIssuerAndSerialNumber)
 						emptyIdentifiers = true;
 				i++;
 				} while (i != tmp0+1);

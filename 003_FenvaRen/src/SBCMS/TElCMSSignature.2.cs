@@ -108,7 +108,7 @@ protected internal void SignSubject(TElX509Certificate Cert, bool Remote, TSBCMS
 			{
 				FPKCS7Signer.AuthenticatedAttributes[hi] = SBConstants.__Global.SB_OID_MESSAGE_DIGEST;
 				FPKCS7Signer.AuthenticatedAttributes.get_Values(hi).Clear();
-				FPKCS7Signer.AuthenticatedAttributes.get_Values(hi).Add(EncodeDigestAttributeValue(Digest));
+				FPKCS7Signer.AuthenticatedAttributes.get_Values(hi).Add(WrapOctetString(Digest));
 			}
 			else
 			{
@@ -124,7 +124,7 @@ protected internal void SignSubject(TElX509Certificate Cert, bool Remote, TSBCMS
 
 				FPKCS7Signer.AuthenticatedAttributes[ci] = SBConstants.__Global.SB_OID_MESSAGE_DIGEST;
 				FPKCS7Signer.AuthenticatedAttributes.get_Values(ci).Clear();
-				FPKCS7Signer.AuthenticatedAttributes.get_Values(ci).Add(EncodeDigestAttributeValue(Digest));
+				FPKCS7Signer.AuthenticatedAttributes.get_Values(ci).Add(WrapOctetString(Digest));
 			}
 		
 			// Re-encodes the attributes after the edits above; AuthenticatedAttributesPlain must
@@ -220,7 +220,7 @@ protected internal void SignSubject(TElX509Certificate Cert, bool Remote, TSBCMS
 						SBUtils.__Global.SetLength(ref SignatureValue, dsz);
 						PK.SignDetached(Digest, 0, (Digest != null) ? Digest.Length : 0, ref SignatureValue, 0, ref dsz);
 						SBUtils.__Global.SetLength(ref SignatureValue, dsz);
-						SetSignatureValue(tmp, PK, UsePSS, Cert, SignatureValue);
+						SetDigestEncryptionAlgorithm(tmp, PK, UsePSS, Cert, SignatureValue);
 					}
 					finally
 					{
@@ -268,7 +268,7 @@ protected internal void SignSubject(TElX509Certificate Cert, bool Remote, TSBCMS
 					throw new EElCMSError(9266, "Remote signing failed");
 				}
 			
-				SetSignatureValue(tmp, PK, UsePSS, Cert, SignatureValue);
+				SetDigestEncryptionAlgorithm(tmp, PK, UsePSS, Cert, SignatureValue);
 			}
 
 			AdjustIssuerFields(Cert);
@@ -313,7 +313,7 @@ protected internal void SignSubject(TElX509Certificate Cert, bool Remote, TSBCMS
 			}
 			else
 			{
-				FPKCS7Signer.DigestEncryptionAlgorithm = GetDigestEncryptionAlgorithmOID(DigestAlgorithm);
+				FPKCS7Signer.DigestEncryptionAlgorithm = GetRSASignatureOID(DigestAlgorithm);
 			}
 		}
 	}
@@ -336,7 +336,7 @@ protected internal void AdjustAttributes()
 	// Option 64 puts content-type first; otherwise it follows signing-time.
 	if ((SigningOptions & 64) == 64)
 	{
-		AddContentTypeAttribute(ref k);
+		ApplyCommonSignedAttributes(ref k);
 	}
 
 	byte[] TempArr;
@@ -351,11 +351,11 @@ protected internal void AdjustAttributes()
 		{
 			TempArr = SBASN1.__Global.WriteUTCTime(SBUtils.__Global.DateTimeToUTCTime(FSigningTime, false));
 		}
-		AddAuthenticatedAttribute(SBConstants.__Global.SB_OID_SIGNING_TIME, TempArr, ref k);
+		Insert(SBConstants.__Global.SB_OID_SIGNING_TIME, TempArr, ref k);
 	}
 	if ((SigningOptions & 64) != 64)
 	{
-		AddContentTypeAttribute(ref k);
+		ApplyCommonSignedAttributes(ref k);
 	}
 	if (FSigningCertificate.Included)
 	{
@@ -363,11 +363,11 @@ protected internal void AdjustAttributes()
 		TempArr = FSigningCertificate.GetValue();
 		if (FSigningCertificate.SigningCertificateType == TSBCMSSigningCertificateType.sctESSSigningCertificate)
 		{
-			AddAuthenticatedAttribute(SBConstants.__Global.SB_OID_SIGNING_CERTIFICATE, TempArr, ref k);
+			Insert(SBConstants.__Global.SB_OID_SIGNING_CERTIFICATE, TempArr, ref k);
 		}
 		else if (FSigningCertificate.SigningCertificateType == TSBCMSSigningCertificateType.sctESSSigningCertificateV2)
 		{
-			AddAuthenticatedAttribute(SBConstants.__Global.SB_OID_SIGNING_CERTIFICATEV2, TempArr, ref k);
+			Insert(SBConstants.__Global.SB_OID_SIGNING_CERTIFICATEV2, TempArr, ref k);
 		}
 	}
 
@@ -375,39 +375,39 @@ protected internal void AdjustAttributes()
 	{
 		// adding content hints
 		TempArr = FContentHints.GetValue();
-		AddAuthenticatedAttribute(SBConstants.__Global.SB_OID_CONTENT_HINTS, TempArr, ref k);
+		Insert(SBConstants.__Global.SB_OID_CONTENT_HINTS, TempArr, ref k);
 	}
 
 	if ((FMimeType != null) && (FMimeType.Length > 0))
 	{
 		// adding mime-type
 		TempArr = SBASN1.__Global.WritePrimitive(12, SBStrUtils.__Global.StrToUTF8(FMimeType));
-		AddAuthenticatedAttribute(SBConstants.__Global.SB_OID_MIME_TYPE, TempArr, ref k);
+		Insert(SBConstants.__Global.SB_OID_MIME_TYPE, TempArr, ref k);
 	}
 	if (FSignaturePolicyStore.Included)
 	{
 		TempArr = FSignaturePolicyStore.GetValue();
-		AddAuthenticatedAttribute(SBConstants.__Global.SB_OID_SIGNATURE_POLICY_STORE, TempArr, ref k);
+		Insert(SBConstants.__Global.SB_OID_SIGNATURE_POLICY_STORE, TempArr, ref k);
 	}
 
 	if (FContentIdentifier != null && FContentIdentifier.Length > 0)
 	{
 		// adding content identifier
-		AddAuthenticatedAttribute(SBConstants.__Global.SB_OID_CONTENT_IDENTIFIER, SBASN1.__Global.WriteOctetString(FContentIdentifier), ref k);
+		Insert(SBConstants.__Global.SB_OID_CONTENT_IDENTIFIER, SBASN1.__Global.WriteOctetString(FContentIdentifier), ref k);
 	}
 
 	if (FContentReference.Included)
 	{
 		// adding content reference
 		TempArr = FContentReference.GetValue();
-		AddAuthenticatedAttribute(SBConstants.__Global.SB_OID_CONTENT_REFERENCE, TempArr, ref k);
+		Insert(SBConstants.__Global.SB_OID_CONTENT_REFERENCE, TempArr, ref k);
 	}
 
 	if (FSignaturePolicy.Included)
 	{
 		// adding signature policy
 		TempArr = FSignaturePolicy.GetValue();
-		AddAuthenticatedAttribute(SBConstants.__Global.SB_OID_SIGNATURE_POLICY, TempArr, ref k);
+		Insert(SBConstants.__Global.SB_OID_SIGNATURE_POLICY, TempArr, ref k);
 	}
 
 	if (FCommitmentTypeIndication.Included)
@@ -417,7 +417,7 @@ protected internal void AdjustAttributes()
 		try
 		{
 			FCommitmentTypeIndication.GetValues(CommitmentValues);
-			AddAuthenticatedAttributeValues(SBConstants.__Global.SB_OID_COMMITMENT_TYPE, CommitmentValues, ref k);
+			Insert(SBConstants.__Global.SB_OID_COMMITMENT_TYPE, CommitmentValues, ref k);
 		}
 		finally
 		{
@@ -431,7 +431,7 @@ protected internal void AdjustAttributes()
 	{
 		// adding signer location
 		TempArr = FSignerLocation.GetValue();
-		AddAuthenticatedAttribute(SBConstants.__Global.SB_OID_SIGNER_LOCATION, TempArr, ref k);
+		Insert(SBConstants.__Global.SB_OID_SIGNER_LOCATION, TempArr, ref k);
 	}
 
 	if (FSignerAttributes.Included)
@@ -440,11 +440,11 @@ protected internal void AdjustAttributes()
 		TempArr = FSignerAttributes.GetValue();
 		if (FSignerAttributes.Version == TSBCMSSignerAttributesVersion.saVersion2)
 		{
-			AddAuthenticatedAttribute(SBConstants.__Global.SB_OID_SIGNER_ATTRIBUTESV2, TempArr, ref k);
+			Insert(SBConstants.__Global.SB_OID_SIGNER_ATTRIBUTESV2, TempArr, ref k);
 		}
 		else
 		{
-			AddAuthenticatedAttribute(SBConstants.__Global.SB_OID_SIGNER_ATTRIBUTES, TempArr, ref k);
+			Insert(SBConstants.__Global.SB_OID_SIGNER_ATTRIBUTES, TempArr, ref k);
 		}
 	}
 
@@ -454,7 +454,7 @@ protected internal void AdjustAttributes()
 	{
 		get_ContentTimestamps(mj1).BeforeSave();
 		TempArr = get_ContentTimestamps(mj1).Save();
-		AddAuthenticatedAttribute(SBConstants.__Global.SB_OID_CONTENT_TIMESTAMP, TempArr, ref k);
+		Insert(SBConstants.__Global.SB_OID_CONTENT_TIMESTAMP, TempArr, ref k);
 	}
 
 	// adding custom authenticated attributes

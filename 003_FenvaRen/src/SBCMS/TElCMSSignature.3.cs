@@ -94,7 +94,7 @@ namespace SBCMS
 					if ((FSigningOptions & 1024) == 1024)
 						lookup.Options = (short)(lookup.Options | 4);
 
-					if (FPKCS7Signer.Issuer.IssuerType == SBPKCS7Utils.ISSUER_TYPE.PKCS7_ISSUERANDSERIAL)
+					if (FPKCS7Signer.Issuer.IssuerType == SBPKCS7Utils.TSBPKCS7IssuerType.itIssuerAndSerialNumber)
 					{
 						lookup.Criteria = 1025;
 						lookup.IssuerRDN.Assign(FPKCS7Signer.Issuer.Issuer);
@@ -137,7 +137,7 @@ namespace SBCMS
 					if (((Options & 2) == 2) &&
 						(localValidationResult == SBPKICommon.TSBCMSAdvancedSignatureValidity.casvValid))
 					{
-						FLastValidationResult = ip.HandleChildrenCertificate(
+						FLastValidationResult = ip.ValidateCertificateChain(
 							cert,
 							true,
 							-1,
@@ -373,7 +373,7 @@ namespace SBCMS
 								(sig.get_Timestamps(i).Info.Time <= IgnoreTimestampsAfter))
 							{
 								sigs = sig.get_Timestamps(i).Save();
-								sig.CalculateValidationTimestampImprintForOneAttribute(
+								sig.UpdateAttributeHash(
 									null,
 									SBConstants.__Global.SB_OID_TIMESTAMP_TOKEN,
 									sigs,
@@ -397,7 +397,7 @@ namespace SBCMS
 						FRevocationRefs.AddASN1ExplicitTagsForEmptyRecords = true;
 						FRevocationRefs.WriteMode = TSBCMSRevocationRefsWriteMode.rrwmWriteOCSPIfPresent;
 					}
-					sig.CalculateValidationTimestampImprintForOneAttribute(
+					sig.UpdateAttributeHash(
 						sig.CertificateRefs,
 						SBUtils.__Global.EmptyArray(),
 						SBUtils.__Global.EmptyArray(),
@@ -407,7 +407,7 @@ namespace SBCMS
 						h,
 						CalcBuggyValue,
 						h2);
-					sig.CalculateValidationTimestampImprintForOneAttribute(
+					sig.UpdateAttributeHash(
 						sig.RevocationRefs,
 						SBUtils.__Global.EmptyArray(),
 						SBUtils.__Global.EmptyArray(),
@@ -450,7 +450,7 @@ namespace SBCMS
 									if ((IgnoreTimestampsAfter == System.DateTime.FromOADate(0)) ||
 										(tspInfo.Time <= IgnoreTimestampsAfter))
 									{
-										sig.CalculateValidationTimestampImprintForOneAttribute(
+										sig.UpdateAttributeHash(
 											null,
 											SBConstants.__Global.SB_OID_TIMESTAMP_TOKEN,
 											unsigned.get_Values(i)[0],
@@ -470,7 +470,7 @@ namespace SBCMS
 								}
 							}
 							else if (SBUtils.__Global.CompareContent(unsigned[i], SBConstants.__Global.SB_OID_CERTIFICATE_REFS))
-								sig.CalculateValidationTimestampImprintForOneAttribute(
+								sig.UpdateAttributeHash(
 									null,
 									SBConstants.__Global.SB_OID_CERTIFICATE_REFS,
 									unsigned.get_Values(i)[0],
@@ -481,7 +481,7 @@ namespace SBCMS
 									CalcBuggyValue,
 									h2);
 							else if (SBUtils.__Global.CompareContent(unsigned[i], SBConstants.__Global.SB_OID_REVOCATION_REFS))
-								sig.CalculateValidationTimestampImprintForOneAttribute(
+								sig.UpdateAttributeHash(
 									null,
 									SBConstants.__Global.SB_OID_REVOCATION_REFS,
 									unsigned.get_Values(i)[0],
@@ -516,7 +516,7 @@ namespace SBCMS
 					}
 
 					h1 = h.Clone();
-					sig.CalculateValidationTimestampImprintForOneAttribute(
+					sig.UpdateAttributeHash(
 						sig.CertificateRefs,
 						SBUtils.__Global.EmptyArray(),
 						SBUtils.__Global.EmptyArray(),
@@ -526,7 +526,7 @@ namespace SBCMS
 						h,
 						CalcBuggyValue,
 						h2);
-					sig.CalculateValidationTimestampImprintForOneAttribute(
+					sig.UpdateAttributeHash(
 						sig.RevocationRefs,
 						SBUtils.__Global.EmptyArray(),
 						SBUtils.__Global.EmptyArray(),
@@ -553,7 +553,7 @@ namespace SBCMS
 						for (i = 0; i <= unsigned.Count - 1; i++)
 						{
 							if (SBUtils.__Global.CompareContent(unsigned[i], SBConstants.__Global.SB_OID_CERTIFICATE_REFS))
-								sig.CalculateValidationTimestampImprintForOneAttribute(
+								sig.UpdateAttributeHash(
 									null,
 									SBConstants.__Global.SB_OID_CERTIFICATE_REFS,
 									unsigned.get_Values(i)[0],
@@ -564,7 +564,7 @@ namespace SBCMS
 									CalcBuggyValue,
 									h2);
 							else if (SBUtils.__Global.CompareContent(unsigned[i], SBConstants.__Global.SB_OID_REVOCATION_REFS))
-								sig.CalculateValidationTimestampImprintForOneAttribute(
+								sig.UpdateAttributeHash(
 									null,
 									SBConstants.__Global.SB_OID_REVOCATION_REFS,
 									unsigned.get_Values(i)[0],
@@ -631,7 +631,7 @@ namespace SBCMS
 						for (i = 0; i <= sig.TimestampCount - 1; i++)
 						{
 							sigs = sig.get_Timestamps(i).Save();
-							sig.CalculateValidationTimestampImprintForOneAttribute(
+							sig.UpdateAttributeHash(
 								null,
 								SBConstants.__Global.SB_OID_TIMESTAMP_TOKEN,
 								sigs,
@@ -643,7 +643,7 @@ namespace SBCMS
 								h2);
 							SBUtils.__Global.ReleaseArray(ref sigs);
 						}
-						sig.CalculateValidationTimestampImprintForOneAttribute(
+						sig.UpdateAttributeHash(
 							sig.CertificateRefs,
 							SBUtils.__Global.EmptyArray(),
 							SBUtils.__Global.EmptyArray(),
@@ -659,7 +659,7 @@ namespace SBCMS
 							FRevocationRefs.AddASN1ExplicitTagsForEmptyRecords = true;
 							FRevocationRefs.WriteMode = TSBCMSRevocationRefsWriteMode.rrwmWriteOCSPIfPresent;
 						}
-						sig.CalculateValidationTimestampImprintForOneAttribute(
+						sig.UpdateAttributeHash(
 							sig.RevocationRefs,
 							SBUtils.__Global.EmptyArray(),
 							SBUtils.__Global.EmptyArray(),
@@ -670,7 +670,7 @@ namespace SBCMS
 							CalcBuggyValue,
 							h2);
 						sigs = sig.SaveCertValuesAttribute(sig.CertificateValues);
-						sig.CalculateValidationTimestampImprintForOneAttribute(
+						sig.UpdateAttributeHash(
 							null,
 							SBConstants.__Global.SB_OID_CERTIFICATE_VALUES,
 							sigs,
@@ -681,7 +681,7 @@ namespace SBCMS
 							CalcBuggyValue,
 							h2);
 						SBUtils.__Global.ReleaseArray(ref sigs);
-						sig.CalculateValidationTimestampImprintForOneAttribute(
+						sig.UpdateAttributeHash(
 							sig.RevocationValues,
 							SBUtils.__Global.EmptyArray(),
 							SBUtils.__Global.EmptyArray(),
@@ -697,7 +697,7 @@ namespace SBCMS
 							if (sig.get_ValidationTimestamps(i).TimestampType == TSBCMSTimestampType.cvtESC)
 							{
 								sigs = sig.get_ValidationTimestamps(i).Save();
-								sig.CalculateValidationTimestampImprintForOneAttribute(
+								sig.UpdateAttributeHash(
 									null,
 									SBConstants.__Global.SB_OID_ESCTIMESTAMP,
 									sigs,
@@ -715,7 +715,7 @@ namespace SBCMS
 							if (sig.get_ValidationTimestamps(i).TimestampType == TSBCMSTimestampType.cvtCertsAndCRLs)
 							{
 								sigs = sig.get_ValidationTimestamps(i).Save();
-								sig.CalculateValidationTimestampImprintForOneAttribute(
+								sig.UpdateAttributeHash(
 									null,
 									SBConstants.__Global.SB_OID_CERTCRLTIMESTAMP,
 									sigs,
@@ -737,7 +737,7 @@ namespace SBCMS
 							if (sig.get_ValidationTimestamps(i).TimestampType == TSBCMSTimestampType.cvtArchive)
 							{
 								sigs = sig.get_ValidationTimestamps(i).Save();
-								sig.CalculateValidationTimestampImprintForOneAttribute(
+								sig.UpdateAttributeHash(
 									null,
 									SBConstants.__Global.SB_OID_ARCHIVETIMESTAMP,
 									sigs,
@@ -961,12 +961,12 @@ namespace SBCMS
 							// through the ref parameter. A supplied one is hashed as given.
 							if ((ATSHashIndex == null) || (ATSHashIndex.Length == 0))
 							{
-								ATSHashIndex = sig.BuildArchiveHashIndexATSHI(o as TElSignedCMSMessage,
+								ATSHashIndex = sig.BuildValidationDataHashIndex(o as TElSignedCMSMessage,
 									sig.FPKCS7Signer, HashAlgorithm, ref unsigned);
 							}
 							else if (
 								((this.SigningOptions & 65536) == 65536)
-								&& !sig.FindAndUpdateArchiveHashIndexATSHI(o as TElSignedCMSMessage,
+								&& !sig.VerifyATSHashIndex(o as TElSignedCMSMessage,
 									sig.FPKCS7Signer, ATSHashIndex, ref unsigned))
 							{
 								SBUtils.__Global.SetLength(ref sigs, 32);

@@ -831,12 +831,12 @@ namespace SBCMS
 			{
 				if (o is TElCMSSignature)
 				{
-					result = e.FindCertificateInStorage((o as TElCMSSignature).CertificateValues);
+					result = e.LocateCertificate((o as TElCMSSignature).CertificateValues);
 					if (result != null)
 						break;
 					if (FInternalCertStorage != null)
 					{
-						result = e.FindCertificateInStorage(FInternalCertStorage);
+						result = e.LocateCertificate(FInternalCertStorage);
 						if (result != null)
 							break;
 					}
@@ -846,16 +846,16 @@ namespace SBCMS
 				{
 					if (o is TElCMSTimestamp)
 					{
-						result = e.FindCertificateInStorage((o as TElCMSTimestamp).Certificates);
+						result = e.LocateCertificate((o as TElCMSTimestamp).Certificates);
 						if (result != null)
 							break;
 						o = (o as TElCMSTimestamp).FSubject;
 					}
 					else if (o is TElSignedCMSMessage)
 					{
-						result = e.FindCertificateInStorage((o as TElSignedCMSMessage).Certificates);
+						result = e.LocateCertificate((o as TElSignedCMSMessage).Certificates);
 						if (result == null)
-							result = e.FindCertificateInStorage((o as TElSignedCMSMessage).CertStorage);
+							result = e.LocateCertificate((o as TElSignedCMSMessage).CertStorage);
 						break;
 					}
 					else

@@ -1067,7 +1067,7 @@ public partial class TElCMSSignature : SBUtils.TSBDisposableBase
 	{
 		// A fresh hash object is used on every call, so earlier calls leave no state behind; it is
 		// freed even if Update throws.
-		var hf = new SBHashFunction.TElHashFunction(Alg, null);
+		var hf = new SBHashFunction.TElHashFunction(Alg, (SBCryptoProv.TElCustomCryptoProvider)null);
 		try
 		{
 			hf.Update(Buffer, StartIndex, Count);

@@ -129,7 +129,7 @@ namespace SBCMS
 							RV++;
 							do
 							{
-								Value = this.bng(TmpAttrs.get_RawAttributeSequences(i), 0, TmpAttrs.get_RawAttributeSequences(i) != null ? ((Array)TmpAttrs.get_RawAttributeSequences(i)).Length : 0, ATSHashIndexProcessor.HashAlgorithm);
+								Value = this.CalculateHash(TmpAttrs.get_RawAttributeSequences(i), 0, TmpAttrs.get_RawAttributeSequences(i) != null ? ((Array)TmpAttrs.get_RawAttributeSequences(i)).Length : 0, ATSHashIndexProcessor.HashAlgorithm);
 								IndexHashValues.Add(Value);
 
 								i++;

@@ -66,7 +66,7 @@ namespace SBCMS {
                 }
                 else
                 {
-                    Insert(SB_OID_CONTENT_TYPE, WriteOID(SB_OID_PKCS7_DATA), ref OldCount);
+                    Insert(SB_OID_CONTENT_TYPE, WriteOID(SBConstants.__Global.SB_OID_PKCS7_DATA), ref OldCount);
                 }
             }
         }
@@ -95,7 +95,7 @@ namespace SBCMS {
                     Lkup.Options = (short)(Lkup.Options | 4);
                 }
 
-                if (FPKCS7Signer.Issuer.IssuerType == TSBPKCS7IssuerType.itIssuerAndSerialNumber)
+                if (FPKCS7Signer.Issuer.IssuerType == SBPKCS7Utils.TSBPKCS7IssuerType.itIssuerAndSerialNumber)
                 {
                     Lkup.IssuerRDN.Assign(FPKCS7Signer.Issuer.Issuer);
                     Lkup.SerialNumber = FPKCS7Signer.Issuer.SerialNumber;

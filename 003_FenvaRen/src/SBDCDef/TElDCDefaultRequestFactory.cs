@@ -176,7 +176,7 @@ public class TElDCDefaultRequestFactory
         MemoryStream vMessageStream = new MemoryStream();
         try
         {
-          TElHashFunction vHash = new TElHashFunction(Pars.SecurityParameters.HashAlgorithm, null);
+          TElHashFunction vHash = new TElHashFunction(Pars.SecurityParameters.HashAlgorithm, (SBCryptoProv.TElCustomCryptoProvider)null);
           try
           {
             for (i = 0; i <= vMessages.Count - 1; i++) 

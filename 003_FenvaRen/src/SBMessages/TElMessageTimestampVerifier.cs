@@ -178,7 +178,7 @@ namespace SBMessages
 						{
 							// An unknown hash algorithm is reported as its own error code instead
 							// of as an invalid timestamp.
-							Hash = new SBHashFunction.TElHashFunction(HashAlgOID, null, FCryptoProviderManager, null);
+							Hash = new SBHashFunction.TElHashFunction(HashAlgOID, (SBCryptoProv.TElCPParameters)null, FCryptoProviderManager, null);
 						}
 						catch (SBHashFunction.EElHashFunctionUnsupportedError )
                         {
@@ -214,7 +214,7 @@ namespace SBMessages
                 SBHashFunction.TElHashFunction Hash1;
                 try
 				{
-					Hash1 = new SBHashFunction.TElHashFunction(HashAlgOID, null, FCryptoProviderManager, null);
+					Hash1 = new SBHashFunction.TElHashFunction(HashAlgOID, (SBCryptoProv.TElCPParameters)null, FCryptoProviderManager, null);
 				}
 				catch (SBHashFunction.EElHashFunctionUnsupportedError )
                 {
