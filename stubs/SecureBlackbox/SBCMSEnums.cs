@@ -2,7 +2,7 @@
 // SBCMS composes tags from (universal 0x00, constructed 0x20, context-specific 0x80), the TSP client's event
 // types, the certificate validator's host role, OCSP status codes (the responder's 0 good, 1 revoked,
 // 2 unknown) and internal error, the DC error kinds, the CMC reason-flag reader (the inverse of the unit's
-// WriteReasonFlags) and Authenticode's little-endian word reader.
+// WriteReasonFlags), Authenticode's little-endian word reader and its opus-info writer (the inverse of LoadOpusInfo).
 using System;
 using System.IO;
 
@@ -91,6 +91,26 @@ namespace SBAuthenticode
 		internal static uint BytesToUInt32(byte[] Buffer, int Index)
 		{
 			return (uint)(Buffer[Index] | (Buffer[Index + 1] << 8) | (Buffer[Index + 2] << 16) | (Buffer[Index + 3] << 24));
+		}
+	}
+}
+
+namespace SBAuthenticode
+{
+	public partial class TElAuthenticodeSignature
+	{
+		/// <summary>
+		/// The SpcSpOpusInfo value LoadOpusInfo reads: SEQUENCE { [0] { [0] description }, [1] { [0] URL } }, each
+		/// part only when set; the description in the UTF-16 form LoadOpusInfo decodes.
+		/// </summary>
+		protected internal byte[] FormatOpusInfo()
+		{
+			System.Collections.Generic.List<byte[]> Parts = new System.Collections.Generic.List<byte[]>();
+			if (!string.IsNullOrEmpty(FDescription))
+				Parts.Add(SBASN1.__Global.WritePrimitive(0xA0, SBASN1.__Global.WritePrimitive(0x80, System.Text.Encoding.Unicode.GetBytes(FDescription))));
+			if (!string.IsNullOrEmpty(FURL))
+				Parts.Add(SBASN1.__Global.WritePrimitive(0xA1, SBASN1.__Global.WritePrimitive(0x80, SBUtils.__Global.BytesOfString(FURL))));
+			return SBASN1.__Global.WriteArraySequence(Parts.ToArray());
 		}
 	}
 }
