@@ -136,7 +136,7 @@ namespace SBX509
                 if (SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).Count != 3 ||
                   !SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(0).CheckType((int)SBASN1.__Global.SB_ASN1_SEQUENCE, (bool)true) ||
                   !SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(1).CheckType((int)SBASN1.__Global.SB_ASN1_SEQUENCE, (bool)true) ||
-                  !SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(2).CheckType((int)SBASN1.__Global.SB_ASN1_BITSTRING, false))
+                  !SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(Tag.GetField(0)).GetField(2).CheckType((int)SBASN1.__Global.SB_ASN1_BIT_STRING, false))
                     throw new SBX509Ext.EElCertificateError(20493, "Invalid certificate data");
 
                 // The TBS part is read before the key material is set up, because SetupKeyMaterial
