@@ -77,7 +77,7 @@ namespace SBPKCS5
 			SBHashFunction.TElHashFunction Hash;
 			try
 			{
-				Hash = new SBHashFunction.TElHashFunction(FHashFunction, null);
+				Hash = new SBHashFunction.TElHashFunction(FHashFunction, (SBCryptoProv.TElCustomCryptoProvider)null);
 			}
 			catch (SBHashFunction.EElHashFunctionUnsupportedError E)
 			{
@@ -204,7 +204,7 @@ namespace SBPKCS5
 			{
 				do
 				{
-					if (SBUtils.Unit.CompareContent(Unit.SB_PKCS5_SUPPORTED_OIDs[i], OID))
+					if (SBUtils.Unit.CompareContent(__Global.SB_PKCS5_SUPPORTED_OIDs[i], OID))
 					{
 						Result = i;
 						break;
@@ -250,8 +250,8 @@ namespace SBPKCS5
 				Tag = (TElASN1ConstrainedTag)(refTag);
 			} // finally
 
-			FHashFunction = Unit.SB_PKCS5_HASH_FUNCTIONS[FIndex];
-			FAlgorithm = Unit.SB_PKCS5_BLOCK_FUNCTIONS[FIndex];
+			FHashFunction = __Global.SB_PKCS5_HASH_FUNCTIONS[FIndex];
+			FAlgorithm = __Global.SB_PKCS5_BLOCK_FUNCTIONS[FIndex];
 		}
 		
 		private void ProcessPBES2Params(byte[] Params)
@@ -322,7 +322,7 @@ namespace SBPKCS5
 					SCrypto = Factory.CreateInstance(FAlgorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmDefault);
 					if (SCrypto == null)
 					{
-						throw new EElPKCS5UnsupportedError(String.Format("Unsupported algorithm: %s", SBStrUtils.Unit.IntToStr(Unit.SB_PKCS5_BLOCK_FUNCTIONS[FIndex])));
+						throw new EElPKCS5UnsupportedError(String.Format("Unsupported algorithm: %s", SBStrUtils.Unit.IntToStr(__Global.SB_PKCS5_BLOCK_FUNCTIONS[FIndex])));
 					}
 					
 					KeyM.Key = TempKey;
@@ -380,7 +380,7 @@ namespace SBPKCS5
 						Factory.CreateInstance(FAlgorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmDefault);
 					if (SCrypto == null)
 					{
-						throw new EElPKCS5UnsupportedError(String.Format("Unsupported algorithm: %s", SBStrUtils.Unit.IntToStr(Unit.SB_PKCS5_BLOCK_FUNCTIONS[FIndex])));
+						throw new EElPKCS5UnsupportedError(String.Format("Unsupported algorithm: %s", SBStrUtils.Unit.IntToStr(__Global.SB_PKCS5_BLOCK_FUNCTIONS[FIndex])));
 					}
 
 					KeyM.Key = Key;
@@ -437,7 +437,7 @@ namespace SBPKCS5
 
 					if (SCrypto == null)
 					{
-						throw new EElPKCS5UnsupportedError(String.Format("Unsupported algorithm: %s", SBStrUtils.Unit.IntToStr(Unit.SB_PKCS5_BLOCK_FUNCTIONS[FIndex])));
+						throw new EElPKCS5UnsupportedError(String.Format("Unsupported algorithm: %s", SBStrUtils.Unit.IntToStr(__Global.SB_PKCS5_BLOCK_FUNCTIONS[FIndex])));
 					}
 
 					KeyM.Key = TempKey;
@@ -494,7 +494,7 @@ namespace SBPKCS5
 						Factory.CreateInstance(FAlgorithm, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmDefault);
 					if (SCrypto == null)
 					{
-						throw new EElPKCS5UnsupportedError(String.Format("Unsupported algorithm: %s", SBStrUtils.Unit.IntToStr(Unit.SB_PKCS5_BLOCK_FUNCTIONS[FIndex])));
+						throw new EElPKCS5UnsupportedError(String.Format("Unsupported algorithm: %s", SBStrUtils.Unit.IntToStr(__Global.SB_PKCS5_BLOCK_FUNCTIONS[FIndex])));
 					}
 
 					KeyM.Key = Key;
@@ -714,6 +714,97 @@ namespace SBPKCS5
 			return ESParams;
 		}
 
+		/// <summary>
+		/// PBES2-params (RFC 8018, A.4): SEQUENCE { AlgorithmIdentifier { PBKDF2, SEQUENCE { salt,
+		/// iterationCount, keyLength (RC2 only) } }, AlgorithmIdentifier { cipher OID, params } },
+		/// where the cipher params are RC2-CBC-Parameter for RC2 and the IV as an OCTET STRING
+		/// otherwise. The PRF is left at its default, HMAC-SHA1, the only one read back.
+		/// </summary>
+		private byte[] WriteES2Params()
+		{
+			byte[] Result = null;
+			byte[] KDFParams = null;
+			byte[] CipherParams = null;
+			TElASN1ConstrainedTag Tag = TElASN1ConstrainedTag.CreateInstance();
+			try
+			{
+				bool IsRC2 = FAlgorithm == SBConstants.Unit.SB_ALGORITHM_CNT_RC2;
+				// PBKDF2-params.
+				Tag.TagId = 48;
+				TElASN1SimpleTag K = (TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false)));
+				K.TagId = 4;
+				K.Content = FSalt;
+				K = (TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false)));
+				K.TagId = 2;
+				SBASN1Tree.Unit.ASN1WriteInteger(K, FIterationCount);
+				if (IsRC2)
+				{
+					K = (TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false)));
+					K.TagId = 2;
+					SBASN1Tree.Unit.ASN1WriteInteger(K, FKeyLength);
+				}
+				KDFParams = SaveTag(Tag);
+				Tag.Clear();
+				// Cipher parameters.
+				if (IsRC2)
+				{
+					int Bits = FKeyLength << 3;
+					Tag.TagId = 48;
+					K = (TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false)));
+					K.TagId = 2;
+					SBASN1Tree.Unit.ASN1WriteInteger(K, Bits == 40 ? 160 : Bits == 64 ? 120 : Bits == 128 ? 58 : Bits);
+					K = (TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false)));
+					K.TagId = 4;
+					K.Content = FIV;
+					CipherParams = SaveTag(Tag);
+				}
+				else
+				{
+					TElASN1SimpleTag IVTag = TElASN1SimpleTag.CreateInstance();
+					try
+					{
+						IVTag.TagId = 4;
+						IVTag.Content = FIV;
+						int L = 0;
+						IVTag.SaveToBuffer(ref CipherParams, ref L);
+						SBUtils.Unit.SetLength(ref CipherParams, L);
+						IVTag.SaveToBuffer(ref CipherParams, ref L);
+						SBUtils.Unit.SetLength(ref CipherParams, L);
+					}
+					finally
+					{
+						object refIV = IVTag;
+						SBUtils.Unit.FreeAndNil(ref refIV);
+					}
+				}
+				Tag.Clear();
+				Tag.TagId = 48;
+				SBPKCS7Utils.Unit.SaveAlgorithmIdentifier((TElASN1ConstrainedTag)Tag.GetField(Tag.AddField(true)), SBConstants.Unit.SB_OID_PBKDF2, KDFParams);
+				SBPKCS7Utils.Unit.SaveAlgorithmIdentifier((TElASN1ConstrainedTag)Tag.GetField(Tag.AddField(true)), FSymmetricAlgorithm, CipherParams);
+				Result = SaveTag(Tag);
+			}
+			finally
+			{
+				object refTag = Tag;
+				SBUtils.Unit.FreeAndNil(ref refTag);
+				Tag = (TElASN1ConstrainedTag)(refTag);
+				SBUtils.Unit.ReleaseArrays(ref KDFParams, ref CipherParams);
+			}
+
+			return Result;
+		}
+
+		private static byte[] SaveTag(TElASN1ConstrainedTag Tag)
+		{
+			byte[] Result = null;
+			int L = 0;
+			Tag.SaveToBuffer(ref Result, ref L);
+			SBUtils.Unit.SetLength(ref Result, L);
+			Tag.SaveToBuffer(ref Result, ref L);
+			SBUtils.Unit.SetLength(ref Result, L);
+			return Result;
+		}
+
 		private byte[] WriteES1Params()
 		{
 			byte[] Result = null;
@@ -826,12 +917,12 @@ namespace SBPKCS5
 			FEncryptionAlgorithm = OID;
 			FEncryptionAlgorithmParams = Params;
 
-			if (Unit.SB_PKCS5_PBES_FUNCTIONS[FIndex] == 29249)
+			if (__Global.SB_PKCS5_PBES_FUNCTIONS[FIndex] == 29249)
 			{
 				this.ProcessPBES1Params(Params);
 				this.FVersion = TSBPKCS5Version.sbP5v1;
 			} // if
-			else if (Unit.SB_PKCS5_PBES_FUNCTIONS[FIndex] == 29250)
+			else if (__Global.SB_PKCS5_PBES_FUNCTIONS[FIndex] == 29250)
 			{
 				this.ProcessPBES2Params(Params);
 				this.FVersion = TSBPKCS5Version.sbP5v2;
@@ -841,7 +932,7 @@ namespace SBPKCS5
 				throw new EElPKCS5UnsupportedError(
 					7169,
 					"Unsupported algorithm: %d",
-					Unit.SB_PKCS5_PBES_FUNCTIONS[FIndex]);
+					__Global.SB_PKCS5_PBES_FUNCTIONS[FIndex]);
 			} // else
 		}
 
@@ -930,7 +1021,7 @@ namespace SBPKCS5
 					FVersion = TSBPKCS5Version.sbP5v1;
 				}
 
-				FEncryptionAlgorithm = Unit.SB_PKCS5_SUPPORTED_OIDs[FIndex];
+				FEncryptionAlgorithm = __Global.SB_PKCS5_SUPPORTED_OIDs[FIndex];
 
 				FIterationCount = 2048;
 				SBUtils.Unit.SetLength(ref FSalt, 8);
@@ -953,17 +1044,17 @@ namespace SBPKCS5
 				{
 					OutCount = InCount;
 				}
-				else if (Unit.SB_PKCS5_PBES_FUNCTIONS[FIndex] == 29249)
+				else if (__Global.SB_PKCS5_PBES_FUNCTIONS[FIndex] == 29249)
 				{
 					DecryptPBES1(InBuffer, InStartIndex, InCount, OutBuffer, OutStartIndex, ref OutCount, Password);
 				} // else
-				else if (Unit.SB_PKCS5_PBES_FUNCTIONS[FIndex] == 29250)
+				else if (__Global.SB_PKCS5_PBES_FUNCTIONS[FIndex] == 29250)
 				{
 					DecryptPBES2(InBuffer, InStartIndex, InCount, OutBuffer, OutStartIndex, ref OutCount, Password);
 				} // else
 				else
 				{
-					throw new EElPKCS5UnsupportedError(String.Format("Unsupported algorithm: %s", SBStrUtils.Unit.IntToStr(Unit.SB_PKCS5_PBES_FUNCTIONS[FIndex])));
+					throw new EElPKCS5UnsupportedError(String.Format("Unsupported algorithm: %s", SBStrUtils.Unit.IntToStr(__Global.SB_PKCS5_PBES_FUNCTIONS[FIndex])));
 				} // else
 		}
 
@@ -975,17 +1066,17 @@ namespace SBPKCS5
 				{
 					OutCount = InCount + 32;
 				}
-				else if (Unit.SB_PKCS5_PBES_FUNCTIONS[FIndex] == 29249)
+				else if (__Global.SB_PKCS5_PBES_FUNCTIONS[FIndex] == 29249)
 				{
 					EncryptPBES1(InBuffer, InStartIndex, InCount, OutBuffer, OutStartIndex, ref OutCount, Password);
 				} // else
-				else if (Unit.SB_PKCS5_PBES_FUNCTIONS[FIndex] == 29250)
+				else if (__Global.SB_PKCS5_PBES_FUNCTIONS[FIndex] == 29250)
 				{
 					EncryptPBES2(InBuffer, InStartIndex, InCount, OutBuffer, OutStartIndex, ref OutCount, Password);
 				} // else
 				else
 				{
-					throw new EElPKCS5UnsupportedError(String.Format("Unsupported algorithm: %s", SBStrUtils.Unit.IntToStr(Unit.SB_PKCS5_PBES_FUNCTIONS[FIndex])));
+					throw new EElPKCS5UnsupportedError(String.Format("Unsupported algorithm: %s", SBStrUtils.Unit.IntToStr(__Global.SB_PKCS5_PBES_FUNCTIONS[FIndex])));
 				} // else
 		}
 
@@ -1028,12 +1119,12 @@ namespace SBPKCS5
 		public bool IsPRFSupported(int Alg)
 		{
 			bool Result = false;
-			int lastAlg = Unit.SB_PKCS5_PR_FUNCTIONS != null ? Unit.SB_PKCS5_PR_FUNCTIONS.Length - 1 : -1, i = 0;
+			int lastAlg = __Global.SB_PKCS5_PR_FUNCTIONS != null ? __Global.SB_PKCS5_PR_FUNCTIONS.Length - 1 : -1, i = 0;
 			if (i <= lastAlg)
 			{
 			  do
 			  {
-				if (Alg == Unit.SB_PKCS5_PR_FUNCTIONS[i])
+				if (Alg == __Global.SB_PKCS5_PR_FUNCTIONS[i])
 				{
 				  Result = true;
 				  break;
@@ -1053,7 +1144,7 @@ namespace SBPKCS5
 			{
 			  do
 			  {
-				if (Alg == Unit.SB_PKCS5_SUPPORTED_ALGs[i])
+				if (Alg == __Global.SB_PKCS5_SUPPORTED_ALGs[i])
 				{
 				  Result = true;
 				  break;
@@ -1073,7 +1164,7 @@ namespace SBPKCS5
 			{
 			  do
 			  {
-				if (SBUtils.Unit.CompareContent(OID, Unit.SB_PKCS5_SUPPORTED_OIDs[i]))
+				if (SBUtils.Unit.CompareContent(OID, __Global.SB_PKCS5_SUPPORTED_OIDs[i]))
 				{
 				  Result = true;
 				  break;
@@ -1093,9 +1184,9 @@ namespace SBPKCS5
 			{
 			  do
 			  {
-				if (SBUtils.Unit.CompareContent(OID, Unit.SB_PKCS5_SUPPORTED_OIDs[i]))
+				if (SBUtils.Unit.CompareContent(OID, __Global.SB_PKCS5_SUPPORTED_OIDs[i]))
 				{
-				  Result = Unit.SB_PKCS5_SUPPORTED_ALGs[i];
+				  Result = __Global.SB_PKCS5_SUPPORTED_ALGs[i];
 				  break;
 				} // if
 				i++;

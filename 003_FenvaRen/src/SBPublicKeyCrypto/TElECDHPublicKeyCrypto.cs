@@ -219,8 +219,26 @@ namespace SBPublicKeyCrypto
 			FKeyMaterial = Material;
 		}
 
+		/// <summary>
+		/// Uses the default provider of the global default manager.
+		/// </summary>
+		public TElECDHPublicKeyCrypto() : this((SBCryptoProv.TElCustomCryptoProvider)null)
+		{
+		}
+
 		public TElECDHPublicKeyCrypto(TElCustomCryptoProvider CryptoProvider) :
 			base(CryptoProvider)
+		{
+		}
+		/// <summary>
+		/// ECDH has one algorithm, so the OID and algorithm forms only pick the provider.
+		/// </summary>
+		public TElECDHPublicKeyCrypto(byte[] OID, TElCustomCryptoProvider CryptoProvider) :
+			this(CryptoProvider)
+		{
+		}
+		public TElECDHPublicKeyCrypto(int Alg, TElCustomCryptoProvider CryptoProvider) :
+			this(CryptoProvider)
 		{
 		}
 		public TElECDHPublicKeyCrypto(byte[] OID, TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider CryptoProvider) :

@@ -1191,7 +1191,7 @@ namespace SBPublicKeyCrypto
             {
                 throw new EElPublicKeyCryptoError("Key not found");
             }
-            if (__Global.G_CheckKeyIntegrityBeforeUse && (!FKeyMaterial.GetValid()))
+            if (__Global.G_CheckKeyIntegrityBeforeUse && (!FKeyMaterial.Valid))
             {
                 throw new EElPublicKeyCryptoError("The key is invalid");
             }
@@ -1204,6 +1204,13 @@ namespace SBPublicKeyCrypto
         }
 
         public TElPublicKeyCrypto(int Alg, SBCryptoProv.TElCustomCryptoProvider CryptoProvider = null) : this(CryptoProvider)
+        {
+        }
+
+        /// <summary>
+        /// Uses the default provider of the global default manager.
+        /// </summary>
+        public TElPublicKeyCrypto() : this((SBCryptoProv.TElCustomCryptoProvider)null)
         {
         }
 

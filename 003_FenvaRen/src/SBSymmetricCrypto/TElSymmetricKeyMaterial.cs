@@ -67,6 +67,10 @@ namespace SBSymmetricCrypto
 		/// The key is created in the given provider, or in the default provider of the given (or
 		/// the global default) manager, as a generic symmetric key until an algorithm is set.
 		/// </summary>
+		public TElSymmetricKeyMaterial() : this((TElCustomCryptoProvider)null)
+		{
+		}
+
 		public TElSymmetricKeyMaterial(TElCustomCryptoProvider Prov) : this(SBConstants.__Global.SB_ALGORITHM_CNT_SYMMETRIC, null, Prov)
 		{
 		}
@@ -100,6 +104,16 @@ namespace SBSymmetricCrypto
 
 		public TElSymmetricKeyMaterial(TElCustomCryptoKey Key, TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider Prov) : base(Key, Prov)
 		{
+		}
+
+		/// <summary>
+		/// Clears the key value and IV held by the underlying crypto key; the key object itself
+		/// stays assigned.
+		/// </summary>
+		public virtual void Reset()
+		{
+			if (FCryptoKey != null)
+				FCryptoKey.Reset();
 		}
 
 		public override void Destroy()
