@@ -2,7 +2,7 @@
 // SBCMS composes tags from (universal 0x00, constructed 0x20, context-specific 0x80), the TSP client's event
 // types, the certificate validator's host role, OCSP status codes (the responder's 0 good, 1 revoked,
 // 2 unknown) and internal error, the DC error kinds, the CMC reason-flag reader (the inverse of the unit's
-// WriteReasonFlags), Authenticode's little-endian word reader and its opus-info writer (the inverse of LoadOpusInfo).
+// WriteReasonFlags), Authenticode's little-endian word reader, its opus-info writer (the inverse of LoadOpusInfo) and the PE checksum's block update.
 using System;
 using System.IO;
 
@@ -111,6 +111,42 @@ namespace SBAuthenticode
 			if (!string.IsNullOrEmpty(FURL))
 				Parts.Add(SBASN1.__Global.WritePrimitive(0xA1, SBASN1.__Global.WritePrimitive(0x80, SBUtils.__Global.BytesOfString(FURL))));
 			return SBASN1.__Global.WriteArraySequence(Parts.ToArray());
+		}
+	}
+}
+
+namespace SBAuthenticode
+{
+	public partial class TElAuthenticodeChecksum
+	{
+		/// <summary>
+		/// Adds Size bytes of Buffer from Offset to the PE checksum: 16-bit little-endian words summed with the carry
+		/// folded back; an odd last byte waits in FBuffer for the next call (or for Finish).
+		/// </summary>
+		public void Update(byte[] Buffer, int Offset, int Size)
+		{
+			int i = Offset;
+			int End = Offset + Size;
+			if (FBufferUsed && (i < End))
+			{
+				AddWord((uint)(FBuffer | (Buffer[i] << 8)));
+				FBuffer = 0;
+				FBufferUsed = false;
+				i++;
+			}
+			for (; i + 1 < End; i += 2)
+				AddWord((uint)(Buffer[i] | (Buffer[i + 1] << 8)));
+			if (i < End)
+			{
+				FBuffer = Buffer[i];
+				FBufferUsed = true;
+			}
+		}
+
+		private void AddWord(uint Word)
+		{
+			FCurrent += Word;
+			FCurrent = (FCurrent & 0xFFFF) + (FCurrent >> 16);
 		}
 	}
 }
