@@ -111,7 +111,12 @@ namespace SBWinCertStorage
 						Info.pwszProvName = ((MetaClass)GetMetaClass()).GetProviderString(FProvider);
 						Info.dwProvType = ((MetaClass)GetMetaClass()).GetProviderType(FProvider, Certificate.PublicKeyAlgorithm);
 						Info.dwKeySpec = (uint)W.AT_KEYEXCHANGE;
-						Info.dwFlags = SetupAccessRights(FAccessType) & W.CRYPT_MACHINE_KEYSET;
+						switch (FAccessType)
+						{
+							case TSBStorageAccessType.atLocalMachine: case TSBStorageAccessType.atLocalMachineEnterprise: case TSBStorageAccessType.atLocalMachineGroupPolicy: case TSBStorageAccessType.atServices: case TSBStorageAccessType.atUsers:
+								Info.dwFlags = W.CRYPT_MACHINE_KEYSET;
+								break;
+						}
 						ImportKey(Certificate, Info, Exportable, Protected);
 						HasKey = true;
 					}
