@@ -124,8 +124,9 @@ namespace SBEdMath
       SBUtils.__Global.SetLength(ref signedWindow, SCALAR448_WORDS);
       SBUtils.__Global.SetLength(ref adjustment, 28);
 
+      // 112 bytes: SBMove on a uint[] counts elements, so 28 words.
       SBUtils.__Global.SBMove(__Global.SCALARMUL448_FIXED_WINDOW_ADJUSTMENT, 0, adjustment, 0,
-        112);
+        28);
 
       SC448_ConvertToSignedWindowForm(ref signedWindow, scalar,
         SCALAR448_WORDS, adjustment, SCALAR448_WORDS);

@@ -132,13 +132,8 @@ namespace SBEdMath
 		/// <summary>h = a * B, B the base point of edwards25519 (RFC 8032), a a 32-byte little-endian scalar.</summary>
 		public static void GE25519_ScalarMultFixedBase(ref TSBGroupElement25519_P3 h, byte[] a)
 		{
-			BigInteger By = Mod(4 * Inv25519(5), P25519);
-			BigInteger U = Mod((By * By - 1) * Inv25519(Mod(D25519 * By * By + 1, P25519)), P25519);
-			BigInteger Bx = BigInteger.ModPow(U, (P25519 + 3) / 8, P25519);
-			if (Mod(Bx * Bx - U, P25519) != 0)
-				Bx = Mod(Bx * BigInteger.ModPow(2, (P25519 - 1) / 4, P25519), P25519);
-			if (!Bx.IsEven)
-				Bx = P25519 - Bx;
+			BigInteger Bx, By;
+			BasePoint25519(out Bx, out By);
 			BigInteger Scalar = FromLE(a, 0, 32), Rx = 0, Ry = 1;
 			for (int i = 255; i >= 0; i--)
 			{
@@ -150,6 +145,80 @@ namespace SBEdMath
 			h.Y = Element25519(Ry);
 			h.Z = Element25519(1);
 			h.T = Element25519(Mod(Rx * Ry, P25519));
+		}
+
+		static TSBFieldElement448 Element448(BigInteger V)
+		{
+			TSBFieldElement448 h = new TSBFieldElement448();
+			byte[] S = new byte[56];
+			ToLE(Mod(V, P448), S, 0, 56);
+			FE448_FromBytes(ref h, S);
+			return h;
+		}
+
+		static uint[] Words32(BigInteger V, int Count)
+		{
+			uint[] W = new uint[Count];
+			for (int i = 0; i < Count; i++)
+				W[i] = (uint)((V >> (32 * i)) & uint.MaxValue);
+			return W;
+		}
+
+		/// <summary>
+		/// The unit's constants, derived from their definitions: d = -121665/121666 and sqrt(-1) of
+		/// edwards25519 with the odd multiples B..15B of its base point (RFC 8032); the base points
+		/// of edwards448 (RFC 8032) and of Goldilocks (y = 19, the even root for x); the low words
+		/// of the Curve448 group order q = 2^446 - lo; and the two halves of the fixed-window
+		/// adjustment (2^450 - 1) mod q, the even one first, the odd one (adding q) second, as
+		/// SC448_ConvertToSignedWindowForm picks them by the scalar's parity.
+		/// </summary>
+		static __Global()
+		{
+			FE25519_D = Element25519(D25519);
+			FE25519_D2 = Element25519(Mod(2 * D25519, P25519));
+			FE25519_SQRTM1 = Element25519(BigInteger.ModPow(2, (P25519 - 1) / 4, P25519));
+
+			BigInteger Bx, By;
+			BasePoint25519(out Bx, out By);
+			BigInteger B2x, B2y, Px = Bx, Py = By;
+			Add25519(Bx, By, Bx, By, out B2x, out B2y);
+			GE25519_PRECOMP_TABLE2 = new TSBGroupElement25519_Precomp[8];
+			for (int i = 0; i < 8; i++)
+			{
+				GE25519_PRECOMP_TABLE2[i].YplusX = Element25519(Mod(Py + Px, P25519));
+				GE25519_PRECOMP_TABLE2[i].YminusX = Element25519(Mod(Py - Px, P25519));
+				GE25519_PRECOMP_TABLE2[i].xy2d = Element25519(Mod(2 * D25519 * Px * Py, P25519));
+				Add25519(Px, Py, B2x, B2y, out Px, out Py);
+			}
+
+			BASE_POINT448_X = Element448(BigInteger.Parse("224580040295924300187604334099896036246789641632564134246125461686950415467406032909029192869357953282578032075146446173674602635247710"));
+			BASE_POINT448_Y = Element448(BigInteger.Parse("298819210078481492676017930443930673437544040154080242095928241372331506189835876003536878655418784733982303233503462500531545062832660"));
+			BigInteger D448 = P448 - 39081, Y = 19;
+			BigInteger X2 = Mod((1 - Y * Y) * BigInteger.ModPow(Mod(1 - D448 * Y * Y, P448), P448 - 2, P448), P448);
+			BigInteger X = BigInteger.ModPow(X2, (P448 + 1) / 4, P448);
+			if (!X.IsEven)
+				X = P448 - X;
+			BASE_POINT448_GOLDILOCKS_X = Element448(X);
+
+			BigInteger Lo = BigInteger.Parse("13818066809895115352007386748515426880336692474882178609894547503885");
+			BigInteger Q = BigInteger.Pow(2, 446) - Lo;
+			CURVE448_PRIME_ORDER_LOW = Words32(Lo, 7);
+			BigInteger Adj = Mod(BigInteger.Pow(2, 450) - 1, Q);
+			BigInteger AdjEven = Adj.IsEven ? Adj : Adj + Q, AdjOdd = Adj.IsEven ? Adj + Q : Adj;
+			SCALARMUL448_FIXED_WINDOW_ADJUSTMENT = new uint[28];
+			System.Array.Copy(Words32(AdjEven, 14), 0, SCALARMUL448_FIXED_WINDOW_ADJUSTMENT, 0, 14);
+			System.Array.Copy(Words32(AdjOdd, 14), 0, SCALARMUL448_FIXED_WINDOW_ADJUSTMENT, 14, 14);
+		}
+
+		static void BasePoint25519(out BigInteger Bx, out BigInteger By)
+		{
+			By = Mod(4 * Inv25519(5), P25519);
+			BigInteger U = Mod((By * By - 1) * Inv25519(Mod(D25519 * By * By + 1, P25519)), P25519);
+			Bx = BigInteger.ModPow(U, (P25519 + 3) / 8, P25519);
+			if (Mod(Bx * Bx - U, P25519) != 0)
+				Bx = Mod(Bx * BigInteger.ModPow(2, (P25519 - 1) / 4, P25519), P25519);
+			if (!Bx.IsEven)
+				Bx = P25519 - Bx;
 		}
 
 		/// <summary>Reduces the 64-byte little-endian s modulo L into its first 32 bytes.</summary>
