@@ -1,6 +1,7 @@
 // Lost members of SBChSConvBase, written anew: reading a serialized conversion table from the
 // charset resources, building the reverse (UCS to bytes) table that ConvertFromUCS reads, and a
-// little-endian integer reader.
+// little-endian integer reader; reading characters through the table (ConvertToUCS and
+// ConvertBufferToUCS).
 using System.IO;
 
 namespace SBChSConvBase
@@ -25,6 +26,81 @@ namespace SBChSConvBase
             {
                 return (TPlConversionTable)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(Stream);
             }
+        }
+
+        /// <summary>
+        /// One step of the table walk: the byte Code (fShift already taken off) read on page Page.
+        /// Returns 1 with Char set when the byte ends a character, 2 with Page moved on when it is
+        /// a prefix, 0 when it has no mapping. Codes up to MaxDirectMapped on the first page map
+        /// to themselves; a prefix leads to the page whose PriorPageIndex and PriorPageChar name
+        /// it, the chain ConvertFromUCS follows backwards.
+        /// </summary>
+        int TableStep(ref int Page, int Code, out uint Char)
+        {
+            Char = (uint)__Global.UCSCharIllegal;
+            if (Page == 0 && Code <= fTable.MaxDirectMapped)
+            {
+                Char = (uint)Code;
+                return 1;
+            }
+            if (fTable.Pages == null || Page >= fTable.Pages.Length)
+                return 0;
+            TPlConversionPage P = fTable.Pages[Page];
+            if (P.Prefixes != null && Code < P.Prefixes.Length && P.Prefixes[Code])
+            {
+                for (int i = 0; i < fTable.Pages.Length; i++)
+                    if (i != Page && fTable.Pages[i].PriorPageIndex == Page && fTable.Pages[i].PriorPageChar == Code)
+                    {
+                        Page = i;
+                        return 2;
+                    }
+                return 0;
+            }
+            if (P.Chars == null || Code < P.CharsLoIndex || Code > P.CharsHiIndex || Code - P.CharsLoIndex >= P.Chars.Length)
+                return 0;
+            Char = P.Chars[Code - P.CharsLoIndex];
+            return (Char == __Global.UCSCharIllegal) ? 0 : 1;
+        }
+
+        /// <summary>
+        /// Reads one character through the table. Returns the bytes used, or 0 with U+FFFD (the
+        /// bytes pushed back) when the input ends or the bytes have no mapping; an ignored
+        /// character comes back as U+FFFF with its bytes used.
+        /// </summary>
+        public override int ConvertToUCS(Stream Stream, out uint Char)
+        {
+            int Page = 0, Count = 0;
+            bool Exists = false;
+            while (true)
+            {
+                byte B = Buffer.GetByte(Stream, ref Exists);
+                if (!Exists)
+                    break;
+                Count++;
+                int Step = TableStep(ref Page, (byte)(B - fShift), out Char);
+                if (Step == 1)
+                    return Count;
+                if (Step == 0)
+                    break;
+            }
+            Buffer.ReturnBytes(Count);
+            Char = (uint)__Global.UCSCharIllegal;
+            return 0;
+        }
+
+        public override int ConvertBufferToUCS(byte[] Buffer, int Offset, int Count, bool IsLastChunk, out uint Char)
+        {
+            int Page = 0;
+            for (int i = 0; i < Count; i++)
+            {
+                int Step = TableStep(ref Page, (byte)(Buffer[Offset + i] - fShift), out Char);
+                if (Step == 1)
+                    return i + 1;
+                if (Step == 0)
+                    break;
+            }
+            Char = (uint)__Global.UCSCharIllegal;
+            return 0;
         }
 
         /// <summary>
