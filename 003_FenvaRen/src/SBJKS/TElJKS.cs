@@ -24,19 +24,17 @@ using SBBlowfish;
 using SBPEM;
 using SBStrUtils;
 using SBPublicKeyCrypto;
-using SBPKCS11;
 using SBPKCS7;
 using SBPKCS10;
 using SBCryptoProvUtils;
 using SBOCSPCommon;
 using SBCMS;
 using SBOCSPClient;
-using SBPGPKeys;
 
 namespace SBJKS
 {
 	[System.Runtime.InteropServices.ComVisible(true)]
-	public class TElJKS : SBUtils.TSBDisposableBase
+	public partial class TElJKS : SBUtils.TSBDisposableBase
 	{
 		
 		private TJKSEntry[] FEntries;

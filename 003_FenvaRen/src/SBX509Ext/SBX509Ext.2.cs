@@ -2,7 +2,6 @@ using SBStringList;
 using SBConstants;
 using SBPKCS10;
 using SBTypes;
-using SBSocket;
 using SBUtils;
 using System.Runtime.CompilerServices;
 
@@ -47,7 +46,7 @@ namespace SBX509Ext
         public static int Value;
     }
 
-    internal static class TElNetscapeCertType
+    internal static partial class TElNetscapeCertType
     {
         /// <summary>
         /// Cert type set stored as int.
