@@ -211,7 +211,7 @@ namespace SBCMS
 					// PreSerialize receives this flag together with the message's FNew flag.
 					for (int i = 0, stop = (dd.ValidationTimestampCount - 1); i <= stop; i++)
 					{
-						if (dd.get_ValidationTimestamps(i).TimestampType == TSBCMSTimestampType.cvtArchive1 || 
+						if (dd.get_ValidationTimestamps(i).TimestampType == TSBCMSTimestampType.cvtArchive || 
 							dd.get_ValidationTimestamps(i).TimestampType == TSBCMSTimestampType.cvtArchive2)
 						{
 							isnew = false;
@@ -733,13 +733,13 @@ namespace SBCMS
 				case TSBCMSSignatureValidity.csvValid:
 					FLastValidationResult = TSBCMSAdvancedSignatureValidity.casvValid;
 					break;
-				case TSBCMSSignatureValidity.csvSignatureCorrupt:
+				case TSBCMSSignatureValidity.csvInvalid:
 					FLastValidationResult = TSBCMSAdvancedSignatureValidity.casvSignatureCorrupted;
 					break;
 				case TSBCMSSignatureValidity.csvSignerNotFound:
 					FLastValidationResult = TSBCMSAdvancedSignatureValidity.casvSignerNotFound;
 					break;
-				case TSBCMSSignatureValidity.csvFailure:
+				case TSBCMSSignatureValidity.csvGeneralFailure:
 					FLastValidationResult = TSBCMSAdvancedSignatureValidity.casvFailure;
 					break;
 			}
@@ -831,12 +831,12 @@ namespace SBCMS
 			{
 				if (o is TElCMSSignature)
 				{
-					result = e.FindCertificateInStorage((o as TElCMSSignature).CertificateValues);
+					result = e.LocateCertificate((o as TElCMSSignature).CertificateValues);
 					if (result != null)
 						break;
 					if (FInternalCertStorage != null)
 					{
-						result = e.FindCertificateInStorage(FInternalCertStorage);
+						result = e.LocateCertificate(FInternalCertStorage);
 						if (result != null)
 							break;
 					}
@@ -846,16 +846,16 @@ namespace SBCMS
 				{
 					if (o is TElCMSTimestamp)
 					{
-						result = e.FindCertificateInStorage((o as TElCMSTimestamp).Certificates);
+						result = e.LocateCertificate((o as TElCMSTimestamp).Certificates);
 						if (result != null)
 							break;
 						o = (o as TElCMSTimestamp).FSubject;
 					}
 					else if (o is TElSignedCMSMessage)
 					{
-						result = e.FindCertificateInStorage((o as TElSignedCMSMessage).Certificates);
+						result = e.LocateCertificate((o as TElSignedCMSMessage).Certificates);
 						if (result == null)
-							result = e.FindCertificateInStorage((o as TElSignedCMSMessage).CertStorage);
+							result = e.LocateCertificate((o as TElSignedCMSMessage).CertStorage);
 						break;
 					}
 					else
@@ -875,7 +875,7 @@ namespace SBCMS
 					{
 						cl.Options = (short)(cl.Options | 4);
 					}
-					if (FPKCS7Signer.Issuer.IssuerType == TSBPKCS7IssuerType.itIssuerAndSN)
+					if (FPKCS7Signer.Issuer.IssuerType == TSBPKCS7IssuerType.itIssuerAndSerialNumber)
 					{
 						cl.Criteria = 1025;
 						cl.IssuerRDN.Assign(FPKCS7Signer.Issuer.Issuer);

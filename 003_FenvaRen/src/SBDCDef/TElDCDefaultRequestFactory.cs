@@ -101,8 +101,8 @@ public class TElDCDefaultRequestFactory
         R = vMDC.VerifyMDC(TargetMsg, MDCMsg, GetCurrentDCEpoch(), (uint) FRequestExpirationTime, FMDCKey);
         switch (R)
         {
-          case TSBDCMDCVerificationResult.rvrSuccess: Result = TSBDCResponseVerificationResult.rvrSuccess; break;
-          case TSBDCMDCVerificationResult.rvrExpired: Result = TSBDCResponseVerificationResult.rvrExpired; break;
+          case TSBDCMDCVerificationResult.mdcSuccess: Result = TSBDCResponseVerificationResult.rvrSuccess; break;
+          case TSBDCMDCVerificationResult.mdcExpired: Result = TSBDCResponseVerificationResult.rvrExpired; break;
           default: Result = TSBDCResponseVerificationResult.rvrBadSignature; break;
         }
       }
@@ -176,7 +176,7 @@ public class TElDCDefaultRequestFactory
         MemoryStream vMessageStream = new MemoryStream();
         try
         {
-          TElHashFunction vHash = new TElHashFunction(Pars.SecurityParameters.HashAlgorithm, null);
+          TElHashFunction vHash = new TElHashFunction(Pars.SecurityParameters.HashAlgorithm, (SBCryptoProv.TElCustomCryptoProvider)null);
           try
           {
             for (i = 0; i <= vMessages.Count - 1; i++) 
