@@ -58,9 +58,38 @@ namespace SBChSConv
 			SBChSConvBase.__Global.RegisterCharset(CharsetClass);
 		}
 
+		static bool FBuiltInRegistered;
+
+		/// <summary>
+		/// Runs the class constructors of the library's charset classes once, so every charset
+		/// that registers itself there is in the list, as the units' initialization did.
+		/// </summary>
+		static void RegisterBuiltInCharsets()
+		{
+			lock (typeof(TPlCharset))
+			{
+				if (FBuiltInRegistered)
+					return;
+				FBuiltInRegistered = true;
+				Type[] Types;
+				try
+				{
+					Types = typeof(TPlCharset).Assembly.GetTypes();
+				}
+				catch (System.Reflection.ReflectionTypeLoadException E)
+				{
+					Types = E.Types;
+				}
+				foreach (Type T in Types)
+					if (T != null && !T.IsAbstract && typeof(TPlCharset).IsAssignableFrom(T))
+						System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(T.TypeHandle);
+			}
+		}
+
 		/// <summary>A new instance of the registered charset one of whose aliases is Name.</summary>
 		public static IPlCharset CreateCharset(string Name)
 		{
+			RegisterBuiltInCharsets();
 			string Wanted = (Name ?? "").Trim();
 			foreach (TPlCharset.MetaClass Meta in SBChSConvBase.__Global.CharsetsList.ToArray())
 			{

@@ -4,7 +4,7 @@ using SBChSConvBase;
 
 namespace SBChSConv {
   [ComVisible(true)]
-  public class TPlUTF16 : TPlCustomUTF {
+  public partial class TPlUTF16 : TPlCustomUTF {
     static TPlUTF16()
     {
       SBChSConvBase.__Global.RegisterCharset(MetaClass.Instance);

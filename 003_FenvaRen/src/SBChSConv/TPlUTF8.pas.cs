@@ -4,7 +4,7 @@ using SBChSConvBase;
 
 namespace SBChSConv {
   [ComVisible(true)]
-  public class TPlUTF8 : TPlCharset {
+  public partial class TPlUTF8 : TPlCharset {
     /// <summary>
     /// UTF-8 BOM, EF BB BF.
     /// </summary>

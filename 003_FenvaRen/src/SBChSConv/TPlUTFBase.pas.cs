@@ -5,7 +5,7 @@ using SBChSConvBase;
 
 namespace SBChSConv {
   [ComVisible(true)]
-  public class TPlUTF32 : TPlCustomUTF {
+  public partial class TPlUTF32 : TPlCustomUTF {
     static TPlUTF32()
     {
       SBChSConvBase.__Global.RegisterCharset(MetaClass.Instance);

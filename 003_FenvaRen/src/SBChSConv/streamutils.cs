@@ -210,7 +210,7 @@ public class TPlAnsiStringStream : TPlCustomStringStream
 /// Stream over the byte form of a wide string.
 /// </summary>
 [System.Runtime.InteropServices.ComVisible(true)]
-public class TPlWideStringStream : TPlCustomStringStream
+public partial class TPlWideStringStream : TPlCustomStringStream
 {
   protected string GetData()
   {

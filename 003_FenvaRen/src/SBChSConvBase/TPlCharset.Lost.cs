@@ -1,7 +1,8 @@
 // Lost members of SBChSConvBase, written anew: reading a serialized conversion table from the
 // charset resources, building the reverse (UCS to bytes) table that ConvertFromUCS reads, and a
 // little-endian integer reader; reading characters through the table (ConvertToUCS and
-// ConvertBufferToUCS).
+// ConvertBufferToUCS); the table of a single-byte charset from the .NET encoding of the same
+// name, as the charset resources were not recovered.
 using System.IO;
 
 namespace SBChSConvBase
@@ -26,6 +27,52 @@ namespace SBChSConvBase
             {
                 return (TPlConversionTable)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(Stream);
             }
+        }
+
+        /// <summary>
+        /// The table of a single-byte charset taken from the .NET encoding that one of its aliases
+        /// names (tried in order): the leading bytes that decode to themselves are the direct range,
+        /// the rest one page, bytes the encoding does not define illegal. The nil table when no
+        /// alias names a single-byte .NET encoding.
+        /// </summary>
+        protected internal TPlConversionTable GetConversionTableFromEncoding()
+        {
+            System.Text.Encoding Enc = null;
+            foreach (string Alias in (GetAliases() ?? "").Split(','))
+            {
+                if (Alias.Trim().Length == 0)
+                    continue;
+                try
+                {
+                    Enc = System.Text.Encoding.GetEncoding(Alias.Trim(), System.Text.EncoderFallback.ExceptionFallback, new System.Text.DecoderReplacementFallback("\uFFFF"));
+                }
+                catch (System.ArgumentException)
+                {
+                    continue;
+                }
+                catch (System.NotSupportedException)
+                {
+                    continue;
+                }
+                if (Enc.IsSingleByte)
+                    break;
+                Enc = null;
+            }
+            if (Enc == null)
+                return __Global.cNilConvTable;
+            ushort[] Map = new ushort[256];
+            for (int b = 0; b < 256; b++)
+            {
+                string S = Enc.GetString(new byte[] { (byte)b });
+                Map[b] = (S.Length == 1 && S[0] != '\uFFFF') ? S[0] : (ushort)__Global.UCSCharIllegal;
+            }
+            int Direct = -1;
+            while (Direct < 255 && Map[Direct + 1] == Direct + 1)
+                Direct++;
+            ushort[] Chars = new ushort[255 - Direct];
+            System.Array.Copy(Map, Direct + 1, Chars, 0, Chars.Length);
+            TPlConversionPage Page = new TPlConversionPage(Chars, null, new System.Collections.BitArray(256), (byte)System.Math.Min(Direct + 1, 255), 255, 0, 0);
+            return new TPlConversionTable(Direct, 1, new TPlConversionPage[] { Page }, 0, null);
         }
 
         /// <summary>

@@ -503,10 +503,18 @@ namespace SBChSConvBase
                                 {
                                     if ( SBUtils.__Global.DefaultExceptionHandler(ex))
                                         throw;
-                                    throw new SBUtils.ESecureBlackboxError(145410, "Charset ID: \"" + ResID + "\" not defined in resource", ex);
+                                    // Mend: the charset resources were not recovered, so a missing
+                                    // resource falls to the table of the .NET encoding below.
+                                    resStr = null;
                                 }
                                 if (resStr == null)
-                                    throw new SBUtils.ESecureBlackboxError(145410, "Charset ID: \"" + ResID + "\" not defined in resource");
+                                {
+                                    ht1 = UnnamedParam.GetConversionTableFromEncoding();
+                                    if (TPlTableCharset.MetaClass.Instance.IsEqualConversionTables((TPlConversionTable)ht1, __Global.cNilConvTable))
+                                        throw new SBUtils.ESecureBlackboxError(145410, "Charset ID: \"" + ResID + "\" not defined in resource");
+                                    __Global.ConversionTablesHashTable.Add( ResID, ht1);
+                                    return (TPlConversionTable)ht1;
+                                }
                                 resStr.Position = 0;
                                 // An empty resource gives the nil table and is not cached, so it
                                 // is read again on every request.
