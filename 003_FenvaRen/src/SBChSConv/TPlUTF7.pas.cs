@@ -8,7 +8,7 @@ namespace SBChSConv {
   /// filled a 6-bit group.
   /// </summary>
   [ComVisible(true)]
-  public class TPlCustomUTF7 : TPlCharset {
+  public partial class TPlCustomUTF7 : TPlCharset {
     private TPlUTF7State fState;
     private int fTail;
     private int fTailBits;
