@@ -69,6 +69,24 @@ namespace SBCryptoProvBuiltIn
 				TElBuiltInEdDSAPublicKeyCrypto.MetaClass.Instance };
 		}
 
+		internal static TElBuiltInPublicKeyCrypto.MetaClass MetaClassByPKAlgorithm(int Algorithm)
+		{
+			switch (Algorithm)
+			{
+				case 29697: return TElBuiltInRSAPublicKeyCrypto.MetaClass.Instance;      // SB_ALGORITHM_PK_RSA
+				case 29698: return TElBuiltInDSAPublicKeyCrypto.MetaClass.Instance;      // SB_ALGORITHM_PK_DSA
+				case 29699: return TElBuiltInElgamalPublicKeyCrypto.MetaClass.Instance;  // SB_ALGORITHM_PK_ELGAMAL
+				case 29700: return TElBuiltInGOST94PublicKeyCrypto.MetaClass.Instance;   // SB_ALGORITHM_PK_GOST_R3410_1994
+				case 29701:                                                              // SB_ALGORITHM_PK_EC
+				case 29702: return TElBuiltInECDSAPublicKeyCrypto.MetaClass.Instance;    // SB_ALGORITHM_PK_ECDSA
+				case 29703: return TElBuiltInDHPublicKeyCrypto.MetaClass.Instance;       // SB_ALGORITHM_PK_DH
+				case 29705: return TElBuiltInECDHPublicKeyCrypto.MetaClass.Instance;     // SB_ALGORITHM_PK_ECDH
+				case 29706: return TElBuiltInGOST2001PublicKeyCrypto.MetaClass.Instance; // SB_ALGORITHM_PK_GOST_R3410_2001
+				case 29707: return TElBuiltInEdDSAPublicKeyCrypto.MetaClass.Instance;    // SB_ALGORITHM_PK_EDDSA
+				default: return null;
+			}
+		}
+
 		/// <summary>
 		/// Creates the engine for the algorithm class, hands it the key, then applies Params in
 		/// index order (a later duplicate wins).
@@ -95,12 +113,21 @@ namespace SBCryptoProvBuiltIn
 			else if (SBConstants.__Global.IsPublicKeyAlgorithm(FAlgorithm))
 			{
 				FContextType = TSBBuiltInCryptoContextType.ctPublicKey;
-				foreach (TElBuiltInPublicKeyCrypto.MetaClass Cls in PublicKeyClasses())
+				// The provider-level algorithm ids (SB_ALGORITHM_PK_*) select the engine class
+				// and its default form; the classes' own IsAlgorithmSupported(int) speak in
+				// certificate algorithm ids, which are tried after.
+				TElBuiltInPublicKeyCrypto.MetaClass ByPKId = MetaClassByPKAlgorithm(FAlgorithm);
+				if (ByPKId != null)
+					FPKICrypto = (TElBuiltInPublicKeyCrypto)ByPKId.@new();
+				else
 				{
-					if (Cls.IsAlgorithmSupported(FAlgorithm))
+					foreach (TElBuiltInPublicKeyCrypto.MetaClass Cls in PublicKeyClasses())
 					{
-						FPKICrypto = (TElBuiltInPublicKeyCrypto)Cls.@new(FAlgorithm);
-						break;
+						if (Cls.IsAlgorithmSupported(FAlgorithm))
+						{
+							FPKICrypto = (TElBuiltInPublicKeyCrypto)Cls.@new(FAlgorithm);
+							break;
+						}
 					}
 				}
 				if (FPKICrypto == null)

@@ -120,6 +120,10 @@ namespace SBCryptoProvBuiltInPKI
 			}
 			if ((FCryptoProvider != null) && FCryptoProvider.Options.MaxPublicKeySize > 0 && Bits > FCryptoProvider.Options.MaxPublicKeySize)
 				throw new EElBuiltInCryptoProviderError(88071, "Public key is too long");
+			// A QBits of 0 (the key material passes it through when the caller gave none) takes
+			// the FIPS 186 pairing: 160 bits up to a 1024-bit P, 256 above.
+			if (QBits == 0)
+				QBits = (Bits <= 1024) ? 160 : 256;
 			if ((Bits & 63) != 0 || (QBits & 7) != 0 || QBits < 160 || QBits >= Bits)
 				throw new EElBuiltInCryptoProviderError(88095, "Key generation failed");
 			SBDSA.__Global.GenerateKeyParams(Bits, QBits, out FP, out FQ, out FG, out FY, out FX);

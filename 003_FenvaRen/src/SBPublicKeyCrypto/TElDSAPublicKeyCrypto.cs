@@ -211,6 +211,31 @@ namespace SBPublicKeyCrypto
             return false;
         }
 
+        /// <summary>
+        /// Upper bound of the output: a detached signature is a DER SEQUENCE of r and s, each at
+        /// most the byte length of Q plus a sign byte and a two-byte header. Verification writes
+        /// nothing; other operations are not offered.
+        /// </summary>
+        protected internal override int EstimateOutputSize(byte[] InBuffer, int InIndex, int InSize, TSBPublicKeyOperation Operation)
+        {
+            if (!(FKeyMaterial is TElDSAKeyMaterial))
+                throw new EElPublicKeyCryptoError("Bad key material");
+            int QBits = ((TElDSAKeyMaterial)FKeyMaterial).GetQBits();
+            if (QBits <= 0)
+                QBits = 256;
+            int QLen = (QBits + 7) >> 3;
+            switch (Operation)
+            {
+                case TSBPublicKeyOperation.pkoSignDetached:
+                    return ((QLen + 3) << 1) + 4;
+                case TSBPublicKeyOperation.pkoVerify:
+                case TSBPublicKeyOperation.pkoVerifyDetached:
+                    return 0;
+                default:
+                    throw new EElPublicKeyCryptoError("Unsupported operation");
+            }
+        }
+
         protected internal override bool GetSupportsSigning()
         {
             return true;

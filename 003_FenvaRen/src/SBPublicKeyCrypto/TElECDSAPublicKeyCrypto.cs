@@ -286,6 +286,28 @@ namespace SBPublicKeyCrypto
             return false;
         }
 
+        /// <summary>
+        /// Upper bound of the output: r and s are at most one byte longer than a field element
+        /// (an order may exceed the field by a bit); the DER form adds a sign byte and a header to
+        /// each and the SEQUENCE header, the plain form is just the two values.
+        /// </summary>
+        protected internal override int EstimateOutputSize(byte[] InBuffer, int InIndex, int InSize, TSBPublicKeyOperation Operation)
+        {
+            if (!(FKeyMaterial is TElECKeyMaterial))
+                throw new EElPublicKeyCryptoError("Bad key material");
+            int NLen = ((FKeyMaterial.Bits + 7) >> 3) + 1;
+            switch (Operation)
+            {
+                case TSBPublicKeyOperation.pkoSignDetached:
+                    return ((NLen + 3) << 1) + 4;
+                case TSBPublicKeyOperation.pkoVerify:
+                case TSBPublicKeyOperation.pkoVerifyDetached:
+                    return 0;
+                default:
+                    throw new EElPublicKeyCryptoError("Unsupported operation");
+            }
+        }
+
         protected internal override bool GetSupportsSigning()
         {
             return true;

@@ -409,6 +409,31 @@ namespace SBPublicKeyCrypto
 			return true;
 		}
 
+		/// <summary>
+		/// Upper bound of the output: a signature or ciphertext is a pair of values below P, at
+		/// most the byte length of P each plus a sign byte and a header, inside a SEQUENCE. A
+		/// decrypted message is shorter than P.
+		/// </summary>
+		protected internal override int EstimateOutputSize(byte[] InBuffer, int InIndex, int InSize, TSBPublicKeyOperation Operation)
+		{
+			if (FKeyMaterial == null)
+				throw new EElPublicKeyCryptoError("Bad key material");
+			int PLen = (FKeyMaterial.Bits + 7) >> 3;
+			switch (Operation)
+			{
+				case TSBPublicKeyOperation.pkoSignDetached:
+				case TSBPublicKeyOperation.pkoEncrypt:
+					return ((PLen + 4) << 1) + 6;
+				case TSBPublicKeyOperation.pkoDecrypt:
+					return PLen;
+				case TSBPublicKeyOperation.pkoVerify:
+				case TSBPublicKeyOperation.pkoVerifyDetached:
+					return 0;
+				default:
+					throw new EElPublicKeyCryptoError("Unsupported operation");
+			}
+		}
+
 		protected internal override bool GetSupportsSigning()
 		{
 			return true;

@@ -355,6 +355,24 @@ namespace SBPublicKeyCrypto
     return false;
   }
 
+  /// <summary>
+  /// Upper bound of the output: a GOST R 34.10-94 signature is s and r at the byte length of
+  /// Q (256 bits), 64 bytes; twice the key's byte length is allowed for larger parameter sets.
+  /// </summary>
+  protected internal override int EstimateOutputSize(byte[] InBuffer, int InIndex, int InSize, TSBPublicKeyOperation Operation) {
+    if (FKeyMaterial == null)
+      throw new EElPublicKeyCryptoError("Bad key material");
+    switch (Operation) {
+      case TSBPublicKeyOperation.pkoSignDetached:
+        return System.Math.Max(64, ((FKeyMaterial.Bits + 7) >> 3) << 1);
+      case TSBPublicKeyOperation.pkoVerify:
+      case TSBPublicKeyOperation.pkoVerifyDetached:
+        return 0;
+      default:
+        throw new EElPublicKeyCryptoError("Unsupported operation");
+    }
+  }
+
   protected internal override bool GetSupportsSigning() {
     return true;
   }
