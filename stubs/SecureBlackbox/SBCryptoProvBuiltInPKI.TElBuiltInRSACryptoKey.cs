@@ -103,7 +103,8 @@ namespace SBCryptoProvBuiltInPKI
 			FSecretKey = false;
 			FKeyFormat = EmptyArray();
 			FHashAlgorithm = EmptyArray();
-			FMGFAlgorithm = EmptyArray();
+			// PSS and OAEP default to MGF1 (over the signature's own hash).
+			FMGFAlgorithm = CloneArray((byte[])SBConstants.__Global.SB_OID_MGF1);
 			FStrLabel = EmptyArray();
 			FSaltSize = 0;
 			FTrailerField = 1;

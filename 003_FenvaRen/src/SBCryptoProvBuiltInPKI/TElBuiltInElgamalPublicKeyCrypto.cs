@@ -676,6 +676,28 @@ namespace SBCryptoProvBuiltInPKI
 			}
 		}
 
+		/// <summary>
+		/// Upper bound of the output: a ciphertext or signature is the pair (A, B), each below P,
+		/// DER-encoded as a SEQUENCE of two INTEGERs; a decrypted block is shorter than P.
+		/// </summary>
+		public override long EstimateOutputSize(byte[] InBuffer, long InIndex, long InSize, TSBBuiltInPublicKeyOperation Operation)
+		{
+			if (KeyMaterial == null)
+				throw new SBCryptoProvBuiltIn.EElBuiltInCryptoProviderError(88070, "Bad key material");
+			long PLen = (KeyMaterial.Bits + 7) >> 3;
+			switch (Operation)
+			{
+				case TSBBuiltInPublicKeyOperation.pkoEncrypt:
+				case TSBBuiltInPublicKeyOperation.pkoSign:
+				case TSBBuiltInPublicKeyOperation.pkoSignDetached:
+					return ((PLen + 4) << 1) + 6;
+				case TSBBuiltInPublicKeyOperation.pkoDecrypt:
+					return PLen;
+				default:
+					return 0;
+			}
+		}
+
 		public override TElBuiltInPublicKeyCrypto.MetaClass GetMetaClass()
 		{
 			return TElBuiltInElgamalPublicKeyCrypto.MetaClass.fInstance;

@@ -397,6 +397,9 @@ namespace SBSymmetricCrypto
 			FMACAlgorithm = SBConstants.__Global.SB_ALGORITHM_UNKNOWN;
 			FMode = Mode;
 			FAlgOID = AlgOID;
+			// AEAD defaults as in the algorithm constructors.
+			FNonce = SBUtils.__Global.EmptyArray();
+			FTagSize = 16;
 			Init();	
 		}
 		
@@ -423,6 +426,9 @@ namespace SBSymmetricCrypto
 			FAlgOID = SBUtils.__Global.EmptyArray();
 			FMACAlgorithm = SBConstants.__Global.SB_ALGORITHM_UNKNOWN;
 			FAlgID = SBConstants.__Global.SB_ALGORITHM_UNKNOWN;
+			// AEAD defaults as in the algorithm constructors.
+			FNonce = SBUtils.__Global.EmptyArray();
+			FTagSize = 16;
 			Init();	
 		}
 		
@@ -440,6 +446,9 @@ namespace SBSymmetricCrypto
 			FMACAlgorithm = SBConstants.__Global.SB_ALGORITHM_UNKNOWN;
 			FMode = Mode;
 			FAlgOID = SBUtils.__Global.EmptyArray();
+			// AEAD defaults as in the algorithm constructors.
+			FNonce = SBUtils.__Global.EmptyArray();
+			FTagSize = 16;
 			Init();	
 		}
 		
@@ -457,6 +466,9 @@ namespace SBSymmetricCrypto
 			FMACAlgorithm = SBConstants.__Global.SB_ALGORITHM_UNKNOWN;
 			FMode = Mode;
 			FAlgOID = AlgOID;
+			// AEAD defaults as in the algorithm constructors.
+			FNonce = SBUtils.__Global.EmptyArray();
+			FTagSize = 16;
 			Init();	
 		}
 		
@@ -479,6 +491,9 @@ namespace SBSymmetricCrypto
 			FAlgOID = SBUtils.__Global.EmptyArray();
 			FMACAlgorithm = SBConstants.__Global.SB_ALGORITHM_UNKNOWN;
 			FAlgID = SBConstants.__Global.SB_ALGORITHM_UNKNOWN;
+			// AEAD defaults as in the algorithm constructors.
+			FNonce = SBUtils.__Global.EmptyArray();
+			FTagSize = 16;
 			Init();	
 		}
 		
@@ -516,6 +531,9 @@ namespace SBSymmetricCrypto
 			FMACAlgorithm = MacAlgID;
 			FMode = Mode;
 			FAlgOID = SBUtils.__Global.EmptyArray();
+			// AEAD defaults as in the algorithm constructors.
+			FNonce = SBUtils.__Global.EmptyArray();
+			FTagSize = 16;
 			Init();	
 		}		
 		
