@@ -217,8 +217,8 @@ namespace SBCryptoProvBuiltInPKI
 			SetLength(ref E, ESize);
 			if ((MSize == 0) || !SBRSA.__Global.DecodePublicKey(Blob, ref M, ref MSize, ref E, ref ESize, ref AlgID, Inner))
 				throw new EElBuiltInCryptoProviderError(88070, "Invalid key material");
-			FM = CloneArray(M, 0, MSize);
-			FE = CloneArray(E, 0, ESize);
+			FM = SBCryptoProvBuiltInPKI.__Global.TrimParam(CloneArray(M, 0, MSize));
+			FE = SBCryptoProvBuiltInPKI.__Global.TrimParam(CloneArray(E, 0, ESize));
 			UpdateKeyStatus();
 		}
 
@@ -243,11 +243,11 @@ namespace SBCryptoProvBuiltInPKI
 			if (SBRSA.__Global.DecodePrivateKey(Blob, ref M, ref MSize, ref E, ref ESize, ref D, ref DSize, ref P, ref PSize, ref Q, ref QSize,
 				ref E1, ref E1Size, ref E2, ref E2Size, ref U, ref USize))
 			{
-				FPrime1 = CloneArray(P, 0, PSize);
-				FPrime2 = CloneArray(Q, 0, QSize);
-				FExp1 = CloneArray(E1, 0, E1Size);
-				FExp2 = CloneArray(E2, 0, E2Size);
-				FCoef = CloneArray(U, 0, USize);
+				FPrime1 = SBCryptoProvBuiltInPKI.__Global.TrimParam(CloneArray(P, 0, PSize));
+				FPrime2 = SBCryptoProvBuiltInPKI.__Global.TrimParam(CloneArray(Q, 0, QSize));
+				FExp1 = SBCryptoProvBuiltInPKI.__Global.TrimParam(CloneArray(E1, 0, E1Size));
+				FExp2 = SBCryptoProvBuiltInPKI.__Global.TrimParam(CloneArray(E2, 0, E2Size));
+				FCoef = SBCryptoProvBuiltInPKI.__Global.TrimParam(CloneArray(U, 0, USize));
 			}
 			else
 			{
@@ -261,9 +261,9 @@ namespace SBCryptoProvBuiltInPKI
 					throw new EElBuiltInCryptoProviderError(88070, "Invalid key material");
 				ClearCRT();
 			}
-			FM = CloneArray(M, 0, MSize);
-			FE = CloneArray(E, 0, ESize);
-			FD = CloneArray(D, 0, DSize);
+			FM = SBCryptoProvBuiltInPKI.__Global.TrimParam(CloneArray(M, 0, MSize));
+			FE = SBCryptoProvBuiltInPKI.__Global.TrimParam(CloneArray(E, 0, ESize));
+			FD = SBCryptoProvBuiltInPKI.__Global.TrimParam(CloneArray(D, 0, DSize));
 			UpdateKeyStatus();
 		}
 
@@ -396,17 +396,17 @@ namespace SBCryptoProvBuiltInPKI
 		{
 			if (CompareContent(PropID, SB_KEYPROP_RSA_M))
 			{
-				FM = CloneArray(Value);
+				FM = SBCryptoProvBuiltInPKI.__Global.TrimParam(CloneArray(Value));
 				UpdateKeyStatus();
 			}
 			else if (CompareContent(PropID, SB_KEYPROP_RSA_E))
 			{
-				FE = CloneArray(Value);
+				FE = SBCryptoProvBuiltInPKI.__Global.TrimParam(CloneArray(Value));
 				UpdateKeyStatus();
 			}
 			else if (CompareContent(PropID, SB_KEYPROP_RSA_D))
 			{
-				FD = CloneArray(Value);
+				FD = SBCryptoProvBuiltInPKI.__Global.TrimParam(CloneArray(Value));
 				ClearCRT();
 				UpdateKeyStatus();
 			}
