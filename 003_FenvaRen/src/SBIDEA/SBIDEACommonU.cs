@@ -9,20 +9,17 @@ using SBDES;
 using SBBlowfish;
 using SBCAST128;
 using SBStrUtils;
-using SBDSA;
-using SBPEM;
 using SBAES;
 using SBRC2;
 using SBIDEA;
 using SBRC4;
-using SBX509Ext;
 using SBWhirlpool;
 
 
 namespace SBIDEA
 {
 	[ComVisible(true)]
-	public class __Global
+	public partial class __Global
 	{
 		public static bool IdeaEnabled = true;
 		public const int TIDEAExpandedKeyLength = 52;
