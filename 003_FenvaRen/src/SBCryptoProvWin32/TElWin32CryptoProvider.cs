@@ -6,13 +6,10 @@ using System.Security;
 using System.Security.Cryptography;
 using SBUtils;
 using SBWinCrypt;
-using SBCustomCertStorage;
-using SBX509;
 using SBASN1;
 using SBASN1Tree;
 using SBMath;
 using SBConstants;
-using SBPKCS7;
 using SBDSA;
 using SBCryptoProvWin32;
 using SBCryptoProv;
@@ -1012,7 +1009,7 @@ namespace SBCryptoProvWin32
         {
             if (!((Context) is TElWin32CryptoContext))
                 throw new EElWin32CryptoProviderError(88074, "Invalid context");
-            if (((TElWin32CryptoContext)(Context)).FContextType == TSBWin32CryptoContextOperation.ccoSignDetached)
+            if (((TElWin32CryptoContext)(Context)).FOperation == TSBWin32CryptoContextOperation.ccoSignDetached)
                 if (OutBuffer != null)
                 {
                     TElWin32CryptoContext winCtx = (TElWin32CryptoContext)(Context);
@@ -1039,7 +1036,7 @@ namespace SBCryptoProvWin32
         {
             if (!((Context) is TElWin32CryptoContext))
                 throw new EElWin32CryptoProviderError(88074, "Invalid context");
-            if (((TElWin32CryptoContext)(Context)).FContextType == TSBWin32CryptoContextOperation.ccoSignDetached)
+            if (((TElWin32CryptoContext)(Context)).FOperation == TSBWin32CryptoContextOperation.ccoSignDetached)
                 if (OutBuffer != null)
                 {
                     TElWin32CryptoContext winCtx = (TElWin32CryptoContext)(Context);
@@ -1067,7 +1064,7 @@ namespace SBCryptoProvWin32
             byte[] hashBytes = null;
             if (!((Context) is TElWin32CryptoContext))
                 throw new EElWin32CryptoProviderError(88074, "Invalid context");
-            if (((TElWin32CryptoContext)(Context)).FContextType == TSBWin32CryptoContextOperation.ccoSignDetached)
+            if (((TElWin32CryptoContext)(Context)).FOperation == TSBWin32CryptoContextOperation.ccoSignDetached)
             {
                 TElWin32CryptoContext winCtx = (TElWin32CryptoContext)(Context);
                 if (((winCtx.FSignSource == null) ? 0 : ((System.Array)winCtx.FSignSource).Length) == 0)
@@ -1130,7 +1127,7 @@ namespace SBCryptoProvWin32
             if (!((Context) is TElWin32CryptoContext))
                 throw new EElWin32CryptoProviderError(88074, "Invalid context");
             int result;
-            if (((TElWin32CryptoContext)(Context)).FContextType == TSBWin32CryptoContextOperation.ccoSignDetached)
+            if (((TElWin32CryptoContext)(Context)).FOperation == TSBWin32CryptoContextOperation.ccoSignDetached)
             {
                 TElWin32CryptoContext winCtx = (TElWin32CryptoContext)(Context);
                 if (winCtx.FOperationDone)

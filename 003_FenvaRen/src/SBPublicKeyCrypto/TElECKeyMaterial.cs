@@ -10,7 +10,6 @@ using SBASN1Tree;
 using SBUtils;
 
 using SBConstants;
-using SBCustomCertStorage;
 
 using SBRDN;
 
@@ -424,6 +423,13 @@ namespace SBPublicKeyCrypto
 			FCryptoKey.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_HYBRID_POINTS, SBCryptoProvUtils.__Global.GetBufferFromBool(Value));
 		}
 		
+		/// <summary>
+		/// Uses the default provider of the global default manager.
+		/// </summary>
+		public TElECKeyMaterial() : this((SBCryptoProv.TElCustomCryptoProvider)null)
+		{
+		}
+
 		/// <summary>
 		/// Creates an instance of TElECKeyMaterial with Prov as its Crypto Provider.
 		/// </summary>

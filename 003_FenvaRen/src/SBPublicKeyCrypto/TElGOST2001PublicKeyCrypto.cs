@@ -8,17 +8,12 @@ namespace SBPublicKeyCrypto
 	using SBUtils;
 	using SBConstants;
 	using SBRDN;
-	using SBX509;
-	using SBX509Ext;
 	using SBAlgorithmIdentifier;
-	using SBCRL;
 	using SBASN1;
 	using SBCryptoProv;
 	using SBMath;
 	using SBRandom;
 	using SBStrUtils;
-	using SBCustomCertStorage;
-	using SBWinCertStorage;
 	
 	[SBTypes.PopulateAsyncMethods(true)]
 	[System.Runtime.InteropServices.ComVisible(true)]
@@ -573,6 +568,13 @@ namespace SBPublicKeyCrypto
 			FHashAlg = SB_ALGORITHM_DGST_GOSTR3411;
 		}
 		
+		/// <summary>
+		/// Uses the default provider of the global default manager.
+		/// </summary>
+		public TElGOST2001PublicKeyCrypto() : this((SBCryptoProv.TElCustomCryptoProvider)null)
+		{
+		}
+
 		/// <summary>
 		/// With no algorithm given, the GOST 2001 sign id is used.
 		/// </summary>

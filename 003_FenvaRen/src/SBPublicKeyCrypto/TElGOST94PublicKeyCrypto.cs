@@ -1,9 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using SBSharedResource;
-using SBX509;
 using SBASN1Tree;
-using SBPKCS11;
 using SBASN1;
 using SBConstants;
 using SBRandom;
@@ -398,6 +396,13 @@ namespace SBPublicKeyCrypto
     }
 
     FHashAlg = 28940;
+  }
+
+  /// <summary>
+  /// Uses the default provider of the global default manager.
+  /// </summary>
+  public TElGOST94PublicKeyCrypto() : this((SBCryptoProv.TElCustomCryptoProvider)null)
+  {
   }
 
   /// <summary>
