@@ -1,8 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 
-using SBCryptoProv;
-using SBPublicKeyCrypto;
 using SBUtils;
 using SBConstants;
 using SBStrUtils;

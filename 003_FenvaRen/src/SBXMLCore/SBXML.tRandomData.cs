@@ -1,7 +1,7 @@
 using Microsoft.Win32;
 using SBUtils;
 using SBStrUtils;
-namespace SBXMLCore
+namespace SBXMLDefs
 {
 	using SBXMLDefs;
 
