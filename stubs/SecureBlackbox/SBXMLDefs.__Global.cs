@@ -15,6 +15,11 @@ namespace SBXMLDefs
 		{
 			DefaultVersion = ADefaultVersion;
 		}
+
+		public bool IsEqual(string URI)
+		{
+			return URI == DefaultVersion;
+		}
 	}
 
 	[ComVisible(true)]

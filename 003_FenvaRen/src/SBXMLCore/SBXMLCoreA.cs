@@ -5,8 +5,6 @@ using System.Net.Sockets;
 using SBXMLDefs;
 using SBUtils;
 using SBSHA;
-using SBPEM;
-using SBPKCS5;
 using SBSHA3;
 
 namespace SBXMLCore

@@ -1103,7 +1103,7 @@ namespace SBXMLCore
 					Parser().NextChar();
 					// Only digit-class characters are taken as the version, so a value such as
 					// "1.0" depends on what ilCdigit accepts.
-					FXMLVersion = Parser().GetWhile((uint)ilNameChars.ilCdigit);
+					FXMLVersion = Parser().GetWhile((int)ilNameChars.ilCdigit);
 					Parser().ExpectString(new string(quote, 1));
 				}
 				else
@@ -1130,7 +1130,7 @@ namespace SBXMLCore
 							Parser().RaiseExc("ParseStartUp: expected letter (A-Z,a-z)");
 						}
 
-						FOriginalEncoding = Parser().GetWhile((uint)ilNameChars.ilBaseChar);
+						FOriginalEncoding = Parser().GetWhile((int)ilNameChars.ilBaseChar);
 						Parser().ExpectString(new string(quote, 1));
 
 						// Switch codecs only when the declared name differs from the current

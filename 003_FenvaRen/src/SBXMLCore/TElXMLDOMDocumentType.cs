@@ -3,10 +3,7 @@ using System.Runtime;
 using System.Runtime.InteropServices;
 using SBUtils;
 using SBStrUtils;
-using SBHashFunction;
 using SBXMLDefs;
-using SBCustomCertStorage;
-using SBCryptoProv;
 using SBXMLCharsets;
 using SBXMLUtils;
 

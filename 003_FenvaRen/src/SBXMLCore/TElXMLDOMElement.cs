@@ -252,7 +252,7 @@ namespace SBXMLCore
 							{
 								break;
 							}
-							else if (SBXMLUtils.__Global.isXMLnmtok1(Parser().Last) == false)
+							else if (SBXMLCore.__Global.isXMLnmtok1(Parser().Last) == false)
 							{
 								Parser().RaiseExc("TElXMLDOMElement: name expected");
 							}

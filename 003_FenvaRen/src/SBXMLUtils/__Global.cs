@@ -911,15 +911,15 @@ namespace SBXMLUtils
                 if (((dd != null) ? dd.Length : 0) == 1)
                     dd = "0" + dd;
 
-                if (Format == TSBXMLDateTimeFormat.ttfYear)
+                if (Format == TSBXMLDateTimeFormat.xdfYear)
                     return Retval = yy;
 
-                if (Format == TSBXMLDateTimeFormat.ttfYearMonth)
+                if (Format == TSBXMLDateTimeFormat.xdfYearMonth)
                     return Retval = yy + "-" + mm;
 
                 Retval = yy + "-" + mm + "-" + dd;
 
-                if (Format == TSBXMLDateTimeFormat.ttfDate)
+                if (Format == TSBXMLDateTimeFormat.xdfFullDate)
                     return Retval;
 
                 if (TimeZoneOffset == 0)
@@ -973,13 +973,13 @@ namespace SBXMLUtils
                     f = "0" + f;
                 }
 
-                if (Format == TSBXMLDateTimeFormat.ttfDateTimeHourMinute)
+                if (Format == TSBXMLDateTimeFormat.xdfDateHoursMinutes)
                     return Retval = Retval + "T" + yy + ":" + mm + h;
 
-                if (Format == TSBXMLDateTimeFormat.ttfDateTimeHourMinuteSecond)
+                if (Format == TSBXMLDateTimeFormat.xdfDateTimeWithSeconds)
                     return Retval = Retval + "T" + yy + ":" + mm + ":" + dd + h;
 
-                if (Format == TSBXMLDateTimeFormat.ttfDateTimeMs)
+                if (Format == TSBXMLDateTimeFormat.xdfDateTimeWithSecondFraction)
                     f = SBStrUtils.__Global.StringSubstring(f, 0, 1);
 
                 Retval = Retval + "T" + yy + ":" + mm + ":" + dd + "." + f + h;
@@ -1149,18 +1149,18 @@ namespace SBXMLUtils
         {
             string Retval;
 
-            if ((Format == TSBXMLDateTimeFormat.ttfDateTime)
-                || (Format == TSBXMLDateTimeFormat.ttfDateTimeMs))
+            if ((Format == TSBXMLDateTimeFormat.xdfFullDateTime)
+                || (Format == TSBXMLDateTimeFormat.xdfDateTimeWithSecondFraction))
                 Retval = "YYYY-MM-DDThh:mm:ss.sTZD";
-            else if (Format == TSBXMLDateTimeFormat.ttfDate)
+            else if (Format == TSBXMLDateTimeFormat.xdfFullDate)
                 Retval = "YYYY-MM-DD";
-            else if (Format == TSBXMLDateTimeFormat.ttfYear)
+            else if (Format == TSBXMLDateTimeFormat.xdfYear)
                 Retval = "YYYY";
-            else if (Format == TSBXMLDateTimeFormat.ttfYearMonth)
+            else if (Format == TSBXMLDateTimeFormat.xdfYearMonth)
                 Retval = "YYYY-MM";
-            else if (Format == TSBXMLDateTimeFormat.ttfDateTimeHourMinute)
+            else if (Format == TSBXMLDateTimeFormat.xdfDateHoursMinutes)
                 Retval = "YYYY-MM-DDThh:mmTZD";
-            else if (Format == TSBXMLDateTimeFormat.ttfDateTimeHourMinuteSecond)
+            else if (Format == TSBXMLDateTimeFormat.xdfDateTimeWithSeconds)
                 Retval = "YYYY-MM-DDThh:mm:ssTZD";
             else throw new EElXMLError(725253, SXMLUnsupportedDateTimeFormat);
 
