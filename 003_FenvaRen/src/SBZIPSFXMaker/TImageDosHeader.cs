@@ -5,7 +5,7 @@ namespace SBZIPSFXMaker
 	/// <summary>
 	/// DOS header of an executable, 64 bytes on disk.
 	/// </summary>
-	internal struct TImageDosHeader
+	internal partial struct TImageDosHeader
 	{
 		
 		// === Class Variable Declarations ===

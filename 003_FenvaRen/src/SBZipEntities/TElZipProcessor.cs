@@ -5,6 +5,8 @@ using System.Runtime.InteropServices;
 using SBUtils;
 using SBZipUtils;
 using SBZipEntities;
+using PInvoke = SBUtils.__Global;
+using ZipUtils = SBZipUtils.__Global;
 
 namespace SBZipEntities
 {

@@ -12,7 +12,7 @@ using SBCRC;
 	/// same members under a second name.
 	/// </summary>
 	[System.Runtime.InteropServices.ComVisible(true)]
-	public class __Global
+	public partial class __Global
 	{
 		/// <summary>
 		/// Record signatures, read as little-endian 32-bit values. Each decimal value equals the
