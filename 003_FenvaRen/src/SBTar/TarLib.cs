@@ -171,9 +171,7 @@ public class TElTarReaderLow : TSBDisposableBase
 			SBUtils.__Global.ReleaseArray(ref FTarContent[i].UStar.DevMinor);
 		}
 		
-		object contentObject = FTarContent;
-		SBUtils.__Global.SetLength(ref contentObject, 0);
-		FTarContent = (TElTarEntryLow[])contentObject;
+		SBUtils.__Global.SetLength(ref FTarContent, 0);
 		base.Destroy();
 	}
 	
@@ -235,26 +233,20 @@ public class TElTarReaderLow : TSBDisposableBase
 	/// </summary>
 	public void LoadLibrary()
 	{
-		object contentObject = FTarContent;
-		SBUtils.__Global.SetLength(ref contentObject, ((FTarContent != null) ? FTarContent.Length : 0) + 1);
-		FTarContent = (TElTarEntryLow[])contentObject;
+		SBUtils.__Global.SetLength(ref FTarContent, ((FTarContent != null) ? FTarContent.Length : 0) + 1);
 		__Global.FillItem(ref FTarContent[((FTarContent != null) ? FTarContent.Length : 0) - 1]);
 		FTarContent[((FTarContent != null) ? FTarContent.Length : 0) - 1].FilePos = ReadNextItem(ref FTarContent[((FTarContent != null) ? FTarContent.Length : 0) - 1], true);
 		
 		while (FTarContent[((FTarContent != null) ? FTarContent.Length : 0) - 1].FilePos > 0)
 		{
-			contentObject = FTarContent;
-			SBUtils.__Global.SetLength(ref contentObject, ((FTarContent != null) ? FTarContent.Length : 0) + 1);
-			FTarContent = (TElTarEntryLow[])contentObject;
+			SBUtils.__Global.SetLength(ref FTarContent, ((FTarContent != null) ? FTarContent.Length : 0) + 1);
 			__Global.FillItem(ref FTarContent[((FTarContent != null) ? FTarContent.Length : 0) - 1]);
 			FTarContent[((FTarContent != null) ? FTarContent.Length : 0) - 1].FilePos = ReadNextItem(ref FTarContent[((FTarContent != null) ? FTarContent.Length : 0) - 1], true);
 		}
 		
 		// Drops the final slot, which holds the terminator or the failed read rather than an
 		// entry. An archive that is empty or unreadable from the start ends with zero entries.
-		contentObject = FTarContent;
-		SBUtils.__Global.SetLength(ref contentObject, ((FTarContent != null) ? FTarContent.Length : 0) - 1);
-		FTarContent = (TElTarEntryLow[])contentObject;
+		SBUtils.__Global.SetLength(ref FTarContent, ((FTarContent != null) ? FTarContent.Length : 0) - 1);
 		
 		if (((FTarContent != null) ? FTarContent.Length : 0) > 0 && FTarContent[((FTarContent != null) ? FTarContent.Length : 0) - 1].FilePos == -1)
 			throw new EElTarErrorLow(string.Format("Corrupted data", ""));

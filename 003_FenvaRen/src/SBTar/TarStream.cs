@@ -1,4 +1,3 @@
-using SBCryptoProv;
 using SBStrUtils;
 using SBUtils;
 using System;
@@ -11,7 +10,7 @@ namespace SBTar
     /// Shared TAR constants and the conversion helpers used to read and write header records.
     /// </summary>
     [ComVisible(true)]
-    public class __Global
+    public partial class __Global
     {
         public const string SErrorCreateTarFile = "TAR file can't be created";
         public const string SErrorCreateFile = "File can't be created";
