@@ -5,7 +5,7 @@ namespace SBArcTar
     [SBTypes.PopulateAsyncMethodsAttribute(true)]
     [System.ComponentModel.ToolboxItem(true)]
     [System.Runtime.InteropServices.ComVisible(true)]
-    public class TElTarWriter : SBArcTar.TElTarReader
+    public partial class TElTarWriter : SBArcTar.TElTarReader
     {
         protected internal bool FCompressing;
         protected internal bool FNewArchive;
@@ -21,13 +21,13 @@ namespace SBArcTar
         protected internal int FTarUID;
         protected internal int FTarGID;
         protected internal uint FCompressionLevel;
-        protected internal SBArcTarTypes.TSBTarCompressionStreamNeededEvent FOnCompressionStreamNeeded;
-        protected internal SBArcTarTypes.TSBTarCompressionStartEvent FOnCompressionStart;
-        protected internal SBArcTarTypes.TSBTarCompressionFinishedEvent FOnCompressionFinished;
-        protected internal SBArcTarTypes.TSBTarCompressionTarToGZipStartEvent FOnCompressionTarToGZipStart;
-        protected internal SBArcTarTypes.TSBTarCompressionTarToGZipFinishedEvent FOnCompressionTarToGZipFinished;
-        protected internal SBArcTarTypes.TSBTarCompressionTarToBZip2StartEvent FOnCompressionTarToBZip2Start;
-        protected internal SBArcTarTypes.TSBTarCompressionTarToBZip2FinishedEvent FOnCompressionTarToBZip2Finished;
+        protected internal SBArcTar.TSBTarCompressionStreamNeededEvent FOnCompressionStreamNeeded;
+        protected internal SBArcTar.TSBTarCompressionStartEvent FOnCompressionStart;
+        protected internal SBArcTar.TSBTarCompressionFinishedEvent FOnCompressionFinished;
+        protected internal SBArcTar.TSBTarCompressionTarToGZipStartEvent FOnCompressionTarToGZipStart;
+        protected internal SBArcTar.TSBTarCompressionTarToGZipFinishedEvent FOnCompressionTarToGZipFinished;
+        protected internal SBArcTar.TSBTarCompressionTarToBZip2StartEvent FOnCompressionTarToBZip2Start;
+        protected internal SBArcTar.TSBTarCompressionTarToBZip2FinishedEvent FOnCompressionTarToBZip2Finished;
         protected internal void DoCompressProgress(object Sender, ulong Processed, ulong Total, ref bool Cancel)
         {
             if (this.FOnProgress != null)
@@ -169,7 +169,7 @@ namespace SBArcTar
 
                 // The compression level is checked only when a compression method is selected.
                 // Valid levels are 1 to 9, and the default set in the constructor is 6.
-                if (((this.FCompressionMethod != SBArcTarTypes.TSBTarCompressionMethod.cmNone) && ((this.FCompressionLevel < 1) || (this.FCompressionLevel > 9))))
+                if (((this.FCompressionMethod != SBArcTar.TSBTarCompressMethod.cmNone) && ((this.FCompressionLevel < 1) || (this.FCompressionLevel > 9))))
                 {
                     throw new SBTarUtils.EElTarError("Invalid compression level");
                 }
@@ -271,7 +271,7 @@ namespace SBArcTar
         protected internal void InternalFinishCompression()
         {
             {
-                if (this.FCompressionMethod == SBArcTarTypes.TSBTarCompressionMethod.cmNone)
+                if (this.FCompressionMethod == SBArcTar.TSBTarCompressMethod.cmNone)
                 {
                     // Without compression, the tar image is copied as it is to the destination at
                     // the remembered start offset.
@@ -285,7 +285,7 @@ namespace SBArcTar
                     try
                     {
                         {
-                            if (this.FCompressionMethod == SBArcTarTypes.TSBTarCompressionMethod.cmGZip)
+                            if (this.FCompressionMethod == SBArcTar.TSBTarCompressMethod.cmGZip)
                             {
                                 this.CompressGZip(ref OutputStream);
                             }
@@ -620,13 +620,13 @@ namespace SBArcTar
             this.FOwnOutputStream = false;
             this.FCompressionStream = ((System.IO.Stream)(null));
             this.FOwnCompressionStream = false;
-            this.FOnCompressionStreamNeeded = ((SBArcTarTypes.TSBTarCompressionStreamNeededEvent)(null));
-            this.FOnCompressionStart = ((SBArcTarTypes.TSBTarCompressionStartEvent)(null));
-            this.FOnCompressionFinished = ((SBArcTarTypes.TSBTarCompressionFinishedEvent)(null));
-            this.FOnCompressionTarToGZipStart = ((SBArcTarTypes.TSBTarCompressionTarToGZipStartEvent)(null));
-            this.FOnCompressionTarToGZipFinished = ((SBArcTarTypes.TSBTarCompressionTarToGZipFinishedEvent)(null));
-            this.FOnCompressionTarToBZip2Start = ((SBArcTarTypes.TSBTarCompressionTarToBZip2StartEvent)(null));
-            this.FOnCompressionTarToBZip2Finished = ((SBArcTarTypes.TSBTarCompressionTarToBZip2FinishedEvent)(null));
+            this.FOnCompressionStreamNeeded = ((SBArcTar.TSBTarCompressionStreamNeededEvent)(null));
+            this.FOnCompressionStart = ((SBArcTar.TSBTarCompressionStartEvent)(null));
+            this.FOnCompressionFinished = ((SBArcTar.TSBTarCompressionFinishedEvent)(null));
+            this.FOnCompressionTarToGZipStart = ((SBArcTar.TSBTarCompressionTarToGZipStartEvent)(null));
+            this.FOnCompressionTarToGZipFinished = ((SBArcTar.TSBTarCompressionTarToGZipFinishedEvent)(null));
+            this.FOnCompressionTarToBZip2Start = ((SBArcTar.TSBTarCompressionTarToBZip2StartEvent)(null));
+            this.FOnCompressionTarToBZip2Finished = ((SBArcTar.TSBTarCompressionTarToBZip2FinishedEvent)(null));
             this.FEntryCounter = 0;
             this.FReplaceMode = SBArcBase.TSBArcReplaceMode.armNever;
             this.FTarUID = 0;
@@ -752,7 +752,7 @@ namespace SBArcTar
                                     return ResEntry;
                                 }
 
-                                case SBArcBase.TSBArcReplaceMode.armSkipIfNewer:
+                                case SBArcBase.TSBArcReplaceMode.armNewer:
                                 {
                                     {
                                         SBCustomFSAdapter.TElVFSEntryInformation SearchRec = new SBCustomFSAdapter.TElVFSEntryInformation();
@@ -763,7 +763,7 @@ namespace SBArcTar
                                                 throw new SBTarUtils.EElTarError("Invalid path");
                                             }
 
-                                            // With armSkipIfNewer, the archive copy is kept when
+                                            // With armNewer, the archive copy is kept when
                                             // it is not older than the file on disk.
                                             if ((ResEntry.Attributes.ModifyTime >= SearchRec.DateModified))
                                             {
@@ -868,7 +868,7 @@ namespace SBArcTar
                         {
                             // Only files are filtered by the file mask. Subdirectories are always
                             // descended so that matching files deeper down are found.
-                            if ((SBUtils.__Global.Length(this.FFileMask) > 0) && ((FilesList[i].FileType == SBCustomFSAdapter.TSBVFSEntryType.etFile) && !FSAdapter.NameMatchesMask(FilesList[i].Name, this.FFileMask)))
+                            if ((SBUtils.__Global.Length(this.FFileMask) > 0) && ((FilesList[i].FileType == SBCustomFSAdapter.TSBFileType.sftFile) && !FSAdapter.NameMatchesMask(FilesList[i].Name, this.FFileMask)))
                             {
                                 continue;
                             }
@@ -923,7 +923,7 @@ namespace SBArcTar
                                 return ResEntry;
                             }
 
-                            case SBArcBase.TSBArcReplaceMode.armSkipIfNewer:
+                            case SBArcBase.TSBArcReplaceMode.armNewer:
                             {
                                 {
                                     SBCustomFSAdapter.TElVFSEntryInformation SearchRec = new SBCustomFSAdapter.TElVFSEntryInformation();
@@ -1025,7 +1025,7 @@ namespace SBArcTar
                     {
                         Result = FSAdapter.GetFileStream(FilePath, 1u, SBCustomFSAdapter.TSBFileShareMode.ssmDenyWrite, ref InputStream);
                         ResEntry.InputStream = new System.IO.MemoryStream();
-                        SBStreams.__Global.CopyStream(InputStream, ResEntry.InputStream, ((long)(0)), InputStream.Length, true);
+                        SBStreams.__Global.CopyStream(InputStream, ResEntry.InputStream, 0, InputStream.Length, true);
                         ResEntry.InputStream.Position = 0;
                     }
                     finally
@@ -1118,7 +1118,7 @@ namespace SBArcTar
             }
 
             ResEntry.InputStream = new System.IO.MemoryStream();
-            SBStreams.__Global.CopyStream(Stream, ResEntry.InputStream, ((long)(0)), Stream.Length, true);
+            SBStreams.__Global.CopyStream(Stream, ResEntry.InputStream, 0, Stream.Length, true);
             ResEntry.InputStream.Position = 0;
             return ResEntry;
         }
@@ -1635,94 +1635,94 @@ namespace SBArcTar
             }
         }
 
-        public event SBArcTarTypes.TSBTarCompressionStreamNeededEvent OnCompressionStreamNeeded
+        public event SBArcTar.TSBTarCompressionStreamNeededEvent OnCompressionStreamNeeded
         {
             add
             {
-                this.FOnCompressionStreamNeeded = ((SBArcTarTypes.TSBTarCompressionStreamNeededEvent)(System.Delegate.Combine(this.FOnCompressionStreamNeeded, value)));
+                this.FOnCompressionStreamNeeded = ((SBArcTar.TSBTarCompressionStreamNeededEvent)(System.Delegate.Combine(this.FOnCompressionStreamNeeded, value)));
             }
 
             remove
             {
-                this.FOnCompressionStreamNeeded = ((SBArcTarTypes.TSBTarCompressionStreamNeededEvent)(System.Delegate.Remove(this.FOnCompressionStreamNeeded, value)));
+                this.FOnCompressionStreamNeeded = ((SBArcTar.TSBTarCompressionStreamNeededEvent)(System.Delegate.Remove(this.FOnCompressionStreamNeeded, value)));
             }
         }
 
-        public event SBArcTarTypes.TSBTarCompressionStartEvent OnCompressionStart
+        public event SBArcTar.TSBTarCompressionStartEvent OnCompressionStart
         {
             add
             {
-                this.FOnCompressionStart = ((SBArcTarTypes.TSBTarCompressionStartEvent)(System.Delegate.Combine(this.FOnCompressionStart, value)));
+                this.FOnCompressionStart = ((SBArcTar.TSBTarCompressionStartEvent)(System.Delegate.Combine(this.FOnCompressionStart, value)));
             }
 
             remove
             {
-                this.FOnCompressionStart = ((SBArcTarTypes.TSBTarCompressionStartEvent)(System.Delegate.Remove(this.FOnCompressionStart, value)));
+                this.FOnCompressionStart = ((SBArcTar.TSBTarCompressionStartEvent)(System.Delegate.Remove(this.FOnCompressionStart, value)));
             }
         }
 
-        public event SBArcTarTypes.TSBTarCompressionFinishedEvent OnCompressionFinished
+        public event SBArcTar.TSBTarCompressionFinishedEvent OnCompressionFinished
         {
             add
             {
-                this.FOnCompressionFinished = ((SBArcTarTypes.TSBTarCompressionFinishedEvent)(System.Delegate.Combine(this.FOnCompressionFinished, value)));
+                this.FOnCompressionFinished = ((SBArcTar.TSBTarCompressionFinishedEvent)(System.Delegate.Combine(this.FOnCompressionFinished, value)));
             }
 
             remove
             {
-                this.FOnCompressionFinished = ((SBArcTarTypes.TSBTarCompressionFinishedEvent)(System.Delegate.Remove(this.FOnCompressionFinished, value)));
+                this.FOnCompressionFinished = ((SBArcTar.TSBTarCompressionFinishedEvent)(System.Delegate.Remove(this.FOnCompressionFinished, value)));
             }
         }
 
-        public event SBArcTarTypes.TSBTarCompressionTarToGZipStartEvent OnCompressionTarToGZipStart
+        public event SBArcTar.TSBTarCompressionTarToGZipStartEvent OnCompressionTarToGZipStart
         {
             add
             {
-                this.FOnCompressionTarToGZipStart = ((SBArcTarTypes.TSBTarCompressionTarToGZipStartEvent)(System.Delegate.Combine(this.FOnCompressionTarToGZipStart, value)));
+                this.FOnCompressionTarToGZipStart = ((SBArcTar.TSBTarCompressionTarToGZipStartEvent)(System.Delegate.Combine(this.FOnCompressionTarToGZipStart, value)));
             }
 
             remove
             {
-                this.FOnCompressionTarToGZipStart = ((SBArcTarTypes.TSBTarCompressionTarToGZipStartEvent)(System.Delegate.Remove(this.FOnCompressionTarToGZipStart, value)));
+                this.FOnCompressionTarToGZipStart = ((SBArcTar.TSBTarCompressionTarToGZipStartEvent)(System.Delegate.Remove(this.FOnCompressionTarToGZipStart, value)));
             }
         }
 
-        public event SBArcTarTypes.TSBTarCompressionTarToGZipFinishedEvent OnCompressionTarToGZipFinished
+        public event SBArcTar.TSBTarCompressionTarToGZipFinishedEvent OnCompressionTarToGZipFinished
         {
             add
             {
-                this.FOnCompressionTarToGZipFinished = ((SBArcTarTypes.TSBTarCompressionTarToGZipFinishedEvent)(System.Delegate.Combine(this.FOnCompressionTarToGZipFinished, value)));
+                this.FOnCompressionTarToGZipFinished = ((SBArcTar.TSBTarCompressionTarToGZipFinishedEvent)(System.Delegate.Combine(this.FOnCompressionTarToGZipFinished, value)));
             }
 
             remove
             {
-                this.FOnCompressionTarToGZipFinished = ((SBArcTarTypes.TSBTarCompressionTarToGZipFinishedEvent)(System.Delegate.Remove(this.FOnCompressionTarToGZipFinished, value)));
+                this.FOnCompressionTarToGZipFinished = ((SBArcTar.TSBTarCompressionTarToGZipFinishedEvent)(System.Delegate.Remove(this.FOnCompressionTarToGZipFinished, value)));
             }
         }
 
-        public event SBArcTarTypes.TSBTarCompressionTarToBZip2StartEvent OnCompressionTarToBZip2Start
+        public event SBArcTar.TSBTarCompressionTarToBZip2StartEvent OnCompressionTarToBZip2Start
         {
             add
             {
-                this.FOnCompressionTarToBZip2Start = ((SBArcTarTypes.TSBTarCompressionTarToBZip2StartEvent)(System.Delegate.Combine(this.FOnCompressionTarToBZip2Start, value)));
+                this.FOnCompressionTarToBZip2Start = ((SBArcTar.TSBTarCompressionTarToBZip2StartEvent)(System.Delegate.Combine(this.FOnCompressionTarToBZip2Start, value)));
             }
 
             remove
             {
-                this.FOnCompressionTarToBZip2Start = ((SBArcTarTypes.TSBTarCompressionTarToBZip2StartEvent)(System.Delegate.Remove(this.FOnCompressionTarToBZip2Start, value)));
+                this.FOnCompressionTarToBZip2Start = ((SBArcTar.TSBTarCompressionTarToBZip2StartEvent)(System.Delegate.Remove(this.FOnCompressionTarToBZip2Start, value)));
             }
         }
 
-        public event SBArcTarTypes.TSBTarCompressionTarToBZip2FinishedEvent OnCompressionTarToBZip2Finished
+        public event SBArcTar.TSBTarCompressionTarToBZip2FinishedEvent OnCompressionTarToBZip2Finished
         {
             add
             {
-                this.FOnCompressionTarToBZip2Finished = ((SBArcTarTypes.TSBTarCompressionTarToBZip2FinishedEvent)(System.Delegate.Combine(this.FOnCompressionTarToBZip2Finished, value)));
+                this.FOnCompressionTarToBZip2Finished = ((SBArcTar.TSBTarCompressionTarToBZip2FinishedEvent)(System.Delegate.Combine(this.FOnCompressionTarToBZip2Finished, value)));
             }
 
             remove
             {
-                this.FOnCompressionTarToBZip2Finished = ((SBArcTarTypes.TSBTarCompressionTarToBZip2FinishedEvent)(System.Delegate.Remove(this.FOnCompressionTarToBZip2Finished, value)));
+                this.FOnCompressionTarToBZip2Finished = ((SBArcTar.TSBTarCompressionTarToBZip2FinishedEvent)(System.Delegate.Remove(this.FOnCompressionTarToBZip2Finished, value)));
             }
         }
 
