@@ -598,7 +598,7 @@ namespace SBJWCrypto
 			int outSize = GetLength(Ciphertext);
 			SetLength(ref Ciphertext, outSize + tagSize);
 			SBMove(AuthTag, 0, Ciphertext, outSize, tagSize);
-			TElAESSymmetricCrypto aesProcessor = new TElAESSymmetricCrypto(AlgID, TSBSymmetricCryptoMode.cmGCM, self.GetCPM());
+			TElAESSymmetricCrypto aesProcessor = new TElAESSymmetricCrypto(AlgID, TSBSymmetricCryptoMode.cmGCM, self.GetCPM(), null);
 			try
 			{
 				aesProcessor.Padding = TSBSymmetricCipherPadding.cpNone;
@@ -818,11 +818,11 @@ namespace SBJWCrypto
 		protected internal TSBJWDecryptionResult DecryptCEK_RSA(TElJWKey Key, byte[] EncryptedKey)
 		{
 			TElJWEncryption self = this;
-			TElRSAKeyMaterial rsaKey = new TElRSAKeyMaterial(self.GetCPM());
+			TElRSAKeyMaterial rsaKey = new TElRSAKeyMaterial(self.GetCPM(), null);
 			try
 			{
 				Key.SaveToKeyMaterial(rsaKey, false);
-				TElRSAPublicKeyCrypto rsaCrypto = new TElRSAPublicKeyCrypto(self.GetCPM());
+				TElRSAPublicKeyCrypto rsaCrypto = new TElRSAPublicKeyCrypto(self.GetCPM(), null);
 				try
 				{
 					SetupRSA(rsaCrypto, FActualKeyAlgorithm);
@@ -965,7 +965,7 @@ namespace SBJWCrypto
 			{
 				SetLength(ref encKey, keyPartSize);
 				SBMove(FCEK, keyPartSize, encKey, 0, keyPartSize);
-				TElAESSymmetricCrypto aesProcessor = new TElAESSymmetricCrypto(encAlgID, TSBSymmetricCryptoMode.cmCBC, self.GetCPM());
+				TElAESSymmetricCrypto aesProcessor = new TElAESSymmetricCrypto(encAlgID, TSBSymmetricCryptoMode.cmCBC, self.GetCPM(), null);
 				try
 				{
 					aesProcessor.Padding = TSBSymmetricCipherPadding.cpPKCS5;
@@ -1251,16 +1251,8 @@ namespace SBJWCrypto
 						TElJsonArray headers = new TElJsonArray();
 						try
 						{
-							{
-								object T4 = results;
-								SetLength(ref T4, recipients.Length);
-								results = (TSBJWDecryptionResult[])T4;
-							}
-							{
-								object T4 = algs;
-								SetLength(ref T4, recipients.Length);
-								algs = (TSBJWKeyAlgorithm[])T4;
-							}
+							SetLength(ref results, recipients.Length);
+							SetLength(ref algs, recipients.Length);
 							for (int j = 0; j < recipients.Length; j++)
 							{
 								results[j] = self.DecryptParsedJSON(recipients.GetObject(j), Key, KeySet, aad, protectedHeader, unprotectedHeader, headers);
@@ -1419,12 +1411,12 @@ namespace SBJWCrypto
 			TElJWEncryption self = this;
 			byte[] zz = null;
 			byte[] result = null;
-			TElECDHPublicKeyCrypto ecdhAgree = new TElECDHPublicKeyCrypto(self.GetCPM());
+			TElECDHPublicKeyCrypto ecdhAgree = new TElECDHPublicKeyCrypto(self.GetCPM(), null);
 			try
 			{
 				ecdhAgree.OutputEncoding = TSBPublicKeyCryptoEncoding.pkeBinary;
 				ecdhAgree.InputEncoding = TSBPublicKeyCryptoEncoding.pkeBinary;
-				TElECKeyMaterial ecKey = new TElECKeyMaterial(self.GetCPM());
+				TElECKeyMaterial ecKey = new TElECKeyMaterial(self.GetCPM(), null);
 				try
 				{
 					PublicKey.SaveToKeyMaterial(ecKey, true);
@@ -1452,7 +1444,7 @@ namespace SBJWCrypto
 					SetLength(ref result, repCount * 32);
 					for (int j = 1; j <= repCount; j++)
 					{
-						TElHashFunction hash = new TElHashFunction(SB_ALGORITHM_DGST_SHA256, (TElCPParameters)null, self.GetCPM());
+						TElHashFunction hash = new TElHashFunction(SB_ALGORITHM_DGST_SHA256, (TElCPParameters)null, self.GetCPM(), null);
 						try
 						{
 							hash.Update(GetByteArrayFromDWordBE((uint)j));
@@ -1529,7 +1521,7 @@ namespace SBJWCrypto
 		{
 			TElJWEncryption self = this;
 			int tagSize = 16;
-			TElAESSymmetricCrypto aesProcessor = new TElAESSymmetricCrypto(AlgID, TSBSymmetricCryptoMode.cmGCM, self.GetCPM());
+			TElAESSymmetricCrypto aesProcessor = new TElAESSymmetricCrypto(AlgID, TSBSymmetricCryptoMode.cmGCM, self.GetCPM(), null);
 			try
 			{
 				aesProcessor.Padding = TSBSymmetricCipherPadding.cpNone;
@@ -1682,11 +1674,11 @@ namespace SBJWCrypto
 		protected internal byte[] EncryptCEK_RSA(TElJWKey Key)
 		{
 			TElJWEncryption self = this;
-			TElRSAKeyMaterial rsaKey = new TElRSAKeyMaterial(self.GetCPM());
+			TElRSAKeyMaterial rsaKey = new TElRSAKeyMaterial(self.GetCPM(), null);
 			try
 			{
 				Key.SaveToKeyMaterial(rsaKey, true);
-				TElRSAPublicKeyCrypto rsaCrypto = new TElRSAPublicKeyCrypto(self.GetCPM());
+				TElRSAPublicKeyCrypto rsaCrypto = new TElRSAPublicKeyCrypto(self.GetCPM(), null);
 				try
 				{
 					SetupRSA(rsaCrypto, FActualKeyAlgorithm);
@@ -1795,7 +1787,7 @@ namespace SBJWCrypto
 			SBMove(FCEK, 0, macKey, 0, keyPartSize);
 			SetLength(ref encKey, keyPartSize);
 			SBMove(FCEK, keyPartSize, encKey, 0, keyPartSize);
-			TElAESSymmetricCrypto aesProcessor = new TElAESSymmetricCrypto(encAlgID, TSBSymmetricCryptoMode.cmCBC, self.GetCPM());
+			TElAESSymmetricCrypto aesProcessor = new TElAESSymmetricCrypto(encAlgID, TSBSymmetricCryptoMode.cmCBC, self.GetCPM(), null);
 			try
 			{
 				aesProcessor.Padding = TSBSymmetricCipherPadding.cpPKCS5;
