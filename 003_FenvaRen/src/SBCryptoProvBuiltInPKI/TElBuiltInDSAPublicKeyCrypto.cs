@@ -665,6 +665,25 @@ namespace SBCryptoProvBuiltInPKI
 
 		
 
+		/// <summary>
+		/// Upper bound of the output for a DSA signature (the key size bounds Q).
+		/// </summary>
+		public override long EstimateOutputSize(byte[] InBuffer, long InIndex, long InSize, TSBBuiltInPublicKeyOperation Operation)
+		{
+		    if (KeyMaterial == null)
+		        throw new SBCryptoProvBuiltIn.EElBuiltInCryptoProviderError(88070, "Bad key material");
+		    long Len = ((KeyMaterial.Bits + 7) >> 3) + 1;
+		    switch (Operation)
+		    {
+		        case TSBBuiltInPublicKeyOperation.pkoSign:
+		        case TSBBuiltInPublicKeyOperation.pkoSignDetached:
+		            // r and s as a DER SEQUENCE of two INTEGERs (or plain, which is shorter).
+		            return ((Len + 3) << 1) + 4;
+		        default:
+		            return 0;
+		    }
+		}
+
 		public override TElBuiltInPublicKeyCrypto.MetaClass GetMetaClass()
 		{
 		    return TElBuiltInDSAPublicKeyCrypto.MetaClass.fInstance;

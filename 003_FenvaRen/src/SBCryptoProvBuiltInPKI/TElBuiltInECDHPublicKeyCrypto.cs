@@ -283,6 +283,27 @@ namespace SBCryptoProvBuiltInPKI
       }
     }
 
+    /// <summary>
+    /// Upper bound of the output for ECDH: the public point out of Encrypt, the shared secret out of Decrypt.
+    /// </summary>
+    public override long EstimateOutputSize(byte[] InBuffer, long InIndex, long InSize, TSBBuiltInPublicKeyOperation Operation)
+    {
+        if (KeyMaterial == null)
+            throw new SBCryptoProvBuiltIn.EElBuiltInCryptoProviderError(88070, "Bad key material");
+        long Len = ((KeyMaterial.Bits + 7) >> 3) + 1;
+        switch (Operation)
+        {
+            case TSBBuiltInPublicKeyOperation.pkoEncrypt:
+                // The uncompressed public point.
+                return (Len << 1) + 1;
+            case TSBBuiltInPublicKeyOperation.pkoDecrypt:
+                // The shared secret, a field element.
+                return Len;
+            default:
+                return 0;
+        }
+    }
+
     public override TElBuiltInPublicKeyCrypto.MetaClass GetMetaClass()
     {
       return TElBuiltInECDHPublicKeyCrypto.MetaClass.fInstance ;

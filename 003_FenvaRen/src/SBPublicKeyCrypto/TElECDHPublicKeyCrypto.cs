@@ -278,6 +278,26 @@ namespace SBPublicKeyCrypto
 
 		}
 
+		/// <summary>
+		/// Upper bound of the output: Encrypt gives the uncompressed public point, Decrypt the
+		/// shared secret (a field element).
+		/// </summary>
+		protected internal override int EstimateOutputSize(byte[] InBuffer, int InIndex, int InSize, TSBPublicKeyOperation Operation)
+		{
+			if (!(FKeyMaterial is TElECKeyMaterial))
+				throw new EElPublicKeyCryptoError("Bad key material");
+			int Len = ((FKeyMaterial.Bits + 7) >> 3) + 1;
+			switch (Operation)
+			{
+				case TSBPublicKeyOperation.pkoEncrypt:
+					return (Len << 1) + 1;
+				case TSBPublicKeyOperation.pkoDecrypt:
+					return Len;
+				default:
+					throw new EElPublicKeyCryptoError("Unsupported operation");
+			}
+		}
+
 		public override TElPublicKeyCrypto.MetaClass GetMetaClass() { return MetaClass.fInstance; }
 
 		public new class MetaClass : TElPublicKeyCrypto.MetaClass
