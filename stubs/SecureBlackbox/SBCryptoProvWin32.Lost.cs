@@ -214,20 +214,8 @@ namespace SBCryptoProvWin32
 			FProviderName = ProviderName;
 			FProviderType = ProviderType;
 			FFIPSCompliant = FIPSCompliant;
-			try
-			{
-				if (SBWinCrypt.__Global.CryptAcquireContext(ref FProvHandle, null, ProviderName, (uint)ProviderType, SBWinCrypt.__Global.CRYPT_VERIFYCONTEXT) == 0)
-					return false;
-			}
-			catch (DllNotFoundException)
-			{
-				// No CryptoAPI on this system (advapi32 absent): the CSP is simply not there.
+			if (SBWinCrypt.__Global.CryptAcquireContext(ref FProvHandle, null, ProviderName, (uint)ProviderType, SBWinCrypt.__Global.CRYPT_VERIFYCONTEXT) == 0)
 				return false;
-			}
-			catch (EntryPointNotFoundException)
-			{
-				return false;
-			}
 			int Size = Marshal.SizeOf(typeof(SBWinCrypt._PROV_ENUMALGS));
 			IntPtr Buf = Marshal.AllocHGlobal(Size);
 			try
@@ -257,20 +245,8 @@ namespace SBCryptoProvWin32
 		{
 			FProviderName = "Microsoft Software Key Storage Provider";
 			FFIPSCompliant = FIPSCompliant;
-			try
-			{
-				if (SBWinCrypt.__Global.NCryptOpenStorageProvider(ref FProvHandle, FProviderName, 0) != 0)
-					return false;
-			}
-			catch (DllNotFoundException)
-			{
-				// No CNG on this system (ncrypt absent).
+			if (SBWinCrypt.__Global.NCryptOpenStorageProvider(ref FProvHandle, FProviderName, 0) != 0)
 				return false;
-			}
-			catch (EntryPointNotFoundException)
-			{
-				return false;
-			}
 			AddAlgorithm(0xA400, 2048);
 			AddAlgorithm(0x2203, 256);
 			if (!PublicKeyOnly)

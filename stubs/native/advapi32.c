@@ -3,7 +3,9 @@
    which act on the service stand-in's records (Services/NAME.txt under the install folder), and the
    account-rights calls (LookupAccountName on this machine's accounts, LsaOpenPolicy,
    LsaAddAccountRights, LsaClose, LsaNtStatusToWinError), which record granted rights in
-   Services/AccountRights.lsa. Signatures follow the code's P/Invoke declarations; errors go to errno,
+   Services/AccountRights.lsa; and CryptoAPI's CryptAcquireContext, with which the crypto library's
+   Win32 provider looks for a cryptographic service provider: there is none on this machine, so it
+   fails as it does for a provider that is not installed. Signatures follow the code's P/Invoke declarations; errors go to errno,
    which Mono hands to Marshal.GetLastWin32Error. */
 #define _GNU_SOURCE
 #include <ctype.h>
@@ -24,6 +26,7 @@
 #define ERROR_MR_MID_NOT_FOUND 317
 #define ERROR_SERVICE_DOES_NOT_EXIST 1060
 #define ERROR_NONE_MAPPED 1332
+#define NTE_PROV_TYPE_NOT_DEF 0x80090017u
 #define STATUS_SUCCESS 0u
 #define STATUS_ACCESS_DENIED 0xC0000022u
 #define STATUS_INVALID_HANDLE 0xC0000008u
@@ -293,4 +296,11 @@ uint32_t LsaNtStatusToWinError(uint32_t Status)
     case STATUS_INVALID_PARAMETER: return ERROR_INVALID_PARAMETER;
     default: return ERROR_MR_MID_NOT_FOUND;
     }
+}
+
+uint32_t CryptAcquireContext(void **phProv, const char *pszContainer, const char *pszProvider, uint32_t dwProvType,
+                             uint32_t dwFlags)
+{
+    errno = (int)NTE_PROV_TYPE_NOT_DEF;
+    return 0;
 }
