@@ -4,7 +4,6 @@ using System.Net.Sockets;
 using SBUtils;
 using SBConstants;
 using SBTypes;
-using SBX509;
 using SBCryptoProv;
 using SBCryptoProvBuiltIn;
 using SBEdDSA;
@@ -95,6 +94,18 @@ namespace SBCryptoProvBuiltInPKI
     protected override TElCustomCryptoKeyContainer GetKeyContainer()
     {
       return null;
+    }
+
+    /// <summary>
+    /// The sizes Generate takes: 456 for the 57-byte Ed448 parts, 256 for Ed25519 (and for a key
+    /// with no material yet).
+    /// </summary>
+    protected override int GetBits()
+    {
+      if ((SBUtils.__Global.Length(FPublicKeyBlob) == 57) || (SBUtils.__Global.Length(FSecretKeyBlob) == 57))
+        return 456;
+      else
+        return 256;
     }
 
     public TElBuiltInEdDSACryptoKey(TElCustomCryptoProvider CryptoProvider) : base(CryptoProvider)

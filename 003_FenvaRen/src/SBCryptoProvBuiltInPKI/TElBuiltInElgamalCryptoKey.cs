@@ -6,13 +6,10 @@ using System.Security;
 using SBMath;
 using SBCryptoProv;
 using SBASN1;
-using SBX509;
 using SBPEM;
 using SBAlgorithmIdentifier;
-using SBCustomCertStorage;
 using SBCryptoProvBuiltIn;
 using SBElgamal;
-using SBPKCS12;
 using SBPKCS8;
 using SBUtils;
 using static SBMath.__Global;
@@ -82,6 +79,14 @@ namespace SBCryptoProvBuiltInPKI
 		/// <summary>
 		/// Keys of this class are never stored in a container.
 		/// </summary>
+		/// <summary>
+		/// The key size is the bit length of the prime P.
+		/// </summary>
+		protected override int GetBits()
+		{
+			return SBCryptoProvBuiltInPKI.__Global.GetBitLength(FP);
+		}
+
 		protected override TElCustomCryptoKeyContainer GetKeyContainer()
 		{
 			TElCustomCryptoKeyContainer Result = default(TElCustomCryptoKeyContainer);

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using SBSharedResource;
 using SBASN1Tree;
-using SBPKCS11;
 using SBASN1;
 using SBConstants;
 using SBRandom;
@@ -161,6 +160,13 @@ namespace SBPublicKeyCrypto
   }
 
   // Implements GOST R 34.10-2001 key material container.
+
+  /// <summary>
+  /// Uses the default provider of the global default manager.
+  /// </summary>
+  public TElGOST2001KeyMaterial() : this((SBCryptoProv.TElCustomCryptoProvider)null)
+  {
+  }
 
   public TElGOST2001KeyMaterial(TElCustomCryptoProvider Prov) : base(Prov)
   {
