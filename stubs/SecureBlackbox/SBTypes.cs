@@ -74,6 +74,7 @@ namespace SBTypes
 		emCRLF = 0,
 		emCR,
 		emLF,
-		emNone
+		emNone,
+		sbemCRLF = emCRLF // the name the server console uses
 	}
 }

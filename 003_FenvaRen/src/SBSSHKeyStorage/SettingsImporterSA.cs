@@ -23,19 +23,18 @@ using SBASN1Tree;
 using SBPKCS7;
 using SBSSHKeyStorage;
 using SBSSHConstants;
-using SBDNSSEC;
 using SBCRL;
 using SBCRLStorage;
 using SBPKCS8;
 namespace SBSSHKeyStorage
 {
     [System.Runtime.InteropServices.ComVisible(true)]
-    public class __Global
+    public partial class __Global
     {
 
         internal static byte[] SSHCOMDeriveKey(byte[] Passphrase)
         {
-            SBHashFunction.TElHashFunction Hash = new SBHashFunction.TElHashFunction(SBHashFunction.__Global.SB_ALGORITHM_DGST_MD5, null);
+            SBHashFunction.TElHashFunction Hash = new SBHashFunction.TElHashFunction(SBConstants.__Global.SB_ALGORITHM_DGST_MD5, (SBCryptoProv.TElCustomCryptoProvider)null);
             byte[] Buf2 = null;
             try
             {
@@ -94,7 +93,7 @@ namespace SBSSHKeyStorage
         internal static byte[] PuTTYDeriveKey(string Passphrase)
         {
             byte[] ArraySize = null;
-            SBHashFunction.TElHashFunction Hash = new SBHashFunction.TElHashFunction(SBHashFunction.__Global.SB_ALGORITHM_DGST_SHA1, null);
+            SBHashFunction.TElHashFunction Hash = new SBHashFunction.TElHashFunction(SBConstants.__Global.SB_ALGORITHM_DGST_SHA1, (SBCryptoProv.TElCustomCryptoProvider)null);
             byte[] ConvPassphrase = null;
             try
             {
@@ -136,7 +135,7 @@ namespace SBSSHKeyStorage
             SBUtils.__Global.BytesOfString(Passphrase));
 
             byte[] KeyHash = default(byte[]);
-            SBHashFunction.TElHashFunction Hash = new SBHashFunction.TElHashFunction(SBHashFunction.__Global.SB_ALGORITHM_DGST_SHA1, null);
+            SBHashFunction.TElHashFunction Hash = new SBHashFunction.TElHashFunction(SBConstants.__Global.SB_ALGORITHM_DGST_SHA1, (SBCryptoProv.TElCustomCryptoProvider)null);
             try
             {
                 Hash.Update(PassKey, 0, PassKey != null ? PassKey.Length : 0);
@@ -155,8 +154,8 @@ namespace SBSSHKeyStorage
             for (int i = 0; i <= KeyHashSize - 1; i++)
                 Key[i] = (byte)((int)(KeyHash[i]) ^ 0x36);
             SBUtils.__Global.FillChar(Key, 64 - KeyHashSize, 0x36, KeyHashSize);
-            SBHashFunction.TElHashFunction Hash1 = new SBHashFunction.TElHashFunction(SBHashFunction.__Global.SB_ALGORITHM_DGST_SHA1, null);
-            SBHashFunction.TElHashFunction Hash2 = new SBHashFunction.TElHashFunction(SBHashFunction.__Global.SB_ALGORITHM_DGST_SHA1, null);
+            SBHashFunction.TElHashFunction Hash1 = new SBHashFunction.TElHashFunction(SBConstants.__Global.SB_ALGORITHM_DGST_SHA1, (SBCryptoProv.TElCustomCryptoProvider)null);
+            SBHashFunction.TElHashFunction Hash2 = new SBHashFunction.TElHashFunction(SBConstants.__Global.SB_ALGORITHM_DGST_SHA1, (SBCryptoProv.TElCustomCryptoProvider)null);
             byte[] ResultInt = null;
             byte[] Result = null;
             SBTypes.TMessageDigest160 Digest = default(SBTypes.TMessageDigest160);

@@ -89,7 +89,7 @@ namespace SBSSHKeyStorage
 						return Result;
 					}
 
-					Rounds = _this.ReadLength(Tmp, GetArrayLength(Salt) + 4, GetArrayLength(Tmp));
+					Rounds = _this.ReadLength(Tmp, GetArrayLength(Tmp) - GetArrayLength(Salt) - 4, GetArrayLength(Salt) + 4);
 
 					SBUtils.__Global.ReleaseArray(ref Tmp);
 
@@ -100,7 +100,7 @@ namespace SBSSHKeyStorage
 					}
 				}
 
-				int keyCnt = _this.ReadLength(Buffer, FromP, Size);
+				int keyCnt = _this.ReadLength(Buffer, Size - FromP, FromP);
 
 				FromP += 4;
 				// Exactly one key per file is supported. Zero keys or several keys are rejected.
@@ -200,9 +200,9 @@ namespace SBSSHKeyStorage
 				}
 
 				FromP = 0;
-				int n1 = _this.ReadLength(PrivateMaterial, FromP, GetArrayLength(PrivateMaterial));
+				int n1 = _this.ReadLength(PrivateMaterial, GetArrayLength(PrivateMaterial) - FromP, FromP);
 				FromP += 4;
-				int n2 = _this.ReadLength(PrivateMaterial, FromP, GetArrayLength(PrivateMaterial));
+				int n2 = _this.ReadLength(PrivateMaterial, GetArrayLength(PrivateMaterial) - FromP, FromP);
 				FromP += 4;
 				// The two 32-bit check values must match. With a wrong password they decrypt to
 				// different numbers, so a mismatch reports 3337 rather than a format error.

@@ -1,6 +1,6 @@
 namespace SBSSHUtils {
 [System.Runtime.InteropServices.ComVisible(true)]
-public class __Global
+public partial class __Global
 {
   public const int MILLISECONDS_PER_DAY = 86400000; /* returns Integer */
   public const int SECONDS_PER_DAY = 86400; /* returns Integer */
