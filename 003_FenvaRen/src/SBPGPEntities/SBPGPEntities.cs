@@ -30,20 +30,20 @@ namespace SBPGPEntities
             {
                 // Each tag maps to its entity class; secret key and secret subkey share one class,
                 // as do public key and public subkey.
-                case SBPGPDefs.SB_PGP_PACKET_PKE: result = new TElPGPPublicKeyEncryptedSessionKeyEntity(); break;
-                case SBPGPDefs.SB_PGP_PACKET_SIGNATURE: result = new TElPGPSignatureEntity();break;
-                case SBPGPDefs.SB_PGP_PACKET_SKE: result = new TElPGPSymmetricKeyEncryptedSessionKeyEntity();break;
-                case SBPGPDefs.SB_PGP_PACKET_ONE_PASS_SIGNATURE: result = new TElPGPOnePassSignatureEntity();break;
-                case SBPGPDefs.SB_PGP_PACKET_SECRET_KEY: result = new TElPGPSecretKeyEntity();break;
-                case SBPGPDefs.SB_PGP_PACKET_PUBLIC_KEY: result = new TElPGPPublicKeyEntity();break;
-                case SBPGPDefs.SB_PGP_PACKET_SECRET_SUBKEY: result = new TElPGPSecretKeyEntity();break;
-                case SBPGPDefs.SB_PGP_PACKET_COMPRESSED: result = new TElPGPCompressed();break;
-                case SBPGPDefs.SB_PGP_PACKET_SYM_ENCRYPTED: result = new TElPGPSymmetricallyEncrypted();break;
-                case SBPGPDefs.SB_PGP_PACKET_LITERAL: result = new TElPGPLiteral();break;
-                case SBPGPDefs.SB_PGP_PACKET_TRUST: result = new TElPGPTrustEntity();break;
-                case SBPGPDefs.SB_PGP_PACKET_USER_ID: result = new TElPGPUserIDEntity();break;
-                case SBPGPDefs.SB_PGP_PACKET_PUBLIC_SUBKEY: result = new TElPGPPublicKeyEntity();break;
-                case SBPGPDefs.SB_PGP_PACKET_USER_ATTRIBUTES: result = new TElPGPUserAttrEntity();break;
+                case SBPGPDefs.__Global.SB_PGP_PACKET_PKE: result = new TElPGPPublicKeyEncryptedSessionKeyEntity(); break;
+                case SBPGPDefs.__Global.SB_PGP_PACKET_SIGNATURE: result = new TElPGPSignatureEntity();break;
+                case SBPGPDefs.__Global.SB_PGP_PACKET_SKE: result = new TElPGPSymmetricKeyEncryptedSessionKeyEntity();break;
+                case SBPGPDefs.__Global.SB_PGP_PACKET_ONE_PASS_SIGNATURE: result = new TElPGPOnePassSignatureEntity();break;
+                case SBPGPDefs.__Global.SB_PGP_PACKET_SECRET_KEY: result = new TElPGPSecretKeyEntity();break;
+                case SBPGPDefs.__Global.SB_PGP_PACKET_PUBLIC_KEY: result = new TElPGPPublicKeyEntity();break;
+                case SBPGPDefs.__Global.SB_PGP_PACKET_SECRET_SUBKEY: result = new TElPGPSecretKeyEntity();break;
+                case SBPGPDefs.__Global.SB_PGP_PACKET_COMPRESSED: result = new TElPGPCompressed();break;
+                case SBPGPDefs.__Global.SB_PGP_PACKET_SYM_ENCRYPTED: result = new TElPGPSymmetricallyEncrypted();break;
+                case SBPGPDefs.__Global.SB_PGP_PACKET_LITERAL: result = new TElPGPLiteral();break;
+                case SBPGPDefs.__Global.SB_PGP_PACKET_TRUST: result = new TElPGPTrustEntity();break;
+                case SBPGPDefs.__Global.SB_PGP_PACKET_USER_ID: result = new TElPGPUserIDEntity();break;
+                case SBPGPDefs.__Global.SB_PGP_PACKET_PUBLIC_SUBKEY: result = new TElPGPPublicKeyEntity();break;
+                case SBPGPDefs.__Global.SB_PGP_PACKET_USER_ATTRIBUTES: result = new TElPGPUserAttrEntity();break;
                 // Tag 18 is read by the same class as symmetrically encrypted data.
                 case 18: result = new TElPGPSymmetricallyEncrypted();break;
             // Unknown tags give null rather than an exception, so callers must check the result.
@@ -440,7 +440,7 @@ namespace SBPGPEntities
     
         protected internal override bool IsValidType(byte PacketType)
         {
-            return PacketType == SBPGPDefs.SB_PGP_PACKET_SECRET_KEY || PacketType == SBPGPDefs.SB_PGP_PACKET_SECRET_SUBKEY;
+            return PacketType == SBPGPDefs.__Global.SB_PGP_PACKET_SECRET_KEY || PacketType == SBPGPDefs.__Global.SB_PGP_PACKET_SECRET_SUBKEY;
         }
 
         /// <summary>
@@ -463,7 +463,7 @@ namespace SBPGPEntities
             ++i;
             --Size;
 
-            if (FS2KUsage == SBPGPDefs.SB_PGP_CA_ENCRYPT_SHA1 || FS2KUsage == SBPGPDefs.SB_PGP_CA_ENCRYPT_CKSUM)
+            if (FS2KUsage == SBPGPDefs.__Global.SB_PGP_CA_ENCRYPT_SHA1 || FS2KUsage == SBPGPDefs.__Global.SB_PGP_CA_ENCRYPT_CKSUM)
             {
                 if (Size < 1)
                     throw new EElPGPInvalidPacketException("Invalid PGP packet");
@@ -519,7 +519,7 @@ namespace SBPGPEntities
             // fieldsLength covers IV, key and the cipher byte; the SHA1 and checksum usages add
             // one usage byte plus the S2K data.
             int fieldsLength = (FIV != null ? FIV.Length : 0) + (FEncryptedKey != null ? FEncryptedKey.Length : 0) + 1/* sym alg */;
-            if (FS2KUsage == SBPGPDefs.SB_PGP_CA_ENCRYPT_SHA1 || FS2KUsage == SBPGPDefs.SB_PGP_CA_ENCRYPT_CKSUM)
+            if (FS2KUsage == SBPGPDefs.__Global.SB_PGP_CA_ENCRYPT_SHA1 || FS2KUsage == SBPGPDefs.__Global.SB_PGP_CA_ENCRYPT_CKSUM)
             {
                 S2KData = FS2K.Save();
                 int s2kLength = S2KData != null ? S2KData.Length : 0;
@@ -565,7 +565,7 @@ namespace SBPGPEntities
         #region Constructors and destructors
         public TElPGPSecretKeyEntity() : base()
         {
-            FPacketType = SBPGPDefs.SB_PGP_PACKET_SECRET_KEY;
+            FPacketType = SBPGPDefs.__Global.SB_PGP_PACKET_SECRET_KEY;
             // A new entity defaults to cipher id 3.
             FSymmetricAlgorithm = 3;
             FS2K = new TElPGPS2K();
@@ -578,9 +578,9 @@ namespace SBPGPEntities
         public TElPGPSecretKeyEntity(bool Subkey) : base()
         {
             if (Subkey)
-                FPacketType = SBPGPDefs.SB_PGP_PACKET_SECRET_SUBKEY;
+                FPacketType = SBPGPDefs.__Global.SB_PGP_PACKET_SECRET_SUBKEY;
             else
-                FPacketType = SBPGPDefs.SB_PGP_PACKET_SECRET_KEY;
+                FPacketType = SBPGPDefs.__Global.SB_PGP_PACKET_SECRET_KEY;
             FS2K = new TElPGPS2K();
         }
         
