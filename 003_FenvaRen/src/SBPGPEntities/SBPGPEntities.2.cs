@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using SBStrUtils;
 namespace SBPGPEntities {
 	[System.Runtime.InteropServices.ComVisibleAttribute(true)]
-	public class TElPGPPublicKeyEntity : TElPGPEntity {
+	public partial class TElPGPPublicKeyEntity : TElPGPEntity {
 		protected internal int FVersion;
 		protected internal System.DateTime FTimestamp;
 		protected internal uint FOrigTimestamp;
@@ -533,7 +533,7 @@ namespace SBPGPEntities {
 		}
 	}
 	[System.Runtime.InteropServices.ComVisibleAttribute(true)]
-	public class TElPGPStreamingEntity : TElPGPEntity {
+	public partial class TElPGPStreamingEntity : TElPGPEntity {
 		protected internal bool FHeaderWritten;
 		protected internal bool FHeaderLoaded;
 		protected internal bool FWriteFixedLength;

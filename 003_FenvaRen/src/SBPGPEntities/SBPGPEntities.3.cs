@@ -33,12 +33,12 @@ namespace SBPGPEntities
 			// form has no fixed header bytes.
 			if (FIntegrityProtected)
 			{
-				__Global.SetLength(ref FBuffer, 1);
+				SBUtils.__Global.SetLength(ref FBuffer, 1);
 				FBuffer[0] = 1;
 			}
 			else
 			{
-				__Global.SetLength(ref FBuffer, 0);
+				SBUtils.__Global.SetLength(ref FBuffer, 0);
 			}
 		}
 
@@ -75,14 +75,14 @@ namespace SBPGPEntities
 					return result;
 				}
 				FVersion = (byte)(FBuffer[0]);
-				__Global.SBMove(FBuffer, 1, FBuffer, 0, (FBuffer == null ? 0 : ((System.Array)FBuffer).Length) - 1);
-				__Global.SetLength(ref FBuffer, (FBuffer == null ? 0 : ((System.Array)FBuffer).Length) - 1);
+				SBUtils.__Global.SBMove(FBuffer, 1, FBuffer, 0, (FBuffer == null ? 0 : ((System.Array)FBuffer).Length) - 1);
+				SBUtils.__Global.SetLength(ref FBuffer, (FBuffer == null ? 0 : ((System.Array)FBuffer).Length) - 1);
 			}
 			result = true;
 			// Whatever follows the header in FBuffer is already body data, so it is forwarded
 			// before the buffer is emptied.
 			DoWrite(FWriteUserData, FBuffer, 0, (FBuffer == null ? 0 : ((System.Array)FBuffer).Length));
-			__Global.SetLength(ref FBuffer, 0);
+			SBUtils.__Global.SetLength(ref FBuffer, 0);
 			if (FOnHeaderProcessed != null)
 			{
 				FOnHeaderProcessed(this);
@@ -166,7 +166,7 @@ namespace SBPGPEntities
 		protected internal override void SaveDeterminedPart()
 		{
 			// The header of a compressed packet is exactly one algorithm byte.
-			__Global.SetLength(ref FBuffer, 1);
+			SBUtils.__Global.SetLength(ref FBuffer, 1);
 			FBuffer[0] = FAlgorithm;
 		}
 
@@ -187,7 +187,7 @@ namespace SBPGPEntities
 				// Body bytes start at index 1. For example, with 5 buffered bytes, 4 are
 				// forwarded.
 				DoWrite(FWriteUserData, FBuffer, 1, TempSize - 1);
-				__Global.SetLength(ref FBuffer, 0);
+				SBUtils.__Global.SetLength(ref FBuffer, 0);
 				if (FOnHeaderProcessed != null)
 				{
 					FOnHeaderProcessed(this);
@@ -238,7 +238,7 @@ namespace SBPGPEntities
 	/// Represents an OpenPGP Packet Stream Processor
 	/// </summary>
 	[System.Runtime.InteropServices.ComVisible(true)]
-	public class TElPGPStreamProcessor : TSBDisposableBase
+	public partial class TElPGPStreamProcessor : TSBDisposableBase
 	{
 		internal TSBPGPPacketEvent FOnPacket;
 
@@ -307,7 +307,7 @@ namespace SBPGPEntities
 					if (FOnRead != null)
 					{
 						OurWritten = 0;
-						__Global.SetLength(ref BackBuf, MaxSize);
+						SBUtils.__Global.SetLength(ref BackBuf, MaxSize);
 						// The synchronous read keeps calling the handler until MaxSize bytes are
 						// gathered or the handler reports Last. For example, with MaxSize 10 and
 						// reads of 4 and then 6, Written becomes 10 after two calls. Last is reset
@@ -317,7 +317,7 @@ namespace SBPGPEntities
 							int lw = 0;
 							Last = false;
 							FOnRead(this, FReadUserData, ref BackBuf, MaxSize, ref lw, ref Last);
-							__Global.SBMove(BackBuf, 0, Buffer, OurWritten, lw);
+							SBUtils.__Global.SBMove(BackBuf, 0, Buffer, OurWritten, lw);
 							MaxSize -= lw;
 							OurWritten += lw;
 							Written += lw;
@@ -336,7 +336,7 @@ namespace SBPGPEntities
 			}
 			finally
 			{
-				__Global.ReleaseArray(ref BackBuf);
+				SBUtils.__Global.ReleaseArray(ref BackBuf);
 			}
 		}
 
@@ -366,10 +366,10 @@ namespace SBPGPEntities
 					// they are used up does reading fall through to DoRead.
 					if ((FHeaderBytes == null ? 0 : ((System.Array)FHeaderBytes).Length) > 0)
 					{
-						Written = (int)__Global.Min((FHeaderBytes == null ? 0 : ((System.Array)FHeaderBytes).Length), MaxSize);
-						__Global.SBMove(FHeaderBytes, 0, Buffer, 0, Written);
-						__Global.SBMove(FHeaderBytes, Written, FHeaderBytes, 0, (FHeaderBytes == null ? 0 : ((System.Array)FHeaderBytes).Length) - Written);
-						__Global.SetLength(ref FHeaderBytes, (FHeaderBytes == null ? 0 : ((System.Array)FHeaderBytes).Length) - Written);
+						Written = (int)SBUtils.__Global.Min((FHeaderBytes == null ? 0 : ((System.Array)FHeaderBytes).Length), MaxSize);
+						SBUtils.__Global.SBMove(FHeaderBytes, 0, Buffer, 0, Written);
+						SBUtils.__Global.SBMove(FHeaderBytes, Written, FHeaderBytes, 0, (FHeaderBytes == null ? 0 : ((System.Array)FHeaderBytes).Length) - Written);
+						SBUtils.__Global.SetLength(ref FHeaderBytes, (FHeaderBytes == null ? 0 : ((System.Array)FHeaderBytes).Length) - Written);
 					}
 					else
 					{
@@ -385,10 +385,10 @@ namespace SBPGPEntities
 						// What was taken is removed from the front of FBuffer. For example, with 1
 						// byte buffered and MaxSize 5, the first byte comes from FBuffer and up to
 						// 4 more come from DoRead.
-						Written = (int)__Global.Min(MaxSize, (FBuffer == null ? 0 : ((System.Array)FBuffer).Length));
-						__Global.SBMove(FBuffer, 0, Buffer, 0, Written);
-						__Global.SBMove(FBuffer, Written, FBuffer, 0, (FBuffer == null ? 0 : ((System.Array)FBuffer).Length) - Written);
-						__Global.SetLength(ref FBuffer, (FBuffer == null ? 0 : ((System.Array)FBuffer).Length) - Written);
+						Written = (int)SBUtils.__Global.Min(MaxSize, (FBuffer == null ? 0 : ((System.Array)FBuffer).Length));
+						SBUtils.__Global.SBMove(FBuffer, 0, Buffer, 0, Written);
+						SBUtils.__Global.SBMove(FBuffer, Written, FBuffer, 0, (FBuffer == null ? 0 : ((System.Array)FBuffer).Length) - Written);
+						SBUtils.__Global.SetLength(ref FBuffer, (FBuffer == null ? 0 : ((System.Array)FBuffer).Length) - Written);
 						MaxSize -= Written;
 					}
 
@@ -398,16 +398,16 @@ namespace SBPGPEntities
 						int ReadWritten;
 
 						ReadWritten = 0;
-						__Global.SetLength(ref BackBuf, MaxSize);
+						SBUtils.__Global.SetLength(ref BackBuf, MaxSize);
 						DoRead(ref BackBuf, MaxSize, ref ReadWritten, ref Last);
-						__Global.SBMove(BackBuf, 0, Buffer, Written, ReadWritten);
+						SBUtils.__Global.SBMove(BackBuf, 0, Buffer, Written, ReadWritten);
 						Written += ReadWritten;
 					}
 				}
 			}
 			finally
 			{
-				__Global.ReleaseArray(ref BackBuf);
+				SBUtils.__Global.ReleaseArray(ref BackBuf);
 			}
 		}
 
@@ -444,7 +444,7 @@ namespace SBPGPEntities
 			if (FDestroyCurrentEntity)
 			{
 				object Local1 = FCurrentEntity;
-				__Global.FreeAndNil(ref Local1);
+				SBUtils.__Global.FreeAndNil(ref Local1);
 				FCurrentEntity = (TElPGPEntity)(Local1);
 			}
 
@@ -463,8 +463,8 @@ namespace SBPGPEntities
 
 		public override void Destroy()
 		{
-			__Global.ReleaseArray(ref FHeaderBytes);
-			__Global.ReleaseArray(ref FBuffer);
+			SBUtils.__Global.ReleaseArray(ref FHeaderBytes);
+			SBUtils.__Global.ReleaseArray(ref FBuffer);
 			base.Destroy();
 		}
 		
@@ -478,10 +478,10 @@ namespace SBPGPEntities
 			// The current entity is shared by reference and not copied, while the buffered bytes
 			// are copied.
 			FCurrentEntity = (Source as TElPGPStreamProcessor).FCurrentEntity;
-			__Global.SetLength(ref FBuffer, (((Source as TElPGPStreamProcessor).FBuffer) == null) ? 0 : ((System.Array)(Source as TElPGPStreamProcessor).FBuffer).Length);
+			SBUtils.__Global.SetLength(ref FBuffer, (((Source as TElPGPStreamProcessor).FBuffer) == null) ? 0 : ((System.Array)(Source as TElPGPStreamProcessor).FBuffer).Length);
 			if ((FBuffer == null ? 0 : ((System.Array)FBuffer).Length) > 0)
 			{
-				__Global.SBMove((Source as TElPGPStreamProcessor).FBuffer, 0, FBuffer, 0, (FBuffer == null ? 0 : ((System.Array)FBuffer).Length));
+				SBUtils.__Global.SBMove((Source as TElPGPStreamProcessor).FBuffer, 0, FBuffer, 0, (FBuffer == null ? 0 : ((System.Array)FBuffer).Length));
 			}
 			FOnRead = (Source as TElPGPStreamProcessor).FOnRead;
 			FOnWrite = (Source as TElPGPStreamProcessor).FOnWrite;
@@ -514,7 +514,7 @@ namespace SBPGPEntities
 					// In async mode, Process only resets the state. The actual parsing is driven
 					// by DataAvailable.
 					FLoadState = TSBPGPLoadState.lsHeader;
-					__Global.SetLength(ref FHeaderBytes, 0);
+					SBUtils.__Global.SetLength(ref FHeaderBytes, 0);
 				}
 				else
 				{
@@ -529,9 +529,9 @@ namespace SBPGPEntities
 						bool Last = false;
 						TElPGPEntity entity;
 
-						__Global.SetLength(ref FBuffer, 1);
+						SBUtils.__Global.SetLength(ref FBuffer, 1);
 
-						__Global.SetLength(ref BackBuf, 1);
+						SBUtils.__Global.SetLength(ref BackBuf, 1);
 						DoRead(ref BackBuf, 1, ref Written, ref Last);
 						FBuffer[0] = BackBuf[0];
 
@@ -627,7 +627,7 @@ namespace SBPGPEntities
 			}
 			finally
 			{
-				__Global.ReleaseArray(ref BackBuf);
+				SBUtils.__Global.ReleaseArray(ref BackBuf);
 			}
 		}
 
@@ -667,10 +667,10 @@ namespace SBPGPEntities
 					Boolean Stop;
 					TElPGPEntity entity;
 
-					__Global.SetLength(ref FHeaderBytes, 1);
+					SBUtils.__Global.SetLength(ref FHeaderBytes, 1);
 
 					bool Last = false;
-					__Global.SetLength(ref BackBuf, 1);
+					SBUtils.__Global.SetLength(ref BackBuf, 1);
 					// In async mode exactly one byte is read per call while in the header state,
 					// so the caller drives parsing by calling DataAvailable repeatedly.
 					DoRead(ref BackBuf, 1, ref Written, ref Last);
@@ -772,7 +772,7 @@ namespace SBPGPEntities
 			}
 			finally
 			{
-				__Global.ReleaseArray(ref BackBuf);
+				SBUtils.__Global.ReleaseArray(ref BackBuf);
 			}
 		}
 		
