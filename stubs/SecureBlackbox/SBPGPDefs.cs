@@ -35,3 +35,31 @@ namespace SBPGPPacket
 		public const int PGP_COMPRESS_ALGORITHM_ZIP = 1;
 	}
 }
+
+namespace SBPGPConstants
+{
+	// The armor lines (RFC 4880 6.2, 7): "-----" BEGIN_LINE header "-----".
+	public class __Global
+	{
+		public static readonly byte[] BEGIN_LINE = SBUtils.__Global.BytesOfString("BEGIN PGP ");
+		public static readonly byte[] END_LINE = SBUtils.__Global.BytesOfString("END PGP ");
+		public static readonly byte[] CLEARTEXT_ID = SBUtils.__Global.BytesOfString("-----BEGIN PGP SIGNED MESSAGE-----");
+	}
+}
+
+namespace SBPGPStreams
+{
+	// Bytes of the cleartext signature framework's dash escaping and line ends.
+	public static class TSBPGPConstants
+	{
+		public const byte HYPHEN = 45;
+		public const byte SPACE = 32;
+		public const byte CR = 13;
+		public const byte LF = 10;
+	}
+
+	public enum TSBPGPPacketVersion
+	{
+		pv3 = 3
+	}
+}

@@ -208,7 +208,24 @@ namespace SBPGPEntities
 			return new byte[] { (byte)(OldTag | 2), (byte)(Length >> 24), (byte)(Length >> 16), (byte)(Length >> 8), (byte)Length };
 		}
 
-		// Writes the entity as one packet through the write handler.
+		// The form a packet takes in a signature's hash (RFC 4880 5.2.4): WriteFlags bit 1 drops the
+		// packet header; bit 2 then puts the hash prefix of keys (0x99, 2-byte length), user IDs
+		// (0xB4), user attributes (0xD1) or signatures (0x88) with a 4-byte length in its place.
+		private byte[] HashPrefix(int Length)
+		{
+			if ((FWriteFlags & 2) == 0)
+				return SBUtils.__Global.EmptyArray();
+			switch (FPacketType)
+			{
+				case 5: case 6: case 7: case 14:
+					return new byte[] { 0x99, (byte)(Length >> 8), (byte)Length };
+				default:
+					byte Prefix = (byte)((FPacketType == 13) ? 0xB4 : ((FPacketType == 17) ? 0xD1 : 0x88));
+					return new byte[] { Prefix, (byte)(Length >> 24), (byte)(Length >> 16), (byte)(Length >> 8), (byte)Length };
+			}
+		}
+
+		// Writes the entity as one packet (or in its hash form, see HashPrefix) through the write handler.
 		public virtual void Save(object AReadUserData, object AWriteUserData)
 		{
 			FReadUserData = AReadUserData;
@@ -223,7 +240,7 @@ namespace SBPGPEntities
 				int Count = SaveBodyChunk(ref Chunk, Chunk.Length, ref Last);
 				Body.Write(Chunk, 0, Count);
 			}
-			byte[] Header = PacketHeader((int)Body.Length);
+			byte[] Header = ((FWriteFlags & 1) != 0) ? HashPrefix((int)Body.Length) : PacketHeader((int)Body.Length);
 			FPacketSize = (int)Body.Length;
 			DoWrite(Header, 0, Header.Length);
 			DoWrite(Body.ToArray(), 0, (int)Body.Length);

@@ -94,6 +94,13 @@ namespace SBPGPUtils
 			return Result;
 		}
 
+		public static byte[] WriteMPInt(SBMath.TLInt Value)
+		{
+			byte[] Buffer = null;
+			SBUtils.__Global.LIntToPointer(Value, ref Buffer);
+			return WriteMPInt(Buffer);
+		}
+
 		// Sum of the bytes modulo 65536 (the secret key checksum).
 		public static ushort CalculateChecksum(byte[] Data)
 		{
@@ -248,6 +255,7 @@ namespace SBPGPUtils
 		{
 			switch (Alg)
 			{
+				case 0: return C.SB_ALGORITHM_CNT_IDENTITY;
 				case 1: return C.SB_ALGORITHM_CNT_IDEA;
 				case 2: return C.SB_ALGORITHM_CNT_3DES;
 				case 3: return C.SB_ALGORITHM_CNT_CAST128;
@@ -265,7 +273,7 @@ namespace SBPGPUtils
 
 		public static bool IsCorrectSymmetricAlgorithm(int Alg)
 		{
-			return SymmetricAlgorithmFromPGP(Alg) != C.SB_ALGORITHM_UNKNOWN;
+			return (Alg != 0) && (SymmetricAlgorithmFromPGP(Alg) != C.SB_ALGORITHM_UNKNOWN);
 		}
 
 		public static int SKGetBlockSize(int Alg)

@@ -12,6 +12,7 @@ namespace SBPGPConstants
 		ptNone = 0,
 		ptLow = 1,
 		ptNormal = 2,
-		ptHigh = 3
+		ptHigh = 3,
+		ptInvalid = 4
 	}
 }

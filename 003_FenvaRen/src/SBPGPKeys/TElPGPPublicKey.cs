@@ -9,7 +9,6 @@ using SBPGPUtils;
 using SBPGPConstants;
 using SBPGPExceptions;
 using SBX509;
-using SBX509Ext;
 using SBStringList;
 
 namespace SBPGPKeys
@@ -17,7 +16,7 @@ namespace SBPGPKeys
 
 		[SBTypes.PopulateAsyncMethods(true)]
 		[System.Runtime.InteropServices.ComVisible(true)]
-		public class TElPGPPublicKey : TElPGPCustomPublicKey
+		public partial class TElPGPPublicKey : TElPGPCustomPublicKey
 		{
 				internal TElPGPSignature FLastSignature;
 
@@ -759,11 +758,11 @@ namespace SBPGPKeys
 																I__ ++;
 																do
 																{
-																		if (this[I] != null)
+																		if (base[I] != null)
 																		{
-																				this[I].FSignature.FOnWrite = FOnWrite;
-																				this[I].FSignature.Save(null, null);
-																				Trust = this[I].FTrust;
+																				base[I].FSignature.FOnWrite = FOnWrite;
+																				base[I].FSignature.Save(null, null);
+																				Trust = base[I].FTrust;
 																				if (WriteTrust)
 																				{
 																						Trust.FTrust.FOnWrite = FOnWrite;
@@ -856,11 +855,11 @@ namespace SBPGPKeys
 																										I2__ ++;
 																										do
 																										{
-																												if (this.get_UserAttrs(I1)[I2] != null)
+																												if (((TElPGPCustomUser)this.get_UserAttrs(I1))[I2] != null)
 																												{
-																														this.get_UserAttrs(I1)[I2].FSignature.FOnWrite = FOnWrite;
-																														this.get_UserAttrs(I1)[I2].FSignature.Save(null, null);
-																														Trust = this.get_UserAttrs(I1)[I2].FTrust;
+																														((TElPGPCustomUser)this.get_UserAttrs(I1))[I2].FSignature.FOnWrite = FOnWrite;
+																														((TElPGPCustomUser)this.get_UserAttrs(I1))[I2].FSignature.Save(null, null);
+																														Trust = ((TElPGPCustomUser)this.get_UserAttrs(I1))[I2].FTrust;
 																														if (WriteTrust)
 																														{
 																																Trust.FTrust.FOnWrite = FOnWrite;
@@ -1114,15 +1113,15 @@ namespace SBPGPKeys
 										do
 										{
 												if ((Trust == 0) ||
-												 SBPGPUtils.__Global.CompareKeyID(this[I].SignerKeyID(), this.KeyID()))
+												 SBPGPUtils.__Global.CompareKeyID(base[I].SignerKeyID(), this.KeyID()))
 												{
-														if (this[I].Revocation && (Trust != 0))
+														if (base[I].Revocation && (Trust != 0))
 														{
-																this[I].Trust.Flags = 34;
+																base[I].Trust.Flags = 34;
 														}
 														else
 														{
-																this[I].Trust.Flags = Trust;
+																base[I].Trust.Flags = Trust;
 														}
 												}
 												I++;
@@ -1188,15 +1187,15 @@ namespace SBPGPKeys
 																do
 																{
 																		if ((Trust == 0) ||
-																		 SBPGPUtils.__Global.CompareKeyID(this.get_UserAttrs(I)[I1].SignerKeyID(), this.KeyID()))
+																		 SBPGPUtils.__Global.CompareKeyID(((TElPGPCustomUser)this.get_UserAttrs(I))[I1].SignerKeyID(), this.KeyID()))
 																		{
-																				if (this.get_UserAttrs(I)[I1].Revocation && (Trust != 0))
+																				if (((TElPGPCustomUser)this.get_UserAttrs(I))[I1].Revocation && (Trust != 0))
 																				{
-																						this.get_UserAttrs(I)[I1].Trust.Flags = 34;
+																						((TElPGPCustomUser)this.get_UserAttrs(I))[I1].Trust.Flags = 34;
 																				}
 																				else
 																				{
-																						this.get_UserAttrs(I)[I1].Trust.Flags = Trust;
+																						((TElPGPCustomUser)this.get_UserAttrs(I))[I1].Trust.Flags = Trust;
 																				}
 																		}
 																		I1++;
@@ -1226,9 +1225,9 @@ namespace SBPGPKeys
 										I__ ++;
 										do
 										{
-												if (this[I].GetExtensionCount(ExtType) > 0)
+												if (base[I].GetExtensionCount(ExtType) > 0)
 												{
-														Result = this[I].GetExtensionByType(ExtType, 0);
+														Result = base[I].GetExtensionByType(ExtType, 0);
 														return Result;
 												}
 												I++;
@@ -1286,9 +1285,9 @@ namespace SBPGPKeys
 																		I2__1 ++;
 																		do
 																		{
-																				if (this.get_UserAttrs(I1_1)[I2_1].GetExtensionCount(ExtType) > 0)
+																				if (((TElPGPCustomUser)this.get_UserAttrs(I1_1))[I2_1].GetExtensionCount(ExtType) > 0)
 																				{
-																						Result = this.get_UserAttrs(I1_1)[I2_1].GetExtensionByType(ExtType, 0);
+																						Result = ((TElPGPCustomUser)this.get_UserAttrs(I1_1))[I2_1].GetExtensionByType(ExtType, 0);
 																						return Result;
 																				}
 																				I2_1++;
@@ -1357,7 +1356,7 @@ namespace SBPGPKeys
 										I__ ++;
 										do
 										{
-												if (this[I].IsKeyRevocation())
+												if (base[I].IsKeyRevocation())
 												{
 														Result = true;
 														break;
@@ -1616,7 +1615,7 @@ namespace SBPGPKeys
 															I__ ++;
 															do
 															{
-																	this.AddSignature((Source as TElPGPPublicKey)[I]);
+																	this.AddSignature(((TElPGPCustomPublicKey)Source)[I]);
 																	I++;
 															} while (I != I__);
 														}

@@ -16,11 +16,10 @@ using SBStringList;
 using SBTypes;
 using SBUtils;
 using SBX509;
-using SBX509Ext;
 
 [PopulateAsyncMethods(true)]
 [ComVisible(true)]
-public class TElPGPSecretKey : TElPGPCustomSecretKey
+public partial class TElPGPSecretKey : TElPGPCustomSecretKey
 {
     internal TElPGPSignature? FLastSignature;
 
@@ -1353,11 +1352,11 @@ public class TElPGPSecretKey : TElPGPCustomSecretKey
                     int signatureCount = this.PublicKey.SignatureCount;
                     for (int i = 0; i < signatureCount; i++)
                     {
-                        if (this.PublicKey[i] is not null)
+                        if (((TElPGPCustomPublicKey)this.PublicKey)[i] is not null)
                         {
-                            this.PublicKey[i].FSignature.FOnWrite = this.FOnWrite;
-                            this.PublicKey[i].FSignature.Save(null, null);
-                            trust = this.PublicKey[i].FTrust;
+                            ((TElPGPCustomPublicKey)this.PublicKey)[i].FSignature.FOnWrite = this.FOnWrite;
+                            ((TElPGPCustomPublicKey)this.PublicKey)[i].FSignature.Save(null, null);
+                            trust = ((TElPGPCustomPublicKey)this.PublicKey)[i].FTrust;
                             if (writeTrust)
                             {
                                 trust.FTrust.FOnWrite = this.FOnWrite;
@@ -1423,11 +1422,11 @@ public class TElPGPSecretKey : TElPGPCustomSecretKey
                             int attrSignatureCount = this.PublicKey.get_UserAttrs(i).SignatureCount;
                             for (int j = 0; j < attrSignatureCount; j++)
                             {
-                                if (this.PublicKey.get_UserAttrs(i)[j] is not null)
+                                if (((TElPGPCustomUser)this.PublicKey.get_UserAttrs(i))[j] is not null)
                                 {
-                                    this.PublicKey.get_UserAttrs(i)[j].FSignature.FOnWrite = this.FOnWrite;
-                                    this.PublicKey.get_UserAttrs(i)[j].FSignature.Save(null, null);
-                                    trust = this.PublicKey.get_UserAttrs(i)[j].FTrust;
+                                    ((TElPGPCustomUser)this.PublicKey.get_UserAttrs(i))[j].FSignature.FOnWrite = this.FOnWrite;
+                                    ((TElPGPCustomUser)this.PublicKey.get_UserAttrs(i))[j].FSignature.Save(null, null);
+                                    trust = ((TElPGPCustomUser)this.PublicKey.get_UserAttrs(i))[j].FTrust;
                                     if (writeTrust)
                                     {
                                         trust.FTrust.FOnWrite = this.FOnWrite;

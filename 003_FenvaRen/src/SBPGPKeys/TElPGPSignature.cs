@@ -1362,7 +1362,7 @@ namespace SBPGPKeys
 				case TSBPGPSignatureExtension.seKeyExpirationTime:
 					ElSubpkt = new TElPGPKeyExpirationTimeSignatureSubpacket();
 					break;
-				case TSBPGPSignatureExtension.sePreferredSymmetricAlgorithms:
+				case TSBPGPSignatureExtension.sePreferredSymAlg:
 					ElSubpkt = new TElPGPPreferredSymmetricAlgorithmsSignatureSubpacket();
 					break;
 				case TSBPGPSignatureExtension.seRevocationKey:
@@ -1374,10 +1374,10 @@ namespace SBPGPKeys
 				case TSBPGPSignatureExtension.seNotationData:
 					ElSubpkt = new TElPGPNotationDataSignatureSubpacket();
 					break;
-				case TSBPGPSignatureExtension.sePreferredHashAlgorithms:
+				case TSBPGPSignatureExtension.sePreferredHashAlg:
 					ElSubpkt = new TElPGPPreferredHashAlgorithmsSignatureSubpacket();
 					break;
-				case TSBPGPSignatureExtension.sePreferredCompressionAlgorithms:
+				case TSBPGPSignatureExtension.sePreferredComprAlg:
 					ElSubpkt = new TElPGPPreferredCompressionAlgorithmsSignatureSubpacket();
 					break;
 				case TSBPGPSignatureExtension.seKeyServerPreferences:
@@ -1407,7 +1407,7 @@ namespace SBPGPKeys
 				case TSBPGPSignatureExtension.seTarget:
 					ElSubpkt = new TElPGPTargetSignatureSubpacket();
 					break;
-				case TSBPGPSignatureExtension.seEmbeddedSignature:
+				case TSBPGPSignatureExtension.seEmbeddedSig:
 					ElSubpkt = new TElPGPEmbeddedSignatureSignatureSubpacket();
 					break;
 				case TSBPGPSignatureExtension.seX509Certificate:

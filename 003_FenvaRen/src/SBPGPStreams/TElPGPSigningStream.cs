@@ -426,7 +426,7 @@ namespace SBPGPStreams
 						{
 							try
 							{
-							    SignatureKey.Sign(H, X, (int)TSBPGPSignatureType.sbstBinary);
+							    SignatureKey.Sign(H, X, 0x00 /* binary document */);
 							    X.SaveToStream(S);
 							}
 							finally

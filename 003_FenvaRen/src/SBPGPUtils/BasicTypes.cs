@@ -63,17 +63,20 @@ namespace SBPGPConstants
 
 namespace SBPGPConstants
 {
-    internal static class TSBPGPPublicKeyAlgorithm
+    public enum TSBPGPPublicKeyAlgorithm
     {
-        public static int Value;
+        paDSA = 17,
+        paDSS = 17
     }
 }
 
 namespace SBPGPConstants
 {
-    internal static class TSBPGPHashAlgorithm
+    public enum TSBPGPHashAlgorithm
     {
-        public static int Value;
+        haUnknown = 0,
+        haMD5 = 1,
+        haSHA1 = 2
     }
 }
 
@@ -90,14 +93,6 @@ namespace SBPGPExceptions
     internal static class EElPGPSignatureException
     {
         public static SBPGPExceptions.EElPGPInvalidSignatureException Value;
-    }
-}
-
-namespace SBPGPKeys
-{
-    internal static class TSBPGPPublicKeyAlgorithm
-    {
-        public static int Value;
     }
 }
 
