@@ -5,7 +5,6 @@ using SBUtils;
 using System.IO;
 using System.Diagnostics;
 using SBConstants;
-using SBSocket;
 using SBX509;
 using SBASN1Tree;
 using SBASN1;
