@@ -7,7 +7,7 @@ using SBStreams;
 using SBUtils;
 
 namespace SBPGPSFX {
-	internal struct TImageDosHeader {
+	internal partial struct TImageDosHeader {
 		public ushort e_magic;                                      // Magic number
 		public ushort e_cblp;                                       // Bytes on last page of file
 		public ushort e_cp;                                         // Pages in file
@@ -154,7 +154,7 @@ namespace SBPGPSFX {
 		}
 	}
 
-	internal struct TImageOptionalHeader {
+	internal partial struct TImageOptionalHeader {
 		public ushort Magic;
 		public byte MajorLinkerVersion;
 		public byte MinorLinkerVersion;

@@ -222,7 +222,7 @@ namespace SBUniversalCertStorageEx
 
             // The key ID is read back from the stored key, so a KeyID argument that is null or
             // empty still gets the ID the storage assigned.
-            KID = this[Index].KeyID;
+            KID = ((SBUniversalKeyStorage.TElUniversalKeyStorage)this)[Index].KeyID;
 
             cpp = new SBCryptoProv.TElCPParameters();
             try
@@ -234,7 +234,7 @@ namespace SBUniversalCertStorageEx
                 }
 
                 /* Step 2: Generate a certificate */
-                CertTpl.SetKeyMaterial((SBPublicKeyCrypto.TElPublicKeyMaterial)(object)this[Index]);
+                CertTpl.SetKeyMaterial((SBPublicKeyCrypto.TElPublicKeyMaterial)(object)((SBUniversalKeyStorage.TElUniversalKeyStorage)this)[Index]);
                 // Keeps the key material set above on the template instead of letting Generate
                 // produce a new key.
                 CertTpl.PreserveKeyMaterial = true;

@@ -1827,7 +1827,7 @@ namespace SBSSHCommon
 			
 			switch (priorityTemplate)
 			{
-				case SBSSHCommon.TSSHStandardAlgorithmPriorityTemplate.appNone :
+				case SBSSHCommon.TSSHStandardAlgorithmPriorityTemplate.sapUniform :
 					tempInt0 = 2;
 					tempInt1 = 0;
 					if (tempInt1 <= tempInt0)
@@ -1898,8 +1898,8 @@ namespace SBSSHCommon
 						while (tempInt1 != tempInt0);
 					}
 					break;
-				case SBSSHCommon.TSSHStandardAlgorithmPriorityTemplate.appCompatibility :
-				case SBSSHCommon.TSSHStandardAlgorithmPriorityTemplate.appSecurity :
+				case SBSSHCommon.TSSHStandardAlgorithmPriorityTemplate.sapDefault :
+				case SBSSHCommon.TSSHStandardAlgorithmPriorityTemplate.sapDefinite :
 					tempInt0 = 0;
 					tempInt1 = 2;
 					if (tempInt1 >= tempInt0)
