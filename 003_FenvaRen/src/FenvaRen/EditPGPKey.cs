@@ -8,13 +8,9 @@ using System.Resources;
 
 using SBUtils;
 using SBPGPKeys;
-using SBPGPCon;
 using SBCustomCertStorage;
 using SBConstants;
 using SBCryptoProv;
-using SBPGP;
-using SBPGPCert;
-using SBPublicKeyCryptography;
 using SBStrUtils;
 using ExtListView;
 using FenvaRen;
