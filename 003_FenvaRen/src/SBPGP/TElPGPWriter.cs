@@ -27,7 +27,7 @@ namespace SBPGP
 	[SBTypes.PopulateAsyncMethods(true)]
 	[ToolboxItem(true)]
 	[ComVisible(true)]
-	public class TElPGPWriter : TSBComponentBase
+	public partial class TElPGPWriter : TSBComponentBase
 	{
 		private TElReadCachingStream FReadCache;
 		private TElWriteCachingStream FWriteCache;
@@ -1364,7 +1364,7 @@ namespace SBPGP
 			bool SignSuccess;
 			int hashidx;
 			
-			if(Key.Protection != TSBPGPKeyProtectionType.kptNone)
+			if(Key.Protection != SBPGPConstants.TSBPGPProtectionType.ptNone)
 			{
 				while(true)
 				{
