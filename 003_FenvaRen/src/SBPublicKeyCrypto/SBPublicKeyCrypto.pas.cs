@@ -101,6 +101,13 @@ namespace SBPublicKeyCrypto {
 			FKeyMaterial = Material;
 		}
 
+		/// <summary>
+		/// Uses the default provider of the global default manager.
+		/// </summary>
+		public TElSRPPublicKeyCrypto() : this((SBCryptoProv.TElCustomCryptoProvider)null)
+		{
+		}
+
 		public /* constructor */ TElSRPPublicKeyCrypto(SBCryptoProv.TElCustomCryptoProvider CryptoProvider) : base(CryptoProvider) {
 		}
 
@@ -260,6 +267,12 @@ namespace SBPublicKeyCrypto {
 
 		protected internal  void SetEncryptionParamSet(TByteArray Value) {
 			FCryptoKey.SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_ENCRYPTION_PARAMSET, Value);
+		}
+
+		/// <summary>
+		/// Uses the default provider of the global default manager.
+		/// </summary>
+		public /* constructor */ TElGOST94KeyMaterial() : this((SBCryptoProv.TElCustomCryptoProvider)null) {
 		}
 
 		public /* constructor */ TElGOST94KeyMaterial(SBCryptoProv.TElCustomCryptoProvider Prov) : base(Prov) {
