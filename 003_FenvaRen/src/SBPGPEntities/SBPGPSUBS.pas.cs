@@ -1,7 +1,6 @@
 namespace SBPGPEntities {
 using System;
 
-using SBPGP;
 using SBPGPExceptions;
 using SBStrUtils;
 using SBUtils;

@@ -1,7 +1,6 @@
 using System.Runtime.InteropServices;
 
 
-using SBPGP;
 using SBPGPUtils;
 using SBPGPEntities;
 using SBPGPExceptions;

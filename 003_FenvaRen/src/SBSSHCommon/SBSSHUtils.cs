@@ -20,7 +20,6 @@ using SBStringList;
 using SBMessages;
 using SBCustomCertStorage;
 using SBPGPKeys;
-using SBPGP;
 using SBSSHKeyStorage;
 using SBSSHCommon;
 //exception class for silent connection termination
