@@ -187,8 +187,12 @@ namespace SBSSHKeyStorage
 			SBPEM.__Global.Decode(Input, ref Der, Passphrase, ref DerSize, ref Header);
 			SBUtils.__Global.SetLength(ref Der, DerSize);
 			int PemRes = SBPEM.__Global.Decode(Input, ref Der, Passphrase, ref DerSize, ref Header);
+			if (PemRes == SBPEM.__Global.PEM_DECODE_RESULT_INVALID_PASSPHRASE)
+				return ErrorInvalidPassphrase;
+			if (PemRes == SBPEM.__Global.PEM_DECODE_RESULT_UNKNOWN_CIPHER)
+				return SBSSHKeyStorage.__Global.SB_ERROR_SSH_KEYS_UNSUPPORTED_PEM_ALGORITHM;
 			if (PemRes != 0)
-				return ((Text.IndexOf("ENCRYPTED", StringComparison.Ordinal) >= 0) ? ErrorInvalidPassphrase : ErrorInvalidKeyFormat);
+				return ErrorInvalidKeyFormat;
 			SBUtils.__Global.SetLength(ref Der, DerSize);
 			try
 			{

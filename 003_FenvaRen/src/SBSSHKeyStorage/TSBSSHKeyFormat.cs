@@ -16,6 +16,8 @@ namespace SBSSHKeyStorage
 		kfBinary = 5,
 		kfSSH1 = 6,
 		kfPGP = 7,
-		kfPKCS8 = 8
+		kfPKCS8 = 8,
+		[System.Obsolete("Use kfOpenSSH")]
+		sbOpenSSHPublicKey = kfOpenSSH
 	}
 }
