@@ -476,8 +476,9 @@ namespace SBSSHKeyStorage
 			if (BlobLength(FSSHKeyBlob) == 0)
 				return ERR_UNSUPPORTED_ALGORITHM;
 			string AlgName = "";
-			int Count = 0;
-			SavePublicKeyToBlob(ref AlgName, null, 0, ref Count);
+			byte[] Blob = new byte[BlobLength(FSSHKeyBlob)];
+			int Count = Blob.Length;
+			SavePublicKeyToBlob(ref AlgName, Blob, 0, ref Count);
 			string Line = AlgName + " " + Convert.ToBase64String(FSSHKeyBlob);
 			if (BlobLength(FComment) > 0)
 				Line = Line + " " + SBStrUtils.__Global.UTF8ToStr(FComment);
