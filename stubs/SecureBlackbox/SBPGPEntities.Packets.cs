@@ -1,5 +1,6 @@
 // Replacement for the lost packet framing of the crypto library's SBPGPEntities unit (RFC 4880 4.2):
 // TElPGPEntity's Load/DataAvailable (header, old and new length formats, partial bodies) and Save,
+// the signature packet reader,
 // the chunked writer of TElPGPStreamingEntity, the public key field reader and the stream
 // processor's packet skipper. Written from the callers in SBPGPEntities and SBPGPKeys.
 using System;
@@ -355,6 +356,136 @@ namespace SBPGPEntities
 				Count = SBPGPUtils.__Global.AlgorithmMPIntsPublic(FPublicKeyAlgorithm);
 			for (int i = 0; i < Count; i++)
 				FKeyMaterial[i] = ReadMPInt(ref Index, ref Size);
+		}
+	}
+
+	public partial class TElPGPSignatureEntity
+	{
+		// The subpacket class of a subpacket type; types the library has no class for give null
+		// and are left out, as Assign leaves them out.
+		private static TElPGPSignatureSubpacket CreateSubpacket(int SubpacketType)
+		{
+			switch (SubpacketType)
+			{
+				case 0x02: return new TElPGPCreationTimeSignatureSubpacket();
+				case 0x03: return new TElPGPExpirationTimeSignatureSubpacket();
+				case 0x04: return new TElPGPExportableCertificationSignatureSubpacket();
+				case 0x05: return new TElPGPTrustSignatureSubpacket();
+				case 0x06: return new TElPGPRegularExpressionSignatureSubpacket();
+				case 0x07: return new TElPGPRevocableSignatureSubpacket();
+				case 0x09: return new TElPGPKeyExpirationTimeSignatureSubpacket();
+				case 0x0B: return new TElPGPPreferredSymmetricAlgorithmsSignatureSubpacket();
+				case 0x0C: return new TElPGPRevocationKeySignatureSubpacket();
+				case 0x10: return new TElPGPIssuerKeyIDSignatureSubpacket();
+				case 0x14: return new TElPGPNotationDataSignatureSubpacket();
+				case 0x15: return new TElPGPPreferredHashAlgorithmsSignatureSubpacket();
+				case 0x16: return new TElPGPPreferredCompressionAlgorithmsSignatureSubpacket();
+				case 0x17: return new TElPGPKeyServerPreferencesSignatureSubpacket();
+				case 0x18: return new TElPGPPreferredKeyServerSignatureSubpacket();
+				case 0x19: return new TElPGPPrimaryUserIDSignatureSubpacket();
+				case 0x1A: return new TElPGPPolicyURLSignatureSubpacket();
+				case 0x1B: return new TElPGPKeyFlagsSignatureSubpacket();
+				case 0x1C: return new TElPGPSignersUserIDSignatureSubpacket();
+				case 0x1D: return new TElPGPReasonForRevocationSignatureSubpacket();
+				case 0x1E: return new TElPGPFeaturesSignatureSubpacket();
+				case 0x1F: return new TElPGPTargetSignatureSubpacket();
+				case 0x20: return new TElPGPEmbeddedSignatureSignatureSubpacket();
+				case 0x64: return new TElPGPX509SignatureSubpacket();
+				default: return null;
+			}
+		}
+
+		private void LoadSubpackets(int Index, int Size, bool Hashed)
+		{
+			int End = Index + Size;
+			while (Index < End)
+			{
+				int Len = FBuffer[Index];
+				if (Len < 192)
+					Index += 1;
+				else if (Len < 255)
+				{
+					Len = ((Len - 192) << 8) + FBuffer[Index + 1] + 192;
+					Index += 2;
+				}
+				else
+				{
+					Len = (FBuffer[Index + 1] << 24) | (FBuffer[Index + 2] << 16) | (FBuffer[Index + 3] << 8) | FBuffer[Index + 4];
+					Index += 5;
+				}
+				if ((Len < 1) || (Index + Len > End))
+					throw new EElPGPInvalidSignatureSubpacketsException("Invalid signature subpackets");
+				TElPGPSignatureSubpacket Sub = CreateSubpacket(FBuffer[Index] & 0x7F);
+				if (Sub != null)
+				{
+					Sub.FHashed = Hashed;
+					Sub.FCritical = (FBuffer[Index] & 0x80) != 0;
+					Sub.LoadFromBuffer(SBUtils.__Global.CloneArray(FBuffer, Index + 1, Len - 1), Len - 1);
+					FSubpackets.Add(Sub);
+				}
+				Index += Len;
+			}
+		}
+
+		// Reads what BeforeSave writes: the version 3 fixed fields or the version 4 subpacket
+		// areas, then the left 16 bits of the hash and the signature values.
+		protected internal override void BodyLoaded()
+		{
+			int Size = (FBuffer == null) ? 0 : FBuffer.Length;
+			if (Size < 1)
+				throw new EElPGPInvalidPacketException("Invalid PGP packet");
+			FVersion = FBuffer[0];
+			int I;
+			FSubpackets.Clear();
+			if ((FVersion == 3) || (FVersion == 2))
+			{
+				if ((Size < 19) || (FBuffer[1] != 5))
+					throw new EElPGPInvalidPacketException("Invalid PGP packet");
+				FSignatureClass = FBuffer[2];
+				FCreationTime = SBUtils.__Global.UnixTimeToDateTime(((uint)FBuffer[3] << 24) | ((uint)FBuffer[4] << 16) | ((uint)FBuffer[5] << 8) | FBuffer[6]);
+				SBUtils.__Global.SBMove(FBuffer, 7, FKeyID, 0, 8);
+				FPublicKeyAlgorithm = FBuffer[15];
+				FHashAlgorithm = FBuffer[16];
+				I = 17;
+			}
+			else if (FVersion == 4)
+			{
+				if (Size < 6)
+					throw new EElPGPInvalidPacketException("Invalid PGP packet");
+				FSignatureClass = FBuffer[1];
+				FPublicKeyAlgorithm = FBuffer[2];
+				FHashAlgorithm = FBuffer[3];
+				int HLen = (FBuffer[4] << 8) | FBuffer[5];
+				if (8 + HLen > Size)
+					throw new EElPGPInvalidPacketException("Invalid PGP packet");
+				FHashedSubpacketsData = SBUtils.__Global.CloneArray(FBuffer, 6, HLen);
+				LoadSubpackets(6, HLen, true);
+				I = 6 + HLen;
+				int ULen = (FBuffer[I] << 8) | FBuffer[I + 1];
+				I += 2;
+				if (I + ULen + 2 > Size)
+					throw new EElPGPInvalidPacketException("Invalid PGP packet");
+				LoadSubpackets(I, ULen, false);
+				I += ULen;
+			}
+			else
+				throw new EElPGPInvalidPacketException("Unknown PGP packet version");
+			FLeftBits = (ushort)((FBuffer[I] << 8) | FBuffer[I + 1]);
+			I += 2;
+			int Count = ((FPublicKeyAlgorithm == 1) || (FPublicKeyAlgorithm == 3) || ((FVersion == 4) && (FPublicKeyAlgorithm == 100))) ? 1 : 2;
+			FSignatureMaterial.Value0 = SBUtils.__Global.EmptyArray();
+			FSignatureMaterial.Value1 = SBUtils.__Global.EmptyArray();
+			for (int K = 0; (K < Count) && (I < Size); K++)
+			{
+				int Len = SBPGPUtils.__Global.MPIntSize(FBuffer, I, Size - I);
+				if ((Len == 0) || (I + Len > Size))
+					throw new EElPGPInvalidPacketException("Invalid PGP packet");
+				if (K == 0)
+					FSignatureMaterial.Value0 = SBUtils.__Global.CloneArray(FBuffer, I, Len);
+				else
+					FSignatureMaterial.Value1 = SBUtils.__Global.CloneArray(FBuffer, I, Len);
+				I += Len;
+			}
 		}
 	}
 

@@ -29,7 +29,7 @@ namespace SBPGPEntities
   /// and the encoded bytes built from them in BeforeSave.
   /// </summary>
   [ComVisible(true)]
-  public class TElPGPSignatureEntity : TElPGPEntity
+  public partial class TElPGPSignatureEntity : TElPGPEntity
   {
     protected internal byte FVersion;
 
