@@ -96,13 +96,13 @@ namespace SBUniversalCertStorage
                                 }
 
                                 if (secidx >= 0)
-                                    cert.SetKeyMaterial(FOwner[secidx] as SBPublicKeyCrypto.TElPublicKeyMaterial);
+                                    cert.SetKeyMaterial(FOwner.GetKey(secidx) as SBPublicKeyCrypto.TElPublicKeyMaterial);
                                 else
                                     if (pubpridx >= 0)
-                                        cert.SetKeyMaterial(FOwner[pubpridx] as SBPublicKeyCrypto.TElPublicKeyMaterial);
+                                        cert.SetKeyMaterial(FOwner.GetKey(pubpridx) as SBPublicKeyCrypto.TElPublicKeyMaterial);
                                     else
                                         if (pubonlyidx >= 0)
-                                            cert.SetKeyMaterial(FOwner[pubonlyidx] as SBPublicKeyCrypto.TElPublicKeyMaterial);
+                                            cert.SetKeyMaterial(FOwner.GetKey(pubonlyidx) as SBPublicKeyCrypto.TElPublicKeyMaterial);
 
                             }
                             finally
