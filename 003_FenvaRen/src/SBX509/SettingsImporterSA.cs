@@ -254,7 +254,7 @@ public class __Global
 		if (AWeakMethod)
 		{
 			SBUtils.__Global.SBMove(SBUtils.__Global.DigestToByteArray160(Digest), 0, result, 0, 5);
-			SBUtils.__Global.ZeroMemory((Array)result, 5, 11);
+			SBUtils.__Global.ZeroMemory(result, 5, 11);
 		}
 		else
 		{
