@@ -501,7 +501,10 @@ namespace SBSSHKeyStorage
 				UpdateHeaders();
 				string S = SBUtils.__Global.StringOfBytes((byte[])SBSSHConstants.__Global.SSHKEY_PRIVATE_BEGIN_MARKER) + "\n";
 				for (int i = 0; i < FHeaders.Count; i++)
-					S = S + FormatHeaderLine(FHeaders[i].Substring(0, Math.Max(0, FHeaders[i].IndexOf(": "))), FHeaders[i].Substring(FHeaders[i].IndexOf(": ") + 2));
+				{
+					int Colon = FHeaders[i].IndexOf(": ");
+					S = S + FormatHeaderLine(FHeaders[i].Substring(0, Colon + 2), FHeaders[i].Substring(Colon + 2));
+				}
 				S = S + SplitBase64Lines(Blob) + SBUtils.__Global.StringOfBytes((byte[])SBSSHConstants.__Global.SSHKEY_PRIVATE_END_MARKER) + "\n";
 				Res = SBStrUtils.__Global.StrToUTF8(S);
 			}
