@@ -427,7 +427,7 @@ namespace SBPGPStreams
 				if (x < 0)
 					throw new EElPGPDearmoringStreamException("Invalid header line");
 				
-				FHeader = SBUtils.__Global.StringOfBytes(SBStrUtils.__Global.SBCopy(Spool, 0, x - 1));
+				FHeader = SBUtils.__Global.StringOfBytes(SBStrUtils.__Global.SBCopy(Spool, 0, x));
 				Spool = SBStrUtils.__Global.SBCopy(Spool, x + 5, SBUtils.__Global.Length(Spool));
 				
 				// The armor line must start with BEGIN_LINE. The rest of it is exposed as
