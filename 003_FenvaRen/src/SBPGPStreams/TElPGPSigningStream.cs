@@ -5,7 +5,6 @@ using SBUtils;
 using System.IO;
 using System.Diagnostics;
 using SBConstants;
-using SBSocket;
 using SBX509;
 using SBASN1Tree;
 using SBASN1;
@@ -426,7 +425,7 @@ namespace SBPGPStreams
 						{
 							try
 							{
-							    SignatureKey.Sign(H, X, (int)TSBPGPSignatureType.sbstBinary);
+							    SignatureKey.Sign(H, X, 0x00 /* binary document */);
 							    X.SaveToStream(S);
 							}
 							finally

@@ -63,17 +63,20 @@ namespace SBPGPConstants
 
 namespace SBPGPConstants
 {
-    internal static class TSBPGPPublicKeyAlgorithm
+    public enum TSBPGPPublicKeyAlgorithm
     {
-        public static int Value;
+        paDSA = 17,
+        paDSS = 17
     }
 }
 
 namespace SBPGPConstants
 {
-    internal static class TSBPGPHashAlgorithm
+    public enum TSBPGPHashAlgorithm
     {
-        public static int Value;
+        haUnknown = 0,
+        haMD5 = 1,
+        haSHA1 = 2
     }
 }
 
@@ -90,14 +93,6 @@ namespace SBPGPExceptions
     internal static class EElPGPSignatureException
     {
         public static SBPGPExceptions.EElPGPInvalidSignatureException Value;
-    }
-}
-
-namespace SBPGPKeys
-{
-    internal static class TSBPGPPublicKeyAlgorithm
-    {
-        public static int Value;
     }
 }
 
@@ -227,7 +222,7 @@ namespace SBUniversalCertStorageEx
 
             // The key ID is read back from the stored key, so a KeyID argument that is null or
             // empty still gets the ID the storage assigned.
-            KID = this[Index].KeyID;
+            KID = ((SBUniversalKeyStorage.TElUniversalKeyStorage)this)[Index].KeyID;
 
             cpp = new SBCryptoProv.TElCPParameters();
             try
@@ -239,7 +234,7 @@ namespace SBUniversalCertStorageEx
                 }
 
                 /* Step 2: Generate a certificate */
-                CertTpl.SetKeyMaterial((SBPublicKeyCrypto.TElPublicKeyMaterial)(object)this[Index]);
+                CertTpl.SetKeyMaterial((SBPublicKeyCrypto.TElPublicKeyMaterial)(object)((SBUniversalKeyStorage.TElUniversalKeyStorage)this)[Index]);
                 // Keeps the key material set above on the template instead of letting Generate
                 // produce a new key.
                 CertTpl.PreserveKeyMaterial = true;
