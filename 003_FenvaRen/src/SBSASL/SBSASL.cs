@@ -380,7 +380,7 @@ namespace SBSASL
 		{
 			// Without a security layer, wrapping is a plain copy. The copy happens only when the
 			// output buffer can hold InSize bytes from OutStartIndex.
-			bool Result = (OutSize >= InSize) && (OutStartIndex + OutSize <= OutData.getLength());
+			bool Result = (OutSize >= InSize) && (OutStartIndex + OutSize <= OutData.Length);
 			if (Result)
 			{
 				SBUtils.__Global.SBMove(InData, InStartIndex, OutData, OutStartIndex, InSize);
@@ -396,7 +396,7 @@ namespace SBSASL
 		{
 			// Unwrapping mirrors WrapData: the bytes are copied unchanged, under the same size
 			// rule.
-			bool Result = (OutSize >= InSize) && (OutStartIndex + OutSize <= OutData.getLength());
+			bool Result = (OutSize >= InSize) && (OutStartIndex + OutSize <= OutData.Length);
 			if (Result)
 			{
 				SBUtils.__Global.SBMove(InData, InStartIndex, OutData, OutStartIndex, InSize);
@@ -564,13 +564,13 @@ namespace SBSASL
 				// PLAIN reply layout is NUL, user name, NUL, password, so the length is both byte
 				// counts plus 2. For user "bob" and password "pw" that is 3 + 2 + 2 = 7 bytes: 00
 				// 'b' 'o' 'b' 00 'p' 'w'. The leading NUL leaves the authorization identity empty.
-				SBUtils.__Global.SetLength(ref Response, UserName.getLength() + Password.getLength() + 2);
+				SBUtils.__Global.SetLength(ref Response, UserName.Length + Password.Length + 2);
 				int j = 0;
 				// The leading zero byte is an empty authorization identity. It must stay even when
 				// the user name is empty, so the server can still split the three fields.
 				Response[j] = 0;
 				j++;
-				int i = UserName.getLength();
+				int i = UserName.Length;
 				// An empty user name or password still keeps its separator byte. The layout
 				// becomes 00 00 followed by the other field.
 				if (i > 0)
@@ -580,7 +580,7 @@ namespace SBSASL
 				}
 				Response[j] = 0;
 				j++;
-				i = Password.getLength();
+				i = Password.Length;
 				if (i > 0)
 				{
 					SBUtils.__Global.SBMove(Password, 0, Response, j, i);
@@ -828,7 +828,7 @@ namespace SBSASL
 				{
 					// The empty-challenge check throws before FStep advances. The client stays at
 					// step 1 and can be handed a proper challenge again.
-					if (Challenge.getLength() == 0)
+					if (Challenge.Length == 0)
 					{
 						throw new EElSASLError(__Global.SB_SASL_CRAM_ERROR_EMPTY_CHALLENGE, __Global.SEmptyChallenge);
 					}
@@ -836,16 +836,16 @@ namespace SBSASL
 					// The password is the HMAC key and the server challenge is the message.
 					// Swapping them would produce a different digest, and the server would reject
 					// it.
-					TMessageDigest128 Temp = SBHMAC.__Global.HashMACMD5(Challenge, (uint)Challenge.getLength(), 
+					TMessageDigest128 Temp = SBHMAC.__Global.HashMACMD5(Challenge, (uint)Challenge.Length, 
 						Password);
 					Buf = SBUtils.__Global.BytesOfString(RequestValue("UserName"));
 					int i;
 					// The extra 33 bytes are one space plus the 32-character hex form of the
 					// 16-byte HMAC-MD5 digest. For user "bob" the response is 3 + 33 = 36 bytes:
 					// "bob " followed by 32 hex characters.
-					SBUtils.__Global.SetLength(ref Response, Buf.getLength() + 33);
+					SBUtils.__Global.SetLength(ref Response, Buf.Length + 33);
 					int j = 0;
-					i = Buf.getLength();
+					i = Buf.Length;
 					if (i > 0)
 					{
 						SBUtils.__Global.SBMove(Buf, 0, Response, j, i);
@@ -854,7 +854,7 @@ namespace SBSASL
 					Response[j] = 0x20;
 					j++;
 					Buf = SBUtils.__Global.BytesOfString(SBUtils.__Global.DigestToStr128(Temp, true));
-					System.Buffer.BlockCopy(Buf, 0, Response, j, Buf.getLength());
+					System.Buffer.BlockCopy(Buf, 0, Response, j, Buf.Length);
 					FStep++;
 				}
 			}
@@ -963,7 +963,7 @@ namespace SBSASL
 				if (FStep == 1)
 				{
 					AuthID = SBStrUtils.__Global.StrToUTF8(RequestValue("AuthID"));
-					AuthIDSize = AuthID.getLength();
+					AuthIDSize = AuthID.Length;
 					// An empty AuthID yields an empty response, yet the step still advances, so
 					// the exchange completes.
 					if (AuthIDSize > 0)
@@ -1067,7 +1067,7 @@ namespace SBSASL
 				if ((AuthID != null ? AuthID.Length : 0) > 0)
 				{
 					ABuffer = SBStrUtils.__Global.StrToUTF8(AuthID);
-					ABufferSize = ABuffer.getLength();
+					ABufferSize = ABuffer.Length;
 					if (ABufferSize > 0)
 					{
 						SBUtils.__Global.SetLength(ref Response, ABufferSize);

@@ -12,7 +12,7 @@ namespace SBSSPI
     }
 
     [ComVisible(true), StructLayout(LayoutKind.Sequential)]
-    public struct SecurityHandle
+    public partial struct SecurityHandle
     {
         IntPtr dwLower;
         IntPtr dwUpper;
