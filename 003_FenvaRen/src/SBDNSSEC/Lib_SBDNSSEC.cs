@@ -499,9 +499,9 @@ namespace SBDNSSEC
 					if (Response.Truncated || (!Response.RecursionAvailable && !Response.Authoritative))
 						return Result;
 					
-					if (Response.ResponseCode == TSBDNSResponseCode.serverReplyError)
+					if (Response.ResponseCode == TSBDNSResponseCode.dnsServerError)
 						Result = 42752;
-					else if (Response.ResponseCode == TSBDNSResponseCode.queryError)
+					else if (Response.ResponseCode == TSBDNSResponseCode.dnsNoError)
 						Result = 0;
 				}
 				catch (ESecureBlackboxError E)

@@ -417,9 +417,9 @@ namespace SBDNSSEC
 				byte[] Buf = null;
 				// A single-label name without dots gets the Local suffix appended, so "host" is
 				// sent as "host.local".
-				if (((SBStrUtils.__Global.StringIndexOf(FName, '.') < 0) && (SBStrUtils.__Global.StringIndexOf(FName, Local) < 0)))
+				if (((SBStrUtils.__Global.StringIndexOf(FName, '.') < 0) && (SBStrUtils.__Global.StringIndexOf(FName, __Global.Local) < 0)))
 				{
-					S = FName + Local;
+					S = FName + __Global.Local;
 					Buf = SBUtils.__Global.BytesOfString(S);
 					SBUtils.__Global.ReleaseString(ref S);
 				}
@@ -457,7 +457,7 @@ namespace SBDNSSEC
 
 		protected virtual void WriteIPv4Address(System.IO.Stream Stream)
 		{
-			if (!(FName.IndexOf(InAddrArpa, System.StringComparison.OrdinalIgnoreCase) < 0))
+			if (!(FName.IndexOf(__Global.InAddrArpa, System.StringComparison.OrdinalIgnoreCase) < 0))
 			{
 				WriteDomain(Stream);
 			}
@@ -537,7 +537,7 @@ namespace SBDNSSEC
 		public virtual void Write(System.IO.Stream Stream)
 		{
 			var Num = SBUtils.__Global.EmptyArray();
-			if (FType == TSBDNSResourceType.dnsAddress)
+			if (FType == TSBDNSResourceType.dnsDomainNamePointer)
 				WriteAddress(Stream);
 			else
 				WriteDomain(Stream);

@@ -365,7 +365,7 @@ namespace SBDNSSEC
 				// Extensions.Enabled, does not emit it twice.
 				for (i = 0; i < FAdditionals.Count; i++)
 				{
-					if (FAdditionals[i].ResourceType == TSBDNSResourceType.dnsOPT)
+					if (FAdditionals[i].ResourceType == TSBDNSResourceType.dnsExtensions)
 					{
 						FExtensions.Assign(FAdditionals[i] as TElDNSExtensionsRecord);
 						// The header RCode is combined with the extended bits from the OPT record.

@@ -15,22 +15,22 @@ public class __Global {
 	public const byte dnsSecure = 0x08;
 
 	/// <summary>
-	/// pvSuccess maps to 0. Results not listed here also map to 0, the same value as success.
+	/// pkvrSuccess maps to 0. Results not listed here also map to 0, the same value as success.
 	/// </summary>
 	internal static int 
 		VerificationResultToDnsVerifyResult(SBPublicKeyCrypto.TSBPublicKeyVerificationResult Res) {
 		int result = 0;
 		switch (Res) {
-			case SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pvSuccess:
+			case SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrSuccess:
 				result = 0;
 				break;
-			case SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pvInvalidSignature:
+			case SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrInvalidSignature:
 				result = 42776;
 				break;
-			case SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pvUntrustedSignature:
+			case SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrKeyNotFound:
 				result = 42775;
 				break;
-			case SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pvExpiredSignature:
+			case SBPublicKeyCrypto.TSBPublicKeyVerificationResult.pkvrFailure:
 				result = 42777;
 				break;
 		}

@@ -24,97 +24,97 @@ namespace SBDNSSECTypes
 			TElDNSResourceRecord result;
 			switch (ResourceType)
 			{
-				case TSBDNSResourceType.rtA:
+				case TSBDNSResourceType.dnsIPv4Address:
 				{
 					result = new TElDNSIPv4AddressRecord();
 					break;
 				}
-				case TSBDNSResourceType.rtNS:
+				case TSBDNSResourceType.dnsNameServer:
 				{
 					result = new TElDNSNameServerRecord();
 					break;
 				}
-				case TSBDNSResourceType.rtCNAME:
+				case TSBDNSResourceType.dnsCanonicalName:
 				{
 					result = new TElDNSCanonicalNameRecord();
 					break;
 				}
-				case TSBDNSResourceType.rtSOA:
+				case TSBDNSResourceType.dnsStartOfAuthority:
 				{
 					result = new TElDNSStartOfAuthorityRecord();
 					break;
 				}
-				case TSBDNSResourceType.rtWKS:
+				case TSBDNSResourceType.dnsWellKnownService:
 				{
 					result = new TElDNSWellKnownServiceRecord();
 					break;
 				}
-				case TSBDNSResourceType.rtPTR:
+				case TSBDNSResourceType.dnsDomainNamePointer:
 				{
 					result = new TElDNSDomainNamePointerRecord();
 					break;
 				}
-				case TSBDNSResourceType.rtHINFO:
+				case TSBDNSResourceType.dnsHostInfo:
 				{
 					result = new TElDNSHostInfoRecord();
 					break;
 				}
-				case TSBDNSResourceType.rtMINFO:
+				case TSBDNSResourceType.dnsMailInfo:
 				{
 					result = new TElDNSMailInfoRecord();
 					break;
 				}
-				case TSBDNSResourceType.rtMX:
+				case TSBDNSResourceType.dnsMailExchange:
 				{
 					result = new TElDNSMailExchangeRecord();
 					break;
 				}
-				case TSBDNSResourceType.rtTXT:
+				case TSBDNSResourceType.dnsTextStrings:
 				{
 					result = new TElDNSTextStringsRecord();
 					break;
 				}
-				case TSBDNSResourceType.rtAAAA:
+				case TSBDNSResourceType.dnsIPv6Address:
 				{
 					result = new TElDNSIPv6AddressRecord();
 					break;
 				}
-				case TSBDNSResourceType.rtSRV:
+				case TSBDNSResourceType.dnsServiceLocation:
 				{
 					result = new TElDNSServiceLocationRecord();
 					break;
 				}
-				case TSBDNSResourceType.rtEDNS:
+				case TSBDNSResourceType.dnsExtensions:
 				{
 					result = new TElDNSExtensionsRecord();
 					break;
 				}
-				case TSBDNSResourceType.rtDS:
+				case TSBDNSResourceType.dnsDelegationSigner:
 				{
 					result = new TElDNSDelegationSignerRecord();
 					break;
 				}
-				case TSBDNSResourceType.rtRRSIG:
+				case TSBDNSResourceType.dnsSignature:
 				{
 					result = new TElDNSSignatureRecord();
 					break;
 				}
-				case TSBDNSResourceType.rtNSEC:
+				case TSBDNSResourceType.dnsNextSecure:
 				{
 					result = new TElDNSNextSecureRecord();
 					break;
 				}
-				case TSBDNSResourceType.rtDNSKEY:
+				case TSBDNSResourceType.dnsPublicKey:
 				{
 					result = new TElDNSPublicKeyRecord();
 					break;
 				}
-				case TSBDNSResourceType.rtNSEC3:
+				case TSBDNSResourceType.dnsNextSecure3:
 				{
 					result = new TElDNSNextSecure3Record();
 					break;
 				}
-				case TSBDNSResourceType.rtNSEC3PARAM:
+				case TSBDNSResourceType.dnsNextSecure3Param:
 				{
 					result = new TElDNSNextSecure3ParamRecord();
 					break;
@@ -468,7 +468,7 @@ namespace SBDNSSECTypes
 			}
 			for (i = Start; i <= FList.Count - 1; i++)
 			{
-				if ((int)(FList[i] as TElDNSResourceRecord).ResourceType == (int)TSBDNSResourceType.rtDNSKEY && SBStrUtils.__Global.SameText((FList[i] as TElDNSResourceRecord).Name, Owner) && (FList[i] as TElDNSPublicKeyRecord).KeyTag == KeyTag && (FList[i] as TElDNSPublicKeyRecord).Algorithm == Algorithm)
+				if ((int)(FList[i] as TElDNSResourceRecord).ResourceType == (int)TSBDNSResourceType.dnsPublicKey && SBStrUtils.__Global.SameText((FList[i] as TElDNSResourceRecord).Name, Owner) && (FList[i] as TElDNSPublicKeyRecord).KeyTag == KeyTag && (FList[i] as TElDNSPublicKeyRecord).Algorithm == Algorithm)
 				{
 					return i;
 				}
@@ -493,7 +493,7 @@ namespace SBDNSSECTypes
 			for (i = Start; i <= FList.Count - 1; i++)
 			{
 				R = FList[i] as TElDNSResourceRecord;
-				if ((int)R.ResourceType == (int)TSBDNSResourceType.rtRRSIG && SBStrUtils.__Global.SameText(R.Name, Criteria) && (int)(R as TElDNSSignatureRecord).CoveredType == (int)CoveredType && SBStrUtils.__Global.SameText((R as TElDNSSignatureRecord).Signer, Criteria))
+				if ((int)R.ResourceType == (int)TSBDNSResourceType.dnsSignature && SBStrUtils.__Global.SameText(R.Name, Criteria) && (int)(R as TElDNSSignatureRecord).CoveredType == (int)CoveredType && SBStrUtils.__Global.SameText((R as TElDNSSignatureRecord).Signer, Criteria))
 				{
 					return i;
 				}
@@ -514,7 +514,7 @@ namespace SBDNSSECTypes
 			for (i = Start; i <= FList.Count - 1; i++)
 			{
 				R = FList[i] as TElDNSResourceRecord;
-				if ((int)R.ResourceType == (int)TSBDNSResourceType.rtRRSIG && SBStrUtils.__Global.SameText(R.Name, Criteria) && (int)(R as TElDNSSignatureRecord).CoveredType == (int)CoveredType)
+				if ((int)R.ResourceType == (int)TSBDNSResourceType.dnsSignature && SBStrUtils.__Global.SameText(R.Name, Criteria) && (int)(R as TElDNSSignatureRecord).CoveredType == (int)CoveredType)
 				{
 					return i;
 				}
@@ -535,7 +535,7 @@ namespace SBDNSSECTypes
 			for (i = Start; i <= FList.Count - 1; i++)
 			{
 				R = FList[i] as TElDNSResourceRecord;
-				if ((int)R.ResourceType == (int)TSBDNSResourceType.rtRRSIG && SBStrUtils.__Global.SameText(R.Name, Criteria) && (int)(R as TElDNSSignatureRecord).CoveredType == (int)CoveredType && (R as TElDNSSignatureRecord).KeyTag == Key.KeyTag && (R as TElDNSSignatureRecord).Algorithm == Key.Algorithm)
+				if ((int)R.ResourceType == (int)TSBDNSResourceType.dnsSignature && SBStrUtils.__Global.SameText(R.Name, Criteria) && (int)(R as TElDNSSignatureRecord).CoveredType == (int)CoveredType && (R as TElDNSSignatureRecord).KeyTag == Key.KeyTag && (R as TElDNSSignatureRecord).Algorithm == Key.Algorithm)
 				{
 					return i;
 				}
@@ -556,7 +556,7 @@ namespace SBDNSSECTypes
 			for (i = Start; i <= FList.Count - 1; i++)
 			{
 				R = FList[i] as TElDNSResourceRecord;
-				if ((int)R.ResourceType == (int)TSBDNSResourceType.rtRRSIG && SBStrUtils.__Global.SameText(R.Name, Criteria) && (int)(R as TElDNSSignatureRecord).CoveredType == (int)CoveredType && !SBStrUtils.__Global.SameText((R as TElDNSSignatureRecord).Signer, Criteria))
+				if ((int)R.ResourceType == (int)TSBDNSResourceType.dnsSignature && SBStrUtils.__Global.SameText(R.Name, Criteria) && (int)(R as TElDNSSignatureRecord).CoveredType == (int)CoveredType && !SBStrUtils.__Global.SameText((R as TElDNSSignatureRecord).Signer, Criteria))
 				{
 					return i;
 				}

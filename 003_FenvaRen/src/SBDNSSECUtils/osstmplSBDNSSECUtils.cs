@@ -7,7 +7,7 @@ namespace SBDNSSECUtils {
     using SBUtils;
 
     [System.Runtime.InteropServices.ComVisible(true)]
-    public class __Global
+    public partial class __Global
     {
         /// <summary>
         /// Maps a resource type to its 16-bit wire code; any type without a code, including the
@@ -802,7 +802,7 @@ namespace SBDNSSECUtils {
     }
 
     [System.Runtime.InteropServices.ComVisible(true)]
-    public class EElDNSSECSecurityFailureError : EElDNSSECError {
+    public partial class EElDNSSECSecurityFailureError : EElDNSSECError {
         protected byte FStatus;
 
         public byte Status { get { return this.FStatus; } }

@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 
 namespace SBSocket
 {
-    internal static class TElSocketState
+    internal static partial class TElSocketState
     {
         /// <summary>
         /// Socket state, type, SOCKS version and authentication kinds are all plain int codes here
@@ -13,7 +13,7 @@ namespace SBSocket
         public static int Value;
     }
 
-    internal static class TElSocketType
+    internal static partial class TElSocketType
     {
         public static int Value;
     }

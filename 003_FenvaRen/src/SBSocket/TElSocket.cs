@@ -19,7 +19,6 @@ using SBStringList;
 using SBStrUtils;
 using SBTypes;
 using SBUtils;
-using SBX509;
 
 namespace SBSocket
 {
