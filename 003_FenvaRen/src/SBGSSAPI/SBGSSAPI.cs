@@ -1,6 +1,5 @@
 using System;
 using SBUtils;
-using SBX509;
 using SBConstants;
 using SBTypes;
 using SBRandom;

@@ -11,14 +11,12 @@ using SBMath;
 using SBASN1;
 using SBSharedResource;
 
-using SBX509;
 
 namespace SBGSSAPI
 {
 	using SBSharedResource;
 	using SBUtils;
 	using SBConstants;
-	using SBX509;
 	using SBASN1;
 	using SBMath;
 	using SBStrUtils;
