@@ -176,7 +176,7 @@ namespace SBLzmaEnc
         }
     }
     
-    internal class TElLzmaEnc
+    internal partial class TElLzmaEnc
     {
         public object matchFinderObj;
         public SBLzmaCommon.IMatchFinder matchFinder;
