@@ -97,7 +97,7 @@ namespace SBZipEntities
 			bool Last = false;
 			FOnRead(this, FUserData, ref FInputSpool, (int)FDataInSpool, (int)(FBytesNeeded - FDataInSpool), ref Written, ref Last);
 			FDataInSpool += (uint)Written;
-			if (Last && FDataInSpool < FBytesNeeded)
+			if ((Last || Written == 0) && FDataInSpool < FBytesNeeded)
 				throw new EElZipError("Unexpected end of archive");
 		}
 
