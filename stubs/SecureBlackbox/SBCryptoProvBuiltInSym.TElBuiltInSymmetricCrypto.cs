@@ -105,21 +105,27 @@ namespace SBCryptoProvBuiltInSym
     }
 
     /// <summary>
-    /// CFB with 8-bit feedback: each byte is XORed with the first byte of E(FVector), and the
-    /// ciphertext byte is then shifted into FVector from the right.
+    /// CFB with full-block feedback, as the mode's callers use it (PEM's DES-EDE3-CFB, OpenPGP,
+    /// GOST key meshing every 128 blocks): each byte is XORed with the keystream block E(FVector)
+    /// kept in FTail, and its ciphertext byte takes that position in FVector. FBytesLeft counts the
+    /// unused keystream bytes, so calls of any size continue where the previous one stopped.
     /// </summary>
     private void ProcessCFB8(byte[] Buffer, int InIndex, ref byte[] OutBuffer, int OutIndex, int Size, bool Encrypt)
     {
-      byte[] Key = new byte[this.FBlockSize];
       if ((this.FVector == null ? 0 : this.FVector.Length) != this.FBlockSize)
         throw new EElSymmetricCryptoError(88070, "Invalid key material");
       for (int i = 0; i < Size; i++)
       {
-        this.EncryptBlockArr(this.FVector, ref Key);
-        byte C = Encrypt ? (byte) (Buffer[InIndex + i] ^ Key[0]) : Buffer[InIndex + i];
-        OutBuffer[OutIndex + i] = (byte) (Buffer[InIndex + i] ^ Key[0]);
-        SBUtils.__Global.SBMove(this.FVector, 1, this.FVector, 0, this.FBlockSize - 1);
-        this.FVector[this.FBlockSize - 1] = C;
+        if (this.FBytesLeft == this.FBlockSize)
+        {
+          SBUtils.__Global.SetLength(ref this.FTail, this.FBlockSize);
+          this.EncryptBlockArr(this.FVector, ref this.FTail);
+        }
+        int Pos = this.FBlockSize - this.FBytesLeft;
+        byte C = Encrypt ? (byte) (Buffer[InIndex + i] ^ this.FTail[Pos]) : Buffer[InIndex + i];
+        OutBuffer[OutIndex + i] = (byte) (Buffer[InIndex + i] ^ this.FTail[Pos]);
+        this.FVector[Pos] = C;
+        this.FBytesLeft = this.FBytesLeft == 1 ? this.FBlockSize : this.FBytesLeft - 1;
       }
     }
 
