@@ -25,13 +25,13 @@ namespace SBDES
 		}
 
 		/// <summary>
-		/// Triple DES: Key1, then Key2 in the opposite direction, then Key3 (decryption passes the
-		/// decryption keys in reverse order).
+		/// Triple DES: Key1, Key2, Key3, each in the direction it was expanded for (the caller expands
+		/// the middle key the other way, and for decryption passes the keys in reverse order).
 		/// </summary>
 		public static void EncryptEDE(ref uint B0, ref uint B1, uint[] Key1, uint[] Key2, uint[] Key3)
 		{
 			E.Packed8(Key1, false, ref B0, ref B1, () => new DesEngine());
-			E.Packed8(Key2, true, ref B0, ref B1, () => new DesEngine());
+			E.Packed8(Key2, false, ref B0, ref B1, () => new DesEngine());
 			E.Packed8(Key3, false, ref B0, ref B1, () => new DesEngine());
 		}
 	}
