@@ -237,7 +237,14 @@ namespace SBSSHKeyStorage
 					TElECKeyMaterial Ec = new TElECKeyMaterial();
 					try
 					{
-						Ec.LoadSecret(Der, 0, DerSize);
+						// LoadSecret needs the curve set first: DecodePrivateKey reads it from the key's parameters.
+						int DS = DerSize, XS = DerSize, YS = DerSize, Curve = -1;
+						byte[] D = new byte[DS], QX = new byte[XS], QY = new byte[YS];
+						if (Ec.DecodePrivateKey(Der, 0, DerSize, ref D, 0, ref DS, ref QX, 0, ref XS, ref QY, 0, ref YS, ref Curve) && (SBBCurveToSSHCurve(Curve) >= 0))
+						{
+							Ec.Curve = Curve;
+							Ec.LoadSecret(Der, 0, DerSize);
+						}
 						FCurveID = SBBCurveToSSHCurve(Ec.Curve);
 						FECCD = Ec.D;
 						FECCQX = Ec.QX;
@@ -442,13 +449,12 @@ namespace SBSSHKeyStorage
 				{
 					TElECKeyMaterial Ec = new TElECKeyMaterial();
 					Km = Ec;
+					// LoadSecret takes the curve from the key material, not from the SEC 1 blob.
+					Ec.Curve = SBSSHConstants.__Global.SSH2EllipticCurvesConversionTable[FCurveID];
 					if (FIsPrivate && (BlobLength(FKeyBlob) > 0))
 						Ec.LoadSecret(FKeyBlob, 0, BlobLength(FKeyBlob));
 					else
-					{
-						Ec.Curve = SBSSHConstants.__Global.SSH2EllipticCurvesConversionTable[FCurveID];
 						Ec.ImportPublicKey(FECCQX, 0, BlobLength(FECCQX), FECCQY, 0, BlobLength(FECCQY));
-					}
 				}
 				FKeyMaterial = Km;
 			}
