@@ -1401,7 +1401,7 @@ namespace SBUtils
 			return QWordsBE(Digest.A1, Digest.B1, Digest.C1, Digest.D1, Digest.A2, Digest.B2, Digest.C2, Digest.D2);
 		}
 
-		/// <summary>Digest size in bits of a hash algorithm code (SB_ALGORITHM_DGST_*), 0 for other codes.</summary>
+		/// <summary>Output size in bits of a hash or MAC algorithm code (SB_ALGORITHM_DGST_*, SB_ALGORITHM_MAC_*, UMAC; an HMAC gives its hash's size), 0 for other codes.</summary>
 		public static int GetDigestSizeBits(int Algorithm)
 		{
 			switch (Algorithm)
@@ -1411,15 +1411,26 @@ namespace SBUtils
 				case SBConstants.__Global.SB_ALGORITHM_DGST_MD5:
 				case SBConstants.__Global.SB_ALGORITHM_DGST_BLAKE2S_128:
 				case SBConstants.__Global.SB_ALGORITHM_DGST_POLY1305:
+				case SBConstants.__Global.SB_ALGORITHM_MAC_HMACMD5:
+				case SBConstants.__Global.SB_ALGORITHM_MAC_HMACBLAKE2S_128:
+				case SBConstants.__Global.SB_ALGORITHM_UMAC128:
+				case SBConstants.__Global.SB_ALGORITHM_MAC_POLY1305:
 					return 128;
 				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA1:
 				case SBConstants.__Global.SB_ALGORITHM_DGST_RIPEMD160:
 				case SBConstants.__Global.SB_ALGORITHM_DGST_BLAKE2S_160:
 				case SBConstants.__Global.SB_ALGORITHM_DGST_BLAKE2B_160:
+				case SBConstants.__Global.SB_ALGORITHM_MAC_HMACSHA1:
+				case SBConstants.__Global.SB_ALGORITHM_MAC_HMACRIPEMD:
+				case SBConstants.__Global.SB_ALGORITHM_MAC_HMACBLAKE2S_160:
+				case SBConstants.__Global.SB_ALGORITHM_MAC_HMACBLAKE2B_160:
 					return 160;
 				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA224:
 				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA3_224:
 				case SBConstants.__Global.SB_ALGORITHM_DGST_BLAKE2S_224:
+				case SBConstants.__Global.SB_ALGORITHM_MAC_HMACSHA224:
+				case SBConstants.__Global.SB_ALGORITHM_MAC_HMACSHA3_224:
+				case SBConstants.__Global.SB_ALGORITHM_MAC_HMACBLAKE2S_224:
 					return 224;
 				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA256:
 				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA3_256:
@@ -1427,21 +1438,38 @@ namespace SBUtils
 				case SBConstants.__Global.SB_ALGORITHM_DGST_BLAKE2B_256:
 				case SBConstants.__Global.SB_ALGORITHM_DGST_GOST_R3411_1994:
 				case SBConstants.__Global.SB_ALGORITHM_DGST_SHAKE_128:
+				case SBConstants.__Global.SB_ALGORITHM_MAC_HMACSHA256:
+				case SBConstants.__Global.SB_ALGORITHM_MAC_HMACSHA3_256:
+				case SBConstants.__Global.SB_ALGORITHM_MAC_HMACBLAKE2S_256:
+				case SBConstants.__Global.SB_ALGORITHM_MAC_HMACBLAKE2B_256:
+				case SBConstants.__Global.SB_ALGORITHM_HMAC_GOST_R3411_1994:
 					return 256;
 				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA384:
 				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA3_384:
 				case SBConstants.__Global.SB_ALGORITHM_DGST_BLAKE2B_384:
+				case SBConstants.__Global.SB_ALGORITHM_MAC_HMACSHA384:
+				case SBConstants.__Global.SB_ALGORITHM_MAC_HMACSHA3_384:
+				case SBConstants.__Global.SB_ALGORITHM_MAC_HMACBLAKE2B_384:
 					return 384;
 				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA512:
 				case SBConstants.__Global.SB_ALGORITHM_DGST_SHA3_512:
 				case SBConstants.__Global.SB_ALGORITHM_DGST_BLAKE2B_512:
 				case SBConstants.__Global.SB_ALGORITHM_DGST_WHIRLPOOL:
 				case SBConstants.__Global.SB_ALGORITHM_DGST_SHAKE_256:
+				case SBConstants.__Global.SB_ALGORITHM_MAC_HMACSHA512:
+				case SBConstants.__Global.SB_ALGORITHM_MAC_HMACSHA3_512:
+				case SBConstants.__Global.SB_ALGORITHM_MAC_HMACBLAKE2B_512:
 					return 512;
 				case SBConstants.__Global.SB_ALGORITHM_DGST_CRC32:
+				case SBConstants.__Global.SB_ALGORITHM_UMAC32:
+				case SBConstants.__Global.SB_ALGORITHM_MAC_GOST_28147_1989:
 					return 32;
 				case SBConstants.__Global.SB_ALGORITHM_DGST_SSL3:
 					return 288;
+				case SBConstants.__Global.SB_ALGORITHM_UMAC64:
+					return 64;
+				case SBConstants.__Global.SB_ALGORITHM_UMAC96:
+					return 96;
 				default:
 					return 0;
 			}

@@ -1162,49 +1162,11 @@ namespace SBCryptoProvBuiltInHash
         /// <param name="Algorithm">Algorithm to get the digest size for, in form
         /// of internal SBB constant.</param>
         /// <returns>The digest size for the given algorithm.</returns>
-		// Output sizes of the MAC algorithms (SB_ALGORITHM_MAC_*, UMAC, GOST MAC, Poly1305): an
-		// HMAC gives the digest size of its hash. 0 for any other id.
-		private static int MACSizeBits(int Algorithm)
-		{
-			switch (Algorithm)
-			{
-				case 29441: return 160; // HMAC-SHA1
-				case 29442: return 224; // HMAC-SHA224
-				case 29443: return 256; // HMAC-SHA256
-				case 29444: return 384; // HMAC-SHA384
-				case 29445: return 512; // HMAC-SHA512
-				case 29446: return 128; // HMAC-MD5
-				case 29447: return 160; // HMAC-RIPEMD160
-				case 29456: return 32;  // UMAC32
-				case 29457: return 64;  // UMAC64
-				case 29458: return 96;  // UMAC96
-				case 29459: return 128; // UMAC128
-				case 29460: return 32;  // GOST 28147-89 MAC
-				case 29461: return 256; // HMAC-GOST R 34.11-94
-				case 29462: return 128; // Poly1305
-				case 29463: return 224; // HMAC-SHA3-224
-				case 29464: return 256; // HMAC-SHA3-256
-				case 29465: return 384; // HMAC-SHA3-384
-				case 29466: return 512; // HMAC-SHA3-512
-				case 29467: return 128; // HMAC-BLAKE2s-128
-				case 29468: return 160; // HMAC-BLAKE2s-160
-				case 29469: return 224; // HMAC-BLAKE2s-224
-				case 29470: return 256; // HMAC-BLAKE2s-256
-				case 29471: return 160; // HMAC-BLAKE2b-160
-				case 29472: return 256; // HMAC-BLAKE2b-256
-				case 29473: return 384; // HMAC-BLAKE2b-384
-				case 29474: return 512; // HMAC-BLAKE2b-512
-				default: return 0;
-			}
-		}
-
 		public static int GetDigestSizeBits(int Algorithm)
 		{
 			// The library reports unknown ids as negative; that is turned into the hash-function
 			// exception here.
-			int result = MACSizeBits(Algorithm);
-			if (result == 0)
-				result = SBUtils.__Global.GetDigestSizeBits(Algorithm);
+			int result = SBUtils.__Global.GetDigestSizeBits(Algorithm);
 			if (result < 0)
 				throw new EElHashFunctionUnsupportedError(SB_ERROR_HF_UNSUPPORTED_ALGORITHM,
 					"Unsupported algorithm ({0})", Algorithm);
