@@ -73,10 +73,13 @@ namespace SBMath
 				throw new EElMathException("Operation cancelled");
 		}
 
+		// A new value holds 1: callers take fresh values as one (e.g. P = Q*B + one, p - one, a
+		// 2^k built by shifting a fresh value) and set zero with LZero where they need it.
 		public static void LCreate(out TLInt A)
 		{
 			A = new TLInt();
 			A.Length = 1;
+			A.Digits[0] = 1;
 			A.Sign = true;
 		}
 

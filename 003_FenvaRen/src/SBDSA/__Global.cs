@@ -511,7 +511,6 @@ namespace SBDSA
 			SBMath.__Global.LCreate(out quotient);
 			TLInt remainder = new TLInt();
 			SBMath.__Global.LCreate(out remainder);
-			SBMath.__Global.LInit(ref remainder, "1"); // P = Q*B + 1
 			// B gets Bits - 160 bits, so that Q*B is roughly Bits wide. Clearing its low bit makes
 			// B even.
 			SBRandom.__Global.SBRndGenerateLInt(B, (Bits - 160) >> 3);

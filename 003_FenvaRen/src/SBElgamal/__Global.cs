@@ -78,7 +78,6 @@ namespace SBElgamal
             LCreate(out Temp);
             try
             {
-                One.Digits[0] = 1;
                 LGenPrime(P, Bits >> 5, false, ProgressFunc, Data, true);
                 LSub(P, One, ref PM1);
                 // G is drawn as wide as P, reduced mod P, and redrawn while it is 0 or 1.
@@ -134,7 +133,6 @@ namespace SBElgamal
             LCreate(out Mult);
             try
             {
-                One.Digits[0] = 1;
                 LSub(P, One, ref PM1);
                 bool Coprime;
                 do
@@ -239,8 +237,6 @@ namespace SBElgamal
             LCreate(out Gama);
             try
             {
-                // Gama is 1, so PM1 = P - 1, the order of the multiplicative group.
-                Gama.Digits[0] = 1;
                 LSub(P, Gama, ref PM1);
                 bool __S_1;
                 do

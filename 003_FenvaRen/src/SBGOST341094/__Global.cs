@@ -193,7 +193,6 @@ namespace SBGOST341094
       SBMath.__Global.LCreate(out multiplier);
       TLInt testValue;
       SBMath.__Global.LCreate(out testValue);
-      SBMath.__Global.LInit(ref testValue, "1"); // the Fermat test result a prime gives
       TLInt two;
       SBMath.__Global.LCreate(out two);
       TLInt nk;
@@ -504,7 +503,6 @@ namespace SBGOST341094
       SBMath.__Global.LCreate(out rnd);
       TLInt lowBound;
       SBMath.__Global.LCreate(out lowBound);
-      SBMath.__Global.LInit(ref lowBound, "1"); // A must differ from 1
       try
       {
         SBMath.__Global.LSub(P, 1U, ref pMinus1);

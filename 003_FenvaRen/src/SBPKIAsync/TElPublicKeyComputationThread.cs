@@ -40,7 +40,6 @@ internal class TElPublicKeyComputationThread : SBThreading.TElThread, System.IDi
     SBMath.__Global.LCreate(out gcdCoeff);
     SBMath.TLInt one;
     SBMath.__Global.LCreate(out one);
-    SBMath.__Global.LInit(ref one, "1");
     try {
       bool coprime;
       do {
@@ -86,7 +85,6 @@ internal class TElPublicKeyComputationThread : SBThreading.TElThread, System.IDi
     SBMath.__Global.LCreate(out gcd);
     SBMath.TLInt one;
     SBMath.__Global.LCreate(out one);
-    SBMath.__Global.LInit(ref one, "1");
     try {
       // FElgT2 holds p-1 for the owner after this method returns.
       SBMath.__Global.LSub(FOwner.FElgP, one, ref FOwner.FElgT2);

@@ -34,7 +34,6 @@ namespace SBRSA
 			SBMath.__Global.LCreate(out R);
 			TLInt One;
 			SBMath.__Global.LCreate(out One);
-			SBMath.__Global.LInit(ref One, "1"); // compared against gcd(VF, N) below
 			try
 			{
 				SBUtils.__Global.PointerToLInt(ref N, FRSAM);

@@ -112,7 +112,6 @@ namespace SBRSA
         SBMath.__Global.LGenPrime(Q, Bits >> 6, true, null, null, false);
         SBMath.__Global.LMult(P, Q, ref R);
         // R1 is 1 here, so A = P - 1 and R2 = Q - 1; their product is the group order.
-        SBMath.__Global.LInit(ref R1, "1");
         SBMath.__Global.LSub(P, R1, ref A);
         SBMath.__Global.LSub(Q, R1, ref R2);
         SBMath.__Global.LMult(A, R2, ref R1);
@@ -254,7 +253,6 @@ namespace SBRSA
         }
         SBMath.__Global.LMult(P, Q, ref PublicModulus);
         // A is 1 here, so R1 = P - 1 and R2 = Q - 1.
-        SBMath.__Global.LInit(ref A, "1");
         SBMath.__Global.LSub(P, A, ref R1);
         SBMath.__Global.LSub(Q, A, ref R2);
         SBMath.__Global.LMult(R1, R2, ref A);
