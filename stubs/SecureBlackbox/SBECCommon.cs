@@ -1,6 +1,7 @@
 // Replacement for the crypto library's lost SBECCommon unit: elliptic-curve domain parameters
 // with the standard named curves (SEC 2, X9.62, Brainpool, GOST R 34.10-2001 CryptoPro), whose
-// parameters and OIDs come from BouncyCastle's curve tables, and the point/field-element helpers.
+// parameters and OIDs come from BouncyCastle's curve tables, Curve25519 (RFC 7748), and the
+// point/field-element helpers.
 using System;
 using System.Runtime.InteropServices;
 using Org.BouncyCastle.Asn1;
@@ -48,9 +49,29 @@ namespace SBECCommon
 			return Value.ToByteArrayUnsigned();
 		}
 
+		// Curve25519 (RFC 7748), a Montgomery curve B*v^2 = u^3 + A*u^2 + u, which BouncyCastle's
+		// tables lack; its keys (the SSH key storage's curve25519) carry the 32-byte u only.
+		const string Curve25519 = "curve25519";
+		static readonly BCInteger P25519 = BCInteger.One.ShiftLeft(255).Subtract(BCInteger.ValueOf(19));
+
 		// Fills the parameters from a named curve; false when the curve is unknown.
 		bool LoadNamed(string Name)
 		{
+			if (Name == Curve25519)
+			{
+				FFieldType = SB_EC_FLD_TYPE_FP;
+				FField = SB_EC_FLD_CUSTOM;
+				FM = FK1 = FK2 = FK3 = FK4 = 0;
+				FP = Unsigned(P25519);
+				FA = Unsigned(BCInteger.ValueOf(486662));
+				FB = Unsigned(BCInteger.One);
+				FX = Unsigned(BCInteger.ValueOf(9));
+				FY = Unsigned(new BCInteger("14781619447589544791020593568409986887264606134616475288964881837755586237401"));
+				FN = Unsigned(BCInteger.One.ShiftLeft(252).Add(new BCInteger("27742317777372353535851937790883648493")));
+				FH = 8;
+				FSeed = new byte[0];
+				return true;
+			}
 			X9ECParameters Params = (Name != null) ? ECNamedCurveTable.GetByName(Name) : null;
 			if (Params == null)
 				return false;
@@ -174,6 +195,11 @@ namespace SBECCommon
 		{
 			try
 			{
+				if (__Global.CurveName(FCurve) == Curve25519)
+				{
+					BCInteger U = new BCInteger(1, FX), V = new BCInteger(1, FY);
+					return new BCInteger(1, FB).Multiply(V).Multiply(V).Subtract(U.Pow(3)).Subtract(new BCInteger(1, FA).Multiply(U).Multiply(U)).Subtract(U).Mod(P25519).SignValue == 0;
+				}
 				if (FFieldType == SB_EC_FLD_TYPE_FP && !new BCInteger(1, FP).IsProbablePrime(64))
 					return false;
 				if (FFieldType != SB_EC_FLD_TYPE_FP && FFieldType != SB_EC_FLD_TYPE_F2MP)
@@ -207,7 +233,7 @@ namespace SBECCommon
 			"GostR3410-2001-CryptoPro-XchB", "brainpoolP160r1", "brainpoolP160t1", "brainpoolP192r1",
 			"brainpoolP192t1", "brainpoolP224r1", "brainpoolP224t1", "brainpoolP256r1", "brainpoolP256t1",
 			"brainpoolP320r1", "brainpoolP320t1", "brainpoolP384r1", "brainpoolP384t1", "brainpoolP512r1",
-			"brainpoolP512t1" };
+			"brainpoolP512t1", "curve25519" };
 
 		const int FirstNamed = 25089;
 		const int Custom = 25088;
@@ -226,6 +252,8 @@ namespace SBECCommon
 		public static byte[] GetOIDByCurve(int Curve)
 		{
 			string Name = CurveName(Curve);
+			if (Name == "curve25519")
+				return SBUtils.__Global.CloneArray(SBConstants.__Global.SB_OID_EC_CURVE25519);
 			DerObjectIdentifier Oid = (Name != null) ? ECNamedCurveTable.GetOid(Name) : null;
 			if (Oid == null)
 				return new byte[0];
@@ -278,8 +306,19 @@ namespace SBECCommon
 			byte[] Enc = (byte[])Buffer.Clone();
 			if (Enc.Length > 0 && (Enc[0] == 6 || Enc[0] == 7))
 				Enc[0] = 4;
-			ECPoint Point = DomainParams.ToCurve().DecodePoint(Enc).Normalize();
-			byte[] PX = Pad(Point.AffineXCoord.ToBigInteger(), Size), PY = Pad(Point.AffineYCoord.ToBigInteger(), Size);
+			byte[] PX, PY;
+			if (CurveName(DomainParams.Curve) == "curve25519")
+			{
+				// The key bytes after the format byte are u; v is not carried.
+				PX = SBUtils.__Global.CloneArray(Enc, 1, Size);
+				PY = new byte[Size];
+			}
+			else
+			{
+				ECPoint Point = DomainParams.ToCurve().DecodePoint(Enc).Normalize();
+				PX = Pad(Point.AffineXCoord.ToBigInteger(), Size);
+				PY = Pad(Point.AffineYCoord.ToBigInteger(), Size);
+			}
 			if (X == null || X.Length < Size)
 				X = new byte[Size];
 			if (Y == null || Y.Length < Size)
