@@ -4,16 +4,6 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-// The add-on's Win32 types live in a namespace of their own (other types of it are in SBX509.3.cs).
-namespace Win32Types
-{
-    public enum FileDialogType
-    {
-        OpenFileDlg,
-        SaveFileDlg
-    }
-}
-
 namespace FileDialogExtenders
 {
     public enum AddonWindowLocation
