@@ -516,16 +516,12 @@ namespace SBJKS
 							} 
 							while (j != stop0);
 						}
-						object tmpFEntries_i_Certificate_Chain = FEntries[i - 1].Certificate_Chain;
-						SBUtils.__Global.SetLength(ref tmpFEntries_i_Certificate_Chain, 0);
-						FEntries[i - 1].Certificate_Chain = (SBX509.TElX509Certificate[])tmpFEntries_i_Certificate_Chain;
+						SBUtils.__Global.SetLength(ref FEntries[i - 1].Certificate_Chain, 0);
 						i ++;
 					} 
 					while (i != stop);
 				}
-				object tmpFEntries = FEntries;
-				SBUtils.__Global.SetLength(ref tmpFEntries, 0);
-				FEntries = (TJKSEntry[])tmpFEntries;
+				SBUtils.__Global.SetLength(ref FEntries, 0);
 			}
 			base.Destroy();
 		}
@@ -554,9 +550,7 @@ namespace SBJKS
 			int result = 0;
 			byte[] UniBePass = __Global.StringToUniBe(Pass);
 			FEntries_Count ++;
-			object tmpFEntries = FEntries;
-			SBUtils.__Global.SetLength(ref tmpFEntries, FEntries_Count);
-			FEntries = (TJKSEntry[])tmpFEntries;
+			SBUtils.__Global.SetLength(ref FEntries, FEntries_Count);
 			FEntries[FEntries_Count - 1].Certificate_Chain = new SBX509.TElX509Certificate[ 0] ;
 			FEntries[FEntries_Count - 1].EncodedKey = new byte[ ((Key != null) ? ((System.Array)(Key)).Length : 0) + 40] ;
 			if (((Key != null) ? ((System.Array)(Key)).Length : 0) == 0)
@@ -585,9 +579,7 @@ namespace SBJKS
 			int result = 0;
 			if ( !GetIsPrivateKey(Index))
 				throw new EElJKSError("Entry is not a private key!") ;
-			object tmpFEntries_Index_Certificate_Chain = FEntries[Index].Certificate_Chain;
-			SBUtils.__Global.SetLength(ref tmpFEntries_Index_Certificate_Chain, ((FEntries[Index].Certificate_Chain != null) ? ((System.Array)(FEntries[Index].Certificate_Chain)).Length : 0) + 1);
-			FEntries[Index].Certificate_Chain = (SBX509.TElX509Certificate[])tmpFEntries_Index_Certificate_Chain;
+			SBUtils.__Global.SetLength(ref FEntries[Index].Certificate_Chain, ((FEntries[Index].Certificate_Chain != null) ? ((System.Array)(FEntries[Index].Certificate_Chain)).Length : 0) + 1);
 			FEntries[Index].Certificate_Chain[((FEntries[Index].Certificate_Chain != null) ? ((System.Array)(FEntries[Index].Certificate_Chain)).Length : 0) - 1] = new SBX509.TElX509Certificate((SBUtils.TSBComponentBase)(null));
 			Cert.Clone(FEntries[Index].Certificate_Chain[((FEntries[Index].Certificate_Chain != null) ? ((System.Array)(FEntries[Index].Certificate_Chain)).Length : 0) - 1], true);
 			result = (FEntries[Index].Certificate_Chain != null) ? ((System.Array)(FEntries[Index].Certificate_Chain)).Length : 0;
@@ -612,9 +604,7 @@ namespace SBJKS
 				} 
 				while (i != stop);
 			}
-			object tmpFEntries_Index_Certificate_Chain = FEntries[Index].Certificate_Chain;
-			SBUtils.__Global.SetLength(ref tmpFEntries_Index_Certificate_Chain, orgcount - 1);
-			FEntries[Index].Certificate_Chain = (SBX509.TElX509Certificate[])tmpFEntries_Index_Certificate_Chain;
+			SBUtils.__Global.SetLength(ref FEntries[Index].Certificate_Chain, orgcount - 1);
 		}
 
 		public SBX509.TElX509Certificate GetTrustedCertificate( int Index ) {
@@ -630,9 +620,7 @@ namespace SBJKS
 		public int AddTrustedCertificate( SBX509.TElX509Certificate Cert ) {
 			int result = 0;
 			FEntries_Count ++;
-			object tmpFEntries = FEntries;
-			SBUtils.__Global.SetLength(ref tmpFEntries, FEntries_Count);
-			FEntries = (TJKSEntry[])tmpFEntries;
+			SBUtils.__Global.SetLength(ref FEntries, FEntries_Count);
 			FEntries[FEntries_Count - 1].Certificate_Chain = new SBX509.TElX509Certificate[ 1] ;
 			FEntries[FEntries_Count - 1].EncodedKey = new byte[ 0] ;
 			FEntries[FEntries_Count - 1].Certificate_Chain[0] = new SBX509.TElX509Certificate((SBUtils.TSBComponentBase)(null));
@@ -660,9 +648,7 @@ namespace SBJKS
 				} 
 				while (i != stop);
 			}
-			object tmpFEntries = FEntries;
-			SBUtils.__Global.SetLength(ref tmpFEntries, FEntries_Count - 1);
-			FEntries = (TJKSEntry[])tmpFEntries;
+			SBUtils.__Global.SetLength(ref FEntries, FEntries_Count - 1);
 			FEntries_Count --;
 		}
 

@@ -1080,7 +1080,7 @@ namespace SBMessages
                     stru.MGFHashAlgorithm = HashAlg;
                     stru.HashAlgorithm = HashAlg;
                     stru.WriteDefaults = true;
-                    Recipient.KeyEncryptionAlgorithm = (byte[])SBConstants.__Global.SB_OID_RSAOAEP.Clone();
+                    Recipient.KeyEncryptionAlgorithm = (byte[])SBConstants.__Global.SB_OID_RSAOAEP;
                     Recipient.KeyEncryptionAlgorithmParams = stru.WriteParameters();
                 }
 				finally

@@ -230,7 +230,7 @@ namespace SBMessages
 				Msg.UseUndefSize = FUseUndefSize;
                 try
                 {
-					Hashfunc = new TElHashFunction(this[0].HashAlgorithm, null, FCryptoProviderManager);
+					Hashfunc = new TElHashFunction(this[0].HashAlgorithm, (SBCryptoProv.TElCPParameters)null, FCryptoProviderManager, null);
 					
 				}
                 catch(EElHashFunctionUnsupportedError e)
@@ -296,7 +296,7 @@ namespace SBMessages
                 {
                     try
                     {
-						Hashfunc = new TElHashFunction(this[i].HashAlgorithm, null, FCryptoProviderManager);
+						Hashfunc = new TElHashFunction(this[i].HashAlgorithm, (SBCryptoProv.TElCPParameters)null, FCryptoProviderManager, null);
 					}
                     catch(EElHashFunctionUnsupportedError e)
                     {

@@ -88,7 +88,7 @@ namespace SBX509Ext
                     L.Add(WriteExtension(FCertificateExtensions[i].OID, FCertificateExtensions[i].Critical, FCertificateExtensions[i].Value));
                 byte[] Result = SBASN1.__Global.WriteListSequence(L);
                 if (FUseA3Prefix)
-                    Result = SBUtils.__Global.SBConcatArrays((byte)0xA3, SBASN1.__Global.WriteSize((uint)(Result != null ? ((Array)Result).Length : 0)), Result);
+                    Result = SBUtils.__Global.SBConcatArrays(SBUtils.__Global.GetByteArrayFromByte(0xA3), SBASN1.__Global.WriteSize((uint)(Result != null ? ((Array)Result).Length : 0)), Result);
                 return Result;
             }
             finally
