@@ -1694,6 +1694,15 @@ namespace SBUtils
 			return Thread.CurrentThread.ManagedThreadId;
 		}
 
+		/// <summary>
+		/// The library's seventh constant block (SBDCSec mixes it into its keyed hash). Its value is
+		/// not in the commit and is not made up: blank.
+		/// </summary>
+		public static byte[] GetC7()
+		{
+			return EmptyArray();
+		}
+
 		public static bool IsWindowsOS()
 		{
 			return Environment.OSVersion.Platform == PlatformID.Win32NT;
