@@ -12,7 +12,6 @@ using SBCustomCertStorage;
 using SBConstants;
 using SBCryptoProv;
 using SBStrUtils;
-using ExtListView;
 using FenvaRen;
 
 namespace FenvaRen

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Text;
 using System.Collections.Generic;
-using SSLRegedit;
 using System.Web;
 using System.Diagnostics;
 using System.Security.Cryptography;

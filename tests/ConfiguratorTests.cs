@@ -1,0 +1,264 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Configurator;
+using FenvaRen;
+using Microsoft.Win32;
+using Org.BouncyCastle.Crypto.Generators;
+using Org.BouncyCastle.OpenSsl;
+using Org.BouncyCastle.Security;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The Configurator's jobs (JOBS.md CF1-CF11, LB2), from its start or from its main window with
+    /// the page shown as the tree shows it, its buttons clicked.
+    /// </summary>
+    public class ConfiguratorTests
+    {
+        internal const string Title = "Robo-FTP Server Script Settings";
+
+        /// <summary>The machine configuration, opened as Program opens it.</summary>
+        internal static IConfigManager Config()
+        {
+            return new RoboConfigManager<RoboXMLConfig>(ConfigHelpers.c_strConfigName, ConfigScope.Machine, true);
+        }
+
+        /// <summary>The main window, shown on the given page (the tree's index, as -x gives 2).</summary>
+        internal static MainForm Open(int page)
+        {
+            MainForm form = new MainForm(Config(), Title, page, true);
+            form.Show();
+            return form;
+        }
+
+        internal static Control Page(MainForm form)
+        {
+            return form.Find<Panel>("panelMainForm").Controls[0];
+        }
+
+        private static void RunProgram(params string[] args)
+        {
+            typeof(MainForm).Assembly.EntryPoint.Invoke(null, new object[] { args });
+        }
+
+        /// <summary>A prior version's install ("Robo-FTP Server 3.4") holding one setting.</summary>
+        private static string PriorVersion(string setting, string value)
+        {
+            string dir = Path.Combine(TestInstall.Root, "prior") + "\\";
+            Directory.CreateDirectory(dir + "ProgramData");
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"Software\Robo-FTP Server 3.4"))
+                key.SetValue("InstallDir", dir);
+            new RoboXMLConfig(dir + @"ProgramData\config.xml").Write(setting, value);
+            return "Robo-FTP Server 3.4";
+        }
+
+        private static void RemovePriorVersion()
+        {
+            Registry.LocalMachine.DeleteSubKeyTree(@"Software\Robo-FTP Server 3.4");
+        }
+
+        [Fact]
+        public void StartShowsTheMainWindowAndXOpensThePgpPage()
+        {
+            Form main = null;
+            Control page = null;
+            var windows = Windows.Answer(() => RunProgram("-x"), (Action<Form>)(f => { main = f; page = Page((MainForm)f); f.Close(); }));
+
+            Assert.Equal(new[] { "Administrator: " + Title + " Configurator" }, windows);
+            Assert.Equal(8, main.Find<TreeView>("treeViewMainForm").Nodes.Count);
+            Assert.IsType<ConfigurePGPTab>(page);
+            Assert.True(Config().Read("ImportOffered", false));
+        }
+
+        [Fact]
+        public void ImportSwitchImportsThePriorVersionWithoutAWindow()
+        {
+            string version = PriorVersion("PriorSilent", "from 3.4");
+            try
+            {
+                Assert.Empty(Windows.Answer(() => RunProgram("-i", version)));
+                Assert.Equal("from 3.4", Config().Read("PriorSilent", ""));
+            }
+            finally
+            {
+                RemovePriorVersion();
+            }
+        }
+
+        [Fact]
+        public void SettingsImporterImportsTheChosenPriorVersion()
+        {
+            string version = PriorVersion("PriorChosen", "chosen");
+            try
+            {
+                Form importer = null;
+                var windows = Windows.Answer(() => RunProgram("-h"),
+                    (Action<Form>)(f =>
+                    {
+                        importer = f;
+                        f.Find<ListBox>("listBoxPriorVersions").SelectedItem = version;
+                        f.Press("buttonImport");
+                    }),
+                    (Action<Form>)(box => { box.Close(); importer.BeginInvoke(new Action(() => importer.Press("buttonCancel"))); }),
+                    DialogResult.OK,
+                    DialogResult.Cancel);
+
+                // This install sits in the temp folder, so the importer goes on to export the
+                // settings for another machine instead of showing its report.
+                Assert.Equal(new[] { "Robo-FTP Settings Importer (All Users)", "Import settings complete!" }, windows.Take(2));
+                Assert.StartsWith("Your imported settings will now be exported", windows[2]);
+                Assert.Equal("chosen", Config().Read("PriorChosen", ""));
+            }
+            finally
+            {
+                RemovePriorVersion();
+            }
+        }
+
+        [Fact]
+        public void LoggingSettingsAreSavedOnOk()
+        {
+            using (MainForm form = Open(0))
+            {
+                Control page = Page(form);
+                page.Find<CheckBox>("ScriptLog_checkBox").Checked = true;
+                page.Find<TextBox>("ScriptLog_textBox").Text = "script.log";
+                page.Find<CheckBox>("checkBoxDebug").Checked = true;
+                page.Find<ComboBox>("comboBoxPruneDays").SelectedItem = "30 days";
+                Assert.Empty(Windows.Answer(() => form.Press("buttonOK")));
+            }
+            IConfigManager ftp = Config().DescendPath("FTP");
+            Assert.True(ftp.Read("ScriptLog", false));
+            Assert.Equal("script.log", ftp.Read("ScriptLogName", ""));
+            Assert.True(ftp.Read("DebugLoggingEnabled", false));
+            Assert.Equal(30, ftp.Read("DebugLogPruneDays", 0));
+        }
+
+        [Fact]
+        public void CreatingAPgpKeyShowsTheCryptoLibrarysLicenceRefusal()
+        {
+            using (MainForm form = Open(2))
+            {
+                var windows = Windows.Answer(() => Page(form).Press("CreateKey_button"),
+                    (Action<Form>)(f =>
+                    {
+                        f.Find<TextBox>("KeyUserName_textBox").Text = "Test User";
+                        f.Find<TextBox>("KeyPassphrase_textBox").Text = "passphrase";
+                        f.Find<TextBox>("KeyValidation_textBox").Text = "passphrase";
+                        f.Press("OK_button");
+                        f.Close();
+                    }),
+                    DialogResult.OK);
+
+                Assert.Equal(2, windows.Count);
+                Assert.StartsWith("Cannot generate key.\r\nLicense key not set or invalid.", windows[1]);
+            }
+        }
+
+        [Fact]
+        public void CreatingAnSslCertificateShowsTheCryptoLibrarysLicenceRefusal()
+        {
+            using (MainForm form = Open(3))
+            {
+                var windows = Windows.Answer(() => Page(form).Press("buttonCreate"),
+                    (Action<Form>)(f =>
+                    {
+                        f.Find<TextBox>("CommonName_textBox").Text = "test.example.com";
+                        f.Press("OK_button");
+                        f.Close();
+                    }),
+                    DialogResult.OK);
+
+                Assert.Equal(2, windows.Count);
+                Assert.StartsWith("Could not create certificate\r\nLicense key not set or invalid.", windows[1]);
+            }
+        }
+
+        [Fact]
+        public void ImportingAnSshKeyShowsTheCryptoLibrarysLicenceRefusal()
+        {
+            string keyFile = Path.Combine(TestInstall.Root, "id_rsa");
+            RsaKeyPairGenerator generator = new RsaKeyPairGenerator();
+            generator.Init(new Org.BouncyCastle.Crypto.KeyGenerationParameters(new SecureRandom(), 2048));
+            using (StreamWriter writer = new StreamWriter(keyFile))
+                new PemWriter(writer).WriteObject(generator.GenerateKeyPair().Private);
+
+            using (MainForm form = Open(4))
+            {
+                var windows = Windows.Answer(() => Page(form).Press("buttonImport"),
+                    (Action<Form>)(f =>
+                    {
+                        f.Find<TextBox>("SSHKeyFile_textBox").Text = keyFile;
+                        f.Press("OK_button");
+                        f.Close();
+                    }),
+                    DialogResult.OK);
+
+                Assert.Equal(2, windows.Count);
+                Assert.Contains("License key not set or invalid.", windows[1]);
+            }
+        }
+
+        [Fact]
+        public void AddedEmailServerIsSavedAndBecomesTheDefault()
+        {
+            using (MainForm form = Open(5))
+            {
+                Control page = Page(form);
+                Windows.Answer(() => page.Press("Add_button"),
+                    (Action<Form>)(f =>
+                    {
+                        f.Find<TextBox>("textBoxName").Text = "Mail One";
+                        f.Find<TextBox>("textBoxServerName").Text = "smtp.example.com";
+                        f.Press("OK_button");
+                    }));
+
+                Assert.Equal("Mail One", page.Find<DataGridView>("listBoxEmailConfigs").Rows[0].Cells[0].Value);
+            }
+            Assert.Equal("smtp.example.com", Config().DescendPath(@"EmailServers\Mail One").Read("ServerName", ""));
+            Assert.Equal("Mail One", Config().Read("EmailServerDefault", ""));
+        }
+
+        [Fact]
+        public void DialUpSettingsAreSavedOnOkAndDefaultResetsThem()
+        {
+            using (MainForm form = Open(6))
+            {
+                Control page = Page(form);
+                page.Find<RadioButton>("DialUp_radioButton").Checked = true;
+                page.Find<TextBox>("PhoneNumber_textBox").Text = "5551234";
+                form.Press("buttonOK");
+            }
+            Assert.True(Config().DescendPath("FTP").Read("UsingDUN", false));
+            Assert.Equal("5551234", Config().DescendPath("FTP").Read("DefaultPhoneNumber", ""));
+
+            using (MainForm form = Open(6))
+                Windows.Answer(() => form.Press("buttonDefault"), DialogResult.OK);
+            Assert.False(Config().DescendPath("FTP").Read("UsingDUN", false));
+            Assert.Equal("", Config().DescendPath("FTP").Read("DefaultPhoneNumber", ""));
+        }
+
+        [Fact]
+        public void HelpAsksTheHelpViewerForTheShownPagesTopic()
+        {
+            // Mono hands help requests to the viewer MONO_HELP_VIEWER names, as "FILE::/TOPIC".
+            string viewer = Path.Combine(TestInstall.Root, "viewer.sh");
+            string asked = Path.Combine(TestInstall.Root, "viewer.txt");
+            File.WriteAllText(viewer, "#!/bin/sh\necho \"$@\" > '" + asked + "'\n");
+            Process.Start("chmod", "+x " + viewer).WaitForExit();
+            Environment.SetEnvironmentVariable("MONO_HELP_VIEWER", viewer);
+
+            using (MainForm form = Open(3))
+                form.Press("buttonHelp");
+            for (int i = 0; i < 50 && !File.Exists(asked); i++)
+                Thread.Sleep(100);
+
+            Assert.EndsWith("Robo-FTP.chm::/Cfg_Configure_SSL_Configuration_.htm\n", File.ReadAllText(asked));
+        }
+    }
+}

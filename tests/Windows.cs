@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+
+namespace Tests
+{
+    /// <summary>
+    /// Answers the windows a test's action opens (message boxes, dialogs, a program's main window),
+    /// which would otherwise wait for a user: a WinForms timer finds each new window and posts its
+    /// answer to it. Progress windows close themselves and are left alone.
+    /// </summary>
+    internal static class Windows
+    {
+        /// <summary>
+        /// Runs action; the n-th window it opens gets answers[n]: a DialogResult closes it with that
+        /// result, an Action&lt;Form&gt; works it (fill fields, click buttons). Windows beyond the
+        /// answers are cancelled, so a test fails rather than hangs. Returns each window's text
+        /// (a message box's message, else the title), in order.
+        /// </summary>
+        public static List<string> Answer(Action action, params object[] answers)
+        {
+            List<string> texts = new List<string>();
+            HashSet<Form> seen = new HashSet<Form>(Application.OpenForms.Cast<Form>());
+            using (Timer timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += delegate
+                {
+                    Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && !seen.Contains(f) && !(f is FenvaRen.ProgressBarForm));
+                    if (form == null)
+                        return;
+                    seen.Add(form);
+                    FieldInfo message = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+                    texts.Add(message != null ? (string)message.GetValue(form) : form.Text);
+                    object answer = texts.Count <= answers.Length ? answers[texts.Count - 1] : DialogResult.Cancel;
+                    form.BeginInvoke(new Action(() =>
+                    {
+                        if (answer is DialogResult)
+                        {
+                            form.DialogResult = (DialogResult)answer;
+                            form.Close();
+                        }
+                        else
+                            ((Action<Form>)answer)(form);
+                    }));
+                };
+                timer.Start();
+                action();
+            }
+            return texts;
+        }
+
+        /// <summary>The control of that name on the form or page, however deep.</summary>
+        public static T Find<T>(this Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true).Single();
+        }
+
+        /// <summary>Clicks the named button as a user does.</summary>
+        public static void Press(this Control parent, string button)
+        {
+            parent.Find<Button>(button).PerformClick();
+        }
+    }
+}
