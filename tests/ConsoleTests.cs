@@ -1,0 +1,170 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using FenvaRen;
+using RoboFTPServer;
+using RoboServerConsole;
+using System.ServiceProcess;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The console's jobs SC1-SC4, SC8, SC9, SC11 and SC12 (JOBS.md), from its main window.</summary>
+    public class ConsoleTests
+    {
+        [Fact]
+        public void FirstStartSeedsBothServersAndReportsTheCryptoLibrarysRefusal()
+        {
+            using (ConsoleUi console = new ConsoleUi())
+            {
+                RSGlobalConfig config = new RSGlobalConfig();
+                Assert.Equal(new[] { "FTP Server", "SFTP Server" }, config.Servers.Select(s => s.Name));
+                Assert.Equal(ProcessUtils.AnyAddress, config.Servers[2].BindAddress);
+                // The host keys and the certificate are refused by the crypto library's licence check,
+                // which the start reports after the port checks have run.
+                Assert.Contains(ConsoleUi.FirstStart, t => t.StartsWith("Robo-FTP Server Console init failed!") && t.ToLower().Contains("license"));
+                Assert.Equal("Running", ConsoleUi.Find<TextBox>(console.Page<Administration>("NodeAdministration"), "textBoxStatus").Text);
+            }
+        }
+
+        [Fact]
+        public void AdministrationStopsAndStartsTheService()
+        {
+            using (ConsoleUi console = new ConsoleUi())
+            {
+                Administration page = console.Page<Administration>("NodeAdministration");
+                ConsoleUi.Press(page, "buttonStop");
+                Assert.Equal("Stopped", ConsoleUi.Find<TextBox>(page, "textBoxStatus").Text);
+                ConsoleUi.Press(page, "buttonStart");
+                Assert.Equal(ServiceControllerStatus.Running, new ServiceController("RoboFTPServer").Status);
+            }
+        }
+
+        [Fact]
+        public void FtpGeneralSettingsAndDisabledCommandsAreSaved()
+        {
+            using (ConsoleUi console = new ConsoleUi())
+            {
+                FTPServer page = console.Page<FTPServer>("NodeFTPServer");
+                ConsoleUi.Find<TextBox>(page, "textBoxLogonMessageFile").Text = "Hello";
+                ConsoleUi.Find<TextBox>(page, "textBoxFTPPort").Text = "0";
+                ConsoleUi.Press(page, "buttonGeneralSettingsOK");
+                ConsoleUi.Find<CheckBox>(page, "checkBoxDELE").Checked = true;
+                ConsoleUi.Press(page, "buttonAdvancedOK");
+                // Starting is refused: the server is not licensed.
+                ConsoleUi.Press(page, "buttonStartFTP");
+
+                RSServerConfig ftp = new RSGlobalConfig().Servers[1];
+                Assert.Equal("Hello\r\n", ftp.Banner);
+                Assert.Equal(0, ftp.FTPPort);
+                Assert.Equal("DELE\r", ftp.DisabledCommands);
+                Assert.False(ftp.RunServer);
+                Assert.Equal("Cannot start FTP server.  Product is not licensed.", console.Modals.Texts.Last());
+            }
+        }
+
+        [Fact]
+        public void SftpStartIsRefusedNamingBothLicenceChecks()
+        {
+            using (ConsoleUi console = new ConsoleUi())
+            {
+                ConsoleUi.Press(console.Page<SFTPServer>("NodeSFTPServer"), "buttonStartSFTP");
+                Assert.Equal("Cannot start SFTP server.  Product is not licensed.  [RoboServerService + RoboFTPDLL]", console.Modals.Texts.Single());
+                Assert.False(new RSGlobalConfig().Servers[2].RunServer);
+            }
+        }
+
+        [Fact]
+        public void LoggingSettingsAreSavedForBothServers()
+        {
+            using (ConsoleUi console = new ConsoleUi())
+            {
+                Information page = console.Page<Information>("NodeInformation");
+                ConsoleUi.Find<TabControl>(page, "tabControlInformation").SelectedTab = ConsoleUi.Find<TabPage>(page, "tabPageLogging");
+                ConsoleUi.Find<TextBox>(page, "textBoxFTPLogFile").Text = Path.Combine(TestInstall.Root, "ftp.log");
+                ConsoleUi.Find<TextBox>(page, "textBoxSFTPLogFile").Text = Path.Combine(TestInstall.Root, "sftp.log");
+                ConsoleUi.Find<CheckBox>(page, "checkBoxLogEvents").Checked = true;
+                ConsoleUi.Find<NumericUpDown>(page, "updownNumberOfLogs").Value = 3;
+                ConsoleUi.Find<RadioButton>(page, "radioButtonLogRotation2").Checked = true;
+                ConsoleUi.Press(page, "buttonLoggingOK");
+
+                RSGlobalConfig config = new RSGlobalConfig();
+                Assert.Equal(Path.Combine(TestInstall.Root, "sftp.log"), config.Servers[2].LogFilePath);
+                Assert.All(new[] { config.Servers[1], config.Servers[2] }, s =>
+                {
+                    Assert.True(s.LogEvents);
+                    Assert.Equal(3, s.RotatedLogFiles);
+                    Assert.Equal(-1, s.LogFileMaxSize);
+                });
+            }
+        }
+
+        [Fact]
+        public void EventScriptsAreSavedForBothServers()
+        {
+            string script = Path.Combine(TestInstall.Root, "upload.s");
+            File.WriteAllText(script, "EXIT");
+            using (ConsoleUi console = new ConsoleUi())
+            {
+                Automation page = console.Page<Automation>("NodeAutomation");
+                ConsoleUi.Find<ComboBox>(page, "comboBoxSelectEvent").SelectedItem = new ServerEventScripts.ServerEventItem(ServerEvents.UploadCompleteEvent);
+                ConsoleUi.Find<TextBox>(page, "textBoxScriptFilename").Text = script;
+                ConsoleUi.Find<RadioButton>(page, "radioButtonSESEnableForAll").Checked = true;
+                ConsoleUi.Find<NumericUpDown>(page, "numUpDownPoolCount").Value = 4;
+                ConsoleUi.Press(page, "buttonServerEventScriptsOK");
+
+                RSGlobalConfig config = new RSGlobalConfig();
+                Assert.Equal(4, config.EventPoolCount);
+                Assert.All(new[] { config.Servers[1], config.Servers[2] }, s =>
+                {
+                    Assert.Equal(ServerEvtScriptModes.SESModeAll, s.ServerEventScriptMode);
+                    Assert.Equal(script, s[ServerEvents.UploadCompleteEvent]);
+                });
+            }
+        }
+
+        [Fact]
+        public void AboutBoxAndMinimiseToTrayAndBack()
+        {
+            using (ConsoleUi console = new ConsoleUi())
+            {
+                MenuStrip menu = ConsoleUi.Find<MenuStrip>(console.Form, "menuStripRoboServerConsole");
+                ((ToolStripMenuItem)menu.Items.Find("aboutToolStripMenuItem", true).Single()).PerformClick();
+                Assert.Equal(new AboutRoboFTPServer().Text, console.Modals.Texts.Single());
+
+                // Minimised, the window leaves only its tray icon; the tray menu brings it back.
+                console.Form.WindowState = FormWindowState.Minimized;
+                Assert.False(console.Form.Visible);
+                ConsoleUi.Field<ToolStripMenuItem>(console.Form, "administerRoboFTPServerToolStripMenuItem").PerformClick();
+                Assert.True(console.Form.Visible);
+                Assert.Equal(FormWindowState.Normal, console.Form.WindowState);
+            }
+        }
+
+        [Fact]
+        public void PushedConfigurationIsAppliedBySlave()
+        {
+            RSGlobalConfig config = new RSGlobalConfig();
+            config.Servers[1].Banner = "pushed";
+            config.SaveConfig();
+            string pushed = Path.Combine(TestInstall.Root, "pushed.rsz");
+            Assert.True(Administration.Export(new BackgroundWorker { WorkerReportsProgress = true }, pushed, true, false, false, false));
+            config = new RSGlobalConfig();
+            config.Servers[1].Banner = "local";
+            config.SaveConfig();
+
+            string loadme = Path.Combine(TestInstall.Root, "install", "ProgramData", "loadme.rsz");
+            using (ConsoleUi console = new ConsoleUi())
+            {
+                File.Move(pushed, loadme);
+                DateTime end = DateTime.Now.AddSeconds(30);
+                while (File.Exists(loadme) && DateTime.Now < end)
+                    Application.DoEvents();
+                Assert.False(File.Exists(loadme));
+                Assert.Equal("pushed", new RSGlobalConfig().Servers[1].Banner);
+            }
+        }
+    }
+}
