@@ -75,14 +75,19 @@ namespace Tests
             return (T)parent.Controls.Find(name, true).Single();
         }
 
-        /// <summary>Shows the tab the control is on and clicks it as a user does.</summary>
+        /// <summary>Shows the tab page (and the pages it is on) as a click on its tab does.</summary>
+        public static void Tab(Control parent, string name)
+        {
+            for (Control c = Find<Control>(parent, name); c != null; c = c.Parent)
+                if (c is TabPage && ((TabControl)c.Parent).SelectedTab != c)
+                    ((TabControl)c.Parent).SelectedTab = (TabPage)c;
+        }
+
+        /// <summary>Shows the tab the button is on and clicks it as a user does.</summary>
         public static void Press(Control parent, string name)
         {
-            Control control = Find<Control>(parent, name);
-            for (Control c = control; c != null; c = c.Parent)
-                if (c is TabPage)
-                    ((TabControl)c.Parent).SelectedTab = (TabPage)c;
-            ((IButtonControl)control).PerformClick();
+            Tab(parent, name);
+            Find<Button>(parent, name).PerformClick();
         }
 
         /// <summary>A menu item or other component of the window.</summary>

@@ -51,6 +51,7 @@ namespace Tests
                 ConsoleUi.Find<TextBox>(page, "textBoxLogonMessageFile").Text = "Hello";
                 ConsoleUi.Find<TextBox>(page, "textBoxFTPPort").Text = "0";
                 ConsoleUi.Press(page, "buttonGeneralSettingsOK");
+                ConsoleUi.Tab(page, "checkBoxDELE");
                 ConsoleUi.Find<CheckBox>(page, "checkBoxDELE").Checked = true;
                 ConsoleUi.Press(page, "buttonAdvancedOK");
                 // Starting is refused: the server is not licensed.
@@ -82,7 +83,7 @@ namespace Tests
             using (ConsoleUi console = new ConsoleUi())
             {
                 Information page = console.Page<Information>("NodeInformation");
-                ConsoleUi.Find<TabControl>(page, "tabControlInformation").SelectedTab = ConsoleUi.Find<TabPage>(page, "tabPageLogging");
+                ConsoleUi.Tab(page, "textBoxFTPLogFile");
                 ConsoleUi.Find<TextBox>(page, "textBoxFTPLogFile").Text = Path.Combine(TestInstall.Root, "ftp.log");
                 ConsoleUi.Find<TextBox>(page, "textBoxSFTPLogFile").Text = Path.Combine(TestInstall.Root, "sftp.log");
                 ConsoleUi.Find<CheckBox>(page, "checkBoxLogEvents").Checked = true;
@@ -132,7 +133,7 @@ namespace Tests
             {
                 MenuStrip menu = ConsoleUi.Find<MenuStrip>(console.Form, "menuStripRoboServerConsole");
                 ((ToolStripMenuItem)menu.Items.Find("aboutToolStripMenuItem", true).Single()).PerformClick();
-                Assert.Equal(new AboutRoboFTPServer().Text, console.Modals.Texts.Single());
+                Assert.Equal("About Robo-FTP Server", console.Modals.Texts.Single());
 
                 // Minimised, the window leaves only its tray icon; the tray menu brings it back.
                 console.Form.WindowState = FormWindowState.Minimized;
