@@ -25,7 +25,8 @@ namespace Tests
     /// Before any test runs, the configuration is pointed at a fresh temp folder through the
     /// settings the code reads: Mono's registry (MONO_REGISTRY_PATH) holds the install folder
     /// that ConfigHelpers.GetInstallDir reads, and XDG_CONFIG_HOME is the user's application data
-    /// folder, from which the user's data folder is found.
+    /// folder, from which the user's data folder is found. The install folder ends in '/' as the README
+    /// sets it, so a program the code starts from it (InstallDir + @"\X.exe") finds the assemblies beside it.
     /// </summary>
     internal static class TestInstall
     {
@@ -39,7 +40,7 @@ namespace Tests
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "home", "tester", ".config"));
             Directory.CreateDirectory(Path.Combine(Root, "install"));
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"Software\Robo-FTP Server 3.5"))
-                key.SetValue("InstallDir", Path.Combine(Root, "install") + "\\");
+                key.SetValue("InstallDir", Path.Combine(Root, "install") + "/");
         }
     }
 

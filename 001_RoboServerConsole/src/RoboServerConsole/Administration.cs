@@ -219,7 +219,7 @@ namespace RoboServerConsole {
                     }
                 
                 proc.StartInfo.UseShellExecute = false;
-                proc.StartInfo.WorkingDirectory = InstallDir;
+                proc.StartInfo.WorkingDirectory = InstallDir.TrimEnd('\\');
 
                 proc.Start();
                 proc.WaitForExit(30000); // milliseconds

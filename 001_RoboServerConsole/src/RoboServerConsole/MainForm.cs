@@ -1406,7 +1406,7 @@ namespace RoboServerConsole
                 p.StartInfo.FileName = InstallDir + @"\RoboFTPServer.exe";
                 p.StartInfo.Arguments = "-Service LocalSystem:Automatic";
                 p.StartInfo.UseShellExecute = false;
-                p.StartInfo.WorkingDirectory = InstallDir;
+                p.StartInfo.WorkingDirectory = InstallDir.TrimEnd('\\');
                 p.Start();
                 // Waits at most 30 s for registration to finish. If it has not finished, the next
                 // ServiceController call throws out of the worker.

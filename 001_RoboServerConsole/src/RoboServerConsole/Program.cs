@@ -52,6 +52,20 @@ namespace RoboServerConsole
     }
 
     /// <summary>
+    /// Same ownership tracking as above, for the progress dialog, whose ShowDialog passes on the
+    /// work's exception.
+    /// </summary>
+    public static DialogResult ShowDialog(FenvaRen.ProgressBarForm dialog)
+    {
+      IWin32Window parent = Program.ActiveWindow;
+      Program.ActiveWindow = dialog;
+      DialogResult result = dialog.ShowDialog(parent);
+      Program.ActiveWindow = parent;
+
+      return result;
+    }
+
+    /// <summary>
     /// ActiveWindow is not changed here, so anything shown while this dialog is open is owned by
     /// the window beneath it.
     /// </summary>
