@@ -42,9 +42,12 @@ namespace Tests
 
         private static MainForm Open()
         {
+            // As Program.Main: the crypto library's key, the import of prior settings, then the main
+            // window, which owns dialogs and messages.
+            SBUtils.__Global.SetLicenseKey("YOUR-SECUREBLACKBOX-LICENSE-KEY");
             IConfigManager config = new RoboConfigManager<RoboXMLConfig>("Robo-FTP_Server 3.5", ConfigScope.Machine, true);
+            ConfigHelpers.ImportSettings(config, false, false, "", "RoboFTPServer");
             MainForm form = new MainForm(config, new string[0]);
-            // As Program.Main: dialogs and messages are owned by the main form.
             Type program = typeof(MainForm).Assembly.GetType("RoboServerConsole.Program");
             program.GetProperty("MainForm").SetValue(null, form);
             program.GetProperty("ActiveWindow").SetValue(null, form);
