@@ -13,15 +13,6 @@ namespace FileDialogExtenders
         BottomRight
     }
 
-    public static class Win32Types
-    {
-        public enum FileDialogType
-        {
-            OpenFileDlg,
-            SaveFileDlg
-        }
-    }
-
     public class FileDialogControlBase : UserControl
     {
         Form host;
