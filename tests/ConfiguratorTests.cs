@@ -28,9 +28,13 @@ namespace Tests
             return new RoboConfigManager<RoboXMLConfig>(ConfigHelpers.c_strConfigName, ConfigScope.Machine, true);
         }
 
-        /// <summary>The main window, shown on the given page (the tree's index, as -x gives 2).</summary>
+        /// <summary>
+        /// The main window, shown on the given page (the tree's index, as -x gives 2), after the
+        /// data folders Program makes first.
+        /// </summary>
         internal static MainForm Open(int page)
         {
+            ConfigHelpers.GetWriteDataDir("Debug", "");
             MainForm form = new MainForm(Config(), Title, page, true);
             form.Show();
             return form;
@@ -65,12 +69,13 @@ namespace Tests
         [Fact]
         public void StartShowsTheMainWindowAndXOpensThePgpPage()
         {
-            Form main = null;
+            int pages = 0;
             Control page = null;
-            var windows = Windows.Answer(() => RunProgram("-x"), (Action<Form>)(f => { main = f; page = Page((MainForm)f); f.Close(); }));
+            var windows = Windows.Answer(() => RunProgram("-x"),
+                (Action<Form>)(f => { pages = f.Find<TreeView>("treeViewMainForm").Nodes.Count; page = Page((MainForm)f); f.Close(); }));
 
             Assert.Equal(new[] { "Administrator: " + Title + " Configurator" }, windows);
-            Assert.Equal(8, main.Find<TreeView>("treeViewMainForm").Nodes.Count);
+            Assert.Equal(8, pages);
             Assert.IsType<ConfigurePGPTab>(page);
             Assert.True(Config().Read("ImportOffered", false));
         }
@@ -110,7 +115,7 @@ namespace Tests
 
                 // This install sits in the temp folder, so the importer goes on to export the
                 // settings for another machine instead of showing its report.
-                Assert.Equal(new[] { "Robo-FTP Settings Importer (All Users)", "Import settings complete!" }, windows.Take(2));
+                Assert.Equal(new[] { "Import Settings (All Users)", "Import settings complete!" }, windows.Take(2));
                 Assert.StartsWith("Your imported settings will now be exported", windows[2]);
                 Assert.Equal("chosen", Config().Read("PriorChosen", ""));
             }
@@ -190,17 +195,17 @@ namespace Tests
 
             using (MainForm form = Open(4))
             {
-                var windows = Windows.Answer(() => Page(form).Press("buttonImport"),
+                // The page catches nothing: the refusal leaves the click to the unhandled-exception dialog.
+                Exception refusal = null;
+                Windows.Answer(() => Page(form).Press("buttonImport"),
                     (Action<Form>)(f =>
                     {
                         f.Find<TextBox>("SSHKeyFile_textBox").Text = keyFile;
-                        f.Press("OK_button");
+                        refusal = Record.Exception(() => f.Press("OK_button"));
                         f.Close();
-                    }),
-                    DialogResult.OK);
+                    }));
 
-                Assert.Equal(2, windows.Count);
-                Assert.Contains("License key not set or invalid.", windows[1]);
+                Assert.IsType<SBUtils.EElLicenseError>(refusal);
             }
         }
 

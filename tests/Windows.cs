@@ -22,6 +22,7 @@ namespace Tests
         public static List<string> Answer(Action action, params object[] answers)
         {
             List<string> texts = new List<string>();
+            Exception failure = null;
             HashSet<Form> seen = new HashSet<Form>(Application.OpenForms.Cast<Form>());
             using (Timer timer = new Timer { Interval = 100 })
             {
@@ -42,12 +43,25 @@ namespace Tests
                             form.Close();
                         }
                         else
-                            ((Action<Form>)answer)(form);
+                        {
+                            // A failing answer closes its window and fails the test once the action ends.
+                            try
+                            {
+                                ((Action<Form>)answer)(form);
+                            }
+                            catch (Exception e)
+                            {
+                                failure = failure ?? e;
+                                form.Close();
+                            }
+                        }
                     }));
                 };
                 timer.Start();
                 action();
             }
+            if (failure != null)
+                throw new InvalidOperationException("Answering \"" + texts.Last() + "\" failed", failure);
             return texts;
         }
 
