@@ -45,7 +45,7 @@ namespace Tests
             return form.Find<Panel>("panelMainForm").Controls[0];
         }
 
-        private static void RunProgram(params string[] args)
+        internal static void RunProgram(params string[] args)
         {
             typeof(MainForm).Assembly.EntryPoint.Invoke(null, new object[] { args });
         }
@@ -64,20 +64,6 @@ namespace Tests
         private static void RemovePriorVersion()
         {
             Registry.LocalMachine.DeleteSubKeyTree(@"Software\Robo-FTP Server 3.4");
-        }
-
-        [Fact]
-        public void StartShowsTheMainWindowAndXOpensThePgpPage()
-        {
-            int pages = 0;
-            Control page = null;
-            var windows = Windows.Answer(() => RunProgram("-x"),
-                (Action<Form>)(f => { pages = f.Find<TreeView>("treeViewMainForm").Nodes.Count; page = Page((MainForm)f); f.Close(); }));
-
-            Assert.Equal(new[] { "Administrator: " + Title + " Configurator" }, windows);
-            Assert.Equal(8, pages);
-            Assert.IsType<ConfigurePGPTab>(page);
-            Assert.True(Config().Read("ImportOffered", false));
         }
 
         [Fact]
@@ -101,22 +87,26 @@ namespace Tests
             string version = PriorVersion("PriorChosen", "chosen");
             try
             {
-                Form importer = null;
-                var windows = Windows.Answer(() => RunProgram("-h"),
-                    (Action<Form>)(f =>
-                    {
-                        importer = f;
-                        f.Find<ListBox>("listBoxPriorVersions").SelectedItem = version;
-                        f.Press("buttonImport");
-                    }),
-                    (Action<Form>)(box => { box.Close(); importer.BeginInvoke(new Action(() => importer.Press("buttonCancel"))); }),
-                    DialogResult.OK,
-                    DialogResult.Cancel);
+                // The window ConfigHelpers.ImportSettings runs for -h, shown here as a dialog: Mono
+                // runs one Application.Run per test process reliably, and CF1's start takes it.
+                using (ImportSettings importer = new ImportSettings(Config(), Config().InitVersions(ConfigScope.admin)))
+                {
+                    var windows = Windows.Answer(() => importer.ShowDialog(),
+                        (Action<Form>)(f =>
+                        {
+                            f.Find<ListBox>("listBoxPriorVersions").SelectedItem = version;
+                            f.Press("buttonImport");
+                        }),
+                        (Action<Form>)(box => { box.Close(); importer.BeginInvoke(new Action(() => importer.Press("buttonCancel"))); }),
+                        DialogResult.OK,
+                        DialogResult.Cancel);
 
-                // This install sits in the temp folder, so the importer goes on to export the
-                // settings for another machine instead of showing its report.
-                Assert.Equal(new[] { "Import Settings (All Users)", "Import settings complete!" }, windows.Take(2));
-                Assert.StartsWith("Your imported settings will now be exported", windows[2]);
+                    // This install sits in the temp folder, so the importer goes on to export the
+                    // settings for another machine instead of showing its report.
+                    Assert.Equal(new[] { "Import Settings (All Users)", "Import settings complete!" }, windows.Take(2));
+                    Assert.StartsWith("Your imported settings will now be exported", windows[2]);
+                    Assert.Equal("Export Settings", windows[3]);
+                }
                 Assert.Equal("chosen", Config().Read("PriorChosen", ""));
             }
             finally
@@ -264,6 +254,28 @@ namespace Tests
                 Thread.Sleep(100);
 
             Assert.EndsWith("Robo-FTP.chm::/Cfg_Configure_SSL_Configuration_.htm\n", File.ReadAllText(asked));
+        }
+    }
+
+    /// <summary>
+    /// The program's start (CF1) makes this test process the Configurator's single instance for
+    /// good, so it runs after every other test (StartLast).
+    /// </summary>
+    [Collection(StartLast.Name)]
+    public class ConfiguratorStartTests
+    {
+        [Fact]
+        public void StartShowsTheMainWindowAndXOpensThePgpPage()
+        {
+            int pages = 0;
+            Control page = null;
+            var windows = Windows.Answer(() => ConfiguratorTests.RunProgram("-x"),
+                (Action<Form>)(f => { pages = f.Find<TreeView>("treeViewMainForm").Nodes.Count; page = ConfiguratorTests.Page((MainForm)f); f.Close(); }));
+
+            Assert.Equal(new[] { "Administrator: " + ConfiguratorTests.Title + " Configurator" }, windows);
+            Assert.Equal(8, pages);
+            Assert.IsType<ConfigurePGPTab>(page);
+            Assert.True(ConfiguratorTests.Config().Read("ImportOffered", false));
         }
     }
 }

@@ -3,9 +3,27 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using Xunit;
+using Xunit.Abstractions;
+
+[assembly: TestCollectionOrderer("Tests.StartLast", "Tests")]
 
 namespace Tests
 {
+    /// <summary>
+    /// Runs the collection named StartLast.Name after all others: a program started in the test
+    /// process keeps its single-instance lock until the process ends.
+    /// </summary>
+    public class StartLast : ITestCollectionOrderer
+    {
+        public const string Name = "Program start";
+
+        public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> testCollections)
+        {
+            return testCollections.OrderBy(c => c.DisplayName == Name ? 1 : 0);
+        }
+    }
+
     /// <summary>
     /// Answers the windows a test's action opens (message boxes, dialogs, a program's main window),
     /// which would otherwise wait for a user: a WinForms timer finds each new window and posts its
