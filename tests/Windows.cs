@@ -3,9 +3,27 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using Xunit;
+using Xunit.Abstractions;
+
+[assembly: TestCollectionOrderer("Tests.StartLast", "Tests")]
 
 namespace Tests
 {
+    /// <summary>
+    /// Runs the collection named StartLast.Name after all others: a program started in the test
+    /// process keeps its single-instance lock until the process ends.
+    /// </summary>
+    public class StartLast : ITestCollectionOrderer
+    {
+        public const string Name = "Program start";
+
+        public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> testCollections)
+        {
+            return testCollections.OrderBy(c => c.DisplayName == Name ? 1 : 0);
+        }
+    }
+
     /// <summary>
     /// Answers the windows a test's action opens (message boxes, dialogs, a program's main window),
     /// which would otherwise wait for a user: a WinForms timer finds each new window and posts its
@@ -22,6 +40,7 @@ namespace Tests
         public static List<string> Answer(Action action, params object[] answers)
         {
             List<string> texts = new List<string>();
+            Exception failure = null;
             HashSet<Form> seen = new HashSet<Form>(Application.OpenForms.Cast<Form>());
             using (Timer timer = new Timer { Interval = 100 })
             {
@@ -42,12 +61,25 @@ namespace Tests
                             form.Close();
                         }
                         else
-                            ((Action<Form>)answer)(form);
+                        {
+                            // A failing answer closes its window and fails the test once the action ends.
+                            try
+                            {
+                                ((Action<Form>)answer)(form);
+                            }
+                            catch (Exception e)
+                            {
+                                failure = failure ?? e;
+                                form.Close();
+                            }
+                        }
                     }));
                 };
                 timer.Start();
                 action();
             }
+            if (failure != null)
+                throw new InvalidOperationException("Answering \"" + texts.Last() + "\" failed", failure);
             return texts;
         }
 
