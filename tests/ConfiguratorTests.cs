@@ -135,6 +135,18 @@ namespace Tests
         }
 
         [Fact]
+        public void PgpPageWithNoKeyringFilesListsNoKeysAndShowsNoError()
+        {
+            MainForm form = null;
+            Assert.Empty(Windows.Answer(() => form = Open(2)));
+            using (form)
+            {
+                Assert.Equal(0, Page(form).Find<DataGridView>("dataGridViewPublicKeys").RowCount);
+                Assert.Equal(0, Page(form).Find<DataGridView>("dataGridViewPrivateKeys").RowCount);
+            }
+        }
+
+        [Fact]
         public void CreatingAPgpKeyShowsTheCryptoLibrarysLicenceRefusal()
         {
             using (MainForm form = Open(2))
