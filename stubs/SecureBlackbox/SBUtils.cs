@@ -600,7 +600,7 @@ namespace SBUtils
 		public static void SBMove(Array Src, int SrcIndex, Array Dst, int DstIndex, int Count)
 		{
 			if (Count > 0)
-				Array.Copy(Src, SrcIndex, Dst, DstIndex, Count);
+				Buffer.BlockCopy(Src, SrcIndex, Dst, DstIndex, Count); // counts bytes, like a Move: a byte block lands in the words of a uint[] block
 		}
 
 		public static bool CompareContent(byte[] A, byte[] B)

@@ -87,7 +87,7 @@ namespace SBSocketTSPClient
 			FAddress = "";
 			FPort = 318;
 			FSocket = new TElSocket();
-			FSocket.SocketType = SBSocket.Unit.TTransmissionType.ttTCP;
+			FSocket.SocketType = SBSocket.Unit.istStream;
 			FSocketTimeout = 0;
 			FErrorMessage = "";
 		}
