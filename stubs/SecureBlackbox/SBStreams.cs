@@ -99,11 +99,12 @@ namespace SBStreams
 			}
 		}
 
-		/// <summary>Copies Count bytes to Dest, from Offset when SeekToOffset, else from Source's position.</summary>
-		public static void CopyStream(Stream Source, Stream Dest, int Offset, long Count, bool SeekToOffset)
+		/// <summary>Copies Count bytes of Source from Offset to Dest; ClearDest empties Dest first (the copy replaces its content).</summary>
+		public static void CopyStream(Stream Source, Stream Dest, int Offset, long Count, bool ClearDest)
 		{
-			if (SeekToOffset)
-				Source.Position = Offset;
+			Source.Position = Offset;
+			if (ClearDest)
+				Dest.SetLength(0);
 			CopyStream(Source, Dest, Count);
 		}
 	}
