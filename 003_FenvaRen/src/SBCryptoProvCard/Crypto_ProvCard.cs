@@ -24,8 +24,6 @@ using SBASN1Tree;
 using SBStrUtils;
 using SBPGPUtils;
 using SBSymmetricCrypto;
-using SBPGP;
-using SBPKCS11;
 using SBMessages;
 
 namespace SBCryptoProvCard

@@ -26,7 +26,7 @@ namespace SBCryptoProvCard
 	/// Smart card CSP
 	/// </summary>
 	[ComVisible(true)]
-  	abstract public class TElSmartCardCryptoProvider : TElExternalCryptoProvider
+  	abstract public partial class TElSmartCardCryptoProvider : TElExternalCryptoProvider
 	{
 	    protected internal bool FIsObsolete;
 	    protected internal ArrayList FKeys;
@@ -293,10 +293,10 @@ namespace SBCryptoProvCard
 
 		    _Context = Context as TElSmartCardCryptoContext;
 
-		    if (_Context.FContextType == TSBSmartCardCryptoContextType.sccxSymmetric)
+		    if (_Context.FContextType == TSBSmartCardCryptoContextType.scctSymCrypto)
 		        InternalEncryptUpdate(_Context, InBuffer, InStartIndex, InSize, ref OutBuffer, OutStartIndex, ref OutSize, 
 			    Params, ProgressFunc, ProgressData );
-		    else if (_Context.FContextType == TSBSmartCardCryptoContextType.sccxAsymmetric)
+		    else if (_Context.FContextType == TSBSmartCardCryptoContextType.scctPKICrypto)
 		    {
 		        // Asymmetric encryption is done in one shot at final time. Here the input is only
 		        // appended to FSpool and no output is produced (OutSize 0).
@@ -328,7 +328,7 @@ namespace SBCryptoProvCard
 		if (!(Context is TElSmartCardCryptoContext))
 		    throw new EElSmartCardCryptoProviderError(88074, "Invalid context");
 		_Context = Context as TElSmartCardCryptoContext;
-		if (_Context.FContextType == TSBSmartCardCryptoContextType.sccxAsymmetric)
+		if (_Context.FContextType == TSBSmartCardCryptoContextType.scctPKICrypto)
 		{
 		    // Same spooling as in EncryptUpdateInt: ciphertext accumulates in FSpool and is only
 		    // decrypted in DecryptFinalInt.
@@ -343,7 +343,7 @@ namespace SBCryptoProvCard
 		    else
 		        OutSize = (int)1;
 		}
-		else if (_Context.FContextType == TSBSmartCardCryptoContextType.sccxSymmetric)
+		else if (_Context.FContextType == TSBSmartCardCryptoContextType.scctSymCrypto)
 		    InternalDecryptUpdate(_Context, InBuffer, InStartIndex, InSize, ref OutBuffer, OutStartIndex, ref OutSize, Params, ProgressFunc, ProgressData);
 		else
 		    throw new EElSmartCardCryptoProviderError(88067, "Unsupported operation");
@@ -357,9 +357,9 @@ namespace SBCryptoProvCard
 		{
 		    TElSmartCardCryptoContext _Context = Context as TElSmartCardCryptoContext;
 
-		    if (_Context.FContextType == TSBSmartCardCryptoContextType.sccxSymmetric)
+		    if (_Context.FContextType == TSBSmartCardCryptoContextType.scctSymCrypto)
 		        InternalEncryptFinalSym(_Context, ref Buffer, StartIndex, ref Size, Params, ProgressFunc, ProgressData);
-		    else if (_Context.FContextType == TSBSmartCardCryptoContextType.sccxAsymmetric)
+		    else if (_Context.FContextType == TSBSmartCardCryptoContextType.scctPKICrypto)
 		        InternalEncryptFinalPKI(_Context, ref Buffer, StartIndex, ref Size, Params, ProgressFunc, ProgressData);
 		}
 		else
@@ -376,7 +376,7 @@ namespace SBCryptoProvCard
 		    throw new EElSmartCardCryptoProviderError(88074, "Invalid context");
 		TElSmartCardCryptoContext _Context = Context as TElSmartCardCryptoContext;
 
-		if (_Context.FContextType == TSBSmartCardCryptoContextType.sccxAsymmetric)
+		if (_Context.FContextType == TSBSmartCardCryptoContextType.scctPKICrypto)
 		{
 		    int TmpLen = 0;
 		    // First DecryptPKI call only measures the plaintext length. The spooled ciphertext is
@@ -397,7 +397,7 @@ namespace SBCryptoProvCard
 		    	    ref Buffer, StartIndex, ref Size);
 		    }
 		}
-		else if (_Context.FContextType == TSBSmartCardCryptoContextType.sccxSymmetric)
+		else if (_Context.FContextType == TSBSmartCardCryptoContextType.scctSymCrypto)
 		    InternalDecryptFinalSym(_Context, ref Buffer, StartIndex, ref Size, Params, ProgressFunc,ProgressData);
 		else
 		    Size = (int)0;
@@ -1258,7 +1258,7 @@ namespace SBCryptoProvCard
 	    {
 		if (!(Context is TElSmartCardCryptoContext))
 		    throw new EElSmartCardCryptoProviderError(88074, "Invalid context");
-		if ((Context as TElSmartCardCryptoContext).FContextType == TSBSmartCardCryptoContextType.sccxAsymmetric)
+		if ((Context as TElSmartCardCryptoContext).FContextType == TSBSmartCardCryptoContextType.scctPKICrypto)
 		{
 		    if (OutBuffer != null)
 		    {
@@ -1301,7 +1301,7 @@ namespace SBCryptoProvCard
 	    {
 		if (!(Context is TElSmartCardCryptoContext))
 		    throw new EElSmartCardCryptoProviderError(88074, "Invalid context");
-		if ((Context as TElSmartCardCryptoContext).FContextType == TSBSmartCardCryptoContextType.sccxAsymmetric)
+		if ((Context as TElSmartCardCryptoContext).FContextType == TSBSmartCardCryptoContextType.scctPKICrypto)
 		{
 		    if (OutBuffer != null)
 		    {
@@ -1352,7 +1352,7 @@ namespace SBCryptoProvCard
 
 		if (!(Context is TElSmartCardCryptoContext))
 		    throw new EElSmartCardCryptoProviderError(88074, "Invalid context");
-		if ((Context as TElSmartCardCryptoContext).FContextType == TSBSmartCardCryptoContextType.sccxAsymmetric)
+		if ((Context as TElSmartCardCryptoContext).FContextType == TSBSmartCardCryptoContextType.scctPKICrypto)
 		{
 		    TElSmartCardCryptoContext _Context = Context as TElSmartCardCryptoContext;
 

@@ -9,7 +9,7 @@ namespace SBCryptoProvCard
 	/// settings. Derived classes set up the actual operation in PrepareOperation.
 	/// </summary>
 	[ComVisible(true)]
-	public abstract class TElSmartCardCryptoContext : TElCustomCryptoContext
+	public abstract partial class TElSmartCardCryptoContext : TElCustomCryptoContext
 	{ 
 		protected internal int FAlgorithm = 0;
 		protected internal TElCustomCryptoKey FKey = null;
@@ -147,7 +147,7 @@ namespace SBCryptoProvCard
 			if (Params != null)
 			{
 				for (int i = 0, ilhc = Params.Count - 1; i <= ilhc; i++)
-					SetContextProp(Params.OIDs[i], Params[i]);
+					SetContextProp(Params.get_OIDs(i), Params[i]);
 			}
 
 			// The hash context is cleared after the parameters are applied and before

@@ -18,7 +18,7 @@ namespace SBCryptoProvCardPIV
 	/// or from imported bytes. Generation, secret import and export are not supported.
 	/// </summary>
 	[ComVisibleAttribute(true)]
-	public class TElPIVCardCryptoKey : TElSmartCardCryptoKey
+	public partial class TElPIVCardCryptoKey : TElSmartCardCryptoKey
 	{
 		protected internal TElX509Certificate FX509CertObj;
 

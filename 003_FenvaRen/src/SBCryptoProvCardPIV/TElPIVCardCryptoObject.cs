@@ -14,7 +14,7 @@ namespace SBCryptoProvCardPIV
 	/// Card object wrapping a certificate. Its identifiers and data are read from FX509CertObj.
 	/// </summary>
 	[ComVisibleAttribute(true)]
-	public class TElPIVCardCryptoObject : TElSmartCardCryptoObject
+	public partial class TElPIVCardCryptoObject : TElSmartCardCryptoObject
 	{
 		protected internal TElX509Certificate FX509CertObj;
 
