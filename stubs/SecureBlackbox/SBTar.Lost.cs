@@ -1,8 +1,10 @@
 // Lost parts of the tar units: the record types of SBTar (the low-level reader/writer: a tar
 // header as its raw fields, 257 base bytes + 88 ustar bytes, and the parsed entry), its Oct2Dec, the
+// low-level writer's AddFile (one regular-file entry: ustar header, data, zero padding to 512 bytes), the
 // SBTarUtils unit functions and the SBTarEntities header classes (257-byte base header, 243-byte ustar
 // tail: POSIX ustar layout).
 using System;
+using System.IO;
 using System.Runtime.InteropServices;
 using SBUtils;
 
@@ -54,6 +56,93 @@ namespace SBTar
 		public DateTime MTime;
 		public byte Link;
 		public string LinkName;
+	}
+
+	public partial class TElTarWriterLow
+	{
+		/// <summary>
+		/// Appends one regular file: a 512-byte header, the bytes of Stream from its current position
+		/// to its end, and zero padding to a whole 512-byte block. FileName is stored with '/' as
+		/// separator and may take the whole 100-byte name field; FileTime is the modification time in
+		/// UTC (written as Unix seconds). Attributes are DOS-style file attributes: read-only (bit 1)
+		/// gives mode 0444, anything else 0644. The numeric fields are zero-padded octal ended by a NUL
+		/// (the checksum: 6 digits, NUL, space), the magic is the GNU "ustar  " + NUL, owner and group
+		/// are UID and GID. Flush writes the end marker after the last entry.
+		/// </summary>
+		public void AddFile(Stream Stream, string FileName, DateTime FileTime, int Attributes)
+		{
+			byte[] NameBytes = SBUtils.__Global.BytesOfString((FileName ?? "").Replace('\\', '/'));
+			if (NameBytes.Length == 0 || NameBytes.Length > 100)
+				throw new EElTarErrorLow(string.Format(__Global.SErrorCreateFile, FileName));
+			long Size = Stream.Length - Stream.Position;
+			// 11 octal digits hold sizes below 8 GiB.
+			if (Size > 0x1FFFFFFFFL)
+				throw new EElTarErrorLow(string.Format(__Global.SErrorWrite, FileName));
+			long MTime = SBUtils.__Global.DateTimeToUnixTime(FileTime);
+			if (MTime < 0)
+				MTime = 0;
+			FTarMode = ((Attributes & 1) != 0) ? 0x124 /* 0444 */ : 0x1A4 /* 0644 */;
+
+			FTarItem = new TElTarEntryLow();
+			__Global.FillItem(ref FTarItem);
+			SBUtils.__Global.SBMove(NameBytes, 0, FTarItem.Base.Name, 0, NameBytes.Length);
+			SetOctField(FTarItem.Base.Mode, FTarMode);
+			SetOctField(FTarItem.Base.UID, FTarUID);
+			SetOctField(FTarItem.Base.GID, FTarGID);
+			SetOctField(FTarItem.Base.Size, Size);
+			SetOctField(FTarItem.Base.MTime, MTime);
+			FTarItem.Base.Link[0] = (byte)'0';
+			SBUtils.__Global.SBMove(SBUtils.__Global.BytesOfString("ustar  \0"), 0, FTarItem.UStar.Magic, 0, 8);
+			FTarItem.HasUStar = true;
+			FTarItem.FileSize = Size;
+
+			// The checksum is the sum of all header bytes, taken with the checksum field as 8 spaces.
+			for (int i = 0; i < FTarItem.Base.CheckSum.Length; i++)
+				FTarItem.Base.CheckSum[i] = (byte)' ';
+			byte[] Header = new byte[512];
+			SBUtils.__Global.SBMove(__Global.BaseHeaderToByte(FTarItem.Base), 0, Header, 0, __Global.BaseSize);
+			SBUtils.__Global.SBMove(__Global.UStarHeaderToByte(FTarItem.UStar), 0, Header, __Global.BaseSize, __Global.UStarSize);
+			long Sum = 0;
+			for (int i = 0; i < Header.Length; i++)
+				Sum += Header[i];
+			SBUtils.__Global.SBMove(SBUtils.__Global.BytesOfString(__Global.Dec2Oct(Sum, 6).Replace(' ', '0') + "\0 "), 0, FTarItem.Base.CheckSum, 0, 8);
+			SBUtils.__Global.SBMove(FTarItem.Base.CheckSum, 0, Header, 148, 8);
+
+			WriteChecked(Header, 512);
+			FTarItem.FilePos = FTarStream.Position;
+
+			byte[] Buffer = new byte[__Global.TAR_BUFFER_SIZE];
+			long Left = Size;
+			while (Left > 0)
+			{
+				int Count = (int)Math.Min(Left, Buffer.Length);
+				int Read = Stream.Read(Buffer, 0, Count);
+				if (Read <= 0)
+					throw new EElTarErrorLow(string.Format(__Global.SErrorRead, FileName));
+				WriteChecked(Buffer, Read);
+				Left -= Read;
+			}
+			int Pad = (int)((512 - Size % 512) % 512);
+			if (Pad > 0)
+				WriteChecked(new byte[Pad], Pad);
+		}
+
+		/// <summary>Value as zero-padded octal filling the field but its last byte, which stays NUL.</summary>
+		private static void SetOctField(byte[] Field, long Value)
+		{
+			string S = __Global.Dec2Oct(Value, Field.Length - 1).Replace(' ', '0');
+			SBUtils.__Global.SBMove(SBUtils.__Global.BytesOfString(S), 0, Field, 0, Field.Length - 1);
+			Field[Field.Length - 1] = 0;
+		}
+
+		/// <summary>Writes and checks the write through the change in Position, as Flush does.</summary>
+		private void WriteChecked(byte[] Buffer, int Count)
+		{
+			long Before = FTarStream.Position;
+			FTarStream.Write(Buffer, 0, Count);
+			if (FTarStream.Position - Before != Count)
+				throw new EElTarErrorLow(string.Format(__Global.SErrorWrite, ""));
+		}
 	}
 
 	public partial class __Global

@@ -157,12 +157,12 @@ public partial class TElZipArchiveDirectoryEntry : SBArcBase.TElArchiveDirectory
                 SBZipEntities.TElZipEntityExtension Ext;
                 switch (((FOwner) as TElZipReader).FilenameOriginPreference)
                 {
-                    case TSBZipFilenameOriginPreference.fopHeaderOnly:
+                    case TSBZipFilenameOriginPreference.fopHeader:
                     {
                         FFileName = ((FOwner) as TElZipReader).FilenameFromBytes(FLocalFileHeader.FileName);
                         break;
                     }
-                    case TSBZipFilenameOriginPreference.fopPathField:
+                    case TSBZipFilenameOriginPreference.fopExtension:
                     {
                         // 0x7075 is the Info-ZIP Unicode path extension. Its name is used only
                         // when the CRC32 of the header name that the extension carries checks out.
@@ -175,13 +175,13 @@ public partial class TElZipArchiveDirectoryEntry : SBArcBase.TElArchiveDirectory
                         }
                         else
                         {
-                            // With fopPathField a missing or stale Unicode path is fatal. The
+                            // With fopExtension a missing or stale Unicode path is fatal. The
                             // central-header reader raises the same error, with the text "local".
                             throw new SBZipUtils.EElZipFatalError(0x1E806, "Invalid local file header");
                         }
                         break;
                     }
-                    case TSBZipFilenameOriginPreference.fopHeaderThenPath:
+                    case TSBZipFilenameOriginPreference.fopAuto:
                     {
                         Ext = FLocalFileHeader.Extensions.ExtensionByType(0x7075, 0);
                         if (Ext != null && ((Ext) as SBZipEntities.TElZipEntityUTF8FileNameExtension).CRC32Valid)
@@ -297,12 +297,12 @@ public partial class TElZipArchiveDirectoryEntry : SBArcBase.TElArchiveDirectory
             SBZipEntities.TElZipEntityExtension Ext;
             switch (((FOwner) as TElZipReader).FilenameOriginPreference)
             {
-                case TSBZipFilenameOriginPreference.fopHeaderOnly:
+                case TSBZipFilenameOriginPreference.fopHeader:
                 {
                     FFileName = ((FOwner) as TElZipReader).FilenameFromBytes(FCentralFileHeader.FileName);
                     break;
                 }
-                case TSBZipFilenameOriginPreference.fopPathField:
+                case TSBZipFilenameOriginPreference.fopExtension:
                 {
                     Ext = FCentralFileHeader.Extensions.ExtensionByType(0x7075, 0);
                     if (Ext != null && ((Ext) as SBZipEntities.TElZipEntityUTF8FileNameExtension).CRC32Valid)
@@ -317,7 +317,7 @@ public partial class TElZipArchiveDirectoryEntry : SBArcBase.TElArchiveDirectory
                     }
                     break;
                 }
-                case TSBZipFilenameOriginPreference.fopHeaderThenPath:
+                case TSBZipFilenameOriginPreference.fopAuto:
                 {
                     Ext = FCentralFileHeader.Extensions.ExtensionByType(0x7075, 0);
                     if (Ext != null && ((Ext) as SBZipEntities.TElZipEntityUTF8FileNameExtension).CRC32Valid)

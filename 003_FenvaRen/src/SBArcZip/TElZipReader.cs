@@ -975,11 +975,11 @@ namespace SBArcZip
                     case TSBZipFilenameOriginPreference.fopHeader:
                         Filename = This.FilenameFromBytes(Header.FileName);
                         break;
-                    case TSBZipFilenameOriginPreference.fopExtensionPreferred:
+                    case TSBZipFilenameOriginPreference.fopExtension:
                         {
                             TElZipEntityExtension Ext = default;
-                            // With fopExtensionPreferred, a missing extension or one whose CRC
-                            // does not match makes the header fatal. With fopExtensionIfValid it
+                            // With fopExtension, a missing extension or one whose CRC
+                            // does not match makes the header fatal. With fopAuto it
                             // falls back to the header bytes.
                             Ext = Header.Extensions.ExtensionByType(28789, 0);
                             if (Ext != null && ((Ext as TElZipEntityUTF8FileNameExtension).CRC32Valid))
@@ -988,7 +988,7 @@ namespace SBArcZip
                                 throw new EElZipFatalError(124934, "Invalid local file header");
                         }
                         break;
-                    case TSBZipFilenameOriginPreference.fopExtensionIfValid:
+                    case TSBZipFilenameOriginPreference.fopAuto:
                         {
                             TElZipEntityExtension Ext = default;
                             Ext = Header.Extensions.ExtensionByType(28789, 0);
@@ -1036,7 +1036,7 @@ namespace SBArcZip
                     case TSBZipFilenameOriginPreference.fopHeader:
                         Filename = This.FilenameFromBytes(Header.FileName);
                         break;
-                    case TSBZipFilenameOriginPreference.fopExtensionPreferred:
+                    case TSBZipFilenameOriginPreference.fopExtension:
                         {
                             TElZipEntityExtension Ext = default;
                             Ext = Header.Extensions.ExtensionByType(28789, 0);
@@ -1046,7 +1046,7 @@ namespace SBArcZip
                                 throw new EElZipFatalError(124934, "Invalid local file header");
                         }
                         break;
-                    case TSBZipFilenameOriginPreference.fopExtensionIfValid:
+                    case TSBZipFilenameOriginPreference.fopAuto:
                         {
                             TElZipEntityExtension Ext = default;
                             Ext = Header.Extensions.ExtensionByType(28789, 0);

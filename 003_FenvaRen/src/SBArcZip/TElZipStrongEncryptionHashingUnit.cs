@@ -12,7 +12,7 @@ using static SBZipUtils.__Global;
 ///   for an Electronic Signature-enabled unit.
 /// </summary>
 [System.Runtime.InteropServices.ComVisible(true)]
-public class TElZipStrongEncryptionHashingUnit : TElZipProcessingUnit
+public partial class TElZipStrongEncryptionHashingUnit : TElZipProcessingUnit
 {
     /// <summary>
     /// Sentinel meaning no hash function is to be created; ZipHashAlgorithmToSBB may also return it

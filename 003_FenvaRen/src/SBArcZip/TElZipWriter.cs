@@ -493,17 +493,17 @@ namespace SBArcZip
 			FreeStub = true;
 			switch (FStubSource)
 			{
-				case TSBStubSource.STREAM:
+				case TSBZIPStubSource.ssStream:
 				{
 					DoGetStubStream(out Stub, out FreeStub);
 					break;
 				}
-				case TSBStubSource.FILE:
+				case TSBZIPStubSource.ssFile:
 				{
 					Stub = new FileStream(FStubName, FileMode.Open, FileAccess.Read, FileShare.Read);
 					break;
 				}
-				case TSBStubSource.ASSEMBLY:
+				case TSBZIPStubSource.ssResource:
 				{
 					// The name is split at the last colon into the resource base name and the
 					// item. With no colon, the base name is empty.
@@ -1718,7 +1718,7 @@ namespace SBArcZip
 							{
 								// The mask filters only files. Subdirectories are always descended
 								// into, so matching files deeper down are still found.
-								if (!SBStrUtils.__Global.StringIsEmpty((string)FFileMask) && (Ents[i].FileType == TSBFileEntryType.fetFile) && !FSAdapter.NameMatchesMask(Ents[i].Name, FFileMask))
+								if (!SBStrUtils.__Global.StringIsEmpty((string)FFileMask) && (Ents[i].FileType == TSBFileType.sftFile) && !FSAdapter.NameMatchesMask(Ents[i].Name, FFileMask))
 									continue;
 								if (_.Add(Result, SBStrUtils.__Global.PathConcatenate(SanPath, Ents[i].Name)) != null)
 									SomethingAdded = true;

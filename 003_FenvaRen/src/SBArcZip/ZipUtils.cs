@@ -736,7 +736,7 @@ namespace SBArcZip
     }
 
 	[ComVisible(true)]
-	public class TElZipStrongEncryptionBaseUnit : TElZipProcessingUnit
+	public partial class TElZipStrongEncryptionBaseUnit : TElZipProcessingUnit
 	{
 		protected string FPassword;
         protected TSBZipPasswordNeededEvent FOnPasswordNeeded;

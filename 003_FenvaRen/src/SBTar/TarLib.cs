@@ -277,7 +277,7 @@ public class TElTarReaderLow : TSBDisposableBase
 //----------------------------------------------------------------------------
 [SBTypes.PopulateAsyncMethods(true)]
 [System.Runtime.InteropServices.ComVisible(true)]
-public class TElTarWriterLow : TSBDisposableBase
+public partial class TElTarWriterLow : TSBDisposableBase
 {
 	
 	//-- Var section -------------------------------------------------------------

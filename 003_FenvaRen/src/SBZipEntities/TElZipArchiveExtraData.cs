@@ -6,7 +6,7 @@ using SBZipEntities;
 namespace SBZipEntities
 {
     [System.Runtime.InteropServices.ComVisible(true)]
-	public class TElZipArchiveExtraData : TElZipEntity
+	public partial class TElZipArchiveExtraData : TElZipEntity
 	{
 		protected TElZipEntityExtensions FExtensions;
 
