@@ -579,7 +579,7 @@ protected internal byte[] GenerateKeyID()
             uint l = 0;
             if ((Context as TElPKCS11CryptoContext) is TElPKCS11CryptoContext) {
                 TElPKCS11CryptoContext TokenCtx = (Context as TElPKCS11CryptoContext) as TElPKCS11CryptoContext;
-                if (TokenCtx.FContextType == TSBPKCS11CryptoContextType.octEncrypt) {
+                if (TokenCtx.FContextType == TSBPKCS11CryptoContextType.cctSymCrypto) {
                     EnterCS();
                     try {
                         GCHandle h1 = GCHandle.Alloc(InBuffer, GCHandleType.Pinned);
@@ -602,7 +602,7 @@ protected internal byte[] GenerateKeyID()
                     } finally{
                         LeaveCS();
                     } /* try-finally */
-                } else if (TokenCtx.FContextType == TSBPKCS11CryptoContextType.octPKI) {
+                } else if (TokenCtx.FContextType == TSBPKCS11CryptoContextType.cctPKICrypto) {
                     // A null OutBuffer is a size query. The answer 1 is a non-zero placeholder,
                     // since spooling itself produces no output until final.
                     if (OutBuffer != null) {
@@ -632,7 +632,7 @@ protected internal byte[] GenerateKeyID()
             }
             TElPKCS11CryptoContext TokenCtx = (Context as TElPKCS11CryptoContext) as TElPKCS11CryptoContext;
 
-            if (TokenCtx.FContextType == TSBPKCS11CryptoContextType.octPKI) {
+            if (TokenCtx.FContextType == TSBPKCS11CryptoContextType.cctPKICrypto) {
                 if (OutBuffer != null) {
                     int SpoolLen = TokenCtx.FSpool != null ? TokenCtx.FSpool.Length : 0;
                     SBUtils.__Global.SetLength(ref TokenCtx.FSpool, SpoolLen + InSize);
@@ -641,7 +641,7 @@ protected internal byte[] GenerateKeyID()
                 } else {
                     OutSize = (int) ( 1);
                 } /* if */
-            } else if (TokenCtx.FContextType == TSBPKCS11CryptoContextType.octEncrypt) {
+            } else if (TokenCtx.FContextType == TSBPKCS11CryptoContextType.cctSymCrypto) {
                 EnterCS();
                 try {
 					TokenCtx = (Context as TElPKCS11CryptoContext);
@@ -686,7 +686,7 @@ protected internal byte[] GenerateKeyID()
             if ((Context as TElPKCS11CryptoContext) is TElPKCS11CryptoContext) {
                 TElPKCS11CryptoContext TokenCtx = (Context as TElPKCS11CryptoContext) as TElPKCS11CryptoContext;
                 uint l;
-                if (TokenCtx.FContextType == TSBPKCS11CryptoContextType.octEncrypt) {
+                if (TokenCtx.FContextType == TSBPKCS11CryptoContextType.cctSymCrypto) {
                     EnterCS();
                     try {
                         // Size is the caller's capacity on entry and becomes the length written on
@@ -708,7 +708,7 @@ protected internal byte[] GenerateKeyID()
 					} finally{
                         LeaveCS();
                     } /* try-finally */
-                } else if (TokenCtx.FContextType == TSBPKCS11CryptoContextType.octPKI) {
+                } else if (TokenCtx.FContextType == TSBPKCS11CryptoContextType.cctPKICrypto) {
                     EnterCS();
                     try {
                         l = 0;
@@ -782,7 +782,7 @@ protected internal byte[] GenerateKeyID()
             }
             TElPKCS11CryptoContext TokenCtx = (Context as TElPKCS11CryptoContext) as TElPKCS11CryptoContext;
 
-            if (TokenCtx.FContextType == TSBPKCS11CryptoContextType.octPKI) {
+            if (TokenCtx.FContextType == TSBPKCS11CryptoContextType.cctPKICrypto) {
                 int OutLen = 0;
                 DecryptPKI(TokenCtx, TokenCtx.FSpool, 0, TokenCtx.FSpool != null ? TokenCtx.FSpool.Length : 0, ref TmpBuf, 0, ref OutLen);
                 if (Buffer == null) {
@@ -798,7 +798,7 @@ protected internal byte[] GenerateKeyID()
                     }
                     DecryptPKI(TokenCtx, TokenCtx.FSpool, 0, TokenCtx.FSpool != null ? TokenCtx.FSpool.Length : 0, ref Buffer, StartIndex, ref Size);
                 } /* if */
-            } else if (TokenCtx.FContextType == TSBPKCS11CryptoContextType.octEncrypt) {
+            } else if (TokenCtx.FContextType == TSBPKCS11CryptoContextType.cctSymCrypto) {
                 EnterCS();
                 try {
                     uint l = (uint)Size;
@@ -895,9 +895,9 @@ protected internal byte[] GenerateKeyID()
 				{
 					IntPtr ptr = Marshal.UnsafeAddrOfPinnedArrayElement(Buffer, StartIndex);
 
-					if (TokenCtx.FContextType == TSBPKCS11CryptoContextType.octHash) {
+					if (TokenCtx.FContextType == TSBPKCS11CryptoContextType.cctHash) {
 						SBPKCS11Base.__Global.PKCS11CheckError(FModule.HLib, (int) ( SBPKCS11Base.TSBPKCS11Function.fnDigestUpdate), SBPKCS11Base.__Global.C_DigestUpdate(FModule.HLib, TokenCtx.FSessionHandle, ptr, (uint)Size));
-					} else if (TokenCtx.FContextType == TSBPKCS11CryptoContextType.octSign) {
+					} else if (TokenCtx.FContextType == TSBPKCS11CryptoContextType.cctHMAC) {
 						SBPKCS11Base.__Global.PKCS11CheckError(FModule.HLib, (int) ( SBPKCS11Base.TSBPKCS11Function.fnSignUpdate), SBPKCS11Base.__Global.C_SignUpdate(FModule.HLib, TokenCtx.FSessionHandle, ptr, (uint)Size));
 					} else {
 						throw new EElPKCS11CryptoProviderError(88074, "Invalid context");
@@ -925,7 +925,7 @@ protected internal byte[] GenerateKeyID()
             try {
 				TElPKCS11CryptoContext TokenCtx = (Context as TElPKCS11CryptoContext) as TElPKCS11CryptoContext;
                 uint l;
-                if (TokenCtx.FContextType == TSBPKCS11CryptoContextType.octHash) {
+                if (TokenCtx.FContextType == TSBPKCS11CryptoContextType.cctHash) {
                     l = (uint)(SBUtils.__Global.GetDigestSizeBits(TokenCtx.FAlgorithm) >> 3);
                     SBUtils.__Global.SetLength(ref Result, (int)l);
 					GCHandle h = GCHandle.Alloc(Result, GCHandleType.Pinned);
@@ -943,7 +943,7 @@ protected internal byte[] GenerateKeyID()
 					// A fresh copy is returned, so the caller does not share the array that was
 					// pinned.
 					return SBUtils.__Global.CloneArray(Result);
-				} else if (TokenCtx.FContextType == TSBPKCS11CryptoContextType.octSign) {
+				} else if (TokenCtx.FContextType == TSBPKCS11CryptoContextType.cctHMAC) {
 					l = (uint)(SBUtils.__Global.GetDigestSizeBits(TokenCtx.FAlgorithm) >> 3);
 					SBUtils.__Global.SetLength(ref Result, (int)l);
 					GCHandle h2 = GCHandle.Alloc(Result, GCHandleType.Pinned);
@@ -998,7 +998,7 @@ protected internal byte[] GenerateKeyID()
             }
             // User type 2 is CKU_CONTEXT_SPECIFIC from the PKCS#11 standard. This login authorises
             // only the operation that has just been initialised.
-            uint rv = SBPKCS11Base.__Global.C_Login(FModule.HLib, SessInfo.Handle, (uint) 2, pin, (uint)pinLen);
+            uint rv = SBPKCS11Base.__Global.C_Login(FModule.HLib, SessInfo.Handle, 2, pin, (uint)pinLen);
             // CKR_OPERATION_NOT_INITIALIZED is tolerated as well as success. Every other code
             // throws.
             if ((rv != 0) && (rv != SBPKCS11Defs.__Global.CKR_OPERATION_NOT_INITIALIZED)) {
@@ -1834,7 +1834,7 @@ public override void DeleteObject(ref SBCryptoProv.TElCustomCryptoObject Obj)
             if (!((Context as TElPKCS11CryptoContext) is TElPKCS11CryptoContext)) {
                 throw new EElPKCS11CryptoProviderError(88074, "Invalid context");
             }
-            if (((Context as TElPKCS11CryptoContext)).FContextType == TSBPKCS11CryptoContextType.octPKI) {
+            if (((Context as TElPKCS11CryptoContext)).FContextType == TSBPKCS11CryptoContextType.cctPKICrypto) {
                 if (OutBuffer != null) {
                     TElPKCS11CryptoContext TokenCtx = (Context as TElPKCS11CryptoContext) as TElPKCS11CryptoContext;
                     if (TokenCtx.FInputIsHash) {
@@ -1874,7 +1874,7 @@ public override void DeleteObject(ref SBCryptoProv.TElCustomCryptoObject Obj)
             if (!((Context as TElPKCS11CryptoContext) is TElPKCS11CryptoContext)) {
                 throw new EElPKCS11CryptoProviderError(88074, "Invalid context");
             }
-            if (((Context as TElPKCS11CryptoContext)).FContextType == TSBPKCS11CryptoContextType.octPKI) {
+            if (((Context as TElPKCS11CryptoContext)).FContextType == TSBPKCS11CryptoContextType.cctPKICrypto) {
                 if (OutBuffer != null) {
                     TElPKCS11CryptoContext TokenCtx = (Context as TElPKCS11CryptoContext) as TElPKCS11CryptoContext;
                     if (TokenCtx.FInputIsHash) {
@@ -1912,7 +1912,7 @@ public override void DeleteObject(ref SBCryptoProv.TElCustomCryptoObject Obj)
             if (!((Context as TElPKCS11CryptoContext) is TElPKCS11CryptoContext)) {
                 throw new EElPKCS11CryptoProviderError(88074, "Invalid context");
             }
-            if (((Context as TElPKCS11CryptoContext)).FContextType == TSBPKCS11CryptoContextType.octPKI) {
+            if (((Context as TElPKCS11CryptoContext)).FContextType == TSBPKCS11CryptoContextType.cctPKICrypto) {
                 TElPKCS11CryptoContext TokenCtx = (Context as TElPKCS11CryptoContext) as TElPKCS11CryptoContext;
 
                 if ((TokenCtx.FSignSource != null ? TokenCtx.FSignSource.Length : 0) == 0) {

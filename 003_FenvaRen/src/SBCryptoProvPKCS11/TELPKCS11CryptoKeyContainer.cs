@@ -18,7 +18,7 @@ namespace SBCryptoProvPKCS11
   /// once, so Update, Commit and Persistentiate have nothing to do.
   /// </summary>
   [System.Runtime.InteropServices.ComVisible(true)]
-  public class TElPKCS11CryptoKeyContainer : TElCustomCryptoKeyContainer
+  public partial class TElPKCS11CryptoKeyContainer : TElCustomCryptoKeyContainer
   {
     
     protected internal bool FOpened;

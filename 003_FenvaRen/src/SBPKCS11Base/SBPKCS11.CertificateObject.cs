@@ -10,14 +10,14 @@ namespace SBPKCS11Base
 	using t_arr_sht = System.Int16[];
 	using t_arr_byte = System.Byte[];
 	using t_arr_bool = System.Boolean[];
-	using t_arr_f_str = String[];
-	using t_arr_f_obj = Object[];
-	using t_arr_f_ldbl = Double[];
-	using t_arr_f_lint = Int64[];
-	using t_arr_f_int = Int32[];
-	using t_arr_f_sht = Int16[];
-	using t_arr_f_byte = Byte[];
-	using t_arr_f_bool = Boolean[];
+	using t_arr_f_str = System.String[];
+	using t_arr_f_obj = System.Object[];
+	using t_arr_f_ldbl = System.Double[];
+	using t_arr_f_lint = System.Int64[];
+	using t_arr_f_int = System.Int32[];
+	using t_arr_f_sht = System.Int16[];
+	using t_arr_f_byte = System.Byte[];
+	using t_arr_f_bool = System.Boolean[];
     using System.Runtime.InteropServices;
     using System.Security;
 

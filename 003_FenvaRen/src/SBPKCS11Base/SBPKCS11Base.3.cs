@@ -74,7 +74,8 @@ namespace SBPKCS11Base
 		otHardwareFeature = 9,
 		otDomainParameters = 10,
 		otMechanism = 11,
-		otVendorDefined = 12
+		otVendorDefined = 12,
+		otCertificateExtension = 13
 	}
 
 	[ComVisible(true)]
@@ -91,14 +92,16 @@ namespace SBPKCS11Base
 	{
 		semNoMonitoring = 0,
 		semStandard = 1,
-		semSynchronous = 2
+		semSynchronous = 2,
+		semPolling = 3
 	}
 
 	[ComVisible(true)]
 	public enum TSBPKCS11TokenAccessMode : int
 	{
 		tamCompatible = 0,
-		tamFull = 1
+		tamFull = 1,
+		tamOptimalForReadOnly = 2
 	}
 
 	/// <summary>

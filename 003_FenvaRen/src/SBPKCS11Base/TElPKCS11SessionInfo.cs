@@ -25,7 +25,7 @@ namespace SBPKCS11Base
 	/// </summary>
 	[PopulateAsyncMethods(true)]
 	[System.Runtime.InteropServices.ComVisible(true)]
-	public class TElPKCS11SessionInfo : TSBDisposableBase
+	public partial class TElPKCS11SessionInfo : TSBDisposableBase
 	{
 		protected internal TElPKCS11Consumer FConsumer;
 		protected internal TElPKCS11SlotInfo FSlot;

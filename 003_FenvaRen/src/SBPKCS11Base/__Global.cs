@@ -16,7 +16,7 @@ namespace SBPKCS11Base {
 	/// argument, so that one proxy can serve several loaded modules at once.
 	/// </summary>
 	[ComVisible(true)]
-	public class __Global {
+	public partial class __Global {
 
 		/// <summary>
 		/// The declaration says CharSet.Ansi, but the parameter is marshalled as LPWStr, so the
@@ -403,7 +403,7 @@ namespace SBPKCS11Base {
 			// CKR_SBPKCS11PROXY_UNHANDLED_EXCEPTION.
 			if (((uint)ResultCode != 0)) {
 				throw new EElPKCS11Error((int)ResultCode, SPKCS11FunctionErrorStr, 
-					new object[] { GetPKCS11ErrorNameByCode(ResultCode), GetPKCS11FunctionNameByCode(FunctionCode) });
+					GetPKCS11ErrorNameByCode(ResultCode), GetPKCS11FunctionNameByCode(FunctionCode));
 			}
 		}
 

@@ -37,7 +37,7 @@ namespace SBPKCS11CertStorage
             string ss = null;
             byte[] mid = null;
             byte[] cid = null;
-            if (Cert.BelongsTo != TSBBelongsTo.btStorage)
+            if (Cert.BelongsTo != SBX509.__Global.BT_PKCS11)
             {
                 throw new EElCertStorageError(SNotPKCS11Certificate);
             }

@@ -74,12 +74,12 @@ using SBUtils;
 		protected internal override void  DoDeserialize()
 		{
 			TPKCS11InitializeArgs __self = this;
-			CreateMutex = __self.ReadPtr();
-			DestroyMutex = __self.ReadPtr();
-			LockMutex = __self.ReadPtr();
-			UnlockMutex = __self.ReadPtr();
+			CreateMutex = __self.ReadPtr(CreateMutex);
+			DestroyMutex = __self.ReadPtr(DestroyMutex);
+			LockMutex = __self.ReadPtr(LockMutex);
+			UnlockMutex = __self.ReadPtr(UnlockMutex);
 			flags = (uint) __self.ReadLongInt();
-			pReserved = __self.ReadPtr();
+			pReserved = __self.ReadPtr(pReserved);
 		}
 		public TPKCS11InitializeArgs(int Alignment, int PointerSize, int LongIntSize) : base(Alignment, PointerSize, LongIntSize)
 		{
@@ -123,13 +123,13 @@ using SBUtils;
 		protected internal override void  DoDeserialize()
 		{
 			TPKCS11InitializeArgsNSS __self = this;
-			CreateMutex = __self.ReadPtr();
-			DestroyMutex = __self.ReadPtr();
-			LockMutex = __self.ReadPtr();
-			UnlockMutex = __self.ReadPtr();
+			CreateMutex = __self.ReadPtr(CreateMutex);
+			DestroyMutex = __self.ReadPtr(DestroyMutex);
+			LockMutex = __self.ReadPtr(LockMutex);
+			UnlockMutex = __self.ReadPtr(UnlockMutex);
 			flags = (uint) __self.ReadLongInt();
-			LibraryParams = __self.ReadPtr();
-			pReserved = __self.ReadPtr();
+			LibraryParams = __self.ReadPtr(LibraryParams);
+			pReserved = __self.ReadPtr(pReserved);
 		}
 		public TPKCS11InitializeArgsNSS(int Alignment, int PointerSize, int LongIntSize) : base(Alignment, PointerSize, LongIntSize)
 		{

@@ -200,7 +200,7 @@ namespace SBPKCS11Manager
 				// reports the value length in ulValueLen, and that length sizes the buffer for the
 				// second call.
 				uint rv = SBPKCS11Base.__Global.C_GetAttributeValue(FModule.HLib, hSession, hObject, p, 1);
-				if (rv == SBPKCS11Defs.CKR_OK)
+				if (rv == SBPKCS11Defs.__Global.CKR_OK)
 				{
 					_Attr.Deserialize();
 					SBUtils.__Global.SetLength(ref result, (int)(_Attr.ulValueLen));
@@ -254,7 +254,7 @@ namespace SBPKCS11Manager
 			SBUtils.__Global.SetLength(ref __temp_Prep_5, 2);
 			templ = (TPKCS11Attribute[]) __temp_Prep_5;
 			templ[0] = new TPKCS11Attribute(FModule.PlatformAlignment, FModule.PlatformPointerSize, FModule.PlatformLongIntSize);
-			templ[0]._type = SBPKCS11Defs.CKA_CLASS;
+			templ[0]._type = SBPKCS11Defs.__Global.CKA_CLASS;
 			templ[0].ulValueLen = 4;
 			// ObjectClass is boxed and pinned so the address in the CKA_CLASS template entry stays
 			// fixed while the module reads it. ulValueLen 4 is the size of that uint.
@@ -262,7 +262,7 @@ namespace SBPKCS11Manager
 			templ[0].pValue = gch.AddrOfPinnedObject();
 			TSBArrayPointer pID = SBDynStruct.__Global.GetArrayPtr(ID);
 			templ[1] = new TPKCS11Attribute(FModule.PlatformAlignment, FModule.PlatformPointerSize, FModule.PlatformLongIntSize);
-			templ[1]._type = SBPKCS11Defs.CKA_ID;
+			templ[1]._type = SBPKCS11Defs.__Global.CKA_ID;
 			// A null ID gives a zero-length CKA_ID entry.
 			templ[1].ulValueLen = (ID != null) ? (uint) ID.Length : 0;
 			templ[1].pValue = pID;
@@ -283,18 +283,18 @@ namespace SBPKCS11Manager
 				// returns, because that call reads the template through them.
 				gch.Free();
 			}
-			if (rv == SBPKCS11Defs.CKR_OK)
+			if (rv == SBPKCS11Defs.__Global.CKR_OK)
 			{
 				// At most one handle is requested, so only the first match is returned. No match,
 				// or a failed call, gives 0.
 				rv = SBPKCS11Base.__Global.C_FindObjects(FModule.HLib, hSession, ref hObject, 1, ref count);
-				uint __temp_Select_18 = (((rv == SBPKCS11Defs.CKR_OK) && (count != 0)) ? hObject : 0);
+				uint __temp_Select_18 = (((rv == SBPKCS11Defs.__Global.CKR_OK) && (count != 0)) ? hObject : 0);
 				// The search is always finished before returning so the session can start another
 				// search. Its return code is ignored.
 				SBPKCS11Base.__Global.C_FindObjectsFinal(FModule.HLib, hSession);
 				return __temp_Select_18;
 			}
-			else if (rv == SBPKCS11Defs.CKR_ATTRIBUTE_TYPE_INVALID || rv == SBPKCS11Defs.CKR_ATTRIBUTE_VALUE_INVALID)
+			else if (rv == SBPKCS11Defs.__Global.CKR_ATTRIBUTE_TYPE_INVALID || rv == SBPKCS11Defs.__Global.CKR_ATTRIBUTE_VALUE_INVALID)
 			{
 			}
 			else
@@ -313,12 +313,12 @@ namespace SBPKCS11Manager
 			SBUtils.__Global.SetLength(ref __temp_Prep_7, 3);
 			templ = (TPKCS11Attribute[]) __temp_Prep_7;
 			templ[0] = new TPKCS11Attribute(FModule.PlatformAlignment, FModule.PlatformPointerSize, FModule.PlatformLongIntSize);
-			templ[0]._type = SBPKCS11Defs.CKA_CLASS;
+			templ[0]._type = SBPKCS11Defs.__Global.CKA_CLASS;
 			templ[0].ulValueLen = 4;
 			GCHandle gch = GCHandle.Alloc(ObjectClass, GCHandleType.Pinned);
 			templ[0].pValue = gch.AddrOfPinnedObject();
 			templ[1] = new TPKCS11Attribute(FModule.PlatformAlignment, FModule.PlatformPointerSize, FModule.PlatformLongIntSize);
-			templ[1]._type = SBPKCS11Defs.CKA_ID;
+			templ[1]._type = SBPKCS11Defs.__Global.CKA_ID;
 			// This works like GetObjectByID but with an extra CKA_SUBJECT entry. A null Subject or
 			// ID gives a zero-length entry. The three entries match the count of 3 passed to
 			// C_FindObjectsInit.
@@ -326,7 +326,7 @@ namespace SBPKCS11Manager
 			TSBArrayPointer pID = SBDynStruct.__Global.GetArrayPtr(ID);
 			templ[1].pValue = pID;
 			templ[2] = new TPKCS11Attribute(FModule.PlatformAlignment, FModule.PlatformPointerSize, FModule.PlatformLongIntSize);
-			templ[2]._type = SBPKCS11Defs.CKA_SUBJECT;
+			templ[2]._type = SBPKCS11Defs.__Global.CKA_SUBJECT;
 			templ[2].ulValueLen = (Subject != null) ? (uint) Subject.Length : 0;
 			TSBArrayPointer pSubject = SBDynStruct.__Global.GetArrayPtr(Subject);
 			templ[2].pValue = pSubject;
@@ -346,14 +346,14 @@ namespace SBPKCS11Manager
 				SBDynStruct.__Global.FreePointer(ref pSubject);
 				gch.Free();
 			}
-			if (rv == SBPKCS11Defs.CKR_OK)
+			if (rv == SBPKCS11Defs.__Global.CKR_OK)
 			{
 				rv = SBPKCS11Base.__Global.C_FindObjects(FModule.HLib, hSession, ref hObject, 1, ref count);
-				uint __temp_Select_19 = (((rv == SBPKCS11Defs.CKR_OK) && (count != 0)) ? hObject : 0);
+				uint __temp_Select_19 = (((rv == SBPKCS11Defs.__Global.CKR_OK) && (count != 0)) ? hObject : 0);
 				SBPKCS11Base.__Global.C_FindObjectsFinal(FModule.HLib, hSession);
 				return __temp_Select_19;
 			}
-			else if (rv == SBPKCS11Defs.CKR_ATTRIBUTE_TYPE_INVALID || rv == SBPKCS11Defs.CKR_ATTRIBUTE_VALUE_INVALID)
+			else if (rv == SBPKCS11Defs.__Global.CKR_ATTRIBUTE_TYPE_INVALID || rv == SBPKCS11Defs.__Global.CKR_ATTRIBUTE_VALUE_INVALID)
 			{
 			}
 			else
@@ -361,12 +361,12 @@ namespace SBPKCS11Manager
 			return 0;
 		}
 		
-		/// <summary>Returns object's attribute SBPKCS11Defs.CKA_ID</summary>
+		/// <summary>Returns object's attribute SBPKCS11Defs.__Global.CKA_ID</summary>
 		[SecuritySafeCritical]
 		protected internal byte[] GetObjectID(uint hSession, uint hObject)
 		{
 			TElPKCS11Manager _this = this;
-			return _this.GetObjectAttribute(hSession, hObject, SBPKCS11Defs.CKA_ID);
+			return _this.GetObjectAttribute(hSession, hObject, SBPKCS11Defs.__Global.CKA_ID);
 		}
 		
 		/// <summary>Removes all items from the FObjects container</summary>
@@ -694,26 +694,26 @@ namespace SBPKCS11Manager
 					// CKA_TOKEN is a 1-byte boolean, so the object is stored on the token and not
 					// just for the session.
 					byte BoolTrue = (byte) 1;
-					uint ClassData = SBPKCS11Defs.CKO_DATA;
+					uint ClassData = SBPKCS11Defs.__Global.CKO_DATA;
 					GCHandle gchClass = GCHandle.Alloc(ClassData, GCHandleType.Pinned);
-					SBPKCS11Base.__Global.PKCS11AddAttribute(ref Attributes, SBPKCS11Defs.CKA_CLASS, gchClass.AddrOfPinnedObject(), 4, FModule.PlatformAlignment, FModule.PlatformPointerSize, FModule.PlatformLongIntSize);
+					SBPKCS11Base.__Global.PKCS11AddAttribute(ref Attributes, SBPKCS11Defs.__Global.CKA_CLASS, gchClass.AddrOfPinnedObject(), 4, FModule.PlatformAlignment, FModule.PlatformPointerSize, FModule.PlatformLongIntSize);
 					GCHandle gchToken = GCHandle.Alloc(BoolTrue, GCHandleType.Pinned);
-					SBPKCS11Base.__Global.PKCS11AddAttribute(ref Attributes, SBPKCS11Defs.CKA_TOKEN, gchToken.AddrOfPinnedObject(), 1, FModule.PlatformAlignment, FModule.PlatformPointerSize, FModule.PlatformLongIntSize);
+					SBPKCS11Base.__Global.PKCS11AddAttribute(ref Attributes, SBPKCS11Defs.__Global.CKA_TOKEN, gchToken.AddrOfPinnedObject(), 1, FModule.PlatformAlignment, FModule.PlatformPointerSize, FModule.PlatformLongIntSize);
 					LabelB = SBUtils.__Global.BytesOfString(((TElPKCS11ManagerDataObject) AnObject).Label_);
 					GCHandle gchLabel = GCHandle.Alloc(LabelB, GCHandleType.Pinned);
 					// A null label gives a zero-length CKA_LABEL. The application string is
 					// handled the same way.
-					SBPKCS11Base.__Global.PKCS11AddAttribute(ref Attributes, SBPKCS11Defs.CKA_LABEL, Marshal.UnsafeAddrOfPinnedArrayElement(LabelB, 0), (LabelB != null) ? (uint) LabelB.Length : 0, FModule.PlatformAlignment, FModule.PlatformPointerSize, FModule.PlatformLongIntSize);
+					SBPKCS11Base.__Global.PKCS11AddAttribute(ref Attributes, SBPKCS11Defs.__Global.CKA_LABEL, Marshal.UnsafeAddrOfPinnedArrayElement(LabelB, 0), (LabelB != null) ? (uint) LabelB.Length : 0, FModule.PlatformAlignment, FModule.PlatformPointerSize, FModule.PlatformLongIntSize);
 					byte[] AppB = SBUtils.__Global.BytesOfString(((TElPKCS11ManagerDataObject) AnObject).Application);
 					GCHandle gchApplication = GCHandle.Alloc(AppB, GCHandleType.Pinned);
-					SBPKCS11Base.__Global.PKCS11AddAttribute(ref Attributes, SBPKCS11Defs.CKA_APPLICATION, Marshal.UnsafeAddrOfPinnedArrayElement(AppB, 0), (AppB != null) ? (uint) AppB.Length : 0, FModule.PlatformAlignment, FModule.PlatformPointerSize, FModule.PlatformLongIntSize);
+					SBPKCS11Base.__Global.PKCS11AddAttribute(ref Attributes, SBPKCS11Defs.__Global.CKA_APPLICATION, Marshal.UnsafeAddrOfPinnedArrayElement(AppB, 0), (AppB != null) ? (uint) AppB.Length : 0, FModule.PlatformAlignment, FModule.PlatformPointerSize, FModule.PlatformLongIntSize);
 					int ValueLen = (((TElPKCS11ManagerDataObject) AnObject).Value != null) ? ((TElPKCS11ManagerDataObject) AnObject).Value.Length : 0;
 					// Value is copied into Buffer so the pinned array is owned here. A null Value
 					// gives a zero-length CKA_VALUE.
 					SBUtils.__Global.SetLength(ref Buffer, ValueLen);
 					SBUtils.__Global.SBMove(((TElPKCS11ManagerDataObject) AnObject).Value, 0, Buffer, 0, ValueLen);
 					GCHandle gchValue = GCHandle.Alloc(Buffer, GCHandleType.Pinned);
-					SBPKCS11Base.__Global.PKCS11AddAttribute(ref Attributes, SBPKCS11Defs.CKA_VALUE, Marshal.UnsafeAddrOfPinnedArrayElement(Buffer, 0), (uint) ValueLen, FModule.PlatformAlignment, FModule.PlatformPointerSize, FModule.PlatformLongIntSize);
+					SBPKCS11Base.__Global.PKCS11AddAttribute(ref Attributes, SBPKCS11Defs.__Global.CKA_VALUE, Marshal.UnsafeAddrOfPinnedArrayElement(Buffer, 0), (uint) ValueLen, FModule.PlatformAlignment, FModule.PlatformPointerSize, FModule.PlatformLongIntSize);
 					TElAttributes pTemplate = new TElAttributes(FModule.PlatformAlignment, FModule.PlatformPointerSize, FModule.PlatformLongIntSize, Attributes);
 					try
 					{
