@@ -1175,6 +1175,10 @@ namespace SBCryptoProvPKCS11
 				return SignPKIPSS(Context, Buffer, StartIndex, Size, ref OutBuffer, OutStartIndex, ref OutSize);
 			int KeyBytes = ((TokenCtx.FKey.Bits - 1) >> 3) + 1;
 			int Needed = (TokenCtx.Algorithm == (int)SBConstants.__Global.SB_ALGORITHM_CNT_RSA) ? KeyBytes : KeyBytes * 2;
+			// A curve the directory does not know gives no size; r and s of the largest named
+			// curves (sect571) fit in 2 * 72 bytes.
+			if (Needed <= 1)
+				Needed = 144;
 			if ((OutSize < Needed) || (OutBuffer == null))
 			{
 				OutSize = Needed;
@@ -1280,6 +1284,12 @@ namespace SBCryptoProvPKCS11
 			}
 			else
 				Source = SBUtils.__Global.EmptyArray();
+			if (TokenCtx.FUsePSS)
+			{
+				TokenCtx.FOperationResult = VerifyPKIPSS(TokenCtx, Source);
+				TokenCtx.FOperationDone = true;
+				return TokenCtx.FOperationResult;
+			}
 			if (TokenCtx.FUseAlgorithmPrefix && (TokenCtx.Algorithm != 29698) && (TokenCtx.Algorithm != 29701) && (TokenCtx.Algorithm != 29702))
 				Source = AddAlgorithmPrefix(TokenCtx.GetUsedHashFunctionOID(), Source);
 			int AIndex = SBPKCS11Base.__Global.PKCS11AlgorithmConverter().Find(TokenCtx.Algorithm, 0, 4, false);
@@ -1339,6 +1349,48 @@ namespace SBCryptoProvPKCS11
 			TokenCtx.FOperationDone = true;
 			TokenCtx.FOperationResult = Result;
 			return Result;
+		}
+	}
+
+	public partial class TElPKCS11CryptoProvider
+	{
+		/// <summary>
+		/// PSS verification mirrors SignPKIPSS: the token has no PSS mechanism in the converter, so
+		/// the public key is exported (public values always are) into a suitable provider and the
+		/// hash verified there with the context's PSS parameters.
+		/// </summary>
+		[System.Security.SecurityCritical]
+		private int VerifyPKIPSS(TElPKCS11CryptoContext TokenCtx, byte[] Hash)
+		{
+			byte[] Buf = null;
+			SBCryptoProv.TElCPParameters VerPars = new SBCryptoProv.TElCPParameters();
+			try
+			{
+				AddPSSParams(VerPars, TokenCtx);
+				SBCryptoProv.TElCustomCryptoProvider VerProv = ReturnCryptoProviderManager().GetSuitableProvider((int)SBCryptoProv.TSBCryptoProviderOperationType.cpotVerifyDetached, (int)SBConstants.__Global.SB_ALGORITHM_CNT_RSA, 0, null, VerPars);
+				SBCryptoProv.TElCustomCryptoKey Key1 = VerProv.CreateKey((int)SBConstants.__Global.SB_ALGORITHM_CNT_RSA, 0, (SBCryptoProv.TElCPParameters)null);
+				try
+				{
+					int KeySize = 0;
+					TokenCtx.FKey.ExportPublic(ref Buf, 0, ref KeySize, null);
+					SBUtils.__Global.SetLength(ref Buf, KeySize);
+					TokenCtx.FKey.ExportPublic(ref Buf, 0, ref KeySize, null);
+					Key1.ImportPublic(Buf, 0, KeySize, null);
+					byte[] Sig = TokenCtx.FSignature;
+					return VerProv.VerifyDetached((int)SBConstants.__Global.SB_ALGORITHM_CNT_RSA, Key1, Hash, 0, (Hash != null) ? Hash.Length : 0,
+						Sig, 0, (Sig != null) ? Sig.Length : 0, VerPars, null, null);
+				}
+				finally
+				{
+					VerProv.ReleaseKey(ref Key1);
+				}
+			}
+			finally
+			{
+				object o1 = VerPars;
+				SBUtils.__Global.FreeAndNil(ref o1);
+				SBUtils.__Global.ReleaseArray(ref Buf);
+			}
 		}
 	}
 

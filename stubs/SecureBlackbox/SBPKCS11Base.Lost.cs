@@ -194,20 +194,11 @@ namespace SBPKCS11Base
 					}
 				}
 
-				Result = new TElPKCS11Module();
-				Result.Name = ModuleName;
-				Result.FProcAccess = ProcAccess;
-				Result.FUseGetFunctionList = ProcAccess != TSBPKCS11ProcAccess.ppaGetProcAddress;
-				Result.FAutoRefreshSlotInfo = AutoRefreshSlotInfo;
-				Result.FNoImplicitSlotInfoUpdates = NoImplicitSlotInfoUpdates;
-				Result.FOnDemandMode = OnDemandMode;
-				Result.FAutoDetectStructAlignment = AutoDetectStructAlignment;
-				if (PlatformPointerSize > 0)
-					Result.FPlatformPointerSize = PlatformPointerSize;
-				if (PlatformLongIntSize > 0)
-					Result.FPlatformLongIntSize = PlatformLongIntSize;
-				if (PlatformAlignment > 0)
-					Result.FPlatformAlignment = PlatformAlignment;
+				// The layout the proxy is told about: 0 keeps the module's default (alignment 1,
+				// the process pointer size, a 4-byte CK_ULONG).
+				int Alignment = (PlatformAlignment > 0) ? PlatformAlignment : 1;
+				int PointerSize = (PlatformPointerSize > 0) ? PlatformPointerSize : IntPtr.Size;
+				int LongIntSize = (PlatformLongIntSize > 0) ? PlatformLongIntSize : 4;
 
 				byte[] Pars = null;
 				SBRDN.TElRelativeDistinguishedName RDN = new SBRDN.TElRelativeDistinguishedName();
@@ -217,9 +208,9 @@ namespace SBPKCS11Base
 						RDN.Add((byte[])__Global.SB_LOADEXTMODULEPAR_NSS_PARAMS, NSSParams.GetParamsString(), 0);
 					RDN.Add((byte[])__Global.SB_LOADEXTMODULEPAR_NO_IMPLICIT_SLOTINFOUPDATES, SBCryptoProvUtils.__Global.GetBufferFromBool(NoImplicitSlotInfoUpdates), 0);
 					RDN.Add((byte[])__Global.SB_LOADEXTMODULEPAR_USE_SYSTEM_PROC_ADDRESSES, SBCryptoProvUtils.__Global.GetBufferFromInteger((int)ProcAccess), 0);
-					RDN.Add((byte[])__Global.SB_LOADEXTMODULEPAR_ALIGNMENT, SBCryptoProvUtils.__Global.GetBufferFromInteger(AutoDetectStructAlignment ? 0 : Result.FPlatformAlignment), 0);
-					RDN.Add((byte[])__Global.SB_LOADEXTMODULEPAR_PTR_SIZE, SBCryptoProvUtils.__Global.GetBufferFromInteger(Result.FPlatformPointerSize), 0);
-					RDN.Add((byte[])__Global.SB_LOADEXTMODULEPAR_LONGINT_SIZE, SBCryptoProvUtils.__Global.GetBufferFromInteger(Result.FPlatformLongIntSize), 0);
+					RDN.Add((byte[])__Global.SB_LOADEXTMODULEPAR_ALIGNMENT, SBCryptoProvUtils.__Global.GetBufferFromInteger(AutoDetectStructAlignment ? 0 : Alignment), 0);
+					RDN.Add((byte[])__Global.SB_LOADEXTMODULEPAR_PTR_SIZE, SBCryptoProvUtils.__Global.GetBufferFromInteger(PointerSize), 0);
+					RDN.Add((byte[])__Global.SB_LOADEXTMODULEPAR_LONGINT_SIZE, SBCryptoProvUtils.__Global.GetBufferFromInteger(LongIntSize), 0);
 					Pars = RDN.SaveToBuffer();
 				}
 				finally
@@ -240,27 +231,40 @@ namespace SBPKCS11Base
 					ParsHandle.Free();
 				}
 				if (RV != 0)
-				{
-					object o = Result;
-					SBUtils.__Global.FreeAndNil(ref o);
 					throw new EElPKCS11ModuleError((int)RV, __Global.SPKCS11ProviderNotFound);
-				}
+
+				Result = new TElPKCS11Module();
+				Result.Name = ModuleName;
+				Result.FProcAccess = ProcAccess;
+				Result.FUseGetFunctionList = ProcAccess != TSBPKCS11ProcAccess.ppaGetProcAddress;
+				Result.FAutoRefreshSlotInfo = AutoRefreshSlotInfo;
+				Result.FNoImplicitSlotInfoUpdates = NoImplicitSlotInfoUpdates;
+				Result.FOnDemandMode = OnDemandMode;
+				Result.FAutoDetectStructAlignment = AutoDetectStructAlignment;
+				Result.FPlatformAlignment = Alignment;
+				Result.FPlatformPointerSize = PointerSize;
+				Result.FPlatformLongIntSize = LongIntSize;
 				Result.FHLib = HLib;
 
+				bool Initialized = false;
 				try
 				{
 					InitializeLibrary(Result, TrySingleThreadedMode);
 					Result.InitModule();
 					if (OnDemandMode)
 						Result.FinalModule();
+					Initialized = true;
 				}
-				catch (Exception)
+				finally
 				{
-					Result.FinalModule();
-					object o = Result;
-					SBUtils.__Global.FreeAndNil(ref o);
-					__Global.UnloadExternalModule(HLib);
-					throw;
+					// A library that failed to initialize is finalized and unloaded again.
+					if (!Initialized)
+					{
+						Result.FinalModule();
+						object o = Result;
+						SBUtils.__Global.FreeAndNil(ref o);
+						__Global.UnloadExternalModule(HLib);
+					}
 				}
 
 				// The callback is pinned while any module is loaded; UnloadModule frees it with the

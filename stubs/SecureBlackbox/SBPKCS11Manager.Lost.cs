@@ -173,15 +173,19 @@ namespace SBPKCS11Manager
 				else
 					continue;
 				Obj.FHandle = Handle;
+				bool Loaded = false;
 				try
 				{
 					Obj.LoadProperties();
+					Loaded = true;
 				}
-				catch (Exception)
+				finally
 				{
-					object o = Obj;
-					SBUtils.__Global.FreeAndNil(ref o);
-					throw;
+					if (!Loaded)
+					{
+						object o = Obj;
+						SBUtils.__Global.FreeAndNil(ref o);
+					}
 				}
 				FObjects.Add(Obj);
 			}
