@@ -1350,10 +1350,7 @@ namespace SBCryptoProvPKCS11
 			TokenCtx.FOperationResult = Result;
 			return Result;
 		}
-	}
 
-	public partial class TElPKCS11CryptoProvider
-	{
 		/// <summary>
 		/// PSS verification mirrors SignPKIPSS: the token has no PSS mechanism in the converter, so
 		/// the public key is exported (public values always are) into a suitable provider and the
