@@ -122,7 +122,7 @@ namespace SBBzip2Utils
             {
                 // The unboxing cast requires the stored object to be a long; SetArrayData always
                 // boxes a long.
-                ResultValue = (long)Data_Array.GetValue(Index);
+                ResultValue = ((long[])Data_Array)[Index];
             }
 
             return ResultValue;
@@ -139,7 +139,7 @@ namespace SBBzip2Utils
             }
             else
             {
-                Data_Array.SetValue(Data, Index);
+                ((long[])Data_Array)[Index] = Data;
             }
         }
 
@@ -304,7 +304,7 @@ namespace SBBzip2Utils
     }
 
     [System.Runtime.InteropServices.ComVisible(true)]
-    public class TSBByteonUInt32Array : TSBDisposableBase
+    public partial class TSBByteonUInt32Array : TSBDisposableBase
     {
         public TSBUInt32Array Base_Array;
         public Int64 Offset;
@@ -323,7 +323,7 @@ namespace SBBzip2Utils
     }
 
     [System.Runtime.InteropServices.ComVisible(true)]
-    public class TSBUInt16onUInt32Array : TSBDisposableBase
+    public partial class TSBUInt16onUInt32Array : TSBDisposableBase
     {
         public TSBUInt32Array Base_Array;
         public Int64 Offset;

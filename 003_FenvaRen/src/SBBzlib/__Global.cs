@@ -1298,6 +1298,12 @@ internal static bool unRLE_obuf_to_output_SMALL(DState s)
     }
     else {
       s.state_out_len = 2;
+      if (BZ2_indexIntoF_4(ref uc, s)) {
+        ___result = true;
+
+        return ___result;
+      }
+
       s.nblock_used = s.nblock_used + 1;
       if (s.nblock_used == (s.save_nblock + 1)) {
         continue;
