@@ -24,6 +24,8 @@ using SBASN1Tree;
 using SBStrUtils;
 using SBPGPUtils;
 using SBSymmetricCrypto;
+using SBPGP;
+using SBPKCS11;
 using SBMessages;
 
 namespace SBCryptoProvCard
