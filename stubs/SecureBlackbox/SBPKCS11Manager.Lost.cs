@@ -30,7 +30,7 @@ namespace SBPKCS11Manager
 					int L = SBUtils.__Global.Length(V);
 					if ((L == 4) || (L == 8))
 					{
-						Value = (uint)(V[0] | (V[1] << 8) | (V[2] << 16) | (V[3] << 24));
+						Value = SBUtils.__Global.GetDWordLEFromByteArray(V, 0);
 						Result = true;
 					}
 				}
@@ -158,7 +158,7 @@ namespace SBPKCS11Manager
 				byte[] ClassBuf = GetObjectAttribute(FSession.Handle, Handle, Defs.CKA_CLASS);
 				if (SBUtils.__Global.Length(ClassBuf) < 4)
 					continue;
-				uint ObjClass = (uint)(ClassBuf[0] | (ClassBuf[1] << 8) | (ClassBuf[2] << 16) | (ClassBuf[3] << 24));
+				uint ObjClass = SBUtils.__Global.GetDWordLEFromByteArray(ClassBuf, 0);
 				TElPKCS11ManagerObject Obj;
 				if (ObjClass == Defs.CKO_DATA)
 					Obj = new TElPKCS11ManagerDataObject(this);

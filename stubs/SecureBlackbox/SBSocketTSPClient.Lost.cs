@@ -66,7 +66,7 @@ namespace SBSocketTSPClient
 					else if (Flag == pollRep && Value.Length >= 8)
 					{
 						// the polling reference is sent back once the time to check back (seconds) has passed
-						uint CheckBack = (uint) ((Value[4] << 24) | (Value[5] << 16) | (Value[6] << 8) | Value[7]);
+						uint CheckBack = SBUtils.Unit.GetDWordBEFromByteArray(Value, 4);
 						System.Threading.Thread.Sleep((int) Math.Min(CheckBack, (uint) (int.MaxValue / 1000)) * 1000);
 						Flag = pollReq;
 						Value = SBUtils.Unit.CloneArray(Value, 0, 4);
@@ -106,11 +106,7 @@ namespace SBSocketTSPClient
 		{
 			int Len = Value != null ? Value.Length : 0;
 			byte[] Msg = new byte[Len + 5];
-			uint Size = (uint) (Len + 1);
-			Msg[0] = (byte) (Size >> 24);
-			Msg[1] = (byte) (Size >> 16);
-			Msg[2] = (byte) (Size >> 8);
-			Msg[3] = (byte) Size;
+			SBUtils.Unit.GetByteArrayFromDWordBE((uint) (Len + 1), Msg, 0);
 			Msg[4] = Flag;
 			SBUtils.Unit.SBMove(Value, 0, Msg, 5, Len);
 			int Start = 0;
@@ -134,7 +130,7 @@ namespace SBSocketTSPClient
 			byte[] Header = new byte[5];
 			if (!this.ReceiveExact(Header))
 				return false;
-			uint Size = ((uint) Header[0] << 24) | ((uint) Header[1] << 16) | ((uint) Header[2] << 8) | Header[3];
+			uint Size = SBUtils.Unit.GetDWordBEFromByteArray(Header, 0);
 			if (Size < 1 || Size > int.MaxValue)
 			{
 				FErrorMessage = "Invalid time-stamp transport message length " + Size.ToString();

@@ -18,28 +18,19 @@ namespace SBHMAC
 		[System.Runtime.InteropServices.ComVisible(true)]
 		public static SBTypes.TMessageDigest128 FinalizeMACMD5(ref TMACMD5Context Context)
 		{
-			// The inner pad block was absorbed by InitializeMACMD5, so it counts in the length.
-			ulong Bits = ((ulong) Context.Size + 64) << 3;
-			byte[] Tail = new byte[Context.BufSize < 56 ? 64 : 128];
-			SBUtils.__Global.SBMove(Context.Buffer, 0, Tail, 0, (int) Context.BufSize);
-			Tail[Context.BufSize] = 0x80;
-			for (int i = 0; i < 8; i++)
-				Tail[Tail.Length - 8 + i] = (byte) (Bits >> (8 * i));
-			uint[] TmpBuffer = new uint [16];
-			for (int Offset = 0; Offset < Tail.Length; Offset += 64)
-			{
-				SBUtils.__Global.SBMove((System.Array) Tail, Offset, (System.Array) TmpBuffer, 0, 64);
-				SBMD.__Global.InternalMD5(TmpBuffer, ref Context.A, ref Context.B, ref Context.C, ref Context.D);
-			}
-			SBTypes.TMessageDigest128 Inner = new SBTypes.TMessageDigest128();
+			// The inner MD5 is finished by SBMD's own padding; the inner pad block absorbed by
+			// InitializeMACMD5 counts in its length.
+			SBMD.TMD5Context Inner = new SBMD.TMD5Context();
+			Inner.Size = (long) Context.Size + 64;
+			Inner.Buffer = Context.Buffer;
+			Inner.BufSize = Context.BufSize;
 			Inner.A = Context.A;
 			Inner.B = Context.B;
 			Inner.C = Context.C;
 			Inner.D = Context.D;
-			byte[] InnerBytes = SBUtils.__Global.DigestToByteArray128(Inner);
+			byte[] InnerBytes = SBUtils.__Global.DigestToByteArray128(SBMD.__Global.FinalizeMD5(ref Inner));
 			SBUtils.__Global.SBMove(InnerBytes, 0, Context.oKey, 64, 16);
 			SBUtils.__Global.ReleaseArray(ref InnerBytes);
-			SBUtils.__Global.ZeroMemory(Context.Buffer, 0, Context.Buffer.Length);
 			Context.BufSize = 0;
 			return SBMD.__Global.HashMD5(Context.oKey, 80);
 		}
