@@ -156,11 +156,8 @@ namespace SBArcZip
 			byte[] H = SBUtils.__Global.DigestToByteArray160(SBSHA.__Global.HashSHA1(Data ?? new byte[0]));
 			byte[] B1 = new byte[64];
 			byte[] B2 = new byte[64];
-			for (int i = 0; i < 64; i++)
-			{
-				B1[i] = 0x36;
-				B2[i] = 0x5C;
-			}
+			SBUtils.__Global.FillByteArray(B1, 0x36);
+			SBUtils.__Global.FillByteArray(B2, 0x5C);
 			for (int i = 0; i < H.Length; i++)
 			{
 				B1[i] ^= H[i];

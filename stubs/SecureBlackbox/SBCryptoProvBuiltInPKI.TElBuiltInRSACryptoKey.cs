@@ -203,10 +203,25 @@ namespace SBCryptoProvBuiltInPKI
 		/// </summary>
 		public override void ImportPublic(byte[] Buffer, int StartIndex, int Size, TElCPParameters Params = null)
 		{
-			byte[] Blob = CloneArray(Buffer, StartIndex, Size);
-			byte[] M = null, E = null, AlgID = null;
+			byte[] M, E;
+			if (!DecodePublic(CloneArray(Buffer, StartIndex, Size), out M, out E))
+				throw new EElBuiltInCryptoProviderError(88070, "Invalid key material");
+			FM = M;
+			FE = E;
+			UpdateKeyStatus();
+		}
+
+		/// <summary>
+		/// The modulus and public exponent (leading zeros trimmed) of a SubjectPublicKeyInfo or a
+		/// bare RSAPublicKey; false when Blob is neither.
+		/// </summary>
+		internal static bool DecodePublic(byte[] Blob, out byte[] M, out byte[] E)
+		{
+			byte[] AlgID = null;
 			int MSize = 0, ESize = 0;
 			bool Inner = false;
+			M = null;
+			E = null;
 			SBRSA.__Global.DecodePublicKey(Blob, ref M, ref MSize, ref E, ref ESize, ref AlgID, false);
 			if (MSize == 0)
 			{
@@ -216,10 +231,10 @@ namespace SBCryptoProvBuiltInPKI
 			SetLength(ref M, MSize);
 			SetLength(ref E, ESize);
 			if ((MSize == 0) || !SBRSA.__Global.DecodePublicKey(Blob, ref M, ref MSize, ref E, ref ESize, ref AlgID, Inner))
-				throw new EElBuiltInCryptoProviderError(88070, "Invalid key material");
-			FM = SBCryptoProvBuiltInPKI.__Global.TrimParam(CloneArray(M, 0, MSize));
-			FE = SBCryptoProvBuiltInPKI.__Global.TrimParam(CloneArray(E, 0, ESize));
-			UpdateKeyStatus();
+				return false;
+			M = SBCryptoProvBuiltInPKI.__Global.TrimParam(CloneArray(M, 0, MSize));
+			E = SBCryptoProvBuiltInPKI.__Global.TrimParam(CloneArray(E, 0, ESize));
+			return true;
 		}
 
 		/// <summary>

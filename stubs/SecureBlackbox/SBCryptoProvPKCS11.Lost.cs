@@ -695,8 +695,9 @@ namespace SBCryptoProvPKCS11
 				Attrs.Add(Defs.CKA_KEY_TYPE, Info.KeyMechanism);
 				if (IsRSA)
 				{
-					byte[] M = null, E = null;
-					DecodeRSAPublic(Blob, ref M, ref E);
+					byte[] M, E;
+					if (!SBCryptoProvBuiltInPKI.TElBuiltInRSACryptoKey.DecodePublic(Blob, out M, out E))
+						throw new EElPKCS11CryptoProviderError(88070, "Invalid key material");
 					Attrs.Add(Defs.CKA_MODULUS, M);
 					Attrs.Add(Defs.CKA_PUBLIC_EXPONENT, E);
 					Attrs.Add(Defs.CKA_ENCRYPT, true);
@@ -723,25 +724,6 @@ namespace SBCryptoProvPKCS11
 				FreeList(ref Attrs);
 				SBUtils.__Global.ReleaseArray(ref Blob);
 			}
-		}
-
-		private static void DecodeRSAPublic(byte[] Blob, ref byte[] M, ref byte[] E)
-		{
-			byte[] AlgID = null;
-			int MSize = 0, ESize = 0;
-			bool Inner = false;
-			SBRSA.__Global.DecodePublicKey(Blob, ref M, ref MSize, ref E, ref ESize, ref AlgID, false);
-			if (MSize == 0)
-			{
-				Inner = true;
-				SBRSA.__Global.DecodePublicKey(Blob, ref M, ref MSize, ref E, ref ESize, ref AlgID, true);
-			}
-			SBUtils.__Global.SetLength(ref M, MSize);
-			SBUtils.__Global.SetLength(ref E, ESize);
-			if ((MSize == 0) || !SBRSA.__Global.DecodePublicKey(Blob, ref M, ref MSize, ref E, ref ESize, ref AlgID, Inner))
-				throw new EElPKCS11CryptoProviderError(88070, "Invalid key material");
-			M = __Global.TrimParam(SBUtils.__Global.CloneArray(M, 0, MSize));
-			E = __Global.TrimParam(SBUtils.__Global.CloneArray(E, 0, ESize));
 		}
 
 		/// <summary>

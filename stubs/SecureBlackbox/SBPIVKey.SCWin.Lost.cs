@@ -49,9 +49,7 @@ namespace SBSCWin
 		[System.Security.SecurityCritical]
 		public static uint SCTransmit(IntPtr hCard, string Command, ref byte[] Response)
 		{
-			byte[] cmd = new byte[Command.Length];
-			for (int i = 0; i < Command.Length; i++)
-				cmd[i] = (byte)Command[i];
+			byte[] cmd = SBUtils.__Global.BytesOfString(Command);
 
 			Response = SBUtils.__Global.EmptyArray();
 
