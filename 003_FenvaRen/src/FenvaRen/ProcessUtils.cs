@@ -53,7 +53,7 @@ namespace FenvaRen
         }
 
         /// <summary>
-        /// Asks the running instance to bring its window with this title to the front.
+        /// Asks the running instance to bring its window whose title holds this text to the front.
         /// </summary>
         public static void SetFocusToPreviousInstance(string strTitle)
         {
@@ -75,7 +75,7 @@ namespace FenvaRen
             }
             foreach (Form form in Application.OpenForms)
             {
-                if (form.Text == strTitle && form.IsHandleCreated)
+                if (form.Text.Contains(strTitle) && form.IsHandleCreated)
                 {
                     form.BeginInvoke(new MethodInvoker(() =>
                     {
