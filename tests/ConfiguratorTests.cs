@@ -82,6 +82,27 @@ namespace Tests
         }
 
         [Fact]
+        public void ImportSwitchWithSuImportsTheUsersSettingsOfThePriorVersion()
+        {
+            string version = PriorVersion("PriorScope", "machine");
+            string system, user;
+            ConfigHelpers.GetConfigPaths(Path.Combine(TestInstall.Root, "prior") + "\\", out system, out user);
+            Directory.CreateDirectory(user);
+            new RoboXMLConfig(user + "config.xml").Write("PriorScope", "user");
+            Registry.CurrentUser.CreateSubKey(@"Software\" + version).Dispose();
+            try
+            {
+                Assert.Empty(Windows.Answer(() => RunProgram("-i", version, "-su")));
+                Assert.Equal("user", Config().Read("PriorScope", ""));
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree(@"Software\" + version);
+                RemovePriorVersion();
+            }
+        }
+
+        [Fact]
         public void SettingsImporterImportsTheChosenPriorVersion()
         {
             string version = PriorVersion("PriorChosen", "chosen");

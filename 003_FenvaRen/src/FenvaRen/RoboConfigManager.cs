@@ -20,6 +20,8 @@ namespace FenvaRen
         private readonly string m_strAppName;
         // The machine store at the root, where the settings of the whole configuration live.
         private readonly T m_RootLM;
+        // The scope InitVersions last listed the prior versions from (null: none listed yet).
+        private ConfigScope? m_VersionScope;
 
         public RoboConfigManager(ConfigScope configScope)
             : this(ConfigHelpers.c_strConfigName, configScope, true)
@@ -388,6 +390,7 @@ namespace FenvaRen
         {
             if (scope == ConfigScope.Self)
                 scope = Scope;
+            m_VersionScope = scope;
             List<string> versions = new List<string>();
             RegistryKey baseKey = scope == ConfigScope.admin ? Registry.LocalMachine : Registry.CurrentUser;
             using (RegistryKey software = baseKey.OpenSubKey("Software", false))
@@ -408,8 +411,9 @@ namespace FenvaRen
         }
 
         /// <summary>
-        /// Exports the prior version's configuration of this scope beside its file and merges the
-        /// export into this configuration. A failure is recorded in results under the version.
+        /// Exports the prior version's configuration of the scope InitVersions listed it from (else
+        /// of this scope) beside its file and merges the export into this configuration. A failure
+        /// is recorded in results under the version.
         /// </summary>
         public void ImportVersion(string strVersion, out ImportSettingsResults results)
         {
@@ -420,7 +424,7 @@ namespace FenvaRen
                 if (target == null)
                     throw new NotSupportedException("Settings can only be imported into an XML configuration");
                 RoboXMLConfig source = new RoboXMLConfig();
-                source.Open(strVersion, Scope);
+                source.Open(strVersion, m_VersionScope ?? Scope);
                 string strExport = source.Export(false, source.InstallDir);
                 target.Import(strExport, results);
             }
