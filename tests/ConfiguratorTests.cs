@@ -156,6 +156,30 @@ namespace Tests
         }
 
         [Fact]
+        public void DebugLogExportWithSettingsHoldsTodaysLogAndTheConfig()
+        {
+            string day = DateTime.Now.ToString("yyyy'-'MM'-'dd");
+            string debug = Directory.CreateDirectory(Path.Combine(TestInstall.Root, "install", "ProgramData", "Debug")).FullName;
+            File.WriteAllText(Path.Combine(debug, "Configurator." + day + ".log"), "debug line");
+            string archive = Path.Combine(TestInstall.Root, "debug-export.rlz");
+            using (MainForm form = Open(0))
+            {
+                Control page = Page(form);
+                page.Find<CheckBox>("checkBoxExportIncludeSettings").Checked = true;
+                // Mono's save dialog names none of its controls: the file name box holds the code's name.
+                Windows.Answer(() => page.Press("buttonExportDebug"),
+                    (Action<Form>)(f =>
+                    {
+                        f.All<ComboBox>().Single(c => c.Text.StartsWith("debug-export-")).Text = archive;
+                        f.All<Button>().Single(b => b.Text == "Save").PerformClick();
+                    }));
+            }
+            var names = new ICSharpCode.SharpZipLib.Zip.ZipFile(archive).Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>().Select(e => e.Name).ToList();
+            Assert.Contains("ProgramData_Configurator." + day + ".log", names);
+            Assert.Contains("ProgramData_config.xml", names);
+        }
+
+        [Fact]
         public void PgpPageWithNoKeyringFilesListsNoKeysAndShowsNoError()
         {
             MainForm form = null;

@@ -89,6 +89,12 @@ namespace Tests
             return (T)parent.Controls.Find(name, true).Single();
         }
 
+        /// <summary>Every control of type T on the form or page, however deep.</summary>
+        public static IEnumerable<T> All<T>(this Control parent) where T : Control
+        {
+            return parent.Controls.Cast<Control>().SelectMany(c => (c is T ? new[] { (T)c } : new T[0]).Concat(c.All<T>()));
+        }
+
         /// <summary>Clicks the named button as a user does.</summary>
         public static void Press(this Control parent, string button)
         {

@@ -761,7 +761,7 @@ namespace FenvaRen
                     {
                         item2.Selected = true;
                     }
-                    if (this.listViewDebugLogs.SelectedItems.Count > 0)
+                    if (item2 != null)
                     {
                         this.buttonDeleteDebug.Enabled = true;
                         this.buttonExportDebug.Enabled = true;
@@ -909,7 +909,7 @@ namespace FenvaRen
 
         /// <summary>
         /// Walks the directory tree depth first and writes one listing line per file. It also adds
-        /// to the zip any file under a folder ending in \Debug whose date is selected, and, when
+        /// to the zip any file in a folder named Debug whose date is selected, and, when
         /// exportConfig is set, every config.xml. Errors are written into the listing instead of
         /// stopping the export.
         /// </summary>
@@ -940,7 +940,7 @@ namespace FenvaRen
                         // one whitespace-free token in the fixed-width line.
                         object[] args = new object[] { info.CreationTime.ToString().Replace(" ", "_"), info.LastWriteTime.ToString().Replace(" ", "_"), info.Length, str2 };
                         stream.Write(string.Format("{0,-26} {1,-26} {2,-10} {3}\r\n", args));
-                        if (path.EndsWith(@"\Debug"))
+                        if (Path.GetFileName(path) == "Debug")
                         {
                             // A date in the file name takes precedence over the last write date,
                             // using the same rule as GetDebugFileDate, so the export picks the
@@ -976,7 +976,7 @@ namespace FenvaRen
                                 }
                             }
                         }
-                        else if (exportConfig && str2.EndsWith(@"\config.xml"))
+                        else if (exportConfig && Path.GetFileName(str2) == "config.xml")
                         {
                             try
                             {
