@@ -7,7 +7,9 @@ using System.Windows.Forms;
 using Configurator;
 using FenvaRen;
 using Microsoft.Win32;
+using Org.BouncyCastle.Asn1.Sec;
 using Org.BouncyCastle.Crypto.Generators;
+using Org.BouncyCastle.Crypto.Parameters;
 using Org.BouncyCastle.OpenSsl;
 using Org.BouncyCastle.Security;
 using Xunit;
@@ -254,6 +256,21 @@ namespace Tests
 
                 Assert.IsType<SBUtils.EElLicenseError>(refusal);
             }
+        }
+
+        [Fact]
+        public void SshPageNamesAKeyByItsFileName()
+        {
+            // An ECDSA key loads without the crypto library's licence (an RSA key's PKCS #8 step asks for it).
+            string keyFile = Path.Combine(TestInstall.Root, "install", "ProgramData", "SSH Keys", "key-five");
+            ECKeyPairGenerator generator = new ECKeyPairGenerator();
+            generator.Init(new ECKeyGenerationParameters(SecObjectIdentifiers.SecP256r1, new SecureRandom()));
+            using (StreamWriter writer = new StreamWriter(keyFile))
+                new PemWriter(writer).WriteObject(generator.GenerateKeyPair().Private);
+
+            using (MainForm form = Open(4))
+                Assert.Equal("key-five", Page(form).Find<DataGridView>("dataGridViewKeys").Rows[0].Cells[0].Value);
+            File.Delete(keyFile);
         }
 
         [Fact]

@@ -28,7 +28,7 @@ namespace FenvaRen
             {
                 // Every file in the directory is treated as a private key. Its file name serves
                 // both as the password lookup name and as the comment.
-                string key = keyFile.Substring(keyFile.LastIndexOf('\\') + 1); ;
+                string key = Path.GetFileName(keyFile); ;
                 SBSSHKeyStorage.TElSSHKey privateKey = new SBSSHKeyStorage.TElSSHKey();
                 string password = registry.ReadPassword("", key);
                 // The load result is not checked; validity is decided by IsSSHKeyValid below.
@@ -51,7 +51,7 @@ namespace FenvaRen
                 {
                     if (!keyDict.Contains(keyFile))
                     {
-                        string key = keyFile.Substring(keyFile.LastIndexOf('\\') + 1);
+                        string key = Path.GetFileName(keyFile);
                         SBSSHKeyStorage.TElSSHKey privateKey = new SBSSHKeyStorage.TElSSHKey();
                         string password = registry.ReadPassword("", key);
                         privateKey.LoadPrivateKey(keyFile, password);

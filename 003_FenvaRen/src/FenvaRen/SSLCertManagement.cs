@@ -378,7 +378,7 @@ namespace FenvaRen
             {
                 // The dictionary key is the file name with extension, which is also the name the
                 // password was written under.
-                string key = fileName.Substring(fileName.LastIndexOf('\\') + 1);
+                string key = Path.GetFileName(fileName);
                 string certkey = registry.ReadPassword("", key);
                 TElX509Certificate cert = new TElX509Certificate();
                 using (FileStream readStream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
@@ -423,7 +423,7 @@ namespace FenvaRen
                 CERFiles2.CopyTo(certificates2, PFXFiles2.Length);
                 foreach (string fileName in certificates2)
                 {
-                    string key = fileName.Substring(fileName.LastIndexOf('\\') + 1);
+                    string key = Path.GetFileName(fileName);
                     // Earlier entries win, which lets a user-store certificate override a system
                     // one of the same name.
                     if (!certs.ContainsKey(key))

@@ -273,7 +273,7 @@ namespace FenvaRen
 
                 foreach (string file in files)
                 {
-                    string tmpName = file.Substring(file.LastIndexOf('\\') + 1);
+                    string tmpName = Path.GetFileName(file);
                     // Drops the four characters of ".csr": "C:\certs\server.csr" gives the row
                     // text "Incomplete CSR: server".
                     string certName = CSR_PREFIX + tmpName.Remove(tmpName.Length - 4);
