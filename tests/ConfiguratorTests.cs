@@ -7,7 +7,9 @@ using System.Windows.Forms;
 using Configurator;
 using FenvaRen;
 using Microsoft.Win32;
+using Org.BouncyCastle.Asn1.Sec;
 using Org.BouncyCastle.Crypto.Generators;
+using Org.BouncyCastle.Crypto.Parameters;
 using Org.BouncyCastle.OpenSsl;
 using Org.BouncyCastle.Security;
 using Xunit;
@@ -82,6 +84,27 @@ namespace Tests
         }
 
         [Fact]
+        public void ImportSwitchWithSuImportsTheUsersSettingsOfThePriorVersion()
+        {
+            string version = PriorVersion("PriorScope", "machine");
+            string system, user;
+            ConfigHelpers.GetConfigPaths(Path.Combine(TestInstall.Root, "prior") + "\\", out system, out user);
+            Directory.CreateDirectory(user);
+            new RoboXMLConfig(user + "config.xml").Write("PriorScope", "user");
+            Registry.CurrentUser.CreateSubKey(@"Software\" + version).Dispose();
+            try
+            {
+                Assert.Empty(Windows.Answer(() => RunProgram("-i", version, "-su")));
+                Assert.Equal("user", Config().Read("PriorScope", ""));
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree(@"Software\" + version);
+                RemovePriorVersion();
+            }
+        }
+
+        [Fact]
         public void SettingsImporterImportsTheChosenPriorVersion()
         {
             string version = PriorVersion("PriorChosen", "chosen");
@@ -132,6 +155,30 @@ namespace Tests
             Assert.Equal("script.log", ftp.Read("ScriptLogName", ""));
             Assert.True(ftp.Read("DebugLoggingEnabled", false));
             Assert.Equal(30, ftp.Read("DebugLogPruneDays", 0));
+        }
+
+        [Fact]
+        public void DebugLogExportWithSettingsHoldsTodaysLogAndTheConfig()
+        {
+            string day = DateTime.Now.ToString("yyyy'-'MM'-'dd");
+            string debug = Directory.CreateDirectory(Path.Combine(TestInstall.Root, "install", "ProgramData", "Debug")).FullName;
+            File.WriteAllText(Path.Combine(debug, "Configurator." + day + ".log"), "debug line");
+            string archive = Path.Combine(TestInstall.Root, "debug-export.rlz");
+            using (MainForm form = Open(0))
+            {
+                Control page = Page(form);
+                page.Find<CheckBox>("checkBoxExportIncludeSettings").Checked = true;
+                // Mono's save dialog names none of its controls: the file name box holds the code's name.
+                Windows.Answer(() => page.Press("buttonExportDebug"),
+                    (Action<Form>)(f =>
+                    {
+                        f.All<ComboBox>().Single(c => c.Text.StartsWith("debug-export-")).Text = archive;
+                        f.All<Button>().Single(b => b.Text == "Save").PerformClick();
+                    }));
+            }
+            var names = new ICSharpCode.SharpZipLib.Zip.ZipFile(archive).Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>().Select(e => e.Name).ToList();
+            Assert.Contains("ProgramData_Configurator." + day + ".log", names);
+            Assert.Contains("ProgramData_config.xml", names);
         }
 
         [Fact]
@@ -209,6 +256,21 @@ namespace Tests
 
                 Assert.IsType<SBUtils.EElLicenseError>(refusal);
             }
+        }
+
+        [Fact]
+        public void SshPageNamesAKeyByItsFileName()
+        {
+            // An ECDSA key loads without the crypto library's licence (an RSA key's PKCS #8 step asks for it).
+            string keyFile = Path.Combine(TestInstall.Root, "install", "ProgramData", "SSH Keys", "key-five");
+            ECKeyPairGenerator generator = new ECKeyPairGenerator();
+            generator.Init(new ECKeyGenerationParameters(SecObjectIdentifiers.SecP256r1, new SecureRandom()));
+            using (StreamWriter writer = new StreamWriter(keyFile))
+                new PemWriter(writer).WriteObject(generator.GenerateKeyPair().Private);
+
+            using (MainForm form = Open(4))
+                Assert.Equal("key-five", Page(form).Find<DataGridView>("dataGridViewKeys").Rows[0].Cells[0].Value);
+            File.Delete(keyFile);
         }
 
         [Fact]
