@@ -7,7 +7,10 @@ using System.Windows.Forms;
 using Configurator;
 using FenvaRen;
 using Microsoft.Win32;
+using Org.BouncyCastle.Asn1.Sec;
 using Org.BouncyCastle.Crypto.Generators;
+using Org.BouncyCastle.Crypto.Parameters;
+using Org.BouncyCastle.Crypto.Utilities;
 using Org.BouncyCastle.OpenSsl;
 using Org.BouncyCastle.Security;
 using Xunit;
@@ -195,6 +198,24 @@ namespace Tests
             using (StreamWriter writer = new StreamWriter(keyFile))
                 new PemWriter(writer).WriteObject(generator.GenerateKeyPair().Private);
 
+            Assert.IsType<SBUtils.EElLicenseError>(ImportSshKey(keyFile));
+        }
+
+        [Fact]
+        public void ImportingAnEcdsaOpenSshKeyShowsTheCryptoLibrarysLicenceRefusal()
+        {
+            string keyFile = Path.Combine(TestInstall.Root, "id_ecdsa");
+            ECKeyPairGenerator generator = new ECKeyPairGenerator();
+            generator.Init(new ECKeyGenerationParameters(SecObjectIdentifiers.SecP256r1, new SecureRandom()));
+            using (StreamWriter writer = new StreamWriter(keyFile))
+                new PemWriter(writer).WriteObject(new Org.BouncyCastle.Utilities.IO.Pem.PemObject("OPENSSH PRIVATE KEY", OpenSshPrivateKeyUtilities.EncodePrivateKey(generator.GenerateKeyPair().Private)));
+
+            Assert.IsType<SBUtils.EElLicenseError>(ImportSshKey(keyFile));
+        }
+
+        /// <summary>The SSH page's import of keyFile; what its OK click throws.</summary>
+        static Exception ImportSshKey(string keyFile)
+        {
             using (MainForm form = Open(4))
             {
                 // The page catches nothing: the refusal leaves the click to the unhandled-exception dialog.
@@ -206,8 +227,7 @@ namespace Tests
                         refusal = Record.Exception(() => f.Press("OK_button"));
                         f.Close();
                     }));
-
-                Assert.IsType<SBUtils.EElLicenseError>(refusal);
+                return refusal;
             }
         }
 

@@ -123,6 +123,9 @@ namespace SBSSHKeyStorage
 		// Reads the private key in any of the formats the class knows; 0 or an error code.
 		protected internal int ParsePrivateKey(byte[] Buffer, int Size, string Passphrase)
 		{
+			SBUtils.__Global.CheckLicenseKey(SB_PRODUCT_SSHKEYREADER);
+			if (!SBUtils.__Global.SwSPackageIncluded(13) && !SBUtils.__Global.SwSPackageIncluded(14))
+				throw new SBUtils.EElLicenseError(SInsufficientLicenseKey);
 			Clear();
 			if ((Buffer == null) || (Size <= 0))
 				return ErrorInvalidKeyFormat;
@@ -477,6 +480,9 @@ namespace SBSSHKeyStorage
 		// buffer BufferSize gets the size needed and ERR_BUFFER_TOO_SMALL is returned.
 		public int SavePublicKey(ref byte[] Buffer, ref int BufferSize, TSBEOLMarker EOLMarker)
 		{
+			SBUtils.__Global.CheckLicenseKey(SB_PRODUCT_SSHKEYREADER);
+			if (!SBUtils.__Global.SwSPackageIncluded(13) && !SBUtils.__Global.SwSPackageIncluded(14))
+				throw new SBUtils.EElLicenseError(SInsufficientLicenseKey);
 			if (BlobLength(FSSHKeyBlob) == 0)
 				RegenerateSSHBlob();
 			if (BlobLength(FSSHKeyBlob) == 0)
@@ -496,6 +502,9 @@ namespace SBSSHKeyStorage
 		// IETF or PuTTY), encrypted under Passphrase where it is not empty.
 		public int SavePrivateKey(ref byte[] Buffer, ref int BufferSize, string Passphrase)
 		{
+			SBUtils.__Global.CheckLicenseKey(SB_PRODUCT_SSHKEYREADER);
+			if (!SBUtils.__Global.SwSPackageIncluded(13) && !SBUtils.__Global.SwSPackageIncluded(14))
+				throw new SBUtils.EElLicenseError(SInsufficientLicenseKey);
 			if (!FIsPrivate || (BlobLength(FKeyBlob) == 0))
 				return SBSSHKeyStorage.__Global.SB_ERROR_SSH_KEYS_NO_PRIVATE_KEY;
 			byte[] Res = null;
