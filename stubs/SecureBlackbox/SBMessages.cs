@@ -166,6 +166,7 @@ namespace SBMessages
 		/// </summary>
 		public virtual int Sign(byte[] InBuffer, ref byte[] OutBuffer, ref int OutSize, bool Detached = false)
 		{
+			SBUtils.__Global.CheckLicenseKey(7);
 			CmsSignedDataGenerator Generator = new CmsSignedDataGenerator();
 			List<BcCertificate> Certs = new List<BcCertificate>();
 			int Signers = 0;
@@ -324,6 +325,7 @@ namespace SBMessages
 		/// </summary>
 		public virtual int Verify(byte[] InBuffer, ref byte[] OutBuffer, ref int OutSize)
 		{
+			SBUtils.__Global.CheckLicenseKey(8);
 			CmsSignedData Signed;
 			try
 			{
@@ -347,6 +349,7 @@ namespace SBMessages
 		/// <summary>Verifies the detached Signature over Buffer; the codes are Verify's.</summary>
 		public virtual int VerifyDetached(byte[] Buffer, byte[] Signature)
 		{
+			SBUtils.__Global.CheckLicenseKey(8);
 			CmsSignedData Signed;
 			try
 			{

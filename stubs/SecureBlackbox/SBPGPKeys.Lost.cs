@@ -267,6 +267,7 @@ namespace SBPGPKeys
 		// values made with the secret key.
 		public void Sign(TElHashFunction Hash, TElPGPSignature Signature, int SigType)
 		{
+			SBUtils.__Global.CheckLicenseKey(11);
 			TElPGPSignatureEntity E = Signature.FSignature;
 			if (SigType != 0xff)
 				E.FSignatureClass = (byte)SigType;
@@ -329,6 +330,7 @@ namespace SBPGPKeys
 		// checks the signature values against this key.
 		public bool Verify(TElHashFunction Hash, TElPGPSignature Signature)
 		{
+			SBUtils.__Global.CheckLicenseKey(11);
 			TElPGPSignatureEntity E = Signature.FSignature;
 			byte[] Trailer = PGPMath.Trailer(E);
 			Hash.Update(Trailer, 0, Trailer.Length);

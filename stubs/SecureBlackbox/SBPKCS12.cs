@@ -66,6 +66,7 @@ namespace SBPKCS12
 		/// </summary>
 		public int LoadFromBuffer(byte[] Buffer)
 		{
+			SBUtils.__Global.CheckLicenseKey();
 			FCertificates.Clear();
 			Pkcs12Store Store = new Pkcs12StoreBuilder().Build();
 			try
@@ -123,6 +124,7 @@ namespace SBPKCS12
 		/// </summary>
 		public int SaveToBuffer(ref byte[] Buffer, ref int Size)
 		{
+			SBUtils.__Global.CheckLicenseKey();
 			Pkcs12StoreBuilder Builder = new Pkcs12StoreBuilder();
 			byte[] KeyOID = SBConstants.__Global.GetOIDByPBEAlgorithm(FKeyEncryptionAlgorithm);
 			byte[] CertOID = SBConstants.__Global.GetOIDByPBEAlgorithm(FCertEncryptionAlgorithm);
