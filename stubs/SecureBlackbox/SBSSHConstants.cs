@@ -26,8 +26,8 @@ namespace SBSSHConstants
 		// 8-character identifier (nistp256...) or the 10-character "curve25519".
 		public static readonly TByteArrayConst SSHKEY_PREFIX_RSA = "\x00\x00\x00\x07ssh-rsa";
 		public static readonly TByteArrayConst SSHKEY_PREFIX_DSS = "\x00\x00\x00\x07ssh-dss";
-		public static readonly TByteArrayConst SSHKEY_PREFIX_ECDSA = "\x00\x00\x00\x13ecdsa-sha2-";
-		public static readonly TByteArrayConst SSHKEY_PREFIX_ECDSA_CURVE25519 = "\x00\x00\x00\x15ecdsa-sha2-";
+		public static readonly TByteArrayConst SSHKEY_PREFIX_ECDSA = "\x00\x00\x00\u0013ecdsa-sha2-";
+		public static readonly TByteArrayConst SSHKEY_PREFIX_ECDSA_CURVE25519 = "\x00\x00\x00\u0015ecdsa-sha2-";
 
 		// PuTTY private key files (version 2)
 		public const string PUTTYKEY_ALG_RSA = "ssh-rsa";
