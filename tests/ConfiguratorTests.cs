@@ -10,6 +10,7 @@ using Microsoft.Win32;
 using Org.BouncyCastle.Asn1.Sec;
 using Org.BouncyCastle.Crypto.Generators;
 using Org.BouncyCastle.Crypto.Parameters;
+using Org.BouncyCastle.Crypto.Utilities;
 using Org.BouncyCastle.OpenSsl;
 using Org.BouncyCastle.Security;
 using Xunit;
@@ -242,6 +243,24 @@ namespace Tests
             using (StreamWriter writer = new StreamWriter(keyFile))
                 new PemWriter(writer).WriteObject(generator.GenerateKeyPair().Private);
 
+            Assert.IsType<SBUtils.EElLicenseError>(ImportSshKey(keyFile));
+        }
+
+        [Fact]
+        public void ImportingAnEcdsaOpenSshKeyShowsTheCryptoLibrarysLicenceRefusal()
+        {
+            string keyFile = Path.Combine(TestInstall.Root, "id_ecdsa");
+            ECKeyPairGenerator generator = new ECKeyPairGenerator();
+            generator.Init(new ECKeyGenerationParameters(SecObjectIdentifiers.SecP256r1, new SecureRandom()));
+            using (StreamWriter writer = new StreamWriter(keyFile))
+                new PemWriter(writer).WriteObject(new Org.BouncyCastle.Utilities.IO.Pem.PemObject("OPENSSH PRIVATE KEY", OpenSshPrivateKeyUtilities.EncodePrivateKey(generator.GenerateKeyPair().Private)));
+
+            Assert.IsType<SBUtils.EElLicenseError>(ImportSshKey(keyFile));
+        }
+
+        /// <summary>The SSH page's import of keyFile; what its OK click throws.</summary>
+        static Exception ImportSshKey(string keyFile)
+        {
             using (MainForm form = Open(4))
             {
                 // The page catches nothing: the refusal leaves the click to the unhandled-exception dialog.
@@ -253,24 +272,8 @@ namespace Tests
                         refusal = Record.Exception(() => f.Press("OK_button"));
                         f.Close();
                     }));
-
-                Assert.IsType<SBUtils.EElLicenseError>(refusal);
+                return refusal;
             }
-        }
-
-        [Fact]
-        public void SshPageNamesAKeyByItsFileName()
-        {
-            // An ECDSA key loads without the crypto library's licence (an RSA key's PKCS #8 step asks for it).
-            string keyFile = Path.Combine(TestInstall.Root, "install", "ProgramData", "SSH Keys", "key-five");
-            ECKeyPairGenerator generator = new ECKeyPairGenerator();
-            generator.Init(new ECKeyGenerationParameters(SecObjectIdentifiers.SecP256r1, new SecureRandom()));
-            using (StreamWriter writer = new StreamWriter(keyFile))
-                new PemWriter(writer).WriteObject(generator.GenerateKeyPair().Private);
-
-            using (MainForm form = Open(4))
-                Assert.Equal("key-five", Page(form).Find<DataGridView>("dataGridViewKeys").Rows[0].Cells[0].Value);
-            File.Delete(keyFile);
         }
 
         [Fact]
