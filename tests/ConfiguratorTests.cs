@@ -135,6 +135,29 @@ namespace Tests
         }
 
         [Fact]
+        public void StartWritesTodaysDebugLogThatTheLoggingPageLists()
+        {
+            // The program in a domain of its own with its own .config, as it starts; -i runs it without a window.
+            string exe = typeof(MainForm).Assembly.Location;
+            AppDomain domain = AppDomain.CreateDomain("Configurator", null, new AppDomainSetup { ApplicationBase = Path.GetDirectoryName(exe), ConfigurationFile = exe + ".config" });
+            string version = PriorVersion("PriorLogged", "logged");
+            try
+            {
+                domain.ExecuteAssembly(exe, new[] { "-i", version });
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                RemovePriorVersion();
+            }
+
+            string today = DateTime.Now.ToString("yyyy'-'MM'-'dd");
+            Assert.Contains(Directory.GetFiles(ConfigHelpers.GetWriteDataDir("Debug", "")), f => Path.GetFileName(f).Contains(today));
+            using (MainForm form = Open(0))
+                Assert.NotNull(Page(form).Find<ListView>("listViewDebugLogs").FindItemWithText(today));
+        }
+
+        [Fact]
         public void PgpPageWithNoKeyringFilesListsNoKeysAndShowsNoError()
         {
             MainForm form = null;
