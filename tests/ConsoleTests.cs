@@ -43,6 +43,37 @@ namespace Tests
         }
 
         [Fact]
+        public void ServiceInstalledWithAWindowsUserHoldsTheAccountAsTyped()
+        {
+            using (ConsoleUi console = new ConsoleUi())
+            {
+                Administration page = console.Page<Administration>("NodeAdministration");
+                ConsoleUi.Press(page, "buttonInstall");
+                ConsoleUi.Find<ComboBox>(page, "comboBoxLogin").SelectedIndex = 2;
+                ConsoleUi.Find<TextBox>(page, "textBoxUsername").Text = @"vm\daemon";
+                ConsoleUi.Find<TextBox>(page, "textBoxPassword").Text = "secret";
+                ConsoleUi.Find<TextBox>(page, "textBoxVerify").Text = "secret";
+                ConsoleUi.Press(page, "buttonInstall");
+                Assert.Equal(@"vm\daemon", ServiceManager.ServiceRecords.Read("RoboFTPServer")["Account"]);
+            }
+        }
+
+        [Fact]
+        public void ConfigSyncShowsOnlyTheChosenRole()
+        {
+            using (ConsoleUi console = new ConsoleUi())
+            {
+                Administration page = console.Page<Administration>("NodeAdministration");
+                ConsoleUi.Tab(page, "syncBehaviorMasterRB");
+                ConsoleUi.Find<RadioButton>(page, "syncBehaviorMasterRB").PerformClick();
+                ConsoleUi.Find<RadioButton>(page, "syncBehaviorSlaveRB").PerformClick();
+                Assert.False(ConsoleUi.Find<RadioButton>(page, "syncBehaviorMasterRB").Checked);
+                Assert.False(ConsoleUi.Find<Button>(page, "buttonPushChanges").Visible);
+                ConsoleUi.Find<RadioButton>(page, "syncBehaviorDisabledRB").PerformClick();
+            }
+        }
+
+        [Fact]
         public void FtpGeneralSettingsAndDisabledCommandsAreSaved()
         {
             using (ConsoleUi console = new ConsoleUi())

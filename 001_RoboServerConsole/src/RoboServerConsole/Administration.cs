@@ -203,7 +203,7 @@ namespace RoboServerConsole {
                             // it wants local machine name instead of ".\"
                             textBoxUsername.Text = Environment.MachineName + textBoxUsername.Text.Substring(1);
                         }
-                        proc.StartInfo.Arguments = String.Format("-Service {0}:{1} {2}", textBoxUsername.Text, comboBoxStartup.Text, textBoxPassword.Text);
+                        proc.StartInfo.Arguments = String.Format("-Service \"{0}:{1}\" {2}", textBoxUsername.Text, comboBoxStartup.Text, textBoxPassword.Text);
 
                         try {
                             registry.SetPermissions(textBoxUsername.Text);
@@ -432,6 +432,7 @@ namespace RoboServerConsole {
             
             slaveListTextbox.Text = serverCfg.ConfigSyncSlaves;
             slaveIdTextbox.Text = serverCfg.ConfigSyncSlaveID;
+            syncBehaviorMasterRB.Checked = syncBehaviorSlaveRB.Checked = syncBehaviorDisabledRB.Checked = false;
             switch (serverCfg.ConfigSyncBehavior) {
                 case (int)SyncBehavior.Master:
                     syncBehaviorMasterRB.Checked = true;
