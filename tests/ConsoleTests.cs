@@ -158,6 +158,21 @@ namespace Tests
         }
 
         [Fact]
+        public void EventPoolSizeIsKeptAcrossAServiceRestart()
+        {
+            using (ConsoleUi console = new ConsoleUi())
+            {
+                Automation page = console.Page<Automation>("NodeAutomation");
+                ConsoleUi.Find<NumericUpDown>(page, "numUpDownPoolCount").Value = 6;
+                ConsoleUi.Press(page, "buttonServerEventScriptsOK");
+                ServiceController service = new ServiceController("RoboFTPServer");
+                service.Stop();
+                service.Start();
+                Assert.Equal(6, new RSGlobalConfig().EventPoolCount);
+            }
+        }
+
+        [Fact]
         public void AboutBoxAndExitFromTheMenus()
         {
             using (ConsoleUi console = new ConsoleUi())

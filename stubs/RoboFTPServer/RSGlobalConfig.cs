@@ -69,7 +69,9 @@ public class RSGlobalConfig
             int index = servers.items.IndexOf(server) + 1;
             if (index == 0)
                 throw new InvalidOperationException("The server is not in Servers.");
-            IConfigManager list = Configuration().DescendPath("FTP", true).DescendPath("Servers", true);
+            IConfigManager ftp = Configuration().DescendPath("FTP", true);
+            ftp.Write("EventPoolCount", eventPoolCount);
+            IConfigManager list = ftp.DescendPath("Servers", true);
             list.Write("Count", servers.Count);
             list.DeleteKey(index.ToString());
             IConfigManager key = list.DescendPath(index.ToString(), true);

@@ -1,6 +1,7 @@
 // Stand-in for the server program's RSServerConfig: one listener's settings (FTP/FTPS/HTTP(S) or SFTP),
-// its users and event scripts. Settings are live; SaveConfig persists the server in the machine
-// configuration; StartServer/StopServer record the listener's state (no listener runs here).
+// its users and event scripts. Settings are live; SaveConfig persists the server and the shared global
+// values (the event pool size) in the machine configuration; StartServer/StopServer record the
+// listener's state (no listener runs here).
 using System;
 using System.Collections.Generic;
 using System.IO;
