@@ -37,7 +37,7 @@ public class RSGlobalConfig
 
     public RSServerCollection Servers => servers;
 
-    public string InstallDir => Configuration().InstallDir.TrimEnd('\\', '/');
+    public string InstallDir => Configuration().InstallDir.TrimEnd('\\');
 
     /// <summary>The stand-in holds no licence.</summary>
     public bool IsLicensed => false;
