@@ -100,7 +100,7 @@ public class RSServerConfig : IRSServerConfig
     /// <summary>
     /// Sends the file or folder at localPath to a config-sync slave's HTTP listener, logging on as
     /// slaveId with password reversedId: each file goes by HTTP PUT under its name relative to
-    /// localPath's folder.
+    /// localPath's folder; a missing path sends nothing.
     /// </summary>
     public void PushConfig(string host, int port, string slaveId, string reversedId, int timeoutSeconds, string localPath)
     {
@@ -119,7 +119,7 @@ public class RSServerConfig : IRSServerConfig
                 throw new Exception("Connection error: 1150 (" + host + ":" + port + ")");
         }
         string root = Path.GetDirectoryName(Path.GetFullPath(localPath).TrimEnd(Path.DirectorySeparatorChar));
-        string[] files = Directory.Exists(localPath) ? Directory.GetFiles(localPath, "*", SearchOption.AllDirectories) : new[] { localPath };
+        string[] files = Directory.Exists(localPath) ? Directory.GetFiles(localPath, "*", SearchOption.AllDirectories) : File.Exists(localPath) ? new[] { localPath } : new string[0];
         using (WebClient client = new WebClient())
         {
             client.Credentials = new NetworkCredential(slaveId, reversedId);
