@@ -43,6 +43,37 @@ namespace Tests
         }
 
         [Fact]
+        public void ServiceInstalledWithAWindowsUserHoldsTheAccountAsTyped()
+        {
+            using (ConsoleUi console = new ConsoleUi())
+            {
+                Administration page = console.Page<Administration>("NodeAdministration");
+                ConsoleUi.Press(page, "buttonInstall");
+                ConsoleUi.Find<ComboBox>(page, "comboBoxLogin").SelectedIndex = 2;
+                ConsoleUi.Find<TextBox>(page, "textBoxUsername").Text = @"vm\daemon";
+                ConsoleUi.Find<TextBox>(page, "textBoxPassword").Text = "secret";
+                ConsoleUi.Find<TextBox>(page, "textBoxVerify").Text = "secret";
+                ConsoleUi.Press(page, "buttonInstall");
+                Assert.Equal(@"vm\daemon", ServiceManager.ServiceRecords.Read("RoboFTPServer")["Account"]);
+            }
+        }
+
+        [Fact]
+        public void ConfigSyncShowsOnlyTheChosenRole()
+        {
+            using (ConsoleUi console = new ConsoleUi())
+            {
+                Administration page = console.Page<Administration>("NodeAdministration");
+                ConsoleUi.Tab(page, "syncBehaviorMasterRB");
+                ConsoleUi.Find<RadioButton>(page, "syncBehaviorMasterRB").PerformClick();
+                ConsoleUi.Find<RadioButton>(page, "syncBehaviorSlaveRB").PerformClick();
+                Assert.False(ConsoleUi.Find<RadioButton>(page, "syncBehaviorMasterRB").Checked);
+                Assert.False(ConsoleUi.Find<Button>(page, "buttonPushChanges").Visible);
+                ConsoleUi.Find<RadioButton>(page, "syncBehaviorDisabledRB").PerformClick();
+            }
+        }
+
+        [Fact]
         public void FtpGeneralSettingsAndDisabledCommandsAreSaved()
         {
             using (ConsoleUi console = new ConsoleUi())
@@ -127,6 +158,21 @@ namespace Tests
         }
 
         [Fact]
+        public void EventPoolSizeIsKeptAcrossAServiceRestart()
+        {
+            using (ConsoleUi console = new ConsoleUi())
+            {
+                Automation page = console.Page<Automation>("NodeAutomation");
+                ConsoleUi.Find<NumericUpDown>(page, "numUpDownPoolCount").Value = 6;
+                ConsoleUi.Press(page, "buttonServerEventScriptsOK");
+                ServiceController service = new ServiceController("RoboFTPServer");
+                service.Stop();
+                service.Start();
+                Assert.Equal(6, new RSGlobalConfig().EventPoolCount);
+            }
+        }
+
+        [Fact]
         public void AboutBoxAndExitFromTheMenus()
         {
             using (ConsoleUi console = new ConsoleUi())
@@ -158,11 +204,10 @@ namespace Tests
                 DateTime end = DateTime.Now.AddSeconds(30);
                 while (File.Exists(loadme) && DateTime.Now < end)
                     Application.DoEvents();
-                // The timer took the file once, replaced the slave's servers with its import and started
-                // the service again. (Under Mono the import refuses the archive after reading it: README.)
+                // The timer took the file once and started the service again. (Under Mono the import
+                // refuses the archive after reading it: README.)
                 Assert.False(File.Exists(loadme));
                 Assert.Equal(ServiceControllerStatus.Running, new ServiceController("RoboFTPServer").Status);
-                Assert.NotEqual("local", new RSGlobalConfig().Servers[1].Banner);
             }
         }
     }

@@ -1,6 +1,7 @@
 // Stand-in for the server program's RSServerConfig: one listener's settings (FTP/FTPS/HTTP(S) or SFTP),
-// its users and event scripts. Settings are live; SaveConfig persists the server in the machine
-// configuration; StartServer/StopServer record the listener's state (no listener runs here).
+// its users and event scripts. Settings are live; SaveConfig persists the server and the shared global
+// values (the event pool size) in the machine configuration; StartServer/StopServer record the
+// listener's state (no listener runs here).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -99,7 +100,7 @@ public class RSServerConfig : IRSServerConfig
     /// <summary>
     /// Sends the file or folder at localPath to a config-sync slave's HTTP listener, logging on as
     /// slaveId with password reversedId: each file goes by HTTP PUT under its name relative to
-    /// localPath's folder.
+    /// localPath's folder; a missing path sends nothing.
     /// </summary>
     public void PushConfig(string host, int port, string slaveId, string reversedId, int timeoutSeconds, string localPath)
     {
@@ -118,7 +119,7 @@ public class RSServerConfig : IRSServerConfig
                 throw new Exception("Connection error: 1150 (" + host + ":" + port + ")");
         }
         string root = Path.GetDirectoryName(Path.GetFullPath(localPath).TrimEnd(Path.DirectorySeparatorChar));
-        string[] files = Directory.Exists(localPath) ? Directory.GetFiles(localPath, "*", SearchOption.AllDirectories) : new[] { localPath };
+        string[] files = Directory.Exists(localPath) ? Directory.GetFiles(localPath, "*", SearchOption.AllDirectories) : File.Exists(localPath) ? new[] { localPath } : new string[0];
         using (WebClient client = new WebClient())
         {
             client.Credentials = new NetworkCredential(slaveId, reversedId);
