@@ -169,7 +169,13 @@ namespace RoboServerConsole
         /// </summary>
         private void backgroundWorker1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            DialogResult = DialogResult.OK;
+            if (e.Error != null)
+            {
+                Program.HandleException(e.Error, "Unable to create key.");
+                DialogResult = DialogResult.Cancel;
+            }
+            else
+                DialogResult = DialogResult.OK;
             Close();
         }
     }
