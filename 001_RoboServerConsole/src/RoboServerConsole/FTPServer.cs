@@ -430,6 +430,7 @@ namespace RoboServerConsole {
                     }
                     catch (Exception e) {
                         MessageBoxEx.Show(this, "Unable to create new directory: " + e.Message, "General Settings", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        return false;
                     }
                 }
                 else
@@ -967,7 +968,7 @@ namespace RoboServerConsole {
                     // strings must match the entries written in SaveAdvanced, such as the full
                     // "MLST ..." and "OPTS ..." texts.
                     DC = myServerConfig.DisabledCommands.ToString().Trim();
-                    if (DC != "") {
+                    {
                         checkBoxCLNT.Checked = (DC.IndexOf("CLNT") >= 0);
                         checkBoxCWD.Checked = (DC.IndexOf("CWD") >= 0);
                         checkBoxDELE.Checked = (DC.IndexOf("DELE") >= 0);
@@ -988,7 +989,7 @@ namespace RoboServerConsole {
                         checkBoxRETR.Checked = (DC.IndexOf("RETR") >= 0);
                         checkBoxSIZE.Checked = (DC.IndexOf("SIZE") >= 0);
                         checkBoxSTOR.Checked = (DC.IndexOf("STOR") >= 0);
-                        checkBoxUTF8.Checked = (DC.IndexOf("UTF8") >= 0);
+                        checkBoxUTF8.Checked = (DC.Replace("OPTS MODE;UTF8;MLST", "").IndexOf("UTF8") >= 0);
                         checkBoxXCRC.Checked = (DC.IndexOf("XCRC") >= 0);
                         checkBoxXMD5.Checked = (DC.IndexOf("XMD5") >= 0);
                         checkBoxXSHA1.Checked = (DC.IndexOf("XSHA1") >= 0);

@@ -788,6 +788,7 @@ public class SFTPServer : UserControl {
 						MessageBoxButtons.OK,
 						MessageBoxIcon.Error
 					);
+					return;
 				}
 			} else {
 				return;
