@@ -226,7 +226,6 @@ namespace RoboServerConsole {
 		/// Saves the logging settings and clears the main form's request to stop closing.
 		/// </summary>
 		void buttonLoggingOK_Click(object sender, EventArgs e) {
-			bCommitPending = false;
 			SaveLoggingSettings();
             Program.MainForm.CancelExiting = false;
 		}
@@ -281,7 +280,6 @@ namespace RoboServerConsole {
                     DialogResult DlgResult = MessageBoxEx.Show((IWin32Window)this, "Operation cancelled because changes were not saved.\n\nOK to save now?", "Logging", MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
                 if (DlgResult == DialogResult.Yes) {
 						SaveLoggingSettings();
-						bCommitPending = false;
 					}
 				} else {
 					LoadClientsOnlineSettings();
@@ -591,7 +589,6 @@ namespace RoboServerConsole {
                 if (DlgResult == DialogResult.Yes)
                 {
                     SaveLoggingSettings();
-                    bCommitPending = false;
                 }
                 e.Cancel = true;
                 Program.MainForm.CancelExiting = true;
