@@ -154,7 +154,6 @@ public class SFTPServer : UserControl {
 				);
 				if (myresult == DialogResult.Yes) {
 					SaveSSHSettings();
-					ServerKeysCommit = false;
 				}
 			} else {
 				LoadGeneralSettings();
@@ -173,7 +172,6 @@ public class SFTPServer : UserControl {
 				);
 				if (myresult == DialogResult.Yes) {
 					SaveGeneralSettings();
-					GeneralCommit = false;
 				}
 			} else {
 				LoadSSHSettings();
@@ -286,6 +284,10 @@ public class SFTPServer : UserControl {
 		ServerKeysCommit = true;
 	}
 
+	private void textBoxECDSAKeyPathName_TextChanged(object sender, System.EventArgs e) {
+		ServerKeysCommit = true;
+	}
+
 	private void textBoxPort_TextChanged(object sender, System.EventArgs e) {
 		GeneralCommit = true;
 	}
@@ -319,9 +321,7 @@ public class SFTPServer : UserControl {
 	}
 
 	private void buttonGeneralSettingsOK_Click(object sender, System.EventArgs e) {
-		bGeneralCommit = false;
 		SaveGeneralSettings();
-		GeneralCommit = false;
 		Program.MainForm.CancelExiting = false;
 	}
 
@@ -335,9 +335,7 @@ public class SFTPServer : UserControl {
 	}
 
 	private void buttonServerKeysOK_Click(object sender, System.EventArgs e) {
-		bServerKeysCommit = false;
 		SaveSSHSettings();
-		ServerKeysCommit = false;
 		Program.MainForm.CancelExiting = false;
 	}
 
@@ -361,7 +359,6 @@ public class SFTPServer : UserControl {
 			);
 			if (myresult == DialogResult.Yes) {
 				SaveGeneralSettings();
-				GeneralCommit = false;
 			}
 			// The tab keeps focus even after a successful save. CancelExiting tells the main form
 			// to stop any close that is in progress.
@@ -384,7 +381,6 @@ public class SFTPServer : UserControl {
 			);
 			if (myresult == DialogResult.Yes) {
 				SaveSSHSettings();
-				ServerKeysCommit = false;
 			}
 			// The tab keeps focus even after a successful save. CancelExiting tells the main form
 			// to stop any close that is in progress.
@@ -1625,6 +1621,7 @@ public class SFTPServer : UserControl {
 		this.textBoxECDSAKeyPathName.Name = "textBoxECDSAKeyPathName";
 		this.textBoxECDSAKeyPathName.Size = new System.Drawing.Size(272, 20);
 		this.textBoxECDSAKeyPathName.TabIndex = 84;
+		this.textBoxECDSAKeyPathName.TextChanged += new System.EventHandler(this.textBoxECDSAKeyPathName_TextChanged);
 		// 
 		// labelECDSAKeyPathName
 		// 
