@@ -210,7 +210,6 @@ namespace RoboServerConsole
                 if (Res == DialogResult.Yes)
                 {
                     SaveEventScriptConfig();
-                    CommitPending = false;
                 }
                 // Leaving the tab is refused whenever changes were pending, even right after a
                 // save. CancelExiting also tells the main form to abort a pending exit.
@@ -225,12 +224,8 @@ namespace RoboServerConsole
 
         private void buttonServerEventScriptsOK_Click(object sender, EventArgs e)
         {
-            // The field is cleared directly, without touching the buttons, before the save. The
-            // property assignment after the save hides them.
-            bCommitPending = false;
             SaveEventScriptConfig();
-            CommitPending = false;
-            if (m_SES != null)
+            if (m_SES != null && !CommitPending)
             {
                 // The child keeps its own pending flag, so it is cleared separately. Otherwise its
                 // next CommitChanged would report stale edits.

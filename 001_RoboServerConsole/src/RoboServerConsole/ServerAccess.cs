@@ -61,14 +61,15 @@ namespace RoboServerConsole
             SaveSettings();
             // Clearing the child's flag raises CommitChanged, which keeps this control's flag in
             // step.
-            ipRestrict1.CommitPending = false;
+            if (!CommitPending)
+                ipRestrict1.CommitPending = false;
             Program.MainForm.CancelExiting = false;
         }
 
         private void buttonServerAccessCancel_Click(object sender, EventArgs e)
         {
-            LoadSettings();
             ipRestrict1.CommitPending = false;
+            LoadSettings();
             Program.MainForm.CancelExiting = false;
         }
 
@@ -83,7 +84,8 @@ namespace RoboServerConsole
                 if (dr == DialogResult.Yes)
                 {
                     SaveSettings();
-                    ipRestrict1.CommitPending = false;
+                    if (!CommitPending)
+                        ipRestrict1.CommitPending = false;
                 }
                 e.Cancel = true;
                 Program.MainForm.CancelExiting = true;
