@@ -214,9 +214,10 @@ namespace RoboServerConsole
                 if (val != null) { m_EventScriptMap[evt.Value] = val; }
                 else { m_EventScriptMap[evt.Value] = ""; }
             }
-            // This raises SelectedIndexChanged, which fills the text box before SelectFirstItem
+            // Selecting the first item fills the text box before SelectFirstItem
             // may move the selection to an event that has a script.
             comboBoxSelectEvent.SelectedIndex = 0;
+            comboBoxSelectEvent_SelectedIndexChanged(comboBoxSelectEvent, EventArgs.Empty);
             return SelectFirstItem();
         }
 
