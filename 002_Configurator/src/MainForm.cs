@@ -175,7 +175,6 @@ namespace Configurator
         private void buttonHelp_Click(object sender, EventArgs e)
         {
             string hpFilename = null;
-            Form helpParentForm;
             
             // Get the current selected node.
             string strList;
@@ -214,17 +213,8 @@ namespace Configurator
                     hpFilename = "Using_the_Robo_FTP_Configurator_.htm";
                     break;
             }
-            // This is a blank form to pass the help form to.
-            helpParentForm = new Form();
-            // The help window gets a separate blank form as its parent, which is closed and
-            // disposed as soon as ShowHelp returns.
-            helpParentForm.CreateControl();
-
             // Show Help and associate it with the current node.
-            Help.ShowHelp(helpParentForm, RoboHelp.HelpNamespace, hpFilename);
-            // Once help accessed, close help parent form and dispose.
-            helpParentForm.Close();
-            helpParentForm.Dispose();
+            Help.ShowHelp(this, RoboHelp.HelpNamespace, hpFilename);
         }
 
         private void buttonDefault_Click(object sender, EventArgs e)
