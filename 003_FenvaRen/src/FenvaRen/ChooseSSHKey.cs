@@ -302,7 +302,8 @@ namespace FenvaRen
 
 			// ImportKey returns an empty string on failure. Here that is reported as a likely
 			// wrong passphrase.
-			if (SSHKeyManagement.ImportKey(SSHKeyFile_textBox.Text,Passphrase_textBox.Text, m_SSHRegistry)=="")
+			strKeyID = SSHKeyManagement.ImportKey(SSHKeyFile_textBox.Text,Passphrase_textBox.Text, m_SSHRegistry);
+			if (strKeyID=="")
 			{
 				MessageBoxEx.Show(this,"Could not load specified ssh private key. Passphrase incorrect?",strProgramTitle,
 					MessageBoxButtons.OK,MessageBoxIcon.Error);
@@ -403,7 +404,7 @@ namespace FenvaRen
         {
             // LoadKey also imports the key into the configuration, even when the user only copies
             // the public key.
-            if (LoadKey())
+            if (LoadKey() && key.LoadPrivateKey(SSHKeyFile_textBox.Text,Passphrase_textBox.Text)==0)
             { 
                 Clipboard.SetDataObject(SSHKeyManagement.GetKeyString(key));
             }
