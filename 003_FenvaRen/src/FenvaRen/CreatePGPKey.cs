@@ -171,6 +171,7 @@ namespace FenvaRen
          {
             MessageBox.Show(ex.Message,strProgramTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
             logger.Error("Failed Creating New PGP Key...", ex);
+            return;
          }
          // Failures inside DoSomeWork arrive only through ErrorMessage, because its catch blocks
          // store the text instead of throwing.
@@ -254,6 +255,11 @@ namespace FenvaRen
                Bits = 4096;
                 // DSA signing keys are limited to 2048 bits
                SigningKeyBitLength = (radioButtonDSA.Checked)? 2048: 4096;
+            }
+            else if (Bits1024_radioButton.Checked)
+            {
+               Bits = 1024;
+               SigningKeyBitLength = 1024;
             }
 
             //Create expiration date for Key
