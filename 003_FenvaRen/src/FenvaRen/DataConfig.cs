@@ -314,7 +314,8 @@ namespace FenvaRen
         private void SetConnectionString(string value)
         {
             ConnectionStringSettings cur_db =
-                                        config.ConnectionStrings.ConnectionStrings["SchedulerDB"];
+                                        config.ConnectionStrings.ConnectionStrings["SchedulerDB"] ??
+                                        new ConnectionStringSettings("SchedulerDB", ConnectionString, ProviderName);
             if (String.Equals(cur_db.ConnectionString, value,
                     StringComparison.CurrentCultureIgnoreCase) == false)
             {
