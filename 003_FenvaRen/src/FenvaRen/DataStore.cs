@@ -267,19 +267,26 @@ namespace FenvaRen
 
             DbCommand cmd = null;
             // This is an iterator, so the query runs only when enumeration starts. The connection
-            // is closed only after every row has been read.
-            using (DbDataReader reader = ExecQuery(strQuery, out cmd, parameters))
+            // is closed when enumeration ends, whether all rows were read or not.
+            try
             {
-                foreach (IDataRecord rec in reader)
+                using (DbDataReader reader = ExecQuery(strQuery, out cmd, parameters))
                 {
-                    // T must declare a public static Factory(DataStore, IDataRecord) method.
-                    // Without it, method is null and Invoke throws.
-                    var method = typeof(T).GetMethod("Factory", BindingFlags.Static | BindingFlags.Public);
-                    var ret = method.Invoke(null, new object[] { this, rec }) as T;
-                    yield return ret;
+                    foreach (IDataRecord rec in reader)
+                    {
+                        // T must declare a public static Factory(DataStore, IDataRecord) method.
+                        // Without it, method is null and Invoke throws.
+                        var method = typeof(T).GetMethod("Factory", BindingFlags.Static | BindingFlags.Public);
+                        var ret = method.Invoke(null, new object[] { this, rec }) as T;
+                        yield return ret;
+                    }
                 }
             }
-            cmd.Connection.Close();
+            finally
+            {
+                if (cmd != null)
+                    cmd.Connection.Close();
+            }
         }
 
         /// <summary>
