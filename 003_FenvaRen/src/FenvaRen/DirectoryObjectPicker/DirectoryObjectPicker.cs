@@ -227,7 +227,7 @@ namespace FenvaRen.DirectoryObjectPicker
     /// Initialize must succeed before InvokeDialog is called.
     /// </summary>
     [ComImport]
-    [Guid("0C87E64E-3B7A-11D2-B9E0-00C04FD8DBF7")]
+    [Guid("0C87E64C-3B7A-11D2-B9E0-00C04FD8DBF7")]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     internal interface IDsObjectPicker
     {
