@@ -39,7 +39,12 @@ namespace FenvaRen {
 			m_groupName = groupName;
 			m_logonName = logonName;
 			InitializeComponent();
-			LoadPermissions();
+			UInt32 perms = LoadPermissions();
+			viewCheckBox.Checked = (perms & (UInt32)FenvaRen.Schedule.Permission.Read) != 0;
+			editCheckBox.Checked = (perms & (UInt32)FenvaRen.Schedule.Permission.Write) != 0;
+			executeCheckBox.Checked = (perms & (UInt32)FenvaRen.Schedule.Permission.Execute) != 0;
+			deleteCheckBox.Checked = (perms & (UInt32)FenvaRen.Schedule.Permission.Delete) != 0;
+			createCheckBox.Checked = (perms & (UInt32)FenvaRen.Schedule.Permission.Grant) != 0;
 		}
 
 		private void applyPermissions()
@@ -50,6 +55,8 @@ namespace FenvaRen {
 		private void okButton_Click(object sender, EventArgs e)
 		{
 			applyPermissions();
+			SavePermissions();
+			this.Close();
 		}
 
 		private void cancelButton_Click(object sender, EventArgs e)
@@ -350,8 +357,6 @@ namespace FenvaRen {
 		}
 
 		private void GroupPermissions_Load(object sender, EventArgs e) {
-			SavePermissions();
-			Close();
 		}
 
 		protected override void Dispose(bool disposing) {
