@@ -88,8 +88,7 @@ namespace FenvaRen
 
         /// <summary>
         /// Runs on a thread-pool thread, so every control access has to go through Invoke. A null
-        /// result throws here, before ReEnable is queued, which leaves the list and the Finished
-        /// button disabled.
+        /// result is logged and reported, and the list and the Finished button are enabled again.
         /// </summary>
         void ImportThread(object ov)
         {
@@ -97,7 +96,21 @@ namespace FenvaRen
             m_Registry.ImportVersion(s, out importSettingsResults);
             if (importSettingsResults == null)
             {
-                throw new Exception("Import failed!");
+                ImportMessage("Import failed!");
+                try
+                {
+                    Invoke((MethodInvoker)delegate
+                    {
+                        listBoxPriorVersions.SelectedItems.Clear();
+                        buttonCancel.Enabled = true;
+                        listBoxPriorVersions.Enabled = true;
+                        ImportMessageBox("Import failed!");
+                    });
+                }
+                catch
+                {
+                }
+                return;
             }
 
             try
