@@ -502,16 +502,16 @@ namespace FenvaRen
 
         private void backgroundWorker1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-             // A null Result means success and marks settings for refresh. Any other Result is
-             // treated as an Exception, and its message is shown.
-             if(e.Result == null)
+             // A null Result with no error or cancellation means success and marks settings for
+             // refresh. Otherwise the error, cancellation or Result Exception message is shown.
+             if(e.Error == null && !e.Cancelled && e.Result == null)
             {
                  settingsRefresh = true;
                 Close();
             }
             else
             {
-                Exception ex = e.Result as Exception;
+                Exception ex = e.Error ?? (e.Cancelled ? new OperationCanceledException() : e.Result as Exception);
                 MessageBox.Show(Window, ex.Message, strProgramTitle);
                 Close();
                 // The controls are re-enabled after a failure so the panel is usable again if it
