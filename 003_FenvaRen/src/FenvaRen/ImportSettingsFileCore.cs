@@ -73,6 +73,8 @@ namespace FenvaRen
             FileInfo fileInfo = new FileInfo(m_ConfigManager.CUConfig.FileName);
             DirectoryInfo parentInfo = fileInfo.Directory.Parent;
             string destinationFolder = string.Format("{0}\\{1}", parentInfo.FullName, p);
+            if (string.Compare(Path.GetDirectoryName(Path.GetFullPath(destinationFolder)), parentInfo.FullName, true) != 0)
+                throw new IdentityNotMappedException(string.Format("{0} does not name a folder within {1}", p, parentInfo.FullName));
 
             if (domainName != null)
             {
