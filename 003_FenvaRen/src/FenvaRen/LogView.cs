@@ -35,6 +35,10 @@ namespace FenvaRen
         {
             try
             {
+                if (this.InvokeRequired)
+                {
+                    return (bool)this.Invoke(new Func<string, bool>(this.PrintLine), new object[] { line });
+                }
                 string[] split = line.Split(new Char[] { '|' });
                 toolStripStatusLabelStatus.Text = split[0];
                 if (split.Length > 1)
