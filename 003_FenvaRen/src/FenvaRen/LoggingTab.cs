@@ -970,9 +970,9 @@ namespace FenvaRen
                                 catch (Exception exception2)
                                 {
                                     stream.Write(exception2.Message + " Cannot open " + str2);
-                                    // If one selected file cannot be opened, the rest of this
-                                    // folder is skipped.
-                                    return;
+                                    // If one selected file cannot be opened, the walk moves on to
+                                    // the next file in this folder.
+                                    continue;
                                 }
                             }
                         }
