@@ -104,10 +104,10 @@ namespace FenvaRen
             }
 
             // if we didn't find default, but there are email configs, then default to the first one
-            if (setDefault && (defaultEmail != null) && (items.Length > 0))
+            if (setDefault && (defaultEmail != null) && (listBoxEmailConfigs.Rows.Count > 0))
             {
                 // The row 0 checkbox is set directly, so the grid matches the value just written.
-                m_Registry.Write("EmailServerDefault", items[0]);
+                m_Registry.Write("EmailServerDefault", listBoxEmailConfigs.Rows[0].Cells[0].Value.ToString());
                 listBoxEmailConfigs.Rows[0].Cells[1].Value = true;
             }
 
