@@ -408,7 +408,7 @@ namespace FenvaRen
             // Buttons and the fingerprint menu are enabled only while the current row is selected,
             // because their handlers read CurrentRow and its Tag.
             bool rowSelected = false;
-            rowSelected = dataGridViewPublicKeys.CurrentRow.Selected;
+            rowSelected = dataGridViewPublicKeys.CurrentRow != null && dataGridViewPublicKeys.CurrentRow.Selected;
 
             if (rowSelected)
             {
@@ -431,7 +431,7 @@ namespace FenvaRen
         private void dataGridViewPrivateKeys_CellClick(object sender, DataGridViewCellEventArgs e)
         {
             bool rowSelected = false;
-            rowSelected = dataGridViewPrivateKeys.CurrentRow.Selected;
+            rowSelected = dataGridViewPrivateKeys.CurrentRow != null && dataGridViewPrivateKeys.CurrentRow.Selected;
 
             if (rowSelected)
             {
@@ -778,7 +778,7 @@ namespace FenvaRen
 
         /// <summary>
         /// Maps OpenPGP hash algorithm numbers to names, with -1 giving an empty string. Any other
-        /// value throws, which aborts the Details view.
+        /// value is shown as its number.
         /// </summary>
         private string HashAlgo(int p)
         {
@@ -801,12 +801,12 @@ namespace FenvaRen
                 case -1:
                     return "";
                 default:
-                    throw new ArgumentOutOfRangeException("p");
+                    return p.ToString();
             }
         }
 
         /// <summary>
-        /// Maps OpenPGP public-key algorithm numbers to names. Unlisted algorithms throw.
+        /// Maps OpenPGP public-key algorithm numbers to names. Unlisted algorithms are shown as their number.
         /// </summary>
         private string KeyAlgo(int p)
         {
@@ -825,7 +825,7 @@ namespace FenvaRen
                 case 20:
                     return "ELGAMAL";
                 default:
-                    throw new ArgumentOutOfRangeException("p");
+                    return p.ToString();
             }
         }
 
