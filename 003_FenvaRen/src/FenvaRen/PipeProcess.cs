@@ -74,6 +74,9 @@ namespace FenvaRen
         public void Dispose() {
 		    // Clearing m_bRun ends the read loop and any connect retries.
 		    m_bRun = false;
+		    if (m_tNato != null) {
+			    m_tNato.Change(Timeout.Infinite, Timeout.Infinite);
+		    }
             if (m_LogView != null) {
                 m_LogView.Dispose();
                 m_LogView = null;
@@ -202,7 +205,7 @@ namespace FenvaRen
 				    // empty, and the icon is left unchanged.
 				    tmsg = message.Substring(nCursor + mlen);
 				    nCursor1 = tmsg.LastIndexOf(EOSep);
-				    if (nCursor1 > nCursor + mlen) {
+				    if (nCursor1 > -1) {
 					    tmsg = tmsg.Remove(nCursor1);
 				    }
 				    nCursor = tmsg.IndexOf(separator);
@@ -364,6 +367,9 @@ namespace FenvaRen
 	    private void StartRead() {
 		    // NATO is stored in seconds. A value of 0 or less turns off the inactivity restart.
 		    m_nNato = m_Registry.Read("NATO", 0) * 1000;
+		    if (m_tNato != null) {
+			    m_tNato.Dispose();
+		    }
 		    if (m_nNato > 0) {
 			    m_tNato = new System.Threading.Timer(TimeoutHandler, null, m_nNato, Timeout.Infinite);
 		    } else {
@@ -471,13 +477,13 @@ namespace FenvaRen
 		    System.Diagnostics.Process proc = new System.Diagnostics.Process();
 		    proc.StartInfo.FileName = Path.Combine(registry.InstallDir, "SrvInstaller.exe");
 		    proc.StartInfo.Arguments = "-dstop " + m_ServiceRow.Cells[0].Value;
-			// This process is never started here, so the Exited handler only runs if a caller
-			// calls Start on it.
+			// The Exited handler runs once the started process ends.
 			proc.EnableRaisingEvents = true;
 			proc.Exited += delegate(object sender, EventArgs o) {
                 registry.DeleteKey("ServicesDefined\\" + this.m_ServiceRow.Cells[0].Value);
                 this.m_ServiceRow.DataGridView.Rows.Remove(this.m_ServiceRow);
 			};
+			proc.Start();
 	    }
 	    
         /// <summary>
