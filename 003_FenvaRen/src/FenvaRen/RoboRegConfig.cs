@@ -73,7 +73,7 @@ namespace FenvaRen
             // Boolean values stored as strings ("on", "true", "yes", "1", case-insensitive;
             // anything else is false) are converted and rewritten as a 0/1 DWORD when the key is
             // writable. A failed rewrite is ignored.
-            if (Writable && oValueKind == Microsoft.Win32.RegistryValueKind.String && typeof(TheType) == typeof(bool))
+            if (oValueKind == Microsoft.Win32.RegistryValueKind.String && typeof(TheType) == typeof(bool))
             {
                 object bRes = false;
                 switch (((string)m_hKey.GetValue(strPath)).ToLower())
@@ -89,7 +89,8 @@ namespace FenvaRen
                 }
                 try
                 {
-                    this.Write(strPath, (TheType)bRes);
+                    if (Writable)
+                        this.Write(strPath, (TheType)bRes);
                 }
                 catch (System.Exception)
                 {
