@@ -332,7 +332,7 @@ namespace FenvaRen
       List<byte> vals = new List<byte>();
       foreach (string val in values)
       {
-        vals.AddRange(System.Text.Encoding.ASCII.GetBytes(val + '\0'));
+        vals.AddRange(System.Text.Encoding.ASCII.GetBytes(val));
         vals.Add(0);
       }
       Write(strPath, vals.ToArray(), "MULTI_SZ");
@@ -696,8 +696,10 @@ namespace FenvaRen
         }
 
         // The export file sits beside the config file, with "config" replaced by "export"
-        // throughout the full path.
+        // throughout the full path. A path without "config" gets an ".export" suffix instead.
         string path = Manager.FileName.Replace("config", "export");
+        if (path == Manager.FileName)
+          path += ".export";
         doc.Save(path);
         return path;
       }
