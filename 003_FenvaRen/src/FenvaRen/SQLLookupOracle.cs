@@ -257,7 +257,7 @@ namespace FenvaRen
             table[SQLLookupQ.TIMESTAMP_FUNCTION] = new string[] { "SYSTIMESTAMP" };
 
             table[SQLLookupQ.SELECT_JOBHISTORY_FORMAT] = new string[] {
-            "SELECT * FROM (SELECT started, ended, result FROM Robo311_RUN WHERE SCHED_NAME = 'RoboScheduler0311' AND JOB_NAME = '{0}' AND JOB_GROUP = '{1}' AND started is not null FETCH FIRST 100 ROWS ONLY) ORDER BY started DESC "
+            "SELECT * FROM (SELECT started, ended, result FROM Robo311_RUN WHERE SCHED_NAME = 'RoboScheduler0311' AND JOB_NAME = '{0}' AND JOB_GROUP = '{1}' AND started is not null ORDER BY started DESC FETCH FIRST 100 ROWS ONLY) ORDER BY started DESC "
             };
 
             table[SQLLookupQ.DEFAULT_PAGE_GET_JOBS] = new string[] { @"select
@@ -287,7 +287,7 @@ namespace FenvaRen
 ROBO311_RUN.started AS Started, 
 CASE 
     WHEN ROBO311_RUN.ended IS NULL THEN 'Running' 
-    ELSE SUBSTR(CAST(ROBO311_RUN.ended - ROBO311_RUN.started as VARCHAR2(100)), 21, 12)
+    ELSE SUBSTR(CAST(ROBO311_RUN.ended - ROBO311_RUN.started as VARCHAR2(100)), 12, 12)
 END AS Duration, 
 dm.message AS Message, 
 ROBO311_RUN.result as Result
