@@ -46,10 +46,10 @@ namespace FenvaRen
             // directory.
             if (systemKeyDir.Length > 0 && storeKeyDir != systemKeyDir)
             {
-                List<string> keyDict = new List<string>(keyFiles);
+                List<string> keyDict = new List<string>(Array.ConvertAll(keyFiles, f => Path.GetFileName(f)));
                 foreach (string keyFile in Directory.GetFiles(systemKeyDir, "*"))
                 {
-                    if (!keyDict.Contains(keyFile))
+                    if (!keyDict.Contains(Path.GetFileName(keyFile)))
                     {
                         string key = Path.GetFileName(keyFile);
                         SBSSHKeyStorage.TElSSHKey privateKey = new SBSSHKeyStorage.TElSSHKey();
@@ -217,6 +217,7 @@ namespace FenvaRen
                 p.Start();
                 p.BeginOutputReadLine();
                 p.StandardInput.Write(keyContents);
+                p.StandardInput.Close();
                 // WaitForExit without a timeout also waits for the redirected output to be fully
                 // read, so isValid is final once it returns.
                 p.WaitForExit();
