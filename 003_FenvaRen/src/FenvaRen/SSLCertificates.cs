@@ -98,8 +98,8 @@ namespace FenvaRen
         void SSLCertificates_MouseUp(object sender, MouseEventArgs e)
         {
             // Detached for the rest of this click so a nested mouse-up cannot enter the handler
-            // again; it is attached again at the end of the delegate, but only when the click was
-            // over the grid.
+            // again; it is attached again at the end of the delegate when the click was over the
+            // grid, and at once otherwise.
             this.MouseUp -= new MouseEventHandler(SSLCertificates_MouseUp);
 
             Control child = GetChildAtPoint(e.Location);
@@ -136,12 +136,17 @@ namespace FenvaRen
                             // Each row carries the menu that fits its kind (CSR, CER or PFX), set
                             // in LoadSettings.
                             DataGridViewRow gridrow = dataGridViewCertificates.Rows[hittest.RowIndex];
+                            mouseLocation = new DataGridViewCellEventArgs(hittest.ColumnIndex, hittest.RowIndex);
                             gridrow.ContextMenuStrip.Show(Cursor.Position);
 						}
                     }
 
                     this.MouseUp += new MouseEventHandler(SSLCertificates_MouseUp);
                 }));
+            }
+            else
+            {
+                this.MouseUp += new MouseEventHandler(SSLCertificates_MouseUp);
             }
         }
 
@@ -550,16 +555,15 @@ namespace FenvaRen
                 if (DialogResult.OK == MessageBox.Show(this, "Are you sure you want to delete this certificate: " + rowTemp.Cells[0].Value, strProgramTitle, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning))
                 {
                     string strCertName = string.Format("{0}.{1}", rowTemp.Cells[0].Value, ext);
+                    // The certificate in use is refused before anything is removed.
+                    if (readOnly && Default == strCertName)
+                    {
+                        MessageBox.Show("Cannot delete certificate that is in use", strProgramTitle);
+                        return;
+                    }
                     m_SSLRegistry.DeleteStoredFiles("SSL Certificates", strCertName);
-                    // The file is already deleted before this check, so the "in use" message
-                    // appears after removal.
                     if (Default == strCertName)
                     {
-                        if(readOnly)
-                        {
-                            MessageBox.Show("Cannot delete certificate that is in use", strProgramTitle);
-                            return;
-                        }
                         // In registry mode a deleted default is cleared, so LoadSettings writes a
                         // new one on the next load.
                         if (!UseDefault && m_FTPRegistry != null)
@@ -700,7 +704,8 @@ namespace FenvaRen
         private void dataGridViewCertificates_CellMouseClick(object sender, DataGridViewCellMouseEventArgs e)
 		{
 			// Make sure we are handling an automatically enforced check box 
-			if ( e.Button == MouseButtons.Left && e.ColumnIndex == 2 && e.RowIndex >= 0 )
+			if ( e.Button == MouseButtons.Left && e.ColumnIndex == 2 && e.RowIndex >= 0 &&
+				dataGridViewCertificates[2, e.RowIndex] is DataGridViewCheckBoxCell )
 			{
                 // In memory mode a locked grid means the default is in use, so it cannot be
                 // switched; in registry mode the click goes through.
