@@ -203,8 +203,8 @@ namespace FenvaRen.Schedule
         }
 
         /// <summary>
-        /// The guard here is !default_ &amp;&amp; ..., so assigning PagerTo on the Default group
-        /// has no effect.
+        /// Follows the same rule as the other setters; on the Default group the value is stored
+        /// as given.
         /// </summary>
         public string PagerTo
         {
@@ -214,9 +214,9 @@ namespace FenvaRen.Schedule
             }
             set
             {
-                if (!default_ && pager_to != value)
+                if (pager_to != value)
                 {
-                    if (value == Default.PagerTo)
+                    if (!default_ && value == Default.PagerTo)
                     {
                         m_Store.Update<Group, string>("Job_group", job_group, "pager_to", DBNull.Value);
                         pager_to = null;
@@ -253,7 +253,7 @@ namespace FenvaRen.Schedule
         }
 
         /// <summary>
-        /// As with PagerTo, the setter skips the Default group entirely.
+        /// As with PagerTo, the Default group stores the value as given.
         /// </summary>
         public string MessageBody
         {
@@ -263,9 +263,9 @@ namespace FenvaRen.Schedule
             }
             set
             {
-                if (!default_ && message_body != value)
+                if (message_body != value)
                 {
-                    if (value == Default.MessageBody)
+                    if (!default_ && value == Default.MessageBody)
                     {
                         m_Store.Update<Group, string>("Job_group", job_group, "message_body", DBNull.Value);
                         message_body = null;
