@@ -151,6 +151,7 @@ namespace FenvaRen.Schedule
 
             if (dgv != null)
             {
+              runid = 0;
               Action myaction = () => { UpdateWithResult(); };
               if (dgv.InvokeRequired)
                 dgv.Invoke(myaction);
