@@ -21,6 +21,7 @@ namespace FenvaRen.Schedule
     IScheduler scheduler;
     DataGridView m_jobView;
     Thread m_connectorThread;
+    List<DataGridViewRow> m_rows = new List<DataGridViewRow>();
 
     public JobListProcess(DataGridView view, IScheduler sched)
     {
@@ -45,23 +46,16 @@ namespace FenvaRen.Schedule
     /// <param name="e"></param>
     void m_jobView_RowsRemoved(object sender, DataGridViewRowsRemovedEventArgs e)
     {
-      // The indexes are checked against the current row count, and the loop stops at the end of
-      // the collection rather than indexing past it.
-      for (int rowIdx = e.RowIndex; rowIdx < e.RowIndex + e.RowCount; rowIdx++)
+      // The event fires after removal, so the removed rows are found as tracked rows that no
+      // longer belong to a grid.
+      foreach (DataGridViewRow row in m_rows.Where(r => r.DataGridView == null).ToList())
       {
-        if (m_jobView.Rows.Count > rowIdx)
-        {
-          if (m_jobView.Rows[rowIdx] != null)
-          {
-            Object resultreader = m_jobView.Rows[rowIdx].Tag;
-            // remove before dispose - or may see events...
-            m_jobView.Rows[rowIdx].Tag = null;
-            if (resultreader is IDisposable)
-              (resultreader as IDisposable).Dispose();
-          }
-        }
-        else // bail before causing an exception
-          break;
+        m_rows.Remove(row);
+        Object resultreader = row.Tag;
+        // remove before dispose - or may see events...
+        row.Tag = null;
+        if (resultreader is IDisposable)
+          (resultreader as IDisposable).Dispose();
       }
     }
 
@@ -77,6 +71,7 @@ namespace FenvaRen.Schedule
       for (int rowIdx = e.RowIndex; rowIdx < e.RowIndex + e.RowCount; rowIdx++ )
       {
         DataGridViewRow row = m_jobView.Rows[rowIdx];
+        m_rows.Add(row);
         if (row.Tag is JobKey)
         {
           // create the JobEntryProcess to watch the pipe, logging and progress
@@ -107,10 +102,13 @@ namespace FenvaRen.Schedule
         while (m_bRun)  // loops until signaled to stop
         {
           bool connected = false;
+          List<object> tags;
           try
           {
             // loop looking for running jobs, we need to know for pipe reader status update
             last = new HashSet<JobKey>(RoboSchedulerProxyFactory.SchedulerExtensions.RunningJobs());
+            tags = (List<object>)m_jobView.Invoke(new Func<List<object>>(() =>
+              m_jobView.Rows.Cast<DataGridViewRow>().Select(r => r.Tag).ToList()));
           }
           catch {
             // This also covers SchedulerExtensions not yet being set by GetProxy. The loop backs
@@ -118,11 +116,11 @@ namespace FenvaRen.Schedule
             Thread.Sleep(5*1000); // if couldn't get list of running jobs, must be after a restart
             continue;
           }
-          foreach (DataGridViewRow row in m_jobView.Rows)
+          foreach (object tag in tags)
           {
             // if the row has a JobEntryProcess at Tag, it is running locally on behalf of this
             // scheduler, connect to the named pipe
-            JobEntryProcess jp = row.Tag as JobEntryProcess;
+            JobEntryProcess jp = tag as JobEntryProcess;
             if (jp != null)
             {
               try
