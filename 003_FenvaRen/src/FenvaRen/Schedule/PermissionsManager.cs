@@ -102,7 +102,7 @@ namespace FenvaRen.Schedule
     public bool Execute { get { return CheckAccess(Permission.Execute); } }
     public bool Read { get { return CheckAccess(Permission.Read); } }
     public bool Delete { get { return CheckAccess(Permission.Delete); } }
-    public bool Write { get { return CheckAccess(Permission.Execute); } }
+    public bool Write { get { return CheckAccess(Permission.Write); } }
     public bool Grant { get { return CheckAccess(Permission.Grant); } }
   }
 }
