@@ -73,7 +73,7 @@ namespace FenvaRen.Schedule
         BinaryClientFormatterSinkProvider CProvider = new BinaryClientFormatterSinkProvider(props, null);
  
         channel = new TcpClientChannel(props, CProvider);
-        ChannelServices.RegisterChannel(channel, true);
+        ChannelServices.RegisterChannel(channel, Secured);
       }
 
       // Activator.GetObject builds the proxy without contacting the server. The first remote call
