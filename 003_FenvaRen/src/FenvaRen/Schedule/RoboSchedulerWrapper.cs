@@ -88,39 +88,35 @@ namespace FenvaRen.Schedule {
         }
 
         /// <summary>
-        /// Returns the "runid" of the job currently executing with this group and name, or 0 if it
-        /// is not running or the lookup fails. Pruning treats 0 as nothing to protect.
+        /// Returns the run ids, as text, of every executing job with this name in any group.
         /// </summary>
-        private int GetCurrentRun(string group, string job) {
+        private HashSet<string> GetCurrentRuns(string job) {
+            var ret = new HashSet<string>();
             try {
-                var current = new JobKey(job, group);
                 foreach (var it in m_sched.CurrentlyExecutingJobs) {
-                    if (it.JobDetail.Key.Equals(current)) {
-                        return it.MergedJobDataMap.GetIntValueFromString("runid");
+                    if (it.JobDetail.Key.Name == job) {
+                        ret.Add(it.MergedJobDataMap.GetIntValueFromString("runid").ToString());
                     }
                 }
             } catch(Exception e) {
                 log.Error("Could not get current run id while pruning", e);
             }
-            return 0;
+            return ret;
         }
 
         void prune_files(string group, string path, DateTime maxmod) {
             var p = new System.IO.DirectoryInfo(path);
             foreach(var child in p.EnumerateDirectories()) {
                 var files = child.GetFiles();
-                // Each subfolder name is used as a job name in this group, so only the running
-                // job's own folder is protected.
-                var current = GetCurrentRun(group, child.Name);
-                if(current > 0) {
+                var running = GetCurrentRuns(child.Name);
+                if(running.Count > 0) {
                     // ignore those for the current run
-                    var currentString = current.ToString();
                     foreach(var f in files) {
-                        // Log files whose name begins with the current run id before "_" or "."
+                        // Log files whose name begins with a current run id before "_" or "."
                         // are kept whatever their age. Example: "42_x.log" is skipped while run 42
                         // is executing.
                         var parts = f.Name.Split(new char[] { '_', '.' });
-                        if(f.LastWriteTimeUtc < maxmod && currentString != parts[0]) {
+                        if(f.LastWriteTimeUtc < maxmod && !running.Contains(parts[0])) {
                             try {
                                 f.Delete();
                             }
@@ -152,13 +148,12 @@ namespace FenvaRen.Schedule {
             foreach (var child in p.EnumerateDirectories())
             {
                 var dirs = child.GetDirectories();
-                var current = GetCurrentRun(group, child.Name);
-                if(current > 0) {
-                    var currentString = current.ToString();
+                var running = GetCurrentRuns(child.Name);
+                if(running.Count > 0) {
                     foreach(var d in dirs) {
                         // Inside a job folder, run folders are named by run id, so the folder of
                         // the executing run is never deleted.
-                        if(d.LastWriteTimeUtc < maxmod && currentString != d.Name) {
+                        if(d.LastWriteTimeUtc < maxmod && !running.Contains(d.Name)) {
                             try {
                                 d.Delete(true);
                             }
@@ -221,6 +216,7 @@ namespace FenvaRen.Schedule {
             // The data and log folders and the run table are pruned once per group, each time with
             // that group's cutoff.
             foreach (var vals in periods) {
+                try {
                 var data = ScheduleStore.Store.Registry.FWDataDir;
                 var logs = ScheduleStore.Store.Registry.FWLogDir;
 
@@ -239,6 +235,10 @@ namespace FenvaRen.Schedule {
                 }
                 catch(Exception e1) {
                     log.Error("Could not prune old runs", e1);
+                }
+                }
+                catch(Exception e3) {
+                    log.Error("Could not prune group " + vals.Key, e3);
                 }
             }
 
@@ -1055,6 +1055,9 @@ namespace FenvaRen.Schedule {
                     var r1 = logon.Split('\\');
                     if (r1.Length == 1) {
                         r1 = logon.Split('@');
+                        if (r1.Length == 2) {
+                            r1 = new String[] { r1[1], r1[0] };
+                        }
                     }
 
                     if (r1.Length == 1) {
