@@ -287,8 +287,8 @@ namespace FenvaRen.Schedule
     {
       get
       {
-        object objTemp = m_Store.ExecScalar("SELECT stamp FROM run WHERE id = @p1", m_nID);
-        if (objTemp == DBNull.Value)
+        object objTemp = m_Store.ExecScalar("SELECT stamp FROM ROBO311_RUN WHERE id = @p1", m_nID);
+        if (objTemp == null || objTemp == DBNull.Value)
         {
           m_stamp = DateTime.MinValue;
         }
@@ -601,7 +601,10 @@ namespace FenvaRen.Schedule
     /// </summary>
     public void Dispose()
     {
-      this.m_Store.m_Runs.Remove(this.m_nID);
+      lock (this.m_Store.m_Runs)
+      {
+        this.m_Store.m_Runs.Remove(this.m_nID);
+      }
     }
 
     /// <summary>
