@@ -45,7 +45,8 @@ namespace FenvaRen.Schedule
         {
             // this could have been changed since boot
 
-            object dd = config.AppSettings.Settings["data_dir"].Value;
+            var dataDirSetting = config.AppSettings.Settings["data_dir"];
+            object dd = dataDirSetting == null ? null : dataDirSetting.Value;
             if (dd == null)
             {
                 return Path.Combine(DataDir, "FrameWork", "data");
@@ -493,12 +494,12 @@ namespace FenvaRen.Schedule
                 {
                     var FrameWorkReg = new RoboConfigManager<RoboRegConfig>("Robo-FTP 3.9", ConfigScope.admin, false);
                     DbCommand select;
-                    using (var memberships = ExecQuery("Select distinct(job_group) from ROBO311_JOB_DETAILS WHERE JOB_GROUP != 'Default'", out select))
+                    using (var memberships = ExecQuery("Select distinct(tag) from job WHERE tag is not null and tag != 'Default'", out select))
                     {
                         foreach (DbDataRecord record in memberships)
                         {
                             const string INSERT_JOG_GROUPS_BLANK_RECORD = "INSERT INTO ROBO311_JOB_GROUPS (job_group) values ( @p1 );";
-                            // The non-Default groups already present in ROBO311_JOB_DETAILS get a
+                            // The non-Default tags used by old jobs get a
                             // row holding only their name.
                             ExecNonQuery(INSERT_JOG_GROUPS_BLANK_RECORD, memberships[0]);
                         }
