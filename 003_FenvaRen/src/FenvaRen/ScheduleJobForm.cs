@@ -344,20 +344,20 @@ namespace FenvaRen
       {
         strDates = "?";
         // The combo box text is parsed as a DayOfWeek name with case ignored. Its enum value
-        // (Sunday = 0) is written straight into the day-of-week field.
+        // (Sunday = 0) is raised by one for the cron day-of-week field (Sunday = 1).
         DayOfWeek WeekDay = (DayOfWeek)System.Enum.Parse(typeof(DayOfWeek), Weekdays_combobox.SelectedItem.ToString(), true);
         if (Weeks_comboBox.SelectedItem.ToString() == "Last")
         {
-          // "L" after the day number means the last such weekday of the month. Example: Friday (5)
-          // gives "5L".
-          strDayofWeek = ((int)WeekDay).ToString() + "L";
+          // "L" after the day number means the last such weekday of the month. Example: Friday (6)
+          // gives "6L".
+          strDayofWeek = ((int)WeekDay + 1).ToString() + "L";
         }
         else
         {
           // The "#" form picks the nth such weekday of the month. The index is 0 for "Every", so
           // "First" is 1, giving for example "2#1" for the first Monday. Choosing "Every" gives
           // "#1" as well.
-          strDayofWeek = ((int)WeekDay).ToString() + "#" + (Weeks_comboBox.SelectedIndex + 1).ToString();
+          strDayofWeek = ((int)WeekDay + 1).ToString() + "#" + (Weeks_comboBox.SelectedIndex + 1).ToString();
         }
       }
       else
@@ -542,6 +542,7 @@ namespace FenvaRen
           serializedSchedule.NearestWeekday = DatesNearestWeekday_checkBox.Checked;
           serializedSchedule.LastWeekday = DatesLastWeekday_checkBox.Checked;
         }
+        serializedSchedule.Months = SelectedMonths();
 
         job.JobDataMap.Add("uistate", serializedSchedule.Serialize());
 
