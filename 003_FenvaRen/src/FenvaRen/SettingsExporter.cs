@@ -60,7 +60,7 @@ namespace FenvaRen
 
         /// <summary>
         /// Recursively adds the children of exportPathInfo. The export flags only filter at depth
-        /// 0, except the FrameWork\ini rule, which applies at any depth. Once a directory passes,
+        /// 0, except the FrameWork\ini and PGP Keys rules, which apply at any depth. Once a directory passes,
         /// its contents are taken whole, apart from the exclude prefixes.
         /// </summary>
         private static void ZipDirectory(ZipOutputStream zipStream, ZipEntryFactory eFact, DirectoryInfo exportPathInfo, int item, string message, int count, ILog logger, BackgroundWorker backgroundWorker, RoboXMLConfig config, string excludeLogs, string excludeDebug, string excludeData, string excludeAspTemp, int depth, bool exportConfig, bool exportPGP, bool exportScheduler, bool exportFiles, ref string datadir, ref DateTime dtData)
@@ -79,6 +79,7 @@ namespace FenvaRen
                 // SchedulerService.sdf is never taken at depth 0.
                 if(exportConfig && depth==0 && (fsInfo.Name == "export.xml" || fsInfo.Name == "config.xml") ||
                     exportPGP && depth == 0 && (fsInfo.Name == "PGP Keys") ||
+                    exportPGP && fsInfo.FullName.Contains(Path.DirectorySeparatorChar + "PGP Keys" + Path.DirectorySeparatorChar) ||
                     exportScheduler && depth == 0 && (fsInfo.Name == "SchedulerExport.sdf" || fsInfo.Name == "FrameWork") || 
                     exportScheduler && fsInfo.FullName.Contains(@"\FrameWork\ini") ||
                     exportFiles && fsInfo.Name != "export.xml" && fsInfo.Name != "config.xml" && fsInfo.Name != "PGP Keys" && fsInfo.Name != "SchedulerService.sdf" && fsInfo.Name != "SchedulerExport.sdf" && fsInfo.Name != "FrameWork")
