@@ -2015,6 +2015,14 @@ namespace FenvaRen
                 return false;
             }
 
+            int nPortCheck, nTimeoutCheck;
+            if (!int.TryParse(FTPPort_textBox.Text, out nPortCheck) || !int.TryParse(Timeout_textBox.Text, out nTimeoutCheck))
+            {
+                MessageBoxEx.Show(this, "Connect port and timeout must be whole numbers. ",
+                    strProgramTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
+            }
+
             /* we're done with site name validation and can now save */
 
             IConfigManager siteRegistry;
@@ -2249,6 +2257,8 @@ namespace FenvaRen
             {
                 this.EnableAmazonS3View(false);
             }
+            ASCII_radioButton.Enabled = true;
+            Binary_radioButton.Enabled = true;
             //
             // Set boolean flags according to the chosen server type.
             //
@@ -2915,8 +2925,8 @@ namespace FenvaRen
                                             strProgramTitle, MessageBoxButtons.OK, MessageBoxIcon.None);
 
                                         // restore to user settings, which also allows them to save the settings
-                                        PassiveMode_checkBox.Checked = b;
                                         ServerType_comboBox.SelectedItem = s;
+                                        PassiveMode_checkBox.Checked = b;
                                         FTPPort_textBox.Text = port;
                                     }
                                 }
