@@ -21,8 +21,9 @@ namespace FenvaRen
                     }, null);
             },
             null,
-            delay,
+            TimeSpan.FromMilliseconds(-1),
             TimeSpan.FromMilliseconds(-1));
+            timer.Change(delay, TimeSpan.FromMilliseconds(-1));
         }
     }
 }
