@@ -142,16 +142,16 @@ public partial class __Global
   /// </summary>
   public static byte[] WritePrimitiveListSeq(byte Tag, TElByteArrayList Strings)
   {
-    ushort i = 0;
+    int i = 0;
     for (int i_ = 0; i_ < Strings.Count; i_++)
     {
-      i = (ushort)(i + (Strings[i_]?.Length ?? 0));
+      i = i + (Strings[i_]?.Length ?? 0);
     }
     byte[] sz = default, r = default;
     int ri;
     try
     {
-      sz = WriteSize(i);
+      sz = WriteSize((uint)i);
       Global.SetLength(ref r, 1 + (sz?.Length ?? 0) + i);
       r[0] = Tag;
       Global.SBMove(sz, 0, r, 1, sz?.Length ?? 0);
@@ -173,16 +173,16 @@ public partial class __Global
 
   public static byte[] WritePrimitiveArraySeq(byte Tag, byte[][] Strings)
   {
-    ushort i = 0;
+    int i = 0;
     for (int i_ = 0; i_ < (Strings?.Length ?? 0); i_++)
     {
-      i = (ushort)(i + (Strings[i_]?.Length ?? 0));
+      i = i + (Strings[i_]?.Length ?? 0);
     }
     byte[] sz = default, r = default;
     int ri;
     try
     {
-      sz = WriteSize(i);
+      sz = WriteSize((uint)i);
       Global.SetLength(ref r, 1 + (sz?.Length ?? 0) + i);
       r[0] = Tag;
       Global.SBMove(sz, 0, r, 1, sz?.Length ?? 0);
@@ -384,7 +384,8 @@ public partial class __Global
 
   /// <summary>
   /// DER length prefix. Below 128 it is one byte (100 gives 64). Up to 255 it is 0x81 plus one byte
-  /// (200 gives 81 C8). Otherwise it is 0x82 plus two big-endian bytes (300 gives 82 01 2C).
+  /// (200 gives 81 C8). Up to 65535 it is 0x82 plus two big-endian bytes (300 gives 82 01 2C);
+  /// larger sizes take 0x83 or 0x84 plus three or four bytes.
   /// </summary>
   public static byte[] WriteSize(uint Size)
   {
@@ -400,12 +401,23 @@ public partial class __Global
       WriteSize[0] = 0x81;
       WriteSize[1] = (byte)Size;
     }
-    else
+    else if (Size < 0x10000)
     {
       Global.SetLength(ref WriteSize, 3);
       WriteSize[0] = 0x82;
       WriteSize[1] = (byte)(Size >> 8);
       WriteSize[2] = (byte)(Size & 0xFF);
+    }
+    else
+    {
+      int n = Size < 0x1000000 ? 3 : 4;
+      Global.SetLength(ref WriteSize, n + 1);
+      WriteSize[0] = (byte)(0x80 + n);
+      for (int k = n; k > 0; k--)
+      {
+        WriteSize[k] = (byte)(Size & 0xFF);
+        Size = Size >> 8;
+      }
     }
     return WriteSize;
   }
