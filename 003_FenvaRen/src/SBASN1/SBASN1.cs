@@ -150,6 +150,8 @@ namespace SBASN1
                 };
             // Trims trailing zero bytes from the result. The loop stops at the first non-zero
             // byte, so at least one of the bytes it scans must be non-zero.
+            TmpIndex--;
+            TagSize = TagSize - 1;
             while (RealTag[TmpIndex] == 0) {
                 TmpIndex--;
                 TagSize = TagSize - 1;
