@@ -434,7 +434,8 @@ namespace SBASN1Tree
 			    }
 			    else
 			    {
-				    AData = GetContent();
+				    if (!UnknownSize())
+					    AData = GetContent();
 				    Buffer[StartIndex] = FTagId;
 				    Buffer[StartIndex + 1] = 0x80;
 				    int n1 = (int)SBUtils.__Global.Min(DataSize, AData == null ? 0 : AData.Length);
@@ -590,13 +591,12 @@ namespace SBASN1Tree
 				    if (FOnContentWriteBegin != null)
 					    FOnContentWriteBegin(this);
 				    long n;
-				    // Reads until the source returns 0. Offset 0 is passed on every call, so this
-				    // loop moves forward only for sources that read sequentially, such as a stream
-				    // of unknown size. A source that honours the offset would keep returning the
-				    // same bytes.
+				    // Reads until the source returns 0. The count read so far is passed as the
+				    // offset, so sources that honour the offset move forward as well as sources
+				    // that read sequentially, such as a stream of unknown size.
 				    do
 				    {
-					    n = FDataSource.Read(ABuffer, 0, (ABuffer == null ? 0 : ABuffer.Length), 0);
+					    n = FDataSource.Read(ABuffer, 0, (ABuffer == null ? 0 : ABuffer.Length), ADataSize);
 					    ADataSize += n;
 					    if (n > 0)
 					    {
@@ -665,10 +665,12 @@ namespace SBASN1Tree
 					    long ReadCount;
 					    SBUtils.__Global.SetLength(ref ABuffer, 0x8000);
 					    // Reads in chunks of at most 32 KiB at increasing offsets until the
-					    // declared size has been written.
+					    // declared size has been written or the source returns no more data.
 					    while (APos < DataSize)
 					    {
 						    ReadCount = FDataSource.Read(ABuffer, 0, (int)SBUtils.__Global.Min(0x8000, (DataSize - APos)), APos);
+						    if (ReadCount <= 0)
+							    break;
 						    Stream.Write(ABuffer, 0, (int)ReadCount);
 						    APos += ReadCount;
 					    }
