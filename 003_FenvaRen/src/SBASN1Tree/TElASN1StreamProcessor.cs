@@ -203,8 +203,13 @@ namespace SBASN1Tree
 					{
 						long l1 = SBUtils.__Global.Min(LCount, (long)(FTmpBuffer != null ? FTmpBuffer.Length : 0));
 						// Read may return fewer bytes than asked; the loop repeats until the whole
-						// skip is consumed.
+						// skip is consumed or the stream ends.
 						l1 = FInputStream.Read(FTmpBuffer, 0, (int)l1);
+						if (l1 <= 0)
+						{
+							Count -= LCount;
+							break;
+						}
 						LCount -= l1;
 						FCurrOffset += l1;
 
@@ -285,6 +290,8 @@ namespace SBASN1Tree
 					int LWorkLen = (int)SBUtils.__Global.Min(Count, (long)(FTmpBuffer != null ? FTmpBuffer.Length : 0));
 
 					LWorkLen = FInputStream.Read(FTmpBuffer, 0, LWorkLen);
+					if (LWorkLen <= 0)
+						break;
 
 					bool LSkip = false;
 					if (LWorkLen > 0)
