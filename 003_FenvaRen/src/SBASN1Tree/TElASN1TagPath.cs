@@ -68,6 +68,7 @@ namespace SBASN1Tree
 					object tempLItem = LItem;
 					SBUtils.__Global.FreeAndNil(ref tempLItem);
 					LItem = (TElASN1TagPathElement)tempLItem;
+					throw;
 				}
 			}
 		}
