@@ -556,7 +556,7 @@ throw new EElAlgorithmIdentifierError("Unsupported algorithm parameters");
 				s = (TElASN1SimpleTag)f.GetField(f.AddField(false));
 				s.TagId = (byte)RSAAlgorithmConsts.SB_ASN1_NULL;
 			}
-			if (this.HashAlgorithm != RSAAlgorithmConsts.SB_ALGORITHM_DGST_SHA1)
+			if (FMGFHashAlgorithm != RSAAlgorithmConsts.SB_ALGORITHM_DGST_SHA1)
 			{
 				f = (TElASN1ConstrainedTag)Tag.GetField(Tag.AddField(true));
 				f.TagId = ((int)TElRSAPSSParameter.prMaskGenAlgorithm | RSAAlgorithmConsts.ASN1_CLASS_CONTEXT_SPECIFIC | RSAAlgorithmConsts.ASN1_CONSTRUCTED);
@@ -569,7 +569,7 @@ throw new EElAlgorithmIdentifierError("Unsupported algorithm parameters");
 				f.TagId = (byte)RSAAlgorithmConsts.SB_ASN1_SEQUENCE;
 				s = (TElASN1SimpleTag)f.GetField(f.AddField(false));
 				s.TagId = (byte)RSAAlgorithmConsts.SB_ASN1_OBJECT;
-				s.Content = SBConstants.__Global.GetOIDByHashAlgorithm(FHashAlgorithm);
+				s.Content = SBConstants.__Global.GetOIDByHashAlgorithm(FMGFHashAlgorithm);
 				s = (TElASN1SimpleTag)f.GetField(f.AddField(false));
 				s.TagId = (byte)RSAAlgorithmConsts.SB_ASN1_NULL;
             }
