@@ -402,10 +402,8 @@ namespace SBArcBZip2
 			SBUtils.__Global.ReleaseArray(ref FBuffer);
 			
 			SBUtils.__Global.ReleaseString(ref FExtractionPath);
-			// A caller-assigned adapter is freed here along with the reader.
-			Obj = FFileSystemAdapter;
-			SBUtils.__Global.FreeAndNil(ref Obj);
-			FFileSystemAdapter = (TElCustomFileSystemAdapter) Obj;
+			// A caller-assigned adapter stays owned by the caller; only the reference is dropped.
+			FFileSystemAdapter = null;
 			
 			FExtractionStream = null;
 			
