@@ -136,9 +136,12 @@ namespace SBArcBZip2
 					// released right away. The copy is always freed in the finally block, even
 					// when the read fails.
 					fileResult = FSAdapter.GetFileStream(FileName, 1u, TSBFileShareMode.ssmDenyWrite, ref MemStr);
-					FinputStream = new MemoryStream();
-					SBStreams.__Global.CopyStream(MemStr, FinputStream, 0, MemStr.Length, true);
-					FinputStream.Position = 0;
+					if (fileResult == 0)
+					{
+						FinputStream = new MemoryStream();
+						SBStreams.__Global.CopyStream(MemStr, FinputStream, 0, MemStr.Length, true);
+						FinputStream.Position = 0;
+					}
 				}
 				finally
 				{
@@ -382,9 +385,13 @@ namespace SBArcBZip2
 			{
 				BytesCount = (int)(FFileSize - (long)FProcessed);
 			}
-			// If the source ends early, Read returns fewer bytes. A return of 0 adds no progress,
-			// so the outer loop would keep calling this method.
+			// If the source ends early, Read returns fewer bytes. A return of 0 trims the size to
+			// the bytes already read, so the outer loop ends.
 			BytesCount = FCompressionStream.Read(FBuffer, 0, BytesCount);
+			if (BytesCount == 0)
+			{
+				FFileSize = (long)FProcessed;
+			}
 			((TElBZip2CompressingUnit)(FProcessingUnits[0])).ProcessBlock(FBuffer, 0, ref BytesCount);
 			FProcessed = FProcessed + (ulong)BytesCount;
 			// The progress handler can set cancel to stop the work. The finally block in

@@ -228,8 +228,8 @@ namespace SBArcGZip
 
 		/// <summary>
 		/// Reads at most one 64 KiB block, clipped to the bytes still left: with FFileSize 100000
-		/// and 65536 done, this reads 34464. If Read returns 0 early, FProcessed stays the same and
-		/// the caller loops again.
+		/// and 65536 done, this reads 34464. If Read returns 0 early, the size is trimmed to the
+		/// bytes already read, so the caller's loop ends.
 		/// </summary>
 		protected internal void InternalUpdateCompression()
 		{
@@ -241,6 +241,10 @@ namespace SBArcGZip
 				bytesRead = (int)(FFileSize - (long)FProcessed);
 			}
 			bytesRead = FCompressionStream.Read(FBuffer, 0, bytesRead);
+			if (bytesRead == 0)
+			{
+				FFileSize = (long)FProcessed;
+			}
 			((TElGZipCompressingUnit)FProcessingUnits[0]).ProcessBlock(FBuffer, 0, ref bytesRead);
 			FProcessed = (ulong)((long)FProcessed + bytesRead);
 			// A progress handler can set cancel; the exception then passes through the finally in
@@ -484,9 +488,12 @@ namespace SBArcGZip
 				try
 				{
 					code = adapter.GetFileStream(FileName, 1, TSBFileShareMode.ssmDenyWrite, ref fileStream);
-					FInputStream = new System.IO.MemoryStream();
-					SBStreams.__Global.CopyStream(fileStream, FInputStream, 0, fileStream.Length, true);
-					FInputStream.Position = 0;
+					if (code == 0)
+					{
+						FInputStream = new System.IO.MemoryStream();
+						SBStreams.__Global.CopyStream(fileStream, FInputStream, 0, fileStream.Length, true);
+						FInputStream.Position = 0;
+					}
 				}
 				finally
 				{

@@ -1024,9 +1024,12 @@ namespace SBArcTar
                     try
                     {
                         Result = FSAdapter.GetFileStream(FilePath, 1u, SBCustomFSAdapter.TSBFileShareMode.ssmDenyWrite, ref InputStream);
-                        ResEntry.InputStream = new System.IO.MemoryStream();
-                        SBStreams.__Global.CopyStream(InputStream, ResEntry.InputStream, 0, InputStream.Length, true);
-                        ResEntry.InputStream.Position = 0;
+                        if ((Result == 0))
+                        {
+                            ResEntry.InputStream = new System.IO.MemoryStream();
+                            SBStreams.__Global.CopyStream(InputStream, ResEntry.InputStream, 0, InputStream.Length, true);
+                            ResEntry.InputStream.Position = 0;
+                        }
                     }
                     finally
                     {

@@ -725,6 +725,8 @@ namespace SBArcZip
 			if (((ulong)BufferSize > (Entry.FileSize - FProcessed)) && (BufferSize >= 0))
 				BufferSize = (int)(Entry.FileSize - FProcessed);
 			BufferSize = FCompressionStream.Read(FBuffer, 0, BufferSize);
+			if (BufferSize == 0)
+				throw new EElZipFatalError(124934, "Unexpected end of file data");
 			(FProcessingUnits[0] as TElZipProcessingUnit).ProcessBlock(FBuffer, 0, ref BufferSize);
 			FProcessed += (ulong)BufferSize;
 			_.DoProgress(FProcessed, Entry.FileSize, ref Cancel);
@@ -1182,7 +1184,7 @@ namespace SBArcZip
 					{
 						// Each step reads at most 65536 bytes. The loop ends once FProcessed
 						// reaches the FileSize measured in InternalBeginCompression. A stream that
-						// ends early would keep returning 0 and the loop would not advance.
+						// ends early stops the loop with an error.
 						while (FProcessed < Entry.FileSize)
 							_.InternalUpdateCompression(Entry);
 					}
