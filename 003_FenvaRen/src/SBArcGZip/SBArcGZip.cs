@@ -613,9 +613,7 @@ using SBDiskFSAdapter;
             SBUtils.__Global.ReleaseString(ref FExtractionPath);
             
 
-                        __tempObject27 = FFileSystemAdapter;
-            SBUtils.__Global.FreeAndNil(ref __tempObject27);
-            FFileSystemAdapter = (TElCustomFileSystemAdapter)__tempObject27;
+            FFileSystemAdapter = null;
 
 
             FExtractionStream = null;
@@ -831,8 +829,12 @@ using SBDiskFSAdapter;
                 }
                 Result = false;
             }
+            finally
+            {
+                FCheckingArchive = false;
+                FDiscardOutput = SavedDiscardOutput;
+            }
 
-            FDiscardOutput = SavedDiscardOutput;
             return Result;
         }
 
