@@ -317,12 +317,13 @@ namespace SBArcGZip
 			if (!(Source is TElGZipFileAttributes))
 				throw(new EElGZipError("Invalid type cast"));
 
-			// The extra field and ExtraFlag are not copied, so the target keeps its own values for
-			// both.
+			// The extra field is cloned, so the target does not share the source's array.
 			this.FName = Source.FName;
 			this.FModifyTime = Source.FModifyTime;
 			this.FSize = Source.FSize;
 			this.FFlag = Source.FFlag;
+			this.FExtraFlag = Source.FExtraFlag;
+			SetExtraField(Source.FExtraField);
 			this.FCRC16 = Source.FCRC16;
 			this.FCRC32 = Source.FCRC32;
 			this.FComment = Source.FComment;
