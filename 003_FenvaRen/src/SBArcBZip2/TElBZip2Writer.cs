@@ -193,8 +193,8 @@ namespace SBArcBZip2
 			SBStreams.__Global.CopyStream(Stream, FinputStream, 0, Stream.Length, true);
 			FinputStream.Position = 0;
 			FFileSize = FinputStream.Length;
-			// Returns false even when the stream was accepted.
-			return result;
+			// Returns true when the stream was accepted, like the file overload.
+			return true;
 		}
 		
 		/// <summary>

@@ -593,9 +593,8 @@ namespace SBArcGZip
 			FAttributes.FileSize = FInputStream.Length;
 			FAttributes.FileSystemCode = 11;
 			FFileSize = FInputStream.Length;
-			// This returns the initial false even on success, unlike the file overload, which
-			// returns true.
-			return result;
+			// This returns true on success, like the file overload.
+			return true;
 		}
 
 		/// <summary>
