@@ -621,13 +621,12 @@ namespace SBArcTar
         }
         
         /// <summary>
-        /// The result of the removal is ignored, so this overload returns true even when no entry
+        /// Removes the entry at APath with a case-sensitive match and returns false when no entry
         /// was found.
         /// </summary>
         public bool RemoveEntry(string APath)
         {
-            RemoveEntry(APath, true);
-            return true;
+            return RemoveEntry(APath, true);
         }
         
         /// <summary>

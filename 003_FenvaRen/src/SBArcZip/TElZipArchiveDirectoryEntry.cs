@@ -1708,13 +1708,13 @@ public partial class TElZipArchiveDirectoryEntry : SBArcBase.TElArchiveDirectory
     }
 
     /// <summary>
-    /// Always returns true, whether or not anything was removed.
+    /// Removes the entry at APath with a case-sensitive match and returns false when no entry
+    /// was found.
     /// </summary>
     public bool RemoveEntry(string APath)
     {
         TElZipArchiveDirectoryEntry with = this;
-        with.RemoveEntry(APath, true);
-        return true;
+        return with.RemoveEntry(APath, true);
     }
 
     public bool RemoveEntry(string APath, bool CaseSensitive)
