@@ -38,7 +38,7 @@ namespace SBArcTar
             switch (FType)
             {
                 case (char)0x30: result = TSBTarFileType.uftRegularFile; break;
-                case (char)0x31: result = TSBTarFileType.uftSymbolicLink; break;
+                case (char)0x32: result = TSBTarFileType.uftSymbolicLink; break;
                 case (char)0x33: result = TSBTarFileType.uftCharacterSpecial; break;
                 case (char)0x34: result = TSBTarFileType.uftBlockSpecial; break;
                 case (char)0x35: result = TSBTarFileType.uftDirectory; break;
@@ -58,7 +58,7 @@ namespace SBArcTar
             switch (Value)
             {
                 case TSBTarFileType.uftRegularFile: ch = (char)0x30; break;
-                case TSBTarFileType.uftSymbolicLink: ch = (char)0x31; break;
+                case TSBTarFileType.uftSymbolicLink: ch = (char)0x32; break;
                 case TSBTarFileType.uftCharacterSpecial: ch = (char)0x33; break;
                 case TSBTarFileType.uftBlockSpecial: ch = (char)0x34; break;
                 case TSBTarFileType.uftDirectory: ch = (char)0x35; break;
