@@ -115,6 +115,8 @@ namespace SBArcBZip2
 			// Read may return fewer bytes than asked; only the count actually read is passed on
 			// and added to FProcessed.
 			btold = FWorkStream.Read(FBuffer, 0, btold);
+			if (btold == 0)
+				throw new EElBZip2FatalError("Unexpected end of file data");
 			
 			try
 			{

@@ -257,6 +257,8 @@ using SBDiskFSAdapter;
             }
 
             Size = FWorkStream.Read(FBuffer, 0, Size);
+            if (Size == 0)
+                throw new EElGZipFatalError("Unexpected end of file data");
             try
             {
                 (FProcessingUnits[0] as TElGZipDecompressingUnit).ProcessBlock(FBuffer, 0, ref Size);

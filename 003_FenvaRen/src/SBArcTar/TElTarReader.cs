@@ -120,7 +120,7 @@ namespace SBArcTar
 			SBUtils.__Global.ReleaseString(ref FExtractionPath);
 			SBUtils.__Global.ReleaseString(ref FExtractionMask);
 			SBUtils.__Global.ReleaseString(ref FFilenamesCharset);
-			FreeObject(ref FFileSystemAdapter);
+			FFileSystemAdapter = null;
 			FExtractionStream = null;
 			base.Destroy();
 		}
@@ -557,6 +557,8 @@ namespace SBArcTar
 				ToProcess = FWorkStream.Read(FBuffer, 0, ToProcess);
 			else
 				ToProcess = Entry.FInputStream.Read(FBuffer, 0, ToProcess);
+			if (ToProcess == 0)
+				throw new EElTarFatalError("Unexpected end of file data");
 			try
 			{
 				(FProcessingUnits[0] as TElTarProcessingUnit).ProcessBlock(FBuffer, 0, ref ToProcess);
@@ -1238,6 +1240,7 @@ namespace SBArcTar
 			}
 			finally
 			{
+				Entry.ExtractionStream = null;
 				FreeObject(ref ExtractionStream);
 			}
 			return Result;

@@ -2020,7 +2020,7 @@ namespace SBArcZip
 
         /// <summary>
         /// The entry's ExtractionStream is set to a temporary memory stream. The stream is freed
-        /// afterwards, but the entry still refers to it. Directories are rejected.
+        /// afterwards and the entry's reference to it is cleared. Directories are rejected.
         /// </summary>
         public byte[] ExtractContents(TElZipArchiveDirectoryEntry Entry)
         {
@@ -2047,6 +2047,7 @@ namespace SBArcZip
             }
             finally
             {
+                Entry.ExtractionStream = null;
                 FreeAndNil(ref TempStream);
             }
             return result;
