@@ -51,9 +51,9 @@ namespace SBArcTar
                     if (!DoCompress)
                     {
                         // A handler declining gzip makes the caller copy the plain tar image
-                        // instead. Stream is switched to the temp stream so that the following
+                        // instead. The temp stream is copied into Stream so that the following
                         // copy still has data.
-                        Stream = this.FOutputTempStream;
+                        SBArcTar.__Global.CopyStreamPart(this.FOutputTempStream, ((long)(0)), Stream, ((long)(0)), this.FOutputTempStream.Length);
                         return;
                     }
 
@@ -89,7 +89,7 @@ namespace SBArcTar
                     if (!DoCompress)
                     {
                         // As with gzip, declining bzip2 falls back to the uncompressed tar image.
-                        Stream = this.FOutputTempStream;
+                        SBArcTar.__Global.CopyStreamPart(this.FOutputTempStream, ((long)(0)), Stream, ((long)(0)), this.FOutputTempStream.Length);
                         return;
                     }
 
@@ -1054,7 +1054,7 @@ namespace SBArcTar
             {
                 // The masks are cleared only by the call whose path was a mask, so nested
                 // recursive calls keep them in force.
-                if (SBStrUtils.__Global.IsFileMask(FilePath))
+                if (SBStrUtils.__Global.IsFileMask(Path))
                 {
                     this.FFileMask = "";
                     this.FDirectoryMask = "";
@@ -1335,8 +1335,10 @@ namespace SBArcTar
                     this.InternalUpdateCompression();
                 }
             }
-            finally
+            catch
             {
+                this.FCompressing = false;
+                throw;
             }
         }
 

@@ -2175,8 +2175,10 @@ namespace SBArcZip
 				_.InternalBeginCompression();
 				_.InternalUpdateCompression();
 			}
-			finally
+			catch
 			{
+				FCompressing = false;
+				throw;
 			}
 		}
 		
