@@ -196,6 +196,7 @@ namespace SBArcZip
     public TElZipStrongEncryptionEncryptingUnit()
     {
       FEncryptionAlgorithm = 0x660Eu;
+      FEncryptionKeySize = 128;
       FUseTripleDES = true;
       FHeadersSent = false;
       FFileCrypto = null;
