@@ -428,7 +428,7 @@ namespace SBArcZip
             uint Comp = default;
             // The method is read from the Zip64 end-of-central-directory record. Any value other
             // than deflate (8), deflate64 (9), bzip2 (12) or lzma (14) stops opening with a fatal
-            // error, including a stored directory that is only encrypted.
+            // error, except a stored (0) directory that is only encrypted.
             Comp = FZipProcessor.Zip64EndOfCentralDir.CompressionMethod;
             if ((Comp == 8) || (Comp == 9))
             {
@@ -452,7 +452,7 @@ namespace SBArcZip
                 (FProcessingUnits[0] as TElZipLzmaDecompressingUnit).OutputEvent = ZipCentralDirectoryOutput;
                 (FProcessingUnits[0] as TElZipLzmaDecompressingUnit).ProcessingEntry = null;
             }
-            else
+            else if ((Comp != 0) || (FZipProcessor.Zip64EndOfCentralDir.EncryptionAlgorithm == 0))
                 throw new EElZipFatalError(124933, "Compression algorithm is not supported");
             int I = default;
             if (FZipProcessor.Zip64EndOfCentralDir.EncryptionAlgorithm != 0)
@@ -877,10 +877,14 @@ namespace SBArcZip
 						        break;
 							}
                             // The loop ends when the compressed bytes are used up. A read that
-                            // returns 0 before that point would give the loop nothing to advance
-                            // on.
+                            // returns 0 before that point ends the extraction with an error.
                             while (FProcessed < Entry.CompressedSize)
+                            {
+                                ulong PrevProcessed = FProcessed;
                                 This.InternalUpdateExtraction(Entry);
+                                if (FProcessed == PrevProcessed)
+                                    throw new EElZipFatalError(124934, "Unexpected end of file data");
+                            }
                             InternalFinishExtraction(Entry);
                         }
                         finally
@@ -1019,8 +1023,7 @@ namespace SBArcZip
 
         /// <summary>
         /// Central headers complete an entry found earlier by local scanning, or create a new one.
-        /// A second central header with the same path, or one that matches an entry whose headers
-        /// are already loaded, becomes a new entry.
+        /// A second central header with the same path becomes a new entry.
         /// </summary>
         protected internal void ZipCentralFileHeaderLoaded(object Sender, TElZipCentralFileHeader Header)
         {
@@ -1059,7 +1062,7 @@ namespace SBArcZip
                 }
             }
             TElZipArchiveDirectoryEntry Entry = This.Directory.EntryWithPath(Filename);
-            if ((Entry == null) || Entry.CentralHeaderLoaded || Entry.LocalHeaderLoaded)
+            if ((Entry == null) || Entry.CentralHeaderLoaded)
                 Entry = This.Directory.AddNewEntry(Filename);
             if (Entry != null)
                 Entry.LoadFromCentralFileHeader(Header);
@@ -1136,11 +1139,11 @@ namespace SBArcZip
 
 
         /// <summary>
-        /// Moves the stream to the value of CompressedSize, measured from the start of the stream.
+        /// Skips CompressedSize bytes of file data, measured from the current stream position.
         /// </summary>
         protected internal void ZipFileData(object Sender, TElZipLocalFileHeader Header)
         {
-            FWorkStream.Seek(unchecked((long)(Header.CompressedSize)), SeekOrigin.Begin);
+            FWorkStream.Seek(unchecked((long)(Header.CompressedSize)), SeekOrigin.Current);
         }
 
 
@@ -1804,7 +1807,7 @@ namespace SBArcZip
             FEncryptingCertificates = null;
             FCentralDirHashFunction = null;
             FCryptoProviderManager = null;
-            FreeAndNil(ref FFileSystemAdapter);
+            FFileSystemAdapter = null;
             if (FFreeStub)
                 FreeAndNil(ref FStubStream);
             FreeAndNil(ref FMaker);
@@ -2098,7 +2101,12 @@ namespace SBArcZip
                 FOverallTotal = Entry.CompressedSize;
                 This.InternalBeginExtraction(Entry, true);
                 while (FProcessed < Entry.CompressedSize)
+                {
+                    ulong PrevProcessed = FProcessed;
                     This.InternalUpdateExtraction(Entry);
+                    if (FProcessed == PrevProcessed)
+                        throw new EElZipFatalError(124934, "Unexpected end of file data");
+                }
                 InternalFinishExtraction(Entry);
             }
             // With no hash available, as for a directory that was never hashed, the result is
@@ -2174,6 +2182,10 @@ namespace SBArcZip
                 if (SBUtils.__Global.DefaultExceptionHandler(E))
                     throw;
                 result = false;
+            }
+            finally
+            {
+                FCheckingArchive = false;
             }
             FDiscardOutput = OldDiscardOutput;
             return result;

@@ -399,15 +399,15 @@ namespace SBZipEntities
     }
 
     /// <summary>
-    /// With no data handler attached, the data is skipped by seeking to the compressed size
-    /// measured from the stream's start, not from the data offset.
+    /// With no data handler attached, the data is skipped by seeking past the compressed size
+    /// from the current position, the data offset.
     /// </summary>
     protected void DoFileData(TElZipLocalFileHeader Header)
     {
       if (FOnFileData != null)
         FOnFileData(this, Header);
       else
-        FInputStream.Seek((long)Header.CompressedSize, SeekOrigin.Begin);
+        FInputStream.Seek((long)Header.CompressedSize, SeekOrigin.Current);
     }
 
     protected void DoFileHeadersLoaded()
