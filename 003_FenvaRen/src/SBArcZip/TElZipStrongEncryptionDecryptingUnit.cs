@@ -578,6 +578,7 @@ namespace SBArcZip
 			SBUtils.__Global.SetLength(ref FHeaderData, 0);
 			SBUtils.__Global.SetLength(ref FRecipientHashes, 0);
 			SBUtils.__Global.SetLength(ref FRecipientKeyBlobs, 0);
+			FRecipientCount = 0;
 			object Obj;
 			if (FFileCrypto != null)
 			{
