@@ -136,7 +136,7 @@ public class TElZipWinZipAesBaseUnit : TElZipProcessingUnit
         if (!string.IsNullOrEmpty(FPassword))
         {
             Passphrase = FPassword;
-            Cancel = true;
+            Cancel = false;
         }
         else
         {

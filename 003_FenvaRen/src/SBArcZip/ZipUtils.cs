@@ -631,8 +631,8 @@ namespace SBArcZip
 
         /// <summary>
         /// A non-empty Password takes precedence and the event is not raised. With neither a
-        /// Password nor a handler, an empty passphrase is returned with Cancel set. The Cancel flag
-        /// is also set when a password is supplied.
+        /// Password nor a handler, an empty passphrase is returned with Cancel set. A supplied
+        /// password is returned with Cancel cleared.
         /// </summary>
         protected void DoPasswordNeeded(Object Param, ref string Passphrase, ref bool Cancel)
         {
@@ -640,7 +640,7 @@ namespace SBArcZip
             if ((tmpStr != null ? tmpStr.Length : 0) > 0)
             {
                 Passphrase = FPassword;
-                Cancel = true;
+                Cancel = false;
             }
 			else if (FOnPasswordNeeded != null)
 				FOnPasswordNeeded(this, Param, ref Passphrase, ref Cancel);
@@ -842,7 +842,7 @@ namespace SBArcZip
             if ((tmpStr != null ? tmpStr.Length : 0) > 0)
             {
                 Passphrase = FPassword;
-                Cancel = true;
+                Cancel = false;
             }
             else if (FOnPasswordNeeded != null)
                 FOnPasswordNeeded(this, Param, ref Passphrase, ref Cancel);
