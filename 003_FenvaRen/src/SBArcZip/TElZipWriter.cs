@@ -897,7 +897,7 @@ namespace SBArcZip
 										);
 								FOverallProcessed += E.FileSize;
 							}
-							E.LocalHeaderOffset = (ulong)CopyTo;
+							E.LocalHeaderOffset = (ulong)CopyTo - FOutputStreamBeginOffset;
 							// Sets the position explicitly after the copy, so the next entry or
 							// the central directory starts right after the copied bytes.
 							FOutputStream.Seek(CopyTo + TotalCompressedSize, SeekOrigin.Begin);
@@ -1687,7 +1687,6 @@ namespace SBArcZip
 								Result.Attributes.ModTime = _r18;
 							}
 							
-							Result = Parent;
 						}
 						finally
 						{
@@ -1927,7 +1926,7 @@ namespace SBArcZip
 			}
 			finally
 			{
-				if (SBStrUtils.__Global.IsFileMask(SanPath))
+				if (IsMask)
 				{
 					FFileMask = "";
 					FDirectoryMask = "";
