@@ -551,14 +551,14 @@ namespace SBArcZip
                 // Traditional zip encryption stores a 12-byte random header whose last bytes are
                 // checked on decryption. For entries that need version 2.0 or later, only byte 11
                 // carries the high byte of the CRC. For older entries, bytes 10 and 11 carry the
-                // top two CRC bytes (for CRC 0xAABBCCDD, Header[10]=0xAA and Header[11]=0xBB). So
+                // top two CRC bytes (for CRC 0xAABBCCDD, Header[10]=0xBB and Header[11]=0xAA). So
                 // the CRC must already be set on the entry before the first block arrives.
                 if (ElZipOldStyleEncryptingUnit.ProcessingEntry.VersionToExtract >= 20)
                 	Header[11] = (byte)(ElZipOldStyleEncryptingUnit.ProcessingEntry.CRC32 >> 24);
                 else
                 {
-                	Header[10] = (byte)(ElZipOldStyleEncryptingUnit.ProcessingEntry.CRC32 >> 24);
-                	Header[11] = (byte)((ElZipOldStyleEncryptingUnit.ProcessingEntry.CRC32 >> 16) & 0xff);
+                	Header[10] = (byte)((ElZipOldStyleEncryptingUnit.ProcessingEntry.CRC32 >> 16) & 0xff);
+                	Header[11] = (byte)(ElZipOldStyleEncryptingUnit.ProcessingEntry.CRC32 >> 24);
                 }
 
                 SBZipUtils.__Global.ZipEncrypt(ref FCtx, Header, 0, 12, ref OutBuffer, 0);
