@@ -70,8 +70,9 @@ namespace SBAttrCert
 				SetLength(ref tmp, i);
 				tmpTag.SaveToBuffer(ref tmp, 0, ref i);
 				SetLength(ref tmp, i);
-				// Each save appends a new encoded value, so saving twice without clearing FValues
-				// leaves duplicate values for the base class to write.
+				// FValues is cleared first so that each save leaves exactly one encoded value
+				// for the base class to write.
+				FValues.Clear();
 				FValues.Add(tmp);
 			}
 			finally
