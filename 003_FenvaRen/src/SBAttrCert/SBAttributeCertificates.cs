@@ -152,6 +152,13 @@ namespace SBAttrCert
 				throw new EElAttrCertificateError(37377, "Wrong attribute certificate format");
 			if (Tag.Count < 7)
 				throw new EElAttrCertificateError(37377, "Wrong attribute certificate format");
+			foreach (TElACAttribute oldAttr in this.FAttributes)
+				oldAttr.Free();
+			this.FAttributes.Clear();
+			foreach (TElACExtension oldExt in this.FExtensions)
+				oldExt.Free();
+			this.FExtensions.Clear();
+			this.FIssuerUniqueID = SBUtils.__Global.EmptyArray();
 			TElASN1SimpleTag aSN1Tag = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(Tag.GetField(0));
 			this.FVersion = SBASN1Tree.__Global.ASN1ReadInteger(aSN1Tag);
 			// Only version value 1 is accepted; any other value is rejected as a format error.
