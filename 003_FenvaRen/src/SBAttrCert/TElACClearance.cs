@@ -138,6 +138,7 @@ namespace SBAttrCert
     {
       Tag.TagId = (byte)(0x30);
       TElASN1SimpleTag SubTag = (TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false)));
+      SubTag.TagId = (byte)(0x80);
       SubTag.Content = FPolicyID;
       SubTag = (TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false)));
       FClassList.SaveToTag(SubTag);
