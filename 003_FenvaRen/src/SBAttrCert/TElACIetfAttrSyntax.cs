@@ -106,13 +106,15 @@ namespace SBAttrCert
 		int i;
 	int tmp2;
 
+		Sequence = (TElASN1ConstrainedTag)(Tag.GetField(Tag.AddField(true)));
+		Sequence.TagId = (byte)(0x30);
 		tmp2 = FValues.Count - 1;
       i = 0;
       if (i <= tmp2) 
 	  do 
 	  {
-		// Values are added directly to the outer tag, not inside a nested SEQUENCE.
-		TElASN1SimpleTag Item = (TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false)));
+		// Values are added inside the nested SEQUENCE.
+		TElASN1SimpleTag Item = (TElASN1SimpleTag)(Sequence.GetField(Sequence.AddField(false)));
 		Item.TagId = (byte)FValuesType;
 		switch (FValuesType) 
 		{
