@@ -75,6 +75,7 @@ namespace SBAttrCert
       if ((FAuthInfo != null ? FAuthInfo.Length : 0) > 0)
       {
 		SubTag = (TElASN1SimpleTag)(Tag.GetField(Tag.AddField(false)));
+		SubTag.TagId = (byte)(0x04);
 		SubTag.Content = SBUtils.__Global.BytesOfString(FAuthInfo);
       }
     }
