@@ -75,12 +75,17 @@ namespace SBAttrCert
 	  		FTargetCert = new TElACTargetCert();
 	  		try 
 	  		{
+	    		Tag.TagId = (byte)(0x30);
 	    		FTargetCert.LoadFromTag((TElASN1ConstrainedTag)Tag);
 	  		}
 	  		catch
 	  		{
 	    		FreeAndNil(ref FTargetCert);
 	    		throw;
+	  		}
+	  		finally
+	  		{
+	    		Tag.TagId = (byte)(0xA2);
 	  		}
 	  		break;
 		default:
