@@ -57,25 +57,28 @@ namespace SBAttrCert
       if (i <= tmp2) 
 	  do 
 	  {
-		SubTag = (TElASN1ConstrainedTag)(Tag.GetField(i));
+		TElASN1CustomTag FieldTag = (TElASN1CustomTag)(Tag.GetField(i));
 		// Each later field is tried first as a general name. If that fails, it is read as digest
 		// info. A later name replaces an earlier one without freeing it.
-		FTargetName = new TElGeneralName();
+		TElGeneralName NewName = new TElGeneralName();
+		found = false;
 		try 
 		{
-	  		found = FTargetName.LoadFromTag(SubTag);
+	  		found = NewName.LoadFromTag(FieldTag);
 		}
 		finally
 		{
 	  		if (!found)
-	    		try { FreeAndNil(ref FTargetName); } finally { }
+	    		try { FreeAndNil(ref NewName); } finally { }
 		}
+		if (found)
+	  		FTargetName = NewName;
 		if (!found) 
 		{
 	  		FCertDigestInfo = new TElACObjectDigestInfo();
 	  		try 
 	  		{
-	    		FCertDigestInfo.LoadFromTag(SubTag);
+	    		FCertDigestInfo.LoadFromTag((TElASN1ConstrainedTag)FieldTag);
 	  		}
  		 	catch
 	  		{
