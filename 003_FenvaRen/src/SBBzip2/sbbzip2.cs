@@ -50,10 +50,12 @@ namespace SBBzip2
         public static void Compress(ref TBzip2Context Context, byte[] InBuffer, int InStartIndex, uint InSize, TSBBzip2OutputFunc OutputFunc, object Param)
         {
             byte[] OutBuffer = null;
+            if (InSize == 0)
+                return;
 
             TSBByteArray InBufferArr = new TSBByteArray((int)(InSize));
-            // The output buffer is the same size as the input. If InSize is 0 the buffer is empty,
-            // avail_out stays 0 and the loop below keeps calling BZ2_bzCompress.
+            // The output buffer is the same size as the input. An empty chunk returns before this
+            // point, so the buffer is never empty.
             int OutBufferSize = (int)(InSize);
             TSBByteArray OutBufferArr = new TSBByteArray(OutBufferSize);
             TSBByteArrayPointer Source = new TSBByteArrayPointer(InBufferArr, "source");
@@ -122,6 +124,8 @@ namespace SBBzip2
         public static void Decompress(ref TBzip2Context Context, byte[] InBuffer, int InStartIndex, uint InSize, TSBBzip2OutputFunc OutputFunc, object Param)
         {
             byte[] OutBuffer = null;
+            if (InSize == 0)
+                return;
 
             TSBByteArray InBufferArr = new TSBByteArray((int)(InSize));
             int OutBufferSize = (int)(InSize);
