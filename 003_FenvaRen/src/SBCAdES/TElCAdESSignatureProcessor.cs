@@ -184,7 +184,7 @@ using static SBConstants.__Global;
                 }
 
                 if ((Result == TSBCAdESSignatureValidity.asvValid) || FIgnoreChainValidationErrors) {
-                    Result = CollectSingleRevocationInfo(FCMS, SigningCert, FCachedRevocationInfo, LevelCompatibilityCheckValidation);
+                    Result = bnb(Result, CollectSingleRevocationInfo(FCMS, SigningCert, FCachedRevocationInfo, LevelCompatibilityCheckValidation));
                 }
             } else {
                 throw new EElCAdESSignatureProcessorError(9473, 
@@ -910,6 +910,7 @@ using static SBConstants.__Global;
         
         public TElCAdESSignatureProcessor(TElCMSSignature Sig):base(){
             FSignature = Sig;
+            FCompatibilityErrors = new TElSet();
             FCMS = Sig.GetSignedCMSMessage();
             FForceSigningCertificateV2 = true;
             FForceCompleteChainValidation = true;
@@ -939,6 +940,7 @@ using static SBConstants.__Global;
 
         public TElCAdESSignatureProcessor():base(){
             FSignature = null;
+            FCompatibilityErrors = new TElSet();
             FCMS = null;
             FForceSigningCertificateV2 = true;
             FForceCompleteChainValidation = true;
