@@ -115,6 +115,7 @@ public class TElTaggedRequest : TSBDisposableBase
         }
         else if (Tag.CheckType(0xA2, true))
         {
+            FExternallyDefinedCertificationRequest = new TElExternallyDefinedCertificationRequest();
             FExternallyDefinedCertificationRequest.LoadFromTag(Tag);
         }
         else
