@@ -59,11 +59,10 @@ namespace SBCMC
 				{
 					Size = tmpBuf != null ? ((System.Array)tmpBuf).Length : 0;
 					Result = true;
-					// Only the first Size bytes of Buffer are written, always starting at index 0;
-					// StartIndex is not applied on this path. When the encoding is larger than the
-					// incoming Size, nothing is copied, Size is set to the length needed and false
-					// is returned, so a caller can allocate and call again.
-					SBUtils.__Global.SBMove(tmpBuf, 0, Buffer, 0, Size);
+					// Size bytes of Buffer are written, starting at StartIndex. When the encoding is
+					// larger than the incoming Size, nothing is copied, Size is set to the length
+					// needed and false is returned, so a caller can allocate and call again.
+					SBUtils.__Global.SBMove(tmpBuf, 0, Buffer, StartIndex, Size);
 				}
 			}
 			finally
@@ -335,7 +334,7 @@ namespace SBCMC
 				{
 					Size = tmpBuf != null ? ((System.Array)tmpBuf).Length : 0;
 					Result = true;
-					SBUtils.__Global.SBMove(tmpBuf, 0, Buffer, 0, Size);
+					SBUtils.__Global.SBMove(tmpBuf, 0, Buffer, StartIndex, Size);
 				}
 			}
 			finally
@@ -467,7 +466,7 @@ namespace SBCMC
 				{
 					Size = tmpBuf != null ? ((System.Array)tmpBuf).Length : 0;
 					Result = true;
-					SBUtils.__Global.SBMove(tmpBuf, 0, Buffer, 0, Size);
+					SBUtils.__Global.SBMove(tmpBuf, 0, Buffer, StartIndex, Size);
 				}
 			}
 			finally
