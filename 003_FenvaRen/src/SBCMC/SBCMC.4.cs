@@ -322,7 +322,7 @@ namespace SBCMC
 							{
 								FOnSignature(this, cms[i], ref signOK);
 								if (!signOK)
-									break;
+									throw new EElCertificateRequestError("Signature rejected");
 							}
 							i++;
 						} while (i != sigCount);
