@@ -514,7 +514,7 @@ namespace SBCMC
             {
                 Size = (EncodedContent != null) ? ((System.Array)EncodedContent).Length : 0;
                 Result = true;
-                SBUtils.__Global.SBMove(EncodedContent, 0, Buffer, 0, Size);
+                SBUtils.__Global.SBMove(EncodedContent, 0, Buffer, StartIndex, Size);
             }
             SBUtils.__Global.ReleaseArray(ref EncodedContent);
             return Result;
