@@ -96,7 +96,7 @@ namespace SBCMC
 				{
 					Size = (Encoded == null) ? 0 : Encoded.Length;
 					Result = true;
-					SBUtils.__Global.SBMove( Encoded, 0, Buffer, 0, Size );
+					SBUtils.__Global.SBMove( Encoded, 0, Buffer, StartIndex, Size );
 				}
 			}
 			finally
@@ -235,7 +235,7 @@ namespace SBCMC
 				{
 					Size = (Encoded == null) ? 0 : Encoded.Length;
 					Result = true;
-					SBUtils.__Global.SBMove( Encoded, 0, Buffer, 0, Size );
+					SBUtils.__Global.SBMove( Encoded, 0, Buffer, StartIndex, Size );
 				}
 			}
 			finally
@@ -369,7 +369,7 @@ namespace SBCMC
 				{
 					Size = (Encoded == null) ? 0 : Encoded.Length;
 					Result = true;
-					SBUtils.__Global.SBMove( Encoded, 0, Buffer, 0, Size );
+					SBUtils.__Global.SBMove( Encoded, 0, Buffer, StartIndex, Size );
 				}
 			}
 			finally
