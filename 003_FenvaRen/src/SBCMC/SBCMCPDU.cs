@@ -55,6 +55,16 @@ namespace SBCMC
             return Result;
         }
 
+        private System.DateTime ReadImplicitTime(SBASN1Tree.TElASN1CustomTag Tag)
+        {
+            string S = SBUtils.__Global.StringOfBytes(((SBASN1Tree.TElASN1SimpleTag)(Tag)).Content);
+            if (S.Length == 13)
+            {
+                return SBUtils.__Global.UTCTimeToDateTime(S, false);
+            }
+            return SBUtils.__Global.GeneralizedTimeToDateTime(S);
+        }
+
         private System.DateTime GetNotBefore()
         {
             return FNotBefore;
@@ -140,11 +150,11 @@ namespace SBCMC
                 SBASN1Tree.TElASN1CustomTag TempTag = Tag.GetField(i);
                 if (TempTag.CheckType(128, false))
                 {
-                    FNotBefore = this.ReadTime(TempTag);
+                    FNotBefore = this.ReadImplicitTime(TempTag);
                 }
                 else if (TempTag.CheckType(129, false))
                 {
-                    FNotAfter = this.ReadTime(TempTag);
+                    FNotAfter = this.ReadImplicitTime(TempTag);
                 }
                 else
                 {
@@ -197,7 +207,7 @@ namespace SBCMC
             byte[] Result = null;
             SBUtils.__Global.SetLength(ref Result, Buf == null ? 0 : ((System.Array)Buf).Length);
             Result[0] = TagId;
-            SBUtils.__Global.SBMove(Buf, 1, Result, 0, Buf == null ? 0 : (((System.Array)Buf)).Length);
+            SBUtils.__Global.SBMove(Buf, 1, Result, 1, (Buf == null ? 0 : (((System.Array)Buf)).Length) - 1);
             return Result;
         }
     }
@@ -490,7 +500,7 @@ namespace SBCMC
                         {
                             SBASN1Tree.TElASN1ConstrainedTag TempSeqTag;
                             TempSeqTag = (SBASN1Tree.TElASN1ConstrainedTag)(SeqTag.GetField(j));
-                            // Each extension must be a SEQUENCE of OID (tag 6), BOOLEAN critical
+                            // Each extension must be a SEQUENCE of OID (tag 6), optional BOOLEAN critical
                             // (tag 1) and OCTET STRING value (tag 4), in that order.
                             if (!TempSeqTag.CheckType(48, true))
                             {
@@ -505,12 +515,14 @@ namespace SBCMC
                             try
                             {
                                 STag = (SBASN1Tree.TElASN1SimpleTag)(TempSeqTag.GetField(1));
-                                if (!STag.CheckType(1, false))
+                                bool TempIsCritical = false;
+                                int ValueIndex = 1;
+                                if (STag.CheckType(1, false))
                                 {
-                                    throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
+                                    TempIsCritical = SBASN1Tree.__Global.ASN1ReadBoolean(STag);
+                                    ValueIndex = 2;
                                 }
-                                bool TempIsCritical = SBASN1Tree.__Global.ASN1ReadBoolean(STag);
-                                STag = (SBASN1Tree.TElASN1SimpleTag)(TempSeqTag.GetField(2));
+                                STag = (SBASN1Tree.TElASN1SimpleTag)(TempSeqTag.GetField(ValueIndex));
                                 if (!STag.CheckType(4, false))
                                 {
                                     throw new SBPKCS10.EElCertificateRequestError("Control attribute values is corrupted");
