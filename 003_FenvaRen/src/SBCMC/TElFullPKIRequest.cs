@@ -351,9 +351,10 @@ namespace SBCMC
 								}
 								req.Extensions.Included = req.Extensions.Included | 2;
 								req.Extensions.SubjectKeyIdentifier.Critical = false;
-								req.Extensions.SubjectKeyIdentifier.KeyIdentifier = EncCert;
+								req.Extensions.SubjectKeyIdentifier.KeyIdentifier = (byte[])EncCert.Clone();
 								SBUtils.__Global.ReleaseArray(ref EncCert);
 							}
+							EncCert = req.Extensions.SubjectKeyIdentifier.KeyIdentifier;
 						}
 						finally
 						{
@@ -492,6 +493,14 @@ namespace SBCMC
 		{
 			Byte[] TempBuf = null;
 			bool Cnt = false;
+			if (FStoreFormat == TSBFullPKIFormat.fpfBase64)
+			{
+				string armored = System.Text.Encoding.UTF8.GetString(Buffer, StartIndex, Size);
+				armored = armored.Replace("-----BEGIN NEW CERTIFICATE REQUEST-----", "").Replace("-----END NEW CERTIFICATE REQUEST-----", "");
+				Buffer = Convert.FromBase64String(armored);
+				StartIndex = 0;
+				Size = Buffer.Length;
+			}
 			SBMessages.TElMessageDecryptor Decryptor = new SBMessages.TElMessageDecryptor(null);
 			try
 			{
@@ -613,7 +622,8 @@ namespace SBCMC
 			Buffer = (new byte[0]);
 			__self.SaveToBuffer(ref Buffer, 0, ref Size);
 			SBUtils.__Global.SetLength(ref Buffer, Size);
-			__self.SaveToBuffer(ref Buffer, 0, ref Size);
+			while (!__self.SaveToBuffer(ref Buffer, 0, ref Size))
+				SBUtils.__Global.SetLength(ref Buffer, Size);
 			SBUtils.__Global.SetLength(ref Buffer, Size);
 			
 			Strm.Write(Buffer, 0, (Buffer != null) ? ((System.Array)Buffer).Length : 0);
@@ -653,7 +663,8 @@ namespace SBCMC
 		}
 		
 		/// <summary>
-		/// Body-part numbers are the list index plus one, counted per sequence. The first request
+		/// Body-part numbers are the list index plus one, counted per sequence, or for requests one
+		/// more than the highest PKCS#10 request number if that is larger. The first request
 		/// gets 1, and the first control attribute can also get 1. The returned value is the index,
 		/// not the body-part number.
 		/// </summary>
@@ -663,8 +674,15 @@ namespace SBCMC
 			
 			TElTaggedRequest tempReq = new TElTaggedRequest();
 			Result = FPKIData.ReqSequence.Add(tempReq);
+			uint NextId = (uint)(Result + 1);
+			for (int i = 0; i < Result; i++)
+			{
+				TElTaggedRequest other = (TElTaggedRequest)(FPKIData.ReqSequence[i]);
+				if ((other.RequestType == TSBTaggedRequestType.trtPKCS10) && (other.TaggedCertificationRequest != null) && (other.TaggedCertificationRequest.BodyPartId >= NextId))
+					NextId = other.TaggedCertificationRequest.BodyPartId + 1;
+			}
 			tempReq.TaggedCertificationRequest = new TElTaggedCertificationRequest();
-			tempReq.TaggedCertificationRequest.BodyPartId = (uint)(Result + 1);
+			tempReq.TaggedCertificationRequest.BodyPartId = NextId;
 			tempReq.TaggedCertificationRequest.CertificationRequest = Req;
 			
 			return Result;
