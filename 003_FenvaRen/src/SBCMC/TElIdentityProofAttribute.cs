@@ -71,7 +71,7 @@ namespace SBCMC
                     // encodes to 22 bytes: a tag byte, a length byte and the 20-byte body.
                     Size = val.Length;
                     retval = true;
-                    SBUtils.__Global.SBMove(val, 0, Buffer, 0, Size);
+                    SBUtils.__Global.SBMove(val, 0, Buffer, StartIndex, Size);
                 } // if
             }
             finally
