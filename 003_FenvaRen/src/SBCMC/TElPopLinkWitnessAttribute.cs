@@ -69,7 +69,7 @@ namespace SBCMC
                     // bytes: 1 tag byte, 1 length byte and 20 content bytes.
                     Size = val.Length;
                     retval = true;
-                    SBUtils.__Global.SBMove(val, 0, Buffer, 0, Size);
+                    SBUtils.__Global.SBMove(val, 0, Buffer, StartIndex, Size);
                 } // if
             }
             finally
