@@ -853,7 +853,7 @@ namespace SBCMS {
 					// The hash must match. A stored time of OLE date 0 matches any ThisUpdate. The
 					// number is compared only when the CRL has that extension flag set, and a
 					// stored number of 0 matches any CRL number.
-					Result = CompareContent(Hash, FCRLHash.FHashValue) && ((FCRLIdentifier.FTime == CRL.ThisUpdate) || (FCRLIdentifier.FTime == DateTime.FromOADate(0))) && (((4 & (CRL.Extensions.Included)) == 0) || ((FCRLIdentifier.FNumber == CRL.Extensions.CRLNumber.Number) || (FCRLIdentifier.FNumber == 0)));
+					Result = CompareContent(Hash, FCRLHash.FHashValue) && ((FCRLIdentifier.FTime == CRL.ThisUpdate) || (FCRLIdentifier.FTime == DateTime.FromOADate(0))) && (((4 & (CRL.Extensions.Included)) == 0) || ((FCRLIdentifier.FNumber == CRL.Extensions.CRLNumber.Number) || (FCRLIdentifier.FNumber <= 0)));
 				}
 				catch (Exception ee)
 				{
