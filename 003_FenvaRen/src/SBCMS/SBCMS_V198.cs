@@ -41,8 +41,8 @@ public class TElASN1DirectoryString
 				break;
 			
 			case 2:
-				// Tag 28 is UniversalString. It is written here as UTF-16 little-endian, the same
-				// bytes as the BMPString case, not as 4-byte characters.
+				// Tag 28 is UniversalString. It is written here as UTF-16 little-endian, not as
+				// 4-byte characters.
 				Result = SBASN1.__Global.WritePrimitive(28, System.Text.Encoding.Unicode.GetBytes(FValue));
 				break;
 			
@@ -51,7 +51,7 @@ public class TElASN1DirectoryString
 				break;
 			
 			case 4:
-				Result = SBASN1.__Global.WritePrimitive(30, System.Text.Encoding.Unicode.GetBytes(FValue));
+				Result = SBASN1.__Global.WritePrimitive(30, System.Text.Encoding.BigEndianUnicode.GetBytes(FValue));
 				break;
 			
 		}
@@ -71,8 +71,11 @@ public class TElASN1DirectoryString
 			switch (Tag)
 			{
 				case 28: 
-				case 30: 
 					FValue = System.Text.Encoding.Unicode.GetString(Str, 0, Str.Length);
+					break;
+
+				case 30: 
+					FValue = System.Text.Encoding.BigEndianUnicode.GetString(Str, 0, Str.Length);
 					break;
 
 				default:
