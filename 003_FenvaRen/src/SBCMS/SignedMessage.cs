@@ -107,7 +107,7 @@ namespace SBCMS
 			// place.
 			if (FNew || !FMessage.SignedData.IsMultipart || FSerializeContentOnUpdate)
 			{
-				FMessage.SignedData.PreserveCachedContent = true;
+				FMessage.SignedData.PreserveCachedContent = false;
 				FMessage.SignedData.ClearContentParts();
 				if (!Detached)
 				{
