@@ -201,7 +201,7 @@ protected internal void SignSubject(TElX509Certificate Cert, bool Remote, TSBCMS
 							}
 							else
 							{
-								((TElRSAPublicKeyCrypto)(PK)).SaltSize = ((TElRSAKeyMaterial)PK.KeyMaterial).SaltSize;
+								((TElRSAPublicKeyCrypto)(PK)).SaltSize = (Digest != null) ? Digest.Length : 0;
 								((TElRSAPublicKeyCrypto)(PK)).MGFAlgorithm = 513;
 								((TElRSAPublicKeyCrypto)(PK)).TrailerField = 1;
 							}
