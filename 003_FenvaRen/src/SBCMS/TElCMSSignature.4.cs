@@ -257,6 +257,7 @@ namespace SBCMS
 			FSignerAttributes.Clear();
 			FSignaturePolicyStore.Clear();
 			ClearTimestamps();
+			ClearContentTimestamps();
 			ClearValidationTimestamps();
 			ClearCountersignatures();
 
