@@ -933,9 +933,13 @@ namespace SBCMS
 		public void InitiateAsyncSign(TElX509Certificate Cert, TElCustomCertStorage Chain, TElDCParameters Pars, ref TElDCAsyncState State)
 		{
 			TElCMSSignature a = this;
-			// Pars must not be null here, because its AsyncSignMethod is read directly. Any method
-			// other than PKCS1 or PKCS7 is rejected.
-			if (Pars.AsyncSignMethod == TSBDCAsyncSignMethod.asmPKCS1)
+			// Without Pars the default selection of the signing method is used. Otherwise any
+			// method other than PKCS1 or PKCS7 is rejected.
+			if (Pars == null)
+			{
+				a.InitiateAsyncSign(Cert, Chain, ref State);
+			}
+			else if (Pars.AsyncSignMethod == TSBDCAsyncSignMethod.asmPKCS1)
 			{
 				a.InitiateAsyncSignPKCS1(Cert, Chain, Pars, SBUtils.__Global.EmptyArray(), ref State);
 			}
