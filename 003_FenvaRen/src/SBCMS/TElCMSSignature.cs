@@ -419,6 +419,8 @@ namespace SBCMS
 		FContentType = EmptyArray();
 		FContentHints.Included = false;
 		FContentReference.Included = false;
+		FSignaturePolicy.Included = false;
+		FSignaturePolicy.Signed = false;
 		FContentIdentifier = EmptyArray();
 		FCommitmentTypeIndication.Clear();
 		FSignerLocation.Clear();
@@ -672,6 +674,7 @@ namespace SBCMS
 				try
 				{
 					FMessageDigest = UnformatAttributeValue(FPKCS7Signer.AuthenticatedAttributes.get_Values(i)[0], out tp);
+					done = true;
 				}
 				catch (Exception E)
 				{
