@@ -139,6 +139,7 @@ namespace SBCMS
 				int k = 0;
 				if (k >= Fields.Count)
 				{
+					FRecalculateValue = false;
 					return;
 				}
 				if (Fields.GetField(k).CheckType(160, true))
@@ -172,6 +173,7 @@ namespace SBCMS
 				}
 				if (k >= Fields.Count)
 				{
+					FRecalculateValue = false;
 					return;
 				}
 				if (Fields.GetField(k).CheckType(161, true))
@@ -203,6 +205,7 @@ namespace SBCMS
 				}
 				if (k >= Fields.Count)
 				{
+					FRecalculateValue = false;
 					return;
 				}
 				// Postal address is taken either as [2] wrapping a SEQUENCE or as a bare SEQUENCE.
