@@ -256,10 +256,12 @@ namespace SBCMS
 			{
 				return FSigningCertificateType;
 			}
-			// Setting the type does not mark the value stale, so a cached encoding keeps its old
-			// format until another change forces a rebuild.
+			// Changing the type marks the value stale, so the encoding is rebuilt in the new
+			// format.
 			set
 			{
+				if (FSigningCertificateType != value)
+					FRecalculateValue = true;
 				FSigningCertificateType = value;
 			}
 		}
