@@ -423,12 +423,16 @@ namespace SBCMS {
                             object Container = FSubject;
                             // Walks up through nested signatures to the owning message. A subject
                             // that is neither a signature nor a message has no path upward and
-                            // would stay in the loop.
+                            // ends the walk with no signed data found.
                             while (!(Container is TElSignedCMSMessage))
                             {
                                 if (Container is TElCMSSignature)
                                 {
                                     Container = (Container as TElCMSSignature).FSubject;
+                                }
+                                else
+                                {
+                                    Container = null;
                                 }
 
                                 if (Container == null)
