@@ -80,7 +80,7 @@ namespace SBCMS
 						KeysFound = true;
 					}
 				}
-				while (!(KeysFound || CertIndex >= FCertStorage.Count));
+				while (!(KeysFound || CertIndex >= FRecipients.Count));
 				
 				if (!KeysFound)
 				{
@@ -278,9 +278,9 @@ namespace SBCMS
 					{
 						EncKeyLen = 0;
 					}
-					// The content algorithm and its parameters are read from Msg.EnvelopedData,
-					// not from SignedAndEnvelopedData.
-					KeyMaterial = PKCrypto.DecryptKey(EncKey, 0, EncKeyLen, Msg.EnvelopedData.EncryptedContent.ContentEncryptionAlgorithm, Msg.EnvelopedData.EncryptedContent.ContentEncryptionAlgorithmParams);
+					// The content algorithm and its parameters are read from
+					// Msg.SignedAndEnvelopedData.
+					KeyMaterial = PKCrypto.DecryptKey(EncKey, 0, EncKeyLen, Msg.SignedAndEnvelopedData.EncryptedContent.ContentEncryptionAlgorithm, Msg.SignedAndEnvelopedData.EncryptedContent.ContentEncryptionAlgorithmParams);
 					// A result that is not symmetric key material throws. The throw is caught
 					// below, so unless DefaultExceptionHandler rethrows it, the method returns
 					// false with Key null.
