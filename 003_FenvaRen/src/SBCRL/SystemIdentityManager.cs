@@ -648,9 +648,10 @@ namespace SBCRL {
       SBASN1Tree.TElASN1ConstrainedTag template = new SBASN1Tree.TElASN1ConstrainedTag();
 			try
 			{
-        // Assign writes with TagId 0x30 while LoadFromTag accepts only 0xA0 with one child, so the
-        // result of the load depends on that check.
-        Source.SaveToTag(template);
+        // Source writes a 0x30 sequence, which is wrapped in the single-child 0xA0 tag that
+        // LoadFromTag expects.
+        template.TagId = 0xA0;
+        Source.SaveToTag((SBASN1Tree.TElASN1ConstrainedTag)(template.GetField(template.AddField(true))));
         that.LoadFromTag(template);
 			}
 			finally
