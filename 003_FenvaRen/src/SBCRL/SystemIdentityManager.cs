@@ -652,6 +652,10 @@ namespace SBCRL {
         // LoadFromTag expects.
         template.TagId = 0xA0;
         Source.SaveToTag((SBASN1Tree.TElASN1ConstrainedTag)(template.GetField(template.AddField(true))));
+        // LoadFromTag adds to the current state, so the other extensions and the Included bits
+        // are cleared first.
+        that.ClearList();
+        that.FIncluded = 0;
         that.LoadFromTag(template);
 			}
 			finally

@@ -288,8 +288,10 @@ namespace SBCRL
 				try
 				{
 					Source.SaveToTag(tg);
-					// LoadFromTag adds to the current state and does not clear FOtherExtensions
-					// first. Existing other extensions remain, and the result code is ignored.
+					// LoadFromTag adds to the current state, so the other extensions and the
+					// Included bits are cleared first. The result code is ignored.
+					ClearList();
+					FIncluded = 0;
 					LoadFromTag(tg);
 				}
 				finally
