@@ -166,9 +166,12 @@ namespace SBCRL
 
             if ((Tag.GetField(Position).IsConstrained && (Tag.GetField(Position).TagId == 48)))
             {
-                // An entry parse error becomes the result, but parsing continues to the
-                // extensions, which can overwrite it with 0.
+                // An entry parse error becomes the result and is returned before the extensions
+                // are read.
                 result = this.ParseRevokedCertificates((TElASN1ConstrainedTag)Tag.GetField(Position));
+
+                if ((result != 0))
+                    return result;
 
                 Position++;
             }
