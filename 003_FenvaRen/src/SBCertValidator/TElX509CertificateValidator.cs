@@ -580,7 +580,7 @@ namespace SBCertValidator
 					if (Idx != -1)
 					{
 						Result = FChainCertificates[Idx];
-						Trusted = true;
+						Trusted = false;
 						return Result;
 					}
 					Idx = FCachedCACertificates.FindFirst(Search);
