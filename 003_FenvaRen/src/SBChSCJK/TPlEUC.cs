@@ -34,10 +34,10 @@ namespace SBChSCJK
 
 		/// <summary>
 		/// Four-byte GB-18030 sequences: per-byte start value and number of values, e.g. the first
-		/// byte runs 0x81..0xE3 (0x63 values) and the second 0x30..0x39 (0x10 values).
+		/// byte runs 0x81..0xE3 (0x63 values) and the second 0x30..0x39 (0x0A values).
 		/// </summary>
 		public static readonly int[] GB_18030_Bases = new int[] { 0x81, 0x30, 0x81, 0x30 };
-		public static readonly int[] GB_18030_Ranges = new int[] { 0x63, 0x10, 0x7E, 0x10 };
+		public static readonly int[] GB_18030_Ranges = new int[] { 0x63, 0x0A, 0x7E, 0x0A };
 		internal static ushort[] GB_18030_Raw_Ranges;
 		internal static ushort[] GB_18030_Uni_Ranges;
 	}
@@ -426,7 +426,7 @@ namespace SBChSCJK
 			TPlCharset charset;
 			// Staying with the active subcharset when it can encode Char avoids escape sequences;
 			// otherwise the first capable subcharset in list order is used.
-			if (FActive != null ? FActive.CanConvert(Char) : false)
+			if ((FActive != null) && (FActiveGroup >= 0) ? FActive.CanConvert(Char) : false)
 			{
 				charset = FActive;
 			}
@@ -547,7 +547,7 @@ namespace SBChSCJK
 					if (this.Buffer.CheckString(Stream, SBUtils.__Global.AnsiStringOfBytes(sequence), 0))
 					{
 						Char = 65535;
-						FActive = FGroups[index];
+						FActive = FGroups[index] ?? FActive;
 						FNextActive = FActive;
 						result = sequence != null ? sequence.Length : 0;
 						break;
@@ -558,7 +558,7 @@ namespace SBChSCJK
 						Char = 65535;
 						// A single shift changes only FNextActive, which goes back to FActive
 						// after the next character.
-						FNextActive = FGroups[index];
+						FNextActive = FGroups[index] ?? FActive;
 						result = sequence != null ? sequence.Length : 0;
 						break;
 					}
@@ -610,7 +610,7 @@ namespace SBChSCJK
 					if ((shiftLength <= Count) ? StrEqBufPart(sequence, Buffer, Offset) : false)
 					{
 						Char = 65535;
-						FActive = FGroups[index];
+						FActive = FGroups[index] ?? FActive;
 						FNextActive = FActive;
 						result = shiftLength;
 						break;
@@ -620,7 +620,7 @@ namespace SBChSCJK
 					if ((singleShiftLength <= Count) ? StrEqBufPart(sequence, Buffer, Offset) : false)
 					{
 						Char = 65535;
-						FNextActive = FGroups[index];
+						FNextActive = FGroups[index] ?? FActive;
 						result = singleShiftLength;
 						break;
 					}
