@@ -17,9 +17,9 @@ namespace SBChSCJK
 		
 		static TPlEUC_JP()
 		{
-			// Index 0 and index 2 are the same JIS_0201 table. They differ only in their aei shift
-			// and in the position the EUC base class gives each slot.
-			aeh = new TPlCharset.MetaClass[]{csJIS_0201.TPlJIS_0201.MetaClass.Instance, csJIS_0208.TPlJIS_0208.MetaClass.Instance, csJIS_0201.TPlJIS_0201.MetaClass.Instance, csJIS_0212.TPlJIS_0212.MetaClass.Instance};
+			// Index 0 is plain ASCII; index 2 is the JIS_0201 table. Each slot's meaning comes
+			// from its aei shift and the position the EUC base class gives it.
+			aeh = new TPlCharset.MetaClass[]{TPlASCII.MetaClass.Instance, csJIS_0208.TPlJIS_0208.MetaClass.Instance, csJIS_0201.TPlJIS_0201.MetaClass.Instance, csJIS_0212.TPlJIS_0212.MetaClass.Instance};
 			// Parallel to aeh: each entry is the shift for the charset at the same index.
 			// Following the Shift parameter doc, 128 moves the 0x00-0x7F codes to 0x80-0xFF.
 			aei = new int[]{0, 128, 0, 128};
