@@ -83,6 +83,8 @@ namespace SBChSCJK
 		{
 			int a;
 			a = 0;
+			if (FActive == null)
+				FActive = FCharsets[0];
 			if (!FActive.CanConvert(Char))
 			{
 				// This only toggles to the other mode. It does not check that the new mode can
@@ -119,6 +121,8 @@ namespace SBChSCJK
 			ValidChar = false;
 			Char = 0xFFFD;
 			a = 0;
+			if (FActive == null)
+				FActive = FCharsets[0];
 			Byte = Buffer.GetByte(Stream, ref ValidChar);
 			if (ValidChar)
 			{
@@ -188,6 +192,8 @@ namespace SBChSCJK
 			if (Count > 0)
 			{
 				a = 0;
+				if (FActive == null)
+					FActive = FCharsets[0];
 				Char = 0xFFFD;
 				Byte = Buffer[Offset];
 				if ((Byte == 0x007E) && (Count > 1))
