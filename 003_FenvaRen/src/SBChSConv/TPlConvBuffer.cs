@@ -65,9 +65,8 @@ public partial class TPlConvBuffer : SBChSConvBase.IPlConvBuffer
     i0 = 0;
     StrLen = (Str != null) ? (Str.Length - i0) : 0;
     bool Result = StrLen > 0;
-    // The loop fills until fSize reaches StrLen, counted from the buffer start rather than from
-    // PosBackup.
-    while (Result && (fSize < StrLen))
+    // The loop fills until fSize reaches StrLen, counted from PosBackup.
+    while (Result && (fSize < PosBackup + StrLen))
       GetByte(Stream, ref Result);
     if (Result)
       for (int i = 0; Result && (i <= StrLen - 1); i++)
