@@ -10,11 +10,12 @@ namespace SBChSConv {
       SBChSConvBase.__Global.RegisterCharset(MetaClass.Instance);
     }
     /// <summary>
-    /// base.Reset is not called, so any state the base reset would clear stays as it was; only the
+    /// base.Reset clears the shared state, then the
     /// byte order is forced to big endian.
     /// </summary>
     protected internal override void Reset() 
     {
+      base.Reset();
       this.fByteOrderBE = true;
     }
     /// <summary>
