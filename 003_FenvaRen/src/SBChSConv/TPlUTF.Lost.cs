@@ -1,4 +1,3 @@
-// (Also the size setter of TPlWideStringStream, lost like the decoders.)
 // Lost members of the UTF charsets, written anew: reading UTF-16 (either byte order, a BOM
 // switching it, surrogate pairs joined) and UTF-8 (sequences of up to six bytes, as the unit
 // writes them) from a stream or a buffer, and UTF-32 from a buffer. A BOM comes back as U+FFFF,
@@ -205,21 +204,6 @@ namespace SBChSConv
 				Src = __Global.SwapLong(Src);
 			Char = Src;
 			return 4;
-		}
-	}
-}
-
-namespace SBChSConv
-{
-	public partial class TPlWideStringStream
-	{
-		/// <summary>Grows or shrinks the byte form with the stream, as the ANSI stream does.</summary>
-		protected override void internalSetSize(long NewSize)
-		{
-			if (NewSize < 0)
-				NewSize = 0;
-			SBUtils.__Global.SetLength(ref fData, (int)NewSize);
-			base.internalSetSize(NewSize);
 		}
 	}
 }

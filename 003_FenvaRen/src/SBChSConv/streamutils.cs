@@ -227,6 +227,14 @@ public partial class TPlWideStringStream : TPlCustomStringStream
     fSize = SBUtils.__Global.GetLength(fData);
   }
   
+  protected override void internalSetSize(long NewSize)
+  {
+    if (NewSize < 0)
+      NewSize = 0;
+    SBUtils.__Global.SetLength(ref fData, (int)NewSize);
+    base.internalSetSize(NewSize);
+  }
+  
   public string Data
   {
     get { return GetData(); }
