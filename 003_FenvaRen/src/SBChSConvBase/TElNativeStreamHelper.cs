@@ -38,10 +38,16 @@ namespace SBChSConvBase
 
         public static void ReadBuffer(System.IO.Stream Stream, byte[] Buffer, int Offset, int Count)
         {
-            // A single Read call that returns fewer bytes than asked is treated as an error, even
-            // if the stream has more data to come.
-            if ((Count > 0) && (Stream.Read(Buffer, Offset, Count) != Count))
-                throw new Exception("Stream read error");
+            // Read is repeated until Count bytes arrive; reaching the end of the stream before
+            // that is treated as an error.
+            while (Count > 0)
+            {
+                int Read = Stream.Read(Buffer, Offset, Count);
+                if (Read <= 0)
+                    throw new Exception("Stream read error");
+                Offset += Read;
+                Count -= Read;
+            }
         }
 
         public static void ReadBuffer(System.IO.Stream Stream, byte[] Buffer, int Count)
