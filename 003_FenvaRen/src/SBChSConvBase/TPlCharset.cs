@@ -353,9 +353,12 @@ namespace SBChSConvBase
                     if ( UC > 0xFFFF)
                     { // surrogate pair
                         // A pair is written only when both units fit. Otherwise the loop stops,
-                        // and the source bytes for this character are still counted in the result.
+                        // and the source bytes for this character are not counted in the result.
                         if ( N + 2 > DstCount)
+                        {
+                          Result = Result - C;
                           break;
+                        }
                          (UC) = (uint)( UC - 0x10000);
                         DstBuffer[ DstOffset + 0] = (char)(short)( ( UC >> 10) & 0x3FF | 0xD800);
                         DstBuffer[ DstOffset + 1] = (char)(short)( UC & 0x3FF | 0xDC00);
@@ -365,7 +368,10 @@ namespace SBChSConvBase
                     else
                     {
                         if ( N + 1 > DstCount)
+                        {
+                          Result = Result - C;
                           break;
+                        }
                         DstBuffer[ DstOffset + 0] = (char)(short)UC;
                         DstOffset++;
                         N++;
