@@ -199,7 +199,10 @@ namespace SBChSConvBase
 				{
 					// A suspended thread would never see fTerminated, so it is resumed before Join
 					// waits for it.
-					fGarbageThread.Resume();
+					if ((fGarbageThread.ThreadState & System.Threading.ThreadState.Suspended) != 0)
+					{
+						fGarbageThread.Resume();
+					}
 					fGarbageThread.Join();
 				}
 				object thread = fGarbageThread;
@@ -235,7 +238,10 @@ namespace SBChSConvBase
 			else
 			{
 				// A second Activate resumes the existing thread instead of starting another.
-				fGarbageThread.Resume();
+				if ((fGarbageThread.ThreadState & System.Threading.ThreadState.Suspended) != 0)
+				{
+					fGarbageThread.Resume();
+				}
 			}
 		}
 
