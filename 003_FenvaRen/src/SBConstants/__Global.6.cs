@@ -362,6 +362,7 @@ namespace SBConstants
 		public static int NormalizeAlgorithmConstant(int Value)
 		{
 			if ((Value == 0) ||
+			   (Value == 1) ||
 			   (Value == 2) ||
 			   (Value == 3) ||
 			   (Value == 7) ||
