@@ -529,11 +529,7 @@ namespace SBCryptoProv
 			{
 				int Size = 0;
 				VerifyUpdate(Context, InBuffer, InStartIndex, InSize, ref Buffer, 0, ref Size, Params, null, null);
-				SBUtils.__Global.SetLength(ref Buffer, Size);
-				VerifyUpdate(Context, InBuffer, InStartIndex, InSize, ref Buffer, 0, ref Size, Params, null, null);
 				Size = 0;
-				VerifyFinal(Context, ref Buffer, 0, ref Size, Params, null, null);
-				SBUtils.__Global.SetLength(ref Buffer, Size);
 				return VerifyFinal(Context, ref Buffer, 0, ref Size, Params, null, null);
 			}
 			finally
