@@ -310,7 +310,7 @@ namespace SBCryptoProvBuiltIn
 		{
 			byte[] result = Default;
 			Protected = false;
-			TElBuiltInCryptoKeyContainerFileEncapsulatedElement cryptoKeyElement = (FContext as TElBuiltInCryptoKeyContainerObjectContext).FObject.GetInnermostElement();
+			TElBuiltInCryptoKeyContainerFileEncapsulatedElement cryptoKeyElement = FContext != null ? (FContext as TElBuiltInCryptoKeyContainerObjectContext).FObject.GetInnermostElement() : null;
 			if (cryptoKeyElement != null && cryptoKeyElement.IsUnprotected)
 			{
 				// Attributes are matched by ID content through IndexOf; a negative index means the
@@ -329,7 +329,7 @@ namespace SBCryptoProvBuiltIn
 
 		public override void SetKeyAttribute(byte[] AttrID, byte[] AttrValue, bool Protected)
 		{
-			TElBuiltInCryptoKeyContainerFileEncapsulatedElement cryptoKeyElement = (FContext as TElBuiltInCryptoKeyContainerObjectContext).FObject.GetInnermostElement();
+			TElBuiltInCryptoKeyContainerFileEncapsulatedElement cryptoKeyElement = FContext != null ? (FContext as TElBuiltInCryptoKeyContainerObjectContext).FObject.GetInnermostElement() : null;
 			if (cryptoKeyElement != null && cryptoKeyElement.IsUnprotected)
 			{
 				// An existing attribute is overwritten in place, so the same ID never appears
@@ -574,7 +574,7 @@ namespace SBCryptoProvBuiltIn
 
 		public override void SetObjectProp(byte[] PropID, byte[] Value)
 		{
-			TElBuiltInCryptoKeyContainerFileEncapsulatedElement cryptoObjElement = (FContext as TElBuiltInCryptoKeyContainerObjectContext).FObject.GetInnermostElement();
+			TElBuiltInCryptoKeyContainerFileEncapsulatedElement cryptoObjElement = FContext != null ? (FContext as TElBuiltInCryptoKeyContainerObjectContext).FObject.GetInnermostElement() : null;
 			// Like key properties, object properties change only on an unprotected innermost
 			// element; otherwise 88124 is raised.
 			if (cryptoObjElement != null && cryptoObjElement.IsUnprotected)
@@ -610,7 +610,7 @@ namespace SBCryptoProvBuiltIn
 		{
 			byte[] result = Default;
 			Protected = false;
-			TElBuiltInCryptoKeyContainerFileEncapsulatedElement cryptoObjElement = (FContext as TElBuiltInCryptoKeyContainerObjectContext).FObject.GetInnermostElement();
+			TElBuiltInCryptoKeyContainerFileEncapsulatedElement cryptoObjElement = FContext != null ? (FContext as TElBuiltInCryptoKeyContainerObjectContext).FObject.GetInnermostElement() : null;
 			if (cryptoObjElement != null && cryptoObjElement.IsUnprotected)
 			{
 				int attributeIndex = cryptoObjElement.Attributes.IndexOf(AttrID);
@@ -625,7 +625,7 @@ namespace SBCryptoProvBuiltIn
 
 		public override void SetObjectAttribute(byte[] AttrID, byte[] AttrValue, bool Protected)
 		{
-			TElBuiltInCryptoKeyContainerFileEncapsulatedElement cryptoObjElement = (FContext as TElBuiltInCryptoKeyContainerObjectContext).FObject.GetInnermostElement();
+			TElBuiltInCryptoKeyContainerFileEncapsulatedElement cryptoObjElement = FContext != null ? (FContext as TElBuiltInCryptoKeyContainerObjectContext).FObject.GetInnermostElement() : null;
 			if (cryptoObjElement != null && cryptoObjElement.IsUnprotected)
 			{
 				int attributeIndex = cryptoObjElement.Attributes.IndexOf(AttrID);
