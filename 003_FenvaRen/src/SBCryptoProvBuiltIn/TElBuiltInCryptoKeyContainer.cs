@@ -1940,8 +1940,8 @@ namespace SBCryptoProvBuiltIn
 				} while (i != Temp0);
 			}
 			
-			// A new attribute goes into the first attribute set. Only when there is none is a set
-			// created and protected. The Protected argument is not used.
+			// A new attribute goes into the first attribute set. Only when there is none, or it is
+			// not unprotected, is a set created and protected. The Protected argument is not used.
 			if (!(AttrFound))
 			{
 				if (FContainerFile.AttributeCount == 0)
@@ -1953,10 +1953,19 @@ namespace SBCryptoProvBuiltIn
 				}
 				else
 				{
-					// This assumes set 0 is unprotected. Its innermost element may be null or
-					// still protected.
+					// Set 0 is used only when its innermost element exists and is unprotected.
 					TempAttrInner = FContainerFile.get_Attributes(0).GetInnermostElement();
-					TempAttrInner.Attributes.Add(AttrID, AttrValue, 0);
+					if (TempAttrInner != null && TempAttrInner.IsUnprotected)
+					{
+						TempAttrInner.Attributes.Add(AttrID, AttrValue, 0);
+					}
+					else
+					{
+						int NewAttrInd;
+						NewAttrInd = FContainerFile.AddAttribute();
+						FContainerFile.get_Attributes(NewAttrInd).EncapsulatedAttribute.Attributes.Add(AttrID, AttrValue, 0);
+						FContainerFile.get_Attributes(NewAttrInd).EncapsulatedAttribute.AddDefaultProtection();
+					}
 				}
 				
 			}
