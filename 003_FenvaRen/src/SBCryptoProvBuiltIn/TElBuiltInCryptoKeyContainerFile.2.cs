@@ -177,6 +177,10 @@ namespace SBCryptoProvBuiltIn
 
 			set
 			{
+				if (value != FAlgorithm)
+				{
+					FAlgorithmOID = SBUtils.__Global.EmptyArray();
+				}
 				FAlgorithm = value;
 			}
 		}
