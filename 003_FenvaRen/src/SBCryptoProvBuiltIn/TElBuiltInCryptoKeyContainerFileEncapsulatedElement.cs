@@ -158,6 +158,7 @@ namespace SBCryptoProvBuiltIn
 				object tempVar2 = finnerElement;
 				SBUtils.__Global.FreeAndNil(ref tempVar2);
 				finnerElement = (TElBuiltInCryptoKeyContainerFileEncapsulatedElement)tempVar2;
+				throw;
 			}
 		}
 
@@ -434,6 +435,7 @@ namespace SBCryptoProvBuiltIn
 						object tempVar = innerElement;
 						SBUtils.__Global.FreeAndNil(ref tempVar);
 						innerElement = (TElBuiltInCryptoKeyContainerFileEncapsulatedElement)tempVar;
+						throw;
 					}
 				}
 				else
@@ -531,6 +533,7 @@ namespace SBCryptoProvBuiltIn
 				try
 				{
 					FInnerElement.Assign(Source.FInnerElement);
+					FInnerElement.FOuterElement = this;
 				}
 				catch (Exception)
 				{
@@ -706,11 +709,13 @@ namespace SBCryptoProvBuiltIn
 			}
 			// Assign starts with Reset, which frees FInnerElement. The inner element is therefore
 			// copied out before this element is overwritten from it.
+			TElBuiltInCryptoKeyContainerFileEncapsulatedElement outer = FOuterElement;
 			TElBuiltInCryptoKeyContainerFileEncapsulatedElement copy = CreateElement();
 			try
 			{
 				copy.Assign(FInnerElement);
 				Assign(copy);
+				FOuterElement = outer;
 			}
 			finally
 			{
@@ -720,7 +725,7 @@ namespace SBCryptoProvBuiltIn
 			}
 			// Assign copied the source's changed flag. The element is marked changed afterwards
 			// because its stored form differs from before.
-			FChanged = true;
+			self.Touch();
 		}
 
 		/// <summary>
