@@ -1273,7 +1273,8 @@ namespace SBCryptoProvBuiltIn
 		}
 
 		/// <summary>
-		/// Same sequence as ReleaseKeyContainer, with a Delete step after freeing.
+		/// Same sequence as ReleaseKeyContainer, with Delete, which closes the container itself, in
+		/// place of Close, before freeing.
 		/// </summary>
 		public override void DeleteKeyContainer(ref SBCryptoProv.TElCustomCryptoKeyContainer KeyContainer)
 		{
@@ -1293,7 +1294,7 @@ namespace SBCryptoProvBuiltIn
 				};
 				try
 				{
-					(KeyContainer as TElBuiltInCryptoKeyContainer).Close(null);
+					(KeyContainer as TElBuiltInCryptoKeyContainer).Delete(null);
 				}
 				finally
 				{
@@ -1301,8 +1302,6 @@ namespace SBCryptoProvBuiltIn
 					SBUtils.__Global.FreeAndNil(ref __tmpObj);
 					KeyContainer = (SBCryptoProv.TElCustomCryptoKeyContainer)__tmpObj;
 				}
-				if (KeyContainer is TElBuiltInCryptoKeyContainer)
-					(KeyContainer as TElBuiltInCryptoKeyContainer).Delete(null);
 			}
 		}
 
@@ -1357,15 +1356,17 @@ namespace SBCryptoProvBuiltIn
 		}
 
 		/// <summary>
-		/// Generates Size bytes into Buffer under the random lock; StartIndex is not passed to the
-		/// generator.
+		/// Generates Size bytes into Buffer under the random lock, written from StartIndex.
 		/// </summary>
 		public override void RandomGenerate(ref byte[] Buffer, int StartIndex, int Size)
 		{
 			FRandomAccess.WaitToWrite();
 			try
 			{
-				FRandom.Generate(ref Buffer, Size);
+				byte[] tmp = new byte[Size];
+				FRandom.Generate(ref tmp, Size);
+				SBUtils.__Global.SBMove(tmp, 0, Buffer, StartIndex, Size);
+				SBUtils.__Global.ReleaseArray(ref tmp);
 			}
 			finally
 			{
@@ -1376,8 +1377,8 @@ namespace SBCryptoProvBuiltIn
 		/// <summary>
 		/// Draws 4 random bytes read as an unsigned 32-bit value and cast to int, which gives a
 		/// negative int for values of 2^31 and above. When MaxValue is 0 the raw value is returned
-		/// unreduced. Otherwise it is taken modulo MaxValue, so for example 10 gives a result
-		/// between -9 and 9.
+		/// unreduced. A positive MaxValue reduces the unsigned value, so for example 10 gives a
+		/// result between 0 and 9; a negative MaxValue reduces the signed value.
 		/// </summary>
 		public override int RandomGenerate(int MaxValue)
 		{
@@ -1390,7 +1391,7 @@ namespace SBCryptoProvBuiltIn
 				FRandom.Generate(ref buf, 4);
 				result = (int)(BitConverter.ToUInt32(buf , 0));
 				if (MaxValue != 0)
-					result %= MaxValue;
+					result = MaxValue > 0 ? (int)(BitConverter.ToUInt32(buf, 0) % (uint)MaxValue) : result % MaxValue;
 			}
 			finally
 			{
