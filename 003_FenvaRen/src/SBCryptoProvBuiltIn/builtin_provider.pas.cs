@@ -277,15 +277,15 @@ namespace SBCryptoProvBuiltIn
 		}
 
 		/// <summary>
-		/// A SigSize of 0 marks a verification whose signature is supplied later, and it is passed
-		/// to VerifyInit as true. Any other size uses the given buffer slice and is recorded as
+		/// A SigSize of 0 marks a verification without a supplied signature, and it is passed
+		/// to VerifyInit as false. Any other size uses the given buffer slice and is recorded as
 		/// ccoVerifyDetached.
 		/// </summary>
 		protected internal void InternalVerifyInit(SBCryptoProv.TElCustomCryptoContext Context, byte[] SigBuffer, int SigStartIndex, int SigSize)
 		{
 			if ((Context as TElBuiltInCryptoContext).FContextType == TSBBuiltInCryptoContextType.ctPublicKey)
 			{
-				(Context as TElBuiltInCryptoContext).FPKICrypto.VerifyInit(SigSize == 0, SigBuffer, SigStartIndex, SigSize);
+				(Context as TElBuiltInCryptoContext).FPKICrypto.VerifyInit(SigSize != 0, SigBuffer, SigStartIndex, SigSize);
 			}
 			else
 				throw new EElBuiltInCryptoProviderError(88073, "Invalid algorithm");
