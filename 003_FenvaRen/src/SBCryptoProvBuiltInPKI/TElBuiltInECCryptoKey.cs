@@ -431,7 +431,7 @@ namespace SBCryptoProvBuiltInPKI
                                 // decoding the point.
                                 Point = TrimLeadingZeros(((TElASN1SimpleTag)(Sequence.GetField(0))).Content);
                                 SetKeyProp(SB_KEYPROP_EC_Q, Point);
-                                FPublicKey = true;
+                                FPublicKey = ((int)((FQX == null ? 0 : FQX.Length)) > 0 && (int)((FQY == null ? 0 : FQY.Length)) > 0);
                                 break;
                             }
                         }
@@ -1123,6 +1123,7 @@ namespace SBCryptoProvBuiltInPKI
             else if (SBUtils.__Global.CompareContent(PropID, SB_KEYPROP_EC_QX))
             {
                 FQX = SBUtils.__Global.CloneArray(Value);
+                SBUtils.__Global.SetLength(ref FQ, 0);
                 // The public flag is set only once both coordinates are non-empty, so setting QX
                 // alone leaves the key non-public.
                 FPublicKey = ((int)((FQX == null ? 0 : FQX.Length)) > 0 && (int)((FQY == null ? 0 : FQY.Length)) > 0);
@@ -1130,6 +1131,7 @@ namespace SBCryptoProvBuiltInPKI
             else if (SBUtils.__Global.CompareContent(PropID, SB_KEYPROP_EC_QY))
             {
                 FQY = SBUtils.__Global.CloneArray(Value);
+                SBUtils.__Global.SetLength(ref FQ, 0);
                 FPublicKey = ((int)((FQX == null ? 0 : FQX.Length)) > 0 && (int)((FQY == null ? 0 : FQY.Length)) > 0);
             }
             else if (SBUtils.__Global.CompareContent(PropID, SB_KEYPROP_EC_Q))
