@@ -73,7 +73,7 @@ namespace SBCryptoProvBuiltInPKI
                                         {
                                             // For the "recommended" OID the digest follows the
                                             // curve size. A 256-bit key gives SHA-256 and a
-                                            // 521-bit key exceeds 512, so it gives HashUnknown.
+                                            // 521-bit key exceeds 512 but still gives SHA-512.
                                             // Without key material the digest cannot be chosen
                                             // yet, so key material must be set before SignInit or
                                             // VerifyInit for this OID.
@@ -97,7 +97,7 @@ namespace SBCryptoProvBuiltInPKI
                                                                 if (msg <= 512)
                                                                     result = HashSHA512;
                                                                 else
-                                                                    result = HashUnknown;
+                                                                    result = HashSHA512;
                                             }
                                         }
                                     }
