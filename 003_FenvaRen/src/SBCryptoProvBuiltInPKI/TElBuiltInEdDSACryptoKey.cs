@@ -281,11 +281,14 @@ namespace SBCryptoProvBuiltInPKI
         Result = (FPublicKeyBlob != null ? FPublicKeyBlob.Length : 0) == (SourcePublicKey != null ? SourcePublicKey.Length : 0) && 
           SBUtils.__Global.CompareMem(FPublicKeyBlob, 0,SourcePublicKey,0, FPublicKeyBlob != null ? FPublicKeyBlob.Length : 0);;
 
-        // The same local is reused to hold Source's secret key. Equals therefore requires both
-        // public and secret parts to match. PublicOnly is not consulted.
-        SourcePublicKey = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EDDSA_SECRET_KEY);
-        Result = Result && (FSecretKeyBlob != null ? FSecretKeyBlob.Length : 0) == (SourcePublicKey != null ? SourcePublicKey.Length : 0) && 
-          SBUtils.__Global.CompareMem(FSecretKeyBlob, 0,SourcePublicKey,0, FSecretKeyBlob != null ? FSecretKeyBlob.Length : 0);
+        // The same local is reused to hold Source's secret key. Unless PublicOnly is set, Equals
+        // requires both public and secret parts to match.
+        if (!PublicOnly)
+        {
+          SourcePublicKey = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EDDSA_SECRET_KEY);
+          Result = Result && (FSecretKeyBlob != null ? FSecretKeyBlob.Length : 0) == (SourcePublicKey != null ? SourcePublicKey.Length : 0) && 
+            SBUtils.__Global.CompareMem(FSecretKeyBlob, 0,SourcePublicKey,0, FSecretKeyBlob != null ? FSecretKeyBlob.Length : 0);
+        }
 
         return Result;
       }
