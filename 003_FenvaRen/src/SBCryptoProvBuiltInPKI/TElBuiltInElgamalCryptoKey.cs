@@ -481,16 +481,13 @@ namespace SBCryptoProvBuiltInPKI
 				}
 				Result = true;
 				t = Source.GetKeyProp(SB_KEYPROP_ELGAMAL_P);
-				// Unlike the other fields, P is compared only over this key's length without a
-				// length check, so a longer P in Source whose prefix matches still counts as
-				// equal.
-				Result = Result && CompareMem(FP, 0, t, 0, FP != null ? FP.Length : 0);
+				// Like the other fields, P must match in both length and content.
+				Result = Result && (FP != null ? FP.Length : 0) == (t != null ? t.Length : 0) && CompareMem(FP, 0, t, 0, FP != null ? FP.Length : 0);
 				t = Source.GetKeyProp(SB_KEYPROP_ELGAMAL_G);
 				Result = Result && (FG != null ? FG.Length : 0) == (t != null ? t.Length : 0) && CompareMem(FG, 0, t, 0, FG != null ? FG.Length : 0);
-				// X is compared even when PublicOnly is set; two public-only keys match here
-				// because both X values are empty.
+				// X is compared only when PublicOnly is not set.
 				t = Source.GetKeyProp(SB_KEYPROP_ELGAMAL_X);
-				Result = Result && (FX != null ? FX.Length : 0) == (t != null ? t.Length : 0) && CompareMem(FX, 0, t, 0, FX != null ? FX.Length : 0);
+				Result = Result && (PublicOnly || ((FX != null ? FX.Length : 0) == (t != null ? t.Length : 0) && CompareMem(FX, 0, t, 0, FX != null ? FX.Length : 0)));
 				t = Source.GetKeyProp(SB_KEYPROP_ELGAMAL_Y);
 				Result = Result && (FY != null ? FY.Length : 0) == (t != null ? t.Length : 0) && CompareMem(FY, 0, t, 0, FY != null ? FY.Length : 0);
 			}
@@ -516,7 +513,7 @@ namespace SBCryptoProvBuiltInPKI
 				}
 				Result = true;
 				t = Source.GetKeyProp(SB_KEYPROP_ELGAMAL_P);
-				Result = Result && CompareMem(FP, 0, t, 0, FP != null ? FP.Length : 0);
+				Result = Result && (FP != null ? FP.Length : 0) == (t != null ? t.Length : 0) && CompareMem(FP, 0, t, 0, FP != null ? FP.Length : 0);
 				t = Source.GetKeyProp(SB_KEYPROP_ELGAMAL_G);
 				Result = Result && (FG != null ? FG.Length : 0) == (t != null ? t.Length : 0) && CompareMem(FG, 0, t, 0, FG != null ? FG.Length : 0);
 			}
