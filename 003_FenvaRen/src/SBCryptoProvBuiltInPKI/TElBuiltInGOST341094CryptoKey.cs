@@ -579,7 +579,7 @@ namespace SBCryptoProvBuiltInPKI
         // Tmp is reused for each property. Only the value read last is released in the finally
         // block.
         Tmp = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_1994_P, null);
-        Result = Result && SBUtils.__Global.CompareMem(FP, 0, Tmp, 0, ArrayLength(FP));
+        Result = Result && ArrayLength(FP) == ArrayLength(Tmp) && SBUtils.__Global.CompareMem(FP, 0, Tmp, 0, ArrayLength(FP));
         Tmp = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_1994_Q, null);
         Result = Result && ArrayLength(FQ) == ArrayLength(Tmp) && SBUtils.__Global.CompareMem(FQ, 0, Tmp, 0, ArrayLength(FQ));
         Tmp = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_1994_A, null);
@@ -626,7 +626,7 @@ namespace SBCryptoProvBuiltInPKI
         Result = true;
         
         Tmp = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_1994_P, null);
-        Result = Result && SBUtils.__Global.CompareMem(FP, 0, Tmp, 0, ArrayLength(FP));
+        Result = Result && ArrayLength(FP) == ArrayLength(Tmp) && SBUtils.__Global.CompareMem(FP, 0, Tmp, 0, ArrayLength(FP));
         Tmp = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_1994_Q, null);
         Result = Result && ArrayLength(FQ) == ArrayLength(Tmp) && SBUtils.__Global.CompareMem(FQ, 0, Tmp, 0, ArrayLength(FQ));
         Tmp = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_1994_A, null);
