@@ -906,9 +906,9 @@ namespace SBCryptoProvBuiltInHash
 					Count = Math.Min(Count, Stream.Length - Stream.Position);
 				while (Count > 0)
 				{
-					// A Read that returns 0 before Count reaches zero leaves Count unchanged, so
-					// this loop relies on the stream delivering the bytes its Length promised.
+					// A Read that returns 0 before Count reaches zero ends the loop.
 					int TmpCount = Stream.Read(Buffer, 0, (int)Math.Min(Count, Buffer.Length));
+					if (TmpCount == 0) break;
 					UpdateDigest(Buffer, 0, TmpCount);
 					Count -= TmpCount;
 				}

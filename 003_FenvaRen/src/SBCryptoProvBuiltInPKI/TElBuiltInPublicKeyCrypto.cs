@@ -292,6 +292,8 @@ namespace SBCryptoProvBuiltInPKI
 				{
 					// Reads at most 4096 bytes per step and never past Count.
 					int C = InStream.Read(Buffer, 0, (int)SBUtils.__Global.Min(((Buffer != null) ? Buffer.Length : 0), Count));
+					if (C == 0)
+						break;
 					EncryptUpdate(Buffer, 0, C);
 					Count = Count - C;
 				}
@@ -361,6 +363,8 @@ namespace SBCryptoProvBuiltInPKI
 				while (Count > 0)
 				{
 					int C = InStream.Read(Buffer, 0, (int)SBUtils.__Global.Min(((Buffer != null) ? Buffer.Length : 0), Count));
+					if (C == 0)
+						break;
 					DecryptUpdate(Buffer, 0, C);
 					Count = Count - C;
 				}
@@ -435,6 +439,8 @@ namespace SBCryptoProvBuiltInPKI
 				while (Count > 0)
 				{
 					int C = InStream.Read(Buffer, 0, (int)SBUtils.__Global.Min(((Buffer != null) ? Buffer.Length : 0), Count));
+					if (C == 0)
+						break;
 					SignUpdate(Buffer, 0, C);
 					Count = Count - C;
 				}
@@ -509,6 +515,8 @@ namespace SBCryptoProvBuiltInPKI
 				while (Count > 0)
 				{
 					int C = InStream.Read(Buffer, 0, (int)SBUtils.__Global.Min(((Buffer != null) ? Buffer.Length : 0), Count));
+					if (C == 0)
+						break;
 					SignUpdate(Buffer, 0, C);
 					Count = Count - C;
 				}
@@ -592,6 +600,8 @@ namespace SBCryptoProvBuiltInPKI
 				while (Count > 0)
 				{
 					R = InStream.Read(Buffer, 0, (int)SBUtils.__Global.Min(((Buffer != null) ? Buffer.Length : 0), Count));
+					if (R == 0)
+						break;
 					VerifyUpdate(Buffer, 0, R);
 					Count = Count - R;
 				}
@@ -662,6 +672,8 @@ namespace SBCryptoProvBuiltInPKI
 					while (InCount > 0)
 					{
 						R = InStream.Read(Buffer, 0, (int)SBUtils.__Global.Min(((Buffer != null) ? Buffer.Length : 0), InCount));
+						if (R == 0)
+							break;
 						VerifyUpdate(Buffer, 0, R);
 						InCount = InCount - R;
 					}

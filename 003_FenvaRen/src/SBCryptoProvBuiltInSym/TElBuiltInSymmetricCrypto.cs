@@ -1051,6 +1051,7 @@ namespace SBCryptoProvBuiltInSym
         while (length1 > 0)
         {
           int length2 = InStream.Read((byte[]) InBuffer, 0, (int) SBUtils.__Global.Min(16384L, (long) length1));
+          if (length2 == 0) break;
           length1 -= length2;
           int OutSize = 16384;
           this.EncryptUpdate(InBuffer, 0, length2, ref OutBuffer, 0, ref OutSize);
@@ -1251,6 +1252,7 @@ namespace SBCryptoProvBuiltInSym
         while (length > 0)
         {
           int length1 = InStream.Read((byte[]) InBuffer, 0, (int) SBUtils.__Global.Min(16384L, (long) length));
+          if (length1 == 0) break;
           length -= length1;
           int OutSize = 16384;
           this.DecryptUpdate(InBuffer, 0, length1, ref OutBuffer, 0, ref OutSize);

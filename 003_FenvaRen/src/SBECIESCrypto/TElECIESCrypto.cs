@@ -657,6 +657,7 @@ namespace SBECIESCrypto
 				while (InSize > 0)
 				{
 					var LResult = InStream.Read(Buffer, 0, (int) SBUtils.__Global.Min(16384L, InSize));
+					if (LResult == 0) break;
 					InSize -= LResult;
 
 					Int32 OutLen;
@@ -845,6 +846,7 @@ namespace SBECIESCrypto
 				while (InSize > 0)
 				{
 					var LResult = InStream.Read(Buffer, 0, (int) SBUtils.__Global.Min(16384L, InSize));
+					if (LResult == 0) break;
 					InSize -= LResult;
 
 					Int32 OutLen;

@@ -462,6 +462,7 @@ namespace SBHashFunction
 				// Each read is at most 32768 bytes. Only the bytes actually read are hashed, so
 				// short reads are handled.
 				int Read = Stream.Read(Buffer, 0, (int)(SBUtils.__Global.Min(Count, (long)((Buffer == null) ? 0 : ((Buffer).Length)))));
+				if (Read == 0) break;
 				_this.UpdateDigest(Buffer, 0, Read);
 				Count = Count - Read;
 			}

@@ -349,12 +349,13 @@ namespace SBPublicKeyCrypto
             {
                 // Count is reduced by the raw bytes read, not the decoded bytes. For Base64 input,
                 // Count therefore measures encoded text. A Read that returns 0 before Count
-                // reaches 0 leaves the loop running with Count unchanged.
+                // reaches 0 ends the loop.
                 while (Count > 0)
                 {
                     // Each read asks for at most one buffer's worth. For example, with Count 10
                     // and a larger buffer, only 10 bytes are requested.
                     read = InStream.Read(input, 0, (int)SBUtils.__Global.Min(((input == null) ? 0 : input.Length), Count));
+                    if (read == 0) break;
                     if (FInputEncoding == TSBPublicKeyCryptoEncoding.pkeBase64)
                     {
                         int q = 0;
@@ -513,6 +514,7 @@ namespace SBPublicKeyCrypto
                 while (Count > 0)
                 {
                     read = InStream.Read(input, 0, (int)SBUtils.__Global.Min(((input == null) ? 0 : input.Length), Count));
+                    if (read == 0) break;
 
                     // This condition must stay the same as the one that started the decoder, or
                     // the loop would decode with a context that was never initialised.
@@ -680,6 +682,7 @@ namespace SBPublicKeyCrypto
                 while (Count > 0)
                 {
                     read = InStream.Read(input, 0, (int)SBUtils.__Global.Min(((input == null) ? 0 : input.Length), Count));
+                    if (read == 0) break;
 
                     if (FInputEncoding == TSBPublicKeyCryptoEncoding.pkeBase64)
                     {
@@ -799,11 +802,11 @@ namespace SBPublicKeyCrypto
             TSBPublicKeyVerificationResult result;
             try
             {
-                // InCount is reduced by raw bytes read. A Read that returns 0 early leaves InCount
-                // unchanged.
+                // InCount is reduced by raw bytes read. A Read that returns 0 early ends the loop.
                 while (InCount > 0)
                 {
                     read = InStream.Read(input, 0, (int)SBUtils.__Global.Min(((input == null) ? 0 : input.Length), InCount));
+                    if (read == 0) break;
 
                     if (decodingInput)
                     {

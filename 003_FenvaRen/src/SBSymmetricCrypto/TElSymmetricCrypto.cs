@@ -686,6 +686,7 @@ namespace SBSymmetricCrypto
 					// Read may return fewer bytes than requested. Only LReadCount bytes are
 					// encrypted and subtracted.
 					int LReadCount = InStream.Read(LInBuffer, 0, (int)(SBUtils.__Global.Min(16384, LInCount)));
+					if (LReadCount == 0) break;
 		            LInCount -= LReadCount;
 					
 					// Each update may write up to 16 KB into the output buffer.
@@ -802,6 +803,7 @@ namespace SBSymmetricCrypto
 				while (LInCount > 0)
 				{
 					int LReadCount = InStream.Read(LInBuffer, 0, (int)(SBUtils.__Global.Min(16384, LInCount)));
+					if (LReadCount == 0) break;
 		            LInCount -= LReadCount;
 					
 		            int LOutSize = 16384;
