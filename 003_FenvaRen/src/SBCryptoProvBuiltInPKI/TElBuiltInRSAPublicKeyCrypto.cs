@@ -69,7 +69,7 @@ namespace SBCryptoProvBuiltInPKI{
 					{
 						Result = 28930;
 					}
-					else if (CompareContent(FOID, SB_OID_SHA1_RSAENCRYPTION) || CompareContent(FOID, SB_OID_SHA1_RSAENCRYPTION2))
+					else if (CompareContent(FOID, SB_OID_SHA1_RSAENCRYPTION) || CompareContent(FOID, SB_OID_SHA1_RSAENCRYPTION2) || CompareContent(FOID, SB_OID_SHA1_RSA))
 					{
 						Result = 28929;
 					}
