@@ -288,9 +288,10 @@ namespace SBCryptoProvBuiltInSym
             // throws.
             if (!(FCryptoProvider is SBCryptoProvBuiltIn.TElBuiltInCryptoProvider))
                 throw new SBCryptoProvBuiltIn.EElBuiltInCryptoProviderError(88084, "Unsupported crypto provider");
-            // The clone takes mode, IV and value but is built with the one-argument constructor,
-            // so its algorithm starts at 0 and is not carried over from this key.
+            // The clone takes algorithm, mode, IV and value from this key; it is built with the
+            // one-argument constructor and the algorithm is copied over afterwards.
             ClonedKey = new TElBuiltInSymmetricCryptoKey(FCryptoProvider);
+            (ClonedKey as TElBuiltInSymmetricCryptoKey).FAlgorithm = FAlgorithm;
             (ClonedKey as TElBuiltInSymmetricCryptoKey).Mode = FMode;
             (ClonedKey as TElBuiltInSymmetricCryptoKey).IV = FIV;
             (ClonedKey as TElBuiltInSymmetricCryptoKey).Value = FValue;
