@@ -20,9 +20,9 @@ namespace SBCryptoProvBuiltInSym
       if ((Material.Value == null) || (Material.Value.Length != 16))
         throw new EElSymmetricCryptoError(88070, "Invalid key material");
 
-      // The IV is optional: null or empty means key-only setup, otherwise it must be exactly 16
+      // The IV is optional: null or empty means key-only setup, otherwise it must be exactly 8
       // bytes.
-      if ((Material.IV != null) && (Material.IV.Length != 0) && (Material.IV.Length != 16))
+      if ((Material.IV != null) && (Material.IV.Length != 0) && (Material.IV.Length != 8))
         throw new EElSymmetricCryptoError(88070, "Invalid key material");
 
       // Key setup must run before IV setup, because Rabbit_IVInit derives its state from the keyed
@@ -151,6 +151,7 @@ namespace SBCryptoProvBuiltInSym
 
       FBlockSize = 16;
       FKeySize = 16;
+      CreateContext();
     }
 
     /// <summary>
@@ -177,6 +178,7 @@ namespace SBCryptoProvBuiltInSym
 
         FBlockSize = 16;
         FKeySize = 16;
+        CreateContext();
       }
       else
         throw new EElSymmetricCryptoError(88081, "Unsupported algorithm ({0})", SBStrUtils.__Global.OIDToStr(AlgOID));
@@ -189,9 +191,22 @@ namespace SBCryptoProvBuiltInSym
     public TElBuiltInRabbitSymmetricCrypto(TSBBuiltInSymmetricCryptoMode Mode = TSBBuiltInSymmetricCryptoMode.cmDefault) : this(28705, Mode)
     {
       // This constructor allocates both context instances with 8-word X, C and K arrays. The other
-      // constructors do not allocate them.
+      // constructors allocate them through CreateContext.
       FContext = new Rabbit_Context();
 
+      FContext.Rabbit = new Rabbit_Instance();
+      FContext.Rabbit.X = new uint[8];
+      FContext.Rabbit.C = new uint[8];
+      FContext.Rabbit.K = new uint[8];
+      FContext.Rabbit_Master = new Rabbit_Instance();
+      FContext.Rabbit_Master.X = new uint[8];
+      FContext.Rabbit_Master.C = new uint[8];
+      FContext.Rabbit_Master.K = new uint[8];
+    }
+
+    private void CreateContext()
+    {
+      FContext = new Rabbit_Context();
       FContext.Rabbit = new Rabbit_Instance();
       FContext.Rabbit.X = new uint[8];
       FContext.Rabbit.C = new uint[8];
