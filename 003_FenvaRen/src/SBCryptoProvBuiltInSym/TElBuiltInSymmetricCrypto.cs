@@ -168,13 +168,13 @@ namespace SBCryptoProvBuiltInSym
       {
         if (this.FPadding != TSBBuiltInSymmetricCipherPadding.cpANSIX923)
           throw new EElSymmetricCryptoError(88076, "Unrecognized padding mode");
-        // ANSI X9.23 zero-fills the pad area and then writes Size into the last byte of the block.
+        // ANSI X9.23 zero-fills the pad area and then writes the pad length into the last byte of the block.
         SBUtils.__Global.SetLength(ref Result, this.FBlockSize);
         SBUtils.__Global.SBMove(Block, BlockIndex, Result, 0, Size);
         int i = this.FBlockSize - 2;
         for (int Index = Size; Index <= i; Index++)
           Result[Index] = (byte) 0;
-        Result[this.FBlockSize - 1] = (byte) Size;
+        Result[this.FBlockSize - 1] = (byte) (this.FBlockSize - Size);
       }
       return Result;
     }
