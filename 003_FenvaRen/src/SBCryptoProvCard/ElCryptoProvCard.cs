@@ -1198,9 +1198,9 @@ namespace SBCryptoProvCard
 		        lKey = Key;
 		    try
 		    {
-		        // This overload passes Key rather than lKey when creating the context, but lKey
-		        // still goes to InternalVerifyInit below.
-		        Result = InternalCreateCryptoContext(AlgOID, AlgParams, 0, Key,
+		        // This overload passes lKey when creating the context, and lKey also goes to
+		        // InternalVerifyInit below.
+		        Result = InternalCreateCryptoContext(AlgOID, AlgParams, 0, lKey,
 		    	    TSBSmartCardCryptoContextOperation.sccoVerifyDetached, this, Params);
 		        (Result as TElSmartCardCryptoContext).FSignature = SBUtils.__Global.CloneArray(SigBuffer, SigStartIndex, SigSize);
 		        if (lKey != Key)
