@@ -50,7 +50,8 @@ namespace SBCryptoProvCard
 		{
 			// The previous pin is released before the new buffer is pinned. Otherwise the old
 			// buffer would stay pinned and could never be collected.
-			FMechanismParameterPin.Free();
+			if (FMechanismParameterPin.IsAllocated)
+				FMechanismParameterPin.Free();
 			// A private copy is pinned, so later changes to the caller's array never reach the
 			// native side.
 			FMechanismParameter = SBUtils.__Global.CloneArray(Data);
@@ -188,6 +189,9 @@ namespace SBCryptoProvCard
 			// A hash context without a provider cannot be released through it, so it is skipped.
 			if (FHashContext != null && FHashContext.CryptoProvider != null)
 				FHashContext.CryptoProvider.ReleaseCryptoContext(ref FHashContext);
+
+			if (FMechanismParameterPin.IsAllocated)
+				FMechanismParameterPin.Free();
 
 			// Base cleanup runs after the owned objects are released.
 			base.Destroy();
