@@ -209,9 +209,8 @@ namespace SBCryptoProvCard
 
             if (Self.Algorithm == 29697)
             {
-                // The MGF algorithm and key format properties are compared with ==, which tests
-                // array references, not contents.
-                result = result && GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_MGF_ALGORITHM, null) == Source.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_MGF_ALGORITHM, null) && GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_KEYFORMAT, null) == Source.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_KEYFORMAT, null);
+                // The MGF algorithm and key format properties are compared by content.
+                result = result && SBUtils.__Global.CompareContent(GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_MGF_ALGORITHM, null), Source.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_MGF_ALGORITHM, null)) && SBUtils.__Global.CompareContent(GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_KEYFORMAT, null), Source.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_KEYFORMAT, null));
 
                 Q1 = Source.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_RSA_M, null);
                 result = result && ((Q1 != null ? ((Array)Q1).Length : 0) == (FRSAM != null ? ((Array)FRSAM).Length : 0) && SBUtils.__Global.CompareMem(FRSAM, 0, Q1, 0, (FRSAM != null ? ((Array)FRSAM).Length : 0)));
@@ -284,7 +283,7 @@ namespace SBCryptoProvCard
 
             if (Self.Algorithm == 29697)
             {
-                result = result && GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_MGF_ALGORITHM, null) == Source.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_MGF_ALGORITHM, null) && GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_KEYFORMAT, null) == Source.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_KEYFORMAT, null);
+                result = result && SBUtils.__Global.CompareContent(GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_MGF_ALGORITHM, null), Source.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_MGF_ALGORITHM, null)) && SBUtils.__Global.CompareContent(GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_KEYFORMAT, null), Source.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_KEYFORMAT, null));
 
                 Q1 = Source.GetKeyProp((byte[])SBCryptoProv.__Global.SB_KEYPROP_RSA_M, null);
                 result = result && ((Q1 != null ? ((Array)Q1).Length : 0) == (FRSAM != null ? ((Array)FRSAM).Length : 0) && SBUtils.__Global.CompareMem(FRSAM, 0, Q1, 0, (FRSAM != null ? ((Array)FRSAM).Length : 0)));
