@@ -304,6 +304,7 @@ namespace SBCryptoProvManager
 			
 			FFIPSCompliantCryptoProvider = LProv;
 			RegisterCryptoProvider(LProv);
+			FDefaultProvider = LProv;
 		}
 		
 		public override void Deinit()
