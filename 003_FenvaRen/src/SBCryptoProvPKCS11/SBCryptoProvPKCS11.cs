@@ -574,9 +574,9 @@ protected internal byte[] GenerateKeyID()
 /// </summary>
 [System.Security.SecurityCriticalAttribute()]protected internal void EncryptUpdateInt(SBCryptoProv.TElCustomCryptoContext Context, byte[] InBuffer, int InStartIndex, int InSize, ref byte[] OutBuffer, int OutStartIndex, ref int OutSize, SBCryptoProv.TElCPParameters Params = null, SBUtils.TSBProgressFunc ProgressFunc = null, object ProgressData = null)
         {
-            // l starts at 0 and is passed as the output capacity. It comes back as the number of
-            // bytes the token produced for this chunk.
-            uint l = 0;
+            // l starts at OutSize and is passed as the output capacity. It comes back as the
+            // number of bytes the token produced for this chunk.
+            uint l = (uint)OutSize;
             if ((Context as TElPKCS11CryptoContext) is TElPKCS11CryptoContext) {
                 TElPKCS11CryptoContext TokenCtx = (Context as TElPKCS11CryptoContext) as TElPKCS11CryptoContext;
                 if (TokenCtx.FContextType == TSBPKCS11CryptoContextType.cctSymCrypto) {
@@ -626,7 +626,7 @@ protected internal byte[] GenerateKeyID()
 /// </summary>
 [System.Security.SecurityCriticalAttribute()]protected internal void DecryptUpdateInt(SBCryptoProv.TElCustomCryptoContext Context, byte[] InBuffer, int InStartIndex, int InSize, ref byte[] OutBuffer, int OutStartIndex, ref int OutSize, SBCryptoProv.TElCPParameters Params = null, SBUtils.TSBProgressFunc ProgressFunc = null, object ProgressData = null)
         {
-            uint l = 0;
+            uint l = (uint)OutSize;
             if (!((Context as TElPKCS11CryptoContext) is TElPKCS11CryptoContext)) {
                 throw new EElPKCS11CryptoProviderError(88074, "Invalid context");
             }
