@@ -71,6 +71,7 @@ namespace SBCryptoProvPKCS11
             this.FProvider = Prov;
             // Temporary value; Init replaces it with the handle of the session it acquires.
             this.FSessionHandle = ((TElPKCS11CryptoProvider)Prov).FSessionHandle;
+            this.FMode = Mode;
             this.FUseAlgorithmPrefix = true;
             this.FActualKeyHandle = 0;
             this.FReleaseKeyHandle = false;
