@@ -184,7 +184,7 @@ namespace SBCustomCertStorage
                             break;
                         case 5:
                             Result = (cert.ValidFrom <= FValidFrom)
-                                && (cert.ValidTo >= FValidFrom);
+                                && (cert.ValidTo <= FValidTo);
                             break;
                         case 7:
                             Result = (cert.ValidFrom <= FValidFrom)
@@ -298,8 +298,8 @@ namespace SBCustomCertStorage
                     found = found | Result == true;
                 }
 
-                // Bit 1 of FKeyUsageLookupOptions requires every listed usage bit to be both
-                // requested in FKeyUsage and set in the certificate. The other branch mixes && and
+                // Bit 1 of FKeyUsageLookupOptions requires every usage bit requested in FKeyUsage
+                // to be set in the certificate. The other branch mixes && and
                 // ||, and by C# precedence only the first term is tied to the extension-present
                 // check.
                 if ((256 & FCriteria) == 256)
@@ -308,24 +308,24 @@ namespace SBCustomCertStorage
                     if ((1 & FKeyUsageLookupOptions) == 1)
                     {
                         Result = ((4 & cert.Extensions.Included) == 4)
-                            && ((1 & FKeyUsage) == 1)
-                            && cert.Extensions.KeyUsage.DigitalSignature
-                            && ((2 & FKeyUsage) == 2)
-                            && cert.Extensions.KeyUsage.NonRepudiation
-                            && ((4 & FKeyUsage) == 4)
-                            && cert.Extensions.KeyUsage.KeyEncipherment
-                            && ((8 & FKeyUsage) == 8)
-                            && cert.Extensions.KeyUsage.DataEncipherment
-                            && ((16 & FKeyUsage) == 16)
-                            && cert.Extensions.KeyUsage.KeyAgreement
-                            && ((32 & FKeyUsage) == 32)
-                            && cert.Extensions.KeyUsage.KeyCertSign
-                            && ((64 & FKeyUsage) == 64)
-                            && cert.Extensions.KeyUsage.CRLSign
-                            && ((128 & FKeyUsage) == 128)
-                            && cert.Extensions.KeyUsage.EncipherOnly
-                            && ((256 & FKeyUsage) == 256)
-                            && cert.Extensions.KeyUsage.DecipherOnly;
+                            && (((1 & FKeyUsage) != 1)
+                            || cert.Extensions.KeyUsage.DigitalSignature)
+                            && (((2 & FKeyUsage) != 2)
+                            || cert.Extensions.KeyUsage.NonRepudiation)
+                            && (((4 & FKeyUsage) != 4)
+                            || cert.Extensions.KeyUsage.KeyEncipherment)
+                            && (((8 & FKeyUsage) != 8)
+                            || cert.Extensions.KeyUsage.DataEncipherment)
+                            && (((16 & FKeyUsage) != 16)
+                            || cert.Extensions.KeyUsage.KeyAgreement)
+                            && (((32 & FKeyUsage) != 32)
+                            || cert.Extensions.KeyUsage.KeyCertSign)
+                            && (((64 & FKeyUsage) != 64)
+                            || cert.Extensions.KeyUsage.CRLSign)
+                            && (((128 & FKeyUsage) != 128)
+                            || cert.Extensions.KeyUsage.EncipherOnly)
+                            && (((256 & FKeyUsage) != 256)
+                            || cert.Extensions.KeyUsage.DecipherOnly);
                     }
                     else
                     {
