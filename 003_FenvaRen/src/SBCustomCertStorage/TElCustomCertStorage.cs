@@ -1202,6 +1202,8 @@ namespace SBCustomCertStorage
                     int Pos = 0;
                     
                     Result = JKSMessage.SaveToBuffer(ref Buffer, Size, ref Pos, Pass) == 0;
+                    if (Result)
+                        Size = Pos;
                 }
             }
             finally
