@@ -281,7 +281,7 @@ namespace SBCustomCertStorage
         }
 
         /// <summary>
-        /// The private key is always cloned here, whatever CopyPrivateKey says. With bit 4 of
+        /// The private key is cloned here only when CopyPrivateKey is set. With bit 4 of
         /// SaveOptions, each change is written to the file at once.
         /// </summary>
         public override void Add(SBX509.TElX509Certificate X509Certificate, bool CopyPrivateKey = true)
@@ -293,7 +293,7 @@ namespace SBCustomCertStorage
             FRebuildChains = true;
 
             TElX509Certificate C = new TElX509Certificate(null);
-            X509Certificate.Clone(C, true);
+            X509Certificate.Clone(C, CopyPrivateKey);
 
             if (FCryptoProviderManager != null)
                 C.CryptoProviderManager = FCryptoProviderManager;
@@ -318,7 +318,7 @@ namespace SBCustomCertStorage
                 LoadFromFile();
 
             // The read lock is dropped and a write lock taken, so another writer can run in
-            // between. The index is not rechecked after the upgrade.
+            // between. The index is rechecked after the upgrade.
             FSharedResource.WaitToRead();
             if (Index < FCertificateList.Count && Index >= 0)
             {
@@ -326,8 +326,11 @@ namespace SBCustomCertStorage
                 FSharedResource.WaitToWrite();
                 try
                 {
-                    FCertificateList.RemoveAt(Index);
-                    FRebuildChains = true;
+                    if (Index < FCertificateList.Count && Index >= 0)
+                    {
+                        FCertificateList.RemoveAt(Index);
+                        FRebuildChains = true;
+                    }
                 }
                 finally
                 {
