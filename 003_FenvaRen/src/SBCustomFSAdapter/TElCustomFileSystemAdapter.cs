@@ -412,7 +412,12 @@ namespace SBCustomFSAdapter
 			// Closing from the end works because FileClose removes the handle from FOpenedFiles.
 			while (FOpenedFiles.Count > 0)
 			{
-				Self.FileClose(FOpenedFiles[FOpenedFiles.Count - 1]);
+				int Count = FOpenedFiles.Count;
+				Self.FileClose(FOpenedFiles[Count - 1]);
+				if (FOpenedFiles.Count == Count)
+				{
+					FOpenedFiles.RemoveAt(Count - 1);
+				}
 			}
 			object tempObject;
 			tempObject = FOpenedFiles;
@@ -474,7 +479,12 @@ namespace SBCustomFSAdapter
 			TElCustomFileSystemAdapter Self = this;
 			while (FOpenedFiles.Count > 0)
 			{
-				Self.FileClose(FOpenedFiles[FOpenedFiles.Count -1]);
+				int Count = FOpenedFiles.Count;
+				Self.FileClose(FOpenedFiles[Count -1]);
+				if (FOpenedFiles.Count == Count)
+				{
+					FOpenedFiles.RemoveAt(Count - 1);
+				}
 			}
 		}
 		public abstract bool FileExists(String Path);
