@@ -725,7 +725,10 @@ public class TElDCAsyncState : TSBDisposableBase
 				// A loaded inner state is always owned, so Destroy and Clear will free it.
 				FInnerState = new TElDCAsyncState();
 				FReleaseInnerState = true;
+				string TempName = Node[I].Name;
+				Node[I].Name = "SecureBlackboxAsyncState";
 				FInnerState.LoadFromNode(Node[I]);
+				Node[I].Name = TempName;
 				break;
 			}
 	}
