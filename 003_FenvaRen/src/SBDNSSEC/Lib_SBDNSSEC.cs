@@ -410,6 +410,7 @@ namespace SBDNSSEC
 			// 42778 means no alias was seen. With security on, the worst code along the chain
 			// wins, in the order 0, 42781, 42780, 42782.
 			int Result = 42778;
+			List<string> Seen = new List<string>();
 			while (true)
 			{
 				int Index = RRset.Find(Criteria, TSBDNSResourceType.dnsCanonicalName, 0);
@@ -448,9 +449,15 @@ namespace SBDNSSEC
 				else
 					Result = 42780;
 				
-				// There is no loop guard. A chain that leads back to an earlier name keeps going
-				// until a Verify call runs out of time.
+				// A chain that leads back to an earlier name stops at that name.
+				Seen.Add(Criteria);
 				Criteria = ((TElDNSCanonicalNameRecord)RRset[Index]).Domain;
+				bool Repeated = false;
+				foreach (string SeenName in Seen)
+					if (SBStrUtils.__Global.SameText(SeenName, Criteria))
+						Repeated = true;
+				if (Repeated)
+					break;
 			}
 			return Result;
 		}
@@ -852,9 +859,10 @@ namespace SBDNSSEC
 				}
 				Index = Msg.Authorities.FindAny(TSBDNSResourceType.dnsNextSecure, Index + 1);
 			}
-			// Reached when the loop ends without an early return, so neither proof was enough on
-			// its own terms. The result is marked 42782.
-			VResult = 42782;
+			// Unless both the covering NSEC and the wildcard NSEC were verified, the result is
+			// marked 42782.
+			if (!(WildcardDenial && MaxOwnerDenial))
+				VResult = 42782;
 			return Result;
 		}
 		
