@@ -61,6 +61,18 @@ namespace SBDNSSEC
 			return (FSocket != null) && ((FSocket.State == SBSocket.TElSocketState.issInitialized) || (FSocket.State == SBSocket.TElSocketState.issBound));
 		}
 		
+		/// <summary>
+		/// Compares a reply's source with the server as IP addresses, so "::1" matches
+		/// "0:0:0:0:0:0:0:1". A server given by host name is not compared.
+		/// </summary>
+		private static bool SameAddress(string Source, string Server)
+		{
+			System.Net.IPAddress A, B;
+			if (!System.Net.IPAddress.TryParse(Server, out B))
+				return true;
+			return System.Net.IPAddress.TryParse(Source, out A) && A.Equals(B);
+		}
+		
 		protected internal string GetAddress()
 		{
 			return FSocket.Address;
@@ -267,9 +279,9 @@ namespace SBDNSSEC
 						ec = (int)(FSocket.ReceiveFrom(ref vBuf2, 16384, ref vReceived, ref vAddress, ref vPort));
 						if (vReceived == 0)
 							throw new SBSocket.EElSocketError(ec, "Socket error %d", ec);
-						// Datagrams that are too short to hold an ID, come from another port, or
-						// carry a different ID are discarded, and the loop keeps waiting.
-						if ((vReceived >= 2) && (vPort == (ushort)(FSocket.Port)) && ((ushort)(SBUtils.__Global.SwapUInt16(vBuf2, 0)) == vRequest.ID))
+						// Datagrams that are too short to hold an ID, come from another address or
+						// port, or carry a different ID are discarded, and the loop keeps waiting.
+						if ((vReceived >= 2) && SameAddress(vAddress, FSocket.Address) && (vPort == (ushort)(FSocket.Port)) && ((ushort)(SBUtils.__Global.SwapUInt16(vBuf2, 0)) == vRequest.ID))
 							break;
 					}
 					// The buffer is trimmed to the received length so the parser sees only the
