@@ -747,10 +747,10 @@ namespace SBDNSSECTypes
 				// A window is emitted only if it holds a non-zero byte (LBR >= BC), and only up to
 				// that byte, so trailing zero bytes are never counted. Each emitted window costs 2
 				// header bytes plus its trimmed length.
-				if ((RC == 32) && (LBR >= BC))
+				if (RC == 32)
 				{
-					result = result + 2;
-					result = result + LBR - BC + 1;
+					if (LBR >= BC)
+						result = result + 2 + LBR - BC + 1;
 					// Setting LBR = i with BC = i + 1 makes LBR < BC, which marks the new window
 					// as empty until a non-zero byte turns up.
 					BC = i + 1;
@@ -796,9 +796,10 @@ namespace SBDNSSECTypes
 				}
 				
 				RC++;
-				if ((RC == 32) && (LBR >= BC))
+				if (RC == 32)
 				{
-					StoreBlock(Buffer, ref Index, i, LBR, BC);
+					if (LBR >= BC)
+						StoreBlock(Buffer, ref Index, i, LBR, BC);
 					BC = i + 1;
 					LBR = i;
 					RC = 0;
