@@ -69,19 +69,19 @@ namespace SBDNSSECTypes
 			Result += (FNextOwnerName != null ? FNextOwnerName.Length : 0);
 			int CC = 0;
 			int I = 0;
-			// Each group of 8 bitmap bytes is sized as 2 header bytes plus the count of its
-			// non-zero bytes, so this must match the blocks SaveRData writes. For example, bytes
-			// {0x40,0,0x22} give 2+2=4.
+			// Each window of 32 bitmap bytes (256 type codes) is sized as 2 header bytes plus its
+			// length up to its last non-zero byte, so this must match the blocks SaveRData writes. For example, bytes
+			// {0x40,0,0x22} give 2+3=5.
 			for (I = 0; I < (FResources != null ? FResources.Length : 0) - 1 + 1; I++)
 			{
-				if ((CC > 0) && ((I & 7) == 0))
+				if ((CC > 0) && ((I & 31) == 0))
 				{
 					Result += 2;
 					Result += CC;
 					CC = 0;
 				}
 				if (FResources[I] != 0)
-					++CC;
+					CC = (I & 31) + 1;
 			}
 			if (CC > 0)
 			{
@@ -128,15 +128,15 @@ namespace SBDNSSECTypes
 			CC = 0;
 			for (I = 0; I < (FResources != null ? FResources.Length : 0) - 1 + 1; I++)
 			{
-				// A block is flushed when a new group of 8 starts and the previous group had
-				// non-zero bytes. Groups with no set bits are never written.
-				if ((CC > 0) && ((I & 7) == 0))
+				// A block is flushed when a new window of 32 starts and the previous window had
+				// non-zero bytes. Windows with no set bits are never written.
+				if ((CC > 0) && ((I & 31) == 0))
 				{
 					SaveResourceBlock(ref BN, I, ref Buffer, ref Index, CC);
 					CC = 0;
 				}
 				if (FResources[I] != 0)
-					++CC;
+					CC = (I & 31) + 1;
 			}
 			if (CC > 0)
 				SaveResourceBlock(ref BN, I, ref Buffer, ref Index, CC);
@@ -417,16 +417,16 @@ namespace SBDNSSECTypes
 
 		/// <summary>
 		/// This writes a block number byte and a length byte, then copies BlockSize bitmap bytes
-		/// from FResources, starting at BN.
+		/// from FResources, starting at BN*32.
 		/// </summary>
 		private void SaveResourceBlock(ref int BN, int I, ref byte[] Buffer, ref int Index, int BlockSize)
 		{
-			BN = (I >> 3) - 1;
+			BN = (I - 1) >> 5;
 			int temp_ = Index;
 			Buffer[ temp_] = (byte) BN; Index = checked(temp_ + 1);
 			int temp__ = Index;
 			Buffer[ temp__] = (byte) BlockSize; Index = checked(temp__ + 1);
-			SBUtils.Unit.SBMove( FResources, BN, Buffer, Index, BlockSize);
+			SBUtils.Unit.SBMove( FResources, BN * 32, Buffer, Index, BlockSize);
 			Index += BlockSize;
 		}
 	}
