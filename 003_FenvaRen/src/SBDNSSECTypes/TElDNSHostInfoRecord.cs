@@ -57,13 +57,12 @@ public class TElDNSHostInfoRecord : TElDNSResourceRecord {
 
 	public override void Read(byte[] Buffer, ref ushort Offset) {
 
-	// Pos starts at zero, so this reads a two-byte value at the start of FData rather than at
+	// Pos starts at zero, so parsing begins at the start of FData rather than at
 	// Offset.
 	ushort Pos = 0;
 
 	base.Read(Buffer, ref Offset);
-	if (SBUtils.__Global.SwapUInt16(FData, (uint)(Pos)) > (uint)(0)) {
-		Pos += 2;
+	if (FData.Length > 0) {
 
 		// Each string is read as a length byte followed by that many bytes; a zero length leaves
 		// the field at its previous value.
