@@ -713,7 +713,7 @@ namespace SBDNSSECUtils {
                     result = String.Empty;
                 } else {
                     // No dot remains, so the label runs from the start up to Index.
-                    result = SBStrUtils.__Global.StringSubstring(Name, 0, Index - 0);
+                    result = SBStrUtils.__Global.StringSubstring(Name, 0, Index + 1);
                 }
             } else {
                 // Length is Index - i, so the returned text includes the character at Index and
