@@ -481,8 +481,9 @@ namespace SBDSA
 			TMessageDigest160 D1 = SBSHA.__Global.HashSHA1(Buffer, 25u);
 			// Only byte 24 changes between the two hashes, and the digest is the XOR of SHA1(seed)
 			// and SHA1 of the altered buffer.
-			Buffer[24] = (byte) (Seed[24] + 1);
+			Buffer[24] = (byte) (Buffer[24] + 1);
 			TMessageDigest160 D2 = SBSHA.__Global.HashSHA1(Buffer, 25u);
+			Buffer[24] = (byte) (Buffer[24] - 1);
 			byte[] B1 = SBUtils.__Global.DigestToByteArray160(D1);
 			byte[] B2 = SBUtils.__Global.DigestToByteArray160(D2);
 			int _65i = 19;
