@@ -120,6 +120,8 @@ namespace SBDiskFSAdapter
 		  // own result is discarded.
 		  if (Recursive)
 		  {
+		    try
+		    {
 		    Files = DInfo.GetDirectories();
 			var filesLength = (Files == null) ? 0 : Files.Length;
 			for(var i = 0; i < filesLength; i++)
@@ -138,6 +140,13 @@ namespace SBDiskFSAdapter
                   RegexValue, MaskList, true, List);
 		      }
 			}
+		    }
+		    catch (System.Exception E)
+		    {
+		      if (SBUtils.__Global.DefaultExceptionHandler(E))
+		        throw;
+		      Result = false;
+		    }
 		  }
 
 		  return Result;
