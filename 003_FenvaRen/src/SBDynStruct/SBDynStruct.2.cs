@@ -94,15 +94,15 @@ namespace SBDynStruct
 		}
 
 		/// <summary>
-		/// Writes the high byte first and the low byte second, then zero padding up to the field
+		/// Writes the low byte first and the high byte second, then zero padding up to the field
 		/// width.
 		/// </summary>
 		protected internal void WriteShort(short Value)
 		{
 			TElDynStruct __self = this;
 			byte[] arr = ZeroArray(__self.GetReadLen(2));
-			arr[0] = (byte)((int)Value >> 8);
-			arr[1] = (byte)((int)Value & 0xFF);
+			arr[1] = (byte)(((int)Value >> 8) & 0xFF);
+			arr[0] = (byte)((int)Value & 0xFF);
 			__self.WriteBuf(arr);
 			ReleaseArray(ref arr);
 		}
@@ -172,14 +172,14 @@ namespace SBDynStruct
 		}
 
 		/// <summary>
-		/// Arrays up to FMaxFieldLength are zero-padded to exactly FMaxFieldLength. Longer arrays
+		/// Unless FAlignment is 1, arrays up to FMaxFieldLength are zero-padded to exactly FMaxFieldLength. Longer arrays
 		/// get Length % FAlignment extra bytes; with Length 10 and FAlignment 4 that is 12 bytes.
 		/// </summary>
 		protected internal void WriteArray(byte[] Value)
 		{
 			TElDynStruct __self = this;
 			byte[] arr;
-			if ((Value != null ? (int)(Value).Length : 0) <= FMaxFieldLength)
+			if (FAlignment != 1 && (Value != null ? (int)(Value).Length : 0) <= FMaxFieldLength)
 			{
 				arr = ZeroArray(FMaxFieldLength);
 			}
