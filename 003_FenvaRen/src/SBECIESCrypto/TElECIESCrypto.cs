@@ -793,11 +793,11 @@ namespace SBECIESCrypto
 			if (OutSize == 0)
 			{
 				FSymmetricCrypto.FinalizeEncryption(ref FinalBuffer, 0, ref OutSize);
-				OutSize += FTagSize;
+				OutSize += FTagSize + (FPubKey != null ? FPubKey.Length : 0);
 			}
 			else
 			{
-				OutSize -= FTagSize;
+				OutSize -= FTagSize + (FPubKey != null ? FPubKey.Length : 0);
 				if (OutSize < 0)
 					throw (new EElECIESCryptoError(88080, "Buffer too small"));
 				SBUtils.__Global.SetLength(ref FinalBuffer, OutSize);
@@ -810,9 +810,10 @@ namespace SBECIESCrypto
 				{
 					UpdateMAC(FinalBuffer, 0, FinalBuffer != null ? FinalBuffer.Length : 0);
 					FMAC = FinalizeMAC();
-					Temp = SBUtils.__Global.SBConcatMultipleArrays(new byte[][] { FinalBuffer, FMAC});
+					Temp = SBUtils.__Global.SBConcatMultipleArrays(new byte[][] { FPubKey, FinalBuffer, FMAC});
 					OutSize = Temp != null ? Temp.Length : 0;
 					SBUtils.__Global.SBMove(Temp, 0, OutBuffer, OutIndex, OutSize);
+					SBUtils.__Global.SetLength(ref FPubKey, 0);
 				}
 				finally
 				{
