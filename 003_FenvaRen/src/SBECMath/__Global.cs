@@ -123,6 +123,7 @@ namespace SBECMath
 				if (SBMath.__Global.LBitSet(P, index))
 				{
 					K3 = index;
+					i = index + 1;
 					break;
 				}
 			}
