@@ -130,7 +130,7 @@ using SBUtils;
         PointsAndDoubledPoints = new TSBGroupElement448_TwistedProjectiveNiels[t - 1];
         nr = new TSBFieldElement448[n << (t-1)];
         ni = new TSBFieldElement448[n << (t-1)];
-        FTwistedNielsTable = new TSBGroupElement448_TwistedNiels[n << (t-1)];
+        TSBGroupElement448_TwistedNiels[] tbl = new TSBGroupElement448_TwistedNiels[n << (t-1)];
 
         SBUtils.__Global.SetLength(ref FScalarAdjustments, 28);
         // rx holds n*t*s bits and one spare word; with 448 bits that is 448/32+1 = 15 words.
@@ -231,7 +231,7 @@ using SBUtils;
                     j = k ^ (k >> 1);
                     adj = ((i + 1) << (t - 1)) - 1 ^ j;
                     global::SBEdMath.__Global.GE448_TwistedExtensibleToTwistedPNiels(ref nd, Doubled);
-                    global::SBEdMath.__Global.GE448_TwistedNiels_Copy(ref FTwistedNielsTable[adj], nd.N);
+                    global::SBEdMath.__Global.GE448_TwistedNiels_Copy(ref tbl[adj], nd.N);
                     global::SBEdMath.__Global.FE448_Copy(ref nr[adj], nd.Z);
 
                     if (k >= (1 << (t - 1)) - 1)
@@ -270,18 +270,21 @@ using SBUtils;
             last++;
             do
             {
-                global::SBEdMath.__Global.FE448_Mul(ref t1r, FTwistedNielsTable[i].A, ni[i]);
+                global::SBEdMath.__Global.FE448_Mul(ref t1r, tbl[i].A, ni[i]);
                 global::SBEdMath.__Global.FE448_StrongReduce(ref t1r);
-                global::SBEdMath.__Global.FE448_Copy(ref FTwistedNielsTable[i].A, t1r);
-                global::SBEdMath.__Global.FE448_Mul(ref t1r, FTwistedNielsTable[i].B, ni[i]);
+                global::SBEdMath.__Global.FE448_Copy(ref tbl[i].A, t1r);
+                global::SBEdMath.__Global.FE448_Mul(ref t1r, tbl[i].B, ni[i]);
                 global::SBEdMath.__Global.FE448_StrongReduce(ref t1r);
-                global::SBEdMath.__Global.FE448_Copy(ref FTwistedNielsTable[i].B, t1r);
-                global::SBEdMath.__Global.FE448_Mul(ref t1r, FTwistedNielsTable[i].C, ni[i]);
+                global::SBEdMath.__Global.FE448_Copy(ref tbl[i].B, t1r);
+                global::SBEdMath.__Global.FE448_Mul(ref t1r, tbl[i].C, ni[i]);
                 global::SBEdMath.__Global.FE448_StrongReduce(ref t1r);
-                global::SBEdMath.__Global.FE448_Copy(ref FTwistedNielsTable[i].C, t1r);
+                global::SBEdMath.__Global.FE448_Copy(ref tbl[i].C, t1r);
                 i++;
             } while (i != last);
         }
+
+        System.Threading.Thread.MemoryBarrier();
+        FTwistedNielsTable = tbl;
 
         // The result is nonzero only when the first inverted Z is nonzero.
         ret = ~global::SBEdMath.__Global.FE448_IsZero(ni[0]);
@@ -305,7 +308,7 @@ using SBUtils;
         result = true;
 
         FWnafBitsPre = tbits;
-        FWnaf = new SBEdMath.TSBGroupElement448_TwistedNiels[1 << tbits];
+        SBEdMath.TSBGroupElement448_TwistedNiels[] wnaf = new SBEdMath.TSBGroupElement448_TwistedNiels[1 << tbits];
         rxa = new SBEdMath.TSBFieldElement448[1 << tbits];
         SBEdMath.TSBFieldElement448[] rxd = new SBEdMath.TSBFieldElement448[1 << tbits];
 
@@ -314,7 +317,7 @@ using SBUtils;
         SBEdMath.__Global.GE448_TwistedExtensibleToTwistedPNiels(ref pp, p);
         SBEdMath.__Global.FE448_Copy(ref rxa[0], pp.Z);
 
-        SBEdMath.__Global.GE448_TwistedNiels_Copy(ref FWnaf[0], pp.N);
+        SBEdMath.__Global.GE448_TwistedNiels_Copy(ref wnaf[0], pp.N);
         if (tbits > 0)
         {
             SBEdMath.__Global.GE448_DoubleTwistedExtensible(ref p);
@@ -323,7 +326,7 @@ using SBUtils;
             SBEdMath.__Global.GE448_AddTwistedPNielsToTwistedExtensible(ref p, pp);
             SBEdMath.__Global.GE448_TwistedExtensibleToTwistedPNiels(ref pp, p);
             SBEdMath.__Global.FE448_Copy(ref rxa[1], pp.Z);
-            SBEdMath.__Global.GE448_TwistedNiels_Copy(ref FWnaf[1], pp.N);
+            SBEdMath.__Global.GE448_TwistedNiels_Copy(ref wnaf[1], pp.N);
             j = (1 << tbits) - 1;
             k = 2;
             if (k <= j)
@@ -334,7 +337,7 @@ using SBUtils;
                     SBEdMath.__Global.GE448_AddTwistedPNielsToTwistedExtensible(ref p, d);
                     SBEdMath.__Global.GE448_TwistedExtensibleToTwistedPNiels(ref pp, p);
                     SBEdMath.__Global.FE448_Copy(ref rxa[k], pp.Z);
-                    SBEdMath.__Global.GE448_TwistedNiels_Copy(ref FWnaf[k], pp.N);
+                    SBEdMath.__Global.GE448_TwistedNiels_Copy(ref wnaf[k], pp.N);
                     k++;
                 } while (k != j);
             }
@@ -349,19 +352,21 @@ using SBUtils;
             j++;
             do
             {
-                SBEdMath.__Global.FE448_Mul(ref t1, FWnaf[k].A, rxd[k]);
+                SBEdMath.__Global.FE448_Mul(ref t1, wnaf[k].A, rxd[k]);
                 SBEdMath.__Global.FE448_StrongReduce(ref t1);
-                SBEdMath.__Global.FE448_Copy(ref FWnaf[k].A, t1);
-                SBEdMath.__Global.FE448_Mul(ref t1, FWnaf[k].B, rxd[k]);
+                SBEdMath.__Global.FE448_Copy(ref wnaf[k].A, t1);
+                SBEdMath.__Global.FE448_Mul(ref t1, wnaf[k].B, rxd[k]);
                 SBEdMath.__Global.FE448_StrongReduce(ref t1);
-                SBEdMath.__Global.FE448_Copy(ref FWnaf[k].B, t1);
-                SBEdMath.__Global.FE448_Mul(ref t1, FWnaf[k].C, rxd[k]);
+                SBEdMath.__Global.FE448_Copy(ref wnaf[k].B, t1);
+                SBEdMath.__Global.FE448_Mul(ref t1, wnaf[k].C, rxd[k]);
                 SBEdMath.__Global.FE448_StrongReduce(ref t1);
-                SBEdMath.__Global.FE448_Copy(ref FWnaf[k].C, t1);
+                SBEdMath.__Global.FE448_Copy(ref wnaf[k].C, t1);
                 k++;
             } while (k != j);
         }
 
+        System.Threading.Thread.MemoryBarrier();
+        FWnaf = wnaf;
         return result;
     }
 
@@ -377,14 +382,16 @@ using SBUtils;
         }
 
         SBEdMath.__Global.GE448_Extensible_Copy(ref t, FExtBasePoint);
-        FDoubleExtensibleTable = new SBEdMath.TSBGroupElement448_Extensible[448];
-        SBEdMath.__Global.GE448_Extensible_Copy(ref FDoubleExtensibleTable[0], t);
-        int c = FDoubleExtensibleTable != null ? FDoubleExtensibleTable.Length : 0;
+        SBEdMath.TSBGroupElement448_Extensible[] tbl = new SBEdMath.TSBGroupElement448_Extensible[448];
+        SBEdMath.__Global.GE448_Extensible_Copy(ref tbl[0], t);
+        int c = tbl.Length;
         for (int i = 1; i < c; i++)
         {
             SBEdMath.__Global.GE448_DoubleExtensible(ref t);
-            SBEdMath.__Global.GE448_Extensible_Copy(ref FDoubleExtensibleTable[i], t);
+            SBEdMath.__Global.GE448_Extensible_Copy(ref tbl[i], t);
         }
+        System.Threading.Thread.MemoryBarrier();
+        FDoubleExtensibleTable = tbl;
 
     }
 
