@@ -274,7 +274,7 @@ namespace SBEdMath
           }
         }
 
-        return 0;
+        return bits;
     }
 
     public static void GE448_LinearComboVarFixedVartime(ref TSBGroupElement448_TwistedExtensible working, uint[] scalar_var,
