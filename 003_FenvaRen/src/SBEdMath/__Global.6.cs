@@ -610,13 +610,18 @@ namespace SBEdMath {
                     ref TSBGroupElement448_TwistedProjectiveNiels OutP, 
                     TSBGroupElement448_TwistedProjectiveNiels[] InP, 
                     int nin, int idx) {
-            // Despite the name, this branches and indexes directly on idx. An out-of-range idx
-            // yields the zero element rather than throwing.
-            if ((idx < nin)) {
-                GE448_TwistedProjectiveNiels_Copy(ref OutP, InP[idx]);
-            }
-            else {
-                GE448_TwistedProjectiveNiels_Zero(ref OutP);
+            // Reads every entry and keeps the one at idx through masked swaps, so no branch or
+            // memory index depends on idx. An out-of-range idx yields the zero element rather
+            // than throwing.
+            TSBGroupElement448_TwistedProjectiveNiels tmp = default(TSBGroupElement448_TwistedProjectiveNiels);
+            GE448_TwistedProjectiveNiels_Zero(ref OutP);
+            for (int pos = 0; (pos < nin); pos++) {
+                GE448_TwistedProjectiveNiels_Copy(ref tmp, InP[pos]);
+                uint mask = (uint)((((ulong)((uint)(pos ^ idx))) - 1UL) >> 63);
+                FE448_CondSwap(ref OutP.N.A, ref tmp.N.A, mask);
+                FE448_CondSwap(ref OutP.N.B, ref tmp.N.B, mask);
+                FE448_CondSwap(ref OutP.N.C, ref tmp.N.C, mask);
+                FE448_CondSwap(ref OutP.Z, ref tmp.Z, mask);
             }
         }
         
@@ -625,13 +630,16 @@ namespace SBEdMath {
                     TSBGroupElement448_TwistedNiels[] InP, 
                     int inidx, 
                     int nin, int idx) {
-            if ((idx < nin)) {
-                // Reads InP[inidx + idx], so the caller must make sure that slot exists whenever
-                // idx < nin.
-                GE448_TwistedNiels_Copy(ref OutP, InP[(inidx + idx)]);
-            }
-            else {
-                GE448_TwistedNiels_Zero(ref OutP);
+            // Reads InP[inidx] to InP[inidx + nin - 1], so the caller must make sure those slots
+            // exist. The entry at idx is kept through masked swaps; an out-of-range idx yields zero.
+            TSBGroupElement448_TwistedNiels tmp = default(TSBGroupElement448_TwistedNiels);
+            GE448_TwistedNiels_Zero(ref OutP);
+            for (int pos = 0; (pos < nin); pos++) {
+                GE448_TwistedNiels_Copy(ref tmp, InP[(inidx + pos)]);
+                uint mask = (uint)((((ulong)((uint)(pos ^ idx))) - 1UL) >> 63);
+                FE448_CondSwap(ref OutP.A, ref tmp.A, mask);
+                FE448_CondSwap(ref OutP.B, ref tmp.B, mask);
+                FE448_CondSwap(ref OutP.C, ref tmp.C, mask);
             }
         }
 
