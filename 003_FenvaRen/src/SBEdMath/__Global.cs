@@ -461,6 +461,11 @@ namespace SBEdMath
             FE448_Isr(ref h.T, h.Z);
             FE448_Mul(ref h.X, h.Z, h.T);
 
+            // Rejects y values for which x^2 has no square root.
+            FE448_Sq(ref h.T, h.X);
+            if (FE448_Equal(h.T, h.Z) == 0)
+                return ret;
+
             if (FE448_IsNegative(h.X) != (s[56] >> 7))
                 FE448_Neg(ref h.X, h.X);
 
