@@ -36,7 +36,7 @@ namespace SBExprEval
                     FVariable = RN as TElVariableExpNode;
                     TElCustomExpressionEvaluator.SkipSpace(FExpression, ref CurrPos);
                     // Only a variable node can be assigned to, so an '=' must follow it.
-                    if (FExpression[CurrPos] != '=')
+                    if (CurrPos >= FExpression.Length || FExpression[CurrPos] != '=')
                     {
                         throw new EElExprParsingError(null, "%s expected but \"%s\" found", "Assignment", TElCustomExpressionEvaluator.ExtractLiteralOrOperation(FExpression, ref CurrPos), CurrPos);
                     }
@@ -85,6 +85,8 @@ namespace SBExprEval
         protected internal override void SetExpression(string Value)
         {
             FExpression = Value;
+            FRoot = null;
+            FVariable = null;
         }
 
         protected internal override void Prepare()
