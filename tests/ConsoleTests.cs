@@ -98,6 +98,60 @@ namespace Tests
         }
 
         [Fact]
+        public void FtpAdvancedCancelAndReloadShowTheSavedCommands()
+        {
+            RSServerConfig saved = new RSGlobalConfig().Servers[1];
+            saved.DisabledCommands = "";
+            saved.SaveConfig();
+            using (ConsoleUi console = new ConsoleUi())
+            {
+                FTPServer page = console.Page<FTPServer>("NodeFTPServer");
+                ConsoleUi.Tab(page, "checkBoxDELE");
+                ConsoleUi.Find<CheckBox>(page, "checkBoxDELE").Checked = true;
+                ConsoleUi.Press(page, "buttonAdvancedCancel");
+                Assert.False(ConsoleUi.Find<CheckBox>(page, "checkBoxDELE").Checked);
+
+                ConsoleUi.Find<CheckBox>(page, "checkBoxOPTS").Checked = true;
+                ConsoleUi.Press(page, "buttonAdvancedOK");
+                page.LoadAdvanced();
+                Assert.True(ConsoleUi.Find<CheckBox>(page, "checkBoxOPTS").Checked);
+                Assert.False(ConsoleUi.Find<CheckBox>(page, "checkBoxUTF8").Checked);
+                ConsoleUi.Find<CheckBox>(page, "checkBoxOPTS").Checked = false;
+                ConsoleUi.Press(page, "buttonAdvancedOK");
+            }
+        }
+
+        [Fact]
+        public void SftpRefusedSettingsStayPendingAndARefusedKeyLeavesNoPath()
+        {
+            using (ConsoleUi console = new ConsoleUi())
+            {
+                SFTPServer page = console.Page<SFTPServer>("NodeSFTPServer");
+                ConsoleUi.Find<TextBox>(page, "textBoxMaxConnections").Text = "";
+                ConsoleUi.Press(page, "buttonGeneralSettingsOK");
+                Assert.Contains("Must enter maximum connections allowed.", console.Modals.Texts);
+                Assert.True(page.GeneralCommit);
+                ConsoleUi.Press(page, "buttonGeneralSettingsCancel");
+
+                ConsoleUi.Tab(page, "textBoxECDSAKeyPathName");
+                ConsoleUi.Find<TextBox>(page, "textBoxECDSAKeyPathName").Text = Path.Combine(TestInstall.Root, "host.ecdsa");
+                Assert.True(page.ServerKeysCommit);
+
+                // The key is refused by the crypto library's licence check.
+                console.Modals.OnForm = form =>
+                {
+                    BackgroundWorker worker = ConsoleUi.Field<BackgroundWorker>(form, "backgroundWorker1");
+                    ConsoleUi.Press(form, "buttonCreate");
+                    while (worker.IsBusy || form.Visible && form.DialogResult == DialogResult.None)
+                        Application.DoEvents();
+                };
+                ConsoleUi.Press(page, "buttonCreateRSAKey");
+                Assert.Contains(console.Modals.Texts, t => t.StartsWith("Unable to create key.") && t.ToLower().Contains("license"));
+                Assert.Equal("", ConsoleUi.Find<TextBox>(page, "textBoxRSAKeyPathName").Text);
+            }
+        }
+
+        [Fact]
         public void SftpStartIsRefusedNamingBothLicenceChecks()
         {
             using (ConsoleUi console = new ConsoleUi())
@@ -134,6 +188,22 @@ namespace Tests
         }
 
         [Fact]
+        public void RefusedLoggingSettingsStayOnScreen()
+        {
+            using (ConsoleUi console = new ConsoleUi())
+            {
+                Information page = console.Page<Information>("NodeInformation");
+                ConsoleUi.Tab(page, "textBoxFTPLogFile");
+                string same = ConsoleUi.Find<TextBox>(page, "textBoxFTPLogFile").Text;
+                ConsoleUi.Find<TextBox>(page, "textBoxSFTPLogFile").Text = same;
+                ConsoleUi.Press(page, "buttonLoggingOK");
+                Assert.Equal("Cannot use same log file for both servers.", console.Modals.Texts.Last());
+                page.LoadLoggingSettings();
+                Assert.Equal(same, ConsoleUi.Find<TextBox>(page, "textBoxSFTPLogFile").Text);
+            }
+        }
+
+        [Fact]
         public void EventScriptsAreSavedForBothServers()
         {
             string script = Path.Combine(TestInstall.Root, "upload.s");
@@ -154,6 +224,25 @@ namespace Tests
                     Assert.Equal(ServerEvtScriptModes.SESModeAll, s.ServerEventScriptMode);
                     Assert.Equal(script, s[ServerEvents.UploadCompleteEvent]);
                 });
+            }
+        }
+
+        [Fact]
+        public void CancelShowsTheSavedEventScriptAgain()
+        {
+            string saved = Path.Combine(TestInstall.Root, "logon.s"), other = Path.Combine(TestInstall.Root, "other.s");
+            File.WriteAllText(saved, "EXIT");
+            File.WriteAllText(other, "EXIT");
+            using (ConsoleUi console = new ConsoleUi())
+            {
+                Automation page = console.Page<Automation>("NodeAutomation");
+                ConsoleUi.Find<ComboBox>(page, "comboBoxSelectEvent").SelectedItem = new ServerEventScripts.ServerEventItem(ServerEvents.LogonEvent);
+                TextBox script = ConsoleUi.Find<TextBox>(page, "textBoxScriptFilename");
+                script.Text = saved;
+                ConsoleUi.Press(page, "buttonServerEventScriptsOK");
+                script.Text = other;
+                ConsoleUi.Press(page, "buttonServerEventScriptsCancel");
+                Assert.Equal(saved, script.Text);
             }
         }
 

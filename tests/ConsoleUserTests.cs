@@ -162,6 +162,19 @@ namespace Tests
         }
 
         [Fact]
+        public void CancelDropsUnsavedHostRestrictions()
+        {
+            using (ConsoleUi console = new ConsoleUi())
+            {
+                ServerAccess page = console.Page<ServerAccess>("NodeServerAccess");
+                ConsoleUi.Find<TextBox>(page, "textBoxAddress").Text = "192.0.2.8";
+                ConsoleUi.Press(page, "buttonAdd");
+                ConsoleUi.Press(page, "buttonServerAccessCancel");
+                Assert.DoesNotContain("192.0.2.8", ConsoleUi.Find<IPRestrict>(page, "ipRestrict1").Addresses);
+            }
+        }
+
+        [Fact]
         public void EmptyUserNameIsRefused()
         {
             using (ConsoleUi console = new ConsoleUi())
