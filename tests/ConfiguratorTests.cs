@@ -184,6 +184,35 @@ namespace Tests
         }
 
         [Fact]
+        public void DebugLogExportGoesOnPastALogThatCannotBeOpened()
+        {
+            string day = DateTime.Now.ToString("yyyy'-'MM'-'dd");
+            Directory.CreateDirectory(Path.Combine(TestInstall.Root, "install", "ProgramData", "Debug"));
+            File.WriteAllText(Path.Combine(TestInstall.Root, "install", "ProgramData", "Debug", "Configurator." + day + ".log"), "debug line");
+            // Two of the day's logs in a Debug folder of their own; the first the walk meets is held by a running logger.
+            string debug = Directory.CreateDirectory(Path.Combine(TestInstall.Root, "install", "ProgramData", "Held", "Debug")).FullName;
+            File.WriteAllText(Path.Combine(debug, "one." + day + ".log"), "held");
+            File.WriteAllText(Path.Combine(debug, "two." + day + ".log"), "free");
+            string[] logs = Directory.GetFiles(debug);
+            string archive = Path.Combine(TestInstall.Root, "debug-export-held.rlz");
+            using (new FileStream(logs[0], FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            using (MainForm form = Open(0))
+            {
+                Control page = Page(form);
+                page.Find<CheckBox>("checkBoxExportIncludeSettings").Checked = false;
+                Windows.Answer(() => page.Press("buttonExportDebug"),
+                    (Action<Form>)(f =>
+                    {
+                        f.All<ComboBox>().Single(c => c.Text.StartsWith("debug-export-")).Text = archive;
+                        f.All<Button>().Single(b => b.Text == "Save").PerformClick();
+                    }));
+            }
+            var names = new ICSharpCode.SharpZipLib.Zip.ZipFile(archive).Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>().Select(e => e.Name).ToList();
+            Assert.DoesNotContain("Held_" + Path.GetFileName(logs[0]), names);
+            Assert.Contains("Held_" + Path.GetFileName(logs[1]), names);
+        }
+
+        [Fact]
         public void StartWritesTodaysDebugLogThatTheLoggingPageLists()
         {
             // The program in a domain of its own with its own .config, as it starts; -i runs it without a window.
