@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using FenvaRen;
 using FenvaRen.Schedule;
+using ICSharpCode.SharpZipLib.Zip;
 using Quartz;
 using Xunit;
 
@@ -80,6 +81,40 @@ public class ScheduleExportTests : IDisposable
         finally
         {
             fresh.Shutdown().GetAwaiter().GetResult();
+        }
+    }
+
+    [Fact]
+    public void SettingsExportWithPgpKeys_TakesTheKeyFiles()
+    {
+        // The machine-wide settings and the current user's folder, as the programs leave them.
+        RoboConfigManager<RoboXMLConfig> config = new RoboConfigManager<RoboXMLConfig>(ConfigHelpers.c_strConfigName, ConfigScope.Machine, true);
+        config.Write("ExportTest", "machine");
+        new RoboConfigManager<RoboXMLConfig>(ConfigHelpers.c_strConfigName, ConfigScope.User, true).Write("ExportTest", "user");
+        string machineDir, userDir;
+        ConfigHelpers.GetConfigPaths(out machineDir, out userDir);
+        string keys = Path.Combine(machineDir.TrimEnd('\\'), "PGP Keys");
+        Directory.CreateDirectory(keys);
+        string key = Path.Combine(keys, "ExportTest.pkr");
+        File.WriteAllText(key, "public key ring");
+
+        // Export with the PGP keys only.
+        string archive = Path.Combine(dir, "settings.rsz");
+        try
+        {
+            SettingsExporter.ExportAll(archive, false, "", config, null, null, false, false, true, false, false);
+        }
+        finally
+        {
+            File.Delete(key);
+        }
+
+        using (ZipFile outer = new ZipFile(archive))
+        using (MemoryStream machine = new MemoryStream())
+        {
+            outer.GetInputStream(outer.GetEntry("ProgramData")).CopyTo(machine);
+            using (ZipFile inner = new ZipFile(machine))
+                Assert.Contains(inner.Cast<ZipEntry>(), e => e.Name.EndsWith("ExportTest.pkr"));
         }
     }
 

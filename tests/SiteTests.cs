@@ -109,5 +109,47 @@ namespace Tests
             }
             Assert.DoesNotContain("unnamed.example.com", ConfiguratorTests.Config().GetItems("FTPServers"));
         }
+
+        [Fact]
+        public void SiteWithALetterInItsPortIsRefusedAndNothingIsSaved()
+        {
+            using (MainForm form = ConfiguratorTests.Open(1))
+            {
+                var windows = Windows.Answer(() => ConfiguratorTests.Page(form).Press("Add_button"),
+                    (Action<Form>)(f =>
+                    {
+                        f.Find<TextBox>("SiteName_textBox").Text = "Port Site";
+                        f.Find<TextBox>("IPAddress_textBox").Text = "port.example.com";
+                        f.Find<TextBox>("UserID_textBox").Text = "bob";
+                        f.Find<TextBox>("FTPPort_textBox").Text = "21a";
+                        f.Press("OK_button");
+                        f.Close();
+                    }),
+                    DialogResult.OK);
+                Assert.Equal("Connect port and timeout must be whole numbers. ", windows[1]);
+            }
+            Assert.DoesNotContain("Port Site", ConfiguratorTests.Config().GetItems("FTPServers"));
+        }
+
+        [Fact]
+        public void TransferModeCanBeChosenAgainAfterSwitchingFromHttpToFtp()
+        {
+            using (MainForm form = ConfiguratorTests.Open(1))
+            {
+                bool ascii = false, binary = false;
+                Windows.Answer(() => ConfiguratorTests.Page(form).Press("Add_button"),
+                    (Action<Form>)(f =>
+                    {
+                        ComboBox type = f.Find<ComboBox>("ServerType_comboBox");
+                        type.SelectedItem = "HTTP";
+                        type.SelectedItem = "FTP";
+                        ascii = f.Find<RadioButton>("ASCII_radioButton").Enabled;
+                        binary = f.Find<RadioButton>("Binary_radioButton").Enabled;
+                        f.Close();
+                    }));
+                Assert.True(ascii);
+                Assert.True(binary);
+            }
+        }
     }
 }
