@@ -115,6 +115,8 @@ namespace SBArcBZip2
 			// Read may return fewer bytes than asked; only the count actually read is passed on
 			// and added to FProcessed.
 			btold = FWorkStream.Read(FBuffer, 0, btold);
+			if (btold == 0)
+				throw new EElBZip2FatalError("Unexpected end of file data");
 			
 			try
 			{
@@ -402,10 +404,8 @@ namespace SBArcBZip2
 			SBUtils.__Global.ReleaseArray(ref FBuffer);
 			
 			SBUtils.__Global.ReleaseString(ref FExtractionPath);
-			// A caller-assigned adapter is freed here along with the reader.
-			Obj = FFileSystemAdapter;
-			SBUtils.__Global.FreeAndNil(ref Obj);
-			FFileSystemAdapter = (TElCustomFileSystemAdapter) Obj;
+			// A caller-assigned adapter stays owned by the caller; only the reference is dropped.
+			FFileSystemAdapter = null;
 			
 			FExtractionStream = null;
 			

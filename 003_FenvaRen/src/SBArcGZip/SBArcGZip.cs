@@ -257,6 +257,8 @@ using SBDiskFSAdapter;
             }
 
             Size = FWorkStream.Read(FBuffer, 0, Size);
+            if (Size == 0)
+                throw new EElGZipFatalError("Unexpected end of file data");
             try
             {
                 (FProcessingUnits[0] as TElGZipDecompressingUnit).ProcessBlock(FBuffer, 0, ref Size);
@@ -613,9 +615,7 @@ using SBDiskFSAdapter;
             SBUtils.__Global.ReleaseString(ref FExtractionPath);
             
 
-                        __tempObject27 = FFileSystemAdapter;
-            SBUtils.__Global.FreeAndNil(ref __tempObject27);
-            FFileSystemAdapter = (TElCustomFileSystemAdapter)__tempObject27;
+            FFileSystemAdapter = null;
 
 
             FExtractionStream = null;
@@ -831,8 +831,12 @@ using SBDiskFSAdapter;
                 }
                 Result = false;
             }
+            finally
+            {
+                FCheckingArchive = false;
+                FDiscardOutput = SavedDiscardOutput;
+            }
 
-            FDiscardOutput = SavedDiscardOutput;
             return Result;
         }
 

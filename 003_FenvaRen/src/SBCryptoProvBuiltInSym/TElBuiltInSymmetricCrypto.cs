@@ -168,13 +168,13 @@ namespace SBCryptoProvBuiltInSym
       {
         if (this.FPadding != TSBBuiltInSymmetricCipherPadding.cpANSIX923)
           throw new EElSymmetricCryptoError(88076, "Unrecognized padding mode");
-        // ANSI X9.23 zero-fills the pad area and then writes Size into the last byte of the block.
+        // ANSI X9.23 zero-fills the pad area and then writes the pad length into the last byte of the block.
         SBUtils.__Global.SetLength(ref Result, this.FBlockSize);
         SBUtils.__Global.SBMove(Block, BlockIndex, Result, 0, Size);
         int i = this.FBlockSize - 2;
         for (int Index = Size; Index <= i; Index++)
           Result[Index] = (byte) 0;
-        Result[this.FBlockSize - 1] = (byte) Size;
+        Result[this.FBlockSize - 1] = (byte) (this.FBlockSize - Size);
       }
       return Result;
     }
@@ -1051,6 +1051,7 @@ namespace SBCryptoProvBuiltInSym
         while (length1 > 0)
         {
           int length2 = InStream.Read((byte[]) InBuffer, 0, (int) SBUtils.__Global.Min(16384L, (long) length1));
+          if (length2 == 0) break;
           length1 -= length2;
           int OutSize = 16384;
           this.EncryptUpdate(InBuffer, 0, length2, ref OutBuffer, 0, ref OutSize);
@@ -1251,6 +1252,7 @@ namespace SBCryptoProvBuiltInSym
         while (length > 0)
         {
           int length1 = InStream.Read((byte[]) InBuffer, 0, (int) SBUtils.__Global.Min(16384L, (long) length));
+          if (length1 == 0) break;
           length -= length1;
           int OutSize = 16384;
           this.DecryptUpdate(InBuffer, 0, length1, ref OutBuffer, 0, ref OutSize);
