@@ -95,23 +95,7 @@ namespace FenvaRen
             string s = ov as string;
             m_Registry.ImportVersion(s, out importSettingsResults);
             if (importSettingsResults == null)
-            {
                 ImportMessage("Import failed!");
-                try
-                {
-                    Invoke((MethodInvoker)delegate
-                    {
-                        listBoxPriorVersions.SelectedItems.Clear();
-                        buttonCancel.Enabled = true;
-                        listBoxPriorVersions.Enabled = true;
-                        ImportMessageBox("Import failed!");
-                    });
-                }
-                catch
-                {
-                }
-                return;
-            }
 
             try
             {
@@ -130,6 +114,11 @@ namespace FenvaRen
             listBoxPriorVersions.SelectedItems.Clear();
             buttonCancel.Enabled = true;
             listBoxPriorVersions.Enabled = true;
+            if (importSettingsResults == null)
+            {
+                ImportMessageBox("Import failed!");
+                return;
+            }
             MessageBox.Show("Import settings complete!");
             // The report runs only for an install outside the temp folder. A temp-folder run goes
             // on to export in buttonCancel_Click.
