@@ -18,7 +18,7 @@ namespace Tests
         /// <summary>The texts of the windows the console showed on its first start.</summary>
         public static List<string> FirstStart;
 
-        public readonly Modals Modals = new Modals();
+        public readonly Modals Modals;
         public readonly MainForm Form;
 
         public ConsoleUi()
@@ -32,11 +32,14 @@ namespace Tests
                 using (ConsoleUi first = new ConsoleUi(true))
                     FirstStart = first.Modals.Texts;
             }
+            // Made after the first start, so that only its watcher answers the first start's windows.
+            Modals = new Modals();
             Form = Open();
         }
 
         private ConsoleUi(bool first)
         {
+            Modals = new Modals();
             Form = Open();
         }
 
