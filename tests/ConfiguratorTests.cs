@@ -374,13 +374,14 @@ namespace Tests
             // Mono hands help requests to the viewer MONO_HELP_VIEWER names, as "FILE::/TOPIC".
             string viewer = Path.Combine(TestInstall.Root, "viewer.sh");
             string asked = Path.Combine(TestInstall.Root, "viewer.txt");
-            File.WriteAllText(viewer, "#!/bin/sh\necho \"$@\" > '" + asked + "'\n");
+            // The viewer runs on its own: it writes its file whole (a rename), and a loaded machine may need a minute.
+            File.WriteAllText(viewer, "#!/bin/sh\necho \"$@\" > '" + asked + ".part' && mv '" + asked + ".part' '" + asked + "'\n");
             Process.Start("chmod", "+x " + viewer).WaitForExit();
             Environment.SetEnvironmentVariable("MONO_HELP_VIEWER", viewer);
 
             using (MainForm form = Open(3))
                 form.Press("buttonHelp");
-            for (int i = 0; i < 50 && !File.Exists(asked); i++)
+            for (int i = 0; i < 600 && !File.Exists(asked); i++)
                 Thread.Sleep(100);
 
             Assert.EndsWith("Robo-FTP.chm::/Cfg_Configure_SSL_Configuration_.htm\n", File.ReadAllText(asked));
