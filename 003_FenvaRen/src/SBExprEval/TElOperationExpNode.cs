@@ -470,9 +470,9 @@ namespace SBExprEval
 
 		private long Trunc(double Value)
 		{
-			// Convert.ToInt64 rounds half to even, so 2.5 gives 2 and 3.5 gives 4, rather than
-			// truncating.
-			return Convert.ToInt64(Value);
+			// The fractional part is dropped toward zero, so 2.5 gives 2 and 3.5 gives 3; a value
+			// outside the Int64 range (or NaN) still raises an overflow error.
+			return Convert.ToInt64(Math.Truncate(Value));
 		}
 
 		private object DoNumericOper(object Left, object Right)
@@ -504,8 +504,8 @@ namespace SBExprEval
 					}
 					case TElExprOperation.opDiv:
 					{
-						// Both operands are rounded to integers and the remainder is returned, so
-						// 7.6 Div 3 gives 8 % 3 = 2.
+						// opDiv is the "mod" / "%" operator: both operands are truncated to integers and
+						// the remainder is returned, so 7.6 mod 3 gives 7 % 3 = 1.
 						___Result = __self.ConvertValueToNumeric(__self.Trunc(__self.ConvNum(FLeft)) % __self.Trunc(__self.ConvNum(FRight)));
 						break;
 					}
