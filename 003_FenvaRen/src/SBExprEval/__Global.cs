@@ -82,7 +82,7 @@ namespace SBExprEval
         /// </summary>
         public static readonly sbyte[] Precedences = new sbyte[] {
 		      // 1
-		      3,3,3,3,3,3,0,6,5,0,
+		      3,3,3,3,3,3,0,5,6,0,
 		      // 11
 		      2,2,1,1,1,1,-1 };
 
