@@ -368,16 +368,14 @@ public class TElGOST : SBGOSTCommon.TElGOSTBase
 
 	protected internal void OFB_Block(byte[] InBuf, int In_StartIdx, ref byte[] OutBuf, int Out_StartIdx, bool IsEncrypt) 
 	{
-		// OFB counter step: N3 gains C1 modulo 2^32 and N4 gains C2 with an end-around carry. When
+		// OFB counter step: N3 gains C2 modulo 2^32 and N4 gains C1 with an end-around carry. When
 		// the unsigned sum wraps it comes out below the constant, so one is added back, which
-		// makes the step addition modulo 2^32-1 for N3.
-		fN3 = fN3 + (uint)__Global.C1;
-		fN4 = fN4 + (uint)__Global.C2;
+		// makes the step addition modulo 2^32-1 for N4.
+		fN3 = fN3 + (uint)__Global.C2;
+		fN4 = fN4 + (uint)__Global.C1;
 		// After a wrap the sum is always smaller than the addend, so this test detects exactly the
 		// overflow case.
-		if (fN3 < (uint)__Global.C1)
-			fN3++;
-		if (fN4 < (uint)__Global.C2)
+		if (fN4 < (uint)__Global.C1)
 			fN4++;
 		// The updated counters become the block that is encrypted into the keystream, so fWork_IV
 		// is overwritten on every call.
@@ -486,13 +484,15 @@ public class TElGOST : SBGOSTCommon.TElGOSTBase
 		{
 			if (Recvd >= Count)
 				break;
-			Source.Read(Buffer, 0, M);
+			int Rd = SBStreams.__Global.StreamRead(Source, ref Buffer, 0, M);
+			if (Rd == 0)
+				break;
 			if (IsEncrypt)
-				Encrypt_Block(Buffer, 0, M, ref Work, out Got, 0);
+				Encrypt_Block(Buffer, 0, Rd, ref Work, out Got, 0);
 			else
-				Decrypt_Block(Buffer, 0, M, ref Work, out Got, 0);
+				Decrypt_Block(Buffer, 0, Rd, ref Work, out Got, 0);
 			Dest.Write(Work, 0, Got);
-			Recvd = Recvd + M;
+			Recvd = Recvd + Rd;
 			if (Recvd + 0x4000 > Count)
 				M = (int)(Count - Recvd);
 		}
@@ -615,8 +615,10 @@ public class TElGOST : SBGOSTCommon.TElGOSTBase
 			// Each whole-buffer call resets first, so chaining state never carries over from an
 			// earlier call.
 			Reset();
+			int Fin_Len;
 			Encrypt_Block(InBuf, In_StartIdx, In_Len, ref OutBuf, out Out_Len, Out_StartIdx);
-			Encrypt_Finalize(ref OutBuf, out Out_Len, Out_StartIdx);
+			Encrypt_Finalize(ref OutBuf, out Fin_Len, Out_StartIdx + Out_Len);
+			Out_Len = Out_Len + Fin_Len;
 		}
 	}
 	
@@ -632,8 +634,10 @@ public class TElGOST : SBGOSTCommon.TElGOSTBase
 	{
 		{
 			Reset();
+			int Fin_Len;
 			Decrypt_Block(InBuf, In_StartIdx, In_Len, ref OutBuf, out Out_Len, Out_StartIdx);
-			Decrypt_Finalize(ref OutBuf, out Out_Len, Out_StartIdx);
+			Decrypt_Finalize(ref OutBuf, out Fin_Len, Out_StartIdx + Out_Len);
+			Out_Len = Out_Len + Fin_Len;
 		}
 	}
 	
@@ -725,9 +729,11 @@ public class TElGOST : SBGOSTCommon.TElGOSTBase
 			{
 				if (Recvd >= Count)
 					break;
-				Source.Read(Buffer, 0, (int)M);
-				MAC_Block(Buffer, 0, (int)M);
-				Recvd = Recvd + M;
+				int Rd = SBStreams.__Global.StreamRead(Source, ref Buffer, 0, (int)M);
+				if (Rd == 0)
+					break;
+				MAC_Block(Buffer, 0, Rd);
+				Recvd = Recvd + (uint)Rd;
 				if (Recvd + 0x4000 > Count)
 					M = Count - Recvd;
 			}
