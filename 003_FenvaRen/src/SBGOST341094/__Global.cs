@@ -135,7 +135,7 @@ namespace SBGOST341094
       for (int index = Offset; index <= padEnd; ++index)
         Arr[index] = (byte) 0;
       int source = 0;
-      for (int index = padEnd + 1; index <= Offset + 32 - 1; ++index)
+      for (int index = padEnd + 1; index <= Offset + Size - 1; ++index)
       {
         Arr[index] = bytes[source];
         ++source;
