@@ -261,28 +261,29 @@ namespace SBGOST341194
 			// 16K of data per block
 			byte[] Block = null;
 			Reset();
-			// Count 0 means the whole stream length from position 0, not from the current
-			// position, and a long length is cut to uint.
+			// Count 0 means all bytes from the current position to the end of the stream.
+			long Total = Count;
 			if (Count == 0)
-				Count = (uint)Source.Length;
+				Total = Source.Length - Source.Position;
 			uint ToBeRead;
-			if (Count > 16384)
+			if (Total > 16384)
 				ToBeRead = 16384;
 			else
-				ToBeRead = Count;
+				ToBeRead = (uint)Total;
 			_self.GetMetaClass().SetLength_BA(ref Block, (int)ToBeRead);
-			uint i = 0;
+			long i = 0;
 			while (true) {
-				if (i >= Count)
+				if (i >= Total)
 					break;
-				// The byte count returned by Read is not checked; a short read still hashes
-				// ToBeRead bytes from the buffer.
-				Source.Read(Block, 0, (int)ToBeRead);
-				_self.Update(Block, 0, ToBeRead);
-				i += ToBeRead;
+				// Only the bytes actually returned by Read are hashed.
+				int Got = Source.Read(Block, 0, (int)ToBeRead);
+				if (Got <= 0)
+					break;
+				_self.Update(Block, 0, (uint)Got);
+				i += Got;
 				// Shrinks the last chunk. Example: for Count 20000, reads are 16384 and then 3616.
-				if (i + 16384 > Count)
-					ToBeRead = Count - i;
+				if (i + 16384 > Total)
+					ToBeRead = (uint)(Total - i);
 			}
 			_self.Final(out Digest);
 			SBUtils.__Global.ReleaseArray(ref Block);
