@@ -399,7 +399,7 @@ namespace SBGOSTCommon
             }
             CurIdx = 0;
              
-            while (CurIdx < Out_Len)
+            while (In_Len >= BlockSize)
             {
                 Cnv_proc(InBuf, In_StartIdx, ref OutBuf, Out_StartIdx + CurIdx, Flag);
                 CurIdx += BlockSize;
