@@ -136,7 +136,7 @@ namespace SBJKS
 						return result;
 					}
 					Count = 0;
-					result = LoadCertFromBuffer( Header, Pos, ref Count, ref Cert) ;
+					Cert.LoadFromBuffer(Content, 0, Cert_Type_Length);
 				}
 				else
 					result = 6;
