@@ -1437,7 +1437,7 @@ namespace SBJWCrypto
 						encAlg = __Global.SKeyAlgorithmValues[(int)(FActualKeyAlgorithm)];
 					
 					byte[] otherInfo = SBConcatMultipleArrays(new byte[][] { GetByteArrayFromDWordBE((uint)(encAlg != null ? encAlg.Length : 0)), BytesOfString(encAlg), GetByteArrayFromDWordBE((uint)GetLength(PartyUInfo)), PartyUInfo, GetByteArrayFromDWordBE((uint)GetLength(PartyVInfo)), PartyVInfo, GetByteArrayFromDWordBE((uint)(KeySize * 8)) });
-					int repCount = KeySize / 32;
+					int repCount = (KeySize + 31) / 32;
 					if (repCount < 1)
 						repCount = 1;
 					
