@@ -33,6 +33,7 @@ namespace SBJWCrypto
 		
 		public TElJWKeySet(TElJWCryptoBase Crypto) : base()
 		{
+			FCrypto = Crypto;
 			FKeys = new TElStringList();
 		}
 		
@@ -227,7 +228,7 @@ namespace SBJWCrypto
 					object __tmp7 = J; SBUtils.__Global.FreeAndNil(ref __tmp7); J = (TElJsonObject)__tmp7;
 				}
 			}
-			else if ((__Global.IsCompactSerialized(Value) != 5) || (SBStrUtils.__Global.StringIsEmpty(Password)))
+			else if ((__Global.IsCompactSerialized(Value) == 5) && (!SBStrUtils.__Global.StringIsEmpty(Password)))
 			{
 				TElJWKey K = new TElJWKey(FCrypto);
 				try
@@ -279,7 +280,7 @@ namespace SBJWCrypto
 			TElJWKey K = GetKey(Index);
 			object __tmp9 = K; SBUtils.__Global.FreeAndNil(ref __tmp9); K = (TElJWKey)__tmp9;
 			FKeys.set_Objects(Index, null);
-			(FKeys as System.Collections.ArrayList).Remove(Index);
+			(FKeys as System.Collections.ArrayList).RemoveAt(Index);
 		}
 		
 		
