@@ -520,6 +520,8 @@ namespace SBJWCrypto
 					(!Tokenizer.GetNext(ref FEncodedPayload)) ||
 					(!Tokenizer.GetRest(ref FEncodedSignature)))
 				  throw new SBJWCrypto.EElJWCryptoError("Invalid compact encoded signed JSON");
+				// Each token starts attached; ValidateParsed sets the flag when the payload is empty.
+				this.FDetachedContent = false;
 
 				byte[] Signature;
 				// An empty signature segment becomes an empty array rather than a decode of "".
@@ -552,6 +554,8 @@ namespace SBJWCrypto
 			TSBJWValidationResult[] Result = new TSBJWValidationResult[0];
 			TSBJWSignAlgorithm[] Algorithms = new TSBJWSignAlgorithm[0];
 			this.FEncodedPayload = __Global.GetJSONValueIfExists(Source, "payload", "");
+			// Reset once per token, so a detached payload stays detached for every signer.
+			this.FDetachedContent = false;
 			SBJSON.TElJsonArray Headers = Source.GetArrayIfExists("signatures");
 			if (Headers != null)
 			{
