@@ -82,13 +82,18 @@ namespace SBJWCrypto
 			DateTime a;
 			if (InHeader)
 			{
-				a = SBUtils.__Global.UTCTimeToLocalTime(FHeader.GetNumericDateValue(ValueName, SBUtils.__Global.EmptyDateTime()));
+				a = FHeader.GetNumericDateValue(ValueName, SBUtils.__Global.EmptyDateTime());
 				FClaims.DeleteValue(ValueName);
 			}
 			else
 			{
-				a = SBUtils.__Global.UTCTimeToLocalTime(FClaims.GetNumericDateValue(ValueName, SBUtils.__Global.EmptyDateTime()));
+				a = FClaims.GetNumericDateValue(ValueName, SBUtils.__Global.EmptyDateTime());
 				FHeader.DeleteValue(ValueName);
+			}
+
+			if (!SBUtils.__Global.IsEmptyDateTime(a))
+			{
+				a = SBUtils.__Global.UTCTimeToLocalTime(a);
 			}
 
 			return a;
