@@ -118,6 +118,9 @@ namespace SBMessages
 			SBPKCS7.TElPKCS7Message PKCSMessage = new SBPKCS7.TElPKCS7Message();
 			try
 			{	
+				for (int k = 0; k < FTimestamps.Count; k++)
+					((TElClientTSPInfo)(FTimestamps[k])).Free();
+				FTimestamps.Clear();
 				int ApiRet = PKCSMessage.LoadFromStream(InStream, (int)(InCount));
 				if (ApiRet != 0)
 					return ErrorInvalidFormat;
@@ -150,9 +153,8 @@ namespace SBMessages
 							object tempObject5 = T; SBUtils.__Global.FreeAndNil(ref tempObject5); T = (SBTSPClient.TElClientTSPInfo)tempObject5;
 							return ErrorInvalidTimestamp;
 						}
-						// FTimestamps is never cleared here, so calling Verify twice on one
-						// instance adds the second package's timestamps after the first's, and the
-						// chain check then indexes across both.
+						// FTimestamps is cleared at the start of each call, so it only holds
+						// this package's timestamps and the chain check indexes within them.
 						FTimestamps.Add(T);
 						i_++;
 					} while (!(i_ == stop_));
@@ -276,10 +278,9 @@ namespace SBMessages
                             DataCount = DataStream.Length - DataStream.Position;
 						while (tot < DataCount)
 						{
-							// Reads a full buffer each time even when fewer bytes remain in
-							// DataCount, so a longer stream can push more than DataCount bytes
-							// into the hash.
-							ssr = DataStream.Read(Buffer, 0, Buffer != null ? Buffer.Length : 0);
+							// Reads at most the bytes still remaining in DataCount, so a longer
+							// stream never pushes more than DataCount bytes into the hash.
+							ssr = DataStream.Read(Buffer, 0, (int)Math.Min(Buffer != null ? Buffer.Length : 0, DataCount - tot));
 							if (ssr <= 0)
 								break;
 								
