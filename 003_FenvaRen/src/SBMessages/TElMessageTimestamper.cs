@@ -256,10 +256,10 @@ namespace SBMessages
                     if (InCount == 0)
                         InCount = InStream.Length - FStart;
                     Global.SetLength(ref Buf, 32768);
-                    // If Read returns 0 before InCount bytes are read, this loop never ends.
+                    // If Read returns 0 before InCount bytes are read, the loop stops early.
                     while (!(FPosition >= FStart + InCount))
                     {
-                        ReadCount = InStream.Read(Buf, 0, (Buf == null) ? 0 : Buf.Length);
+                        ReadCount = InStream.Read(Buf, 0, (int)Math.Min((Buf == null) ? 0 : Buf.Length, FStart + InCount - FPosition));
                         if (ReadCount > 0)
                         {
 							Hashfunc.Update(Buf, 0, ReadCount);
@@ -268,6 +268,8 @@ namespace SBMessages
                             if (!DoProgress(InStream.Length, FPosition))
                                 RaiseCancelledByUserError();
                         }
+                        else
+                            break;
                     }
 					Hash = Hashfunc.Finish();
                 }
