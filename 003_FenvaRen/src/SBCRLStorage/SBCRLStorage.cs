@@ -56,18 +56,25 @@ namespace SBCRLStorage
 		
         internal static int CRLManagerUseCount = 0;
 		
+		private static readonly object CRLManagerUseLock = new object();
+		
 		public static TElCRLManager CRLManagerAddRef()
 		{
+		    lock (CRLManagerUseLock)
+		    {
 		    if (CRLManager == null)
 		    {
 		        InitializeCRLManager();
 		    }
 		    CRLManagerUseCount++;
 			return CRLManager;
+		    }
 		}
 		
 		public static void CRLManagerRelease()
 		{
+		    lock (CRLManagerUseLock)
+		    {
             CRLManagerUseCount--;
 		    if (CRLManagerUseCount == 0)
             {				
@@ -75,6 +82,7 @@ namespace SBCRLStorage
 				SBUtils.__Global.FreeAndNil(ref VRelA);
 				CRLManager = (TElCRLManager)VRelA;
 			}
+		    }
         }
 
         internal static void InitializeCRLManager()

@@ -189,20 +189,26 @@ namespace SBCertRetriever
 
         /// <summary>
         /// The shared manager is created on first use and counted. Each AddRef must be matched by
-        /// one Release; the manager is freed when the count returns to zero. No lock is taken here.
+        /// one Release; the manager is freed when the count returns to zero. Creation and the count
+        /// share one lock with Release.
         /// </summary>
         public static TElCertificateRetrieverManager CertificateRetrieverManagerAddRef()
 		{
+			lock (CertificateRetrieverManagerUseLock)
+			{
 			if (CertificateRetrieverManager == null)
 				CertificateRetrieverManager = new TElCertificateRetrieverManager();
 
 			CertificateRetrieverManagerUseCount++;
 
             return CertificateRetrieverManager;
+			}
 		}
 
         public static void CertificateRetrieverManagerRelease()
 		{
+			lock (CertificateRetrieverManagerUseLock)
+			{
 			// An extra Release drives the count below zero, so the manager is then never freed and
 			// a later AddRef does not reach zero again.
 			CertificateRetrieverManagerUseCount--;
@@ -213,9 +219,11 @@ namespace SBCertRetriever
                 SBUtils.__Global.FreeAndNil(ref t1);
                 CertificateRetrieverManager = (TElCertificateRetrieverManager)t1;
             }
+			}
 		}
 
 		internal static TElCertificateRetrieverManager CertificateRetrieverManager = null;
 		internal static int CertificateRetrieverManagerUseCount = 0;
+		private static readonly object CertificateRetrieverManagerUseLock = new object();
     }
 }

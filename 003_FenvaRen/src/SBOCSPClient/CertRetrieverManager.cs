@@ -22,6 +22,7 @@ namespace SBOCSPClient
 	{
         internal static TElOCSPClientManager OCSPClientManager = null;
 		internal static int OCSPClientManagerUseCount = 0;
+		private static readonly object OCSPClientManagerUseLock = new object();
 
         public const int ocoIncludeVersion = 0x00000001;
 		public const int ocoIncludeSupportedResponseTypes = 0x00000002;
@@ -46,11 +47,13 @@ namespace SBOCSPClient
 		internal const string SInternalOCSPSerializationError = "Internal OCSP serialization error";
 
 		/// <summary>
-		/// Creation goes through the global lock (see InitializeOCSPClientManager), but the use
-		/// count itself is changed without the lock.
+		/// Creation goes through the global lock (see InitializeOCSPClientManager), and the use
+		/// count is changed under a separate lock shared with OCSPClientManagerRelease.
 		/// </summary>
 		public static TElOCSPClientManager OCSPClientManagerAddRef()
 		{
+            lock (OCSPClientManagerUseLock)
+            {
             if (OCSPClientManager == null)
             {
                 InitializeOCSPClientManager();
@@ -59,10 +62,13 @@ namespace SBOCSPClient
             OCSPClientManagerUseCount++;
 			
             return OCSPClientManager;
+            }
 		}
 
 		public static void OCSPClientManagerRelease()
 		{
+            lock (OCSPClientManagerUseLock)
+            {
 			OCSPClientManagerUseCount--;
 			
             // The last Release frees the shared manager; the next AddRef creates a new one.
@@ -71,6 +77,7 @@ namespace SBOCSPClient
                 object t1 = OCSPClientManager;
                 SBUtils.__Global.FreeAndNil(ref t1);
                 OCSPClientManager = (TElOCSPClientManager)t1;
+            }
             }
 		}
 
