@@ -166,6 +166,11 @@ namespace SBPEM
                         {
                             dekInfoStr = "DEK-Info: DES-EDE3-CFB,";
                         }
+                        else
+                        {
+                            OutSize = 0;
+                            return result;
+                        }
                     }
                     else
                     {
@@ -354,8 +359,8 @@ namespace SBPEM
 					}
 					count++;
 				}
-				Header = SBUtils.__Global.StringOfBytes(SBStrUtils.__Global.SBCopy(Processed, SBUtils.__Global.ConstLength
-					(SBConstants.__Global.BeginLineByteArray), pos2 - SBUtils.__Global.ConstLength(SBConstants.__Global
+				Header = SBUtils.__Global.StringOfBytes(SBStrUtils.__Global.SBCopy(Processed, pos + SBUtils.__Global.ConstLength
+					(SBConstants.__Global.BeginLineByteArray), pos2 - pos - SBUtils.__Global.ConstLength(SBConstants.__Global
 					.BeginLineByteArray)));
 				Processed = SBStrUtils.__Global.SBCopy(Processed, pos2 + SBUtils.__Global.ConstLength(SBConstants.__Global
 					.FiveDashesByteArray) + count, Processed != null ? ((System.Array)Processed).Length : (int)0
