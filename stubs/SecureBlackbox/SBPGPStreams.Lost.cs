@@ -123,10 +123,9 @@ namespace SBPGPStreams
 			{
 				TElPGPPublicKeyEncryptedSessionKeyEntity E = FPKESKEntities[i] as TElPGPPublicKeyEncryptedSessionKeyEntity;
 				TElPGPCustomSecretKey Key = null;
-				int Index = 0;
-				while ((Index = FKeyring.FindSecretKeyByID(E.KeyID, ref Key, Index)) >= 0)
+				// FindSecretKeyByID returns the number of matches and gives the Index-th of them.
+				for (int Index = 0; FKeyring.FindSecretKeyByID(E.KeyID, ref Key, Index) > Index; Index++)
 				{
-					Index++;
 					bool Cancel = false;
 					while (!Key.PassphraseValid() && !Cancel)
 					{
@@ -135,6 +134,8 @@ namespace SBPGPStreams
 							Cancel = true;
 						else
 							FOnKeyPassphrase(this, Key, ref Passphrase, ref Cancel);
+						// the same passphrase again (a stored one) can't succeed: asking ends
+						Cancel = Cancel || (Passphrase == Key.Passphrase);
 						Key.Passphrase = Passphrase;
 					}
 					if (!Cancel && UseSessionKey(Key.DecryptSessionKey(E.PublicKeyAlgorithm, E.EncryptedKey)))
@@ -145,12 +146,15 @@ namespace SBPGPStreams
 			{
 				TElPGPSymmetricKeyEncryptedSessionKeyEntity E = FSKESKEntities[i] as TElPGPSymmetricKeyEncryptedSessionKeyEntity;
 				bool Cancel = false;
+				string Tried = null;
 				while (!Cancel && (FOnPassphrase != null))
 				{
 					string Passphrase = "";
 					FOnPassphrase(this, ref Passphrase, ref Cancel);
-					if (Cancel)
+					// the same passphrase again (a stored one) can't succeed: asking ends
+					if (Cancel || (Passphrase == Tried))
 						break;
+					Tried = Passphrase;
 					byte[] Key = E.S2K.GetSymmetricKey(Passphrase, SBPGPUtils.__Global.SKGetKeySize(E.SymmetricAlgorithm));
 					byte[] Encrypted = E.EncryptedKey;
 					if ((Encrypted == null) || (Encrypted.Length == 0))

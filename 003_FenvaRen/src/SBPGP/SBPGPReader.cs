@@ -243,7 +243,7 @@ namespace SBPGP
             if (SBStrUtils.__Global.SBLength(FKeyPassphrase) > 0)
             {
                 Passphrase = FKeyPassphrase;
-                Cancel = true;
+                Cancel = false;
             }
             else if (FOnKeyPassphrase != null)
                 FOnKeyPassphrase(this, Key, ref Passphrase, ref Cancel);
@@ -267,7 +267,7 @@ namespace SBPGP
             if (PassphraseLength > 0)
             {
                 Passphrase = FPassphrase;
-                Cancel = true;
+                Cancel = false;
             }
             else if (FOnPassphrase != null)
                 FOnPassphrase(this, ref Passphrase, ref Cancel);
@@ -586,8 +586,8 @@ namespace SBPGP
                     if (UndefinedLength)
                         AtEnd = BytesRead == 0;
                     else
-                        // finalize only when the end of the source data has really been reached
-                        AtEnd = SBStreams.__Global.StreamPosition(FSourceStream) >= SBStreams.__Global.StreamSize(FSourceStream);
+                        // finalize only when the byte limit or the end of the source data has really been reached
+                        AtEnd = (FBytesLeft == 0) || (SBStreams.__Global.StreamPosition(FSourceStream) >= SBStreams.__Global.StreamSize(FSourceStream));
 
                     if (AtEnd)
                         (FProcessingUnits[0] as TElPGPProcessingUnit).NFinalize();
