@@ -63,7 +63,7 @@ namespace SBPGP
 				return Result;
 			}
 
-			FInputEncoding = DetectMessageEncoding(FInputSpool, 0, (FInputSpool != null) ? (FInputSpool.Length) : (0), ref ofs);
+			FInputEncoding = DetectMessageEncoding(FInputSpool, 0, (FInputSpool != null) ? (FInputSpoolLen) : (0), ref ofs);
 
 			// Bytes ahead of the detected start are discarded and counted in SkippedLength rather
 			// than passed to any stage.
@@ -197,10 +197,11 @@ namespace SBPGP
 		// Only data stages are announced, and entering one moves the unit into the data state.
 		// Signature entity streams stay silent and leave the state unchanged. The handler may
 		// change atomic before it is stored.
-		if ((FOnNewStream != null) && (!(Result is TElPGPEntityStream)))
+		if (!(Result is TElPGPEntityStream))
 		{
 			FState = TSBPGPProcessingUnitState.usData;
-			FOnNewStream(this, Result, ref atomic);	
+			if (FOnNewStream != null)
+				FOnNewStream(this, Result, ref atomic);	
 		}
 
 		FAtomic = atomic;
