@@ -441,8 +441,8 @@ namespace SBPGP
 				{
 					Count -= read;
 					// A known Count ends the loop even if the stream holds more data. If the
-					// stream ends early, read 0 never lowers Count and the loop keeps reading.
-					if(Count <= 0)
+					// stream ends early, a read of 0 also ends the loop.
+					if(Count <= 0 || read == 0)
 						break;
 				}
 				else if(read == 0)
@@ -558,7 +558,7 @@ namespace SBPGP
 				{
 					// PreserveFilePaths applies only to entries given as streams. Files read from
 					// disk always store the bare file name.
-					if (SourceStreams != null && SourceStreams[I] != null)
+					if (SourceStreams != null && I < SourceStreams.Count && SourceStreams[I] != null)
 					{
 						string fname;
 						if (PreserveFilePaths)
@@ -669,8 +669,7 @@ namespace SBPGP
 		
 		public TElPGPWriter() : this(null)
 		{
-			if(FAssembly == null)
-				FAssembly = Assembly.GetCallingAssembly();
+			FAssembly = Assembly.GetCallingAssembly();
 		}
 
 		public override void Destroy()
