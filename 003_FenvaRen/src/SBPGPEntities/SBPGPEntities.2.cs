@@ -564,6 +564,7 @@ namespace SBPGPEntities {
 				FHeaderWritten = false;
 				SBUtils.__Global.SetLength(ref Buffer, 65536);
 				do {
+					SBUtils.__Global.SetLength(ref Buffer, 65536);
 					var Count = 0;
 					LastChunk = true;
 					
@@ -692,6 +693,7 @@ namespace SBPGPEntities {
 		public override void SaveToStream(System.IO.Stream Stream)
 		{
 			// The header part is always written before the body chunks.
+			FStream = Stream;
 			FSavingToStream = true;
 			SaveDeterminedPart();
 			SaveUndeterminedPart();
