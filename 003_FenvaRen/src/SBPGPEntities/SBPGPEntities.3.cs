@@ -436,6 +436,13 @@ namespace SBPGPEntities
 				FLast = true;
 			}
 
+			if (FCurrentEntity != null)
+			{
+				FCurrentEntity.OnRead -= OnEntityRead;
+				FCurrentEntity.OnWrite -= OnEntityWrite;
+				FCurrentEntity.OnFinish -= OnEntityFinish;
+			}
+
 			// The state returns to header parsing, so the next DataAvailable call starts reading a
 			// new packet.
 			FLoadState = TSBPGPLoadState.lsHeader;
