@@ -36,9 +36,9 @@ namespace SBPGPEntities
 			if (Size < 1)
 				throw new EElPGPInvalidSignatureSubpacketException("Invalid signature subpacket");
 
-			// Only the exact value 1 counts as modification detection; other bits in the first
-			// octet, e.g. 3, read as false and are not preserved.
-			FModificationDetection = (Buffer[0] == 1);
+			// Bit 0x01 of the first octet marks modification detection; other bits in the first
+			// octet are not preserved.
+			FModificationDetection = ((Buffer[0] & 1) != 0);
 			FOctets = Size;
 		}
 
