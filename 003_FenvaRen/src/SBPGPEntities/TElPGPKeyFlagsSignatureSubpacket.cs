@@ -20,6 +20,7 @@ namespace SBPGPEntities
 		internal bool FEncryptStorage;
 		internal bool FSplitKey;
 		internal bool FGroupKey;
+		internal bool FAuthenticate;
 		/// <summary>
 		/// Number of octets the flags occupied when loaded, so a longer flag field keeps its length
 		/// on save; starts at 1.
@@ -43,14 +44,15 @@ namespace SBPGPEntities
 			{
 				byte b = Buffer[0];
 
-				// Only the low six bits of the first octet are read; higher bits and later octets
+				// Only seven known bits of the first octet are read; other bits and later octets
 				// are dropped, so saving does not preserve them.
 				FCertifyOtherKeys = (b & 1) == 1;
 				FSignData = (b & 2) == 2;
 				FEncryptData = (b & 4) == 4;
 				FEncryptStorage = (b & 8) == 8;
 				FSplitKey = (b & 16) == 16;
-				FGroupKey = (b & 32) == 32;
+				FAuthenticate = (b & 32) == 32;
+				FGroupKey = (b & 128) == 128;
 				// Remembering the loaded length lets SaveToBuffer write the same number of octets,
 				// e.g. a 3-octet field saves as 3.
 				FOctets = Size;
@@ -78,11 +80,13 @@ namespace SBPGPEntities
 				b |= 8;
 			if (FSplitKey)
 				b |= 16;
-			if (FGroupKey)
+			if (FAuthenticate)
 				b |= 32;
+			if (FGroupKey)
+				b |= 128;
 
 			Buffer[0] = b;
-			// Octets after the first are written as zero, so only the six known flags survive a
+			// Octets after the first are written as zero, so only the seven known flags survive a
 			// load/save round trip.
 			int i = FOctets - 1;
 			int tempInt1 = 1;
@@ -117,6 +121,7 @@ namespace SBPGPEntities
 			FEncryptStorage = ((TElPGPKeyFlagsSignatureSubpacket)(Source)).FEncryptStorage;
 			FSplitKey = ((TElPGPKeyFlagsSignatureSubpacket)(Source)).FSplitKey;
 			FGroupKey = ((TElPGPKeyFlagsSignatureSubpacket)(Source)).FGroupKey;
+			FAuthenticate = ((TElPGPKeyFlagsSignatureSubpacket)(Source)).FAuthenticate;
 			FOctets = ((TElPGPKeyFlagsSignatureSubpacket)(Source)).FOctets;
 		}
 
