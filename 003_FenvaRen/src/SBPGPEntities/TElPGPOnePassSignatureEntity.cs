@@ -61,12 +61,12 @@ namespace SBPGPEntities
 			FInternalBuffer[2] = (byte)FHashAlgorithm;
 			FInternalBuffer[3] = (byte)FPublicKeyAlgorithm;
 			SBUtils.__Global.SBMove(FKeyID, 0, FInternalBuffer, 4, 8);
-			// This byte is always written as 1, whatever FNested holds, so the Nested property has
-			// no effect on output.
-			FInternalBuffer[12] = 1;
+			// This byte is written from FNested, so the Nested property sets the flag in the
+			// output.
+			FInternalBuffer[12] = FNested;
 		}
 
-		public TElPGPOnePassSignatureEntity() { FPacketType = 4; }
+		public TElPGPOnePassSignatureEntity() { FPacketType = 4; FNested = 1; }
 
 		public override void Destroy()
 		{
