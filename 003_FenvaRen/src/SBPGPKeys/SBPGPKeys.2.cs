@@ -129,8 +129,9 @@ public partial class TElPGPCustomUser : SBUtils.TSBDisposableBase
 		{
 			throw new SBPGPExceptions.EElPGPInvalidTypeCastException("Invalid type cast");
 		}
-		// Signatures are deep-copied and appended without the duplicate check that AddSignature
-		// performs.
+		// Signatures already held are released first; the source's are then deep-copied and
+		// appended without the duplicate check that AddSignature performs.
+		ClearSignatures();
 		int i = 0;
 		{
 			int stop_ = Source.FSignatures.Count - 1;
@@ -331,7 +332,7 @@ public class TElPGPUserID : TElPGPCustomUser
 	
 	public override void Assign(TElPGPCustomUser Source)
 	{
-		// The base copy appends the source's signatures to those already held, and it runs before
+		// The base copy replaces the signatures already held with the source's, and it runs before
 		// the type check, so a wrong source type still changes the signatures before the
 		// exception.
 		base.Assign(Source);
