@@ -714,8 +714,8 @@ namespace SBPGPKeys
 		}
 
 		/// <summary>
-		/// Checks a binding signature, classes 24 or 25. The hash input is this key's packet
-		/// followed by Key's packet, and the order matters.
+		/// Checks a binding signature, classes 24 or 25. The hash input is the primary key's packet
+		/// followed by the subkey's packet, and the order matters.
 		/// </summary>
 		public bool Verify(TElPGPCustomPublicKey Key, TElPGPSignature Signature)
 		{
@@ -752,7 +752,7 @@ namespace SBPGPKeys
 
 				// hash packet
 				SBUtils.__Global.SetLength(ref FPacketData, 0);
-				TElPGPEntity sigEntity = this.FKey;
+				TElPGPEntity sigEntity = (Signature.FSignature.SignatureClass == 25) ? Key.FKey : this.FKey;
 				var tempOnWrite = sigEntity.FOnWrite;
 				sigEntity.FOnWrite = new TSBPGPWriteEvent(WritePacketData);
 				sigEntity.WriteFlags = 3;
@@ -760,7 +760,7 @@ namespace SBPGPKeys
 				sigEntity.WriteFlags = 0;
 				sigEntity.FOnWrite = tempOnWrite;
 
-				sigEntity = Key.FKey;
+				sigEntity = (Signature.FSignature.SignatureClass == 25) ? this.FKey : Key.FKey;
 				tempOnWrite = sigEntity.FOnWrite;
 				sigEntity.FOnWrite = new TSBPGPWriteEvent(WritePacketData);
 				sigEntity.WriteFlags = 3;

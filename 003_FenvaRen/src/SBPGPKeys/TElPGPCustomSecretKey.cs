@@ -1312,9 +1312,9 @@ using System.Text;
 			Signature.HashAlgorithm = CalculateSignatureHashAlgorithm(Signature);
 			SBPGPMD.__Global.MDInitialize(ref HashObject, Signature.HashAlgorithm);
 			SBUtils.__Global.SetLength(ref FPacketData, 0);
-			// The signer's own public packet is hashed first and Key second. For 0x19 that means
-			// subkey first, then primary.
-			Save = FPublicKey.FKey;
+			// The primary key packet is hashed first and the subkey packet second, for both 0x18
+			// and 0x19.
+			Save = (Signature.FSignature.SignatureClass == 25) ? Key.FKey : FPublicKey.FKey;
 			WriteEvent = Save.FOnWrite;
 			Save.FOnWrite = WritePacketData;
 			Save.WriteFlags = 3u;
@@ -1323,7 +1323,7 @@ using System.Text;
 			Save.FOnWrite = WriteEvent;
 			HashObject.Update(FPacketData, 0, ((FPacketData != null) ? FPacketData.Length : 0));
 			SBUtils.__Global.SetLength(ref FPacketData, 0);
-			Save = Key.FKey;
+			Save = (Signature.FSignature.SignatureClass == 25) ? FPublicKey.FKey : Key.FKey;
 			WriteEvent = Save.FOnWrite;
 			Save.FOnWrite = WritePacketData;
 			Save.WriteFlags = 3u;
