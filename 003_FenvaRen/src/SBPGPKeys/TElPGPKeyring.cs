@@ -1247,7 +1247,7 @@ namespace SBPGPKeys
 				if (SBPGPUtils.__Global.CompareKeyIDArrays(B, KeyID))
 				{
 					Result++;
-					if (StartIndex == 0)
+					if (StartIndex == 0 && Res == null)
 						Res = k.get_SecretKeys(i);
 					else
 						StartIndex--;
@@ -1260,7 +1260,7 @@ namespace SBPGPKeys
 					if (SBPGPUtils.__Global.CompareKeyIDArrays(B, KeyID))
 					{
 						Result++;
-						if (StartIndex == 0)
+						if (StartIndex == 0 && Res == null)
 							Res = k.get_SecretKeys(i)[j];
 						else
 							StartIndex--;
