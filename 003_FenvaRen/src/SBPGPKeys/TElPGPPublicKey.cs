@@ -1017,7 +1017,7 @@ namespace SBPGPKeys
 						}
 						else
 						{
-								if (Value == 4)
+								if ((Value == 3) || (Value == 4))
 								{
 										Trust = 103;
 										OwnerTrust = 3;
@@ -1640,7 +1640,7 @@ namespace SBPGPKeys
 
 				/// <summary>
 				/// Builds a version 4 key from the certificate's public key. The certificate's
-				/// issuer name becomes a user ID, and the certificate is turned into one signature.
+				/// subject name becomes a user ID, and the certificate is turned into one signature.
 				/// The key must not be read-only, and it becomes read-only on success.
 				/// </summary>
 				public void AssignFromX509(TElX509Certificate Certificate)
@@ -1754,25 +1754,25 @@ namespace SBPGPKeys
 								TElPGPUserID User = new TElPGPUserID();
 								try
 								{
-										TName IssuerName = Certificate.IssuerName;
+										TName IssuerName = Certificate.SubjectName;
 										IDStr = IssuerName.CommonName;
 										if (IDStr == null || IDStr.Length == 0)
 										{
-												IssuerName = Certificate.IssuerName;
+												IssuerName = Certificate.SubjectName;
 												IDStr = IssuerName.Organization;
 										}
 										if (IDStr == null || IDStr.Length == 0)
 										{
-												IssuerName = Certificate.IssuerName;
+												IssuerName = Certificate.SubjectName;
 												IDStr = IssuerName.OrganizationUnit;
 										}
-										IssuerName = Certificate.IssuerName;
+										IssuerName = Certificate.SubjectName;
 										string EmailAddress = IssuerName.EMailAddress;
 										if (EmailAddress != null && EmailAddress.Length > 0)
 										{
 												if (IDStr == null || IDStr.Length == 0)
 												{
-														IssuerName = Certificate.IssuerName;
+														IssuerName = Certificate.SubjectName;
 														IDStr = IssuerName.EMailAddress;
 												}
 												else
