@@ -119,7 +119,11 @@ namespace SBPGPMD
                 while (i >= 0 && SBPGPUtils.__Global.IsWhitespace(FSpool[i]))
                     i--;
             else
+            {
                 i = FSpool == null ? 0 : FSpool.Length;
+                if (i > 0 && SBPGPUtils.__Global.IsEOL(FSpool[i - 1]))
+                    i--;
+            }
 
             if (i > 0)
             {
