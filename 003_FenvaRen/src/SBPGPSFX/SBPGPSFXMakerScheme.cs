@@ -220,6 +220,7 @@ namespace SBPGPSFX {
 			LoaderFlags = BitConverter.ToUInt32(Buffer, StartIndex + 88);
 			NumberOfRvaAndSizes = BitConverter.ToUInt32(Buffer, StartIndex + 92);
 
+			DataDirectory = new TImageDataDirectory[16];
 			for (int I_ = 0, C_ = 15; I_ <= C_; I_++) {
 				DataDirectory[I_].Load(Buffer, StartIndex + 96 + (I_) * (TImageDataDirectory.Size));
 			}
@@ -452,6 +453,7 @@ namespace SBPGPSFX {
 
 			FHeader = new TImageNtHeaders();
 			FSectionHeader = new TImageSectionHeader();
+			FSectionHeader.Name = new byte[8];
 			SBUtils.__Global.SBMove(__Global.SectionName, 0, FSectionHeader.Name, 0, 8);
 			FSectionHeader.Characteristics = 0x4C000000;
 		}
@@ -577,6 +579,7 @@ namespace SBPGPSFX {
 
 				for (int I_ = 0, C_ = TempIndex_; I_ <= C_; I_++) {
 					Header = new TImageSectionHeader();
+					Header.Name = new byte[8];
 					Header.Load(FStub);
 
 					ProcessedSize += TImageSectionHeader.Size;

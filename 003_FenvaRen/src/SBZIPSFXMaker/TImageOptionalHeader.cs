@@ -167,6 +167,7 @@ namespace SBZIPSFXMaker
 			NumberOfRvaAndSizes = System.BitConverter.ToUInt32(Buffer, StartIndex + 92);
 			// Loads 16 directory entries (indexes 0 through 15), 8 bytes each, starting at offset
 			// 96.
+			DataDirectory = new TImageDataDirectory[16];
 			int i = 15;
 			int i_1 = 0;
 			if (i_1 <= i)
