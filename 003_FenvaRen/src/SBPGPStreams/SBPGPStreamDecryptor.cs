@@ -342,7 +342,7 @@ namespace SBPGPStreams
         var key = new TElPGPSymmetricKeyEncryptedSessionKeyEntity();
         
         key.OldPacket = FUseOldPackets;
-        key.SymmetricAlgorithm = FAlgorithm;
+        key.SymmetricAlgorithm = SymmetricOnly ? FAlgorithm : FPassphraseAlgorithm;
         switch (FProtection)
         {
           case TSBPGPProtectionType.ptLow:
