@@ -204,6 +204,10 @@ namespace SBPGPStreams
 					SBPGPUtils.__Global.UnicodeMessageToUtf8(FInputEncoding, FUnicodeSpool, 0, ref spoolSize, FBuffer, 0, ref read);
 					SBUtils.__Global.SetLength(ref FBuffer, read);
 
+					if (spoolSize < LengthOf(FUnicodeSpool))
+						SBUtils.__Global.SBMove(FUnicodeSpool, spoolSize, FUnicodeSpool, 0, LengthOf(FUnicodeSpool) - spoolSize);
+					SBUtils.__Global.SetLength(ref FUnicodeSpool, (LengthOf(FUnicodeSpool) - spoolSize));
+
 					Written = (int) SBUtils.__Global.Min(MaxSize, read);
 					SBUtils.__Global.SBMove(FBuffer, 0, Buffer, 0, Written);
 					SBUtils.__Global.SBMove(FBuffer, Written, FBuffer, 0, LengthOf(FBuffer) - Written);
@@ -708,7 +712,7 @@ namespace SBPGPStreams
 						output = output + 3 + lineEnd - lineStart;
 						SBUtils.__Global.SetLength(ref outp, output);
 					}
-					if (FLineBeginning && !FFirstLine) /* RFC2440, 7.1 */
+					if (FLineBeginning && !FFirstLine && (lineStart < bufferEnd)) /* RFC2440, 7.1 */
 					{
 						outp[outpc] = 13; /* CR */
 						outp[outpc + 1] = 10; /* LF */
@@ -731,7 +735,7 @@ namespace SBPGPStreams
 						outpc = (outpc + lineEnd - lineStart + 1);
 					}
 
-					FLineBeginning = lineComplete;
+					FLineBeginning = lineComplete || (FLineBeginning && (lineStart == bufferEnd));
 
 					if (lineComplete)
 					{
