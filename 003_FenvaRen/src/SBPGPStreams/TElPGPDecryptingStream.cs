@@ -63,6 +63,7 @@ namespace SBPGPStreams
 			SBUtils.__Global.SetLength(ref FCFBPrefix, 0);
 			SBUtils.__Global.SetLength(ref FProtCache, 0);
 			FProcessedLength = 0;
+			FNoMoreData = false;
 		}
 
 		protected override void ProcessBlock(byte[] Buffer, int Index, int Size)
