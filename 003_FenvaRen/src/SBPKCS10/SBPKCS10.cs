@@ -471,12 +471,12 @@ namespace SBCMC
 			{
 				TElAttributeValue s = FAttrValues[i4] as TElAttributeValue;
 
-				Child = (SBASN1Tree.TElASN1ConstrainedTag)Child.GetField(Child.AddField(true));
+				SBASN1Tree.TElASN1ConstrainedTag Elem = (SBASN1Tree.TElASN1ConstrainedTag)Child.GetField(Child.AddField(true));
 				// With the header suppressed, the stored value bytes, which carry their own
 				// header, become the element's whole encoding without an extra wrapper.
-				Child.WriteHeader = false;
+				Elem.WriteHeader = false;
 
-				SBASN1Tree.TElASN1ConstrainedTag tmp = Child;
+				SBASN1Tree.TElASN1ConstrainedTag tmp = Elem;
 				// A value whose bytes do not parse as ASN.1 fails here with
 				// SExceptionWrongParametersSet. A null value is passed as length 0.
 				if (!tmp.LoadFromBuffer(s.Value, 0, s.Value == null ? 0 : s.Value.Length))
