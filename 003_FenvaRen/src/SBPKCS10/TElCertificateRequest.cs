@@ -207,9 +207,9 @@ namespace SBPKCS10
 		{
 			int i;
 			// With the UTF8-strings option, which the constructor sets by default, every RDN tag
-			// is overwritten before encoding. Email attributes get tag 22 (IA5String) and all
-			// others get tag 19 (PrintableString). This changes the caller's Subject object
-			// itself, not a copy.
+			// is overwritten before encoding. Email attributes get tag 22 (IA5String), the
+			// country tag 19 (PrintableString, as X.520 defines it) and all others get tag 12
+			// (UTF8String). This changes the caller's Subject object itself, not a copy.
 			if ((this.FOptions & SB_PKCS10_OPTION_UTF8_STRINGS) != 0)
 			{
 				for (i = 0; i < Name.Count; i++)
@@ -218,9 +218,13 @@ namespace SBPKCS10
 					{
 						Name.set_Tags(i, 22);
 					}
-					else
+					else if (SBUtils.__Global.CompareContent(Name.get_OIDs(i), SBConstants.__Global.SB_CERT_OID_COUNTRY))
 					{
 						Name.set_Tags(i, 19);
+					}
+					else
+					{
+						Name.set_Tags(i, 12);
 					}
 				}
 				
