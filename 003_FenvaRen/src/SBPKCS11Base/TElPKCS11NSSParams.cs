@@ -16,14 +16,14 @@ namespace SBPKCS11Base
 		protected internal string FRawParamsStr;
 
 		/// <summary>
-		/// A non-empty RawParamsStr is used verbatim and overrides every individual field.
+		/// A non-empty RawParamsStr is used verbatim (plus a trailing NUL) and overrides every individual field.
 		/// </summary>
 		protected internal byte[] GetParamsString()
 		{
 			byte[] Result = null;
 			if ((FRawParamsStr != null ? FRawParamsStr.Length : 0) > 0)
 			{
-				Result = SBStrUtils.__Global.StrToUTF8(FRawParamsStr);
+				Result = SBStrUtils.__Global.StrToUTF8(FRawParamsStr + '\0');
 			}
 			else
 			{
