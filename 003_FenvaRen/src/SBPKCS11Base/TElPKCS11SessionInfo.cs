@@ -1122,9 +1122,9 @@ namespace SBPKCS11Base
 
 			// The count is set only after the open succeeds, so a failed open leaves it at 0.
 			FAcquiredCount = 1;
-			// The crypto provider is given the new session handle. FCryptoProvider must be
-			// non-null here.
-			FCryptoProvider.SetProviderProp(SBCryptoProv.__Global.SB_PROVPROP_SESSION_HANDLE, SBCryptoProvUtils.__Global.GetBufferFromInt64((long)FHandle) );
+			// The crypto provider, when one is assigned, is given the new session handle.
+			if (FCryptoProvider != null)
+				FCryptoProvider.SetProviderProp(SBCryptoProv.__Global.SB_PROVPROP_SESSION_HANDLE, SBCryptoProvUtils.__Global.GetBufferFromInt64((long)FHandle) );
 
 			// ... If logged-in - login.
 			if( FLoggedIn )
