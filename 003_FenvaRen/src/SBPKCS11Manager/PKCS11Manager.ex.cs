@@ -646,8 +646,11 @@ namespace SBPKCS11Manager
 		public void RemoveObject(uint Handle)
 		{
 			// The object is destroyed on the token through the current session, and a failure
-			// throws with code 22. The FObjects list is not changed here.
+			// throws with code 22. On success the matching entry is taken out of FObjects.
 			SBPKCS11Base.__Global.PKCS11CheckError(FModule.HLib, 22, SBPKCS11Base.__Global.C_DestroyObject(FModule.HLib, FSession.Handle, Handle));
+			int idx = IndexOfObject(Handle);
+			if (idx >= 0)
+				FObjects.RemoveAt(idx);
 		}
 		
 		[SecuritySafeCritical]
