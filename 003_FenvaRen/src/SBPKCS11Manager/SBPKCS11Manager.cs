@@ -75,6 +75,10 @@ namespace SBPKCS11Manager
             ReadBinaryAttribute((uint)(CKA.CKA_ID), out FID);
 
             ReadStringAttribute((uint)(CKA.CKA_LABEL), "", out FLabel_);
+
+            ReadBoolAttribute((uint)(CKA.CKA_MODIFIABLE), true, out FModifiable);
+            ReadBoolAttribute((uint)(CKA.CKA_PRIVATE), false, out FPrivate_);
+            ReadBoolAttribute((uint)(CKA.CKA_TOKEN), false, out FToken);
         }
 
         /// <summary>
@@ -458,25 +462,26 @@ namespace SBPKCS11Manager
             FValue = SBUtils.__Global.EmptyArray();
             FSerialNumber = SBUtils.__Global.EmptyArray();
             FURL = "";
-            if ((FCertificateType == TElPKCS11CertificateType.pctX509) || (FCertificateType == TElPKCS11CertificateType.pctAttribute))
+            if ((FCertificateType == TElPKCS11CertificateType.pctX509) || (FCertificateType == TElPKCS11CertificateType.pctWTLS))
             {
                 ReadBinaryAttribute((uint)(CKA.CKA_SUBJECT), out FSubject);
                 ReadBinaryAttribute((uint)(CKA.CKA_ISSUER), out FIssuer);
                 ReadBinaryAttribute((uint)(CKA.CKA_VALUE), out FValue);
 
-                // Attribute 136 is read as the URL string, empty if absent.
-                ReadStringAttribute(136, "", out FURL);
+                // Attribute 137 is read as the URL string, empty if absent.
+                ReadStringAttribute(137, "", out FURL);
             }
-            // The serial number applies to both X.509 and WTLS types, unlike the subject, issuer
-            // and value group above.
-            if ((FCertificateType == TElPKCS11CertificateType.pctX509) || (FCertificateType == TElPKCS11CertificateType.pctWTLS))
+            // The serial number applies to both X.509 and attribute certificate types, unlike the
+            // subject, issuer and value group above.
+            if ((FCertificateType == TElPKCS11CertificateType.pctX509) || (FCertificateType == TElPKCS11CertificateType.pctAttribute))
             {
                 ReadBinaryAttribute((uint)(CKA.CKA_SERIAL_NUMBER), out FSerialNumber);
             }
-            // The AC owner, issuer and attribute types are read only for the WTLS type. For other
-            // types these fields are left untouched, so they may still be null.
-            if (FCertificateType == TElPKCS11CertificateType.pctWTLS)
+            // The value, AC owner, issuer and attribute types are read for the attribute certificate
+            // type. For other types the AC fields are left untouched, so they may still be null.
+            if (FCertificateType == TElPKCS11CertificateType.pctAttribute)
             {
+                ReadBinaryAttribute((uint)(CKA.CKA_VALUE), out FValue);
                 ReadBinaryAttribute((uint)(CKA.CKA_OWNER), out FACOwner);
                 ReadBinaryAttribute((uint)(CKA.CKA_AC_ISSUER), out FACIssuer);
                 ReadBinaryAttribute((uint)(CKA.CKA_ATTR_TYPES), out FACAttrTypes);
