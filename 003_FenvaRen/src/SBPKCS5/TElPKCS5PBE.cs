@@ -981,8 +981,11 @@ namespace SBPKCS5
 					FPseudoRandomFunction = 29441;
 					FPseudoRandomFunctionSize = 20;
 					FHashFunction = 28929;
-					SBUtils.Unit.SetLength(ref FIV, 8);
-					SBRandom.Unit.SBRndGenerate(FIV, 0, 8);
+					int IVLen = (FAlgorithm == SBConstants.Unit.SB_ALGORITHM_CNT_AES128 ||
+						FAlgorithm == SBConstants.Unit.SB_ALGORITHM_CNT_AES192 ||
+						FAlgorithm == SBConstants.Unit.SB_ALGORITHM_CNT_AES256) ? 16 : 8;
+					SBUtils.Unit.SetLength(ref FIV, IVLen);
+					SBRandom.Unit.SBRndGenerate(FIV, 0, IVLen);
 					FVersion = TSBPKCS5Version.sbP5v2;
 
 					TElASN1ConstrainedTag ASN1Tag = TElASN1ConstrainedTag.CreateInstance();
