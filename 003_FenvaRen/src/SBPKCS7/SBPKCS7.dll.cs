@@ -88,10 +88,9 @@ namespace SBPKCS7
                 // The same tag object is reused for the CRL block, so the certificate children
                 // must be cleared first. Otherwise they would be encoded again under the CRL tag.
                 Tag.Clear();
-                if (FCRLStorage.Count > 0) {
-                    // OCSP responses are written into the same block as the CRLs. An empty CRL
-                    // storage therefore yields an empty CRL blob even when OCSP responses are
-                    // present.
+                if (FCRLStorage.Count > 0 || FOCSPStorage.Count > 0) {
+                    // OCSP responses are written into the same block as the CRLs, so the block is
+                    // produced when either storage holds entries.
                     FOwner.SaveCRLs(FCRLStorage, FOCSPStorage, Tag);
                     Tag.TagId = 161;
                     IntValue = 0;
