@@ -310,7 +310,7 @@ namespace SBPKCS7
 
 		/// <summary>
 		/// Unlike ProcessData, a constructed unknown content is kept with its own tag and length
-		/// (SaveToBuffer, not SaveContentToBuffer). A primitive one keeps only its content bytes.
+		/// (SaveToBuffer, not SaveContentToBuffer). A primitive one is also kept with its header.
 		/// </summary>
 		protected internal virtual Int32 ProcessUnknownData(TElASN1CustomTag Tag)
 		{
@@ -332,7 +332,11 @@ namespace SBPKCS7
 			}
 			else
 			{
-				FData = ((TElASN1SimpleTag)Tag).Content;
+				Int32 Size = 0;
+				Tag.SaveToBuffer(ref FData, ref Size);
+				SBUtils.__Global.SetLength(ref FData, Size);
+				Tag.SaveToBuffer(ref FData, ref Size);
+				SBUtils.__Global.SetLength(ref FData, Size);
 			}
 			return RESULT_SUCCESS;
 		}
@@ -358,7 +362,7 @@ namespace SBPKCS7
 			FSignedData.FEncodedCertificates = SBUtils.__Global.EmptyArray();
 			FSignedData.FEncodedCRLs = SBUtils.__Global.EmptyArray();
 
-			if (!Tag.IsConstrained || Tag.TagId != (ASN1CONSTRUCTED | ASN1SEQUENCE))
+			if (Tag == null || !Tag.IsConstrained || Tag.TagId != (ASN1CONSTRUCTED | ASN1SEQUENCE))
 			{
 				return ERROR_INVALID_SIGNED_DATA;
 			}
@@ -531,7 +535,7 @@ namespace SBPKCS7
 			Int32 ReturnCode;
 			Int32 I;
 
-			if (!Tag.IsConstrained || Tag.TagId != (ASN1CONSTRUCTED | ASN1SEQUENCE))
+			if (Tag == null || !Tag.IsConstrained || Tag.TagId != (ASN1CONSTRUCTED | ASN1SEQUENCE))
 			{
 				return ERROR_INVALID_ENVELOPED_DATA;
 			}
@@ -609,7 +613,7 @@ namespace SBPKCS7
 		/// </summary>
 		protected internal virtual Int32 ProcessCompressedData(TElASN1CustomTag Tag)
 		{
-			if (!Tag.CheckType((Byte)(ASN1CONSTRUCTED | ASN1SEQUENCE), true)
+			if (Tag == null || !Tag.CheckType((Byte)(ASN1CONSTRUCTED | ASN1SEQUENCE), true)
 				|| ((TElASN1ConstrainedTag)Tag).Count != 3)
 			{
 				return ERROR_INVALID_COMPRESSED_DATA;
@@ -691,7 +695,7 @@ namespace SBPKCS7
 			FSignedAndEnvelopedData.FEncodedCertificates = SBUtils.__Global.EmptyArray();
 			FSignedAndEnvelopedData.FEncodedCRLs = SBUtils.__Global.EmptyArray();
 
-			if (!Tag.IsConstrained || Tag.TagId != (ASN1CONSTRUCTED | ASN1SEQUENCE))
+			if (Tag == null || !Tag.IsConstrained || Tag.TagId != (ASN1CONSTRUCTED | ASN1SEQUENCE))
 			{
 				return ERROR_INVALID_SIGNED_AND_ENVELOPED_DATA;
 			}
@@ -837,8 +841,7 @@ namespace SBPKCS7
 
 		/// <summary>
 		/// Validates DigestedData: version 0, algorithm, content info, and digest OCTET STRING,
-		/// exactly four fields. The digest algorithm is stored. The result of
-		/// ProcessAlgorithmIdentifier is not checked here.
+		/// exactly four fields. The digest algorithm, content and digest are stored.
 		/// </summary>
 		protected internal virtual Int32 ProcessDigestData(TElASN1CustomTag Tag)
 		{
@@ -848,7 +851,7 @@ namespace SBPKCS7
 			ePrefix = null;
 			OID = null;
 
-			if (!Tag.IsConstrained || Tag.TagId != (ASN1CONSTRUCTED | ASN1SEQUENCE))
+			if (Tag == null || !Tag.IsConstrained || Tag.TagId != (ASN1CONSTRUCTED | ASN1SEQUENCE))
 			{
 				return ERROR_INVALID_DIGESTED_DATA;
 			}
@@ -869,22 +872,31 @@ namespace SBPKCS7
 				return ERROR_UNKNOWN_DIGESTED_DATA_VERSION;
 			}
 
-			SBPKCS7Utils.__Global.ProcessAlgorithmIdentifier(((TElASN1ConstrainedTag)Tag).GetField(1), ref 
+			Int32 ReturnCode = SBPKCS7Utils.__Global.ProcessAlgorithmIdentifier(((TElASN1ConstrainedTag)Tag).GetField(1), ref 
 				FDigestedData.FDigestAlgorithm, ref FDigestedData.FDigestAlgorithmParams, false);
+			if (ReturnCode != RESULT_SUCCESS)
+			{
+				return ReturnCode;
+			}
 
 			if (!((TElASN1ConstrainedTag)Tag).GetField(2).IsConstrained)
 			{
 				return ERROR_INVALID_DIGESTED_DATA;
 			}
 			// This is a two-pass call to ProcessContentInfo to size ePrefix and then fill it. The
-			// bytes and OID it yields are not stored in FDigestedData.
+			// bytes it yields become the content of FDigestedData. The OID is not stored.
 			Int32 I = 0;
 			SBUtils.__Global.SetLength(ref ePrefix, I);
 			__Global.ProcessContentInfo(((TElASN1ConstrainedTag)((TElASN1ConstrainedTag)Tag).GetField(2)), ref 
 				ePrefix, ref I, ref OID);
 			SBUtils.__Global.SetLength(ref ePrefix, I);
-			__Global.ProcessContentInfo(((TElASN1ConstrainedTag)((TElASN1ConstrainedTag)Tag).GetField(2)), ref 
-				ePrefix, ref I, ref OID);
+			if (!__Global.ProcessContentInfo(((TElASN1ConstrainedTag)((TElASN1ConstrainedTag)Tag).GetField(2)), ref 
+				ePrefix, ref I, ref OID))
+			{
+				return ERROR_INVALID_DIGESTED_DATA;
+			}
+			SBUtils.__Global.SetLength(ref ePrefix, I);
+			FDigestedData.FContent = ePrefix;
 				
 
 			if (((TElASN1ConstrainedTag)Tag).GetField(3).IsConstrained || ((TElASN1ConstrainedTag)Tag).GetField(3).TagId != ASN1OCTET_STRING)
@@ -892,6 +904,7 @@ namespace SBPKCS7
 				return ERROR_INVALID_DIGESTED_DATA;
 			}
 
+			FDigestedData.FDigest = ((TElASN1SimpleTag)((TElASN1ConstrainedTag)Tag).GetField(3)).Content;
 			return 0;
 		}
 
@@ -903,7 +916,7 @@ namespace SBPKCS7
 		{
 			Int32 ReturnCode;
 
-			if (!Tag.IsConstrained || Tag.TagId != (ASN1CONSTRUCTED | ASN1SEQUENCE))
+			if (Tag == null || !Tag.IsConstrained || Tag.TagId != (ASN1CONSTRUCTED | ASN1SEQUENCE))
 			{
 				return ERROR_INVALID_ENCRYPTED_DATA;
 			}
@@ -940,7 +953,7 @@ namespace SBPKCS7
 			Int32 ReturnCode;
 			Int32 I;
 
-			if (!Tag.IsConstrained || Tag.TagId != (ASN1CONSTRUCTED | ASN1SEQUENCE))
+			if (Tag == null || !Tag.IsConstrained || Tag.TagId != (ASN1CONSTRUCTED | ASN1SEQUENCE))
 			{
 				return ERROR_INVALID_AUTHENTICATED_DATA;
 			}
@@ -1088,7 +1101,7 @@ namespace SBPKCS7
 			int TSIdx;
 			int tstmp_idx;
 
-			if (!Tag.IsConstrained || Tag.TagId != (ASN1CONSTRUCTED | ASN1SEQUENCE))
+			if (Tag == null || !Tag.IsConstrained || Tag.TagId != (ASN1CONSTRUCTED | ASN1SEQUENCE))
 			{
 				return ERROR_INVALID_TIMESTAMPED_DATA;
 			}
@@ -1250,7 +1263,7 @@ namespace SBPKCS7
 			Int32 ReturnCode;
 			Int32 I;
 
-			if (!Tag.IsConstrained || Tag.TagId != (ASN1CONSTRUCTED | ASN1SEQUENCE))
+			if (Tag == null || !Tag.IsConstrained || Tag.TagId != (ASN1CONSTRUCTED | ASN1SEQUENCE))
 			{
 				return ERROR_INVALID_AUTH_ENVELOPED_DATA;
 			}
@@ -2682,8 +2695,8 @@ namespace SBPKCS7
 				OIDTag = ((TElASN1SimpleTag)(ContentTag.GetField(ContentTag.AddField(false))));
 				OIDTag.TagId = ASN1OCTET_STRING;
 				// FData for an unknown constructed content was kept with its own header (see
-				// ProcessUnknownData), so it is written raw. This also writes a primitive
-				// content's bare bytes without a header.
+				// ProcessUnknownData), so it is written raw. A primitive content was also kept
+				// with its header, so it is written the same way.
 				OIDTag.WriteHeader = false;
 				OIDTag.Content = SBUtils.__Global.CloneArray(FData);
 			}
