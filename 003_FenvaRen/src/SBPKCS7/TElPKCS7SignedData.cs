@@ -308,11 +308,10 @@ namespace SBPKCS7
 				// first.
 				Tag.Clear();
 
-				if (FCRLStorage.Count > 0)
+				if (FCRLStorage.Count > 0 || FOCSPStorage.Count > 0)
 				{
 					// OCSP responses are written together with the CRLs inside the [1] element.
-					// When the CRL storage is empty, no [1] element is built, even if OCSP
-					// responses exist.
+					// The [1] element is built when either CRLs or OCSP responses exist.
 					FOwner.SaveCRLs(FCRLStorage, FOCSPStorage, Tag);
 					
 					Tag.TagId = SB_ASN1_CTAG1;
