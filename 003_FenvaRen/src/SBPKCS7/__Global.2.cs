@@ -305,6 +305,8 @@ namespace SBPKCS7 {
                 // can be loaded as a whole structure.
                 field = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(root.GetField(root.AddField(true)));
                 field.TagId = 48;
+                // The loaded bytes carry their own header, so the field writes no header of its own.
+                field.WriteHeader = false;
                 B = Ts.EncodedTimestamp;
                 // A null timestamp is loaded as a zero-length buffer rather than passing null
                 // through.
@@ -315,14 +317,15 @@ namespace SBPKCS7 {
                             && (((byte[])(Ts.EncodedCRL)).Length > 0))) {
                     B = Ts.EncodedCRL;
                     field = SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(root.GetField(root.AddField(true)));
+                    field.WriteHeader = false;
                     field.LoadFromBuffer(B, 0, ((B != null) ? B.Length : 0));
                 }
                 l = 0;
-                // The bytes come from field, the last tag added, not from root: with a CRL present
-                // that is the CRL field, otherwise the timestamp field.
-                field.SaveToBuffer(ref B, 0, ref l);
+                // The bytes come from root, so the whole sequence is written: the timestamp field
+                // and, when present, the CRL field.
+                root.SaveToBuffer(ref B, 0, ref l);
                 SBUtils.__Global.SetLength(ref B, l);
-                field.SaveToBuffer(ref B, 0, ref l);
+                root.SaveToBuffer(ref B, 0, ref l);
                 SBUtils.__Global.SetLength(ref B, l);
                 return B;
             }
