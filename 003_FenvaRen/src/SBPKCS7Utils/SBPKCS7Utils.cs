@@ -327,7 +327,7 @@ public static int ProcessAttributes(TElASN1CustomTag Tag, TElPKCS7Attributes Att
 		SetLength(ref rawData, temppos);
 		attrSeq.SaveToBuffer(ref rawData, ref temppos);
 		// Field 0 must be a primitive OID (0x06) and field 1 a constructed SET (0x31).
-		if (attrSeq.GetField(0).IsConstrained || attrSeq.GetField(0).TagId != 0x06)
+		if (attrSeq.Count < 2 || attrSeq.GetField(0).IsConstrained || attrSeq.GetField(0).TagId != 0x06)
 		{
 			result = SB_PKCS7_ERROR_INVALID_ATTRIBUTES;
 			return result;
