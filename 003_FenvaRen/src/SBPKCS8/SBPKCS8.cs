@@ -229,8 +229,11 @@ namespace SBPKCS8
 
             if (Count > 0)
             {
-                Stream.Read(Buf, 0, Count);
-                result = LoadFromBuffer(Buf, 0, Count);
+                int Read = 0;
+                int N;
+                while (Read < Count && (N = Stream.Read(Buf, Read, Count - Read)) > 0)
+                    Read += N;
+                result = LoadFromBuffer(Buf, 0, Read);
                 ReleaseArray(ref Buf);
             }
             else
@@ -804,9 +807,12 @@ namespace SBPKCS8
           
             if (Count > 0)
             {
-                Stream.Read(Buf, 0, Buf != null ? Buf.Length : 0);
+                int Read = 0;
+                int N;
+                while (Read < Count && (N = Stream.Read(Buf, Read, Count - Read)) > 0)
+                    Read += N;
 
-                result = LoadFromBuffer(Buf, 0, Buf != null ? Buf.Length : 0, Passphrase);
+                result = LoadFromBuffer(Buf, 0, Read, Passphrase);
                 ReleaseArray(ref Buf);
             }
             else

@@ -96,15 +96,19 @@ using SBPKCS8;
   public int LoadFromStream(System.IO.Stream Stream, int Count = 0) {
     byte[] data = null;
     if (Count == 0) {
-      // A Count of 0 means the rest of the stream by its total length, which assumes the position
-      // is at the start; an empty stream yields INVALID_FORMAT.
-      Count = (int)Stream.Length;
+      // A Count of 0 means the rest of the stream from its current position; an empty stream
+      // yields INVALID_FORMAT.
+      Count = (int)(Stream.Length - Stream.Position);
     }
     SBUtils.__Global.SetLength(ref data, Count);
     int result;
     if (Count > 0) {
-      Stream.Read(data, 0, Count);
-      result = LoadFromBuffer(data, 0, Count);
+      int read = 0;
+      int n;
+      while (read < Count && (n = Stream.Read(data, read, Count - read)) > 0) {
+        read += n;
+      }
+      result = LoadFromBuffer(data, 0, read);
       SBUtils.__Global.ReleaseArray(ref data);
     } else {
       result = __Global.SB_PKCS8_ERROR_INVALID_FORMAT;
