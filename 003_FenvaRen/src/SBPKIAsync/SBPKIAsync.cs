@@ -126,7 +126,7 @@ namespace SBPKIAsync
 			try
 			{
 				int Count = FThreads.Count;
-				for (int i = 0; i <= Count - 1; i++)
+				for (int i = Count - 1; i >= 0; i--)
 				{ 
 					(FThreads[i] as TElPublicKeyComputationToken).Free();
 				}
