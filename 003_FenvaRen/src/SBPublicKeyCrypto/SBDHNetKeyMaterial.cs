@@ -333,7 +333,7 @@ namespace SBPublicKeyCrypto
 			// ParseXmlString is expected to return six slots, as checked below. Slot 0 is P, slot
 			// 1 G, slot 2 Y; slots 4 and 5 are only used as fallbacks for G and Y, and a non-empty
 			// slot 4 is rejected.
-			byte[][] components = __Global.ParseXmlString(Str, "DHKeyValue", __Global.xmlDSAParamNames);
+			byte[][] components = __Global.ParseXmlString(Str, "DHKeyValue", __Global.xmlDHParamNames);
 
 			if (((components == null) ? 0 : components.Length) != 6)
 				throw new EElPublicKeyCryptoError("Invalid XML string");

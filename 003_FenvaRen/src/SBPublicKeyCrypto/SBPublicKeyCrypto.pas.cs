@@ -367,7 +367,7 @@ namespace SBPublicKeyCrypto {
 			// The key is cleared before parsing, so a malformed string leaves this object empty
 			// rather than holding the old key.
 			this.Clear();
-			TByteArray[] XMLParams = SBPublicKeyCrypto.__Global.ParseXmlString(Str, "GOSTKeyValue", SBPublicKeyCrypto.__Global.xmlElGamalParamNames);
+			TByteArray[] XMLParams = SBPublicKeyCrypto.__Global.ParseXmlString(Str, "GOSTKeyValue", new string[] { "P", "Q", "A", "Y", "X" });
 			// Exactly five values are expected, in the order P, Q, A, Y, X.
 			if ((XMLParams == null) || ((XMLParams != null) ? ((System.Array)(XMLParams)).Length : 0) != 5)
 				throw new SBPublicKeyCrypto.EElPublicKeyCryptoError("Invalid XML string");
