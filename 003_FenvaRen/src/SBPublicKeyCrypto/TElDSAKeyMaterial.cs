@@ -781,9 +781,9 @@ namespace SBPublicKeyCrypto
 				return;
 			}
 
-			// When any held value is shorter than the size the caller gave, the call throws. The
+			// When any held value is longer than the size the caller gave, the call throws. The
 			// sizes are then set to the actual lengths before copying.
-			if ((ptmp != null ? ptmp.Length : 0) < PSize || (qtmp != null ? qtmp.Length : 0) < QSize || (gtmp != null ? gtmp.Length : 0) < GSize || (ytmp != null ? ytmp.Length : 0) < YSize)
+			if ((ptmp != null ? ptmp.Length : 0) > PSize || (qtmp != null ? qtmp.Length : 0) > QSize || (gtmp != null ? gtmp.Length : 0) > GSize || (ytmp != null ? ytmp.Length : 0) > YSize)
 			{
 				throw new EElPublicKeyCryptoError("Output buffer is too small");
 			}
