@@ -779,7 +779,7 @@ namespace SBPublicKeyCrypto
 			// PublicOnly asks for the public parts alone.
 			if (self.CryptoKey.IsSecret && Source.CryptoKey.IsSecret && !PublicOnly)
 			{
-				result = self.CryptoKey.Equals(Source.CryptoKey, true, null);
+				result = self.CryptoKey.Equals(Source.CryptoKey, false, null);
 				return result;
 			}
 

@@ -162,7 +162,7 @@ namespace SBPublicKeyCrypto
 			// whole keys; otherwise only the public shares are compared byte for byte.
 			if (CryptoKey.IsSecret && Source.CryptoKey.IsSecret && !PublicOnly)
 			{
-				result = CryptoKey.Equals(Source.CryptoKey, true, null);
+				result = CryptoKey.Equals(Source.CryptoKey, false, null);
 				return result;
 			}
 
