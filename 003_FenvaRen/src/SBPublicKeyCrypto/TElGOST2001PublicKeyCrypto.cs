@@ -456,13 +456,14 @@ namespace SBPublicKeyCrypto
 				throw new EElPublicKeyCryptoError("Bad key material");
 			}
 			// Sizes are fixed estimates: 64 bytes for a detached signature, 32 for encrypt and
-			// decrypt, 0 for verify. pkoSign and pkoVerifyDetached are not listed and throw.
+			// decrypt, 0 for verify. pkoSign is not listed and throws.
 			switch(Operation)
 			{
 					case TSBPublicKeyOperation.pkoSignDetached:
 						result = 64;
 						break;
 					case TSBPublicKeyOperation.pkoVerify:
+					case TSBPublicKeyOperation.pkoVerifyDetached:
 						result = 0;
 						break;
 					case TSBPublicKeyOperation.pkoEncrypt:
