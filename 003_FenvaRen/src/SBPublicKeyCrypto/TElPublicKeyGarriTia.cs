@@ -116,7 +116,7 @@ namespace SBPublicKeyCrypto
 		{
 			// Formats are probed in a fixed order (RSA, then DSA, then EC), and the first material
 			// that loads without an exception is returned.
-			TElPublicKeyMaterial result = new TElRSAKeyMaterial();
+			TElPublicKeyMaterial result = new TElRSAKeyMaterial(FCryptoProviderManager, FCryptoProvider);
 
 			try
 			{
@@ -145,7 +145,7 @@ namespace SBPublicKeyCrypto
                 SBUtils.__Global.FreeAndNil(ref TempObj);
                 result = (TElPublicKeyMaterial)TempObj;
 			}
-			result = new TElDSAKeyMaterial();
+			result = new TElDSAKeyMaterial(FCryptoProviderManager, FCryptoProvider);
 			try
 			{
                 ((result as TElDSAKeyMaterial).Passphrase) = Password;
@@ -171,7 +171,7 @@ namespace SBPublicKeyCrypto
 			}
 			// The EC attempt sets no passphrase, so an encrypted EC secret key cannot be read with
 			// Password here.
-			result = new TElECKeyMaterial();
+			result = new TElECKeyMaterial(FCryptoProviderManager, FCryptoProvider);
 			try
 			{
                 try
