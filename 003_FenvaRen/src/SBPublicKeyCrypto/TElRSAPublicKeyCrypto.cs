@@ -51,6 +51,7 @@ namespace SBPublicKeyCrypto
 				if (this.FCryptoType == TSBRSAPublicKeyCryptoType.rsapktOAEP)
                 {
 					Params.Add(SBCryptoProv.__Global.SB_CTXPROP_ALGORITHM_SCHEME, __Global.SB_ALGSCHEME_OAEP, 0);
+					Params.Add(SBCryptoProv.__Global.SB_CTXPROP_STR_LABEL, SBUtils.__Global.BytesOfString(this.FStrLabel), 0);
 				}
 				else if (this.FCryptoType == TSBRSAPublicKeyCryptoType.rsapktPSS)
                 {
