@@ -116,12 +116,13 @@ namespace SBRSA
 
         /// <summary>
         /// The inputs are copied, so later changes by the caller do not reach the stored key
-        /// values. FPrepared is left alone, so a pair prepared earlier is reused after a new Init.
+        /// values. FPrepared is cleared, so a new pair is prepared for the new key values.
         /// </summary>
         public  void Init(byte[] RSAM, byte[] RSAE)
 		{
 			FRSAM = SBUtils.__Global.CloneArray(RSAM);
 			FRSAE = SBUtils.__Global.CloneArray(RSAE);
+			FPrepared = false;
 			FInitialized = true;
 		}
 
