@@ -83,10 +83,10 @@ namespace SBRandom
 				{
 					SBRndDestroy();
 				}
-				FGlobalRandom = new TElRandom();
-                SBUtils.__Global.RegisterGlobalObject(FGlobalRandom);
 				FRndCriticalSection = new System.Threading.ReaderWriterLock();
                 SBUtils.__Global.RegisterGlobalObject(FRndCriticalSection);
+				FGlobalRandom = new TElRandom();
+                SBUtils.__Global.RegisterGlobalObject(FGlobalRandom);
 			}
 			finally
 			{
@@ -517,7 +517,16 @@ namespace SBRandom
                 Count = (int)SBUtils.__Global.Min((long)((int)(Stream.Length - Stream.Position)), (long)Count);
             }
             byte[] tmp = new byte[Count];
-            Stream.Read(tmp, 0, (tmp == null ? 0 : tmp.Length));
+            int done = 0;
+            while (done < Count)
+            {
+                int read = Stream.Read(tmp, done, Count - done);
+                if (read <= 0)
+                {
+                    break;
+                }
+                done += read;
+            }
             Randomize(tmp);
         }
 
