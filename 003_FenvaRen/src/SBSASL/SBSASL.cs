@@ -290,7 +290,7 @@ namespace SBSASL
 			{
 				FValues.RemoveAt(NameIdx);
 			}
-			FValues.Add(Name + '=' + NewValue);
+			FValues.Add(Name.ToLower(System.Globalization.CultureInfo.InvariantCulture) + '=' + NewValue);
 		}
 
 		/// <summary>
