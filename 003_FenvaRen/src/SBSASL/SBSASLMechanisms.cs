@@ -73,10 +73,10 @@ namespace SBSASL
 						r.Name = 	ParamName.Trim();
 						r.Value = 	ParamValue.Trim();
 						
-						// Quotes are stripped only when the value is longer than three characters
-						// and both starts and ends with a quote, so a short quoted value such as
-						// "ab" keeps its quotes.
-						if (r.Value.Length > 3 && r.Value.Substring(0, 1) == "\"" && r.Value.Substring(r.Value.Length - 1, 1) == "\"")
+						// Quotes are stripped only when the value is at least two characters long
+						// and both starts and ends with a quote, so a lone quote character is
+						// kept as it is.
+						if (r.Value.Length >= 2 && r.Value.Substring(0, 1) == "\"" && r.Value.Substring(r.Value.Length - 1, 1) == "\"")
 						{
 							r.Value = 	r.Value.Substring(1, r.Value.Length - 2);
 						}
