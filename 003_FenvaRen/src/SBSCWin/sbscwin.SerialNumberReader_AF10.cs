@@ -171,10 +171,10 @@ namespace SBSCWin {
  public const uint SCARD_ATTR_CURRENT_EBC_ENCODING = (SCARD_CLASS_IFD_PROTOCOL << 16) | 0x020b;// Current error block control encoding.
 
  /// <summary>
- /// This has the same value as SCARD_ATTR_CURRENT_EBC_ENCODING (0x020b in the IFD protocol class),
- /// so a query for either attribute returns the same data.
+ /// This follows SCARD_ATTR_CURRENT_EBC_ENCODING (0x020b) in the IFD protocol class as item 0x020c,
+ /// so each attribute is queried separately.
  /// </summary>
- public const uint SCARD_ATTR_EXTENDED_BWT = (SCARD_CLASS_IFD_PROTOCOL << 16) | 0x020b; // Current extended block waiting time.
+ public const uint SCARD_ATTR_EXTENDED_BWT = (SCARD_CLASS_IFD_PROTOCOL << 16) | 0x020c; // Current extended block waiting time.
  //--------------------------------------------------------------
 
  // ICC State Attributes (SCARD_CLASS_ICC_STATE)
@@ -307,13 +307,16 @@ namespace SBSCWin {
  IntPtr Context_ = Context;
  IntPtr Result = IntPtr.Zero;
 
- // The handle from SCardConnect belongs to this context, and the context is released right after
- // connecting. Result stays IntPtr.Zero when establishing the context fails. The connect status is
- // not checked, so a failed connect returns whatever the call left in Result.
+ // The handle from SCardConnect belongs to this context, so the context is kept open while the
+ // handle is in use and released only when connecting fails. Result stays IntPtr.Zero when
+ // establishing the context or connecting fails.
  if (SCSuccess(SCEstablishContext(ref Context_)))
  {
-     SCCardConnect2(Context_, Reader, ref Result);
-     SCReleaseContext(Context_);
+     if (!SCSuccess(SCCardConnect2(Context_, Reader, ref Result)))
+     {
+         Result = IntPtr.Zero;
+         SCReleaseContext(Context_);
+     }
  }
 
  return Result;
