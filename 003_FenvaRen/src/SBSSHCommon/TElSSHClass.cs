@@ -1570,7 +1570,7 @@ namespace SBSSHCommon
 				while (tempInt1 != tempInt0);
 			}
 
-			tempInt0 = 3;
+			tempInt0 = 23;
 			tempInt1 = 0;
 			if (tempInt1 <= tempInt0)
 			{
