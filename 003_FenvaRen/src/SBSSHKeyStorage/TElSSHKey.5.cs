@@ -402,10 +402,10 @@ namespace SBSSHKeyStorage
 							}
 							else
 							{
-								// For a prime field P is one bit longer than the field elements,
-								// so one bit is dropped before rounding up: a 256-bit P gives (256
-								// + 6) >> 3 = 32 bytes and a 521-bit P gives 65 bytes.
-								fld_size = ((SBUtils.__Global.BufferBitCount(ecc_key_material.P, 0, ecc_key_material.P == null ? 0 : ecc_key_material.P.Length) + 7 - 1) >> 3);
+								// For a prime field the byte width is the bit count of P rounded
+								// up: a 256-bit P gives (256 + 7) >> 3 = 32 bytes and a 521-bit P
+								// gives 66 bytes.
+								fld_size = ((SBUtils.__Global.BufferBitCount(ecc_key_material.P, 0, ecc_key_material.P == null ? 0 : ecc_key_material.P.Length) + 7) >> 3);
 							}
 							ecc_key_material.Generate();
 							SBUtils.__Global.SetLength(ref FECCD, ecc_key_material.D == null ? 0 : ecc_key_material.D.Length);
