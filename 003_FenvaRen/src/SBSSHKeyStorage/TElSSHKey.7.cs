@@ -553,6 +553,7 @@ namespace SBSSHKeyStorage
                         _d = Total;
                         des.Encrypt(NoPadKey, 0, Total, ref Result, 0, ref _d);
                         SBUtils.SBMove(Hash, 8, IV, 0, 8);
+                        des.KeyMaterial.Key = IV;
                         _d = Total;
                         des.Decrypt(Result, 0, Total, ref NoPadKey, 0, ref _d);
                         SBUtils.SBMove(Hash, 0, IV, 0, 8);
