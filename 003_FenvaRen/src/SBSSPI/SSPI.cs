@@ -77,7 +77,7 @@ namespace SBSSPI
             cbBuffer = Buffer == null ? 0 : Buffer.Length;
             BufferType = SECBUFFER_TOKEN;
             pvBuffer = Marshal.AllocHGlobal(cbBuffer);
-            Marshal.Copy(Buffer, 0, pvBuffer, cbBuffer);
+            if (Buffer != null) Marshal.Copy(Buffer, 0, pvBuffer, cbBuffer);
         }
 
         [SecurityCritical]
@@ -86,7 +86,7 @@ namespace SBSSPI
             cbBuffer = Buffer == null ? 0 : Buffer.Length;
             BufferType = ABufferType;
             pvBuffer = Marshal.AllocHGlobal(cbBuffer);
-            Marshal.Copy(Buffer, 0, pvBuffer, cbBuffer);
+            if (Buffer != null) Marshal.Copy(Buffer, 0, pvBuffer, cbBuffer);
         }
 
         public void Dispose()
