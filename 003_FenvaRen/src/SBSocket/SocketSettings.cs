@@ -733,6 +733,7 @@ public class TElPortKnock : TSBControlBase
 					}
 					else
 					{
+						FSocket.Address = LAddr;
 						FSocket.StartAsyncConnect();
 	                    FSocket.ShutdownSocket(TElShutdownDirection.sdSendAndReceive);
 						FSocket.Close(true);
