@@ -1157,7 +1157,7 @@ namespace SBSocket
 				// the rest is not resent, and wasSent reports the real count.
 				if (selErr != 0 && selErr != -1)
 				{
-					if (-1 == self.Send(sendBuf, 0, sendBufSize, ref wasSent))
+					if (0 != self.Send(sendBuf, 0, sendBufSize, ref wasSent))
 					{
 						tmp = false;
 						return tmp;
@@ -1207,7 +1207,7 @@ namespace SBSocket
 				{
 					SBUtils.__Global.SetLength(ref b, readBufSize);
 
-					if (-1 == self.Receive(ref b, readBufSize, ref R))
+					if (0 != self.Receive(ref b, readBufSize, ref R) || R == 0)
 					{
 						tmp = false;
 						return tmp;
@@ -2486,6 +2486,7 @@ namespace SBSocket
 
 			switch (self.State)
 			{
+				case 0:
 				case 2:
 				case 3:
 					break;
@@ -2859,7 +2860,7 @@ namespace SBSocket
 								// On "address in use" the next port is tried, up to PortRangeTo,
 								// or up to 65535 when PortRangeTo is 0 or less. Running out raises
 								// the last error. A fixed port never retries.
-								if (FLocalBinding.PortRangeTo <= 0 && portValue > 65535 || portValue > FLocalBinding.PortRangeTo)
+								if ((FLocalBinding.PortRangeTo <= 0 && portValue > 65535) || (FLocalBinding.PortRangeTo > 0 && portValue > FLocalBinding.PortRangeTo))
 									throw;
 							}
 							else
@@ -2867,7 +2868,7 @@ namespace SBSocket
 								if (FListenBinding.Port != 0 || (FListenBinding.PortRangeFrom == 0 && FListenBinding.PortRangeTo == 0))
 									throw;
 								++portValue; // retrying
-								if (FListenBinding.PortRangeTo <= 0 && portValue > 65535 || portValue > FListenBinding.PortRangeTo)
+								if ((FListenBinding.PortRangeTo <= 0 && portValue > 65535) || (FListenBinding.PortRangeTo > 0 && portValue > FListenBinding.PortRangeTo))
 									throw;
 							}
 						}
@@ -2973,14 +2974,12 @@ namespace SBSocket
 				LastNetError = -1;
 				tmp = -1;
 			}
-			// The HAProxy header is read even if the accept failed. In that case FSocket is still
-			// the listener and the state is still 5.
-			if (FExpectHAProxyHeader)
-				self.ReceiveProxyHeader(Timeout);
-			
+			// The HAProxy header is read only after a successful accept, once the state is 4.
 			if (tmp == 0)
 			{
 				FState = 4;
+				if (FExpectHAProxyHeader)
+					self.ReceiveProxyHeader(Timeout);
 			}
 			
 			return tmp;
