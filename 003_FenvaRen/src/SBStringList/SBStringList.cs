@@ -55,7 +55,7 @@ namespace SBStringList
 			}
 			else
 			{
-				res = string.Compare(obj1 as string, obj2 as string, fCaseSensitive);
+				res = string.Compare(obj1 as string, obj2 as string, !fCaseSensitive);
 			}
 
 			return res;
@@ -454,13 +454,13 @@ namespace SBStringList
 		}
 
 		/// <summary>
-		/// base.Clone gives a shallow copy that would still share fObjects, so fObjects gets its
-		/// own copy. The attached objects themselves are still shared.
+		/// The copy is built through AssignDeep, so it gets its own string and object lists.
+		/// The attached objects themselves are still shared.
 		/// </summary>
 		public override object Clone()
 		{
-			TElStringList result = base.Clone() as TElStringList;
-			result.fObjects = fObjects.Clone() as ArrayList;
+			TElStringList result = new TElStringList();
+			result.AssignDeep(this);
 			return result;
 		}
 
@@ -505,7 +505,7 @@ namespace SBStringList
 			while (L <= R)
 			{
 				int P = (L + R) >> 1;
-				int res = string.Compare(self[P], S, fCaseSensitive);
+				int res = string.Compare(self[P], S, !fCaseSensitive);
 				if (res < 0)
 					L = P + 1;
 				else
@@ -690,7 +690,7 @@ namespace SBStringList
 		public int LastIndexOf(string Value)
 		{
 			TElStringList self = this;
-			return self.LastIndexOf(Value, this.Count - 1, this.Count);
+			return self.LastIndexOf(Value, 0, this.Count);
 		}
 
 		public int LastIndexOf(string Value, int StartIndex)
