@@ -44,7 +44,8 @@ namespace SBSymmetricCrypto {
             // The provider is asked again even when it was picked for this OID. When it came from
             // the CryptoProvider property, nothing else has checked that it handles this OID and
             // mode, and a failed check gives null rather than an exception.
-            if (Provider.IsAlgorithmSupported(OID, SBUtils.__Global.EmptyArray(), __Global.ConvertSymmetricCryptoMode(Mode))) {
+            if (((Provider != null) 
+                        && Provider.IsAlgorithmSupported(OID, SBUtils.__Global.EmptyArray(), __Global.ConvertSymmetricCryptoMode(Mode)))) {
                 if (SBUtils.__Global.CompareContent(OID, SBConstants.__Global.SB_OID_GOST_28147_1989)) {
                     // The GOST and RC4 OIDs get their own subclasses. Every other supported OID
                     // falls through to the generic TElSymmetricCrypto.
