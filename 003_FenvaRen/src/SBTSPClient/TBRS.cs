@@ -337,9 +337,10 @@ namespace SBTSPClient
         }
 
         // Success is reported only after the whole structure is parsed; the signature result is
-        // then overwritten with 0.
+        // kept in LastValidationResult when verification ran.
         Result = 0;
-        FLastValidationResult = 0;
+        if (NoOuterInfo)
+          FLastValidationResult = 0;
       }
       finally
       {
