@@ -20,8 +20,9 @@ namespace SBTimer
 		internal bool FEnabled;
 		protected void DoTimer()
 		{
-			if (FOnTimer != null)
-				FOnTimer(this);
+			TNotifyEvent handler = FOnTimer;
+			if (handler != null)
+				handler(this);
 		}
 
 		protected void SetInterval(int Interval)
