@@ -295,8 +295,8 @@ namespace SBU2FCommon
 
 		/// <summary>
 		/// Two-pass call. Size is always set to the required length, but bytes are written only
-		/// when Buffer is strictly longer than Size. Callers pass a short or null buffer first,
-		/// then retry with a larger one.
+		/// when Buffer is at least Size long. Callers pass a short or null buffer first,
+		/// then retry with one of at least that size.
 		/// </summary>
 		public override void GetData(ref byte[] Buffer, ref int Size)
 		{
@@ -318,7 +318,7 @@ namespace SBU2FCommon
 				Size = EstimateStringSize(FName) + 
 					EstimateStringSize(FPassword) + EstimateStringSize(FChallenge) + 4/* Keys.Count */ +
 					_EstimatedBufferSize;
-				if (Size < ((Buffer != null) ? Buffer.Length : 0))
+				if (Size <= ((Buffer != null) ? Buffer.Length : 0))
 				{
 					int i = 0;
 					// The field order here must match SetData exactly: name, password, challenge,
