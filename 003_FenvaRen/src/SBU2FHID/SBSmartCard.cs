@@ -216,8 +216,7 @@ namespace SBCardManager
 		public override void  Destroy()
 		{
 			// The card is disconnected before its context is released, because the handle belongs
-			// to that context. A context shared by several readers is released here by each of
-			// them.
+			// to that context. Each reader holds a context of its own, which is released here.
 			SBSCWin.__Global.SCCardDisconnect(FCardHandle);
 			SBSCWin.__Global.SCReleaseContext(FCardCtx);
 			if(FStorage != null)
@@ -491,6 +490,7 @@ namespace SBCardManager
 									// is skipped, and the reader gets no entry for it.
 									if(!SBSCWin.__Global.SCSuccess(SBPIVKey.__Global.PivGetCHUID(hCard, ref CardID)))
 									{
+										SBSCWin.__Global.SCCardDisconnect(hCard);
 										continue;
 									}
 								}
@@ -498,6 +498,7 @@ namespace SBCardManager
 								{
 									// Cards that do not accept the PIV default application select
 									// are ignored, so the manager lists only PIV cards.
+									SBSCWin.__Global.SCCardDisconnect(hCard);
 									continue;
 								}
 								int CardReaderIndex;
@@ -529,6 +530,9 @@ namespace SBCardManager
 									tempReader.FExponent = FExponent;
 									tempReader.FObsolete = false;
 									FCardReaders.Add(tempReader);
+									// The reader keeps this context; later cards on this pass use a context of their own.
+									hContext = IntPtr.Zero;
+									SBSCWin.__Global.SCEstablishContext(ref hContext);
 								}
 								else
 								{
@@ -544,10 +548,10 @@ namespace SBCardManager
 								{
 									SBSCWin.__Global.SCCardDisconnect(hCard);
 								}
-								// When any reused reader holds a different context, CallRelease is
-								// set and the context from this pass is released after the loop.
-								// New readers created on this pass keep hContext as their
-								// FCardCtx, so that release reaches a context they hold.
+								// When the reader holds a different context, CallRelease is set
+								// and the current context is released after the loop. Each new
+								// reader keeps the context it was connected with, and hContext is
+								// replaced after it, so no reader holds the released context.
 								if(tempReader.FCardCtx != hContext)
 								{
 									CallRelease = true;
