@@ -296,6 +296,7 @@ namespace SBUMAC
 				__Global.IP_Long(ref _self.fHash, ref Tag, _self.fStreams);
 			}
 			__Global.PDF_gen_XOR(ref _self.fPDF, Nonce, ref Tag, _self.fOutputLen);
+			_self.Reset();
 			SBUtils.__Global.ReleaseArrays(ref DataBuf, ref Poly);
 		}
 
