@@ -227,7 +227,7 @@ namespace SBUniversalKeyStorage
 
 		protected internal void Invalidate()
 		{
-			FObject = EmptyArray();
+			FObject = null;
 			FObjectKeyID = EmptyArray();
 			FObjectKeyIDRetrieved = false;
 		}
@@ -239,7 +239,7 @@ namespace SBUniversalKeyStorage
 			FObjectID = ObjectID;
 			FObjectKeyID = EmptyArray();
 			FObjectKeyIDRetrieved = false;
-			FObject = EmptyArray();
+			FObject = null;
 		}
 
 		public override void Destroy()
