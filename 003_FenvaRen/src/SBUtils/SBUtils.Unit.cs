@@ -261,7 +261,7 @@ namespace SBUtils
   /// </summary>
   public override void Destroy()
   {
-   StopThread(false);
+   StopThread(true);
    ClearList();
    object __tmpFList = FList;
    __Global.FreeAndNil(ref __tmpFList);
