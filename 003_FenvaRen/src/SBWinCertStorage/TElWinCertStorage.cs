@@ -948,6 +948,10 @@ namespace SBWinCertStorage
 				}
 				string ContProvider = ((MetaClass)(GetMetaClass())).GetProviderString(FProvider);
 				uint ContProviderType = ((MetaClass)(GetMetaClass())).GetProviderType(FProvider, 0);
+				if ((ContProvider == null) || (ContProvider.Length == 0))
+				{
+					ContProvider = null;
+				}
 				if (SBWinCrypt.__Global.CryptAcquireContext(ref hProv, ContainerName, ContProvider, ContProviderType, 0x00000010 /* CRYPT_DELETEKEYSET */ | AccessMode) == 0)
 				{
 					int ERR = Marshal.GetLastWin32Error();
