@@ -1065,8 +1065,17 @@ namespace SBWinCrypt
   	/// The root key is passed as a 32-bit value so the predefined HKEY_ constants below (0x80000000
   	/// and up) can be used directly. The call returns ERROR_SUCCESS (0) on success.
   	/// </summary>
-  	[DllImport(ADVAPI32, CharSet = CharSet.Ansi, SetLastError = true)]
-  	public static extern int RegOpenKeyEx(uint Key, [MarshalAs(UnmanagedType.LPStr)] string szSubkey, uint Reserved, uint samDesired, ref uint phkResult);
+  	[System.Security.SecuritySafeCritical]
+  	public static int RegOpenKeyEx(uint Key, [MarshalAs(UnmanagedType.LPStr)] string szSubkey, uint Reserved, uint samDesired, ref uint phkResult)
+  	{
+  		IntPtr handle = IntPtr.Zero;
+  		int res = RegOpenKeyExNative(Key, szSubkey, Reserved, samDesired, ref handle);
+  		phkResult = unchecked((uint)handle.ToInt64());
+  		return res;
+  	}
+
+  	[DllImport(ADVAPI32, EntryPoint = "RegOpenKeyEx", CharSet = CharSet.Ansi, SetLastError = true)]
+  	private static extern int RegOpenKeyExNative(uint Key, [MarshalAs(UnmanagedType.LPStr)] string szSubkey, uint Reserved, uint samDesired, ref IntPtr phkResult);
   	
   	/// <summary>
   	/// The handle type must match the one filled in by RegOpenKeyEx above.
