@@ -337,7 +337,7 @@ namespace SBX509
                 return /*SB_ERROR_CERT_WAS_NOT_FOUND*/7425;
 
             // Searches run on a copy, so the caller's array is not touched.
-            TmpBytes = SBUtils.__Global.CloneArray(Buffer);
+            TmpBytes = SBStrUtils.__Global.SBCopy(Buffer, StartIndex, Count);
             // The plain certificate markers are tried first.
             Pos1 = SBStrUtils.__Global.SBPos(SBX509Ext.__Global.PEM_CERTIFICATE_BEGIN_LINE, TmpBytes, 0);
             Pos2 = SBStrUtils.__Global.SBPos(SBX509Ext.__Global.PEM_CERTIFICATE_END_LINE, TmpBytes, 0);
@@ -367,6 +367,7 @@ namespace SBX509
             // loaded.
             if (Result != 0)
                 return Result;
+            SBUtils.__Global.SetLength(ref CertBytes, OutSize);
 
             // The certificate is loaded before any key, so the key loaders below have this
             // certificate's key material to fill.
@@ -813,7 +814,7 @@ namespace SBX509
                     SBUtils.__Global.SetLength(ref outBuf, outSize);
                     // A PEM decode failure is returned at once; outBuf was never set up as a
                     // message.
-                    result = SBPEM.__Global.Decode(Buffer, ref outBuf, "", ref outSize, ref passphrase);
+                    result = SBPEM.__Global.Decode(spcBuf, ref outBuf, "", ref outSize, ref passphrase);
                     if (result != 0)
                         return result;
                 }
