@@ -325,7 +325,7 @@ public partial class TElX509Certificate : TSBControlBase
 #if !SB_COMPACT_FRAMEWORK
     /// <summary>
     /// The LoadKeyFromStreamMS method loads a MSKeyBlob-encoded key from the specified stream. 
-    /// If Count parameter is equal to 0 (default) as many bytes as the stream length are read.
+    /// If Count parameter is equal to 0 (default) all data from the current position to the end of the stream is read.
     /// </summary>
     /// <param name="Stream">The stream from which to load the key.</param>
     /// <param name="Count">The number of bytes to read from the stream.</param>
@@ -335,7 +335,7 @@ public partial class TElX509Certificate : TSBControlBase
         byte[] vBuffer = null;
         if (Count == 0)
         {
-            Count = (int) Stream.Length;
+            Count = (int) (Stream.Length - Stream.Position);
         }
         SetLength(ref vBuffer, Count);
         Stream.Read(vBuffer, 0, Count);
