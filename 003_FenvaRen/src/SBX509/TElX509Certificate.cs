@@ -606,8 +606,8 @@ namespace SBX509
         /// </summary>
         protected internal bool GetPrivateKeyExtractable()
         {
-            // This reads FKeyMaterial directly, so it expects key material to be present.
-            return FKeyMaterial.Exportable;
+            // With no key material, the answer is false rather than an exception.
+            return FKeyMaterial != null && FKeyMaterial.Exportable;
         }
 
         /// <summary>
@@ -782,7 +782,7 @@ namespace SBX509
 		{
 			// The sizes are compared first, so the memory comparison covers the same number of
 			// bytes on both sides, starting at offset 0.
-			return FCertificateSize == Other.FCertificateSize && SBUtils.__Global.CompareMem (FPData, 0, Other.FPData, 0, FCertificateSize);
+			return FAllSize == Other.FAllSize && SBUtils.__Global.CompareMem (FPData, 0, Other.FPData, 0, FAllSize);
 		}
 		
 		/// <summary>
