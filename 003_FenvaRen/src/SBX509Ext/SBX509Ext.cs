@@ -176,7 +176,7 @@ namespace SBX509Ext
 					case TSBGeneralName.gnOtherName:
 						result = SBUtils.__Global.CompareContent(OtherName.OID, Other.OtherName.OID) && SBUtils.__Global.CompareContent(OtherName.Value, Other.OtherName.Value); break;
 					case TSBGeneralName.gnPermanentIdentifier:
-						result = (PermanentIdentifier.Assigner == Other.PermanentIdentifier.Assigner) && (PermanentIdentifier.PermanentIdentifier == Other.PermanentIdentifier.PermanentIdentifier); break;
+						result = SBUtils.__Global.CompareContent(FPermanentIdentifier.FAssigner, Other.FPermanentIdentifier.FAssigner) && SBUtils.__Global.CompareContent(FPermanentIdentifier.FPermanentIdentifier, Other.FPermanentIdentifier.FPermanentIdentifier); break;
 				}
 			}
 
