@@ -263,9 +263,9 @@ namespace SBX509Ext
             TElAuthorityKeyIdentifierExtension Self = this;
             byte[] Result = SBUtils.__Global.EmptyArray();
             // Value returns the stored encoding whenever one exists and builds a new one from the
-            // fields only when it is empty. After a parse, changing KeyIdentifier,
-            // AuthorityCertIssuer or AuthorityCertSerial therefore does not change Value until the
-            // stored bytes are emptied.
+            // fields only when it is empty. Setting KeyIdentifier or AuthorityCertSerial empties
+            // the stored bytes, so the next Value is built from the fields. Changing the
+            // AuthorityCertIssuer list does not change Value until the stored bytes are emptied.
             if (FValue != null && FValue.Length > 0)
             {
                 Result = (byte[])SBUtils.__Global.CloneArray(FValue);
@@ -329,11 +329,13 @@ namespace SBX509Ext
         protected internal void SetKeyIdentifier(byte[] V)
         {
             FKeyIdentifier = (byte[])SBUtils.__Global.CloneArray(V);
+            SBUtils.__Global.SetLength(ref FValue, 0);
         }
 
         protected internal void SetAuthorityCertSerial(byte[] V)
         {
             FAuthorityCertSerial = (byte[])SBUtils.__Global.CloneArray(V);
+            SBUtils.__Global.SetLength(ref FValue, 0);
         }
 
         public TElAuthorityKeyIdentifierExtension() : base()
