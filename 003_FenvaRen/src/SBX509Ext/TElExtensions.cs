@@ -500,7 +500,7 @@ namespace SBX509Ext
 										SBUtils.__Global.SetLength(ref Bt, st);
 										tst.GetField(j).SaveToBuffer(ref Bt, ref st);
 										SBUtils.__Global.SetLength(ref Bt, st);
-										FAttributes.get_Values(i).Add(Bt);
+										FAttributes.get_Values(FAttributes.Count - 1).Add(Bt);
 									}
 								}
 							}
