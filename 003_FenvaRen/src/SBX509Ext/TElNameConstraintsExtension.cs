@@ -200,7 +200,7 @@ namespace SBX509Ext
 						// (0x81) and keeps its prior value when absent.
 						if ((si < S.Count) && (S[si].CheckType(((byte)0x80), false)))
 						{
-							(List[nc] as TElNameConstraint).FMinimum = SBASN1Tree.__Global.ASN1ReadInteger(S[si] as SBASN1Tree.TElASN1ConstrainedTag);
+							(List[nc] as TElNameConstraint).FMinimum = SBASN1Tree.__Global.ASN1ReadInteger(S[si] as SBASN1Tree.TElASN1SimpleTag);
 							si++;
 						}
 						else
@@ -209,7 +209,7 @@ namespace SBX509Ext
 						}
 						if ((si < S.Count) && (S[si].CheckType(((byte)0x81), false)))
 						{
-							(List[nc] as TElNameConstraint).FMaximum = SBASN1Tree.__Global.ASN1ReadInteger(S[si] as SBASN1Tree.TElASN1ConstrainedTag);
+							(List[nc] as TElNameConstraint).FMaximum = SBASN1Tree.__Global.ASN1ReadInteger(S[si] as SBASN1Tree.TElASN1SimpleTag);
 						}
 					}
 				}

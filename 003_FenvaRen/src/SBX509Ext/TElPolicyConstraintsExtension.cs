@@ -47,12 +47,12 @@ namespace SBX509Ext
 						// second is still read when the first is missing.
 						if ((i < S.Count) && S[i].CheckType(((byte)0x80), false))
 						{
-							FRequireExplicitPolicy = SBASN1Tree.__Global.ASN1ReadInteger(S[i] as SBASN1Tree.TElASN1ConstrainedTag);
+							FRequireExplicitPolicy = SBASN1Tree.__Global.ASN1ReadInteger(S[i] as SBASN1Tree.TElASN1SimpleTag);
 							i++;
 						}
 						if ((i < S.Count) && S[i].CheckType(((byte)0x81), false))
 						{
-							FInhibitPolicyMapping = SBASN1Tree.__Global.ASN1ReadInteger(S[i] as SBASN1Tree.TElASN1ConstrainedTag);
+							FInhibitPolicyMapping = SBASN1Tree.__Global.ASN1ReadInteger(S[i] as SBASN1Tree.TElASN1SimpleTag);
 						}
 					}
 					else
