@@ -99,7 +99,7 @@ namespace SBXMLCharsets {
     public override long Length {
       get {
         if (fStream != null)
-          return fStream.Length;
+          return System.Math.Max(fStream.Length, fBufferOffset + fWriteLen);
         else
           return 0;
       }
@@ -121,6 +121,9 @@ namespace SBXMLCharsets {
       if (fStream == null)
         return;
 
+      Flush();
+      fReadLen = 0;
+
       if (fStream.Position > Value)
         fStream.Position = Value;
 
@@ -139,7 +142,7 @@ namespace SBXMLCharsets {
 
       // Flush when the window is full or the position has left the pending run. Only a contiguous
       // append at fBufferOffset + fWriteLen can extend the cache.
-      if ((fWriteLen > 0) && ((fWriteLen == 65536) || (fPosition < fBufferOffset) || (fPosition > (fBufferOffset + fWriteLen))))
+      if ((fWriteLen > 0) && ((fWriteLen == 65536) || (fPosition < fBufferOffset) || (fPosition != (fBufferOffset + fWriteLen))))
         Flush();
 
       if (fWriteLen > 0) {
@@ -260,13 +263,17 @@ namespace SBXMLCharsets {
         return result;
       }
 
-      // Seeking from Begin only moves the logical position. The inner stream is repositioned
-      // lazily by the next Read, Write or Flush. The other origins are resolved by the inner
-      // stream itself.
+      // Seeking from Begin or Current only moves the logical position. The inner stream is
+      // repositioned lazily by the next Read, Write or Flush. The End origin is resolved by the
+      // inner stream itself, once the pending bytes have reached it.
       if ((int)Origin == (int)System.IO.SeekOrigin.Begin)  {
         fPosition = Offset;
         result = Offset;
+      } else if ((int)Origin == (int)System.IO.SeekOrigin.Current) {
+        fPosition = fPosition + Offset;
+        result = fPosition;
       } else {
+        Flush();
         result = fStream.Seek(Offset, Origin);
         fPosition = result;
       }
