@@ -16,7 +16,7 @@ namespace SBXMLCharsets {
 
     protected byte[] fBuffer;
     protected long fBufferOffset;
-    protected long fReadLen;
+    protected internal long fReadLen;
     protected long fWriteLen;
 
     /// <summary>

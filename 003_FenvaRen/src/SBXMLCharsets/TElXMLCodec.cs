@@ -180,17 +180,22 @@ namespace SBXMLCharsets {
       return ((TElXMLBufferingStream)fStream).fStream;
     }
     /// <summary>
-    /// The wrapper's position and the decode position are both taken from the new stream. Setting
-    /// null clears ownership, so Destroy will not free it.
+    /// The wrapper's position and the decode position are both taken from the new stream, and the
+    /// bytes read and characters decoded from the old one are dropped. Setting null clears
+    /// ownership, so Destroy will not free it.
     /// </summary>
     protected virtual void SetStream(System.IO.Stream aStream) {
       ((TElXMLBufferingStream)fStream).fStream = aStream;
       
       if (aStream != null) {
         ((TElXMLBufferingStream)fStream).fPosition = aStream.Position;
+        ((TElXMLBufferingStream)fStream).fReadLen = 0;
 
         fCachedPosition = aStream.Position;
         fCachedSize = 0;
+        for (int i = 0; i <= 65535; i++) {
+          fBufferPositions[i] = -1;
+        }
       }
 
       if (((TElXMLBufferingStream)fStream).fStream == null)
