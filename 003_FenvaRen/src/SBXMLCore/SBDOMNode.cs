@@ -841,7 +841,7 @@ namespace SBXMLCore
         {
             TElXMLDOMNode Result;
             InsertBefore(NewChild, OldChild);
-            if ((OldChild != null))
+            if ((OldChild != null) && (NewChild != null) && (NewChild != OldChild))
             {
                 RemoveChild(OldChild);
             }
