@@ -34,6 +34,7 @@ namespace SBXMLCharsets {
     protected System.IO.Stream fStream;
     protected bool fMyStream;    
     protected bool FWriteBOM;
+    protected char fHighSurrogate;
     
     /// <summary>
     /// Decodes up to 4096 bytes starting at fCachedPosition into buh. When fewer than 4096 slots
@@ -299,15 +300,30 @@ namespace SBXMLCharsets {
     }
 
     public virtual void WriteChar(char c) {
-      string s = new string(c, 1);
+      // A high surrogate waits for the next char, so that a surrogate pair is converted as one
+      // code point: 0xD83D then 0xDE00 give U+1F600. A lone surrogate still gives U+FFFD (or
+      // the default character where the charset lacks it), as the UTF-16 text makes of it.
+      if ((fHighSurrogate != '\0') && !char.IsLowSurrogate(c)) {
+        fHighSurrogate = '\0';
+        if (fCharset.ConvertFromUCS(65533) < 0)
+          fCharset.WriteDefaultChar();
+        fConvBuffer.Flush(fStream);
+      }
+      if (char.IsHighSurrogate(c)) {
+        fHighSurrogate = c;
+        return;
+      }
+      string s = (fHighSurrogate != '\0') ? new string(new char[] { fHighSurrogate, c }) : new string(c, 1);
+      fHighSurrogate = '\0';
       try {
         fWideStream.Data = s;
 
         uint ch;
-        // The char is converted to a code point through the UTF-16 charset. A result of 2 means
-        // success. 65535 is the same "no character" value used in decoding, and writes nothing.
-        // Any failure leads to a negative count and the default character.
-        int bCount = (fWideCharset.ConvertToUCS(fWideStream, out ch) == 2) ? ((65535 == ch) ? 0 : fCharset.ConvertFromUCS(ch))  : -1;
+        // The char is converted to a code point through the UTF-16 charset. A result of 2, or 4
+        // for a surrogate pair, means success. 65535 is the same "no character" value used in
+        // decoding, and writes nothing. Any failure leads to a negative count and the default
+        // character.
+        int bCount = (fWideCharset.ConvertToUCS(fWideStream, out ch) > 0) ? ((65535 == ch) ? 0 : fCharset.ConvertFromUCS(ch))  : -1;
         if (bCount < 0) {
           // invalid char provided - write default character instead.
           fCharset.WriteDefaultChar();

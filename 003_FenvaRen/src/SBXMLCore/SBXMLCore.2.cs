@@ -361,7 +361,7 @@ public class TElXMLDOMEntityReference : TElXMLDOMNode
 					}
 					else
 					{
-						c = new string((char) ((short) a), 1);
+						c = (a > 0xFFFF && a <= 0x10FFFF) ? char.ConvertFromUtf32(a) : new string((char) ((short) a), 1);
 					}
 				}
 				else if (fNodeValue == "apos")
@@ -875,16 +875,30 @@ public class TElXMLParser : TSBDisposableBase
 		int bsp = (int) thisInternal.LastPos;
 		int fpos = - 1;
 		int p = 0;
+		int[] mpos = new int[(aArg == null ? 0 : aArg.Length)];
 		do
 		{
-			// Matching restarts only from p = 0 on a mismatch, so a prefix that overlaps itself
-			// can be missed; fpos holds the start of the latest partial match.
+			// On a mismatch the partial match falls back to its longest prefix that is also a
+			// suffix, and the current character is tried again; fpos holds the start of the latest
+			// partial match.
+			while (p > 0 && fLast != aArg[p + 0])
+			{
+				int k = p - 1;
+				while (k > 0 && String.CompareOrdinal(aArg, p - k, aArg, 0, k) != 0)
+				{
+					k--;
+				}
+				fpos = mpos[p - k];
+				Array.Copy(mpos, p - k, mpos, 0, k);
+				p = k;
+			}
 			if (fLast == aArg[p + 0])
 			{
 				if (p == 0)
 				{
 					fpos = (int) thisInternal.LastPos;
 				}
+				mpos[p] = (int) thisInternal.LastPos;
 				p++;
 			}
 			else
@@ -929,11 +943,16 @@ public class TElXMLParser : TSBDisposableBase
 		int p = 0;
 		do
 		{
-			// After a mismatch p is reset and the same character is tried again as the start of a
-			// new match.
-			if (fLast != aArg[p + 0])
+			// On a mismatch the partial match falls back to its longest prefix that is also a
+			// suffix, and the same character is tried again.
+			while (p > 0 && fLast != aArg[p + 0])
 			{
-				p = 0;
+				int k = p - 1;
+				while (k > 0 && String.CompareOrdinal(aArg, p - k, aArg, 0, k) != 0)
+				{
+					k--;
+				}
+				p = k;
 			}
 			if (fLast == aArg[p + 0])
 			{
