@@ -20,6 +20,7 @@ namespace SBXMLCore
         protected internal string fInternalSubset;
         protected internal System.Collections.ArrayList fIntEnts;
         protected internal System.Collections.ArrayList fDefAttrs;
+        private bool fRawValues;
         /// <summary>
         /// 10 is the DOM node type code for a document type declaration.
         /// </summary>
@@ -194,6 +195,46 @@ namespace SBXMLCore
 
             return result;
         }
+        /// <summary>
+        /// Values are stored as declared, so the general entity references inside a value are
+        /// expanded here, when it is written. aNames lists the names being expanded, such as
+        /// "|a|b|"; a reference to one of them stays as it is, so a value that refers to itself
+        /// ends. Example: b = "B" and a = "x&amp;b;y" give "xBy" for a. Once a megabyte of
+        /// replacement text is used up, the remaining references stay as they are, so nested
+        /// entities can't grow without limit.
+        /// </summary>
+        protected internal string ExpandEntityByRef(string aRef, string aNames)
+        {
+            int Budget = 1048576;
+            return ExpandEntityByRef(aRef, aNames, ref Budget);
+        }
+        private string ExpandEntityByRef(string aRef, string aNames, ref int Budget)
+        {
+            string result = LookupEntityByRef(aRef);
+            int semicolonPos = -1;
+            for (int i = (result != null ? result.Length : 0) - 1; i >= 0; i--)
+            {
+                if (result[i] == ';')
+                {
+                    semicolonPos = i;
+                }
+                else
+                if (result[i] == '&' && semicolonPos > 0)
+                {
+                    string name = SBStrUtils.__Global.StringSubstring(result, i + 1, semicolonPos - i - 1);
+                    string replacement = (aNames.Contains("|" + name + "|") || Budget <= 0) ? null : ExpandEntityByRef(name, aNames + name + "|", ref Budget);
+                    if (!string.IsNullOrEmpty(replacement))
+                    {
+                        Budget -= replacement.Length;
+                        result = SBStrUtils.__Global.StringSubstring(result, 0, i) + replacement + SBStrUtils.__Global.StringSubstring(result, semicolonPos + 1);
+                    }
+
+                    semicolonPos = -1;
+                }
+            }
+
+            return result;
+        }
         protected internal bool GetQuoted(ref string hs, bool RaiseIfNotQuoted = true)
         {
             string replacement = null;
@@ -236,7 +277,7 @@ namespace SBXMLCore
                 // on without re-reading the expanded value. Example: "a&x;b" with x mapped to "Q"
                 // gives "aQb".
                 int semicolonPos = -1;
-                int length = hs != null ? hs.Length : 0;
+                int length = hs != null && !fRawValues ? hs.Length : 0;
                 for (int i = length - 1; i >= 0; i--)
                 {
                     if (hs[i] == ';')
@@ -246,7 +287,8 @@ namespace SBXMLCore
                     else
                     if (hs[i] == '&' && semicolonPos > 0)
                     {
-                        replacement = LookupEntityByRef(SBStrUtils.__Global.StringSubstring(hs, i + 1, semicolonPos - i - 1));
+                        string name = SBStrUtils.__Global.StringSubstring(hs, i + 1, semicolonPos - i - 1);
+                        replacement = ExpandEntityByRef(name, "|" + name + "|");
                         // References with no known entity, or whose value is empty, stay in the
                         // text unchanged.
                         if (!string.IsNullOrEmpty(replacement))
@@ -270,6 +312,7 @@ namespace SBXMLCore
             string value = null;
             try
             {
+                fRawValues = true;
                 Parser().SkipBlank();
                 tRandomData internalEntity;
                 TElXMLDOMEntity entity;
@@ -333,14 +376,16 @@ namespace SBXMLCore
                         }
 
                         Parser().SkipBlank();
-                        Parser().ExpectString("NDATA");
-                        Parser().SkipBlank();
-                        if (!Parser().GetNMtok(ref name))
+                        if (Parser().CheckFor("NDATA", false))
                         {
-                            Parser().RaiseExc("TElXMLDOMDocumentType: NDATA value expected");
-                        }
+                            Parser().SkipBlank();
+                            if (!Parser().GetNMtok(ref name))
+                            {
+                                Parser().RaiseExc("TElXMLDOMDocumentType: NDATA value expected");
+                            }
 
-                        entity.fNotationName = name;
+                            entity.fNotationName = name;
+                        }
                     }
 
                 }
@@ -350,6 +395,7 @@ namespace SBXMLCore
             }
             finally
             {
+                fRawValues = false;
                 SBUtils.__Global.ReleaseString(ref name);
                 SBUtils.__Global.ReleaseString(ref value);
             }
