@@ -427,7 +427,7 @@ namespace SBXMLCore
 								// attribute, so explicit values always win. Example: defaults
 								// {(item, kind, a)} and an item element without kind emits
 								// kind="a".
-								if (fNodeName == (DAttrs[i] as SBXMLDefs.tRandomData2).s1 && HasAttribute((DAttrs[i] as SBXMLDefs.tRandomData2).s2) == false)
+								if (GetNodeName() == (DAttrs[i] as SBXMLDefs.tRandomData2).s1 && HasAttribute((DAttrs[i] as SBXMLDefs.tRandomData2).s2) == false)
 								{
 									Attribute = fOwnerDocument.CreateAttribute((DAttrs[i] as SBXMLDefs.tRandomData2).s2);
 									Attribute.Value = (DAttrs[i] as SBXMLDefs.tRandomData2).s3;
