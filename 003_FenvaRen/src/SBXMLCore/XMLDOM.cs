@@ -608,7 +608,7 @@ public abstract class TElXMLDOMCharacterData : TElXMLDOMNode
 		}
 
 		fNodeValue = SBStrUtils.__Global.StringSubstring(fNodeValue, 0, ofs)
-			+ arg + SBStrUtils.__Global.StringSubstring(fNodeValue, ofs + 1);
+			+ arg + SBStrUtils.__Global.StringSubstring(fNodeValue, ofs);
 	}
 	
 	public void DeleteData(int ofs, int len)
@@ -619,7 +619,7 @@ public abstract class TElXMLDOMCharacterData : TElXMLDOMNode
 		}
 
 		fNodeValue = SBStrUtils.__Global.StringSubstring(fNodeValue, 0, ofs)
-			+ SBStrUtils.__Global.StringSubstring(fNodeValue, ofs + len + 1, Length);
+			+ SBStrUtils.__Global.StringSubstring(fNodeValue, ofs + len, Length);
 	}
 	
 	public void ReplaceData(int ofs, int len, string arg)
