@@ -423,7 +423,7 @@ namespace SBXMLPath
 			Result = 0;
 			if (__Global.ElLength(m_sFraction) > 0)
 			{
-				Result = SBStrUtils.__Global.StrToInt(m_sFraction);
+				Result = Double.Parse(m_sFraction, System.Globalization.CultureInfo.InvariantCulture);
 				Last_63 = __Global.ElLength(m_sFraction) - 1;
 				iIndex = 0;
 				if (iIndex <= Last_63)
@@ -438,7 +438,7 @@ namespace SBXMLPath
 			}
 			if (__Global.ElLength(m_sInt) > 0)
 			{
-				Result += SBStrUtils.__Global.StrToInt(m_sInt);
+				Result += Double.Parse(m_sInt, System.Globalization.CultureInfo.InvariantCulture);
 			}
 			if (m_bIsNegatif)
 			{
@@ -448,9 +448,9 @@ namespace SBXMLPath
 		}
 
 		/// <summary>
-		/// The sign is removed first so that only digits are split. Convert.ToString follows the
+		/// The sign is removed first so that only digits are split. The fixed-point text follows the
 		/// current culture, which is why both '.' and ',' are accepted as separators. For example,
-		/// 2.5 becomes int "2" and fraction "5".
+		/// 2.5 becomes int "2" and fraction "5", and 1E-06 becomes int "0" and fraction "000001".
 		/// </summary>
 		public void SetReal(double Value)
 		{
@@ -460,7 +460,7 @@ namespace SBXMLPath
 			{
 				Value *= -1;
 			}
-			m_sInt = Convert.ToString(Value);
+			m_sInt = Value.ToString("0." + new string('#', 339));
 			k = __Global.XElPos(".", m_sInt);
 			if (k < 0)
 			{
