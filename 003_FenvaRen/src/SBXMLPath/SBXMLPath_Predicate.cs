@@ -97,7 +97,7 @@ namespace SBXMLPath
 													// parsed as an "or" expression, which covers every
 													// filter form, since it falls through to "and" and
 													// lower levels.
-													sTmpStr		=	TElXPathNode.CutSpaceTail(TElXPathNode.CutSpaceHead((__Global.XElCopy(sQuery, (iTmpInd + 1), ((iInd - 1) - 0)))));
+													sTmpStr		=	TElXPathNode.CutSpaceTail(TElXPathNode.CutSpaceHead((__Global.XElCopy(sQuery, (iTmpInd + 1), ((iInd - 1) - iTmpInd)))));
 													TElXPathNode OrExprNode;
 													OrExprNode	=	TElOrExprNode.CreateNode(sTmpStr, XPath);
 													// One group that fails to parse rejects the whole
