@@ -414,7 +414,7 @@ namespace SBXMLPath
           Result.SetReal(Result.GetReal() / TmpNumber.GetReal());
           }
         } else if ((short) m_listChields[i] == 3) {
-          if (TmpNumber.GetReal() == 0) {
+          if (TmpNumber.GetInteger() == 0) {
             Result.m_bIsNaN = true;
           } else {
             // mod works on the integer parts of both values. For example, "7.5 mod 2" computes 7 %
@@ -547,7 +547,7 @@ namespace SBXMLPath
               ++iBuffBracket;
               // The first '[' at depth zero marks where the primary expression ends and the
               // predicates begin. Later '[' characters do not move that point.
-              if ((iBuffBrace == 0) && (iBuffBracket == 1))
+              if ((iBuffBrace == 0) && (iBuffBracket == 1) && (__Global.ElLength(sPathExpr) == 0))
                 sPathExpr = CutSpaceTail(__Global.XElCopy(sQuery, 0, i - 0));
               break;
             default:;
@@ -564,7 +564,7 @@ namespace SBXMLPath
           if (__Global.ElLength(sPathExpr) == 0)
             sPathExpr = CutSpaceHead(CutSpaceTail(__Global.XElCopy(sQuery, 0, i - 0)));
           else 
-            sPredicates = CutSpaceHead(CutSpaceTail(__Global.XElCopy(sQuery, sPathExpr.Length + 0, i - 0)));
+            sPredicates = CutSpaceHead(CutSpaceTail(__Global.XElCopy(sQuery, sPathExpr.Length + 0, i - sPathExpr.Length)));
         } else 
         {
             PE = (null as TElXPathNode);
