@@ -221,10 +221,14 @@ namespace SBXMLPath
                 		    {
                 		    	for(int j1 = 0; j1 <= CurList.Count - 1; j1++)
                 		    	{
-                		    	    if ((PrevList[i1] as TElXMLDOMNode).NodeValue == (CurList[j1] as TElXMLDOMNode).NodeValue)
+                		    	    TElString NodeStr1 = self. string_func(PrevList[i1] as TElXMLDOMNode);
+                		    	    TElString NodeStr2 = self. string_func(CurList[j1] as TElXMLDOMNode);
+                		    	    if (NodeStr1.GetValue() == NodeStr2.GetValue())
                 		    	        Result.m_bValue = true;
                 		    	    else
                 		    	        Result.m_bValue = false;
+                		    	    FreeAndNil(ref NodeStr1);
+                		    	    FreeAndNil(ref NodeStr2);
                 		    	    	    
                 		    	    if (!Result.m_bValue)
                 		    	        break;

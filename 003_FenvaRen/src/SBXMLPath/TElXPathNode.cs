@@ -740,9 +740,12 @@ public class TElXPathNode : TSBDisposableBase {
 		return result;
 	}
 	
+	/// <summary>
+	/// An element has no node value; its string value is the text of all its descendants.
+	/// </summary>
 	protected internal TElString string_func(SBXMLCore.TElXMLDOMNode Value) {
 		TElString result = new TElString();
-		result.m_sValue = Value.NodeValue;
+		result.m_sValue = (Value is SBXMLCore.TElXMLDOMElement) ? (Value as SBXMLCore.TElXMLDOMElement).TextContent : Value.NodeValue;
 		result.m_bIsNaN = false;
 		
 		return result;
