@@ -65,8 +65,9 @@ namespace SBXMLPath
 			    // the text something other than a call.
 			    if (sQuery[0] == ':')
 			    {
+				    sQuery = __Global.XElCopy(sQuery, 1, __Global.ElLength(sQuery) - 1);
 				    s = GetNCName(sQuery, ref sQuery);
-				    if (__Global.ElLength(s) == 0)
+				    if (__Global.ElLength(s) == 0 || __Global.ElLength(sQuery) == 0)
 				    {
 					    return _result;
 				    }
