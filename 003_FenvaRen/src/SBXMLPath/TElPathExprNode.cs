@@ -31,27 +31,23 @@ namespace SBXMLPath
                     }
                     else
                     {
-                        if (sTail[0] != '/')
+                        if (sTail[0] != '/' || __Global.ElLength(sTail) == 1)
                         {
                             oRes = null;
                         }
                         else
                         {
                             // Indexing sTail[1] assumes the tail is longer than one character. A
-                            // tail of exactly "/" would index past its end.
+                            // tail of exactly "/" is rejected above.
                             if (sTail[1] == '/')
                                 sTail = __Global.XElCopy(sTail, 1, __Global.ElLength(sTail) - 1);
                             else
                             {
-                                // After a function call, a single '/' is simply stripped. After
-                                // any other filter, the tail is prefixed with
-                                // descendant-or-self::node(), so "$x/a" becomes
-                                // "descendant-or-self::node()a". As built, that has no separator
-                                // between the prefix and the step.
-                                if (oFilterNode.m_iNodeType == (int)TXPathNodeType.xntFunctionCall)
-                                    sTail = __Global.XElCopy(sTail, 1, __Global.ElLength(sTail) - 1);
-                                else
-                                    sTail = "descendant-or-self::node()" + __Global.XElCopy(sTail, 1, __Global.ElLength(sTail) - 1);
+                                // After a function call or any other filter, a single '/' is
+                                // simply stripped, so "$x/a" becomes "a", the children of the
+                                // filter's nodes. ("$x//a" keeps its second '/', which the
+                                // relative path reads as descendant-or-self::node().)
+                                sTail = __Global.XElCopy(sTail, 1, __Global.ElLength(sTail) - 1);
                             }
 
                             // Child 0 is always the filter and child 1 is always the relative
