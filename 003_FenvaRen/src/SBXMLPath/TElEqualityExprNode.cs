@@ -207,16 +207,18 @@ namespace SBXMLPath
             		// Each branch below sets the pair's outcome; a type combination not handled
             		// there leaves it false.
             		Result.m_bValue = false;
+            		bool bAny = (short)m_listChields[i] == st_Equal;
  	   	
    			        if (PrevType == 0)
       			    {
                 		if (CurType == 0)
                 		{
-                			Result.m_bValue = true;
-                			// Two node sets compare equal only if both are non-empty and every
-                			// node value in one matches every node value in the other.
-                			if ((PrevList.Count == 0) || (CurList.Count == 0))
-                			    Result.m_bValue = false;
+                			// Two node sets compare equal if some pair of string values matches.
+                			// For "!=", whose outcome is inverted below, the scan instead stops at
+                			// the first pair that differs, so it holds if some pair differs. Empty
+                			// sets make both false. The same any-pair rule is used for a set against
+                			// a number or a string below.
+                			Result.m_bValue = !bAny;
                 		    for(int i1 = 0; i1 <= PrevList.Count - 1; i1++)
                 		    {
                 		    	for(int j1 = 0; j1 <= CurList.Count - 1; j1++)
@@ -230,11 +232,11 @@ namespace SBXMLPath
                 		    	    FreeAndNil(ref NodeStr1);
                 		    	    FreeAndNil(ref NodeStr2);
                 		    	    	    
-                		    	    if (!Result.m_bValue)
+                		    	    if (Result.m_bValue == bAny)
                 		    	        break;
                 		    	}
 
-                		    	if (!Result.m_bValue)
+                		    	if (Result.m_bValue == bAny)
                 		    	    break;
                 		    }
                 		}
@@ -260,8 +262,9 @@ namespace SBXMLPath
                 		}
                 		else if (CurType == 2)
                 		{
-                			// An empty node set counts as equal to zero or NaN; otherwise each
-                			// node's number must match. NaN never equals anything.
+                			// An empty node set counts as equal to zero or NaN; otherwise
+                			// some node's number must match. NaN never equals anything.
+                			Result.m_bValue = !bAny;
                 			if ((PrevList.Count == 0) && ((CurNumber.IsNaN() == true) || (CurNumber.GetReal() == 0)))
                 			    Result.m_bValue = true;
                 		    for(int i1 = 0; i1 <= PrevList.Count - 1; i1++)
@@ -274,13 +277,14 @@ namespace SBXMLPath
                 		    	    
                 		    	FreeAndNil(ref PrevNumber);
                 		    	
-                		    	if (!Result.m_bValue)
+                		    	if (Result.m_bValue == bAny)
                 		    	    break;
                 		    }
                 		}
                 		else if (CurType == 3)
                 		{
                 			// An empty node set counts as equal to a null, empty or NaN string.
+                			Result.m_bValue = !bAny;
                 			if ((PrevList.Count == 0) && ((CurStr.IsNaN() == true) || (CurStr.GetValue() == null) || (CurStr.GetValue().Length == 0)))
                 			    Result.m_bValue = true;
                 		    for(int i1 = 0; i1 <= PrevList.Count - 1; i1++)
@@ -293,7 +297,7 @@ namespace SBXMLPath
                 		    	    
                 		    	FreeAndNil(ref PrevStr);
                 		    	
-                		    	if (!Result.m_bValue)
+                		    	if (Result.m_bValue == bAny)
                 		    	    break;
                 		    }
                 		}
@@ -341,6 +345,7 @@ namespace SBXMLPath
                     {
                 		if (CurType == 0)
                 		{
+                			Result.m_bValue = !bAny;
                 			if ((CurList.Count == 0) && ((PrevNumber.IsNaN() == true) || (PrevNumber.GetReal() == 0)))
                 			    Result.m_bValue = true;
                 		    for(int j1 = 0; j1 <= CurList.Count - 1; j1++)
@@ -353,7 +358,7 @@ namespace SBXMLPath
                 		    	    
                 		    	FreeAndNil(ref CurNumber); 
 
-                		    	if (!Result.m_bValue)
+                		    	if (Result.m_bValue == bAny)
                 		    	    break;
                 		    }
                 		}
@@ -387,6 +392,7 @@ namespace SBXMLPath
                     {
                     	if (CurType == 0)
                 		{
+                			Result.m_bValue = !bAny;
                 			if ((CurList.Count == 0) && ((PrevStr.IsNaN() == true) || (PrevStr.GetValue() == null) || (PrevStr.GetValue().Length == 0)))
                 			    Result.m_bValue = true;
                 		    for(int j1 = 0; j1 <= CurList.Count - 1; j1++)
@@ -399,7 +405,7 @@ namespace SBXMLPath
                 		    	    
                 		    	FreeAndNil(ref CurStr);
 
-                		    	if (!Result.m_bValue)
+                		    	if (Result.m_bValue == bAny)
                 		    	    break;
                 		    }
                 		}

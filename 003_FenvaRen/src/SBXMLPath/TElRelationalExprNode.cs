@@ -206,13 +206,14 @@ namespace SBXMLPath
          	{
             	(m_listChields[i+1] as TElXPathNode). GetResult(Context, List, ref CurType, ref CurList, ref CurBool, ref CurNumber, ref CurStr);
    				
-   				// When node sets are involved, every node of one side must satisfy the operator
-   				// against every node of the other. The inner break leaves false, and the outer
-   				// check then stops the scan.
+   				// When node sets are involved, the comparison holds if any node of one side satisfies
+   				// the operator against any node of the other. The inner break leaves true, and the
+   				// outer check then stops the scan.
    				if (PrevType == (int)ptList)
 				{
 				    if (CurType == (int)ptList)
 				    {
+				        Result.m_bValue = false;
 				        for(int i1 = 0; i1 <= PrevList.Count - 1; i1++)
 				        {
 		    				for(int j1 = 0; j1 <= CurList.Count - 1; j1++)
@@ -220,7 +221,7 @@ namespace SBXMLPath
 				            	PrevNumber = self. number_func(PrevList[i1] as TElXMLDOMNode);
 		    					CurNumber = self. number_func(CurList[j1] as TElXMLDOMNode);
 				                
-				                // Both temporaries are freed before breaking out, because the
+				                // Both temporaries are freed before moving to the next pair, because the
 				                // normal free at the end of the loop body is skipped on this path.
 				                if ((PrevNumber.IsNaN() == true) || (CurNumber.IsNaN() == true))
 				                {
@@ -228,7 +229,7 @@ namespace SBXMLPath
    		        					FreeAndNil(ref CurNumber);
        	       	                    
            	   		            Result.m_bValue = false;
-				                    break;
+				                    continue;
 				                }
 				                
 				                if (((short)m_listChields[i] == st_Great))
@@ -243,10 +244,10 @@ namespace SBXMLPath
     		    				FreeAndNil(ref PrevNumber);
    		        				FreeAndNil(ref CurNumber);
 				                
-				                if (!Result.m_bValue) break;
+				                if (Result.m_bValue) break;
    		        			}
 
-				            if (!Result.m_bValue) break;
+				            if (Result.m_bValue) break;
 				        }
 				    }
 				    else
@@ -258,6 +259,7 @@ namespace SBXMLPath
 				    	else if (CurType == (int)ptString)
 				    	    CurNumber = self. number_func(CurStr);
 				    	    
+				        Result.m_bValue = false;
 				        for(int i1 = 0; i1 <= PrevList.Count - 1; i1++)
 		    			{
 				    		PrevNumber = self. number_func(PrevList[i1] as TElXMLDOMNode); 
@@ -267,7 +269,7 @@ namespace SBXMLPath
     		    				FreeAndNil(ref PrevNumber);
        	       	                    
        	   		                Result.m_bValue = false;
-				                break;
+				                continue;
 				            }
 				                
 				            if (((short)m_listChields[i] == st_Great))
@@ -281,7 +283,7 @@ namespace SBXMLPath
        		    				    
     		    			FreeAndNil(ref PrevNumber);
 				            
-				            if (!Result.m_bValue) break;
+				            if (Result.m_bValue) break;
 				        }
 					   
 						if ((CurType == (int)ptBoolean) || (CurType == (int)ptString))
@@ -299,6 +301,7 @@ namespace SBXMLPath
 				        
 			        if (CurType == (int)ptList)
 			        {
+				        Result.m_bValue = false;
 				        for(int j1 = 0; j1 <= CurList.Count - 1; j1++)
 		    			{
 		    				CurNumber = self. number_func(CurList[j1] as TElXMLDOMNode); 
@@ -308,7 +311,7 @@ namespace SBXMLPath
         			            Result.m_bValue = false;
 								FreeAndNil(ref CurNumber);
 	                            
-        		                break;
+        		                continue;
 	                        }
 				                
 				            if (((short)m_listChields[i] == st_Great))
@@ -322,7 +325,7 @@ namespace SBXMLPath
        		    				    
     		    			FreeAndNil(ref CurNumber);
 				            
-				            if (!Result.m_bValue) break;
+				            if (Result.m_bValue) break;
 				        }
 				    }
 				    else
