@@ -450,10 +450,12 @@ namespace SBXMLPath
                                                     i += 1;
                                             }
 
-                                            // "prefix:*" also keeps only element nodes. An
+                                            // "prefix:*" also keeps only element nodes, except on
+                                            // the attribute or namespace axis. An
                                             // explicit name needs no type filter because the local
                                             // name already has to match.
-                                            ProcessType(ElementNodeType, oAxisList);
+                                            if (m_nAxis != (int)TXPathAxis.axAttribute && m_nAxis != (int)TXPathAxis.axNamespace)
+                                                ProcessType(ElementNodeType, oAxisList);
                                         }
                                         else
                                         {
