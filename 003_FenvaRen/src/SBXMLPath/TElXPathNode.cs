@@ -752,14 +752,15 @@ public class TElXPathNode : TSBDisposableBase {
 	}
 	
 	/// <summary>
-	/// Returns a boolean word taken from BooleanStrings, chosen by whether the first node's value
-	/// is non-empty; it does not return the node's text. An empty list gives "false".
+	/// Returns the string value of the first node in the list. An empty list gives "false".
 	/// </summary>
 	protected internal TElString string_func(ArrayList Value) {
 		
 		TElString result = new TElString();
 		if (Value.Count > 0) {
-			result.m_sValue = SBConstants.__Global.BooleanStrings[__Global.ElLength((Value[0]  as SBXMLCore.TElXMLDOMNode).NodeValue) > 0 ? 1 : 0];
+			TElString NodeStr = string_func(Value[0]  as SBXMLCore.TElXMLDOMNode);
+			result.m_sValue = NodeStr.m_sValue;
+			NodeStr.Free();
 		} else {
 			result.m_sValue = "false";
 		}
@@ -1562,9 +1563,8 @@ public class TElXPathNode : TSBDisposableBase {
 			case XPathNodeType.xpatRelationalExpr:
 			{
 				iType = 1;
-				// This passes List, which was set to null just above, not InList; the
-				// boolean-expression nodes therefore receive a null list here.
-				Boolean = GetResultBoolean(Context, List);
+				// The boolean-expression nodes receive the input list.
+				Boolean = GetResultBoolean(Context, InList);
 				break;
 			}
 			case XPathNodeType.xpatAdditiveExpr: 
@@ -1588,6 +1588,8 @@ public class TElXPathNode : TSBDisposableBase {
 				break;
 			}
 			case XPathNodeType.xpatUnionExpr:
+			case XPathNodeType.xpatPathExpr:
+			case XPathNodeType.xpatPredicate:
 			case XPathNodeType.xpatFilterExpr:
 			case XPathNodeType.xpatAbsoluteLocationPath:
 			case XPathNodeType.xpatRelativeLocationPath: 
