@@ -203,6 +203,7 @@ namespace SBZIPSFXMaker
 			}
 			catch(System.Exception)
 			{
+				throw;
 			}
 			return true;
 		}
