@@ -187,7 +187,7 @@ namespace SBZipEntities
 			}
 			// The issuer and serial lengths read must match the declared total. Any mismatch
 			// rejects the block.
-			if (serialLength + issuerLength + 8 != totalSize - 4)
+			if (serialLength + issuerLength + 12 != totalSize - 4)
 			{
 				throw new SBZipUtils.EElZipError("Extensions parsing error");
 			}
