@@ -849,6 +849,7 @@ namespace SBZipEntities
 					}
 					while (I != J + 1);
 				}
+				Size = BSize;
 				return true;
 			}
 		}
