@@ -301,10 +301,10 @@ using SBCRC;
 					// on. The byte cast keeps bits 8-15 of the product.
 					N = Context.K2 & 65535 | 2;
 					N = (N * (N ^ 1)) >> 8;
-					OutBuffer[OutIndex + i] = (byte)(Buffer[Index + i] ^ N);
 					// The keys are updated with the plaintext byte. This keeps the state identical
 					// to the decrypting side, which also updates with plaintext.
 					Context.K0 = SBCRC.__Global.CRC32Table[(Context.K0 ^ Buffer[Index + i]) & 255] ^ (Context.K0 >> 8);
+					OutBuffer[OutIndex + i] = (byte)(Buffer[Index + i] ^ N);
 					Context.K1 = Context.K1 + (Context.K0 & 255);
 					Context.K1 = Context.K1 * 134775813 + 1;
 					Context.K2 = SBCRC.__Global.CRC32Table[(Context.K2 ^ (Context.K1 >> 24)) & 255] ^ (Context.K2 >> 8);
@@ -685,7 +685,7 @@ using SBCRC;
 		/// </summary>
 		public static string ZipVersionStr(uint Version)
 		{
-			return SBStrUtils.__Global.IntToStr(((int)(Version) & 0xFF) / 10) + "." + SBStrUtils.__Global.IntToStr((Version) % 10);
+			return SBStrUtils.__Global.IntToStr(((int)(Version) & 0xFF) / 10) + "." + SBStrUtils.__Global.IntToStr(((Version) & 0xFF) % 10);
 		}
 		
 		/// <summary>
@@ -804,12 +804,11 @@ using SBCRC;
 		}
 		
 		/// <summary>
-		/// A null array decodes to an empty string through a zero length, though the null itself is
-		/// still passed to GetString.
+		/// A null array decodes to an empty string through an empty array and a zero length.
 		/// </summary>
 		internal static string StrFromOEM(byte[] Bt)
 		{
-			return System.Text.Encoding.GetEncoding(System.Globalization.CultureInfo.CurrentCulture.TextInfo.OEMCodePage).GetString(Bt, 0, (Bt != null) ? ((System.Array)Bt).Length : 0);
+			return System.Text.Encoding.GetEncoding(System.Globalization.CultureInfo.CurrentCulture.TextInfo.OEMCodePage).GetString(Bt ?? new byte[0], 0, (Bt != null) ? ((System.Array)Bt).Length : 0);
 		}
 	}
 	[System.Runtime.InteropServices.ComVisible(true)]
