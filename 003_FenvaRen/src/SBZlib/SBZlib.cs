@@ -268,7 +268,7 @@ namespace SBZlib
                 O = (uint)0;
                 // An InSize of zero skips the loop entirely, so OutSize becomes 0 and inflate is
                 // never called.
-                while (Context.strm.avail_in != 0)
+                while (Context.strm.avail_in != 0 || (O != 0 && Context.strm.avail_out == 0))
                 {
                     Context.strm.next_out = TempBuffer;
                     Context.strm.next_out_index = (uint)0;
@@ -372,7 +372,9 @@ namespace SBZlib
                 Context.strm.avail_in = (int)InSize;
                 Context.strm.next_in_index = (uint)0;
 
-                while (Context.strm.avail_in != 0)
+                // A pass that filled TempBuffer may leave output pending after the last input is
+                // consumed, so another pass follows (next_out is TempBuffer once a pass has run).
+                while (Context.strm.avail_in != 0 || (Context.strm.next_out == TempBuffer && Context.strm.avail_out == 0))
                 {
                     Context.strm.next_out = TempBuffer;
                     Context.strm.next_out_index = (uint)0;
@@ -424,7 +426,7 @@ namespace SBZlib
                 // Reading begins at InStartIndex, and InSize counts bytes from that position.
                 Context.strm.next_in_index = (uint)InStartIndex;
 
-                while (Context.strm.avail_in != 0)
+                while (Context.strm.avail_in != 0 || (Context.strm.next_out == TempBuffer && Context.strm.avail_out == 0))
                 {
                     Context.strm.next_out = TempBuffer;
                     Context.strm.next_out_index = (uint)0;
