@@ -66,7 +66,7 @@ namespace csMacCentralEuropean
 				}
 			}
 
-			public virtual System.Type ActualType
+			public override System.Type ActualType
 			{
 				get
 				{
