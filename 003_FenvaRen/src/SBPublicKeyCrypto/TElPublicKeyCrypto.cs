@@ -764,8 +764,8 @@ namespace SBPublicKeyCrypto
 
         /// <summary>
         /// Reads and decodes the whole signature, starts the verifier with it, then streams the
-        /// message in chunks. The message bytes go to VerifyUpdate exactly as read, because
-        /// decodingInput stays false.
+        /// message in chunks. Base64 message text is decoded chunk by chunk unless InputIsHash
+        /// is set.
         /// </summary>
         protected internal TSBPublicKeyVerificationResult InternalVerifyDetached(System.IO.Stream InStream, System.IO.Stream SigStream, int InCount = 0, int SigCount = 0)
         {
@@ -781,12 +781,21 @@ namespace SBPublicKeyCrypto
                 SigCount = (int)(SigStream.Length - SigStream.Position);
             }
             SBUtils.__Global.SetLength(ref signature, SigCount);
-            // One Read call. DecodeInput below is given SigCount rather than the number of bytes
-            // actually read.
-            SigStream.Read(signature, 0, SigCount);
+            // Reads until SigCount bytes arrive or the stream ends. DecodeInput below is given the
+            // number of bytes actually read.
+            int sigRead = 0;
+            while (sigRead < SigCount)
+            {
+                int r = SigStream.Read(signature, sigRead, SigCount - sigRead);
+                if (r <= 0)
+                {
+                    break;
+                }
+                sigRead += r;
+            }
             // After this call FInputSpool holds the decoded signature, which is what VerifyInit
             // receives next.
-            DecodeInput(signature, 0, SigCount);
+            DecodeInput(signature, 0, sigRead);
             if ((!FInputIsHash) && (FInputEncoding == TSBPublicKeyCryptoEncoding.pkeBase64))
             {
                 SBEncoding.__Global.B64InitializeDecoding(ref FInB64Ctx);
@@ -795,7 +804,7 @@ namespace SBPublicKeyCrypto
             // VerifyInit must come before any message bytes reach VerifyUpdate. An
             // invalid-signature exception here propagates to the caller.
             VerifyInit(true, FInputSpool, 0, ((FInputSpool == null) ? 0 : FInputSpool.Length));
-            bool decodingInput = false;
+            bool decodingInput = (!FInputIsHash) && (FInputEncoding == TSBPublicKeyCryptoEncoding.pkeBase64);
             byte[] input = null;
             int read;
             SBUtils.__Global.SetLength(ref input, __Global.SB_PKC_BUFFER_SIZE);
@@ -1714,8 +1723,8 @@ namespace SBPublicKeyCrypto
 
             DecodeInput(InBuffer, InIndex, InSize);
 
-            // The estimate is asked for the pkoSignDetached operation, not pkoVerify.
-            int ResultSize = EstimateOutputSize(FInputSpool, 0, ((FInputSpool == null) ? 0 : FInputSpool.Length), TSBPublicKeyOperation.pkoSignDetached);
+            // The estimate is asked for the pkoVerify operation.
+            int ResultSize = EstimateOutputSize(FInputSpool, 0, ((FInputSpool == null) ? 0 : FInputSpool.Length), TSBPublicKeyOperation.pkoVerify);
             if (FOutputEncoding == TSBPublicKeyCryptoEncoding.pkeBase64)
             {
                 ResultSize = (ResultSize + 2) / 3 * 4;
@@ -2295,8 +2304,8 @@ namespace SBPublicKeyCrypto
         }
 
         /// <summary>
-        /// Starts buffer detached signing. The input is always passed through DecodeInput here,
-        /// even when InputIsHash is set.
+        /// Starts buffer detached signing. With InputIsHash set the input is taken raw even when
+        /// InputEncoding is Base64.
         /// </summary>
         public void BeginSignDetached(byte[] InBuffer, int InIndex, int InSize)
         {
@@ -2314,7 +2323,15 @@ namespace SBPublicKeyCrypto
             }
             OptionallyCheckKeyMaterialValidity();
 
-            DecodeInput(InBuffer, InIndex, InSize);
+            if (!FInputIsHash)
+            {
+                DecodeInput(InBuffer, InIndex, InSize);
+            }
+            else
+            {
+                SBUtils.__Global.SetLength(ref FInputSpool, InSize);
+                SBUtils.__Global.SBMove(InBuffer, InIndex, FInputSpool, 0, InSize);
+            }
             EstimateOutputSize(FInputSpool, 0, ((FInputSpool == null) ? 0 : FInputSpool.Length), TSBPublicKeyOperation.pkoSignDetached);
             // The object stays locked until the matching End call.
             FBusy = true;
