@@ -171,7 +171,10 @@ namespace SBZipEntities
           Last = true;
       }
       else
+      {
         Written = 0;
+        Last = FInputStream.Position >= FInputStream.Length;
+      }
     }
 
     /// <summary>
@@ -276,6 +279,9 @@ namespace SBZipEntities
           }
           while (BufSize != 0);
         }
+        // A source that has ended gives no more raw bytes, so the loop stops here.
+        if (TmpLast)
+          break;
       }
 
       Written = (int)PInvoke.Min(NeededSize, FCentralDirSpool != null ? FCentralDirSpool.Length : 0);
@@ -895,6 +901,7 @@ namespace SBZipEntities
               FInputStream.Seek(0, SeekOrigin.Begin);
               FProcessedTailData = 0;
               FProcessingState = 3; // psReadingLocalHeader
+              return;
             }
             else
               throw new EElZipFatalError("Central directory not found");
