@@ -229,10 +229,7 @@ namespace SBPKCS8
 
             if (Count > 0)
             {
-                int Read = 0;
-                int N;
-                while (Read < Count && (N = Stream.Read(Buf, Read, Count - Read)) > 0)
-                    Read += N;
+                int Read = SBStreams.__Global.StreamRead(Stream, ref Buf, 0, Count);
                 result = LoadFromBuffer(Buf, 0, Read);
                 ReleaseArray(ref Buf);
             }
@@ -807,10 +804,7 @@ namespace SBPKCS8
           
             if (Count > 0)
             {
-                int Read = 0;
-                int N;
-                while (Read < Count && (N = Stream.Read(Buf, Read, Count - Read)) > 0)
-                    Read += N;
+                int Read = SBStreams.__Global.StreamRead(Stream, ref Buf, 0, Count);
 
                 result = LoadFromBuffer(Buf, 0, Read, Passphrase);
                 ReleaseArray(ref Buf);

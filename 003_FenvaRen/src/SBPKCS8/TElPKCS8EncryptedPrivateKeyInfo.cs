@@ -103,11 +103,7 @@ using SBPKCS8;
     SBUtils.__Global.SetLength(ref data, Count);
     int result;
     if (Count > 0) {
-      int read = 0;
-      int n;
-      while (read < Count && (n = Stream.Read(data, read, Count - read)) > 0) {
-        read += n;
-      }
+      int read = SBStreams.__Global.StreamRead(Stream, ref data, 0, Count);
       result = LoadFromBuffer(data, 0, read);
       SBUtils.__Global.ReleaseArray(ref data);
     } else {
