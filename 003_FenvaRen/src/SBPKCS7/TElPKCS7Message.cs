@@ -320,24 +320,11 @@ namespace SBPKCS7
 				return 0;
 			}
 
-			if (Tag.IsConstrained)
-			{	
-				Int32 Size = 0;
-				((TElASN1ConstrainedTag)Tag).SaveToBuffer(ref FData, 
-					ref Size);
-				SBUtils.__Global.SetLength(ref FData, Size);
-				((TElASN1ConstrainedTag)Tag).SaveToBuffer(ref FData, 
-					ref Size);
-				SBUtils.__Global.SetLength(ref FData, Size);
-			}
-			else
-			{
-				Int32 Size = 0;
-				Tag.SaveToBuffer(ref FData, ref Size);
-				SBUtils.__Global.SetLength(ref FData, Size);
-				Tag.SaveToBuffer(ref FData, ref Size);
-				SBUtils.__Global.SetLength(ref FData, Size);
-			}
+			Int32 Size = 0;
+			Tag.SaveToBuffer(ref FData, ref Size);
+			SBUtils.__Global.SetLength(ref FData, Size);
+			Tag.SaveToBuffer(ref FData, ref Size);
+			SBUtils.__Global.SetLength(ref FData, Size);
 			return RESULT_SUCCESS;
 		}
 
