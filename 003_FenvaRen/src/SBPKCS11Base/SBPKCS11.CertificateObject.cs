@@ -377,8 +377,6 @@ namespace SBPKCS11Base
 		protected internal byte[] FPropSubjectPublicKeyHash = null;
 		protected internal byte[] FPropIssuerPublicKeyHash = null;
 		protected internal TSBPKCS11MIDPSecurityDomain FPropMIDPSecurityDomain;
-		// PKCS #11 attribute type of the Java MIDP security domain (CKA_JAVA_MIDP_SECURITY_DOMAIN).
-		private const uint MIDPSecurityDomainAttribute = 0x88;
 		[SecuritySafeCritical]
 		protected internal override void Init()
 		{
@@ -555,7 +553,7 @@ namespace SBPKCS11Base
 					// This reads the security domain attribute as an unsigned long,
 					// and maps 1, 2 and 3 to manufacturer, operator and third party. Every other
 					// value becomes unspecified.
-					switch ((int)TElPKCS11Utils.GetULongAttribute(FModule, FSession.Handle, FHandle, MIDPSecurityDomainAttribute, 0))
+					switch ((int)TElPKCS11Utils.GetULongAttribute(FModule, FSession.Handle, FHandle, SBPKCS11Defs.__Global.CKA_JAVA_MIDP_SECURITY_DOMAIN, 0))
 					{
 						case 1:
 							Result = TSBPKCS11MIDPSecurityDomain.msdManufacturer;
@@ -608,7 +606,7 @@ namespace SBPKCS11Base
 				FPropURL = SBStrUtils.__Global.UTF8ToStr(TElPKCS11Utils.GetBufferTypeAttribute(FModule, FSession.Handle, FHandle, (uint)TSBPKCS11AttributeType.atURL, SBUtils.__Global.EmptyArray()));
 				FPropSubjectPublicKeyHash = TElPKCS11Utils.GetBufferTypeAttribute(FModule, FSession.Handle, FHandle, (uint)TSBPKCS11AttributeType.atHashOfSubjectPublicKey, SBUtils.__Global.EmptyArray());
 				FPropIssuerPublicKeyHash = TElPKCS11Utils.GetBufferTypeAttribute(FModule, FSession.Handle, FHandle, (uint)TSBPKCS11AttributeType.atHashOfIssuerPublicKey, SBUtils.__Global.EmptyArray());
-				switch ((int)TElPKCS11Utils.GetULongAttribute(FModule, FSession.Handle, FHandle, MIDPSecurityDomainAttribute, 0))
+				switch ((int)TElPKCS11Utils.GetULongAttribute(FModule, FSession.Handle, FHandle, SBPKCS11Defs.__Global.CKA_JAVA_MIDP_SECURITY_DOMAIN, 0))
 				{
 					case 1:
 						FPropMIDPSecurityDomain = TSBPKCS11MIDPSecurityDomain.msdManufacturer;
