@@ -437,16 +437,16 @@ namespace SBPGP
 				FHashingPool.Update( Buffer, 0, read );
 				if(DestStream != null)
 					DestStream.Write(Buffer, 0, read);
+				// A read of 0 ends the loop, also when the stream ends before a known Count.
+				if(read == 0)
+					break;
 				if(!eof)
 				{
 					Count -= read;
-					// A known Count ends the loop even if the stream holds more data. If the
-					// stream ends early, a read of 0 also ends the loop.
-					if(Count <= 0 || read == 0)
+					// A known Count ends the loop even if the stream holds more data.
+					if(Count <= 0)
 						break;
 				}
-				else if(read == 0)
-					break;
 			}
 			
 			FHashingPool.NFinalize();
