@@ -562,7 +562,6 @@ namespace SBPGPEntities {
 			bool LastChunk;
 			try {
 				FHeaderWritten = false;
-				SBUtils.__Global.SetLength(ref Buffer, 65536);
 				do {
 					SBUtils.__Global.SetLength(ref Buffer, 65536);
 					var Count = 0;
