@@ -135,7 +135,6 @@ namespace SBJKS
 						result = 2;
 						return result;
 					}
-					Count = 0;
 					Cert.LoadFromBuffer(Content, 0, Cert_Type_Length);
 				}
 				else
