@@ -59,10 +59,6 @@ namespace RoboServerConsole
         private void buttonServerAccessOK_Click(object sender, EventArgs e)
         {
             SaveSettings();
-            // Clearing the child's flag raises CommitChanged, which keeps this control's flag in
-            // step.
-            if (!CommitPending)
-                ipRestrict1.CommitPending = false;
             Program.MainForm.CancelExiting = false;
         }
 
@@ -84,8 +80,6 @@ namespace RoboServerConsole
                 if (dr == DialogResult.Yes)
                 {
                     SaveSettings();
-                    if (!CommitPending)
-                        ipRestrict1.CommitPending = false;
                 }
                 e.Cancel = true;
                 Program.MainForm.CancelExiting = true;
@@ -179,6 +173,9 @@ namespace RoboServerConsole
                 Administration.Sync();
 
                 CommitPending = false;
+                // Clearing the child's flag raises CommitChanged, which keeps this control's flag in
+                // step.
+                ipRestrict1.CommitPending = false;
 
             }
             catch (Exception exc)
