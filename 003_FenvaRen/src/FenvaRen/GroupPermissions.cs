@@ -356,9 +356,6 @@ namespace FenvaRen {
 			}
 		}
 
-		private void GroupPermissions_Load(object sender, EventArgs e) {
-		}
-
 		protected override void Dispose(bool disposing) {
 			if (disposing && (components != null)) {
 				components.Dispose();
@@ -473,7 +470,6 @@ namespace FenvaRen {
 			this.Controls.Add(this.okButton);
 			this.Name = "GroupPermissions";
 			this.Text = "GroupPermissions";
-			this.Load += new System.EventHandler(this.GroupPermissions_Load);
 			this.ResumeLayout(false);
 			this.PerformLayout();
 		}
