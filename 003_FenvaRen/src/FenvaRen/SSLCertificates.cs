@@ -98,8 +98,8 @@ namespace FenvaRen
         void SSLCertificates_MouseUp(object sender, MouseEventArgs e)
         {
             // Detached for the rest of this click so a nested mouse-up cannot enter the handler
-            // again; it is attached again at the end of the delegate when the click was over the
-            // grid, and at once otherwise.
+            // again; it is attached again once the click has been handled (Invoke runs the
+            // delegate at once, on this thread).
             this.MouseUp -= new MouseEventHandler(SSLCertificates_MouseUp);
 
             Control child = GetChildAtPoint(e.Location);
@@ -140,14 +140,9 @@ namespace FenvaRen
                             gridrow.ContextMenuStrip.Show(Cursor.Position);
 						}
                     }
-
-                    this.MouseUp += new MouseEventHandler(SSLCertificates_MouseUp);
                 }));
             }
-            else
-            {
-                this.MouseUp += new MouseEventHandler(SSLCertificates_MouseUp);
-            }
+            this.MouseUp += new MouseEventHandler(SSLCertificates_MouseUp);
         }
 
 
