@@ -109,32 +109,18 @@ namespace FenvaRen.Schedule {
             foreach(var child in p.EnumerateDirectories()) {
                 var files = child.GetFiles();
                 var running = GetCurrentRuns(child.Name);
-                if(running.Count > 0) {
-                    // ignore those for the current run
-                    foreach(var f in files) {
-                        // Log files whose name begins with a current run id before "_" or "."
-                        // are kept whatever their age. Example: "42_x.log" is skipped while run 42
-                        // is executing.
-                        var parts = f.Name.Split(new char[] { '_', '.' });
-                        if(f.LastWriteTimeUtc < maxmod && !running.Contains(parts[0])) {
-                            try {
-                                f.Delete();
-                            }
-                            catch(Exception e2) {
-                                log.Error("Could not prune " + f.FullName, e2);
-                            }
+                // ignore those for the current run
+                foreach(var f in files) {
+                    // Log files whose name begins with a current run id before "_" or "."
+                    // are kept whatever their age. Example: "42_x.log" is skipped while run 42
+                    // is executing.
+                    var parts = f.Name.Split(new char[] { '_', '.' });
+                    if(f.LastWriteTimeUtc < maxmod && !running.Contains(parts[0])) {
+                        try {
+                            f.Delete();
                         }
-                    }
-                }
-                else {
-                    foreach(var f in files) {
-                        if(f.LastWriteTimeUtc < maxmod) {
-                            try {
-                                f.Delete();
-                            }
-                            catch(Exception e2) {
-                                log.Error("Could not prune " + f.FullName, e2);
-                            }
+                        catch(Exception e2) {
+                            log.Error("Could not prune " + f.FullName, e2);
                         }
                     }
                 }
@@ -149,29 +135,15 @@ namespace FenvaRen.Schedule {
             {
                 var dirs = child.GetDirectories();
                 var running = GetCurrentRuns(child.Name);
-                if(running.Count > 0) {
-                    foreach(var d in dirs) {
-                        // Inside a job folder, run folders are named by run id, so the folder of
-                        // the executing run is never deleted.
-                        if(d.LastWriteTimeUtc < maxmod && !running.Contains(d.Name)) {
-                            try {
-                                d.Delete(true);
-                            }
-                            catch(Exception e2) {
-                                log.Error("Could not prune " + d.FullName, e2);
-                            }
+                foreach(var d in dirs) {
+                    // Inside a job folder, run folders are named by run id, so the folder of
+                    // the executing run is never deleted.
+                    if(d.LastWriteTimeUtc < maxmod && !running.Contains(d.Name)) {
+                        try {
+                            d.Delete(true);
                         }
-                    }
-                }
-                else {
-                    foreach(var d in dirs) {
-                        if(d.LastWriteTimeUtc < maxmod) {
-                            try {
-                                d.Delete(true);
-                            }
-                            catch(Exception e2) {
-                                log.Error("Could not prune " + d.FullName, e2);
-                            }
+                        catch(Exception e2) {
+                            log.Error("Could not prune " + d.FullName, e2);
                         }
                     }
                 }
