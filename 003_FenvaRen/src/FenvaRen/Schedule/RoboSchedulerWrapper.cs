@@ -104,7 +104,7 @@ namespace FenvaRen.Schedule {
             return ret;
         }
 
-        void prune_files(string group, string path, DateTime maxmod) {
+        void prune_files(string path, DateTime maxmod) {
             var p = new System.IO.DirectoryInfo(path);
             foreach(var child in p.EnumerateDirectories()) {
                 var files = child.GetFiles();
@@ -128,7 +128,7 @@ namespace FenvaRen.Schedule {
         }
 
 
-        void prune_directories(string group, string path, DateTime maxmod)
+        void prune_directories(string path, DateTime maxmod)
         {
             var p = new System.IO.DirectoryInfo(path);
             foreach (var child in p.EnumerateDirectories())
@@ -196,8 +196,8 @@ namespace FenvaRen.Schedule {
                 // the oldest anything is allowed to be
                 var maxmod = GetMaxModified(vals.Value, ref nextjob);
 
-                prune_directories(vals.Key, data, maxmod);
-                prune_files(vals.Key, logs, maxmod);
+                prune_directories(data, maxmod);
+                prune_files(logs, maxmod);
 
                 try {
                     // This delete is not filtered by group. Each group's pass removes every run
