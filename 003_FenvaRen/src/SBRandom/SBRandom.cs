@@ -517,16 +517,7 @@ namespace SBRandom
                 Count = (int)SBUtils.__Global.Min((long)((int)(Stream.Length - Stream.Position)), (long)Count);
             }
             byte[] tmp = new byte[Count];
-            int done = 0;
-            while (done < Count)
-            {
-                int read = Stream.Read(tmp, done, Count - done);
-                if (read <= 0)
-                {
-                    break;
-                }
-                done += read;
-            }
+            SBStreams.__Global.StreamRead(Stream, ref tmp, 0, Count);
             Randomize(tmp);
         }
 
