@@ -783,16 +783,7 @@ namespace SBPublicKeyCrypto
             SBUtils.__Global.SetLength(ref signature, SigCount);
             // Reads until SigCount bytes arrive or the stream ends. DecodeInput below is given the
             // number of bytes actually read.
-            int sigRead = 0;
-            while (sigRead < SigCount)
-            {
-                int r = SigStream.Read(signature, sigRead, SigCount - sigRead);
-                if (r <= 0)
-                {
-                    break;
-                }
-                sigRead += r;
-            }
+            int sigRead = SBStreams.__Global.StreamRead(SigStream, ref signature, 0, SigCount);
             // After this call FInputSpool holds the decoded signature, which is what VerifyInit
             // receives next.
             DecodeInput(signature, 0, sigRead);
