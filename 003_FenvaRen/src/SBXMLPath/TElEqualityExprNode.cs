@@ -221,20 +221,20 @@ namespace SBXMLPath
                 			Result.m_bValue = !bAny;
                 		    for(int i1 = 0; i1 <= PrevList.Count - 1; i1++)
                 		    {
+                		    	TElString NodeStr1 = self. string_func(PrevList[i1] as TElXMLDOMNode);
                 		    	for(int j1 = 0; j1 <= CurList.Count - 1; j1++)
                 		    	{
-                		    	    TElString NodeStr1 = self. string_func(PrevList[i1] as TElXMLDOMNode);
                 		    	    TElString NodeStr2 = self. string_func(CurList[j1] as TElXMLDOMNode);
                 		    	    if (NodeStr1.GetValue() == NodeStr2.GetValue())
                 		    	        Result.m_bValue = true;
                 		    	    else
                 		    	        Result.m_bValue = false;
-                		    	    FreeAndNil(ref NodeStr1);
                 		    	    FreeAndNil(ref NodeStr2);
                 		    	    	    
                 		    	    if (Result.m_bValue == bAny)
                 		    	        break;
                 		    	}
+                		    	FreeAndNil(ref NodeStr1);
 
                 		    	if (Result.m_bValue == bAny)
                 		    	    break;
