@@ -777,7 +777,7 @@ namespace SBXMLCore
 			TElXMLDOMDocumentType DT = Doc.DocumentType;
 			if(DT != null)
 			{
-				result = DT.ExpandEntityByRef(aRef, "|" + aRef + "|");
+				result = DT.ExpandEntityByRef(aRef);
 			}
 			return result;
 		}

@@ -197,16 +197,16 @@ namespace SBXMLCore
         }
         /// <summary>
         /// Values are stored as declared, so the general entity references inside a value are
-        /// expanded here, when it is written. aNames lists the names being expanded, such as
-        /// "|a|b|"; a reference to one of them stays as it is, so a value that refers to itself
+        /// expanded here, when it is written. aNames lists the names being expanded, aRef first,
+        /// such as "|a|b|"; a reference to one of them stays as it is, so a value that refers to itself
         /// ends. Example: b = "B" and a = "x&amp;b;y" give "xBy" for a. Once a megabyte of
         /// replacement text is used up, the remaining references stay as they are, so nested
         /// entities can't grow without limit.
         /// </summary>
-        protected internal string ExpandEntityByRef(string aRef, string aNames)
+        protected internal string ExpandEntityByRef(string aRef)
         {
             int Budget = 1048576;
-            return ExpandEntityByRef(aRef, aNames, ref Budget);
+            return ExpandEntityByRef(aRef, "|" + aRef + "|", ref Budget);
         }
         private string ExpandEntityByRef(string aRef, string aNames, ref int Budget)
         {
@@ -288,7 +288,7 @@ namespace SBXMLCore
                     if (hs[i] == '&' && semicolonPos > 0)
                     {
                         string name = SBStrUtils.__Global.StringSubstring(hs, i + 1, semicolonPos - i - 1);
-                        replacement = ExpandEntityByRef(name, "|" + name + "|");
+                        replacement = ExpandEntityByRef(name);
                         // References with no known entity, or whose value is empty, stay in the
                         // text unchanged.
                         if (!string.IsNullOrEmpty(replacement))
