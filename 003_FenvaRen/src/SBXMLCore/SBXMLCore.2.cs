@@ -867,6 +867,20 @@ public class TElXMLParser : TSBDisposableBase
 		}
 	}
 	
+	/// <summary>
+	/// The length of the longest proper prefix of aArg's first p characters that is also their
+	/// suffix: where a partial match of p characters falls back to on a mismatch.
+	/// </summary>
+	private static int MatchFallback(string aArg, int p)
+	{
+		int k = p - 1;
+		while (k > 0 && String.CompareOrdinal(aArg, p - k, aArg, 0, k) != 0)
+		{
+			k--;
+		}
+		return k;
+	}
+	
 	public string UntilString(string aArg, bool LeaveString = false)
 	{
 		TElXMLParser thisInternal = this;
@@ -883,11 +897,7 @@ public class TElXMLParser : TSBDisposableBase
 			// partial match.
 			while (p > 0 && fLast != aArg[p + 0])
 			{
-				int k = p - 1;
-				while (k > 0 && String.CompareOrdinal(aArg, p - k, aArg, 0, k) != 0)
-				{
-					k--;
-				}
+				int k = MatchFallback(aArg, p);
 				fpos = mpos[p - k];
 				Array.Copy(mpos, p - k, mpos, 0, k);
 				p = k;
@@ -947,12 +957,7 @@ public class TElXMLParser : TSBDisposableBase
 			// suffix, and the same character is tried again.
 			while (p > 0 && fLast != aArg[p + 0])
 			{
-				int k = p - 1;
-				while (k > 0 && String.CompareOrdinal(aArg, p - k, aArg, 0, k) != 0)
-				{
-					k--;
-				}
-				p = k;
+				p = MatchFallback(aArg, p);
 			}
 			if (fLast == aArg[p + 0])
 			{
