@@ -911,10 +911,6 @@ public class TElXMLParser : TSBDisposableBase
 				mpos[p] = (int) thisInternal.LastPos;
 				p++;
 			}
-			else
-			{
-				p = 0;
-			}
 			thisInternal.bufAddChar(ref result, fLast);
 			if (thisInternal.sEOF())
 			{
