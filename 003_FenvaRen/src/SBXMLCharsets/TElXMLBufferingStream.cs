@@ -142,7 +142,7 @@ namespace SBXMLCharsets {
 
       // Flush when the window is full or the position has left the pending run. Only a contiguous
       // append at fBufferOffset + fWriteLen can extend the cache.
-      if ((fWriteLen > 0) && ((fWriteLen == 65536) || (fPosition < fBufferOffset) || (fPosition != (fBufferOffset + fWriteLen))))
+      if ((fWriteLen > 0) && ((fWriteLen == 65536) || (fPosition != (fBufferOffset + fWriteLen))))
         Flush();
 
       if (fWriteLen > 0) {
