@@ -190,18 +190,8 @@ namespace SBCryptoProvBuiltInSym
     /// <param name="Mode">The value (<see cref="T:SBCrypto.TSBBuiltInSymmetricCryptoMode"/>) that indicates the mode of operation to be used in conjunction with the block cipher.</param>
     public TElBuiltInRabbitSymmetricCrypto(TSBBuiltInSymmetricCryptoMode Mode = TSBBuiltInSymmetricCryptoMode.cmDefault) : this(28705, Mode)
     {
-      // This constructor allocates both context instances with 8-word X, C and K arrays. The other
-      // constructors allocate them through CreateContext.
-      FContext = new Rabbit_Context();
-
-      FContext.Rabbit = new Rabbit_Instance();
-      FContext.Rabbit.X = new uint[8];
-      FContext.Rabbit.C = new uint[8];
-      FContext.Rabbit.K = new uint[8];
-      FContext.Rabbit_Master = new Rabbit_Instance();
-      FContext.Rabbit_Master.X = new uint[8];
-      FContext.Rabbit_Master.C = new uint[8];
-      FContext.Rabbit_Master.K = new uint[8];
+      // Both context instances, with 8-word X, C and K arrays, are allocated by the chained
+      // constructor through CreateContext.
     }
 
     private void CreateContext()
