@@ -530,7 +530,7 @@ namespace SBCryptoProvWin32
 			byte[] V1, VTmp;
 			if (self.Algorithm == SB_ALGORITHM_PK_RSA)
 			{
-				Result = Result && SameBytes(GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_MGF_ALGORITHM), Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_MGF_ALGORITHM)) && SameBytes(GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_KEYFORMAT), Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_KEYFORMAT));
+				Result = Result && SBUtils.__Global.CompareContent(GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_MGF_ALGORITHM), Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_MGF_ALGORITHM)) && SBUtils.__Global.CompareContent(GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_KEYFORMAT), Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_KEYFORMAT));
 				V1 = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_RSA_M);
 				Result = Result && (V1 != null ? V1.Length : 0) == (FRSAM != null ? FRSAM.Length : 0) && SBUtils.__Global.CompareMem(FRSAM, 0, V1, 0, FRSAM != null ? FRSAM.Length : 0);
 				V1 = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_RSA_E);
@@ -561,7 +561,7 @@ namespace SBCryptoProvWin32
 					{
 						// In the EC branch, Result is reassigned here rather than combined with
 						// the earlier value. It starts out true at this point anyway.
-						Result = SameBytes(GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT), Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT));
+						Result = SBUtils.__Global.CompareContent(GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT), Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_CURVE_INT));
 						V1 = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_P);
 						Result = Result && (FECDomainParameters.P != null ? FECDomainParameters.P.Length : 0) == (V1 != null ? V1.Length : 0) && SBUtils.__Global.CompareMem(FECDomainParameters.P, 0, V1, 0, FECDomainParameters.P != null ? FECDomainParameters.P.Length : 0);
 						V1 = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_A);
@@ -689,13 +689,6 @@ namespace SBCryptoProvWin32
 				default:
 					return 0;
 			}
-		}
-
-		private static bool SameBytes(byte[] A, byte[] B)
-		{
-			int LA = A != null ? A.Length : 0;
-			int LB = B != null ? B.Length : 0;
-			return LA == LB && SBUtils.__Global.CompareMem(A, 0, B, 0, LA);
 		}
 
 		public new class MetaClass :TElCustomCryptoKey.MetaClass
