@@ -730,6 +730,10 @@ namespace SBArcZip
             This.DoProgress(FProcessed, Entry.CompressedSize, ref DoCancel);
             if (DoCancel)
                 throw new EElZipOperationCancelledError(124968, "Synchronous operation has been cancelled");
+            // A read that returns 0 before CompressedSize is reached would give the callers'
+            // loops nothing to advance on, so it ends the extraction with an error.
+            if (Size == 0)
+                throw new EElZipFatalError(124934, "Unexpected end of file data");
         }
 
 
@@ -879,12 +883,7 @@ namespace SBArcZip
                             // The loop ends when the compressed bytes are used up. A read that
                             // returns 0 before that point ends the extraction with an error.
                             while (FProcessed < Entry.CompressedSize)
-                            {
-                                ulong PrevProcessed = FProcessed;
                                 This.InternalUpdateExtraction(Entry);
-                                if (FProcessed == PrevProcessed)
-                                    throw new EElZipFatalError(124934, "Unexpected end of file data");
-                            }
                             InternalFinishExtraction(Entry);
                         }
                         finally
@@ -2101,12 +2100,7 @@ namespace SBArcZip
                 FOverallTotal = Entry.CompressedSize;
                 This.InternalBeginExtraction(Entry, true);
                 while (FProcessed < Entry.CompressedSize)
-                {
-                    ulong PrevProcessed = FProcessed;
                     This.InternalUpdateExtraction(Entry);
-                    if (FProcessed == PrevProcessed)
-                        throw new EElZipFatalError(124934, "Unexpected end of file data");
-                }
                 InternalFinishExtraction(Entry);
             }
             // With no hash available, as for a directory that was never hashed, the result is
