@@ -1944,28 +1944,18 @@ namespace SBCryptoProvBuiltIn
 			// not unprotected, is a set created and protected. The Protected argument is not used.
 			if (!(AttrFound))
 			{
-				if (FContainerFile.AttributeCount == 0)
+				// Set 0 is used only when its innermost element exists and is unprotected.
+				TempAttrInner = FContainerFile.AttributeCount == 0 ? null : FContainerFile.get_Attributes(0).GetInnermostElement();
+				if (TempAttrInner != null && TempAttrInner.IsUnprotected)
+				{
+					TempAttrInner.Attributes.Add(AttrID, AttrValue, 0);
+				}
+				else
 				{
 					int AttrInd;
 					AttrInd = FContainerFile.AddAttribute();
 					FContainerFile.get_Attributes(AttrInd).EncapsulatedAttribute.Attributes.Add(AttrID, AttrValue, 0);
 					FContainerFile.get_Attributes(AttrInd).EncapsulatedAttribute.AddDefaultProtection();
-				}
-				else
-				{
-					// Set 0 is used only when its innermost element exists and is unprotected.
-					TempAttrInner = FContainerFile.get_Attributes(0).GetInnermostElement();
-					if (TempAttrInner != null && TempAttrInner.IsUnprotected)
-					{
-						TempAttrInner.Attributes.Add(AttrID, AttrValue, 0);
-					}
-					else
-					{
-						int NewAttrInd;
-						NewAttrInd = FContainerFile.AddAttribute();
-						FContainerFile.get_Attributes(NewAttrInd).EncapsulatedAttribute.Attributes.Add(AttrID, AttrValue, 0);
-						FContainerFile.get_Attributes(NewAttrInd).EncapsulatedAttribute.AddDefaultProtection();
-					}
 				}
 				
 			}
