@@ -1363,10 +1363,7 @@ namespace SBCryptoProvBuiltIn
 			FRandomAccess.WaitToWrite();
 			try
 			{
-				byte[] tmp = new byte[Size];
-				FRandom.Generate(ref tmp, Size);
-				SBUtils.__Global.SBMove(tmp, 0, Buffer, StartIndex, Size);
-				SBUtils.__Global.ReleaseArray(ref tmp);
+				FRandom.Generate(Buffer, StartIndex, Size);
 			}
 			finally
 			{
