@@ -52,8 +52,8 @@ namespace SBChSCJK
 		
 		public TPlHZ_GB_2312()
 		{
-			// Output always starts in ASCII mode. The NoInit and Shift constructors leave FActive
-			// unset.
+			// Output always starts in ASCII mode, also with the Shift constructor. The NoInit
+			// constructor has no subcharsets and leaves FActive unset.
 			FActive = FCharsets[0];
 		}
 		
@@ -63,6 +63,7 @@ namespace SBChSCJK
 		
 		public TPlHZ_GB_2312(int Shift) : base(Shift)
 		{
+			FActive = FCharsets[0];
 		}
 		
 		public override string GetCategory()
@@ -83,8 +84,6 @@ namespace SBChSCJK
 		{
 			int a;
 			a = 0;
-			if (FActive == null)
-				FActive = FCharsets[0];
 			if (!FActive.CanConvert(Char))
 			{
 				// This only toggles to the other mode. It does not check that the new mode can
@@ -121,8 +120,6 @@ namespace SBChSCJK
 			ValidChar = false;
 			Char = 0xFFFD;
 			a = 0;
-			if (FActive == null)
-				FActive = FCharsets[0];
 			Byte = Buffer.GetByte(Stream, ref ValidChar);
 			if (ValidChar)
 			{
@@ -192,8 +189,6 @@ namespace SBChSCJK
 			if (Count > 0)
 			{
 				a = 0;
-				if (FActive == null)
-					FActive = FCharsets[0];
 				Char = 0xFFFD;
 				Byte = Buffer[Offset];
 				if ((Byte == 0x007E) && (Count > 1))
