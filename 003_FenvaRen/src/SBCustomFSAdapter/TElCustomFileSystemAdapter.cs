@@ -409,16 +409,7 @@ namespace SBCustomFSAdapter
 		public override void Destroy()
 		{
 			TElCustomFileSystemAdapter Self = this;
-			// Closing from the end works because FileClose removes the handle from FOpenedFiles.
-			while (FOpenedFiles.Count > 0)
-			{
-				int Count = FOpenedFiles.Count;
-				Self.FileClose(FOpenedFiles[Count - 1]);
-				if (FOpenedFiles.Count == Count)
-				{
-					FOpenedFiles.RemoveAt(Count - 1);
-				}
-			}
+			Self.CloseAllFiles();
 			object tempObject;
 			tempObject = FOpenedFiles;
 			SBUtils.__Global.FreeAndNil(ref tempObject);
@@ -477,6 +468,7 @@ namespace SBCustomFSAdapter
 		public void CloseAllFiles()
 		{
 			TElCustomFileSystemAdapter Self = this;
+			// Closing from the end works because FileClose removes the handle from FOpenedFiles.
 			while (FOpenedFiles.Count > 0)
 			{
 				int Count = FOpenedFiles.Count;
