@@ -305,7 +305,6 @@ internal static bool EncodeRSAPublicKey(byte[] Modulus, byte[] Exponent, ref byt
                 ArrayOffset = 1;
             }
             
-            SetLength(ref buf, ExponentLength + ArrayOffset);
             SBMove(Exponent, 0, buf, ArrayOffset, ((Array)(buf)).Length - ArrayOffset);
             Tag.Content = CloneArray(buf);
             // Returns false from SaveToBuffer when the output does not fit. Pair is always freed,
