@@ -1,5 +1,5 @@
 // Replacement for the lost functions of the crypto library's SBMath unit (the unit's own types,
-// TLInt and EElMathException, are in 003_FenvaRen/src/SBMath). TLInt holds little-endian 32-bit
+// TLInt and EElMathException, are in FenvaRen/src/SBMath). TLInt holds little-endian 32-bit
 // digits, Digits[0] lowest, Length digits in use; Sign true means not negative. The arithmetic is
 // handed on to System.Numerics.BigInteger, prime tests and prime generation to BouncyCastle.
 using System;

@@ -1,5 +1,5 @@
 // Replacement for the lost unit functions of the crypto library's SBRDN unit: comparison of
-// distinguished names and string helpers (the unit's classes are in 003_FenvaRen/src/SBRDN).
+// distinguished names and string helpers (the unit's classes are in FenvaRen/src/SBRDN).
 using System;
 using System.Runtime.InteropServices;
 using System.Text;
