@@ -229,7 +229,7 @@ namespace SBCMS
 					return SBPKICommon.TSBCMSSignatureValidity.csvInvalid;
 				Digest = CalculateDigest(FPKCS7Signer.DigestAlgorithm, FPKCS7Signer.AuthenticatedAttributesPlain);
 			}
-			TElPublicKeyGarriTia Factory = new TElPublicKeyGarriTia((SBCryptoProv.TElCustomCryptoProvider)null);
+			TElPublicKeyCryptoFactory Factory = new TElPublicKeyCryptoFactory((SBCryptoProv.TElCustomCryptoProvider)null);
 			TElPublicKeyCrypto PK = null;
 			try
 			{

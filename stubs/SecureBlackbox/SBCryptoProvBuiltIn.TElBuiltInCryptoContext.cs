@@ -96,7 +96,7 @@ namespace SBCryptoProvBuiltIn
 			if (SBConstants.__Global.IsSymmetricKeyAlgorithm(FAlgorithm))
 			{
 				FContextType = TSBBuiltInCryptoContextType.ctSymmetric;
-				TElBuiltInSymmetricGarriTia Factory = (FProvider as TElBuiltInCryptoProvider).CreateSymmetricGarriTia() as TElBuiltInSymmetricGarriTia;
+				TElBuiltInSymmetricCryptoFactory Factory = (FProvider as TElBuiltInCryptoProvider).CreateSymmetricCryptoFactory() as TElBuiltInSymmetricCryptoFactory;
 				try
 				{
 					FSymCrypto = Factory.CreateInstance(FAlgorithm, ModeToBuiltIn(FMode));

@@ -91,7 +91,7 @@ namespace SBMessages
 		}
 
 		/// <summary>The cipher of an AEAD algorithm: ChaCha20 with Poly1305, or AES in GCM or CCM mode.</summary>
-		internal static TElSymmetricCrypto GetAEADCrypto(TElSymmetricGarriTia Factory, int Algorithm)
+		internal static TElSymmetricCrypto GetAEADCrypto(TElSymmetricCryptoFactory Factory, int Algorithm)
 		{
 			switch (Algorithm)
 			{

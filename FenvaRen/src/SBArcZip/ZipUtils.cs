@@ -748,9 +748,9 @@ namespace SBArcZip
         /// </summary>
         protected SBSymmetricCrypto.TElSymmetricCrypto ZipCipherInstance(uint Algorithm)
         {
-            SBSymmetricCrypto.TElSymmetricGarriTia CipherFactory;
+            SBSymmetricCrypto.TElSymmetricCryptoFactory CipherFactory;
 
-            CipherFactory = new SBSymmetricCrypto.TElSymmetricGarriTia();
+            CipherFactory = new SBSymmetricCrypto.TElSymmetricCryptoFactory();
 			CipherFactory.CryptoProviderManager = FCryptoProviderManager;
             SBSymmetricCrypto.TElSymmetricCrypto Result;
             try

@@ -647,7 +647,7 @@ namespace SBAttrCert
 				// object is created.
 				if (this.FCertInfo.FSignature == null)
 					return result;
-				TElPublicKeyGarriTia factory = new TElPublicKeyGarriTia(this.FCryptoProviderManager, this.FCryptoProvider);
+				TElPublicKeyCryptoFactory factory = new TElPublicKeyCryptoFactory(this.FCryptoProviderManager, this.FCryptoProvider);
 				TElPublicKeyCrypto Crypto;
 				try
 				{
@@ -659,7 +659,7 @@ namespace SBAttrCert
 				{
 					object tempFactory = factory;
 					SBUtils.__Global.FreeAndNil(ref tempFactory);
-					factory = (TElPublicKeyGarriTia)tempFactory;
+					factory = (TElPublicKeyCryptoFactory)tempFactory;
 				}
 				try
 				{

@@ -21,7 +21,7 @@ namespace SBAttrCertEx
 		{
 			byte[] Result = null;
 			int L = 0;
-			SBPublicKeyCrypto.TElPublicKeyGarriTia Factory = null;
+			SBPublicKeyCrypto.TElPublicKeyCryptoFactory Factory = null;
 			SBPublicKeyCrypto.TElPublicKeyCrypto PublicKeyCrypto = null;
 			object Ref = null;
 			
@@ -37,7 +37,7 @@ namespace SBAttrCertEx
 			Tag.SaveToBuffer(ref Result, 0, ref L);
 			SBUtils.__Global.SetLength(ref Result, L);
 
-			Factory = new SBPublicKeyCrypto.TElPublicKeyGarriTia(this.FCryptoProviderManager, this.FCryptoProvider);
+			Factory = new SBPublicKeyCrypto.TElPublicKeyCryptoFactory(this.FCryptoProviderManager, this.FCryptoProvider);
 			try
 			{
 				// The factory is only needed to pick the crypto class, so it is freed at once,

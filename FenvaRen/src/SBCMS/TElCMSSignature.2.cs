@@ -170,11 +170,11 @@ protected internal void SignSubject(TElX509Certificate Cert, bool Remote, TSBCMS
 			}
 		
 			TElPublicKeyCrypto PK = null;
-			TElPublicKeyGarriTia Factory;
+			TElPublicKeyCryptoFactory Factory;
 			bool UsePSS;
 			if (!Remote)
 			{
-				Factory = new TElPublicKeyGarriTia((TElCustomCryptoProvider)null);
+				Factory = new TElPublicKeyCryptoFactory((TElCustomCryptoProvider)null);
 				try
 				{
 					PK = Factory.CreateInstance(tmp);

@@ -247,7 +247,7 @@ namespace SBCMS
 			bool result = false;
 			try
 			{
-				SBPublicKeyCrypto.TElPublicKeyGarriTia Factory = new SBPublicKeyCrypto.TElPublicKeyGarriTia(FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider) null);
+				SBPublicKeyCrypto.TElPublicKeyCryptoFactory Factory = new SBPublicKeyCrypto.TElPublicKeyCryptoFactory(FCryptoProviderManager, (SBCryptoProv.TElCustomCryptoProvider) null);
 				SBPublicKeyCrypto.TElPublicKeyCrypto PKCrypto;
 				object Obj;
 				
@@ -259,7 +259,7 @@ namespace SBCMS
 				{
 					Obj = Factory;
 					FreeAndNil(ref Obj);
-					Factory = (SBPublicKeyCrypto.TElPublicKeyGarriTia) Obj;
+					Factory = (SBPublicKeyCrypto.TElPublicKeyCryptoFactory) Obj;
 				}
 				
 				try
@@ -1386,7 +1386,7 @@ namespace SBCMS
 			bool result = true;
 			try
 			{
-				SBSymmetricCrypto.TElSymmetricGarriTia Factory = new SBSymmetricCrypto.TElSymmetricGarriTia();
+				SBSymmetricCrypto.TElSymmetricCryptoFactory Factory = new SBSymmetricCrypto.TElSymmetricCryptoFactory();
 				SBSymmetricCrypto.TElSymmetricCrypto Crypto;
 				object Obj;
 				
@@ -1401,7 +1401,7 @@ namespace SBCMS
 				{
 					Obj = Factory;
 					FreeAndNil(ref Obj);
-					Factory = (SBSymmetricCrypto.TElSymmetricGarriTia) Obj;
+					Factory = (SBSymmetricCrypto.TElSymmetricCryptoFactory) Obj;
 				}
 				
 				// When the factory cannot create a cipher for FAlgorithm, the method returns false

@@ -809,7 +809,7 @@ namespace SBCRL
             TElPublicKeyCrypto Signature = null;
             try
             {
-                TElPublicKeyGarriTia Factory = new TElPublicKeyGarriTia((TElCustomCryptoProvider)null);
+                TElPublicKeyCryptoFactory Factory = new TElPublicKeyCryptoFactory((TElCustomCryptoProvider)null);
                 try
                 {
                     Signature = Factory.CreateInstance(FSignatureAlgorithm.Algorithm);
@@ -818,7 +818,7 @@ namespace SBCRL
                 {
                     obj = Factory;
                     SBUtils.__Global.FreeAndNil(ref obj);
-                    Factory = (TElPublicKeyGarriTia)obj;
+                    Factory = (TElPublicKeyCryptoFactory)obj;
                 }
             }
             catch (Exception E)

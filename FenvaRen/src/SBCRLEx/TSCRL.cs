@@ -48,7 +48,7 @@ namespace SBCRLEx
     		
     		// The factory is freed right after creating the engine; the engine does not depend on
     		// the factory staying alive.
-    		TElPublicKeyGarriTia tmpFactory = new TElPublicKeyGarriTia((TElCustomCryptoProvider)null);
+    		TElPublicKeyCryptoFactory tmpFactory = new TElPublicKeyCryptoFactory((TElCustomCryptoProvider)null);
     		try
     		{
     		  CNG = tmpFactory.CreateInstance(FSignatureAlgorithm.Algorithm);

@@ -93,7 +93,7 @@ namespace SBCryptoProvBuiltIn
             int EncKeySize = 0;
             int EncBlockSize = 0;
             object Obj;
-            TElBuiltInSymmetricGarriTia EncFactory = new TElBuiltInSymmetricGarriTia();
+            TElBuiltInSymmetricCryptoFactory EncFactory = new TElBuiltInSymmetricCryptoFactory();
             try
             {
                 // The key and block sizes set how much key material is derived. Lock and Unlock
@@ -184,7 +184,7 @@ namespace SBCryptoProvBuiltIn
             try
             {
                 UTF8Password = SBStrUtils.__Global.StrToUTF8(Password);
-                TElBuiltInSymmetricGarriTia EncFactory = new TElBuiltInSymmetricGarriTia();
+                TElBuiltInSymmetricCryptoFactory EncFactory = new TElBuiltInSymmetricCryptoFactory();
                 try
                 {
                     if (!EncFactory.GetDefaultKeyAndBlockLengths(SBConstants.__Global.GetAlgorithmByOID(FEncryptionAlgorithm, false), ref EncKeySize, ref EncBlockSize))
@@ -262,7 +262,7 @@ namespace SBCryptoProvBuiltIn
             object Obj;
             try
             {
-                TElBuiltInSymmetricGarriTia EncFactory = new TElBuiltInSymmetricGarriTia();
+                TElBuiltInSymmetricCryptoFactory EncFactory = new TElBuiltInSymmetricCryptoFactory();
                 TElBuiltInSymmetricCrypto EncInst;
                 try
                 {
@@ -425,7 +425,7 @@ namespace SBCryptoProvBuiltIn
             // together with it.
             Dec1 = SBUtils.__Global.SBConcatArrays(Dec1, MDC);
 
-            TElBuiltInSymmetricGarriTia EncFactory = new TElBuiltInSymmetricGarriTia();
+            TElBuiltInSymmetricCryptoFactory EncFactory = new TElBuiltInSymmetricCryptoFactory();
             TElBuiltInSymmetricCrypto EncInst;
             try {
                 EncInst = EncFactory.CreateInstance(FEncryptionAlgorithm, TSBBuiltInSymmetricCryptoMode.cmCBC);
@@ -738,7 +738,7 @@ namespace SBCryptoProvBuiltIn
             else if (FProtType == ProtTypePassword) {
                 if (!IsUnlocked())
                     throw new EElBuiltInCryptoKeyContainerFileError(BUILTIN_CKCF_ERROR_LOCKED, "Protection locked");
-                TElBuiltInSymmetricGarriTia EncFactory = new TElBuiltInSymmetricGarriTia();
+                TElBuiltInSymmetricCryptoFactory EncFactory = new TElBuiltInSymmetricCryptoFactory();
                 try {
                     if (!EncFactory.GetDefaultKeyAndBlockLengths(SBConstants.__Global.GetAlgorithmByOID(FEncryptionAlgorithm, false), ref EncKeySize, ref EncBlockSize))
                         throw new EElBuiltInCryptoKeyContainerFileError(BUILTIN_CKCF_ERROR_UNSUPPORTED_ALG,
@@ -800,7 +800,7 @@ namespace SBCryptoProvBuiltIn
             FHashAlgorithm = SBConstants.__Global.GetOIDByAlgorithm(HashAlgorithm);
             FPrimaryS2KParams.Init(S2KAlgorithm, 16, 8192, SBConstants.__Global.GetHMACAlgorithmByHashAlgorithm(HashAlgorithm));
             FSecondaryS2KParams.Init(S2KAlgorithm, 16, 16, SBConstants.__Global.GetHMACAlgorithmByHashAlgorithm(HashAlgorithm));
-            TElBuiltInSymmetricGarriTia EncFactory = new TElBuiltInSymmetricGarriTia();
+            TElBuiltInSymmetricCryptoFactory EncFactory = new TElBuiltInSymmetricCryptoFactory();
             try {
                 if (!EncFactory.GetDefaultKeyAndBlockLengths(EncryptionAlgorithm, ref EncKeySize, ref EncBlockSize))
                     throw new EElBuiltInCryptoKeyContainerFileError(BUILTIN_CKCF_ERROR_UNSUPPORTED_ALG,

@@ -28,17 +28,17 @@ namespace SBCryptoProvBuiltIn
 				{
 					// The factory is created per call and freed in finally, so the answer does not
 					// depend on any shared factory state.
-					SBCryptoProvBuiltInSym.TElBuiltInSymmetricGarriTia scf = null;
+					SBCryptoProvBuiltInSym.TElBuiltInSymmetricCryptoFactory scf = null;
 					try
 					{
-						scf = CreateSymmetricGarriTia() as SBCryptoProvBuiltInSym.TElBuiltInSymmetricGarriTia;
+						scf = CreateSymmetricCryptoFactory() as SBCryptoProvBuiltInSym.TElBuiltInSymmetricCryptoFactory;
 						result = scf.IsAlgorithmSupported(Algorithm);
 					}
 					finally
 					{
 						object __tmpObj = scf;
 						SBUtils.__Global.FreeAndNil(ref __tmpObj);
-						scf = (SBCryptoProvBuiltInSym.TElBuiltInSymmetricGarriTia)__tmpObj;
+						scf = (SBCryptoProvBuiltInSym.TElBuiltInSymmetricCryptoFactory)__tmpObj;
 					}
 				};
 			}
@@ -164,10 +164,10 @@ namespace SBCryptoProvBuiltIn
 			{
 				// Both lengths start at 0, so 0 is returned if the factory leaves a value unset.
 				int DefaultKeyLength = 0, DefaultBlockLength = 0;
-				SBCryptoProvBuiltInSym.TElBuiltInSymmetricGarriTia scf = null;
+				SBCryptoProvBuiltInSym.TElBuiltInSymmetricCryptoFactory scf = null;
 				try
 				{
-					scf = CreateSymmetricGarriTia() as SBCryptoProvBuiltInSym.TElBuiltInSymmetricGarriTia;
+					scf = CreateSymmetricCryptoFactory() as SBCryptoProvBuiltInSym.TElBuiltInSymmetricCryptoFactory;
 					if (SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_ALGPROP_DEFAULT_KEY_SIZE))
 					{
 						scf.GetDefaultKeyAndBlockLengths(Algorithm, ref DefaultKeyLength, ref DefaultBlockLength);
@@ -183,7 +183,7 @@ namespace SBCryptoProvBuiltIn
 				{
 					object __tmpObj = scf;
 					SBUtils.__Global.FreeAndNil(ref __tmpObj);
-					scf = (SBCryptoProvBuiltInSym.TElBuiltInSymmetricGarriTia)__tmpObj;
+					scf = (SBCryptoProvBuiltInSym.TElBuiltInSymmetricCryptoFactory)__tmpObj;
 				}
 			}
 			else

@@ -334,12 +334,12 @@ namespace SBCryptoProvBuiltIn
 
 		/// <summary>
 		/// Virtual so that a derived provider can supply another factory. Callers cast the result
-		/// to TElBuiltInSymmetricGarriTia, so any override must return that type or a
+		/// to TElBuiltInSymmetricCryptoFactory, so any override must return that type or a
 		/// subclass.
 		/// </summary>
-		protected internal virtual object CreateSymmetricGarriTia()
+		protected internal virtual object CreateSymmetricCryptoFactory()
 		{
-			return new SBCryptoProvBuiltInSym.TElBuiltInSymmetricGarriTia();
+			return new SBCryptoProvBuiltInSym.TElBuiltInSymmetricCryptoFactory();
 		}
 
 		/// <summary>

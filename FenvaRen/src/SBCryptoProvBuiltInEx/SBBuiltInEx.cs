@@ -20,9 +20,9 @@ namespace SBCryptoProvBuiltInEx
 		/// Swaps in the extended factory, so that IDEA is registered alongside the base symmetric
 		/// classes.
 		/// </summary>
-		protected internal override object CreateSymmetricGarriTia()
+		protected internal override object CreateSymmetricCryptoFactory()
 		{
-			return new TElBuiltInExtendedSymmetricGarriTia();
+			return new TElBuiltInExtendedSymmetricCryptoFactory();
 		}
 
 		/// <summary>
@@ -115,7 +115,7 @@ namespace SBCryptoProvBuiltInEx
 	/// <summary>
 	/// Symmetric factory whose class list is the base list plus IDEA.
 	/// </summary>
-	internal class TElBuiltInExtendedSymmetricGarriTia : TElBuiltInSymmetricGarriTia
+	internal class TElBuiltInExtendedSymmetricCryptoFactory : TElBuiltInSymmetricCryptoFactory
 	{
 		protected internal override void RegisterDefaultClasses()
 		{
@@ -131,7 +131,7 @@ namespace SBCryptoProvBuiltInEx
 			}
 		}
 
-		public TElBuiltInExtendedSymmetricGarriTia()
+		public TElBuiltInExtendedSymmetricCryptoFactory()
 		{
 		}
 	}

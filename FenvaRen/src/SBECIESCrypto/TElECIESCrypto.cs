@@ -470,7 +470,7 @@ namespace SBECIESCrypto
 			byte[] /*P_byte_array*/ SharedMaterial = null;
 			byte[] /*P_byte_array*/ KM = null;
 			TElECKeyMaterial EphemeralKey;
-			TElSymmetricGarriTia Factory;
+			TElSymmetricCryptoFactory Factory;
 			TElSymmetricKeyMaterial SymmetricKeyMaterial = null;
 			Int32 Len, i;
 			
@@ -484,7 +484,7 @@ namespace SBECIESCrypto
 			}
 			
 			EphemeralKey = new TElECKeyMaterial(FCryptoProvider);
-			Factory = new TElSymmetricGarriTia();
+			Factory = new TElSymmetricCryptoFactory();
 			
 			try
 			{
@@ -569,7 +569,7 @@ namespace SBECIESCrypto
 			{
 				object _temp_object_6 = Factory;
 				SBUtils.__Global.FreeAndNil(ref _temp_object_6);
-				Factory = (TElSymmetricGarriTia) _temp_object_6;
+				Factory = (TElSymmetricCryptoFactory) _temp_object_6;
 				object _temp_object_7 = SymmetricKeyMaterial;
 				SBUtils.__Global.FreeAndNil(ref _temp_object_7);
 				SymmetricKeyMaterial = (TElSymmetricKeyMaterial) _temp_object_7;
@@ -602,7 +602,7 @@ namespace SBECIESCrypto
 			if (!Encrypt)
 				return Math.Max(0, InSize - PubKeySize - FTagSize);
 			Int32 KeyLen = 0, BlockLen = 0;
-			TElSymmetricGarriTia Factory = new TElSymmetricGarriTia();
+			TElSymmetricCryptoFactory Factory = new TElSymmetricCryptoFactory();
 			try
 			{
 				Factory.CryptoProvider = FCryptoProvider;
@@ -925,7 +925,7 @@ namespace SBECIESCrypto
 			byte[] /*P_byte_array*/ Key = null;
 			byte[] /*P_byte_array*/ Msg = null;
 			
-			TElSymmetricGarriTia Factory;
+			TElSymmetricCryptoFactory Factory;
 			TElSymmetricKeyMaterial SymmetricKeyMaterial = null;
 
 			Int32 Len, TotalSize;
@@ -954,7 +954,7 @@ namespace SBECIESCrypto
 				}
 				else
 				{
-					Factory = new TElSymmetricGarriTia();
+					Factory = new TElSymmetricCryptoFactory();
 					try
 					{
 						/* Get the key and block lengths */
@@ -967,7 +967,7 @@ namespace SBECIESCrypto
 					{
 						object _temp_object_10 = Factory;
 						SBUtils.__Global.FreeAndNil(ref _temp_object_10);
-						Factory = (TElSymmetricGarriTia) _temp_object_10;
+						Factory = (TElSymmetricCryptoFactory) _temp_object_10;
 					}
 				}
 				
@@ -991,7 +991,7 @@ namespace SBECIESCrypto
 						throw new EElECIESCryptoError(88098, "Invalid public key");
 					
 					/* Initialize the key */
-					Factory = new TElSymmetricGarriTia();
+					Factory = new TElSymmetricCryptoFactory();
 					try
 					{
 						/* Initialize the symmetric engine */
@@ -1055,7 +1055,7 @@ namespace SBECIESCrypto
 					{
 						object _temp_object_11 = Factory;
 						SBUtils.__Global.FreeAndNil(ref _temp_object_11);
-						Factory = (TElSymmetricGarriTia) _temp_object_11;
+						Factory = (TElSymmetricCryptoFactory) _temp_object_11;
 						object _temp_object_12 = SymmetricKeyMaterial;
 						SBUtils.__Global.FreeAndNil(ref _temp_object_12);
 						SymmetricKeyMaterial = (TElSymmetricKeyMaterial) _temp_object_12;

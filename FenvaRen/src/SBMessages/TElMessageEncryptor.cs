@@ -95,7 +95,7 @@ using SBTypes;
 			byte[] result = SBUtils.__Global.EmptyArray();
 			try 
 			{
-				SBSymmetricCrypto.TElSymmetricGarriTia factory = new SBSymmetricCrypto.TElSymmetricGarriTia();
+				SBSymmetricCrypto.TElSymmetricCryptoFactory factory = new SBSymmetricCrypto.TElSymmetricCryptoFactory();
 				SBSymmetricCrypto.TElSymmetricCrypto crypto;
 				try 
 				{

@@ -979,7 +979,7 @@ namespace SBMessages
             bool result = false;
             try
             {
-                TElPublicKeyGarriTia factory = new TElPublicKeyGarriTia(FCryptoProviderManager, null);
+                TElPublicKeyCryptoFactory factory = new TElPublicKeyCryptoFactory(FCryptoProviderManager, null);
                 TElPublicKeyCrypto pubCrypto;
 				try
                 {
@@ -991,7 +991,7 @@ namespace SBMessages
                 {
 					object TempObj = factory;
                     SBUtils.__Global.FreeAndNil(ref TempObj);
-					factory = (TElPublicKeyGarriTia)TempObj;
+					factory = (TElPublicKeyCryptoFactory)TempObj;
                 }
 				try
                 {

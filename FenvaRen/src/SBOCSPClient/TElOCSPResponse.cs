@@ -548,7 +548,7 @@ namespace SBOCSPClient
 
 			if (Signer != null)
 			{
-				SBPublicKeyCrypto.TElPublicKeyGarriTia Factory = new SBPublicKeyCrypto.TElPublicKeyGarriTia((SBCryptoProv.TElCustomCryptoProvider)null);
+				SBPublicKeyCrypto.TElPublicKeyCryptoFactory Factory = new SBPublicKeyCrypto.TElPublicKeyCryptoFactory((SBCryptoProv.TElCustomCryptoProvider)null);
 				object Obj;
 				try
 				{

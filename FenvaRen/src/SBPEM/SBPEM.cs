@@ -177,7 +177,7 @@ namespace SBPEM
                         OutSize = 0;
                         return result;
                     }
-                    SBSymmetricCrypto.TElSymmetricGarriTia Factory = new SBSymmetricCrypto.TElSymmetricGarriTia();
+                    SBSymmetricCrypto.TElSymmetricCryptoFactory Factory = new SBSymmetricCrypto.TElSymmetricCryptoFactory();
                     SBSymmetricCrypto.TElSymmetricCrypto C;
                     try
                     {
@@ -196,7 +196,7 @@ namespace SBPEM
                     {
                         object TempObj = Factory;
                         SBUtils.__Global.FreeAndNil(ref TempObj);
-                        Factory = (SBSymmetricCrypto.TElSymmetricGarriTia)TempObj;
+                        Factory = (SBSymmetricCrypto.TElSymmetricCryptoFactory)TempObj;
                     }
                     SBUtils.__Global.SetLength(ref IV, C.BlockSize);
                     SBRandom.__Global.SBRndGenerate(IV, 0, IV != null ? ((System.Array)IV).Length : (int)0);
@@ -459,7 +459,7 @@ namespace SBPEM
 						{
 							SBUtils.__Global.SetLength(ref OutBuffer, OutSize);
 							int outLen = OutSize;
-							SBSymmetricCrypto.TElSymmetricGarriTia Factory = new SBSymmetricCrypto.TElSymmetricGarriTia();
+							SBSymmetricCrypto.TElSymmetricCryptoFactory Factory = new SBSymmetricCrypto.TElSymmetricCryptoFactory();
 							SBSymmetricCrypto.TElSymmetricCrypto C;
 							TElSymmetricKeyMaterial Mat;
 							int BlockSize;
@@ -480,7 +480,7 @@ namespace SBPEM
 							{
 								object TempObj = Factory;
 								SBUtils.__Global.FreeAndNil(ref TempObj);
-								Factory = (SBSymmetricCrypto.TElSymmetricGarriTia)TempObj;
+								Factory = (SBSymmetricCrypto.TElSymmetricCryptoFactory)TempObj;
 							}
 							Mat = new TElSymmetricKeyMaterial((SBCryptoProv.TElCustomCryptoProvider)null);
 							try

@@ -379,7 +379,7 @@ namespace SBPKCS10
 				throw new EElCertificateRequestError("Invalid signature algorithm");
 			}
 			
-			TElPublicKeyGarriTia Factory = new TElPublicKeyGarriTia((TElCustomCryptoProvider) null);
+			TElPublicKeyCryptoFactory Factory = new TElPublicKeyCryptoFactory((TElCustomCryptoProvider) null);
 			TElPublicKeyCrypto CryptoEngine;
 			
 			try
@@ -387,7 +387,7 @@ namespace SBPKCS10
 				CryptoEngine = Factory.CreateInstance(this.FSignatureAlgorithmIdentifier.Algorithm);
 			}
 			
-			finally { object tempObj = Factory; SBUtils.__Global.FreeAndNil(ref tempObj); Factory = (TElPublicKeyGarriTia) tempObj; }
+			finally { object tempObj = Factory; SBUtils.__Global.FreeAndNil(ref tempObj); Factory = (TElPublicKeyCryptoFactory) tempObj; }
 			if (CryptoEngine == null)
 			{
 				throw new EElCertificateRequestError("Invalid public key algorithm");
@@ -1882,14 +1882,14 @@ namespace SBPKCS10
 			try
 			{
 				
-				TElPublicKeyGarriTia Factory = new TElPublicKeyGarriTia((TElCustomCryptoProvider) null);
+				TElPublicKeyCryptoFactory Factory = new TElPublicKeyCryptoFactory((TElCustomCryptoProvider) null);
 				try
 				{
 					
 					Key = Factory.CreateKeyInstance(Buffer, StartIndex, Size, "");
 				}
 				
-				finally { object tempObj = Factory; SBUtils.__Global.FreeAndNil(ref tempObj); Factory = (TElPublicKeyGarriTia) tempObj; }
+				finally { object tempObj = Factory; SBUtils.__Global.FreeAndNil(ref tempObj); Factory = (TElPublicKeyCryptoFactory) tempObj; }
 			}
 			catch (System.Exception E)
 			{
@@ -1928,14 +1928,14 @@ namespace SBPKCS10
 			try
 			{
 				
-				TElPublicKeyGarriTia Factory = new TElPublicKeyGarriTia((TElCustomCryptoProvider) null);
+				TElPublicKeyCryptoFactory Factory = new TElPublicKeyCryptoFactory((TElCustomCryptoProvider) null);
 				try
 				{
 					
 					Key = Factory.CreateKeyInstance(Buffer, StartIndex, Size, Passphrase);
 				}
 				
-				finally { object tempObj = Factory; SBUtils.__Global.FreeAndNil(ref tempObj); Factory = (TElPublicKeyGarriTia) tempObj; }
+				finally { object tempObj = Factory; SBUtils.__Global.FreeAndNil(ref tempObj); Factory = (TElPublicKeyCryptoFactory) tempObj; }
 			}
 			catch (System.Exception E)
 			{
@@ -2088,14 +2088,14 @@ namespace SBPKCS10
 				}
 				
 				finally { object tempObj = Hasher; SBUtils.__Global.FreeAndNil(ref tempObj); Hasher = (TElHashFunction) tempObj; }
-				TElPublicKeyGarriTia Factory = new TElPublicKeyGarriTia((TElCustomCryptoProvider) null);
+				TElPublicKeyCryptoFactory Factory = new TElPublicKeyCryptoFactory((TElCustomCryptoProvider) null);
 				TElPublicKeyCrypto CryptoEngine;
 				try
 				{
 					CryptoEngine = Factory.CreateInstance(this.FSignatureAlgorithmIdentifier.Algorithm);
 				}
 				
-				finally { object tempObj1 = Factory; SBUtils.__Global.FreeAndNil(ref tempObj1); Factory = (TElPublicKeyGarriTia) tempObj1; }
+				finally { object tempObj1 = Factory; SBUtils.__Global.FreeAndNil(ref tempObj1); Factory = (TElPublicKeyCryptoFactory) tempObj1; }
 				try
 				{
 					if (CryptoEngine != null)

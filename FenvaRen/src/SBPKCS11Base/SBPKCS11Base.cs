@@ -68,7 +68,7 @@ public class TElPKCS11PrivateKeyObject : TElPKCS11KeyObject
                     // The factory is bound to the provider chosen by GetSuitableCryptoProvider.
                     // The key instance it creates therefore belongs to that provider, not to a
                     // default one.
-                    TElPublicKeyGarriTia tmpFactory = new TElPublicKeyGarriTia(GetSuitableCryptoProvider());
+                    TElPublicKeyCryptoFactory tmpFactory = new TElPublicKeyCryptoFactory(GetSuitableCryptoProvider());
                     try
                     {
                         FKeyMaterial = tmpFactory.CreateKeyInstance(FKeyType);
@@ -79,7 +79,7 @@ public class TElPKCS11PrivateKeyObject : TElPKCS11KeyObject
                         // finally, so it is released even when CreateKeyInstance throws.
                         tmp = tmpFactory;
                         SBUtils.__Global.FreeAndNil(ref tmp);
-                        tmpFactory = (TElPublicKeyGarriTia)tmp;
+                        tmpFactory = (TElPublicKeyCryptoFactory)tmp;
                     }
                 }
                 // CreateKeyInstance may return null for an unsupported key type. The handles are

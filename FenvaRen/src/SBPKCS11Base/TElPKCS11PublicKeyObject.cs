@@ -71,16 +71,16 @@ namespace SBPKCS11Base
 			{
 				try
 				{
-					o = new TElPublicKeyGarriTia(_this.GetSuitableCryptoProvider());
+					o = new TElPublicKeyCryptoFactory(_this.GetSuitableCryptoProvider());
 					try
 					{
 						// The factory is freed in finally, so it is released even when
 						// CreateKeyInstance throws.
-						FKeyMaterial = ((TElPublicKeyGarriTia)o).CreateKeyInstance(FKeyType);
+						FKeyMaterial = ((TElPublicKeyCryptoFactory)o).CreateKeyInstance(FKeyType);
 					}
 					finally
 					{
-						o = (TElPublicKeyGarriTia)o;
+						o = (TElPublicKeyCryptoFactory)o;
 						SBUtils.__Global.FreeAndNil(ref o);
 					}
 					

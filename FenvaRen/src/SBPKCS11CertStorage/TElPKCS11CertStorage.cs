@@ -246,7 +246,7 @@ namespace SBPKCS11CertStorage
 						// context is added, and R stays -1.
 						if ( KeyType != 32767 )
 						{
-							SBPublicKeyCrypto.TElPublicKeyGarriTia keyFactory = new SBPublicKeyCrypto.TElPublicKeyGarriTia(SessionInfo.CryptoProvider);
+							SBPublicKeyCrypto.TElPublicKeyCryptoFactory keyFactory = new SBPublicKeyCrypto.TElPublicKeyCryptoFactory(SessionInfo.CryptoProvider);
 							try
 							{
 								KeyMaterial = keyFactory.CreateKeyInstance(KeyType);
@@ -255,7 +255,7 @@ namespace SBPKCS11CertStorage
 							{
 								object tempRefParam340 = keyFactory;
 								SBUtils.__Global.FreeAndNil(ref tempRefParam340);
-								keyFactory = (SBPublicKeyCrypto.TElPublicKeyGarriTia)tempRefParam340;
+								keyFactory = (SBPublicKeyCrypto.TElPublicKeyCryptoFactory)tempRefParam340;
 							}
 							try
 							{

@@ -310,7 +310,7 @@ namespace SBPKCS5
 				DeriveKeyKDF1(SBUtils.Unit.BytesOfString(Password), 16, ref Key);
 
 
-				SBSymmetricCrypto.TElSymmetricGarriTia Factory = new SBSymmetricCrypto.TElSymmetricGarriTia();
+				SBSymmetricCrypto.TElSymmetricCryptoFactory Factory = new SBSymmetricCrypto.TElSymmetricCryptoFactory();
 				SBSymmetricCrypto.TElSymmetricKeyMaterial KeyM = new SBSymmetricCrypto.TElSymmetricKeyMaterial(null);
 				SBSymmetricCrypto.TElSymmetricCrypto SCrypto;
 				try
@@ -344,7 +344,7 @@ namespace SBPKCS5
 				{
 					object refFactory = Factory;
 					SBUtils.Unit.FreeAndNil(ref refFactory);
-					Factory = (SBSymmetricCrypto.TElSymmetricGarriTia)(refFactory);
+					Factory = (SBSymmetricCrypto.TElSymmetricCryptoFactory)(refFactory);
 					object refKeyM = KeyM;
 					SBUtils.Unit.FreeAndNil(ref refKeyM);
 					KeyM = (SBSymmetricCrypto.TElSymmetricKeyMaterial)(refKeyM);
@@ -371,7 +371,7 @@ namespace SBPKCS5
 				{
 					throw new EElPKCS5UnsupportedError(String.Format("Unsupported algorithm: %s", SBStrUtils.Unit.IntToStr(FKeyDerivationFunction)));
 				}
-				SBSymmetricCrypto.TElSymmetricGarriTia Factory = new SBSymmetricCrypto.TElSymmetricGarriTia();
+				SBSymmetricCrypto.TElSymmetricCryptoFactory Factory = new SBSymmetricCrypto.TElSymmetricCryptoFactory();
 				SBSymmetricCrypto.TElSymmetricKeyMaterial KeyM = new SBSymmetricCrypto.TElSymmetricKeyMaterial(null);
 				SBSymmetricCrypto.TElSymmetricCrypto SCrypto;
 				try
@@ -405,7 +405,7 @@ namespace SBPKCS5
 					KeyM = (SBSymmetricCrypto.TElSymmetricKeyMaterial)(refKeyM);
 					object refFactory = Factory;
 					SBUtils.Unit.FreeAndNil(ref refFactory);
-					Factory = (SBSymmetricCrypto.TElSymmetricGarriTia)(refFactory);
+					Factory = (SBSymmetricCrypto.TElSymmetricCryptoFactory)(refFactory);
 				} // finally
 			}
 			finally
@@ -423,7 +423,7 @@ namespace SBPKCS5
 			{
 				DeriveKeyKDF1(SBUtils.Unit.BytesOfString(Password), 16, ref Key);
 
-				SBSymmetricCrypto.TElSymmetricGarriTia Factory = new SBSymmetricCrypto.TElSymmetricGarriTia();
+				SBSymmetricCrypto.TElSymmetricCryptoFactory Factory = new SBSymmetricCrypto.TElSymmetricCryptoFactory();
 				SBSymmetricCrypto.TElSymmetricKeyMaterial KeyM = new SBSymmetricCrypto.TElSymmetricKeyMaterial(null);
 
 				SBSymmetricCrypto.TElSymmetricCrypto SCrypto;
@@ -461,7 +461,7 @@ namespace SBPKCS5
 					KeyM = (SBSymmetricCrypto.TElSymmetricKeyMaterial)(refKeyM);
 					object refFactory = Factory;
 					SBUtils.Unit.FreeAndNil(ref refFactory);
-					Factory = (SBSymmetricCrypto.TElSymmetricGarriTia)(refFactory);
+					Factory = (SBSymmetricCrypto.TElSymmetricCryptoFactory)(refFactory);
 				} // finally
 
 			}
@@ -485,7 +485,7 @@ namespace SBPKCS5
 					throw new EElPKCS5UnsupportedError(String.Format("Unsupported algorithm: %s", SBStrUtils.Unit.IntToStr(FKeyDerivationFunction)));
 				}
 
-				SBSymmetricCrypto.TElSymmetricGarriTia Factory = new SBSymmetricCrypto.TElSymmetricGarriTia();
+				SBSymmetricCrypto.TElSymmetricCryptoFactory Factory = new SBSymmetricCrypto.TElSymmetricCryptoFactory();
 				SBSymmetricCrypto.TElSymmetricKeyMaterial KeyM = new SBSymmetricCrypto.TElSymmetricKeyMaterial(null);
 				SBSymmetricCrypto.TElSymmetricCrypto SCrypto;
 				try
@@ -519,7 +519,7 @@ namespace SBPKCS5
 					KeyM = (SBSymmetricCrypto.TElSymmetricKeyMaterial)(refKeyM);
 					object refFactory = Factory;
 					SBUtils.Unit.FreeAndNil(ref refFactory);
-					Factory = (SBSymmetricCrypto.TElSymmetricGarriTia)(refFactory);
+					Factory = (SBSymmetricCrypto.TElSymmetricCryptoFactory)(refFactory);
 				} // finally
 			}
 			finally

@@ -326,7 +326,7 @@ namespace SBSSHCommon
 				FObfuscationOutputKey.Key = k1;
 			}
 
-			SBSymmetricCrypto.TElSymmetricGarriTia scf = new SBSymmetricCrypto.TElSymmetricGarriTia();
+			SBSymmetricCrypto.TElSymmetricCryptoFactory scf = new SBSymmetricCrypto.TElSymmetricCryptoFactory();
 			try
 			{
 				scf.CryptoProviderManager = FCryptoProviderManager;
@@ -343,7 +343,7 @@ namespace SBSSHCommon
 			{
 				object tempObject = scf;
 				SBUtils.__Global.FreeAndNil(ref tempObject);
-				scf = (SBSymmetricCrypto.TElSymmetricGarriTia)tempObject;
+				scf = (SBSymmetricCrypto.TElSymmetricCryptoFactory)tempObject;
 			}
 
 			FObfuscatePackets = true;
@@ -674,7 +674,7 @@ namespace SBSSHCommon
 		
 		protected internal SBSymmetricCrypto.TElSymmetricCrypto SSH2GetSymmetricCrypto(int Algorithm)
 		{
-			SBSymmetricCrypto.TElSymmetricGarriTia scf = new SBSymmetricCrypto.TElSymmetricGarriTia();
+			SBSymmetricCrypto.TElSymmetricCryptoFactory scf = new SBSymmetricCrypto.TElSymmetricCryptoFactory();
 			SBSymmetricCrypto.TElSymmetricCrypto tempResult;
 			try
 			{
@@ -788,7 +788,7 @@ namespace SBSSHCommon
 				{
 					object tempObject = scf;
 					SBUtils.__Global.FreeAndNil(ref tempObject);
-					scf = (SBSymmetricCrypto.TElSymmetricGarriTia)tempObject;
+					scf = (SBSymmetricCrypto.TElSymmetricCryptoFactory)tempObject;
 				}
 			}
 			catch (System.Exception E)
@@ -803,7 +803,7 @@ namespace SBSSHCommon
 
 		protected internal SBSymmetricCrypto.TElSymmetricCrypto SSH2GetChaCha20SymmetricCrypto()
 		{
-			SBSymmetricCrypto.TElSymmetricGarriTia scf = new SBSymmetricCrypto.TElSymmetricGarriTia();
+			SBSymmetricCrypto.TElSymmetricCryptoFactory scf = new SBSymmetricCrypto.TElSymmetricCryptoFactory();
 			SBSymmetricCrypto.TElSymmetricCrypto tempResult;
 			try
 			{
@@ -824,7 +824,7 @@ namespace SBSSHCommon
 				{
 					object tempObject = scf;
 					SBUtils.__Global.FreeAndNil(ref tempObject);
-					scf = (SBSymmetricCrypto.TElSymmetricGarriTia)tempObject;
+					scf = (SBSymmetricCrypto.TElSymmetricCryptoFactory)tempObject;
 				}
 			}
 			catch (System.Exception E)

@@ -149,7 +149,7 @@ namespace SBSSHKeyStorage
 				// skipped.
 				if (!noPasswordSpecified)
 				{
-					SBSymmetricCrypto.TElSymmetricGarriTia Fact = new SBSymmetricCrypto.TElSymmetricGarriTia();
+					SBSymmetricCrypto.TElSymmetricCryptoFactory Fact = new SBSymmetricCrypto.TElSymmetricCryptoFactory();
 					try
 					{
 						SBSymmetricCrypto.TElSymmetricCrypto SC = Fact.CreateInstance(28679, SBSymmetricCrypto.TSBSymmetricCryptoMode.cmCBC);
@@ -195,7 +195,7 @@ namespace SBSSHKeyStorage
 					{
 						Obj = Fact;
 						SBUtils.__Global.FreeAndNil(ref Obj);
-						Fact = (SBSymmetricCrypto.TElSymmetricGarriTia)Obj;
+						Fact = (SBSymmetricCrypto.TElSymmetricCryptoFactory)Obj;
 					}
 				}
 

@@ -13,12 +13,12 @@ namespace SBSymmetricCrypto {
     /// </summary>
     [SBTypes.PopulateAsyncMethods(true)]
     [System.Runtime.InteropServices.ComVisibleAttribute(true)]
-    public class TElSymmetricGarriTia {
+    public class TElSymmetricCryptoFactory {
         private TElCustomCryptoProvider FCryptoProvider;
         
         private TElCustomCryptoProviderManager FCryptoProviderManager;
         
-        public TElSymmetricGarriTia() {
+        public TElSymmetricCryptoFactory() {
         }
         
         /// <summary>

@@ -1341,7 +1341,7 @@ namespace SBSymmetricCrypto
 				
 				// The factory, the key material and the cipher object are each freed in nested
 				// finally blocks, in reverse order of creation.
-				TElSymmetricGarriTia LFactory = new TElSymmetricGarriTia();
+				TElSymmetricCryptoFactory LFactory = new TElSymmetricCryptoFactory();
 				try
 				{
 					TElSymmetricKeyMaterial LMaterial = new TElSymmetricKeyMaterial(null);
@@ -1382,7 +1382,7 @@ namespace SBSymmetricCrypto
 				{
 					object LTemp3 = LFactory;
 					SBUtils.__Global.FreeAndNil(ref LTemp3);
-					LFactory = (TElSymmetricGarriTia)LTemp3;
+					LFactory = (TElSymmetricCryptoFactory)LTemp3;
 				}
 
 				return LResult;
@@ -1398,7 +1398,7 @@ namespace SBSymmetricCrypto
 				int LSize = 0;
 				byte[] LResult = SBUtils.__Global.EmptyArray();
 				
-				TElSymmetricGarriTia LFactory = new TElSymmetricGarriTia();
+				TElSymmetricCryptoFactory LFactory = new TElSymmetricCryptoFactory();
 				try
 				{
 					TElSymmetricKeyMaterial LMaterial = new TElSymmetricKeyMaterial(null);
@@ -1438,7 +1438,7 @@ namespace SBSymmetricCrypto
 				{
 					object LTemp3 = LFactory;
 					SBUtils.__Global.FreeAndNil(ref LTemp3);
-					LFactory = (TElSymmetricGarriTia)LTemp3;
+					LFactory = (TElSymmetricCryptoFactory)LTemp3;
 				}
 
 				return LResult;

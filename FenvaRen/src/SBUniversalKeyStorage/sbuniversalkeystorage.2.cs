@@ -41,7 +41,7 @@ namespace SBUniversalKeyStorage
 					{
 						if (IsPublicKeyAlgorithm(key.Algorithm))
 						{
-							TElPublicKeyGarriTia factory = new TElPublicKeyGarriTia(FContainer.CryptoProvider);
+							TElPublicKeyCryptoFactory factory = new TElPublicKeyCryptoFactory(FContainer.CryptoProvider);
 							try
 							{
 								FKeyMaterial = factory.CreateKeyInstance(key);
@@ -50,7 +50,7 @@ namespace SBUniversalKeyStorage
 							{
 								object factoryObject = factory;
 								FreeAndNil(ref factoryObject);
-								factory = (TElPublicKeyGarriTia)factoryObject;
+								factory = (TElPublicKeyCryptoFactory)factoryObject;
 							}
 						}
 						else

@@ -862,7 +862,7 @@ internal class SB_SWS_C_85F4C6CB : TElSwSBaseProcessingUnit
     Byte[] Input = null;
 
     Int32 DataLen = 0;
-    SBCryptoProvBuiltInSym.TElBuiltInSymmetricGarriTia CF = null;
+    SBCryptoProvBuiltInSym.TElBuiltInSymmetricCryptoFactory CF = null;
     SBCryptoProvBuiltInSym.TElBuiltInSymmetricCrypto C = null;
     SBCryptoProvBuiltInSym.TElBuiltInSymmetricCryptoKey Key = null;
     object Obj = null;
@@ -885,7 +885,7 @@ internal class SB_SWS_C_85F4C6CB : TElSwSBaseProcessingUnit
           +"w9TUWrrJ1Cp++aW8zQj3s+6I0LanFsam/LM4sVj+7bJdy7rOQHLkENESpjYX8nP6Gic"
           +"CmYm9YD1GUA+osW5S4QP+GSgfnGksmBoWsYcfMqGknQiVd/ExfBjcrBTsLVM1Ycj9or"
           +"tHpTaaDhsipxEIWBTOMCg1PCnlBlgKT0NVc78KIiIiCKEBp3tV/Jk0jj9");
-      CF = new SBCryptoProvBuiltInSym.TElBuiltInSymmetricGarriTia();
+      CF = new SBCryptoProvBuiltInSym.TElBuiltInSymmetricCryptoFactory();
       try
       {
         // The 28677 algorithm identifier and CFB8 mode must match how the embedded Base64 blob was
@@ -940,7 +940,7 @@ internal class SB_SWS_C_85F4C6CB : TElSwSBaseProcessingUnit
       {
         Obj = CF;
         __Global.FreeAndNil(ref Obj);
-        CF = (SBCryptoProvBuiltInSym.TElBuiltInSymmetricGarriTia)Obj;
+        CF = (SBCryptoProvBuiltInSym.TElBuiltInSymmetricCryptoFactory)Obj;
       }
 
       FSwSI0 = 0;

@@ -10,7 +10,7 @@ namespace SBUtils
 		{
 			byte[] R1 = null;
 			byte[] R2;
-			SBCryptoProvBuiltInSym.TElBuiltInSymmetricGarriTia F1;
+			SBCryptoProvBuiltInSym.TElBuiltInSymmetricCryptoFactory F1;
 			SBCryptoProvBuiltInSym.TElBuiltInSymmetricCrypto F2;
 			SBCryptoProvBuiltInSym.TElBuiltInSymmetricCryptoKey F3;
 			byte[] C0;
@@ -20,7 +20,7 @@ namespace SBUtils
 			try 
 			{
 				R2 = __Global.SwSPopByteArray(Stack);
-				F1 = new SBCryptoProvBuiltInSym.TElBuiltInSymmetricGarriTia();
+				F1 = new SBCryptoProvBuiltInSym.TElBuiltInSymmetricCryptoFactory();
 				try 
 				{
 					F2 = F1.CreateInstance(28677, SBCryptoProvBuiltInSym.TSBBuiltInSymmetricCryptoMode.cmCFB8);
@@ -64,7 +64,7 @@ namespace SBUtils
 				{
 					obj0 = F1;
 					__Global.FreeAndNil(ref obj0);
-					F1 = (SBCryptoProvBuiltInSym.TElBuiltInSymmetricGarriTia)obj0;
+					F1 = (SBCryptoProvBuiltInSym.TElBuiltInSymmetricCryptoFactory)obj0;
 				}
 				// 14 reports success and 73 reports that some step threw. R1 is pushed in both
 				// cases, so after a failure the next unit may receive null or an incomplete

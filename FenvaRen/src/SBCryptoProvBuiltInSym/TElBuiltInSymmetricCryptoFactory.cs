@@ -13,7 +13,7 @@ namespace SBCryptoProvBuiltInSym
 	// algorithm implementations.
 	//
 	
-	[System.Runtime.InteropServices.ComVisible(true)]public class TElBuiltInSymmetricGarriTia : TSBDisposableBase
+	[System.Runtime.InteropServices.ComVisible(true)]public class TElBuiltInSymmetricCryptoFactory : TSBDisposableBase
 	{
 		/// <summary>
 		/// Holds metaclass instances in registration order. Every lookup scans from index 0 and
@@ -28,7 +28,7 @@ namespace SBCryptoProvBuiltInSym
 		/// </summary>
 		protected internal virtual void RegisterDefaultClasses()
 		{
-            TElBuiltInSymmetricGarriTia _self = this;
+            TElBuiltInSymmetricCryptoFactory _self = this;
 			_self.RegisterClass(TElBuiltInAESSymmetricCrypto.MetaClass.Instance);
             
             _self.RegisterClass(TElBuiltInIdentitySymmetricCrypto.MetaClass.Instance);
@@ -60,7 +60,7 @@ namespace SBCryptoProvBuiltInSym
 			return FRegisteredClasses.Count;
 		}
 
-		public  TElBuiltInSymmetricGarriTia() : base()
+		public  TElBuiltInSymmetricCryptoFactory() : base()
 		{
 			FRegisteredClasses = new ArrayList();
 			// Defaults are registered in the constructor, so a new factory is never empty and can

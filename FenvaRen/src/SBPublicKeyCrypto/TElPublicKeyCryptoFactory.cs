@@ -22,7 +22,7 @@ namespace SBPublicKeyCrypto
 	/// </remarks>
 	[PopulateAsyncMethods(true)]
 	[ComVisible(true)]
-	public class TElPublicKeyGarriTia : TSBDisposableBase
+	public class TElPublicKeyCryptoFactory : TSBDisposableBase
 	{
 		/// <summary>
 		/// Algorithm identifiers compared against the result of NormalizeAlgorithmConstant, so
@@ -70,10 +70,10 @@ namespace SBPublicKeyCrypto
 		private TElCustomCryptoProviderManager FCryptoProviderManager;
 
 		/// <summary>
-		/// Creates an instance of the TElPublicKeyGarriTia class.
+		/// Creates an instance of the TElPublicKeyCryptoFactory class.
 		/// </summary>
 		/// <param name="CryptoProvider">Crypto provider assigned.</param>
-		public TElPublicKeyGarriTia(TElCustomCryptoProvider CryptoProvider = null) : base()
+		public TElPublicKeyCryptoFactory(TElCustomCryptoProvider CryptoProvider = null) : base()
 		{
 			FRegisteredClasses = new ArrayList();
 			RegisterDefaultClasses();
@@ -86,7 +86,7 @@ namespace SBPublicKeyCrypto
 		/// Use this overload when the objects created need both a provider manager and a provider;
 		/// the single-argument constructor leaves the manager null.
 		/// </summary>
-		public TElPublicKeyGarriTia(TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider CryptoProvider) : base()
+		public TElPublicKeyCryptoFactory(TElCustomCryptoProviderManager Manager, TElCustomCryptoProvider CryptoProvider) : base()
 		{
 			FRegisteredClasses = new ArrayList();
 			RegisterDefaultClasses();
