@@ -1,4 +1,4 @@
-/* Stand-in for the advapi32.dll calls of the console's jobs: the service-recovery calls (OpenSCManager,
+/* Stand-in for the advapi32.dll calls the console makes: the service-recovery calls (OpenSCManager,
    LockServiceDatabase, OpenService, ChangeServiceConfig2, UnlockServiceDatabase, CloseServiceHandle),
    which act on the service stand-in's records (Services/NAME.txt under the install folder), and the
    account-rights calls (LookupAccountName on this machine's accounts, LsaOpenPolicy,
