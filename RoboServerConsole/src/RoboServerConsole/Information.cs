@@ -277,7 +277,7 @@ namespace RoboServerConsole {
                     bReverting = true;
                     tabControlInformation.SelectedIndex = 1;
                     bReverting = false;
-                    DialogResult DlgResult = MessageBoxEx.Show((IWin32Window)this, "Operation cancelled because changes were not saved.\n\nOK to save now?", "Logging", MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
+                    DialogResult DlgResult = MessageBoxEx.Show(this, "Operation cancelled because changes were not saved.\n\nOK to save now?", "Logging", MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
                 if (DlgResult == DialogResult.Yes) {
 						SaveLoggingSettings();
 					}
@@ -479,7 +479,7 @@ namespace RoboServerConsole {
             // check data
             if (this.textBoxFTPLogFile.Text == "")
             {
-                MessageBoxEx.Show((IWin32Window)this, "Must enter FTP log file.", "Logging", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBoxEx.Show(this, "Must enter FTP log file.", "Logging", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
 
@@ -487,14 +487,14 @@ namespace RoboServerConsole {
             // differ only in case or form still pass.
             if (this.textBoxFTPLogFile.Text == this.textBoxSFTPLogFile.Text)
             {          
-				MessageBoxEx.Show((IWin32Window)this, "Cannot use same log file for both servers.", "Logging", MessageBoxButtons.OK, MessageBoxIcon.Error);
+				MessageBoxEx.Show(this, "Cannot use same log file for both servers.", "Logging", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
 
             // A size is required only when backups are kept and size-based rotation is chosen.
             if (updownNumberOfLogs.Value > 0 && radioButtonLogRotation1.Checked && textBoxMaximumFileSize.Text == string.Empty)
             {
-                MessageBoxEx.Show((IWin32Window)this, "Must enter maximum file size.", "Logging", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBoxEx.Show(this, "Must enter maximum file size.", "Logging", MessageBoxButtons.OK, MessageBoxIcon.Error);
 				return;
 			}
 			
@@ -585,7 +585,7 @@ namespace RoboServerConsole {
 		{
             if (bCommitPending)
             {
-                DialogResult DlgResult = MessageBoxEx.Show((IWin32Window)this, "Operation cancelled because changes were not saved.\n\nOK to save now?", "Logging", MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
+                DialogResult DlgResult = MessageBoxEx.Show(this, "Operation cancelled because changes were not saved.\n\nOK to save now?", "Logging", MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
                 if (DlgResult == DialogResult.Yes)
                 {
                     SaveLoggingSettings();
@@ -641,7 +641,7 @@ namespace RoboServerConsole {
         private void buttonDisconnect_Click(object sender, EventArgs e)
         {
             int rowIdx;
-			DialogResult MsgResult = MessageBoxEx.Show((IWin32Window)this, "Are you sure you want to disconnect this user?", "Clients Online Now", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+			DialogResult MsgResult = MessageBoxEx.Show(this, "Are you sure you want to disconnect this user?", "Clients Online Now", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
 			if (MsgResult != DialogResult.No) {
             try
             {
