@@ -55,9 +55,7 @@ namespace RoboServerConsole
                 // If the configuration object cannot be created, Load returns here. That leaves
                 // the key file name empty and no size selected, so Create refuses until a name is
                 // typed.
-                Type types = typeof(RoboFTPServer.RSGlobalConfig);
-                object ocalc = Activator.CreateInstance(types);
-                RoboFTPServer.RSGlobalConfig config = (RoboFTPServer.RSGlobalConfig)ocalc;
+                RoboFTPServer.RSGlobalConfig config = (RoboFTPServer.RSGlobalConfig)Activator.CreateInstance(typeof(RoboFTPServer.RSGlobalConfig));
                 strInstallDir = config.InstallDir;
             }
             catch(Exception ex)
