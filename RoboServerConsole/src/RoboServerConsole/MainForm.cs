@@ -99,7 +99,7 @@ namespace RoboServerConsole
                 {
                     try
                     {
-                        IPAddress baddr = IPAddress.Parse(addr);
+                        IPAddress wantedAddr = IPAddress.Parse(addr);
                         buffTable = Marshal.AllocHGlobal(buffSize);
                         if (GetExtendedTcpTable(buffTable, ref buffSize, true, 2, TCP_TABLE_CLASS.TCP_TABLE_OWNER_PID_ALL, 0) == 0)
                         {
@@ -112,18 +112,18 @@ namespace RoboServerConsole
                             {
                                 MIB_TCPROW_OWNER_PID tcpRow = (MIB_TCPROW_OWNER_PID)Marshal.PtrToStructure(rowPtr, typeof(MIB_TCPROW_OWNER_PID));
 
-                                long baseAddr = tcpRow.dwLocalAddr;
+                                long localAddr = tcpRow.dwLocalAddr;
                                 // The port sits in the low two bytes in network order, so byte 1
                                 // is the high byte and byte 2 the low byte. For port 21 the bytes
                                 // are 0x00 and 0x15, giving (0 << 8) + 21 = 21. Bytes 3 and 4 are
                                 // shifted into the upper half and add nothing while they are zero.
                                 int localPort = (tcpRow.dwLocalPort1 << 8) + tcpRow.dwLocalPort2 + (tcpRow.dwLocalPort3 << 24) + (tcpRow.dwLocalPort4 << 16);
 
-                                IPEndPoint remoteEndPoint = new IPEndPoint(baseAddr, localPort);
+                                IPEndPoint localEndPoint = new IPEndPoint(localAddr, localPort);
                                 // The addresses are compared as strings, so addr has to parse to
                                 // the same text form that IPEndPoint produces. A listener bound to
                                 // a specific address does not match a query for the any-address.
-                                if (remoteEndPoint.Address.ToString() == baddr.ToString() && remoteEndPoint.Port == port)
+                                if (localEndPoint.Address.ToString() == wantedAddr.ToString() && localEndPoint.Port == port)
                                 {
                                     iReturn = (int)tcpRow.dwOwningPid;
                                     break;
