@@ -1370,9 +1370,9 @@ namespace RoboServerConsole
                 ObjectQuery q = new SelectQuery(s);
                 using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(q))
                 {
-                    foreach (ManagementObject envVar in searcher.Get())
+                    foreach (ManagementObject service in searcher.Get())
                     {
-                        Registry.SetPermissions(envVar["StartName"].ToString());
+                        Registry.SetPermissions(service["StartName"].ToString());
                     }
                 }
 
