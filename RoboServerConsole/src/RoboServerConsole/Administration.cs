@@ -258,12 +258,12 @@ namespace RoboServerConsole {
 
                 // activity #299: try for old AD server, but if upn empty... parse yourself
                 if (user.Upn.Length == 0) {
-                    string s1 = "";
-                    string s2 = "";
+                    string domain = "";
+                    string userName = "";
                     int i = user.Path.IndexOf(Environment.MachineName);
 
-                    if (user.Path.StartsWith("LDAP://") && UserSettings.parseLDAP(user.Path, ref s1, ref s2)) { // if the domain and user were successfully parsed
-                        textBoxUsername.Text = s1 + "\\" + s2;
+                    if (user.Path.StartsWith("LDAP://") && UserSettings.parseLDAP(user.Path, ref domain, ref userName)) { // if the domain and user were successfully parsed
+                        textBoxUsername.Text = domain + "\\" + userName;
                     } else if (i != -1) { // found self in the path name
                         textBoxUsername.Text = user.Path.Substring(i).Replace('/', '\\');
                     } else {
