@@ -224,7 +224,7 @@ namespace RoboServerConsole {
                 proc.Start();
                 proc.WaitForExit(30000); // milliseconds
                 if (serviceController == null) {
-                    serviceController = new ServiceController("RoboFTPServer"); // activity #219, Stop and restart displays control error
+                    serviceController = new ServiceController("RoboFTPServer"); // without it, Stop and Restart show a control error
                 }
                 if (ServiceInstalled && (comboBoxStartup.SelectedIndex == 0)) {
                     //  start automatic if requested
@@ -256,7 +256,7 @@ namespace RoboServerConsole {
                 logger.InfoFormat("user.Name = '{0}', user.Path = '{1}', \r\nuser.Upn = '{2}', user.SchemaClassName = '{3}'",
                     user.Name, user.Path, user.Upn, user.SchemaClassName);
 
-                // activity #299: try for old AD server, but if upn empty... parse yourself
+                // an old AD server may give no UPN: then parse the user out of the path
                 if (user.Upn.Length == 0) {
                     string domain = "";
                     string userName = "";
