@@ -103,7 +103,7 @@ namespace RoboServerConsole
         private void buttonNew_Click(object sender, EventArgs e)
         {
             DialogResult result;
-            const int initialperms = 65535;
+            const int initialperms = (int)RoboFTPServer.RoboPermissions.PermissionsAll;
 
             CreateVirtualFolder form = new CreateVirtualFolder("", "", initialperms, false);
             form.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
