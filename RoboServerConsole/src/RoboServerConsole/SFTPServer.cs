@@ -393,7 +393,6 @@ public class SFTPServer : UserControl {
 
 	private void buttonCreateRSAKey_Click(object sender, System.EventArgs e) {
 		DialogResult result;
-		string s;
 		string strExt;
 		string strKeyFile;
 		// The two flags passed to CreateServerKey select the key type. This handler and the DSA
@@ -402,8 +401,7 @@ public class SFTPServer : UserControl {
 		dialog.StartPosition = FormStartPosition.CenterParent;
 		result = Program.ShowDialog(dialog);
 		if (result == DialogResult.OK) {
-			s = dialog.CertificateFile;
-			textBoxRSAKeyPathName.Text = s;
+			textBoxRSAKeyPathName.Text = dialog.CertificateFile;
 			FileInfo objFileInfo = new FileInfo(textBoxRSAKeyPathName.Text);
 			strExt = objFileInfo.Extension;
 			strKeyFile = objFileInfo.Name;
@@ -417,15 +415,13 @@ public class SFTPServer : UserControl {
 
 	private void buttonCreateDSAKey_Click(object sender, System.EventArgs e) {
 		DialogResult result;
-		string s;
 		string strExt;
 		string strKeyFile;
 		CreateServerKey dialog = new CreateServerKey(false, false);
 		dialog.StartPosition = FormStartPosition.CenterParent;
 		result = Program.ShowDialog(dialog);
 		if (result == DialogResult.OK) {
-			s = dialog.CertificateFile;
-			textBoxDSAKeyPathName.Text = s;
+			textBoxDSAKeyPathName.Text = dialog.CertificateFile;
 			FileInfo objFileInfo = new FileInfo(textBoxDSAKeyPathName.Text);
 			strExt = objFileInfo.Extension;
 			strKeyFile = objFileInfo.Name;
@@ -1100,7 +1096,6 @@ public class SFTPServer : UserControl {
 	private void buttonCreateECDSAKey_Click(object sender, EventArgs e)
 	{
 		DialogResult result;
-		string s;
 		string strExt;
 		string strKeyFile;
 		CreateServerKey dialog = new CreateServerKey(false, true);
@@ -1108,8 +1103,7 @@ public class SFTPServer : UserControl {
 		result = Program.ShowDialog(dialog);
 		if (result == DialogResult.OK)
 		{
-			s = dialog.CertificateFile;
-			textBoxECDSAKeyPathName.Text = s;
+			textBoxECDSAKeyPathName.Text = dialog.CertificateFile;
 			FileInfo objFileInfo = new FileInfo(textBoxECDSAKeyPathName.Text);
 			strExt = objFileInfo.Extension;
 			strKeyFile = objFileInfo.Name;
