@@ -71,9 +71,7 @@ namespace RoboServerConsole
     /// </summary>
     public static DialogResult CommonDialog(CommonDialog dialog)
     {
-      DialogResult result = dialog.ShowDialog(Program.ActiveWindow);
-
-      return result;
+      return dialog.ShowDialog(Program.ActiveWindow);
     }
 
     public static DialogResult Show(string text, string caption = Program.PRODUCTNAME, MessageBoxButtons buttons = MessageBoxButtons.OK, MessageBoxIcon icon = MessageBoxIcon.Asterisk, MessageBoxDefaultButton def = MessageBoxDefaultButton.Button1)
