@@ -9,12 +9,12 @@ namespace RoboServerConsole {
 
     public partial class SSHPublicKeys : Form {
         private const int KeySuccess = 0;
-        private const int KeyInvalidFormat = 3329;
-        private const int KeyReadError = 3331;
-        private const int KeyUnsupportedAlgorithm = 3333;
-        private const int KeyInternalError = 3334;
-        private const int KeyBufferTooSmall = 3335;
-        private const int KeyPemUnsupportedAlgorithm = 3338;
+        private const int KeyInvalidFormat = SBSSHKeyStorage.__Global.SB_ERROR_SSH_KEYS_INVALID_PUBLIC_KEY;
+        private const int KeyReadError = SBSSHKeyStorage.__Global.SB_ERROR_SSH_KEYS_FILE_READ_ERROR;
+        private const int KeyUnsupportedAlgorithm = SBSSHKeyStorage.__Global.SB_ERROR_SSH_KEYS_UNSUPPORTED_ALGORITHM;
+        private const int KeyInternalError = SBSSHKeyStorage.__Global.SB_ERROR_SSH_KEYS_INTERNAL_ERROR;
+        private const int KeyBufferTooSmall = SBSSHKeyStorage.__Global.SB_ERROR_SSH_KEYS_BUFFER_TOO_SMALL;
+        private const int KeyPemUnsupportedAlgorithm = SBSSHKeyStorage.__Global.SB_ERROR_SSH_KEYS_UNSUPPORTED_PEM_ALGORITHM;
 
         RSStringCollection CRSStringCollection;
         bool IsGroup;
