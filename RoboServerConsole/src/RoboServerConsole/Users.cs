@@ -44,13 +44,13 @@ namespace RoboServerConsole
 		{
 			// Edit and Remove are enabled only while the current row is actually selected, not
 			// merely current.
-			bool b = false;
+			bool rowSelected = false;
 			if (dataGridViewUsers.CurrentRow != null)
-				b = dataGridViewUsers.CurrentRow.Selected;
+				rowSelected = dataGridViewUsers.CurrentRow.Selected;
 			else
-				b = false;
+				rowSelected = false;
 
-			if (b)
+			if (rowSelected)
 			{
 				buttonEdit.Enabled		= true;
 				buttonRemove.Enabled	= true;
