@@ -248,11 +248,11 @@ namespace RoboServerConsole {
                     comboBoxListenAddress.Items.Add(DictionaryInterfaces[ProcessUtils.AnyAddress]);
 
                     if (NetworkInterface.GetIsNetworkAvailable()) {
-                        NetworkInterface[] nic = NetworkInterface.GetAllNetworkInterfaces();
-                        foreach (NetworkInterface i in nic) {
-                            foreach (UnicastIPAddressInformation uip in i.GetIPProperties().UnicastAddresses) {
+                        NetworkInterface[] nics = NetworkInterface.GetAllNetworkInterfaces();
+                        foreach (NetworkInterface nic in nics) {
+                            foreach (UnicastIPAddressInformation uip in nic.GetIPProperties().UnicastAddresses) {
                                 string key = uip.Address.ToString();
-                                string value = key + " (" + i.Name + ")";
+                                string value = key + " (" + nic.Name + ")";
                                 DictionaryInterfaces[key] = new MyComboBoxItem(key, value);
                                 comboBoxListenAddress.Items.Add(DictionaryInterfaces[key]);
                             }
