@@ -75,7 +75,7 @@ public class TElASN1SmartStreamProcessor: TSBDisposableBase
 		p = null;
 		// First match in registration order wins, so when several registered paths match the same
 		// tag, the one added earliest decides the handler and the action.
-		for (int nmsl = FPaths.Count - 1, i = 0; i <= nmsl; i++)
+		for (int lastIndex = FPaths.Count - 1, i = 0; i <= lastIndex; i++)
 		{
 			if ((FPaths[i] as TElASN1TagPath).TagMatches(TagInfo))
 			{
@@ -335,7 +335,7 @@ public class TElASN1SmartStreamProcessor: TSBDisposableBase
 		TElASN1TagPath FPath;
 		// Only owned paths are freed; paths the caller kept ownership of are just dropped from the
 		// list.
-		for (int nmsl = FPaths.Count - 1, i = 0; i <= nmsl; i++)
+		for (int lastIndex = FPaths.Count - 1, i = 0; i <= lastIndex; i++)
 		{
 			FPath = FPaths[i] as TElASN1TagPath;
 			if (FPath.FOwned)

@@ -147,7 +147,7 @@ namespace SBCryptoProvCard
 			// runs.
 			if (Params != null)
 			{
-				for (int i = 0, ilhc = Params.Count - 1; i <= ilhc; i++)
+				for (int i = 0, lastIndex = Params.Count - 1; i <= lastIndex; i++)
 					SetContextProp(Params.get_OIDs(i), Params[i]);
 			}
 
