@@ -105,22 +105,22 @@ namespace SBArcBZip2
 		protected internal void InternalUpdateExtraction()
 		{
 			bool Cancel = false;
-			int btold = 65536;
+			int ChunkSize = 65536;
 			// Caps each read at the bytes left in the archive; for example with 100000 compressed
 			// bytes, the second pass reads 34464 after a first read of 65536.
-			if (btold > FCompressedSize - (long) FProcessed)
+			if (ChunkSize > FCompressedSize - (long) FProcessed)
 			{
-				btold = (int) (FCompressedSize - (long) FProcessed);
+				ChunkSize = (int) (FCompressedSize - (long) FProcessed);
 			}
 			// Read may return fewer bytes than asked; only the count actually read is passed on
 			// and added to FProcessed.
-			btold = FWorkStream.Read(FBuffer, 0, btold);
-			if (btold == 0)
+			ChunkSize = FWorkStream.Read(FBuffer, 0, ChunkSize);
+			if (ChunkSize == 0)
 				throw new EElBZip2FatalError("Unexpected end of file data");
 			
 			try
 			{
-				(FProcessingUnits[0] as TElBZip2DecompressingUnit).ProcessBlock(FBuffer, 0, ref btold);
+				(FProcessingUnits[0] as TElBZip2DecompressingUnit).ProcessBlock(FBuffer, 0, ref ChunkSize);
 			}
 			catch (System.Exception)
 			{
@@ -129,7 +129,7 @@ namespace SBArcBZip2
 			
 			// ProcessBlock takes the count by reference, so the progress total grows by whatever
 			// count it leaves there.
-			FProcessed = (ulong) ( (long) FProcessed + btold);
+			FProcessed = (ulong) ( (long) FProcessed + ChunkSize);
 			
 			// Progress is reported after every block; a handler that sets Cancel aborts with an
 			// error that InternalExtract never turns into a retry.

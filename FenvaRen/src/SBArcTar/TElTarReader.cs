@@ -432,8 +432,8 @@ namespace SBArcTar
 					throw new EElTarFatalError("Invalid file data position");
 				// A seek that lands anywhere other than the requested offset counts as a corrupt
 				// archive, not as a short read.
-				var seekh = FWorkStream.Seek(DataStart, SeekOrigin.Begin);
-				if (seekh != DataStart)
+				var NewPosition = FWorkStream.Seek(DataStart, SeekOrigin.Begin);
+				if (NewPosition != DataStart)
 					throw new EElTarFatalError("Invalid gzip header");
 			}
 			else

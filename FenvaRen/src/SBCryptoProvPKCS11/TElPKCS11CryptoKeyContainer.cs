@@ -284,9 +284,9 @@ namespace SBCryptoProvPKCS11
         }
       }
       finally {
-        object objj = AttrList;
-        SBUtils.__Global.FreeAndNil(ref objj);
-        AttrList = (TElPKCS11AttributeList)objj;
+        object AttrListObj = AttrList;
+        SBUtils.__Global.FreeAndNil(ref AttrListObj);
+        AttrList = (TElPKCS11AttributeList)AttrListObj;
       }
       return result;
     }
