@@ -7,7 +7,7 @@ namespace SBAlgorithmIdentifier
 [ComVisible(true)]
   public class __Global
   {
-    internal const string SInvalidAlgorithmIdentifer = "Invalid algorithm identifier";
+    internal const string SInvalidAlgorithmIdentifier = "Invalid algorithm identifier";
     internal const string SUnknownAlgorithmIdentifier = "Unknown algorithm identifier";
     internal const string SInvalidAlgorithmParameters = "Invalid algorithm identifier parameters";
     internal const string SUnsupportedAlgorithmParameters = "Unsupported algorithm parameters";

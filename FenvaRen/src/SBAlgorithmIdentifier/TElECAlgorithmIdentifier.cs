@@ -254,7 +254,7 @@ namespace SBAlgorithmIdentifier
 			base.Assign(Source);
 			TElECAlgorithmIdentifier Src = Source as TElECAlgorithmIdentifier;
 			if (Src == null)
-				throw new EElAlgorithmIdentifierError(__Global.SInvalidAlgorithmIdentifer);
+				throw new EElAlgorithmIdentifierError(__Global.SInvalidAlgorithmIdentifier);
 			FCurve = SBUtils.__Global.CloneArray(Src.FCurve);
 			FImplicitCurve = Src.FImplicitCurve;
 			FSpecifiedCurve = Src.FSpecifiedCurve;
