@@ -259,7 +259,7 @@ namespace SBCustomCertStorage
             FSharedResource.Done();
         }
 
-        #region Abstact routines to be implemented in derived classes
+        #region Abstract routines to be implemented in derived classes
 
         /// <summary>
         /// Adds certificate to storage.
