@@ -56,7 +56,6 @@ namespace SBCMS
 		public static readonly TByteArrayConst SB_OID_CTI_PROOF_OF_APPROVAL = new byte[] { 0x2A, 0x86, 0x48, 0x86, 0xF7, 0x0D, 0x01, 0x09, 0x10, 0x06, 0x05 }; // 1.2.840.113549.1.9.16.6.5
 		public static readonly TByteArrayConst SB_OID_CTI_PROOF_OF_CREATION = new byte[] { 0x2A, 0x86, 0x48, 0x86, 0xF7, 0x0D, 0x01, 0x09, 0x10, 0x06, 0x06 }; // 1.2.840.113549.1.9.16.6.6
 		public static readonly TByteArrayConst SB_OID_ELDOS_PKI_CMS_ASYNCID = new byte[] { 0x2B, 0x06, 0x01, 0x04, 0x01, 0x81, 0xFD, 0x59, 0x04, 0x01 }; // 1.3.6.1.4.1.32473.4.1
-		public static readonly TByteArrayConst SB_OID_MIVAZO_PKI_CMS_ASYNCID = SB_OID_ELDOS_PKI_CMS_ASYNCID;
 	}
 
 	public partial class TElSignedAndEnvelopedCMSMessage

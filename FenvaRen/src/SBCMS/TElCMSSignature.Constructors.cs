@@ -142,7 +142,7 @@ namespace SBCMS
 			//add the attribute with the message id
 			int Index = FCustomUnsignedAttributes.Count;
 			FCustomUnsignedAttributes.Count = Index + 1;
-			FCustomUnsignedAttributes[Index] = __Global.SB_OID_MIVAZO_PKI_CMS_ASYNCID;
+			FCustomUnsignedAttributes[Index] = __Global.SB_OID_ELDOS_PKI_CMS_ASYNCID;
 			FCustomUnsignedAttributes.get_Values(Index).Add(SBASN1Tree.__Global.FormatAttributeValue(19, RandomChars));
 
 			// As in the PKCS#1 path, the signature is left unsigned while the remote operation is
