@@ -211,64 +211,64 @@ namespace SBPKCS11Base
 		public int Find(int Algorithm, int Mode, int Operation, bool PaddingUsed)
 		{
 			int result = -1;
-			bool flag = SBConstants.__Global.IsSymmetricKeyAlgorithm(Algorithm);
-			bool flag2 = SBConstants.__Global.IsPublicKeyAlgorithm(Algorithm);
+			bool isSymmetric = SBConstants.__Global.IsSymmetricKeyAlgorithm(Algorithm);
+			bool isPublicKey = SBConstants.__Global.IsPublicKeyAlgorithm(Algorithm);
 			// MAC algorithms are looked up the same way as hashes and only match Operation 7. No
 			// capability flag is checked for them.
-			bool flag3 = SBConstants.__Global.IsHashAlgorithm(Algorithm) || SBConstants.__Global.IsMACAlgorithm(Algorithm);
+			bool isHashOrMAC = SBConstants.__Global.IsHashAlgorithm(Algorithm) || SBConstants.__Global.IsMACAlgorithm(Algorithm);
 			this.FCS.WaitToRead();
 			try
 			{
-				int num = this.FAlgorithmInfos.Count - 1;
-				int num2 = 0;
-				if (num2 <= num)
+				int bound = this.FAlgorithmInfos.Count - 1;
+				int i = 0;
+				if (i <= bound)
 				{
 					// Count-1 is turned into an exclusive end bound, and the do/while only runs
 					// when the list has at least one entry. The same loop shape is used in the
 					// other searches.
-					num++;
+					bound++;
 					do
 					{
-						if ((this.FAlgorithmInfos[num2] as TElPKCS11AlgorithmInfo).FAlgorithm == Algorithm)
+						if ((this.FAlgorithmInfos[i] as TElPKCS11AlgorithmInfo).FAlgorithm == Algorithm)
 						{
-							if (flag)
+							if (isSymmetric)
 							{
 								// Mode 0 asks for the default mode and also accepts mode 2
 								// entries. For mode 0 or mode 2 the padding flag must match
 								// exactly. For example, Mode=0 with PaddingUsed=true picks the
 								// 261/290/307-style entry, not the unpadded one. Other modes
 								// ignore padding.
-								bool modeMatches = ((this.FAlgorithmInfos[num2] as TElPKCS11AlgorithmInfo).Mode == Mode || (Mode == 0 && (this.FAlgorithmInfos[num2] as TElPKCS11AlgorithmInfo).Mode == 2)) && (!(Mode == 2 || Mode == 0) || PaddingUsed == (this.FAlgorithmInfos[num2] as TElPKCS11AlgorithmInfo).FPaddingUsed);
-								if (modeMatches && (Operation == 1 || Operation == 2) && (this.FAlgorithmInfos[num2] as TElPKCS11AlgorithmInfo).CanEncrypt)
+								bool modeMatches = ((this.FAlgorithmInfos[i] as TElPKCS11AlgorithmInfo).Mode == Mode || (Mode == 0 && (this.FAlgorithmInfos[i] as TElPKCS11AlgorithmInfo).Mode == 2)) && (!(Mode == 2 || Mode == 0) || PaddingUsed == (this.FAlgorithmInfos[i] as TElPKCS11AlgorithmInfo).FPaddingUsed);
+								if (modeMatches && (Operation == 1 || Operation == 2) && (this.FAlgorithmInfos[i] as TElPKCS11AlgorithmInfo).CanEncrypt)
 								{
-									result = num2;
+									result = i;
 									break;
 								}
 								// Key generation ignores mode and padding, because generate-only
 								// entries are stored with mode 0.
-								if (Operation == 8 && (this.FAlgorithmInfos[num2] as TElPKCS11AlgorithmInfo).CanGenerate)
+								if (Operation == 8 && (this.FAlgorithmInfos[i] as TElPKCS11AlgorithmInfo).CanGenerate)
 								{
-									result = num2;
+									result = i;
 									break;
 								}
 							}
-							else if (flag2)
+							else if (isPublicKey)
 							{
-								if (Operation == 1 && (this.FAlgorithmInfos[num2] as TElPKCS11AlgorithmInfo).FCanEncrypt || Operation == 2 && (this.FAlgorithmInfos[num2] as TElPKCS11AlgorithmInfo).FCanEncrypt || Operation == 3 && (this.FAlgorithmInfos[num2] as TElPKCS11AlgorithmInfo).FCanSign || Operation == 4 && (this.FAlgorithmInfos[num2] as TElPKCS11AlgorithmInfo).FCanSign || Operation == 5 && (this.FAlgorithmInfos[num2] as TElPKCS11AlgorithmInfo).FCanSign || Operation == 6 && (this.FAlgorithmInfos[num2] as TElPKCS11AlgorithmInfo).FCanSign || Operation == 8 && (this.FAlgorithmInfos[num2] as TElPKCS11AlgorithmInfo).FCanGenerate || Operation == 9 && ((this.FAlgorithmInfos[num2] as TElPKCS11AlgorithmInfo).FCanDerive || (this.FAlgorithmInfos[num2] as TElPKCS11AlgorithmInfo).FCanWrap || (this.FAlgorithmInfos[num2] as TElPKCS11AlgorithmInfo).FCanEncrypt))
+								if (Operation == 1 && (this.FAlgorithmInfos[i] as TElPKCS11AlgorithmInfo).FCanEncrypt || Operation == 2 && (this.FAlgorithmInfos[i] as TElPKCS11AlgorithmInfo).FCanEncrypt || Operation == 3 && (this.FAlgorithmInfos[i] as TElPKCS11AlgorithmInfo).FCanSign || Operation == 4 && (this.FAlgorithmInfos[i] as TElPKCS11AlgorithmInfo).FCanSign || Operation == 5 && (this.FAlgorithmInfos[i] as TElPKCS11AlgorithmInfo).FCanSign || Operation == 6 && (this.FAlgorithmInfos[i] as TElPKCS11AlgorithmInfo).FCanSign || Operation == 8 && (this.FAlgorithmInfos[i] as TElPKCS11AlgorithmInfo).FCanGenerate || Operation == 9 && ((this.FAlgorithmInfos[i] as TElPKCS11AlgorithmInfo).FCanDerive || (this.FAlgorithmInfos[i] as TElPKCS11AlgorithmInfo).FCanWrap || (this.FAlgorithmInfos[i] as TElPKCS11AlgorithmInfo).FCanEncrypt))
 								{
-									result = num2;
+									result = i;
 									break;
 								}
 							}
-							else if (flag3 && Operation == 7)
+							else if (isHashOrMAC && Operation == 7)
 							{
-								result = num2;
+								result = i;
 								break;
 							}
 						}
-						num2++;
+						i++;
 					}
-					while (num2 != num);
+					while (i != bound);
 				}
 			}
 			finally
@@ -281,21 +281,21 @@ namespace SBPKCS11Base
 		[SecuritySafeCritical]
 		public void Find(int Algorithm, int Mode, ArrayList Infos)
 		{
-			bool flag = SBConstants.__Global.IsSymmetricKeyAlgorithm(Algorithm);
-			int num = this.FAlgorithmInfos.Count - 1;
-			int num2 = 0;
-			if (num2 <= num)
+			bool isSymmetric = SBConstants.__Global.IsSymmetricKeyAlgorithm(Algorithm);
+			int bound = this.FAlgorithmInfos.Count - 1;
+			int i = 0;
+			if (i <= bound)
 			{
-				num++;
+				bound++;
 				do
 				{
-					if ((this.FAlgorithmInfos[num2] as TElPKCS11AlgorithmInfo).FAlgorithm == Algorithm && ((!flag || Mode == (this.FAlgorithmInfos[num2] as TElPKCS11AlgorithmInfo).Mode) || ((this.FAlgorithmInfos[num2] as TElPKCS11AlgorithmInfo).Mode == 2 && Mode == 0)))
+					if ((this.FAlgorithmInfos[i] as TElPKCS11AlgorithmInfo).FAlgorithm == Algorithm && ((!isSymmetric || Mode == (this.FAlgorithmInfos[i] as TElPKCS11AlgorithmInfo).Mode) || ((this.FAlgorithmInfos[i] as TElPKCS11AlgorithmInfo).Mode == 2 && Mode == 0)))
 					{
-						Infos.Add(this.FAlgorithmInfos[num2]);
+						Infos.Add(this.FAlgorithmInfos[i]);
 					}
-					num2++;
+					i++;
 				}
-				while (num2 != num);
+				while (i != bound);
 			}
 		}
 
@@ -311,21 +311,21 @@ namespace SBPKCS11Base
 			this.FCS.WaitToRead();
 			try
 			{
-				int num = this.FAlgorithmInfos.Count - 1;
-				int num2 = 0;
-				if (num2 <= num)
+				int bound = this.FAlgorithmInfos.Count - 1;
+				int i = 0;
+				if (i <= bound)
 				{
-					num++;
+					bound++;
 					do
 					{
-						if ((this.FAlgorithmInfos[num2] as TElPKCS11AlgorithmInfo).FAlgorithm == Algorithm && (this.FAlgorithmInfos[num2] as TElPKCS11AlgorithmInfo).CanSign && (this.FAlgorithmInfos[num2] as TElPKCS11AlgorithmInfo).SignHashAlgorithm == HashAlgorithm)
+						if ((this.FAlgorithmInfos[i] as TElPKCS11AlgorithmInfo).FAlgorithm == Algorithm && (this.FAlgorithmInfos[i] as TElPKCS11AlgorithmInfo).CanSign && (this.FAlgorithmInfos[i] as TElPKCS11AlgorithmInfo).SignHashAlgorithm == HashAlgorithm)
 						{
-							result = num2;
+							result = i;
 							break;
 						}
-						num2++;
+						i++;
 					}
-					while (num2 != num);
+					while (i != bound);
 				}
 			}
 			finally
@@ -447,13 +447,13 @@ namespace SBPKCS11Base
 			{
 				if (!this.FUseGetSlotInfo)
 				{
-					uint num = 0u;
+					uint slotID = 0u;
 					// Flag 1 is passed as the wait flags. A nonzero return is treated as "no event
 					// yet", and the 500 ms sleep keeps the loop from spinning at full speed.
-					uint num2 = __Global.C_WaitForSlotEvent(this.FModule.HLib, 1u, ref num, 0);
-					if (num2 == 0)
+					uint rv = __Global.C_WaitForSlotEvent(this.FModule.HLib, 1u, ref slotID, 0);
+					if (rv == 0)
 					{
-						this.FLastSlotID = num;
+						this.FLastSlotID = slotID;
 						this.SlotIDEvent();
 					}
 					else
@@ -465,26 +465,26 @@ namespace SBPKCS11Base
 				{
 					try
 					{
-						int num3 = this.FModule.SlotCount - 1;
-						int num4 = 0;
-						if (num4 <= num3)
+						int bound = this.FModule.SlotCount - 1;
+						int i = 0;
+						if (i <= bound)
 						{
-							num3++;
+							bound++;
 							do
 							{
 								// TokenPresent is read before RefreshSlot, so comparing it
 								// afterwards finds a change. A slot present at the first pass is
 								// compared with its cached state, not reported as new.
-								bool tokenPresent = this.FModule.get_Slot(num4).TokenPresent;
-								this.FModule.get_Slot(num4).RefreshSlot();
-								if (tokenPresent != this.FModule.get_Slot(num4).TokenPresent)
+								bool tokenPresent = this.FModule.get_Slot(i).TokenPresent;
+								this.FModule.get_Slot(i).RefreshSlot();
+								if (tokenPresent != this.FModule.get_Slot(i).TokenPresent)
 								{
-									this.FLastSlotID = this.FModule.get_Slot(num4).SlotID;
+									this.FLastSlotID = this.FModule.get_Slot(i).SlotID;
 									this.SlotIDEvent();
 								}
-								num4++;
+								i++;
 							}
-							while (num4 != num3);
+							while (i != bound);
 						}
 					}
 					catch (Exception ex)
@@ -635,26 +635,26 @@ namespace SBPKCS11Base
 		protected internal override void DoSerialize()
 		{
 			TPKCS11Attribute[] attribs = this.Attribs;
-			int num;
+			int count;
 			if (attribs != null)
 			{
-				num = attribs.Length;
+				count = attribs.Length;
 			}
 			else
 			{
-				num = 0;
+				count = 0;
 			}
-			int num2 = num - 1;
-			int num3 = 0;
-			if (num3 <= num2)
+			int bound = count - 1;
+			int i = 0;
+			if (i <= bound)
 			{
-				num2++;
+				bound++;
 				do
 				{
-					base.WriteStruct(this.Attribs[num3]);
-					num3++;
+					base.WriteStruct(this.Attribs[i]);
+					i++;
 				}
-				while (num3 != num2);
+				while (i != bound);
 			}
 		}
 
