@@ -125,14 +125,14 @@ namespace SBDC
 		}
 
 		/// <summary>
-		/// With RenegerateID true, the copy gets a new random ID, so it can be sent as a separate
+		/// With RegenerateID true, the copy gets a new random ID, so it can be sent as a separate
 		/// message.
 		/// </summary>
-		public TElDCBaseMessage Clone(bool RenegerateID)
+		public TElDCBaseMessage Clone(bool RegenerateID)
 		{
 			TElDCBaseMessage result;
 			TElDCBaseMessage res = this.Clone();
-			if (RenegerateID)
+			if (RegenerateID)
 			{
 				res.GenerateID();
 			}
