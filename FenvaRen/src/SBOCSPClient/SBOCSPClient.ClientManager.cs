@@ -43,14 +43,14 @@ public class TElFileOCSPClient : SBOCSPClient.TElOCSPClient
             FOnOCSPValidationNeeded(this, Self.URL, InStream, OutStream, ref Handled);
             if (!Handled)
             {
-                Result = 79878/* SB_OCSP_ERROR_NO_REPLY */;
+                Result = SBOCSPCommon.__Global.SB_OCSP_ERROR_NO_REPLY;
                 return Result;
             }
 
             SBUtils.Unit.SetLength(ref Reply, (int)OutStream.Length);
             if ((Reply != null ? Reply.Length : 0) == 0)
             {
-                Result = 79875/* SB_OCSP_ERROR_WRONG_DATA */;
+                Result = SBOCSPCommon.__Global.SB_OCSP_ERROR_WRONG_DATA;
                 return Result;
             }
 
