@@ -162,17 +162,17 @@ namespace SBUtils
    ((TElSharedResource) FListLock).WaitToWrite();
    try
    {
-    int tmp__chunked_fieldcount_1 = FList.Count - 1;
+    int loopEnd = FList.Count - 1;
     int i = 0;
-    if (i <= tmp__chunked_fieldcount_1)
+    if (i <= loopEnd)
     {
-     tmp__chunked_fieldcount_1 += 1;
+     loopEnd += 1;
      do
      {
       ((TElStandardGlobalLoggerEntry) FList[i]).Free();
       i += 1;
      }
-     while (i != tmp__chunked_fieldcount_1);
+     while (i != loopEnd);
     }
     FList.Clear();
    }
@@ -191,17 +191,17 @@ namespace SBUtils
    ((TElSharedResource) FListLock).WaitToWrite();
    try
    {
-    int tmp__chunked_fieldcount_2 = FList.Count - 1;
+    int loopEnd = FList.Count - 1;
     int i = 0;
-    if (i <= tmp__chunked_fieldcount_2)
+    if (i <= loopEnd)
     {
-     tmp__chunked_fieldcount_2 += 1;
+     loopEnd += 1;
      do
      {
       List.Add(FList[i]);
       i += 1;
      }
-     while (i != tmp__chunked_fieldcount_2);
+     while (i != loopEnd);
     }
     FList.Clear();
    }
@@ -796,17 +796,17 @@ public class TElIntegerArray: TSBDisposableBase
     // Initial capacity of 64 zeroed slots. Count starts at 0.
     __Global.SetLength(ref FArray, 64);
     {
-        int tmp__chunked_fieldcount_25 = (FArray != null ? FArray.Length : 0) - 1;
+        int loopEnd = (FArray != null ? FArray.Length : 0) - 1;
         int i = 0;
-        if (i <= tmp__chunked_fieldcount_25)
+        if (i <= loopEnd)
         {
-            tmp__chunked_fieldcount_25 += 1;
+            loopEnd += 1;
             do
             {
                 FArray[i] = 0;
                 i += 1;
             }
-            while (i != tmp__chunked_fieldcount_25);
+            while (i != loopEnd);
         }
     }
   }
@@ -823,20 +823,20 @@ public class TElIntegerArray: TSBDisposableBase
   /// </summary>
   public void Assign(TElIntegerArray Source)
   {
-   int tmp__chunked_fieldcount_26;
+   int loopEnd;
    int i;
    Clear();
-   tmp__chunked_fieldcount_26 = Source.Count - 1;
+   loopEnd = Source.Count - 1;
    i = 0;
-   if (i <= tmp__chunked_fieldcount_26)
+   if (i <= loopEnd)
    {
-    tmp__chunked_fieldcount_26++;
+    loopEnd++;
     do
     {
      Add(Source[i]);
      i++;
     }
-    while (i != tmp__chunked_fieldcount_26);
+    while (i != loopEnd);
    }
   }
   
@@ -850,26 +850,26 @@ public class TElIntegerArray: TSBDisposableBase
    // 64+32+32+32 = 160, which SelfTest checks.
    if (FCount + 1 > (FArray != null ? FArray.Length : 0))
    {
-       int tmp__chunked_fieldcount_25;
+       int loopEnd;
        int i;
        __Global.SetLength(ref FArray, (FArray != null ? FArray.Length : 0) + 32);
-    tmp__chunked_fieldcount_25 = (FArray != null ? FArray.Length : 0) - 1;
+    loopEnd = (FArray != null ? FArray.Length : 0) - 1;
     i = FCount;
-    if (i <= tmp__chunked_fieldcount_25)
+    if (i <= loopEnd)
     {
-     tmp__chunked_fieldcount_25++;
+     loopEnd++;
      do
      {
       FArray[i] = 0;
       i++;
      }
-     while (i != tmp__chunked_fieldcount_25);
+     while (i != loopEnd);
     }
    }
    FArray[FCount] = Value;
-   int tmp__chunked_fieldcount_26 = FCount;
+   int addedIndex = FCount;
    FCount++;
-   return tmp__chunked_fieldcount_26;
+   return addedIndex;
   }
   
   /// <summary>
@@ -878,23 +878,23 @@ public class TElIntegerArray: TSBDisposableBase
   /// </summary>
   public void RemoveAt(int Index)
   {
-   int tmp__chunked_fieldcount_27;
+   int loopEnd;
    int i;
    if (Index >= FCount || Index < 0)
    {
     throw new ESecureBlackboxError("Index out of bounds");
    }
-   tmp__chunked_fieldcount_27 = FCount - 2;
+   loopEnd = FCount - 2;
    i = Index;
-   if (i <= tmp__chunked_fieldcount_27)
+   if (i <= loopEnd)
    {
-    tmp__chunked_fieldcount_27++;
+    loopEnd++;
     do
     {
      FArray[i] = FArray[i + 1];
      i++;
     }
-    while (i != tmp__chunked_fieldcount_27);
+    while (i != loopEnd);
    }
    FArray[FCount - 1] = 0;
    FCount--;
@@ -906,17 +906,17 @@ public class TElIntegerArray: TSBDisposableBase
   public void Clear()
   {
    {
-       int tmp__chunked_fieldcount_25 = FCount - 1;
+       int loopEnd = FCount - 1;
        int i = 0;
-       if (i <= tmp__chunked_fieldcount_25)
+       if (i <= loopEnd)
        {
-           tmp__chunked_fieldcount_25 += 1;
+           loopEnd += 1;
            do
            {
                FArray[i] = 0;
                i += 1;
            }
-           while (i != tmp__chunked_fieldcount_25);
+           while (i != loopEnd);
        }
    }
    FCount = 0;
@@ -961,7 +961,7 @@ public class TElIntegerArray: TSBDisposableBase
     l = new TElIntegerArray();
     try
     {
-     int tmp__chunked_fieldcount_19;
+     int loopEnd;
      int i;
      CheckCondition(l.Count == 0, "Initial count non-zero");
      int v;
@@ -978,50 +978,50 @@ public class TElIntegerArray: TSBDisposableBase
      CheckCondition(l[0] == 9, "Remaining object bad after first object removed");
      l.RemoveAt(0);
      CheckCondition(l.Count == 0, "Count bad after second object removed");
-     tmp__chunked_fieldcount_19 = 135;
+     loopEnd = 135;
      i = 0;
-     if (i <= tmp__chunked_fieldcount_19)
+     if (i <= loopEnd)
      {
-      tmp__chunked_fieldcount_19++;
+      loopEnd++;
       do
       {
        l.Add(i + 1000);
        i++;
       }
-      while (i != tmp__chunked_fieldcount_19);
+      while (i != loopEnd);
      }
      CheckCondition((l.FArray != null ? l.FArray.Length : 0) == 160, "Bad array capacity after adding a big number of ints");
      CheckCondition(l.Count == 136, "Bad object count");
-     tmp__chunked_fieldcount_19 = 135;
+     loopEnd = 135;
      i = 0;
-     if (i <= tmp__chunked_fieldcount_19)
+     if (i <= loopEnd)
      {
-      tmp__chunked_fieldcount_19++;
+      loopEnd++;
       do
       {
        CheckCondition(l[i] == i + 1000, "Bad object value");
        i++;
       }
-      while (i != tmp__chunked_fieldcount_19);
+      while (i != loopEnd);
      }
-     tmp__chunked_fieldcount_19 = 11;
+     loopEnd = 11;
      i = 0;
-     if (i <= tmp__chunked_fieldcount_19)
+     if (i <= loopEnd)
      {
-      tmp__chunked_fieldcount_19++;
+      loopEnd++;
       do
       {
        // 12 removals from the end leave 124 items.
        l.RemoveAt(l.Count - 1);
        i++;
       }
-      while (i != tmp__chunked_fieldcount_19);
+      while (i != loopEnd);
      }
-     tmp__chunked_fieldcount_19 = 32;
+     loopEnd = 32;
      i = 0;
-     if (i <= tmp__chunked_fieldcount_19)
+     if (i <= loopEnd)
      {
-      tmp__chunked_fieldcount_19++;
+      loopEnd++;
       do
       {
        // 33 removals from the front leave 91 items, starting at value 1033. That is why the next
@@ -1029,20 +1029,20 @@ public class TElIntegerArray: TSBDisposableBase
        l.RemoveAt(0);
        i++;
       }
-      while (i != tmp__chunked_fieldcount_19);
+      while (i != loopEnd);
      }
      CheckCondition(l.Count == 91, "Count bad after batch removal");
-     tmp__chunked_fieldcount_19 = 90;
+     loopEnd = 90;
      i = 0;
-     if (i <= tmp__chunked_fieldcount_19)
+     if (i <= loopEnd)
      {
-      tmp__chunked_fieldcount_19++;
+      loopEnd++;
       do
       {
        CheckCondition(l[i] == i + 1000 + 33, "Bad object value");
        i++;
       }
-      while (i != tmp__chunked_fieldcount_19);
+      while (i != loopEnd);
      }
      result = true;
     }
