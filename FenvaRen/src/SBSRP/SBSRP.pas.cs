@@ -93,18 +93,18 @@ namespace SBSRP
 		
 		public void Load(string Data)
 		{
-			string[] Fiels = SBStrUtils.__Global.StringSplit(Data, '\x09');
-			if (Fiels.Length < 5)
+			string[] Fields = SBStrUtils.__Global.StringSplit(Data, '\x09');
+			if (Fields.Length < 5)
 				throw new ESecureBlackboxError("Invalid SRP verifier");
 			
-			FSalt = SBEncoding.__Global.Base64DecodeArray(Fiels[1]);
-			FPrime = SBEncoding.__Global.Base64DecodeArray(Fiels[2]);
-			FGenerator = SBEncoding.__Global.Base64DecodeArray(Fiels[3]);
-			FVerifier = SBEncoding.__Global.Base64DecodeArray(Fiels[4]);
+			FSalt = SBEncoding.__Global.Base64DecodeArray(Fields[1]);
+			FPrime = SBEncoding.__Global.Base64DecodeArray(Fields[2]);
+			FGenerator = SBEncoding.__Global.Base64DecodeArray(Fields[3]);
+			FVerifier = SBEncoding.__Global.Base64DecodeArray(Fields[4]);
 
 			if ((FSalt.Length < 20) || (FVerifier.Length < 128) || (FPrime.Length < 128))
 				throw new ESecureBlackboxError("SRP verifier is too short");
-			FUsername = Fiels[0];
+			FUsername = Fields[0];
 		}
 		
 		public void Load(string Username, byte[] Salt, byte[] Prime, byte[] Generator, byte[] Verifier)

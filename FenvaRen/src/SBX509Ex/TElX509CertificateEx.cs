@@ -730,11 +730,11 @@ namespace SBX509Ex
 
 			byte[] Algorithm = null;
 
-			int SArra = 0;
-			FGenPublicKeyAlgorithm.SaveToBuffer(ref Algorithm, ref SArra);
-			SBUtils.__Global.SetLength(ref Algorithm, SArra);
-			FGenPublicKeyAlgorithm.SaveToBuffer(ref Algorithm, ref SArra);
-			SBUtils.__Global.SetLength(ref Algorithm, SArra);
+			int AlgorithmSize = 0;
+			FGenPublicKeyAlgorithm.SaveToBuffer(ref Algorithm, ref AlgorithmSize);
+			SBUtils.__Global.SetLength(ref Algorithm, AlgorithmSize);
+			FGenPublicKeyAlgorithm.SaveToBuffer(ref Algorithm, ref AlgorithmSize);
+			SBUtils.__Global.SetLength(ref Algorithm, AlgorithmSize);
 
 			SBUtils.__Global.SetLength(ref PublicKey, 2);
 			PublicKey[0] = Algorithm;

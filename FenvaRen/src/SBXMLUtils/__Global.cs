@@ -569,7 +569,7 @@ namespace SBXMLUtils
             if (Element == null)
                 return Retval;
 
-            string Perfix = Element.GetCurrentNSURI(DefaultPrefix);
+            string DefaultPrefixURI = Element.GetCurrentNSURI(DefaultPrefix);
             string lName = SBStrUtils.__Global.StringToLowerInvariant(Name);
             try
             {
@@ -578,7 +578,7 @@ namespace SBXMLUtils
                 {
                     if ((Child.NodeType == 1) && (SBStrUtils.__Global.StringToLowerInvariant(Child.LocalName) == lName)
                         && ((Child.NamespaceURI == NamespaceURI) ||
-                             (((Perfix != null) ? Perfix.Length : 0) == 0) && (Child.Prefix == DefaultPrefix)))
+                             (((DefaultPrefixURI != null) ? DefaultPrefixURI.Length : 0) == 0) && (Child.Prefix == DefaultPrefix)))
                     {
                         Retval = Child as TElXMLDOMElement;
                         break;
@@ -589,7 +589,7 @@ namespace SBXMLUtils
             }
             finally
             {
-                SBUtils.__Global.ReleaseString(ref Perfix);
+                SBUtils.__Global.ReleaseString(ref DefaultPrefixURI);
                 SBUtils.__Global.ReleaseString(ref lName);
             }
 
