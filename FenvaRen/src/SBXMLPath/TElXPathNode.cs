@@ -1070,8 +1070,8 @@ public class TElXPathNode : TSBDisposableBase {
 		if (Node == null) {
 			result.m_bIsNaN = true;
 		} else {
-			result.m_sInt = ((Node as TElNumberNode) as TElNumberNode).Number.m_sInt;
-			result.m_sFraction = ((Node as TElNumberNode) as TElNumberNode).Number.m_sFraction;
+			result.m_sInt = (Node as TElNumberNode).Number.m_sInt;
+			result.m_sFraction = (Node as TElNumberNode).Number.m_sFraction;
 			
 			object tempObject = Node;
 			SBUtils.__Global.FreeAndNil(ref tempObject);
@@ -1222,22 +1222,22 @@ public class TElXPathNode : TSBDisposableBase {
 		
 		switch (m_iNodeType) {
 			case XPathNodeType.xpatUnionExpr: 
-				Result = ((this as TElUnionExprNode) as TElUnionExprNode).GetResList(List);
+				Result = (this as TElUnionExprNode).GetResList(List);
 				break;
 			case XPathNodeType.xpatPathExpr: 
-				Result = ((this as TElPathExprNode) as TElPathExprNode).GetResList(List);
+				Result = (this as TElPathExprNode).GetResList(List);
 				break;
 			case XPathNodeType.xpatFilterExpr: 
-				Result = ((this as TElFilterExprNode) as TElFilterExprNode).GetResList(List);
+				Result = (this as TElFilterExprNode).GetResList(List);
 				break;
 			case XPathNodeType.xpatAbsoluteLocationPath: 
-				Result = ((this as TElAbsoluteLocationPathNode) as TElAbsoluteLocationPathNode).GetResList(List);
+				Result = (this as TElAbsoluteLocationPathNode).GetResList(List);
 				break;
 			case XPathNodeType.xpatRelativeLocationPath: 
-				Result = ((this as TElRelativeLocationPathNode) as TElRelativeLocationPathNode).GetResList(List);
+				Result = (this as TElRelativeLocationPathNode).GetResList(List);
 				break;
 			case XPathNodeType.xpatPredicate: 
-				Result = ((this as TElPredicateNode) as TElPredicateNode).GetResList(List);
+				Result = (this as TElPredicateNode).GetResList(List);
 				break;
 			// A function call takes List[0] as its context node, so List must hold at least one
 			// element here. Every scalar output is freed, because only the node list is returned.
@@ -1247,7 +1247,7 @@ public class TElXPathNode : TSBDisposableBase {
 				TElBoolean BoolValue = null;
 				TElNumber DoubleValue = null;
 				
-				((this as TElFunctionCallNode) as TElFunctionCallNode).GetResult(List[0] as SBXMLCore.TElXMLDOMNode, List, ref iType, ref Result, ref BoolValue, ref DoubleValue, ref StathString);
+				(this as TElFunctionCallNode).GetResult(List[0] as SBXMLCore.TElXMLDOMNode, List, ref iType, ref Result, ref BoolValue, ref DoubleValue, ref StathString);
 				
 				object tempObject = BoolValue;
 				SBUtils.__Global.FreeAndNil(ref tempObject);
@@ -1275,16 +1275,16 @@ public class TElXPathNode : TSBDisposableBase {
 		
 		switch (m_iNodeType) {
 			case XPathNodeType.xpatAdditiveExpr: 
-				Result = ((this as TElAdditiveExprNode) as TElAdditiveExprNode).GetResNumber(Context, List);
+				Result = (this as TElAdditiveExprNode).GetResNumber(Context, List);
 				break;
 			case XPathNodeType.xpatMultiplicativeExpr: 
-				Result = ((this as TElMultiplicativeExprNode) as TElMultiplicativeExprNode).GetResNumber(Context, List);
+				Result = (this as TElMultiplicativeExprNode).GetResNumber(Context, List);
 				break;
 			case XPathNodeType.xpatUnaryExpr: 
-				Result = ((this as TElUnaryExprNode) as TElUnaryExprNode).GetResNumber(Context, List);
+				Result = (this as TElUnaryExprNode).GetResNumber(Context, List);
 				break;
 			case XPathNodeType.xpatNumber: 
-				Result = ((this as TElNumberNode) as TElNumberNode).GetResNumber();
+				Result = (this as TElNumberNode).GetResNumber();
 				break;
 			case XPathNodeType.xpatUnionExpr:
 			case XPathNodeType.xpatPathExpr:
@@ -1372,16 +1372,16 @@ public class TElXPathNode : TSBDisposableBase {
 		TElBoolean Result;
 		switch (m_iNodeType) {
 			case XPathNodeType.xpatOrExpr: 
-				Result = ((this as TElOrExprNode) as TElOrExprNode).GetResBoolean(Context, List);
+				Result = (this as TElOrExprNode).GetResBoolean(Context, List);
 				break;
 			case XPathNodeType.xpatAndExpr: 
-				Result = ((this as TElAndExprNode) as TElAndExprNode).GetResBoolean(Context, List);
+				Result = (this as TElAndExprNode).GetResBoolean(Context, List);
 				break;
 			case XPathNodeType.xpatEqualityExpr: 
-				Result = ((this as TElEqualityExprNode) as TElEqualityExprNode).GetResBoolean(Context, List);
+				Result = (this as TElEqualityExprNode).GetResBoolean(Context, List);
 				break;
 			case XPathNodeType.xpatRelationalExpr: 
-				Result = ((this as TElRelationalExprNode) as TElRelationalExprNode).GetResBoolean(Context, List);
+				Result = (this as TElRelationalExprNode).GetResBoolean(Context, List);
 				break;
 			case XPathNodeType.xpatUnionExpr:
 			case XPathNodeType.xpatPathExpr:
@@ -1467,7 +1467,7 @@ public class TElXPathNode : TSBDisposableBase {
 			case XPathNodeType.xpatLiteral: 
 				Result = new TElString();
 				Result.m_bIsNaN = false;
-				Result.m_sValue = Convert.ToString(((this as TElLiteralNode) as TElLiteralNode).sLiteral);
+				Result.m_sValue = Convert.ToString((this as TElLiteralNode).sLiteral);
 				break;
 			case XPathNodeType.xpatUnionExpr:
 			case XPathNodeType.xpatPathExpr:
@@ -1584,7 +1584,7 @@ public class TElXPathNode : TSBDisposableBase {
 			}
 			case XPathNodeType.xpatFunctionCall: 
 			{
-				((this as TElFunctionCallNode) as TElFunctionCallNode).GetResultLocal(Context, InList, ref iType, ref List, ref Boolean, ref Number, ref sString);
+				(this as TElFunctionCallNode).GetResultLocal(Context, InList, ref iType, ref List, ref Boolean, ref Number, ref sString);
 				break;
 			}
 			case XPathNodeType.xpatUnionExpr:
@@ -1608,7 +1608,7 @@ public class TElXPathNode : TSBDisposableBase {
 			}
 			case XPathNodeType.xpatVariableReference: 
 			{
-				((this as TElVariableReferenceNode) as TElVariableReferenceNode).GetResultLocal(Context, InList, ref iType, ref List, ref Boolean, ref Number, ref sString);
+				(this as TElVariableReferenceNode).GetResultLocal(Context, InList, ref iType, ref List, ref Boolean, ref Number, ref sString);
 				break;
 			}
 			default: 
