@@ -268,7 +268,7 @@ namespace SBUtils
    FList = (ArrayList) __tmpFList;
    object __tmpFListLock = FListLock;
    __Global.FreeAndNil(ref __tmpFListLock);
-   FListLock = (object) __tmpFListLock;
+   FListLock = __tmpFListLock;
    base.Destroy();
   }
   
