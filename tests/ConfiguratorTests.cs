@@ -18,7 +18,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The Configurator's jobs (JOBS.md CF1-CF11, LB2), from its start or from its main window with
+    /// What the Configurator does, from its start or from its main window with
     /// the page shown as the tree shows it, its buttons clicked.
     /// </summary>
     public class ConfiguratorTests
@@ -112,7 +112,7 @@ namespace Tests
             try
             {
                 // The window ConfigHelpers.ImportSettings runs for -h, shown here as a dialog: Mono
-                // runs one Application.Run per test process reliably, and CF1's start takes it.
+                // runs one Application.Run per test process reliably, and the program's start takes it.
                 using (ImportSettings importer = new ImportSettings(Config(), Config().InitVersions(ConfigScope.admin)))
                 {
                     var windows = Windows.Answer(() => importer.ShowDialog(),
@@ -389,7 +389,7 @@ namespace Tests
     }
 
     /// <summary>
-    /// The program's start (CF1) makes this test process the Configurator's single instance for
+    /// The program's start makes this test process the Configurator's single instance for
     /// good, so it runs after every other test (StartLast).
     /// </summary>
     [Collection(StartLast.Name)]

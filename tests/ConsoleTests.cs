@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The console's jobs SC1-SC4, SC8, SC9, SC11 and SC12 (JOBS.md), from its main window.</summary>
+    /// <summary>The console's administration, server settings, logging, event scripts, menus and configuration sync, from its main window.</summary>
     public class ConsoleTests
     {
         [Fact]

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The console's users, virtual folders and server access pages (SC5-SC7), from its main window.</summary>
+    /// <summary>The console's users, virtual folders and server access pages, from its main window.</summary>
     public class ConsoleUserTests
     {
         private static RSUserConfig User(RSServerConfig server, string name)

@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The Configurator's Manage Sites page (JOBS.md CF4) and its site settings window.
+    /// The Configurator's Manage Sites page and its site settings window.
     /// </summary>
     public class SiteTests
     {
