@@ -128,12 +128,12 @@ namespace FenvaRen
                 string path = Path.Combine(ConfigHelpers.GetInstallDir(), @"SchedulerData");
                 if (details.includeSettings)
                 {
-                    bool flag = false;
+                    bool settingsExported = false;
                     try
                     {
                         // The second argument is true for every scope except admin.
                         SettingsExporter.ExportAll(path, (this.m_configManager.Scope != ConfigScope.admin) ? true : false, "", this.m_configManager, null, this.logger, false, false, false, true, false);
-                        flag = true;
+                        settingsExported = true;
                     }
                     catch (Exception exception)
                     {
@@ -142,21 +142,21 @@ namespace FenvaRen
                     // If the export succeeded but copying it into the zip throws, the method
                     // returns at once: the temporary settings file is left on disk and no debug
                     // logs or listings are written.
-                    if (flag)
+                    if (settingsExported)
                     {
                         try
                         {
-                            using (FileStream stream2 = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                            using (FileStream settingsFile = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                             {
                                 ZipEntryFactory factory = new ZipEntryFactory();
                                 ZipEntry zeSource = factory.MakeFileEntry(path);
                                 stream.PutNextEntry(zeSource);
-                                CopyStream(stream2, stream, zeSource.Size);
+                                CopyStream(settingsFile, stream, zeSource.Size);
                             }
                         }
-                        catch (Exception exception2)
+                        catch (Exception exception)
                         {
-                            this.logger.Error((object) "Could not export schedulerdata with debug logs", exception2);
+                            this.logger.Error((object) "Could not export schedulerdata with debug logs", exception);
                             return;
                         }
                     }
@@ -170,7 +170,7 @@ namespace FenvaRen
                 }
                 // Entries use the file's last write time, and the name transformer flattens paths
                 // so that files from different folders do not collide inside the archive.
-                ZipEntryFactory factory2 = new ZipEntryFactory(ZipEntryFactory.TimeSetting.LastWriteTime) {
+                ZipEntryFactory logEntryFactory = new ZipEntryFactory(ZipEntryFactory.TimeSetting.LastWriteTime) {
                     NameTransform = new NameTransformer()
                 };
                 // config.xml files are added only when settings are included, the same choice that
@@ -182,14 +182,14 @@ namespace FenvaRen
                 {
                     string installDir = ConfigHelpers.GetInstallDir();
                     form.Status = "Listing ProgramData";
-                    this.SaveListing(Path.Combine(installDir, "ProgramData"), stream, factory2, includeConfigXML, details.selectedDates, form);
+                    this.SaveListing(Path.Combine(installDir, "ProgramData"), stream, logEntryFactory, includeConfigXML, details.selectedDates, form);
                     form.Status = "Listing UserData";
-                    this.SaveListing(Path.Combine(installDir, "UserData"), stream, factory2, includeConfigXML, details.selectedDates, form);
+                    this.SaveListing(Path.Combine(installDir, "UserData"), stream, logEntryFactory, includeConfigXML, details.selectedDates, form);
                 }
                 else
                 {
                     form.Status = "Listing " + this.m_configManager.AppDataDir;
-                    this.SaveListing(this.m_configManager.AppDataDir, stream, factory2, includeConfigXML, details.selectedDates, form);
+                    this.SaveListing(this.m_configManager.AppDataDir, stream, logEntryFactory, includeConfigXML, details.selectedDates, form);
                 }
             }
         }
@@ -236,9 +236,9 @@ namespace FenvaRen
                     }
                 }
             }
-            catch (Exception exception2)
+            catch (Exception exception)
             {
-                MessageBoxEx.Show(this, "Could not export logs\r\n" + exception2.Message, this.strProgramTitle);
+                MessageBoxEx.Show(this, "Could not export logs\r\n" + exception.Message, this.strProgramTitle);
             }
         }
 
@@ -262,41 +262,41 @@ namespace FenvaRen
                 {
                     selectedDates.Add(DateTime.Parse(item.Text));
                 }
-                List<string> list = new List<string>();
+                List<string> debugFolders = new List<string>();
                 if (this.m_FTPRegistry.Scope == ConfigScope.admin)
                 {
-                    list.Add(this.m_FTPRegistry.GetSystemFilePath("Debug", ""));
-                    foreach (string str in Directory.GetDirectories(this.m_FTPRegistry.UserDataDir))
+                    debugFolders.Add(this.m_FTPRegistry.GetSystemFilePath("Debug", ""));
+                    foreach (string userFolder in Directory.GetDirectories(this.m_FTPRegistry.UserDataDir))
                     {
-                        string path = Path.Combine(str, "Debug");
+                        string path = Path.Combine(userFolder, "Debug");
                         if (Directory.Exists(path))
                         {
-                            list.Add(path);
+                            debugFolders.Add(path);
                         }
                     }
                 }
                 else
                 {
-                    list.Add(this.m_FTPRegistry.GetStoreFilePath("Debug", ""));
+                    debugFolders.Add(this.m_FTPRegistry.GetStoreFilePath("Debug", ""));
                 }
                 // This records, for each selected day, the total size of the files that could not
                 // be deleted, so that day's row can stay in the list with its new size.
                 Dictionary<DateTime, long> remainingSizes = new Dictionary<DateTime, long>();
-                foreach (string str2 in list)
+                foreach (string debugFolder in debugFolders)
                 {
-                    foreach (string str3 in Directory.GetFiles(str2))
+                    foreach (string file in Directory.GetFiles(debugFolder))
                     {
                         try
                         {
-                            FileInfo info = new FileInfo(str3);
+                            FileInfo info = new FileInfo(file);
                             DateTime debugFileDate = this.GetDebugFileDate(info);
                             if (selectedDates.Contains(debugFileDate))
                             {
                                 try
                                 {
-                                    // str3 is already a full path from GetFiles, so Combine
+                                    // file is already a full path from GetFiles, so Combine
                                     // returns it unchanged.
-                                    File.Delete(Path.Combine(str2, str3));
+                                    File.Delete(Path.Combine(debugFolder, file));
                                 }
                                 catch
                                 {
@@ -616,7 +616,7 @@ namespace FenvaRen
 
         private void LoadSettings()
         {
-            int exceptionValue;
+            int pruneDays;
             this.ScriptLog_textBox.Text = this.m_FTPRegistry.Read<string>("ScriptLogName", "Robo-FTP_Script.log");
             if (this.ScriptLog_textBox.Text == "")
             {
@@ -659,9 +659,9 @@ namespace FenvaRen
                 // Stored 0 or -1 (missing) falls back to the "4 days" default; 365 maps to "1
                 // year". Any other value becomes "N days", and if that text is not in the list,
                 // FindString returns -1 and nothing is selected.
-                exceptionValue = this.m_FTPRegistry.Read<int>("DebugLogPruneDays", -1);
+                pruneDays = this.m_FTPRegistry.Read<int>("DebugLogPruneDays", -1);
                 string str = "4 days";
-                switch (exceptionValue)
+                switch (pruneDays)
                 {
                     case 1:
                         str = "1 day";
@@ -676,7 +676,7 @@ namespace FenvaRen
                         break;
 
                     default:
-                        str = exceptionValue.ToString() + " days";
+                        str = pruneDays.ToString() + " days";
                         break;
                 }
                 this.comboBoxPruneDays.SelectedIndex = this.comboBoxPruneDays.FindString(str);
@@ -684,26 +684,26 @@ namespace FenvaRen
             catch
             {
             }
-            List<string> list = new List<string>();
+            List<string> debugFolders = new List<string>();
             ConfigHelpers.Prune();
             if (this.m_FTPRegistry.Scope == ConfigScope.admin)
             {
-                list.Add(this.m_FTPRegistry.GetSystemFilePath("Debug", ""));
-                foreach (string str2 in Directory.GetDirectories(this.m_FTPRegistry.UserDataDir))
+                debugFolders.Add(this.m_FTPRegistry.GetSystemFilePath("Debug", ""));
+                foreach (string userFolder in Directory.GetDirectories(this.m_FTPRegistry.UserDataDir))
                 {
-                    string path = Path.Combine(str2, "Debug");
+                    string path = Path.Combine(userFolder, "Debug");
                     if (Directory.Exists(path))
                     {
-                        list.Add(path);
+                        debugFolders.Add(path);
                     }
                 }
-                // list[0] is always the system Debug folder here; it is created so that later runs
+                // debugFolders[0] is always the system Debug folder here; it is created so that later runs
                 // find it.
-                if (!Directory.Exists(list[0]))
+                if (!Directory.Exists(debugFolders[0]))
                 {
                     try
                     {
-                        Directory.CreateDirectory(list[0]);
+                        Directory.CreateDirectory(debugFolders[0]);
                     }
                     catch
                     {
@@ -716,28 +716,28 @@ namespace FenvaRen
                 this.checkBoxExtraDebug.Enabled = false;
                 this.labelKeepFiles.Enabled = false;
                 this.comboBoxPruneDays.Enabled = false;
-                list.Add(this.m_FTPRegistry.GetStoreFilePath("Debug", ""));
+                debugFolders.Add(this.m_FTPRegistry.GetStoreFilePath("Debug", ""));
             }
-            Dictionary<DateTime, long> dictionary = new Dictionary<DateTime, long>();
-            foreach (string str3 in list)
+            Dictionary<DateTime, long> daySizes = new Dictionary<DateTime, long>();
+            foreach (string debugFolder in debugFolders)
             {
-                foreach (string str4 in Directory.GetFiles(str3))
+                foreach (string file in Directory.GetFiles(debugFolder))
                 {
-                    FileInfo info = new FileInfo(str4);
+                    FileInfo info = new FileInfo(file);
                     DateTime debugFileDate = this.GetDebugFileDate(info);
-                    if (dictionary.ContainsKey(debugFileDate))
+                    if (daySizes.ContainsKey(debugFileDate))
                     {
-                        dictionary[debugFileDate] = dictionary[debugFileDate] + info.Length;
+                        daySizes[debugFileDate] = daySizes[debugFileDate] + info.Length;
                     }
                     else
                     {
-                        dictionary.Add(debugFileDate, info.Length);
+                        daySizes.Add(debugFileDate, info.Length);
                     }
                 }
                 // The clear and refill run inside the loop over folders, but the dictionary keeps
                 // adding up across folders, so the final pass shows the totals for all of them.
                 this.listViewDebugLogs.Items.Clear();
-                foreach (KeyValuePair<DateTime, long> pair in dictionary)
+                foreach (KeyValuePair<DateTime, long> pair in daySizes)
                 {
                     this.listViewDebugLogs.Items.Add(new ListViewItem(new string[] { pair.Key.ToString("yyyy'-'MM'-'dd"), pair.Value.ToString() }));
                 }
@@ -755,13 +755,13 @@ namespace FenvaRen
                     // Only today's row is preselected, so Export and Delete are enabled only when
                     // a log for today exists.
                     DateTime now = DateTime.Now;
-                    string text = now.ToString("yyyy'-'MM'-'dd");
-                    ListViewItem item2 = this.listViewDebugLogs.FindItemWithText(text);
-                    if (item2 != null)
+                    string today = now.ToString("yyyy'-'MM'-'dd");
+                    ListViewItem todayItem = this.listViewDebugLogs.FindItemWithText(today);
+                    if (todayItem != null)
                     {
-                        item2.Selected = true;
+                        todayItem.Selected = true;
                     }
-                    if (item2 != null)
+                    if (todayItem != null)
                     {
                         this.buttonDeleteDebug.Enabled = true;
                         this.buttonExportDebug.Enabled = true;
@@ -917,9 +917,9 @@ namespace FenvaRen
         {
             try
             {
-                foreach (string str in Directory.GetDirectories(path))
+                foreach (string subfolder in Directory.GetDirectories(path))
                 {
-                    this.PrintListing(str, stream, zip, zef, exportConfig, selectedDates, form);
+                    this.PrintListing(subfolder, stream, zip, zef, exportConfig, selectedDates, form);
                 }
             }
             catch (Exception exception)
@@ -931,14 +931,14 @@ namespace FenvaRen
             }
             try
             {
-                foreach (string str2 in Directory.GetFiles(path))
+                foreach (string file in Directory.GetFiles(path))
                 {
                     try
                     {
-                        FileInfo info = new FileInfo(str2);
+                        FileInfo info = new FileInfo(file);
                         // Spaces in the timestamps become underscores so that each column stays
                         // one whitespace-free token in the fixed-width line.
-                        object[] args = new object[] { info.CreationTime.ToString().Replace(" ", "_"), info.LastWriteTime.ToString().Replace(" ", "_"), info.Length, str2 };
+                        object[] args = new object[] { info.CreationTime.ToString().Replace(" ", "_"), info.LastWriteTime.ToString().Replace(" ", "_"), info.Length, file };
                         stream.Write(string.Format("{0,-26} {1,-26} {2,-10} {3}\r\n", args));
                         if (Path.GetFileName(path) == "Debug")
                         {
@@ -948,7 +948,7 @@ namespace FenvaRen
                             Regex regex = new Regex("[0-9]{4}-[0-9]{2}-[0-9]{2}");
                             DateTime lastWriteTime = info.LastWriteTime;
                             DateTime date = lastWriteTime.Date;
-                            Match match = regex.Match(str2);
+                            Match match = regex.Match(file);
                             if (match.Success)
                             {
                                 DateTimeFormatInfo format = new CultureInfo("en-US", false).DateTimeFormat;
@@ -959,51 +959,51 @@ namespace FenvaRen
                             {
                                 try
                                 {
-                                    using (FileStream stream2 = new FileStream(str2, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                                    using (FileStream logFile = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                                     {
-                                        ZipEntry entry = zef.MakeFileEntry(str2);
+                                        ZipEntry entry = zef.MakeFileEntry(file);
                                         form.Status = "Storing " + entry.Name;
                                         zip.PutNextEntry(entry);
-                                        CopyStream(stream2, zip, entry.Size);
+                                        CopyStream(logFile, zip, entry.Size);
                                     }
                                 }
-                                catch (Exception exception2)
+                                catch (Exception exception)
                                 {
-                                    stream.Write(exception2.Message + " Cannot open " + str2);
+                                    stream.Write(exception.Message + " Cannot open " + file);
                                     // If one selected file cannot be opened, the walk moves on to
                                     // the next file in this folder.
                                     continue;
                                 }
                             }
                         }
-                        else if (exportConfig && Path.GetFileName(str2) == "config.xml")
+                        else if (exportConfig && Path.GetFileName(file) == "config.xml")
                         {
                             try
                             {
-                                using (FileStream stream3 = new FileStream(str2, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                                using (FileStream configFile = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                                 {
-                                    ZipEntry entry2 = zef.MakeFileEntry(str2);
-                                    form.Status = "Storing " + entry2.Name;
-                                    zip.PutNextEntry(entry2);
-                                    CopyStream(stream3, zip, entry2.Size);
+                                    ZipEntry configEntry = zef.MakeFileEntry(file);
+                                    form.Status = "Storing " + configEntry.Name;
+                                    zip.PutNextEntry(configEntry);
+                                    CopyStream(configFile, zip, configEntry.Size);
                                 }
                             }
-                            catch (Exception exception3)
+                            catch (Exception exception)
                             {
-                                stream.Write(exception3.Message + " Cannot open " + str2);
+                                stream.Write(exception.Message + " Cannot open " + file);
                                 return;
                             }
                         }
                     }
-                    catch (Exception exception4)
+                    catch (Exception exception)
                     {
-                        stream.Write(exception4.Message + " Cannot get attributes of " + str2);
+                        stream.Write(exception.Message + " Cannot get attributes of " + file);
                     }
                 }
             }
-            catch (Exception exception5)
+            catch (Exception exception)
             {
-                stream.Write(exception5.Message + " Cannot list contents of " + path);
+                stream.Write(exception.Message + " Cannot list contents of " + path);
             }
         }
 
