@@ -80,12 +80,12 @@ namespace FenvaRen
             byte[] buffer = new byte[0x8000];
             // Math.Min keeps the count within int range even when the byte total is larger than
             // int.MaxValue.
-            int count = Convert.ToInt32(Math.Min(bytes, (long) 0x8000L));
+            int count = Convert.ToInt32(Math.Min(bytes, 0x8000L));
             while ((bytes > 0L) && ((count = input.Read(buffer, 0, count)) > 0))
             {
                 output.Write(buffer, 0, count);
                 bytes -= count;
-                count = Convert.ToInt32(Math.Min(bytes, (long) 0x8000L));
+                count = Convert.ToInt32(Math.Min(bytes, 0x8000L));
             }
         }
 
@@ -132,12 +132,12 @@ namespace FenvaRen
                     try
                     {
                         // The second argument is true for every scope except admin.
-                        SettingsExporter.ExportAll(path, (this.m_configManager.Scope != ConfigScope.admin) ? true : false, "", this.m_configManager, null, this.logger, false, false, false, true, false);
+                        SettingsExporter.ExportAll(path, this.m_configManager.Scope != ConfigScope.admin, "", this.m_configManager, null, this.logger, false, false, false, true, false);
                         settingsExported = true;
                     }
                     catch (Exception exception)
                     {
-                        this.logger.Error((object) "Could not export settings with debug logs", exception);
+                        this.logger.Error("Could not export settings with debug logs", exception);
                     }
                     // If the export succeeded but copying it into the zip throws, the method
                     // returns at once: the temporary settings file is left on disk and no debug
@@ -156,13 +156,13 @@ namespace FenvaRen
                         }
                         catch (Exception exception)
                         {
-                            this.logger.Error((object) "Could not export schedulerdata with debug logs", exception);
+                            this.logger.Error("Could not export schedulerdata with debug logs", exception);
                             return;
                         }
                     }
                     else
                     {
-                        this.logger.Error((object) "Could not export schedulerdata with debug logs - export failed");
+                        this.logger.Error("Could not export schedulerdata with debug logs - export failed");
                     }
                     // The settings file is deleted whether or not the export succeeded, as long as
                     // the copy did not throw.
@@ -231,7 +231,7 @@ namespace FenvaRen
                     }
                     catch (Exception exception)
                     {
-                        this.logger.Error((object) "exporting debug log failed...", exception);
+                        this.logger.Error("exporting debug log failed...", exception);
                         MessageBox.Show(this, exception.Message, this.strProgramTitle, MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     }
                 }
