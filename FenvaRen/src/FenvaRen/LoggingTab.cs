@@ -206,8 +206,7 @@ namespace FenvaRen
                 SaveFileDialog dialog = new SaveFileDialog {
                     RestoreDirectory = true
                 };
-                DateTime now = DateTime.Now;
-                dialog.FileName = string.Format("debug-export-{0}{1}", now.ToString("yyyy'-'MM'-'dd"), this.checkBoxExportIncludeSettings.Checked ? "-settings.rlz" : ".rlz");
+                dialog.FileName = string.Format("debug-export-{0}{1}", DateTime.Now.ToString("yyyy'-'MM'-'dd"), this.checkBoxExportIncludeSettings.Checked ? "-settings.rlz" : ".rlz");
                 dialog.Filter = "Robo debug log (*.rlz)|*.rlz|All files (*.*)|*.*";
                 if (dialog.ShowDialog() == DialogResult.OK)
                 {
@@ -344,8 +343,7 @@ namespace FenvaRen
         /// </summary>
         private DateTime GetDebugFileDate(FileInfo info)
         {
-            DateTime lastWriteTime = info.LastWriteTime;
-            DateTime date = lastWriteTime.Date;
+            DateTime date = info.LastWriteTime.Date;
             Match match = this.regex.Match(info.FullName);
             if (match.Success)
             {
@@ -754,8 +752,7 @@ namespace FenvaRen
                     }
                     // Only today's row is preselected, so Export and Delete are enabled only when
                     // a log for today exists.
-                    DateTime now = DateTime.Now;
-                    string today = now.ToString("yyyy'-'MM'-'dd");
+                    string today = DateTime.Now.ToString("yyyy'-'MM'-'dd");
                     ListViewItem todayItem = this.listViewDebugLogs.FindItemWithText(today);
                     if (todayItem != null)
                     {
@@ -946,8 +943,7 @@ namespace FenvaRen
                             // using the same rule as GetDebugFileDate, so the export picks the
                             // same days that the list shows.
                             Regex regex = new Regex("[0-9]{4}-[0-9]{2}-[0-9]{2}");
-                            DateTime lastWriteTime = info.LastWriteTime;
-                            DateTime date = lastWriteTime.Date;
+                            DateTime date = info.LastWriteTime.Date;
                             Match match = regex.Match(file);
                             if (match.Success)
                             {
