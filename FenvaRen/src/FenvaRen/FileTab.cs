@@ -217,17 +217,17 @@ namespace FenvaRen
             dlg.Title = "Locate Default Script File";
             try
             {
-                string madeupname = ProcessUtils.GetUserDocumentsDir() + "\\Scripts";
-                string madeupname2 = m_Registry.GetSystemFilePath("Scripts", "");
-                dlg.CustomPlaces.Add(madeupname);
-                dlg.CustomPlaces.Add(madeupname2);
+                string userScriptsDir = ProcessUtils.GetUserDocumentsDir() + "\\Scripts";
+                string systemScriptsDir = m_Registry.GetSystemFilePath("Scripts", "");
+                dlg.CustomPlaces.Add(userScriptsDir);
+                dlg.CustomPlaces.Add(systemScriptsDir);
                 if (m_Registry.Scope == ConfigScope.admin)
                 {
-                    dlg.InitialDirectory = madeupname2;
+                    dlg.InitialDirectory = systemScriptsDir;
                 }
                 else
                 {
-                    dlg.InitialDirectory = madeupname;
+                    dlg.InitialDirectory = userScriptsDir;
                 }
             }
             catch

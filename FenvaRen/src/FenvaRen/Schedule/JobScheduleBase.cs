@@ -55,7 +55,7 @@ namespace FenvaRen.Schedule
 
     public static JobScheduleBase Deserialize(string schedule)
     {
-      XmlSerializer xmlminiLoganPlugin = new XmlSerializer(typeof(JobScheduleBase));
+      XmlSerializer serializer = new XmlSerializer(typeof(JobScheduleBase));
       TextReader reader = new StringReader(schedule);
       XmlReaderSettings settings = new XmlReaderSettings();
       // DTDs are refused and no resolver is set, so the stored text cannot pull in outside
@@ -64,7 +64,7 @@ namespace FenvaRen.Schedule
       settings.XmlResolver = null;
       XmlReader xmlReader = XmlReader.Create(reader, settings);
 
-      return xmlminiLoganPlugin.Deserialize(xmlReader) as JobScheduleBase;
+      return serializer.Deserialize(xmlReader) as JobScheduleBase;
     }
 
     /// <summary>
