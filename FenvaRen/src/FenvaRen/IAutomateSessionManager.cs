@@ -74,8 +74,8 @@ namespace FenvaRen
 				{
 					if (bThrow)
 					{
-						string errMessge = RoboGetVariable("%lasterrormsg", "Unknown Error!");
-						throw new System.Exception(errMessge );
+						string errMessage = RoboGetVariable("%lasterrormsg", "Unknown Error!");
+						throw new System.Exception(errMessage );
 					}
 				}
 				else if ( commErr == -5 )

@@ -96,13 +96,13 @@ namespace FenvaRen
                 publicKeysMsg = "Public Keys Imported:\n";
                 for (int index = 0; index < ring.PublicCount; index++)
                 {
-                    string pubicKeyName = "";
+                    string publicKeyName = "";
                     var userID = ring[index].get_UserIDs(0);
                     if (userID != null)
                     {
-                        pubicKeyName = userID.Name;
+                        publicKeyName = userID.Name;
                     }
-                    publicKeysMsg = publicKeysMsg + pubicKeyName + "\n";
+                    publicKeysMsg = publicKeysMsg + publicKeyName + "\n";
 
                     if (results != null)
                     {

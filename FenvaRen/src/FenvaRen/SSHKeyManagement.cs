@@ -111,13 +111,13 @@ namespace FenvaRen
             }
 
             byte[] dataBytes = new byte[16];
-            SBTypes.TMessageDigest128 fingerrint = key.FingerprintMD5;
+            SBTypes.TMessageDigest128 fingerprint = key.FingerprintMD5;
             // Each of the four words A to D fills 4 bytes in the machine's byte order, giving the
             // 16-byte digest.
-            Buffer.BlockCopy(BitConverter.GetBytes(fingerrint.A), 0, dataBytes, 0, 4);
-            Buffer.BlockCopy(BitConverter.GetBytes(fingerrint.B), 0, dataBytes, 4, 4);
-            Buffer.BlockCopy(BitConverter.GetBytes(fingerrint.C), 0, dataBytes, 8, 4);
-            Buffer.BlockCopy(BitConverter.GetBytes(fingerrint.D), 0, dataBytes, 12, 4);
+            Buffer.BlockCopy(BitConverter.GetBytes(fingerprint.A), 0, dataBytes, 0, 4);
+            Buffer.BlockCopy(BitConverter.GetBytes(fingerprint.B), 0, dataBytes, 4, 4);
+            Buffer.BlockCopy(BitConverter.GetBytes(fingerprint.C), 0, dataBytes, 8, 4);
+            Buffer.BlockCopy(BitConverter.GetBytes(fingerprint.D), 0, dataBytes, 12, 4);
 
             // UrlTokenEncode uses '-' and '_' instead of '+' and '/', drops the '=' padding and
             // appends the padding count. So 16 bytes become 22 characters plus "2".

@@ -34,9 +34,9 @@ namespace FenvaRen
             SBSSHKeyStorage.TElSSHKey sshKey = new SBSSHKeyStorage.TElSSHKey();
             
             string password = "";
-            bool bPasswordAccessAllowd = false;            
+            bool bPasswordAccessAllowed = false;            
             
-            password = SSHRegistry.ReadPassword("", filename, out bPasswordAccessAllowd);
+            password = SSHRegistry.ReadPassword("", filename, out bPasswordAccessAllowed);
 
             int res = sshKey.LoadPrivateKey(realFilename, password);
 
@@ -63,7 +63,7 @@ namespace FenvaRen
                 string BitString = sshKey.Bits + " bits";
 
                 res = -1;
-                SSHKeysProperties sshProp = new SSHKeysProperties(AlgoString, FingerPrint, BitString, password, bPasswordAccessAllowd);
+                SSHKeysProperties sshProp = new SSHKeysProperties(AlgoString, FingerPrint, BitString, password, bPasswordAccessAllowed);
 
                 // Each failed attempt replaces the dialog with one showing the load result code,
                 // so the loop shows that error next. Cancel or closing the form ends it without
@@ -86,7 +86,7 @@ namespace FenvaRen
                     }
                     else
                     {
-                        sshProp = new SSHKeysProperties("", "Could not load key", "With provided password!(" + res + ")", password, bPasswordAccessAllowd);
+                        sshProp = new SSHKeysProperties("", "Could not load key", "With provided password!(" + res + ")", password, bPasswordAccessAllowed);
                         logger.ErrorFormat("Failed to load key from {0} with new password({1}", realFilename, res);
                     }
                 }
@@ -94,7 +94,7 @@ namespace FenvaRen
             else
             {
                 logger.ErrorFormat("Failed to load key from {0}", realFilename, res);
-                SSHKeysProperties sshProp = new SSHKeysProperties("", "", "Could not load key!(" + res + ")", password, bPasswordAccessAllowd);                
+                SSHKeysProperties sshProp = new SSHKeysProperties("", "", "Could not load key!(" + res + ")", password, bPasswordAccessAllowed);                
 
                 // When the stored passphrase fails, the loop also ends if OK is pressed with the
                 // passphrase unchanged.
@@ -111,7 +111,7 @@ namespace FenvaRen
                     }
                     else
                     {
-                        sshProp = new SSHKeysProperties("", "Could not load key", "With provided password!(" + res + ")", password, bPasswordAccessAllowd);                        
+                        sshProp = new SSHKeysProperties("", "Could not load key", "With provided password!(" + res + ")", password, bPasswordAccessAllowed);                        
                         logger.ErrorFormat("Failed to load key from {0} with new password({1}", realFilename, res);
                     }
                 }
