@@ -1,8 +1,7 @@
 namespace FenvaRen
 {
     /// <summary>
-    /// The member of IConfigManager that takes ImportSettingsResults, apart so the rest of the
-    /// interface builds while ImportSettingsResults does not.
+    /// The member of IConfigManager that takes ImportSettingsResults.
     /// </summary>
     public partial interface IConfigManager
     {

@@ -1,8 +1,8 @@
 namespace FenvaRen
 {
     /// <summary>
-    /// The members of ProcessUtils that use the configuration store, apart so the rest builds
-    /// while ConfigHelpers and RoboXMLConfig do not.
+    /// The members of ProcessUtils that use the configuration store (ConfigHelpers and
+    /// RoboXMLConfig).
     /// </summary>
     public static partial class ProcessUtils
     {
