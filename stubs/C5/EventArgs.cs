@@ -1,5 +1,5 @@
 // Stand-in for the C5 collection library's event argument types that the bundled C5 files name
-// (ICollection.cs) but the commit does not hold.
+// (ICollection.cs) but that are not bundled with them.
 using System;
 
 namespace C5

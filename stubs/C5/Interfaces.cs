@@ -1,5 +1,5 @@
 // Stand-in for the C5 collection library's base interfaces that the bundled C5 files derive from
-// (IDirectedCollectionValue.cs, ISequenced.cs) but the commit does not hold. No code calls their
+// (IDirectedCollectionValue.cs, ISequenced.cs) but that are not bundled with them. No code calls their
 // members, so they declare none.
 using System.Collections.Generic;
 

@@ -1,6 +1,6 @@
 // Stand-in for the Windows object picker dialog (IDsObjectPicker, COM), which FenvaRen's
 // DirectoryObjectPicker interop types describe but which cannot be had here; the console's AD object
-// picker is the same dialog. Plain: a small window that asks for the object name the way that dialog's
+// picker is the same dialog. Here it is a small window that asks for the object name the way that dialog's
 // "Enter the object name" box does: "name" (this computer), "DOMAIN\name" or "name@domain".
 using System;
 using System.Drawing;

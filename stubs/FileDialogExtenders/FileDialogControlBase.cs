@@ -1,5 +1,5 @@
 // Stand-in for FileDialogExtenders (a control added to the Windows file dialog), which cannot be had.
-// Plain: the file dialog is shown first, then the control in a window of its own with OK and Cancel.
+// Here the file dialog is shown first, then the control in a window of its own with OK and Cancel.
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;

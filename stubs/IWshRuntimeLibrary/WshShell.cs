@@ -1,5 +1,5 @@
 // Stand-in for the Windows Script Host shell object (IWshRuntimeLibrary), which cannot be had.
-// Plain: CreateShortcut gives a shortcut whose Save writes its fields to the named file as text.
+// Here CreateShortcut gives a shortcut whose Save writes its fields to the named file as text.
 using System.IO;
 
 namespace IWshRuntimeLibrary

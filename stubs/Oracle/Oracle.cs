@@ -1,5 +1,5 @@
 // Stand-in for Oracle's ADO.NET client (Oracle.ManagedDataAccess), which is not served for net48 and
-// has no database to reach here. Plain: only the types DataStore's Oracle insert names; no provider
+// has no database to reach here. It holds only the types DataStore's Oracle insert names; no provider
 // is registered, so no command of this type is ever made.
 using System.Data;
 using System.Data.Common;

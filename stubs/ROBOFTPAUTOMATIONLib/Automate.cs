@@ -1,5 +1,5 @@
 // Stand-in for the product's automation COM server (ROBOFTPAUTOMATIONLib), which drives the
-// Robo-FTP client program; neither is on this machine. Plain: a session cannot be started, so
+// Robo-FTP client program; neither is on this machine. A session cannot be started here, so
 // RoboStartSession answers with an error code and callers report that no session could be made.
 namespace ROBOFTPAUTOMATIONLib
 {
