@@ -337,7 +337,7 @@ namespace FenvaRen
             int loadRes = key.LoadPrivateKey(strKeyFile, strKeyPassphrase);
 
             // Possible openssl encrypted DSA key
-            if (loadRes == 3338 || loadRes == 3333)
+            if (loadRes == SBSSHKeyStorage.__Global.SB_ERROR_SSH_KEYS_UNSUPPORTED_PEM_ALGORITHM || loadRes == SBSSHKeyStorage.__Global.SB_ERROR_SSH_KEYS_UNSUPPORTED_ALGORITHM)
             {
                 // These two load results send the file through openssl, which rewrites it to a
                 // temporary file encrypted with the same passphrase. DSA is tried first, then RSA.
