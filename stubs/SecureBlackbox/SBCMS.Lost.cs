@@ -1,6 +1,6 @@
 // Replacement for lost members of the crypto library's SBCMS unit: the signer-attributes and signature-policy-store
 // properties (their encoded values kept as given), and the parts of TElCMSSignature the rest of the unit calls but
-// the commit lacks: progress and cancellation, local signing around SignSubject, the signing-certificate attribute,
+// the bundled code lacks: progress and cancellation, local signing around SignSubject, the signing-certificate attribute,
 // writing the unsigned attributes back (the inverse of how the constructor reads them), certificate values, basic
 // signature validation, and the content decryption of TElSignedAndEnvelopedCMSMessage.
 using System;

@@ -1,7 +1,7 @@
 // Lost half of SBGSSAPI.TElGSSAPIMechanism (GSS-API through a native GSS library): loading the
 // library named by LibraryName and binding its entry points (gss_* names of RFC 2744), listing its
 // mechanisms, credentials, the initiator's security context, and release. The library (and Kernel32's
-// LoadLibrary the unit declares) is Windows'; elsewhere the first call fails, which no job makes.
+// LoadLibrary the unit declares) is Windows'; elsewhere the first call fails, and nothing the programs do calls it there.
 using System;
 using System.Runtime.InteropServices;
 

@@ -1,6 +1,6 @@
 // Lost part of SBHIDWin (HID devices on Windows): device enumeration, open, read and write with a
 // timeout, capabilities, and the hid.dll / setupapi.dll / kernel32.dll calls they make (HIDModule).
-// The native libraries are Windows' own; elsewhere the first call fails, which no job of the programs makes.
+// The native libraries are Windows' own; elsewhere the first call fails, and nothing the programs do calls it there.
 using System;
 using System.Runtime.InteropServices;
 using System.Security;

@@ -1,6 +1,6 @@
 // The unit class of SBSSPI (Windows SSPI records), which its Unit class derives from, and the lost
 // SecurityFunctions: the secur32.dll calls of an SSPI client conversation (NTLM, Negotiate, Digest).
-// The DLL is Windows' own; elsewhere the first call fails, which no job of the programs makes.
+// The DLL is Windows' own; elsewhere the first call fails, and nothing the programs do calls it there.
 using System;
 using System.Runtime.InteropServices;
 

@@ -1,6 +1,6 @@
 // Replacement for the missing part of the crypto library's SBUtils unit (written from its callers): the unit
 // functions (__Global: arrays, byte order, strings, dates, the licence functions), the disposable base
-// classes, the common delegates and enums. Licence functions: no key is ever accepted (see GUIDE "Licences").
+// classes, the common delegates and enums. Licence functions: no key is ever accepted, so every licence check refuses.
 using System;
 using System.Collections;
 using System.Text;
