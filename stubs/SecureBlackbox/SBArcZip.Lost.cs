@@ -18,7 +18,7 @@ namespace SBArcZip
 		/// </summary>
 		protected void SetRawLastModDate(UInt32 Value)
 		{
-			FRawLastMod = (UInt32)((FRawLastMod & 0xFFFF) | ((Value & 0xFFFF) << 16));
+			FRawLastMod = (FRawLastMod & 0xFFFF) | ((Value & 0xFFFF) << 16);
 		}
 
 		/// <summary>
@@ -129,8 +129,7 @@ namespace SBArcZip
 		/// </summary>
 		protected internal void SetFileAttributesCompatibility(byte Value)
 		{
-			TElZipArchiveDirectoryEntry with = this;
-			with.VersionMadeBy = (uint)((with.VersionMadeBy & 0xFF) | ((uint)Value << 8));
+			VersionMadeBy = (VersionMadeBy & 0xFF) | ((uint)Value << 8);
 		}
 	}
 

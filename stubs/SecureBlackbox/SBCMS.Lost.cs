@@ -229,7 +229,7 @@ namespace SBCMS
 					return SBPKICommon.TSBCMSSignatureValidity.csvInvalid;
 				Digest = CalculateDigest(FPKCS7Signer.DigestAlgorithm, FPKCS7Signer.AuthenticatedAttributesPlain);
 			}
-			TElPublicKeyCryptoFactory Factory = new TElPublicKeyCryptoFactory((SBCryptoProv.TElCustomCryptoProvider)null);
+			TElPublicKeyCryptoFactory Factory = new TElPublicKeyCryptoFactory(null);
 			TElPublicKeyCrypto PK = null;
 			try
 			{
@@ -288,7 +288,7 @@ namespace SBCMS
 			SBSymmetricCrypto.TElSymmetricKeyMaterial Key = SymKey;
 			if (Key == null)
 			{
-				Key = new SBSymmetricCrypto.TElSymmetricKeyMaterial((SBCryptoProv.TElCustomCryptoProvider)null);
+				Key = new SBSymmetricCrypto.TElSymmetricKeyMaterial(null);
 				Key.Key = EK;
 			}
 			Key.IV = IV;

@@ -211,7 +211,7 @@ namespace SBCryptoProvBuiltInSym
         this.FGCMCtx.Y1 = 0;
       }
       this.BlockToUints16(this.FAEADCtr0, ref this.FGCMCtx.IV0, ref this.FGCMCtx.IV1, ref this.FGCMCtx.IV2, ref this.FGCMCtx.IV3);
-      this.FGCMCtx.IV3 = SBUtils.__Global.SwapUInt32((uint) SBUtils.__Global.SwapUInt32(this.FGCMCtx.IV3) + 1U);
+      this.FGCMCtx.IV3 = SBUtils.__Global.SwapUInt32(SBUtils.__Global.SwapUInt32(this.FGCMCtx.IV3) + 1U);
       this.FGCMCtx.ASize = 0;
       this.FGCMCtx.PSize = 0;
       this.FAssociatedData = true;

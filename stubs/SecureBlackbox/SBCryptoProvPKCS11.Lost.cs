@@ -1156,7 +1156,7 @@ namespace SBCryptoProvPKCS11
 			if (TokenCtx.FUsePSS)
 				return SignPKIPSS(Context, Buffer, StartIndex, Size, ref OutBuffer, OutStartIndex, ref OutSize);
 			int KeyBytes = ((TokenCtx.FKey.Bits - 1) >> 3) + 1;
-			int Needed = (TokenCtx.Algorithm == (int)SBConstants.__Global.SB_ALGORITHM_CNT_RSA) ? KeyBytes : KeyBytes * 2;
+			int Needed = (TokenCtx.Algorithm == SBConstants.__Global.SB_ALGORITHM_CNT_RSA) ? KeyBytes : KeyBytes * 2;
 			// A curve the directory does not know gives no size; r and s of the largest named
 			// curves (sect571) fit in 2 * 72 bytes.
 			if (Needed <= 1)
@@ -1346,8 +1346,8 @@ namespace SBCryptoProvPKCS11
 			try
 			{
 				AddPSSParams(VerPars, TokenCtx);
-				SBCryptoProv.TElCustomCryptoProvider VerProv = ReturnCryptoProviderManager().GetSuitableProvider((int)SBCryptoProv.TSBCryptoProviderOperationType.cpotVerifyDetached, (int)SBConstants.__Global.SB_ALGORITHM_CNT_RSA, 0, null, VerPars);
-				SBCryptoProv.TElCustomCryptoKey Key1 = VerProv.CreateKey((int)SBConstants.__Global.SB_ALGORITHM_CNT_RSA, 0, (SBCryptoProv.TElCPParameters)null);
+				SBCryptoProv.TElCustomCryptoProvider VerProv = ReturnCryptoProviderManager().GetSuitableProvider((int)SBCryptoProv.TSBCryptoProviderOperationType.cpotVerifyDetached, SBConstants.__Global.SB_ALGORITHM_CNT_RSA, 0, null, VerPars);
+				SBCryptoProv.TElCustomCryptoKey Key1 = VerProv.CreateKey(SBConstants.__Global.SB_ALGORITHM_CNT_RSA, 0, null);
 				try
 				{
 					int KeySize = 0;
@@ -1356,7 +1356,7 @@ namespace SBCryptoProvPKCS11
 					TokenCtx.FKey.ExportPublic(ref Buf, 0, ref KeySize, null);
 					Key1.ImportPublic(Buf, 0, KeySize, null);
 					byte[] Sig = TokenCtx.FSignature;
-					return VerProv.VerifyDetached((int)SBConstants.__Global.SB_ALGORITHM_CNT_RSA, Key1, Hash, 0, (Hash != null) ? Hash.Length : 0,
+					return VerProv.VerifyDetached(SBConstants.__Global.SB_ALGORITHM_CNT_RSA, Key1, Hash, 0, (Hash != null) ? Hash.Length : 0,
 						Sig, 0, (Sig != null) ? Sig.Length : 0, VerPars, null, null);
 				}
 				finally

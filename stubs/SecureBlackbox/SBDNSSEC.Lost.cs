@@ -140,7 +140,7 @@ namespace SBDNSSECTypes
 				SBDSA.__Global.EncodeSignature(SBUtils.__Global.CloneArray(Sig, 1, 20), SBUtils.__Global.CloneArray(Sig, 21, 20), ref Blob, ref BlobSize);
 				Blob = new byte[BlobSize];
 				SBDSA.__Global.EncodeSignature(SBUtils.__Global.CloneArray(Sig, 1, 20), SBUtils.__Global.CloneArray(Sig, 21, 20), ref Blob, ref BlobSize);
-				SBPublicKeyCrypto.TElDSAPublicKeyCrypto verifier = new SBPublicKeyCrypto.TElDSAPublicKeyCrypto(SBConstants.__Global.SB_OID_DSA_SHA1, (SBCryptoProv.TElCustomCryptoProvider)null);
+				SBPublicKeyCrypto.TElDSAPublicKeyCrypto verifier = new SBPublicKeyCrypto.TElDSAPublicKeyCrypto(SBConstants.__Global.SB_OID_DSA_SHA1, null);
 				try
 				{
 					verifier.InputEncoding = SBPublicKeyCrypto.TSBPublicKeyCryptoEncoding.pkeBinary;

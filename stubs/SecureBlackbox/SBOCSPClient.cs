@@ -96,7 +96,7 @@ namespace SBOCSPClient
 				if ((Seq.Count < 1) || !Seq.GetField(0).CheckType(0x0A, false))
 					return SBOCSPCommon.__Global.SB_OCSP_ERROR_WRONG_DATA;
 				byte[] Status = TElASN1CustomTag.AsSimpleTag(Seq.GetField(0)).Content;
-				ServerResult = (short)(((Status != null) && (Status.Length > 0)) ? Status[Status.Length - 1] : SBOCSPCommon.__Global.oseMalformedRequest);
+				ServerResult = ((Status != null) && (Status.Length > 0)) ? Status[Status.Length - 1] : SBOCSPCommon.__Global.oseMalformedRequest;
 				if (ServerResult == SBOCSPCommon.__Global.oseSuccessful)
 					FResponse.Load(Reply, 0, Reply.Length);
 				return 0;

@@ -301,10 +301,10 @@ namespace SBPGPUtils
 			Crypto = null;
 			if (SBAlg == C.SB_ALGORITHM_UNKNOWN)
 				return;
-			TElSymmetricKeyMaterial KeyMaterial = new TElSymmetricKeyMaterial((SBCryptoProv.TElCustomCryptoProvider)null);
+			TElSymmetricKeyMaterial KeyMaterial = new TElSymmetricKeyMaterial(null);
 			KeyMaterial.Key = Key;
 			KeyMaterial.IV = IV;
-			Crypto = new TElSymmetricCrypto(SBAlg, TSBSymmetricCryptoMode.cmCFB8, (SBCryptoProv.TElCustomCryptoProvider)null);
+			Crypto = new TElSymmetricCrypto(SBAlg, TSBSymmetricCryptoMode.cmCFB8, null);
 			Crypto.Padding = TSBSymmetricCipherPadding.cpNone;
 			Crypto.KeyMaterial = KeyMaterial;
 		}

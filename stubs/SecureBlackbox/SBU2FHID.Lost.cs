@@ -15,7 +15,7 @@ namespace SBCardManager
 		{
 			if (FCryptoProv == null)
 			{
-				SBCryptoProvCardPIV.TElPIVCardCryptoProvider Prov = new SBCryptoProvCardPIV.TElPIVCardCryptoProvider((TElCustomCryptoProviderOptions)null);
+				SBCryptoProvCardPIV.TElPIVCardCryptoProvider Prov = new SBCryptoProvCardPIV.TElPIVCardCryptoProvider(null);
 				Prov.FCardHandle = FCardHandle;
 				Prov.FReaderName = FReaderName;
 				Prov.FCardData = SBUtils.__Global.CloneArray(FCardData);
