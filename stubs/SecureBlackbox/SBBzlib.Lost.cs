@@ -63,7 +63,7 @@ private static bool BZ2_indexIntoF_4(ref byte ccc, DState s)
   }
   else {
     ccc = (byte)BZ2_indexIntoF((int)s.tPos, ref s.cftab);
-    s.tPos = SBBzip2Common.__Global.ajk((int)s.tPos, s);
+    s.tPos = SBBzip2Common.__Global.getLL((int)s.tPos, s);
   }
 
   return ___result;
@@ -81,7 +81,7 @@ private static bool BZ2_indexIntoF_5(ref int ccc, DState s)
   }
   else {
     ccc = BZ2_indexIntoF((int)s.tPos, ref s.cftab);
-    s.tPos = SBBzip2Common.__Global.ajk((int)s.tPos, s);
+    s.tPos = SBBzip2Common.__Global.getLL((int)s.tPos, s);
   }
 
   return ___result;

@@ -1242,14 +1242,14 @@ namespace SBBzip2Common
             bsW(s, s_len_sel_selCtr.GetData(mtfv_i), (uint)s_code_sel_selCtr.GetData(mtfv_i));
         }
         /// <summary>
-        /// The low 16 bits go into ll16. The remaining high bits are stored separately through ajh.
+        /// The low 16 bits go into ll16. The remaining high bits are stored separately through setLL4.
         /// </summary>
         private static void setLL(uint i, uint n, DState s)
         {
             // low 16 bits
             s.ll16.SetData((ushort)(n & 0xffff), (int)i);
             // high bits
-            ajh((int)i, (int)(n >> 16), s);
+            setLL4((int)i, (int)(n >> 16), s);
         }
         /// <summary>
         /// Returns true when tPos is outside the block size, so the caller can stop on corrupt
@@ -1264,7 +1264,7 @@ namespace SBBzip2Common
                 return getSmallReturn_;
             }
             cccc = SBBzlib.__Global.BZ2_indexIntoF((int)s.tPos, ref s.cftab);
-            s.tPos = ajk((int)s.tPos, s);
+            s.tPos = getLL((int)s.tPos, s);
             return getSmallReturn_;
         }
         private static bool getFast(ref int ccc, DState s)
