@@ -19,7 +19,7 @@ public static readonly uint[] BZ2_crc32Table = BZ2_makeCrc32Table();
 
 private static uint[] BZ2_makeCrc32Table()
 {
-  uint[] ___result = new uint[256];
+  uint[] Result = new uint[256];
   int i = 0;
   int k = 0;
   for (i = 0; i <= 255; i++) {
@@ -32,9 +32,9 @@ private static uint[] BZ2_makeCrc32Table()
         c = c << 1;
       }
     }
-    ___result[i] = c;
+    Result[i] = c;
   }
-  return ___result;
+  return Result;
 }
 
 /*---------------------------------------------------*/
@@ -54,37 +54,37 @@ internal static void BZ_UPDATE_CRC(ref uint crcVar, byte cha)
 /// </summary>
 private static bool BZ2_indexIntoF_4(ref byte ccc, DState s)
 {
-  bool ___result = false;
+  bool Result = false;
 
   if (s.tPos >= 100000 * s.blockSize100k) {
-    ___result = true;
+    Result = true;
 
-    return ___result;
+    return Result;
   }
   else {
     ccc = (byte)BZ2_indexIntoF((int)s.tPos, ref s.cftab);
     s.tPos = SBBzip2Common.__Global.getLL((int)s.tPos, s);
   }
 
-  return ___result;
+  return Result;
 }
 
 /*---------------------------------------------------*/
 private static bool BZ2_indexIntoF_5(ref int ccc, DState s)
 {
-  bool ___result = false;
+  bool Result = false;
 
   if (s.tPos >= 100000 * s.blockSize100k) {
-    ___result = true;
+    Result = true;
 
-    return ___result;
+    return Result;
   }
   else {
     ccc = BZ2_indexIntoF((int)s.tPos, ref s.cftab);
     s.tPos = SBBzip2Common.__Global.getLL((int)s.tPos, s);
   }
 
-  return ___result;
+  return Result;
 }
 
 /*---------------------------------------------------*/
@@ -96,30 +96,30 @@ private static bool BZ2_indexIntoF_5(ref int ccc, DState s)
 /// </summary>
 public static int BZ2_bzDecompress(bz_stream strm)
 {
-  int ___result = 0;
+  int Result = 0;
   bool corrupt = false;
   DState s = null;
 
   if (strm == null) {
-    ___result = -2;
-    return ___result;
+    Result = -2;
+    return Result;
   }
 
   s = strm.state_d;
   if (s == null) {
-    ___result = -2;
-    return ___result;
+    Result = -2;
+    return Result;
   }
 
   if (s.strm != strm) {
-    ___result = -2;
-    return ___result;
+    Result = -2;
+    return Result;
   }
 
   for (;;) {
     if (s.state == SBBzip2Types.__Global.BZ_X_IDLE) {
-      ___result = -1;
-      return ___result;
+      Result = -1;
+      return Result;
     }
 
     if (s.state == SBBzip2Types.__Global.BZ_X_OUTPUT) {
@@ -131,8 +131,8 @@ public static int BZ2_bzDecompress(bz_stream strm)
       }
 
       if (corrupt) {
-        ___result = -4;
-        return ___result;
+        Result = -4;
+        return Result;
       }
 
       // The block is finished when every position was used and no run is pending; then its CRC is
@@ -140,8 +140,8 @@ public static int BZ2_bzDecompress(bz_stream strm)
       if ((s.nblock_used == (s.save_nblock + 1)) && (s.state_out_len == 0)) {
         s.calculatedBlockCRC = ~s.calculatedBlockCRC;
         if (s.calculatedBlockCRC != s.storedBlockCRC) {
-          ___result = -4;
-          return ___result;
+          Result = -4;
+          return Result;
         }
 
         s.calculatedCombinedCRC = (s.calculatedCombinedCRC << 1) | (s.calculatedCombinedCRC >> 31);
@@ -149,8 +149,8 @@ public static int BZ2_bzDecompress(bz_stream strm)
         s.state = SBBzip2Types.__Global.BZ_X_BLKHDR_1;
       }
       else {
-        ___result = 0;
-        return ___result;
+        Result = 0;
+        return Result;
       }
     }
 
@@ -158,17 +158,17 @@ public static int BZ2_bzDecompress(bz_stream strm)
       int r = SBBzip2Common.__Global.BZ2_decompress(s);
       if (r == 4) {
         if (s.calculatedCombinedCRC != s.storedCombinedCRC) {
-          ___result = -4;
-          return ___result;
+          Result = -4;
+          return Result;
         }
 
-        ___result = r;
-        return ___result;
+        Result = r;
+        return Result;
       }
 
       if (s.state != SBBzip2Types.__Global.BZ_X_OUTPUT) {
-        ___result = r;
-        return ___result;
+        Result = r;
+        return Result;
       }
     }
   }
