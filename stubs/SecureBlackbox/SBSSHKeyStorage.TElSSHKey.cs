@@ -109,7 +109,7 @@ namespace SBSSHKeyStorage
 		}
 
 		// DSS public value y = g^x mod p from the loaded fields.
-		private byte[] bst()
+		private byte[] ComputeDSSY()
 		{
 			return __Global.Bytes(System.Numerics.BigInteger.ModPow(__Global.Big(FDSSG), __Global.Big(FDSSX), __Global.Big(FDSSP)));
 		}

@@ -61,7 +61,7 @@ namespace SBSSHKeyStorage
 				FDSSP = ((SBASN1Tree.TElASN1SimpleTag)Params.GetField(0)).Content;
 				FDSSQ = ((SBASN1Tree.TElASN1SimpleTag)Params.GetField(1)).Content;
 				FDSSG = ((SBASN1Tree.TElASN1SimpleTag)Params.GetField(2)).Content;
-				FDSSY = bst();
+				FDSSY = ComputeDSSY();
 			}
 			
 			Int32 pBlobLen = 0;
