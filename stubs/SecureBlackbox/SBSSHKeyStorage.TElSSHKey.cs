@@ -115,7 +115,7 @@ namespace SBSSHKeyStorage
 		}
 
 		// Bit count of a big-endian integer.
-		private long bsk(byte[] V)
+		private long BitCount(byte[] V)
 		{
 			return SBUtils.__Global.BufferBitCount(V, 0, (V == null) ? 0 : V.Length);
 		}
@@ -315,7 +315,7 @@ namespace SBSSHKeyStorage
 		{
 			byte[] T = SBUtils.__Global.CloneArray(V);
 			TrimParam(ref T);
-			int Bits = (int)bsk(T);
+			int Bits = (int)BitCount(T);
 			return SBUtils.__Global.SBConcatArrays(SBUtils.__Global.GetBytes32((uint)Bits), SBUtils.__Global.CloneArray(T, BlobLength(T) - ((Bits + 7) >> 3), (Bits + 7) >> 3));
 		}
 
@@ -572,9 +572,9 @@ namespace SBSSHKeyStorage
 		protected internal int GetBits()
 		{
 			if (FAlgorithm == KeyAlgorithmRSA)
-				return (int)bsk(FRSAPublicModulus);
+				return (int)BitCount(FRSAPublicModulus);
 			if (FAlgorithm == KeyAlgorithmDSS)
-				return (int)bsk(FDSSP);
+				return (int)BitCount(FDSSP);
 			if (FAlgorithm == KeyAlgorithmECDSA)
 				return ((FKeyMaterial != null) ? FKeyMaterial.Bits : BlobLength(FECCQX) * 8);
 			return 0;
