@@ -73,16 +73,16 @@ namespace SBCryptoProvBuiltIn
 		{
 			switch (Algorithm)
 			{
-				case 29697: return TElBuiltInRSAPublicKeyCrypto.MetaClass.Instance;      // SB_ALGORITHM_PK_RSA
-				case 29698: return TElBuiltInDSAPublicKeyCrypto.MetaClass.Instance;      // SB_ALGORITHM_PK_DSA
-				case 29699: return TElBuiltInElgamalPublicKeyCrypto.MetaClass.Instance;  // SB_ALGORITHM_PK_ELGAMAL
-				case 29700: return TElBuiltInGOST94PublicKeyCrypto.MetaClass.Instance;   // SB_ALGORITHM_PK_GOST_R3410_1994
-				case 29701:                                                              // SB_ALGORITHM_PK_EC
-				case 29702: return TElBuiltInECDSAPublicKeyCrypto.MetaClass.Instance;    // SB_ALGORITHM_PK_ECDSA
-				case 29703: return TElBuiltInDHPublicKeyCrypto.MetaClass.Instance;       // SB_ALGORITHM_PK_DH
-				case 29705: return TElBuiltInECDHPublicKeyCrypto.MetaClass.Instance;     // SB_ALGORITHM_PK_ECDH
-				case 29706: return TElBuiltInGOST2001PublicKeyCrypto.MetaClass.Instance; // SB_ALGORITHM_PK_GOST_R3410_2001
-				case 29707: return TElBuiltInEdDSAPublicKeyCrypto.MetaClass.Instance;    // SB_ALGORITHM_PK_EDDSA
+				case SBConstants.__Global.SB_ALGORITHM_PK_RSA: return TElBuiltInRSAPublicKeyCrypto.MetaClass.Instance;
+				case SBConstants.__Global.SB_ALGORITHM_PK_DSA: return TElBuiltInDSAPublicKeyCrypto.MetaClass.Instance;
+				case SBConstants.__Global.SB_ALGORITHM_PK_ELGAMAL: return TElBuiltInElgamalPublicKeyCrypto.MetaClass.Instance;
+				case SBConstants.__Global.SB_ALGORITHM_PK_GOST_R3410_1994: return TElBuiltInGOST94PublicKeyCrypto.MetaClass.Instance;
+				case SBConstants.__Global.SB_ALGORITHM_PK_EC:
+				case SBConstants.__Global.SB_ALGORITHM_PK_ECDSA: return TElBuiltInECDSAPublicKeyCrypto.MetaClass.Instance;
+				case SBConstants.__Global.SB_ALGORITHM_PK_DH: return TElBuiltInDHPublicKeyCrypto.MetaClass.Instance;
+				case SBConstants.__Global.SB_ALGORITHM_PK_ECDH: return TElBuiltInECDHPublicKeyCrypto.MetaClass.Instance;
+				case SBConstants.__Global.SB_ALGORITHM_PK_GOST_R3410_2001: return TElBuiltInGOST2001PublicKeyCrypto.MetaClass.Instance;
+				case SBConstants.__Global.SB_ALGORITHM_PK_EDDSA: return TElBuiltInEdDSAPublicKeyCrypto.MetaClass.Instance;
 				default: return null;
 			}
 		}
