@@ -14,7 +14,7 @@ namespace csISO_IR_165
     /// </summary>
     public override SBChSConvBase.TPlCharset.MetaClass GetMetaClass()
     {
-      return (SBChSConvBase.TPlCharset.MetaClass)(TPlISO_IR_165Data.MetaClass.fInstance);
+      return TPlISO_IR_165Data.MetaClass.fInstance;
     }
 
 

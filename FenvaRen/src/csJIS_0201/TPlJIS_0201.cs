@@ -10,7 +10,7 @@ namespace csJIS_0201
   {
     public virtual TPlJIS_0201.MetaClass GetMetaClass()
     {
-      return (TPlJIS_0201.MetaClass)(TPlJIS_0201.MetaClass.fInstance);
+      return TPlJIS_0201.MetaClass.fInstance;
     }
 
 

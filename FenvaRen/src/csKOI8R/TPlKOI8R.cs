@@ -32,7 +32,7 @@ namespace csKOI8R
 
     public virtual TPlKOI8R.MetaClass GetMetaClass()
     {
-      return (TPlKOI8R.MetaClass)(TPlKOI8R.MetaClass.fInstance);
+      return TPlKOI8R.MetaClass.fInstance;
     }
 
 

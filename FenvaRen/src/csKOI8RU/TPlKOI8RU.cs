@@ -32,7 +32,7 @@ namespace csKOI8RU
 
     public virtual TPlKOI8RU.MetaClass GetMetaClass()
     {
-      return (TPlKOI8RU.MetaClass)(TPlKOI8RU.MetaClass.fInstance);
+      return TPlKOI8RU.MetaClass.fInstance;
     }
 
 

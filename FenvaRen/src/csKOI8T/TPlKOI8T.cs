@@ -38,7 +38,7 @@ namespace csKOI8T
 
     public virtual TPlKOI8T.MetaClass GetMetaClass()
     {
-      return (TPlKOI8T.MetaClass)(TPlKOI8T.MetaClass.fInstance);
+      return TPlKOI8T.MetaClass.fInstance;
     }
 
 

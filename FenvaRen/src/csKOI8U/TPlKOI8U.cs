@@ -33,7 +33,7 @@ namespace csKOI8U
 
     public virtual TPlKOI8U.MetaClass GetMetaClass()
     {
-      return (TPlKOI8U.MetaClass)(TPlKOI8U.MetaClass.fInstance);
+      return TPlKOI8U.MetaClass.fInstance;
     }
 
 
