@@ -61,7 +61,7 @@ namespace SBSSHKeyStorage
 		// "Name: value" line of a PuTTY key file: the value in Res, the bytes taken (0 if no match).
 		protected internal int ReadWord(byte[] Buffer, int Index, int Size, byte[] FieldName, ref byte[] Res)
 		{
-			return brw(Buffer, Index, Size, FieldName, ref Res);
+			return ReadFieldLine(Buffer, Index, Size, FieldName, ref Res);
 		}
 
 		// Lines lines of base64 joined into Res; the bytes taken, 0 when the text ends too early.
@@ -69,7 +69,7 @@ namespace SBSSHKeyStorage
 		{
 			if ((Lines <= 0) || (Size <= 0))
 				return 0;
-			int Result = brx(Buffer, Index, Size, Lines, ref Res);
+			int Result = JoinLines(Buffer, Index, Size, Lines, ref Res);
 			if ((Result > Size) || (Res == null) || (Res.Length == 0))
 				return 0;
 			return Result;

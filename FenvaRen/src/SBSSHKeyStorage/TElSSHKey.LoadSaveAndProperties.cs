@@ -43,7 +43,7 @@ namespace SBSSHKeyStorage
         /// It returns 0, leaving Res unchanged, when the line is shorter than the prefix or does
         /// not match it. A null FieldName counts as an empty prefix and matches any line.
         /// </summary>
-        private int brw(byte[] Buf, int Index, int Size, byte[] FieldName, ref byte[] Res)
+        private int ReadFieldLine(byte[] Buf, int Index, int Size, byte[] FieldName, ref byte[] Res)
         {
             bool LongEOL = false;
             int result = 0;
@@ -70,7 +70,7 @@ namespace SBSSHKeyStorage
         /// bytes consumed, line ends included. With Lines &lt;= 0 the loop does not run, Res is
         /// empty and 0 is returned.
         /// </summary>
-        private int brx(byte[] Buf, int Index, int Size, int Lines, ref byte[] Res)
+        private int JoinLines(byte[] Buf, int Index, int Size, int Lines, ref byte[] Res)
         {
             bool LongEOL = false;
             // The starting Size is kept in result so that the consumed count can be taken as the
