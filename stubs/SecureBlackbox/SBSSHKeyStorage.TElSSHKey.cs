@@ -61,7 +61,7 @@ namespace SBSSHKeyStorage
 		// "Name: value" line of a PuTTY key file: the value in Res, the bytes taken (0 if no match).
 		protected internal int ReadWord(byte[] Buffer, int Index, int Size, byte[] FieldName, ref byte[] Res)
 		{
-			return brw(Buffer, Index, Size, FieldName, ref Res);
+			return ReadFieldLine(Buffer, Index, Size, FieldName, ref Res);
 		}
 
 		// Lines lines of base64 joined into Res; the bytes taken, 0 when the text ends too early.
@@ -69,7 +69,7 @@ namespace SBSSHKeyStorage
 		{
 			if ((Lines <= 0) || (Size <= 0))
 				return 0;
-			int Result = brx(Buffer, Index, Size, Lines, ref Res);
+			int Result = JoinLines(Buffer, Index, Size, Lines, ref Res);
 			if ((Result > Size) || (Res == null) || (Res.Length == 0))
 				return 0;
 			return Result;
@@ -109,13 +109,13 @@ namespace SBSSHKeyStorage
 		}
 
 		// DSS public value y = g^x mod p from the loaded fields.
-		private byte[] bst()
+		private byte[] ComputeDSSY()
 		{
 			return __Global.Bytes(System.Numerics.BigInteger.ModPow(__Global.Big(FDSSG), __Global.Big(FDSSX), __Global.Big(FDSSP)));
 		}
 
 		// Bit count of a big-endian integer.
-		private long bsk(byte[] V)
+		private long BitCount(byte[] V)
 		{
 			return SBUtils.__Global.BufferBitCount(V, 0, (V == null) ? 0 : V.Length);
 		}
@@ -315,7 +315,7 @@ namespace SBSSHKeyStorage
 		{
 			byte[] T = SBUtils.__Global.CloneArray(V);
 			TrimParam(ref T);
-			int Bits = (int)bsk(T);
+			int Bits = (int)BitCount(T);
 			return SBUtils.__Global.SBConcatArrays(SBUtils.__Global.GetBytes32((uint)Bits), SBUtils.__Global.CloneArray(T, BlobLength(T) - ((Bits + 7) >> 3), (Bits + 7) >> 3));
 		}
 
@@ -572,9 +572,9 @@ namespace SBSSHKeyStorage
 		protected internal int GetBits()
 		{
 			if (FAlgorithm == KeyAlgorithmRSA)
-				return (int)bsk(FRSAPublicModulus);
+				return (int)BitCount(FRSAPublicModulus);
 			if (FAlgorithm == KeyAlgorithmDSS)
-				return (int)bsk(FDSSP);
+				return (int)BitCount(FDSSP);
 			if (FAlgorithm == KeyAlgorithmECDSA)
 				return ((FKeyMaterial != null) ? FKeyMaterial.Bits : BlobLength(FECCQX) * 8);
 			return 0;
