@@ -1696,7 +1696,7 @@ namespace SBUtils
 
 		/// <summary>
 		/// The library's seventh constant block (SBDCSec mixes it into its keyed hash). Its value is
-		/// not in the commit and is not made up: blank.
+		/// not in the bundled code and is not made up: blank.
 		/// </summary>
 		public static byte[] GetC7()
 		{
