@@ -11,7 +11,10 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The console's administration, server settings, logging, event scripts, menus and configuration sync, from its main window.</summary>
+    /// <summary>
+    /// The console's administration, server settings, logging, event scripts, menus and configuration
+    /// sync, from its main window.
+    /// </summary>
     public class ConsoleTests
     {
         [Fact]

@@ -695,8 +695,8 @@ namespace FenvaRen
                         debugFolders.Add(path);
                     }
                 }
-                // debugFolders[0] is always the system Debug folder here; it is created so that later runs
-                // find it.
+                // debugFolders[0] is always the system Debug folder here; it is created so that
+                // later runs find it.
                 if (!Directory.Exists(debugFolders[0]))
                 {
                     try
