@@ -357,13 +357,18 @@ namespace Tests
                 Control page = Page(form);
                 page.Find<RadioButton>("DialUp_radioButton").Checked = true;
                 page.Find<TextBox>("PhoneNumber_textBox").Text = "5551234";
+                page.Find<TextBox>("Password_textBox").Text = "secret";
                 form.Press("buttonOK");
             }
             Assert.True(Config().DescendPath("FTP").Read("UsingDUN", false));
             Assert.Equal("5551234", Config().DescendPath("FTP").Read("DefaultPhoneNumber", ""));
 
             using (MainForm form = Open(6))
+            {
+                // The stored password stays masked while Show Password is unticked.
+                Assert.Equal('*', Page(form).Find<TextBox>("Password_textBox").PasswordChar);
                 Windows.Answer(() => form.Press("buttonDefault"), DialogResult.OK);
+            }
             Assert.False(Config().DescendPath("FTP").Read("UsingDUN", false));
             Assert.Equal("", Config().DescendPath("FTP").Read("DefaultPhoneNumber", ""));
         }

@@ -151,7 +151,7 @@ namespace FenvaRen
 				// ReadPassword also sets bAllowShowTyping, so the earlier false assignment is only
 				// a default.
 				string myPassword = m_FTPRegistry.ReadPassword("", "DefaultPassword", out bAllowShowTyping);
-				Password_textBox.PasswordChar = '\0';
+				Password_textBox.PasswordChar = ShowTyping_Checkbox.Checked ? '\0' : '*';
 				Password_textBox.Text = myPassword;
 				strPassword = Password_textBox.Text;
 				// The stored value must fall between 0 and 9999, the control's range, or assigning
