@@ -444,8 +444,9 @@ namespace FenvaRen
             };
 
             // Format string: {0} is the job name and {1} the job group. Both already sit inside
-            // quotes, so callers pass the bare values. Only runs for scheduler 'RoboScheduler0311'
-            // that have a start time are returned, at most the 100 most recent by start.
+            // quotes, so callers pass the values unquoted, apostrophes doubled. Only runs for
+            // scheduler 'RoboScheduler0311' that have a start time are returned, at most the 100
+            // most recent by start.
             table[SQLLookupQ.SELECT_JOBHISTORY_FORMAT] = new String[] { 
                 @"SELECT TOP 100 started, ended, result FROM Robo311_RUN WHERE SCHED_NAME = 'RoboScheduler0311' AND JOB_NAME = '{0}' AND JOB_GROUP = '{1}' AND started is not null ORDER BY started DESC "
             };
