@@ -216,6 +216,8 @@ namespace Tests
                 Automation page = console.Page<Automation>("NodeAutomation");
                 ConsoleUi.Find<ComboBox>(page, "comboBoxSelectEvent").SelectedItem = new ServerEventScripts.ServerEventItem(ServerEvents.UploadCompleteEvent);
                 ConsoleUi.Find<TextBox>(page, "textBoxScriptFilename").Text = script;
+                ConsoleUi.Find<ComboBox>(page, "comboBoxSelectEvent").SelectedItem = new ServerEventScripts.ServerEventItem(ServerEvents.ServerStartEvent);
+                ConsoleUi.Find<TextBox>(page, "textBoxScriptFilename").Text = script;
                 ConsoleUi.Find<RadioButton>(page, "radioButtonSESEnableForAll").Checked = true;
                 ConsoleUi.Find<NumericUpDown>(page, "numUpDownPoolCount").Value = 4;
                 ConsoleUi.Press(page, "buttonServerEventScriptsOK");
@@ -226,6 +228,7 @@ namespace Tests
                 {
                     Assert.Equal(ServerEvtScriptModes.SESModeAll, s.ServerEventScriptMode);
                     Assert.Equal(script, s[ServerEvents.UploadCompleteEvent]);
+                    Assert.Equal(script, s[ServerEvents.ServerStartEvent]);
                 });
             }
         }

@@ -241,8 +241,8 @@ namespace RoboServerConsole
         {
             foreach (RoboServerConsole.ServerEventScripts.ServerEventItem item in comboBoxSelectEvent.Items)
             {
-                // Server Start and NoEvent are never written back by either SaveConfig. Only
-                // events currently in the combo box are saved.
+                // Server Start and NoEvent are never written back for a user. Only events
+                // currently in the combo box are saved.
                 if (item.Value != RoboFTPServer.ServerEvents.NoEvent && item.Value != ServerEvents.ServerStartEvent)
                 {
                     ((IRSUserConfig)user)[item.Value] = m_EventScriptMap[item.Value];
@@ -254,7 +254,7 @@ namespace RoboServerConsole
         {
             foreach (RoboServerConsole.ServerEventScripts.ServerEventItem item in comboBoxSelectEvent.Items)
             {
-                if (item.Value != RoboFTPServer.ServerEvents.NoEvent && item.Value != ServerEvents.ServerStartEvent)
+                if (item.Value != RoboFTPServer.ServerEvents.NoEvent)
                 {
                     ((IRSServerConfig)server)[item.Value] = m_EventScriptMap[item.Value];
                 }
