@@ -87,8 +87,8 @@ namespace SBDNSSEC
 		}
 
 		/// <summary>
-		/// Combines two statuses. Indeterminate (4) outranks insecure (1), which outranks bogus
-		/// (2). Any other pair, such as two secure (8) values, gives 8.
+		/// Combines two statuses. Indeterminate (4) outranks bogus (2), which outranks insecure
+		/// (1). Any other pair, such as two secure (8) values, gives 8.
 		/// </summary>
 		internal static byte MuxStatus(byte Status1, byte Status2)
 		{
@@ -98,14 +98,14 @@ namespace SBDNSSEC
 				result = 4;
 				return result;
 			}
-			if (((Status1 == 1) || (Status2 == 1)))
-			{
-				result = 1;
-				return result;
-			}
 			if (((Status1 == 2) || (Status2 == 2)))
 			{
 				result = 2;
+				return result;
+			}
+			if (((Status1 == 1) || (Status2 == 1)))
+			{
+				result = 1;
 				return result;
 			}
 			result = 8;
