@@ -159,12 +159,20 @@ namespace SBECIESCrypto
 						SBMath.__Global.LAdd(LD, P, ref LD);
 				}
 				if (KeyMaterial.FieldType == 24577)
+				{
+					if (!SBECMath.__Global.ECPFpPointOnCurve(LQX, LQY, LParam1, LParam2, L, KeyMaterial.Field))
+						throw new EElECIESCryptoError(88098, "Invalid public key");
 					SBECMath.__Global.ECPFpExpJA(LQX, LQY, L, LParam1, LD, ref X, 
 						ref Y, KeyMaterial.Field);
+				}
 				else
 					if (KeyMaterial.FieldType == 24578)
+				{
+					if (!SBECMath.__Global.ECPF2mPPointOnCurve(LQX, LQY, LParam1, LParam2, L, KeyMaterial.Field))
+						throw new EElECIESCryptoError(88098, "Invalid public key");
 					SBECMath.__Global.ECPF2mPExpLDA(LQX, LQY, LParam1, LParam2, L, LD, ref X, ref Y, 
 						KeyMaterial.Field);
+				}
 				
 				SBUtils.__Global.SetLength(ref Z, Len);
 				SBUtils.__Global.LIntToPointerTrunc(X, ref Z, ref Len);
