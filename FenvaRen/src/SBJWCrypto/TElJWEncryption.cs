@@ -792,7 +792,7 @@ namespace SBJWCrypto
 			TSBJWDecryptionResult result = TSBJWDecryptionResult.jwdrSuccess;
 			byte[] salt = Base64DecodeArray(Base64UrlToBase64(self.GetStringValueFromHeaders(ProtectedHeader, UnprotectedHeader, PerRecipientHeader, FDecryptExceptions, "p2s", EmptyString)));
 			int iterationCount = self.GetIntValueFromHeaders(ProtectedHeader, UnprotectedHeader, PerRecipientHeader, FDecryptExceptions, "p2c", -1);
-			if ((GetLength(salt) == 0) || (iterationCount < 0))
+			if ((GetLength(salt) == 0) || (iterationCount <= 0))
 				result = TSBJWDecryptionResult.jwdrInvalidInput;
 			else
 			{
