@@ -217,8 +217,8 @@ using SBTypes;
 		
 		protected Int32 ChooseEncryptionAlgorithm(SBTypes.TSBUInt32Pair[][] Algs, ref Int32 Bits)
 		{
-			Int32 Result = 28676;
-			Bits = 40;
+			Int32 Result = SBConstants.__Global.SB_ALGORITHM_CNT_AES128;
+			Bits = 128;
 			return Result;
 		}
 		
