@@ -2054,7 +2054,7 @@ namespace SBX509Ex
 
 				Signer = new SBMessages.TElMessageSigner((System.ComponentModel.Component)null);
 				Signer.CertStorage = Storage;
-				Signer.HashAlgorithm = (int)SBConstants.__Global.SB_ALGORITHM_DGST_SHA1;
+				Signer.HashAlgorithm = (int)SBConstants.__Global.SB_ALGORITHM_DGST_SHA256;
 				Signer.IncludeCertificates = IncludeCertificates;
 
 				return Signer.Sign(InBuffer, ref OutBuffer, ref OutSize, Detached) == 0;
