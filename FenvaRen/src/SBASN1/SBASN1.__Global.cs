@@ -288,7 +288,7 @@ public partial class __Global
       while (Number != 0)
       {
         Data[i] = (byte)(Number & 0xFF);
-        Number = Number >> 8;
+        Number = (int)((uint)Number >> 8);
         --i;
       }
       // i ends one slot before the highest written byte, so the copy starts at i + 1.
