@@ -214,7 +214,12 @@ public class TElAlgorithmIdentifier : TSBDisposableBase
             SBUtils.__Global.CompareContent(Content, SBConstants.__Global.SB_OID_ECDSA_BLAKE2B_256_INT) || 
             SBUtils.__Global.CompareContent(Content, SBConstants.__Global.SB_OID_ECDSA_BLAKE2B_384_INT) || 
             SBUtils.__Global.CompareContent(Content, SBConstants.__Global.SB_OID_ECDSA_BLAKE2B_512_INT) || 
-            SBUtils.__Global.CompareContent(Content, SBConstants.__Global.SB_OID_ECDSA_SPECIFIED))
+            SBUtils.__Global.CompareContent(Content, SBConstants.__Global.SB_OID_ECDSA_SPECIFIED) || 
+            SBUtils.__Global.CompareContent(Content, SBConstants.__Global.SB_OID_ECDSA_PLAIN_SHA1) || 
+            SBUtils.__Global.CompareContent(Content, SBConstants.__Global.SB_OID_ECDSA_PLAIN_SHA224) || 
+            SBUtils.__Global.CompareContent(Content, SBConstants.__Global.SB_OID_ECDSA_PLAIN_SHA256) || 
+            SBUtils.__Global.CompareContent(Content, SBConstants.__Global.SB_OID_ECDSA_PLAIN_SHA384) || 
+            SBUtils.__Global.CompareContent(Content, SBConstants.__Global.SB_OID_ECDSA_PLAIN_SHA512))
 		{
             result = new TElECDSAAlgorithmIdentifier();
         }
