@@ -292,6 +292,7 @@ namespace SBAttrCert
 					{
 						Target = new TElACTarget();
 						Target.LoadFromTag((Tag.GetField(i_)));
+						FList.Add(Target);
 					}
 					catch (System.Exception)
 					{
