@@ -69,10 +69,10 @@ namespace SBAttrCert
 			AsInteger = SBASN1Tree.__Global.ASN1ReadInteger(SimpleTag);
 			switch ( AsInteger )
 			{
-				case 1:
+				case 0:
 					FDigestedObjType = TSBDigestedObjectType.dotPublicKey;
 					break;
-				case 2:
+				case 1:
 					FDigestedObjType = TSBDigestedObjectType.dotPublicKeyCert;
 					break;
 				default:
@@ -98,10 +98,10 @@ namespace SBAttrCert
 			switch ( FDigestedObjType )
 			{
 				case TSBDigestedObjectType.dotPublicKey:
-					SimpleTag.Content = SBUtils.__Global.GetByteArrayFromByte(1);
+					SimpleTag.Content = SBUtils.__Global.GetByteArrayFromByte(0);
 					break;
 				case TSBDigestedObjectType.dotPublicKeyCert:
-					SimpleTag.Content = SBUtils.__Global.GetByteArrayFromByte(2);
+					SimpleTag.Content = SBUtils.__Global.GetByteArrayFromByte(1);
 					break;
 				default:
 					throw new EElAttrCertificateError(__Global.SB_ATTRCER_ERROR_WRONG_FIELD, "Wrong certificate field value");
