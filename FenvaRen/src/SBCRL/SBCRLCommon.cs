@@ -605,7 +605,21 @@ namespace SBCRL
 									}
 									else
 									{
-										B = 0;
+										if (FReason == 512)
+										{
+											B = 9;
+										}
+										else
+										{
+											if (FReason == 1024)
+											{
+												B = 10;
+											}
+											else
+											{
+												B = 0;
+											}
+										}
 									}
 								}
 							}
