@@ -183,9 +183,9 @@ namespace SBChSCJK
 			{
 				for (;;)
 				{
-					Buffer.ReturnByte();
 					if (Result <= 0)
 						break;
+					Buffer.ReturnByte();
 					Result--;
 				}
 				Char = 0xFFFD;
