@@ -444,8 +444,8 @@ namespace SBCryptoProvBuiltIn
 			base.Destroy();
 		}
 		/// <summary>
-		/// A stream that cannot be parsed throws. A parsed stream whose top level is not a single
-		/// sequence is ignored silently, leaving the current contents untouched.
+		/// A stream that cannot be parsed throws, and so does a parsed stream whose top level is not
+		/// a single sequence.
 		/// </summary>
 		public void LoadFromStream(Stream Stream)
 		{
@@ -458,6 +458,8 @@ namespace SBCryptoProvBuiltIn
 					throw new EElBuiltInCryptoKeyContainerFileError(88125, "Unsupported container format");
 				if (Tag.Count == 1 && Tag.GetField(0).CheckType(SB_ASN1_SEQUENCE, true))
 					self.ProcessFile((TElASN1ConstrainedTag)Tag.GetField(0));
+				else
+					self.RaiseUnsupportedFormatException();
 
 			}
 			finally
