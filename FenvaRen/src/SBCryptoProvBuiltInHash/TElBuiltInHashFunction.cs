@@ -119,6 +119,7 @@ namespace SBCryptoProvBuiltInHash
 		private TRMD160Context FCtxRMD160;
 		private TWhirlpoolContext FCtxWhirlpool;
 		private uint FCRC32;
+		private MemoryStream FPoly1305Data;
 		private byte[] FDigest;
 		
 		private TElCustomCryptoKey FKeyMaterial;
@@ -378,8 +379,8 @@ namespace SBCryptoProvBuiltInHash
 					// The CRC starts at zero; CRC32 carries the running value between Update
 					// calls.
 					case     SB_ALGORITHM_DGST_CRC32: FCRC32 = 0; break;
-					// Poly1305 keeps no running state; the tag is produced inside UpdateDigest.
-					case     SB_ALGORITHM_MAC_POLY1305: ; break;
+					// Poly1305 gathers the whole message; the tag is produced in FinalizeDigest.
+					case     SB_ALGORITHM_MAC_POLY1305: FPoly1305Data = new MemoryStream(); break;
 					default: throw new EElHashFunctionUnsupportedError(SB_ERROR_HF_UNSUPPORTED_ALGORITHM, "Unsupported algorithm ({0})", FAlgorithm);
 				}
 			}
@@ -400,7 +401,6 @@ namespace SBCryptoProvBuiltInHash
 		private void UpdateDigest(byte[] Buffer, int StartIndex, int Count)
 		{
 			byte[] Block = null;
-			byte[] Poly1305Key = new byte[16];
 			try
 			{
 				switch (FAlgorithm)
@@ -469,16 +469,11 @@ namespace SBCryptoProvBuiltInHash
 					case SB_ALGORITHM_DGST_GOSTR3411_1994: (FCtxGOST as TElGOSTMD).Update(Buffer, (uint)StartIndex, (uint)Count); break;
 					case SB_ALGORITHM_MAC_GOST_28147_89: (FCtxGOST as TElGOST).MAC_Block(Buffer, StartIndex, Count); break;
 					case SB_ALGORITHM_DGST_CRC32: FCRC32 = CRC32(Buffer, StartIndex, Count, FCRC32); break;
-					// Each call computes a complete tag over this chunk alone and overwrites
-					// FDigest. With several Update calls only the last chunk determines the
-					// result, and FinalizeDigest leaves FDigest as is.
+					// Each chunk is appended to the gathered message; FinalizeDigest computes the
+					// tag over all of it.
 					case SB_ALGORITHM_MAC_POLY1305:
 						Block = CloneArray(Buffer, StartIndex, Count);
-						Poly1305Key = GeneratePoly1305(FKeyMaterial.Value, Block);
-						SetLength(ref FDigest, 16);
-						int I = 15;
-						for (int J = 0; J <= I; J++)
-							FDigest[J] = Poly1305Key[J];
+						FPoly1305Data.Write(Block, 0, Block.Length);
 						break;
 					default: throw new EElHashFunctionUnsupportedError(SB_ERROR_HF_UNSUPPORTED_ALGORITHM, "Unsupported algorithm ({0})", FAlgorithm);
 				}
@@ -733,7 +728,7 @@ namespace SBCryptoProvBuiltInHash
 						FDigest[1] = (byte)(FCRC32 >> 8);
 						FDigest[0] = (byte)(FCRC32);
 						break;
-					case SB_ALGORITHM_MAC_POLY1305: ; break;
+					case SB_ALGORITHM_MAC_POLY1305: FDigest = GeneratePoly1305(FKeyMaterial.Value, FPoly1305Data.ToArray()); break;
 					default: throw new EElHashFunctionUnsupportedError(SB_ERROR_HF_UNSUPPORTED_ALGORITHM, "Unsupported algorithm ({0})", FAlgorithm);
 				}
 			}
@@ -1080,6 +1075,8 @@ namespace SBCryptoProvBuiltInHash
 				SBMove(FCtxWhirlpool.State, 0, result.FCtxWhirlpool.State, 0, FCtxWhirlpool.State.Length * 8);
 			}
 			result.FCtxWhirlpool.BufferSize = FCtxWhirlpool.BufferSize;
+			if (FPoly1305Data != null)
+				FPoly1305Data.WriteTo(result.FPoly1305Data);
 			if (FCtxUMAC != null)
 			{
 				if (result.FCtxUMAC != null)
