@@ -330,7 +330,7 @@ namespace SBAttrCert
 			}
 		}
 
-		public int AddTarget(TElACSecurityCategory Value)
+		public int AddTarget(TElACTarget Value)
 		{
 			return FList.Add(Value);
 		}
