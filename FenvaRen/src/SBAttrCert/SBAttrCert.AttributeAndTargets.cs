@@ -292,6 +292,7 @@ namespace SBAttrCert
 					{
 						Target = new TElACTarget();
 						Target.LoadFromTag((Tag.GetField(i_)));
+						FList.Add(Target);
 					}
 					catch (System.Exception)
 					{
@@ -329,7 +330,7 @@ namespace SBAttrCert
 			}
 		}
 
-		public int AddTarget(TElACSecurityCategory Value)
+		public int AddTarget(TElACTarget Value)
 		{
 			return FList.Add(Value);
 		}
