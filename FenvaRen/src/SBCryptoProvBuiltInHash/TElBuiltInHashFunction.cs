@@ -472,8 +472,7 @@ namespace SBCryptoProvBuiltInHash
 					// Each chunk is appended to the gathered message; FinalizeDigest computes the
 					// tag over all of it.
 					case SB_ALGORITHM_MAC_POLY1305:
-						Block = CloneArray(Buffer, StartIndex, Count);
-						FPoly1305Data.Write(Block, 0, Block.Length);
+						FPoly1305Data.Write(Buffer, StartIndex, Count);
 						break;
 					default: throw new EElHashFunctionUnsupportedError(SB_ERROR_HF_UNSUPPORTED_ALGORITHM, "Unsupported algorithm ({0})", FAlgorithm);
 				}
