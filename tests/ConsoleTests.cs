@@ -290,6 +290,9 @@ namespace Tests
                 RSGlobalConfig config = new RSGlobalConfig();
                 config.Servers[1].Banner = "pushed";
                 config.SaveConfig();
+                // An export that fails starts the service that it stopped again.
+                Assert.False(Administration.Export(new BackgroundWorker { WorkerReportsProgress = true }, Path.Combine(pushed, "missing", "pushed.rsz"), true, false, false, false));
+                Assert.Equal(ServiceControllerStatus.Running, new ServiceController("RoboFTPServer").Status);
                 Assert.True(Administration.Export(new BackgroundWorker { WorkerReportsProgress = true }, pushed, true, false, false, false));
                 config = new RSGlobalConfig();
                 config.Servers[1].Banner = "local";

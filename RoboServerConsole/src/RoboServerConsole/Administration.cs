@@ -363,8 +363,8 @@ namespace RoboServerConsole {
             IConfigManager registry = new RoboConfigManager<RoboXMLConfig>("Robo-FTP_Server 3.5", ConfigScope.Machine, true);
 
 
+            bool bStopped = false;
             try {
-                bool bStopped = false;
                 if (serviceController.Status != ServiceControllerStatus.Stopped) {
                     bStopped = true;
                     serviceController.Stop();
@@ -387,6 +387,9 @@ namespace RoboServerConsole {
                     serviceController.WaitForStatus(ServiceControllerStatus.Running, new TimeSpan(0, 0, 60));
                 }
             } catch (Exception) {
+                // A service that this export stopped is started again.
+                if (bStopped && serviceController.Status == ServiceControllerStatus.Stopped)
+                    serviceController.Start();
                 return false;
             }
             return true;
