@@ -143,21 +143,21 @@ public class TElAEADChaCha20Poly1305SymmetricCrypto : TElSymmetricCrypto
     }
 
     public TElAEADChaCha20Poly1305SymmetricCrypto(Int32 AlgID, TSBSymmetricCryptoMode Mode = TSBSymmetricCryptoMode.cmDefault, TElCustomCryptoProvider CryptoProvider = null) : 
-            base(0x7024, 0x7316, Mode, (TElCustomCryptoProvider)null)
+            base(0x7024, 0x7316, Mode, CryptoProvider)
     {
         FMode = Mode;
         this.FPoly1305Mode = TSBPoly1305Mode.pmDefault;
     }
 
     public TElAEADChaCha20Poly1305SymmetricCrypto(byte[] AlgOID, TSBSymmetricCryptoMode Mode = TSBSymmetricCryptoMode.cmDefault, TElCustomCryptoProvider CryptoProvider = null) : 
-            base(0x7024, 0x7316, Mode, (TElCustomCryptoProvider)null)
+            base(0x7024, 0x7316, Mode, CryptoProvider)
     {
         FMode = Mode;
         this.FPoly1305Mode = TSBPoly1305Mode.pmDefault;
     }
 
     public TElAEADChaCha20Poly1305SymmetricCrypto(TSBSymmetricCryptoMode Mode = TSBSymmetricCryptoMode.cmDefault, TElCustomCryptoProvider CryptoProvider = null) : 
-            base(0x7024, 0x7316, Mode, (TElCustomCryptoProvider)null)
+            base(0x7024, 0x7316, Mode, CryptoProvider)
     {
         FMode = Mode;
         this.FPoly1305Mode = TSBPoly1305Mode.pmDefault;
