@@ -44,19 +44,19 @@ public class TElChaCha20SymmetricCrypto : TElSymmetricCrypto
     }
 
     public TElChaCha20SymmetricCrypto(Int32 AlgID, TSBSymmetricCryptoMode Mode = TSBSymmetricCryptoMode.cmDefault, TElCustomCryptoProvider CryptoProvider = null) : 
-            base(0x7024, Mode, (TElCustomCryptoProvider)null)
+            base(0x7024, Mode, CryptoProvider)
     {
         FMode = Mode;
     }
 
     public TElChaCha20SymmetricCrypto(byte[] AlgOID, TSBSymmetricCryptoMode Mode = TSBSymmetricCryptoMode.cmDefault, TElCustomCryptoProvider CryptoProvider = null) : 
-            base(0x7024, Mode, (TElCustomCryptoProvider)null)
+            base(0x7024, Mode, CryptoProvider)
     {
         FMode = Mode;
     }
 
     public TElChaCha20SymmetricCrypto(TSBSymmetricCryptoMode Mode = TSBSymmetricCryptoMode.cmDefault, TElCustomCryptoProvider CryptoProvider = null) : 
-            base(0x7024, Mode, (TElCustomCryptoProvider)null)
+            base(0x7024, Mode, CryptoProvider)
     {
         FMode = Mode;
     }
