@@ -541,8 +541,8 @@ namespace SBSymmetricCrypto
 	}
 
 	/// <summary>
-	/// Pass-through cipher. The default-style constructors always use algorithm ID 28682 with no
-	/// provider, whatever AlgID, AlgOID or CryptoProvider is passed.
+	/// Pass-through cipher. The default-style constructors always use algorithm ID 28682, whatever
+	/// AlgID or AlgOID is passed.
 	/// </summary>
 	[System.Runtime.InteropServices.ComVisibleAttribute(true)]
 	public class TElIdentitySymmetricCrypto : TElSymmetricCrypto
@@ -553,19 +553,18 @@ namespace SBSymmetricCrypto
 
 		}
 		/// <summary>
-		/// AlgID and CryptoProvider are not used. The base always receives 28682 and a null
-		/// provider.
+		/// AlgID is not used. The base always receives 28682 and the given provider.
 		/// </summary>
 		public TElIdentitySymmetricCrypto(int AlgID, TSBSymmetricCryptoMode Mode = TSBSymmetricCryptoMode.cmDefault, SBCryptoProv.TElCustomCryptoProvider CryptoProvider = null)
-			: base(28682, Mode, null)
+			: base(28682, Mode, CryptoProvider)
 		{
 		}
 		public TElIdentitySymmetricCrypto(byte[] AlgOID, TSBSymmetricCryptoMode Mode = TSBSymmetricCryptoMode.cmDefault, SBCryptoProv.TElCustomCryptoProvider CryptoProvider = null)
-			: base(28682, Mode, null)
+			: base(28682, Mode, CryptoProvider)
 		{
 		}
 		public TElIdentitySymmetricCrypto(TSBSymmetricCryptoMode Mode = TSBSymmetricCryptoMode.cmDefault, SBCryptoProv.TElCustomCryptoProvider CryptoProvider = null)
-			: base(28682, Mode, null)
+			: base(28682, Mode, CryptoProvider)
 		{
 		}
 		/// <summary>
