@@ -136,7 +136,7 @@ namespace SBChSConv {
         if (fSrc.ConvertToUCS(Source, out Char) == 0 && Char == ((UInt32)0xfffd)) //no data or source-end
         {
           bool ReadOk = false;
-          Char = fInBuffer.GetByte(Source, ref ReadOk);
+          fInBuffer.GetByte(Source, ref ReadOk);
           if (!ReadOk)
             break; //exit
           if ((Options & 4) != 0)
