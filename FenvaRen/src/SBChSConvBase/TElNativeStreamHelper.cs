@@ -17,16 +17,13 @@ namespace SBChSConvBase
         }
 
         /// <summary>
-        /// Returns the number of bytes by which Position moved, not Count, so a non-seekable stream
-        /// will fail here.
+        /// Returns Count: Stream.Write writes all the bytes or throws, so Position is not read and a
+        /// non-seekable stream works too.
         /// </summary>
         public static int WriteEx(System.IO.Stream Stream, byte[] Buffer, int Offset, int Count)
         {
-            long P;
-
-            P = Stream.Position;
             Stream.Write(Buffer, Offset, Count);
-            return (int)(Stream.Position - P);
+            return Count;
         }
 
         public static void WriteBuffer(Stream Stream, byte[] Buffer, int Offset, int Count)
