@@ -109,35 +109,31 @@ namespace SBX509Ext
 								        if (TElASN1CustomTag.AsConstrainedTag(InnerTag.GetField(j)).GetField(l).CheckType(secsequence, true))
 								        {
                                             TElASN1ConstrainedTag TempTag = TElASN1ConstrainedTag.AsConstrainedTag(TElASN1CustomTag.AsConstrainedTag(InnerTag.GetField(j)).GetField(l));
-									        // Reuses j as the index inside the qualifier. The
-									        // qualifier loop reads InnerTag.GetField(j) again on
-									        // its next pass, so the value left in j here decides
-									        // which field of the policy entry that pass looks at.
-									        j = 0;
-									        if (j < TempTag.Count && TempTag.GetField(j).CheckType(secoid, false))
+									        int q = 0;
+									        if (q < TempTag.Count && TempTag.GetField(q).CheckType(secoid, false))
 									        {
-										        Buffer = TElASN1CustomTag.AsSimpleTag(TempTag.GetField(j)).Content;
-										        j++;
+										        Buffer = TElASN1CustomTag.AsSimpleTag(TempTag.GetField(q)).Content;
+										        q++;
                                             }
                                             else
 									        {
 										        continue;
 									        }
-									        if (j < TempTag.Count)
+									        if (q < TempTag.Count)
                                             {
 										        // A CPS qualifier must carry an IA5String, and its
 										        // bytes are stored as a string without further
 										        // decoding.
-										        if (SBUtils.__Global.CompareContent(Buffer, SBConstants.__Global.SB_OID_QT_CPS) && TempTag.GetField(j).CheckType(secia5string, false))
+										        if (SBUtils.__Global.CompareContent(Buffer, SBConstants.__Global.SB_OID_QT_CPS) && TempTag.GetField(q).CheckType(secia5string, false))
 										        {
                                                     TElSinglePolicyQualifier Qualifier = new TElSinglePolicyQualifier();
-											        Qualifier.FCPSURI = SBUtils.__Global.StringOfBytes(TElASN1CustomTag.AsSimpleTag(TempTag.GetField(j)).Content);
+											        Qualifier.FCPSURI = SBUtils.__Global.StringOfBytes(TElASN1CustomTag.AsSimpleTag(TempTag.GetField(q)).Content);
 											        ((TElSinglePolicyInformation)(FList[k])).FPolicyQualifiers.Add(Qualifier);
                                                 }
-                                                else if (SBUtils.__Global.CompareContent(Buffer, SBConstants.__Global.SB_OID_QT_UNOTICE) && TempTag.GetField(j).CheckType(secsequence, true))
+                                                else if (SBUtils.__Global.CompareContent(Buffer, SBConstants.__Global.SB_OID_QT_UNOTICE) && TempTag.GetField(q).CheckType(secsequence, true))
                                                 {
                                                     TElSinglePolicyQualifier Qualifier = new TElSinglePolicyQualifier();
-                                                    ParseUserNotice(TElASN1CustomTag.AsConstrainedTag(TempTag.GetField(j)), Qualifier.FUserNotice);
+                                                    ParseUserNotice(TElASN1CustomTag.AsConstrainedTag(TempTag.GetField(q)), Qualifier.FUserNotice);
                                                     ((TElSinglePolicyInformation)(FList[k])).FPolicyQualifiers.Add(Qualifier);
                                                 }
                                             }
