@@ -690,7 +690,7 @@ namespace SBX509Ext
                   Tag = SBASN1.__Global.WriteBitString(SBUtils.__Global.GetByteArrayFromWordLE(R));
               else
                   Tag = SBASN1.__Global.WriteBitString(SBUtils.__Global.GetByteArrayFromByte((byte)R));
-              Tag[0] = 0xA1;
+              Tag[0] = 0x81;
               SBUtils.__Global.SetLength(ref L,((L != null) ? ((Array)L).Length : 0 ) + 1);
               L[((L != null) ? ((Array)L).Length : 0) - 1] = Tag;
           }
