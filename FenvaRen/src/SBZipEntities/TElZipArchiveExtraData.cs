@@ -64,9 +64,10 @@ namespace SBZipEntities
 		public override void Save(Object UserData)
 		{
 			byte[] data = FExtensions.Save();
-			SBUtils.__Global.SetLength(ref FInputSpool, 4 + (data == null ? 0 : data.Length));
-			SBZipUtils.__Global.UINT32ToBuffer(ref FInputSpool, 0, (uint)(data == null ? 0 : data.Length));
-			SBUtils.__Global.SBMove(data, 0, this.FInputSpool, 4, (data == null ? 0 : data.Length));
+			SBUtils.__Global.SetLength(ref FInputSpool, 8 + (data == null ? 0 : data.Length));
+			SBZipUtils.__Global.UINT32ToBuffer(ref FInputSpool, 0, 134630224);
+			SBZipUtils.__Global.UINT32ToBuffer(ref FInputSpool, 4, (uint)(data == null ? 0 : data.Length));
+			SBUtils.__Global.SBMove(data, 0, this.FInputSpool, 8, (data == null ? 0 : data.Length));
 			this.DoWrite(this.FInputSpool, 0, (this.FInputSpool == null ? 0 : this.FInputSpool.Length));
 			SBUtils.__Global.SetLength(ref FInputSpool, 0);
 			SBUtils.__Global.ReleaseArray(ref data);
