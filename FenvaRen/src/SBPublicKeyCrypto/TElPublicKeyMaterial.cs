@@ -104,17 +104,17 @@ public partial class TElPublicKeyMaterial : SBCustomCrypto.TElKeyMaterial
 
     /// <summary>
     /// Runs when the worker thread ends. The result is copied from the thread before FWorkingThread
-    /// is cleared. FAsyncOperationFinished is set only after the handler returns, so EndGenerate
-    /// and CancelAsyncOperation keep waiting until notification is done.
+    /// is cleared. FAsyncOperationFinished is set before the handler runs, so a handler may call
+    /// EndGenerate to complete the operation.
     /// </summary>
     protected internal void OnThreadTerminate(Object Sender)
     {
         FAsyncOperationSucceeded = ((TElPublicKeyMaterialWorkingThread)FWorkingThread).Success;
         FAsyncOperationError = ((TElPublicKeyMaterialWorkingThread)FWorkingThread).ErrorMessage;
+        FWorkingThread = null;
+        FAsyncOperationFinished = true;
         if (FOnAsyncOperationFinished != null)
             FOnAsyncOperationFinished(this, FAsyncOperationSucceeded);
-        FAsyncOperationFinished = true;
-        FWorkingThread = null;
     }
 
 
