@@ -104,18 +104,17 @@ namespace SBPublicKeyCrypto
             FAsyncOperationSucceeded = thread.Success;
             FAsyncOperationError = thread.ErrorMessage;
             FVerificationResult = thread.VerificationResult;
-            // The handler runs before FAsyncOperationFinished is set. So any End method polling
-            // that flag does not return until the handler has finished.
+            // The thread frees itself on termination (FreeOnTerminate), so this reference is
+            // dropped here.
+            FWorkingThread = null;
+            // End methods and CancelAsyncOperation poll this flag, so it must be set on every path
+            // that ends the worker. It is set before the handler runs, so a handler may call an
+            // End method to complete the operation.
+            FAsyncOperationFinished = true;
             if (FOnAsyncOperationFinished != null)
             {
                 FOnAsyncOperationFinished(this, FAsyncOperationSucceeded);
             }
-            // End methods and CancelAsyncOperation poll this flag, so it must be set on every path
-            // that ends the worker.
-            FAsyncOperationFinished = true;
-            // The thread frees itself on termination (FreeOnTerminate), so this reference is
-            // dropped here.
-            FWorkingThread = null;
         }
 
         /// <summary>
@@ -2886,7 +2885,7 @@ namespace SBPublicKeyCrypto
         }
 
         /// <summary>
-        /// Set by OnThreadTerminate after the finish handler has returned.
+        /// Set by OnThreadTerminate before the finish handler runs.
         /// </summary>
         public bool AsyncOperationFinished
         {
