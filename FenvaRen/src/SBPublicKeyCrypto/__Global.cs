@@ -218,7 +218,8 @@ namespace SBPublicKeyCrypto
 				LocalName = Name;
 			}
 
-			while (I < SBUtils.Unit.StringLength(Str) - 1 && (Str[I] != '>' && Str[I] != '/')) I++;
+			// Only "/>" closes an empty tag; a slash inside an attribute value, such as a namespace URL, does not
+			while (I < SBUtils.Unit.StringLength(Str) - 1 && (Str[I] != '>' && !(Str[I] == '/' && Str[I + 1] == '>'))) I++;
 
 			if (I >= SBUtils.Unit.StringLength(Str) - 1)
 			{
