@@ -142,15 +142,15 @@ public partial class __Global
 
   public static byte[] WriteSSH2MPInt(byte[] P, int Size) {
     byte[] a = null;
-    if (Size == 0) {
-      SBUtils.__Global.SetLength(ref a, 2);
-      a[0] = 0;
-      a[1] = 0;
-    }
     int i1 = 0;
-    while (P[0 + i1] == 0) {
+    while (Size > 0 && P[0 + i1] == 0) {
       i1++;
       Size--;
+    }
+    // Zero is written as an empty string, a zero 32-bit length (RFC 4251)
+    if (Size == 0) {
+      a = SBUtils.__Global.GetBytes32(0);
+      return a;
     }
     if ((uint)(P[0 + i1]) >> 7 == 1) {
       a = SBUtils.__Global.GetBytes32((uint)(Size + 1));
