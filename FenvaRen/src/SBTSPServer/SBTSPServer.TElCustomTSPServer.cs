@@ -237,7 +237,7 @@ namespace SBTSPServer
 						}
 						// recognize hash algorithm
 						FTSPInfo.FHashAlgorithm = SBConstants.__Global.GetHashAlgorithmByOID(tag.Content);
-						if (FTSPInfo.FHashAlgorithm == 65535)
+						if (FTSPInfo.FHashAlgorithm == 32767)
 						{
 							return Result;
 						}
