@@ -19,12 +19,14 @@ namespace SBLzmaCommon
 		
 		// === Constructor Declaration ===
 		
-		public TElLZFindThread(THREAD_FUNC_TYPE ThreadFunc, object Params1, bool CreateSuspended) : base(CreateSuspended)
+		public TElLZFindThread(THREAD_FUNC_TYPE ThreadFunc, object Params1, bool CreateSuspended) : base(true)
 		{
-			// Both the function and its parameter are stored before any start, so Execute sees
-			// them even when the thread was created running.
+			// The base is created suspended and the thread started only here, after the function
+			// and its parameter are stored, so Execute sees them even when CreateSuspended is false.
 			FThreadFunc = ThreadFunc;
 			FParams = Params1;
+			if (!CreateSuspended)
+				Resume();
 		}
 		
 		// === Method Declaration ===
