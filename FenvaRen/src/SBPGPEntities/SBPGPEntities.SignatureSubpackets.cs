@@ -664,8 +664,8 @@ public override void Assign(object Source)
 	base.Assign(Source);
 	if (!(Source is TElPGPIssuerKeyIDSignatureSubpacket))
 		throw new EElPGPInvalidTypeCastException("Invalid type cast");
-	// The key ID array is shared with the source, not copied.
-	FKeyID = (Source as TElPGPIssuerKeyIDSignatureSubpacket).FKeyID;
+	// The key ID array is copied, so a later load into either subpacket leaves the other unchanged.
+	FKeyID = SBUtils.__Global.CloneArray((Source as TElPGPIssuerKeyIDSignatureSubpacket).FKeyID);
 }
         
 public override void AssignTo(object Dest)
