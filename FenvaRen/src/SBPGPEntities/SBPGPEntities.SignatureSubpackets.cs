@@ -566,9 +566,9 @@ public override void Assign(object Source)
 		throw new EElPGPInvalidTypeCastException("Invalid type cast");
 	FRevClass = (Source as TElPGPRevocationKeySignatureSubpacket).FRevClass;
 	FAlgID = (Source as TElPGPRevocationKeySignatureSubpacket).FAlgID;
-	// The fingerprint array is shared with the source, not copied, so changing its bytes through
-	// one subpacket affects the other.
-	FFingerprint = (Source as TElPGPRevocationKeySignatureSubpacket).FFingerprint;
+	// The fingerprint array is copied, so a later load into either subpacket leaves the other
+	// unchanged.
+	FFingerprint = SBUtils.__Global.CloneArray((Source as TElPGPRevocationKeySignatureSubpacket).FFingerprint);
 }
         
 public override void AssignTo(object Dest)
