@@ -252,17 +252,19 @@ public partial class TElPGPSecretKey : TElPGPCustomSecretKey
                         SBUtils.__Global.SetLength(ref secretData, length);
                         SBUtils.__Global.SBMove(mpi, 0, secretData, offset, length);
                         offset = length;
+                        // OpenPGP's u is p^-1 mod q and the certificate's coefficient is q^-1 mod
+                        // p, so the primes are written as q, p and the coefficient serves as u.
+                        mpi = SBPGPUtils.__Global.WriteMPInt(primeQ);
+                        length = mpi is not null ? mpi.Length : 0;
+                        SBUtils.__Global.SetLength(ref secretData, offset + length);
+                        SBUtils.__Global.SBMove(mpi, 0, secretData, offset, length);
+                        offset += length;
                         mpi = SBPGPUtils.__Global.WriteMPInt(primeP);
                         length = mpi is not null ? mpi.Length : 0;
                         SBUtils.__Global.SetLength(ref secretData, offset + length);
                         SBUtils.__Global.SBMove(mpi, 0, secretData, offset, length);
                         offset += length;
-                        mpi = SBPGPUtils.__Global.WriteMPInt(primeQ);
-                        length = mpi is not null ? mpi.Length : 0;
-                        SBUtils.__Global.SetLength(ref secretData, offset + length);
-                        SBUtils.__Global.SBMove(mpi, 0, secretData, offset, length);
-                        offset += length;
-                        mpi = SBPGPUtils.__Global.WriteMPInt(primeQ);
+                        mpi = SBPGPUtils.__Global.WriteMPInt(coefficient);
                         length = mpi is not null ? mpi.Length : 0;
                         SBUtils.__Global.SetLength(ref secretData, offset + length);
                         SBUtils.__Global.SBMove(mpi, 0, secretData, offset, length);
