@@ -109,7 +109,6 @@ namespace SBPKCS5
 				{
 					_3DES.KeyMaterial = Key;
 					int BytesProcessed = (0);
-					SBUtils.__Global.SetLength(ref Salt, 0);
 					_3DES.Decrypt(Salt, 0, SBUtils.Unit.GetLength(Salt), ref Salt, 0, ref BytesProcessed);
 					SBUtils.__Global.SetLength(ref Salt, BytesProcessed);
 					_3DES.Decrypt(Salt, 0, SBUtils.Unit.GetLength(Salt), ref Salt, 0, ref BytesProcessed);
