@@ -261,11 +261,10 @@ namespace SBCryptoProvBuiltInPKI
 									{
 										throw new EElBuiltInCryptoProviderError(88070, "Invalid key material");
 									}
-                                    // LoadParamset throws for any curve OID outside the accepted
-                                    // list, so an unknown curve aborts the import. Note that it
-                                    // sets only the domain CurveOID and leaves FParamSet as it
-                                    // was.
-                                    LoadParamset(SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(PKI.GetField(1)).GetField(0)).Content);
+                                    // SetKeyProp stores the curve OID in FParamSet and loads its
+                                    // domain parameters; it throws for any curve OID outside the
+                                    // accepted list, so an unknown curve aborts the import.
+                                    SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_PARAMSET, SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(PKI.GetField(1)).GetField(0)).Content);
 									FDigestParamSet = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(PKI.GetField(1)).GetField(1)).Content;
 									FEncryptionParamSet = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(PKI.GetField(1)).GetField(2)).Content;
 									SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_Q, SBASN1Tree.TElASN1CustomTag.AsSimpleTag(PKI.GetField(2)).Content);
@@ -356,7 +355,7 @@ namespace SBCryptoProvBuiltInPKI
 									{
 										throw new EElBuiltInCryptoProviderError(88070, "Invalid key material");
 									}
-									LoadParamset(SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(PKI.GetField(1)).GetField(0)).Content);
+									SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_PARAMSET, SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(PKI.GetField(1)).GetField(0)).Content);
 									FDigestParamSet = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(PKI.GetField(1)).GetField(1)).Content;
 									FEncryptionParamSet = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(PKI.GetField(1)).GetField(2)).Content;
 									SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_Q, SBASN1Tree.TElASN1CustomTag.AsSimpleTag(PKI.GetField(2)).Content);
