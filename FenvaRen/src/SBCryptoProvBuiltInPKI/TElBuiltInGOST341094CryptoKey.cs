@@ -559,7 +559,7 @@ namespace SBCryptoProvBuiltInPKI
     
     /// <summary>
     /// A full comparison. Keys of another algorithm are never equal. Otherwise the domain
-    /// parameters, X, Y and all three parameter-set OIDs must match.
+    /// parameters, X (unless PublicOnly is set), Y and all three parameter-set OIDs must match.
     /// </summary>
     public override bool Equals(SBCryptoProv.TElCustomCryptoKey Source, bool PublicOnly, SBCryptoProv.TElCPParameters Params = null) 
     {
@@ -585,10 +585,9 @@ namespace SBCryptoProvBuiltInPKI
         Tmp = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_1994_A, null);
         Result = Result && ArrayLength(FA) == ArrayLength(Tmp) && SBUtils.__Global.CompareMem(FA, 0, Tmp, 0, ArrayLength(FA));
         
-        // X is compared even when PublicOnly is true, so two public keys are equal only when both
-        // have the same X, or both have an empty X.
+        // X is compared only when PublicOnly is not set.
         Tmp = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_1994_X, null);
-        Result = Result && ArrayLength(FX) == ArrayLength(Tmp) && SBUtils.__Global.CompareMem(FX, 0, Tmp, 0, ArrayLength(FX));
+        Result = Result && (PublicOnly || (ArrayLength(FX) == ArrayLength(Tmp) && SBUtils.__Global.CompareMem(FX, 0, Tmp, 0, ArrayLength(FX))));
         Tmp = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_1994_Y, null);
         Result = Result && ArrayLength(FY) == ArrayLength(Tmp) && SBUtils.__Global.CompareMem(FY, 0, Tmp, 0, ArrayLength(FY));
         
