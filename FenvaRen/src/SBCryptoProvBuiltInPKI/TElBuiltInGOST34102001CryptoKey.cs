@@ -653,17 +653,17 @@ namespace SBCryptoProvBuiltInPKI
 			try
 			{
 				Result = false;
-				// Keys of different algorithms never compare equal. Otherwise the private value,
-				// both coordinates and all three parameter sets must match; two keys that both
-				// lack a secret have equal empty values for D.
+				// Keys of different algorithms never compare equal. Otherwise the private value
+				// (unless PublicOnly is set), both coordinates and all three parameter sets must
+				// match; two keys that both lack a secret have equal empty values for D.
 				if (this.Algorithm != Source.Algorithm)
 				{
 					return Result;
 				}
 				Result = true;
 				DBuffer1 = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_D, null);
-				Result = Result && (FD != null ? FD.Length : 0) == (DBuffer1 != null ? DBuffer1.Length : 0);
-				Result = Result && SBUtils.__Global.CompareMem(FD, 0, DBuffer1, 0, FD != null ? FD.Length : 0);
+				Result = Result && (PublicOnly || (FD != null ? FD.Length : 0) == (DBuffer1 != null ? DBuffer1.Length : 0));
+				Result = Result && (PublicOnly || SBUtils.__Global.CompareMem(FD, 0, DBuffer1, 0, FD != null ? FD.Length : 0));
 				DBuffer1 = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_QX, null);
 				Result = Result && (FQX != null ? FQX.Length : 0) == (DBuffer1 != null ? DBuffer1.Length : 0);
 				Result = Result && SBUtils.__Global.CompareMem(FQX, 0, DBuffer1, 0, FQX != null ? FQX.Length : 0);
