@@ -1244,8 +1244,8 @@ namespace SBCryptoProvBuiltInPKI
 
         /// <summary>
         /// Compares algorithm, curve number, each explicit domain value, the scalar and both
-        /// coordinates; each pair must match in length and content. PublicOnly is not consulted, so
-        /// differing private scalars make keys unequal.
+        /// coordinates; each pair must match in length and content. The scalar is left out when
+        /// PublicOnly is set, so a public key equals its own key pair.
         /// </summary>
         override public bool Equals(TElCustomCryptoKey Source, bool PublicOnly, TElCPParameters Params = null)
         {
@@ -1272,10 +1272,10 @@ namespace SBCryptoProvBuiltInPKI
                 result = result && ((int)((FDomainParameters.X == null ? 0 : FDomainParameters.X.Length)) == (int)((Prop == null ? 0 : Prop.Length))) && (SBUtils.__Global.CompareMem(FDomainParameters.X, 0, Prop, 0, (int)((FDomainParameters.X == null ? 0 : FDomainParameters.X.Length))));
                 Prop = Source.GetKeyProp(SB_KEYPROP_EC_Y);
                 result = result && ((int)((FDomainParameters.Y == null ? 0 : FDomainParameters.Y.Length)) == (int)((Prop == null ? 0 : Prop.Length))) && (SBUtils.__Global.CompareMem(FDomainParameters.Y, 0, Prop, 0, (int)((FDomainParameters.Y == null ? 0 : FDomainParameters.Y.Length))));
-                // Source returns an empty scalar when it has no secret, so this matches only when
-                // both keys lack one or both hold the same value.
+                // Source returns an empty scalar when it has no secret, so unless PublicOnly is set
+                // this matches only when both keys lack one or both hold the same value.
                 Prop = Source.GetKeyProp(SB_KEYPROP_EC_D);
-                result = result && ((int)((FD == null ? 0 : FD.Length)) == (int)((Prop == null ? 0 : Prop.Length))) && (SBUtils.__Global.CompareMem(FD, 0, Prop, 0, (int)((FD == null ? 0 : FD.Length))));
+                result = result && (PublicOnly || ((int)((FD == null ? 0 : FD.Length)) == (int)((Prop == null ? 0 : Prop.Length))) && (SBUtils.__Global.CompareMem(FD, 0, Prop, 0, (int)((FD == null ? 0 : FD.Length)))));
                 Prop = Source.GetKeyProp(SB_KEYPROP_EC_QX);
                 result = result && ((int)((FQX == null ? 0 : FQX.Length)) == (int)((Prop == null ? 0 : Prop.Length))) && (SBUtils.__Global.CompareMem(FQX, 0, Prop, 0, (int)((FQX == null ? 0 : FQX.Length))));
                 Prop = Source.GetKeyProp(SB_KEYPROP_EC_QY);
