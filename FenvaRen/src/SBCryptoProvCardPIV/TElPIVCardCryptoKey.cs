@@ -99,10 +99,10 @@ namespace SBCryptoProvCardPIV
 					SBUtils.__Global.SetLength(ref FPublicKeyBlob, tmpLen);
 					FX509CertObj.GetPublicKeyBlob(ref FPublicKeyBlob, ref tmpLen);
 				}
-				tmpSelf.RefreshPublicKeyValues();
-				// The algorithm is taken from the certificate after the values are refreshed.
-				// RefreshPublicKeyValues therefore sees the old FAlgorithm.
+				// The algorithm is taken from the certificate before the values are refreshed,
+				// so RefreshPublicKeyValues decodes the blob by the certificate's algorithm.
 				FAlgorithm = FX509CertObj.KeyMaterial.Algorithm;
+				tmpSelf.RefreshPublicKeyValues();
 			}
 		}
 
