@@ -175,11 +175,9 @@ namespace SBCryptoProvWin32
 		{
 			byte[] result;
 			
-			// The algorithm-prefix property is always reported as true here, whatever was stored
-			// in FUseAlgorithmPrefix by SetContextProp.
 			if (SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_USE_ALGORITHM_PREFIX))
 			{
-				result = SBCryptoProvUtils.__Global.GetBufferFromBool(true);
+				result = SBCryptoProvUtils.__Global.GetBufferFromBool(FUseAlgorithmPrefix);
 			}
 			else if (SBUtils.__Global.CompareContent(PropID, SBCryptoProv.__Global.SB_CTXPROP_HASH_ALGORITHM))
 			{
