@@ -213,16 +213,15 @@ namespace SBCryptoProvBuiltInPKI
 			byte[] OID = null, Params_ = null;
 			try
 			{
+				// ClearPublic calls Reset, which restores the default parameter sets and clears
+				// every key field including the secret, so it runs before Params are applied.
+				ClearPublic();
 				if (Params != null)
 					for (int i = 0; i < Params.Count; i++)
 					{
 						SetKeyProp(Params.get_OIDs(i), Params[i]);
 					}
 
-				// ClearPublic calls Reset, which restores the default parameter sets and clears
-				// every key field including the secret. Any parameter set applied from Params just
-				// above is overwritten by this call.
-				ClearPublic();
 				if (SBCryptoProvUtils.__Global.GetBoolParameter(Params, SBCryptoProv.__Global.SB_KEYPROP_STD_FORMAT, false))
 				{
 					SBASN1Tree.TElASN1ConstrainedTag Tag = new SBASN1Tree.TElASN1ConstrainedTag();
