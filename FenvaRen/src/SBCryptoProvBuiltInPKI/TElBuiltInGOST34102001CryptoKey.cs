@@ -213,16 +213,15 @@ namespace SBCryptoProvBuiltInPKI
 			byte[] OID = null, Params_ = null;
 			try
 			{
+				// ClearPublic calls Reset, which restores the default parameter sets and clears
+				// every key field including the secret, so it runs before Params are applied.
+				ClearPublic();
 				if (Params != null)
 					for (int i = 0; i < Params.Count; i++)
 					{
 						SetKeyProp(Params.get_OIDs(i), Params[i]);
 					}
 
-				// ClearPublic calls Reset, which restores the default parameter sets and clears
-				// every key field including the secret. Any parameter set applied from Params just
-				// above is overwritten by this call.
-				ClearPublic();
 				if (SBCryptoProvUtils.__Global.GetBoolParameter(Params, SBCryptoProv.__Global.SB_KEYPROP_STD_FORMAT, false))
 				{
 					SBASN1Tree.TElASN1ConstrainedTag Tag = new SBASN1Tree.TElASN1ConstrainedTag();
@@ -261,11 +260,10 @@ namespace SBCryptoProvBuiltInPKI
 									{
 										throw new EElBuiltInCryptoProviderError(88070, "Invalid key material");
 									}
-                                    // LoadParamset throws for any curve OID outside the accepted
-                                    // list, so an unknown curve aborts the import. Note that it
-                                    // sets only the domain CurveOID and leaves FParamSet as it
-                                    // was.
-                                    LoadParamset(SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(PKI.GetField(1)).GetField(0)).Content);
+                                    // SetKeyProp stores the curve OID in FParamSet and loads its
+                                    // domain parameters; it throws for any curve OID outside the
+                                    // accepted list, so an unknown curve aborts the import.
+                                    SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_PARAMSET, SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(PKI.GetField(1)).GetField(0)).Content);
 									FDigestParamSet = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(PKI.GetField(1)).GetField(1)).Content;
 									FEncryptionParamSet = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(PKI.GetField(1)).GetField(2)).Content;
 									SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_Q, SBASN1Tree.TElASN1CustomTag.AsSimpleTag(PKI.GetField(2)).Content);
@@ -356,7 +354,7 @@ namespace SBCryptoProvBuiltInPKI
 									{
 										throw new EElBuiltInCryptoProviderError(88070, "Invalid key material");
 									}
-									LoadParamset(SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(PKI.GetField(1)).GetField(0)).Content);
+									SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_GOST_R3410_PARAMSET, SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(PKI.GetField(1)).GetField(0)).Content);
 									FDigestParamSet = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(PKI.GetField(1)).GetField(1)).Content;
 									FEncryptionParamSet = SBASN1Tree.TElASN1CustomTag.AsSimpleTag(SBASN1Tree.TElASN1CustomTag.AsConstrainedTag(PKI.GetField(1)).GetField(2)).Content;
 									SetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_Q, SBASN1Tree.TElASN1CustomTag.AsSimpleTag(PKI.GetField(2)).Content);
@@ -654,17 +652,17 @@ namespace SBCryptoProvBuiltInPKI
 			try
 			{
 				Result = false;
-				// Keys of different algorithms never compare equal. Otherwise the private value,
-				// both coordinates and all three parameter sets must match; two keys that both
-				// lack a secret have equal empty values for D.
+				// Keys of different algorithms never compare equal. Otherwise the private value
+				// (unless PublicOnly is set), both coordinates and all three parameter sets must
+				// match; two keys that both lack a secret have equal empty values for D.
 				if (this.Algorithm != Source.Algorithm)
 				{
 					return Result;
 				}
 				Result = true;
 				DBuffer1 = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_D, null);
-				Result = Result && (FD != null ? FD.Length : 0) == (DBuffer1 != null ? DBuffer1.Length : 0);
-				Result = Result && SBUtils.__Global.CompareMem(FD, 0, DBuffer1, 0, FD != null ? FD.Length : 0);
+				Result = Result && (PublicOnly || (FD != null ? FD.Length : 0) == (DBuffer1 != null ? DBuffer1.Length : 0));
+				Result = Result && (PublicOnly || SBUtils.__Global.CompareMem(FD, 0, DBuffer1, 0, FD != null ? FD.Length : 0));
 				DBuffer1 = Source.GetKeyProp(SBCryptoProv.__Global.SB_KEYPROP_EC_QX, null);
 				Result = Result && (FQX != null ? FQX.Length : 0) == (DBuffer1 != null ? DBuffer1.Length : 0);
 				Result = Result && SBUtils.__Global.CompareMem(FQX, 0, DBuffer1, 0, FQX != null ? FQX.Length : 0);

@@ -566,9 +566,9 @@ public override void Assign(object Source)
 		throw new EElPGPInvalidTypeCastException("Invalid type cast");
 	FRevClass = (Source as TElPGPRevocationKeySignatureSubpacket).FRevClass;
 	FAlgID = (Source as TElPGPRevocationKeySignatureSubpacket).FAlgID;
-	// The fingerprint array is shared with the source, not copied, so changing its bytes through
-	// one subpacket affects the other.
-	FFingerprint = (Source as TElPGPRevocationKeySignatureSubpacket).FFingerprint;
+	// The fingerprint array is copied, so a later load into either subpacket leaves the other
+	// unchanged.
+	FFingerprint = SBUtils.__Global.CloneArray((Source as TElPGPRevocationKeySignatureSubpacket).FFingerprint);
 }
         
 public override void AssignTo(object Dest)
@@ -664,8 +664,8 @@ public override void Assign(object Source)
 	base.Assign(Source);
 	if (!(Source is TElPGPIssuerKeyIDSignatureSubpacket))
 		throw new EElPGPInvalidTypeCastException("Invalid type cast");
-	// The key ID array is shared with the source, not copied.
-	FKeyID = (Source as TElPGPIssuerKeyIDSignatureSubpacket).FKeyID;
+	// The key ID array is copied, so a later load into either subpacket leaves the other unchanged.
+	FKeyID = SBUtils.__Global.CloneArray((Source as TElPGPIssuerKeyIDSignatureSubpacket).FKeyID);
 }
         
 public override void AssignTo(object Dest)
