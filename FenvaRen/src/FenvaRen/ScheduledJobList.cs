@@ -96,7 +96,7 @@ namespace FenvaRen
         private delegate void RemoveRowDelegate(DataGridViewRow row);
         /// <summary>
         /// Rows are matched on their Tag by Equals. The removal is marshalled to the UI thread
-        /// because UpdateList runs on a thread-pool thread.
+        /// when called from another thread.
         /// </summary>
         private void RemoveJobFromList(JobKey key)
         {
@@ -135,12 +135,19 @@ namespace FenvaRen
         }
 
         /// <summary>
-        /// Runs on a thread-pool thread via ResetList. state must be the list of job group names; a
-        /// null list throws on the first foreach. Rows are reconciled against the scheduler rather
-        /// than rebuilt, so existing rows and their selection state are kept.
+        /// Queued to a thread-pool thread by ResetList, it marshals itself to the UI thread, so
+        /// refreshes run one at a time and never enumerate the rows while the UI thread edits them.
+        /// state must be the list of job group names; a null list throws on the first foreach. Rows
+        /// are reconciled against the scheduler rather than rebuilt, so existing rows and their
+        /// selection state are kept.
         /// </summary>
         public void UpdateList(Object state)
         {
+            if (dataGridJobs.InvokeRequired)
+            {
+                dataGridJobs.Invoke(new WaitCallback(UpdateList), state);
+                return;
+            }
             IReadOnlyCollection<string> jobGroups = state as IReadOnlyCollection<string>;
 
             HashSet<JobKey> currentKeys = new HashSet<JobKey>();
@@ -195,7 +202,7 @@ namespace FenvaRen
                 if (m_sched != null)
                 {
                     // The group names are fetched on the calling thread, so socket and IO errors
-                    // reach the caller; the per-job lookups then run in the background.
+                    // reach the caller; the per-job lookups then run queued, on the UI thread.
                     ThreadPool.QueueUserWorkItem(UpdateList, m_sched.GetJobGroupNames().GetAwaiter().GetResult());
                 }
                 else
