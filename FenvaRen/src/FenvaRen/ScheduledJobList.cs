@@ -413,9 +413,7 @@ namespace FenvaRen
                 DataGridView.HitTestInfo hit = dataGridJobs.HitTest(me.X, me.Y);
                 if (hit.Type == DataGridViewHitTestType.Cell)
                 {
-                    // The edit dialog opens for every cell double-click before the tag is checked;
-                    // a JobEntryProcess row that is not running opens it a second time.
-                    Edit_button_Click(sender, e);
+                    // A running job shows its log; any other row opens the edit dialog once.
                     DataGridViewRow row = dataGridJobs.Rows[hit.RowIndex];
                     JobEntryProcess entry = row.Tag as JobEntryProcess;
                     if (entry != null)
@@ -429,6 +427,8 @@ namespace FenvaRen
                             Edit_button_Click(sender, e);
                         }
                     }
+                    else
+                        Edit_button_Click(sender, e);
                 }
                 else
                 {
