@@ -121,8 +121,9 @@ namespace FenvaRen {
 		}
 		
 		/// <summary>
-		/// Finds a local machine account by SAM name and builds the identity from its UPN. Returns
-		/// null when there is no such account.
+		/// Finds a local machine account by SAM name and builds the identity from its UPN, or, since
+		/// a local account has none, from its MACHINE\name form. Returns null when there is no such
+		/// account.
 		/// </summary>
 		private WindowsIdentity GetWindowsIdentity(String userName)
 		{
@@ -138,7 +139,7 @@ namespace FenvaRen {
 						
 						if (null == result)							
 							return null;						
-						return new WindowsIdentity(result.UserPrincipalName);
+						return new WindowsIdentity(result.UserPrincipalName ?? Environment.MachineName + @"\" + result.SamAccountName);
 					}
 				}
 			}
