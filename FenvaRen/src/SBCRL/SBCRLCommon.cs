@@ -149,6 +149,7 @@ namespace SBCRL
 						if ((I < SeqTag.Count) && (SeqTag.GetField(I).CheckType(161 /* 0xA1 */, true)))
 						{
 							FAuthorityCertIssuer.LoadFromTag(SeqTag.GetField(I) as SBASN1Tree.TElASN1ConstrainedTag, true);
+							IssuerSet = true;
 							I++;
 						}
 						if ((I < SeqTag.Count) && (SeqTag.GetField(I).CheckType(130 /* 0x82 */, false)))
