@@ -10,7 +10,7 @@ public partial class __Global
   public static byte[] WriteString(byte[] S, bool AddZero = false) {
     byte[] b;
     bool aAdd = false;
-    if (AddZero && S[0] >= 128) {
+    if (AddZero && (S != null ? S.Length : 0) != 0 && S[0] >= 128) {
       b = SBUtils.__Global.SBConcatArrays((byte)0, S);
       aAdd = true;
     }
