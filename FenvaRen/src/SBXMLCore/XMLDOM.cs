@@ -899,8 +899,8 @@ public class TElXMLDOMAttr : TElXMLDOMNode
 	
 	protected internal override void SetNodeValue(string aValue)
 	{
-		// Setting the value marks it as specified and swaps only the first child for a single text
-		// node, leaving any later children in place.
+		// Setting the value marks it as specified and replaces all children with a single text
+		// node: later children are removed from the end, then the first is swapped.
 		fSpecified = true;
 
 		TElXMLDOMNode e = new TElXMLDOMText(fOwnerDocument);
@@ -908,6 +908,8 @@ public class TElXMLDOMAttr : TElXMLDOMNode
 
 		if (fFirstChild != null)
 		{
+			while (fLastChild != fFirstChild)
+				RemoveChild(fLastChild);
 			ReplaceChild(e, fFirstChild);
 		}
 		else
