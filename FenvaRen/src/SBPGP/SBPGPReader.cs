@@ -730,7 +730,8 @@ namespace SBPGP
         }
 
         /// <summary>
-        /// A caller-supplied FileSystemAdapter is freed here along with the default one.
+        /// The default adapter is freed here; a caller-supplied FileSystemAdapter belongs to the
+        /// caller and is only released.
         /// </summary>
         public override void Destroy()
         {
@@ -767,9 +768,7 @@ namespace SBPGP
             SBUtils.__Global.ReleaseString(ref FPassphrase, true);
             SBUtils.__Global.ReleaseString(ref FKeyPassphrase, true);
 
-            Temp = FFileSystemAdapter;
-            SBUtils.__Global.FreeAndNil(ref Temp);
-            FFileSystemAdapter = (TElCustomFileSystemAdapter)Temp;
+            FFileSystemAdapter = null;
 
             base.Destroy();
         }

@@ -689,9 +689,9 @@ namespace SBPGP
 			FInputStream = null;
 			FOutputStream = null;
 			FTempStream = null;
-			// The file system adapter set by the caller is freed here, just like the default
-			// adapter.
-			FreeAndNil(ref FFileSystemAdapter);
+			// The file system adapter set by the caller belongs to the caller, so it is only
+			// released here; the default adapter is freed above.
+			FFileSystemAdapter = null;
 			base.Destroy();
 		}
 
