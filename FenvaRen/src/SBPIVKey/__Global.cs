@@ -681,7 +681,7 @@ namespace SBPIVKey
       SBUtils.__Global.SetLength(ref obuf, 10);
       for (int i = 0; i <= 9; i++)
         obuf[i] = (byte)i;
-      return PivPutData(hCard, PIV_OID_KEY_04, obuf);
+      return PivPutData(hCard, PIV_OID_PCRDC, obuf);
     }
 
     [SecuritySafeCritical]
