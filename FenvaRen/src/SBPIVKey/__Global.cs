@@ -704,8 +704,8 @@ namespace SBPIVKey
 
       string s = "" +
       new string((char)addlen, 1) + "\xDB\x3F\xFF" +
-      new string((char)((short)(len + 4 + objType.Length())), 1) + "\x5C" + new string((char)((short)objType.Length()), 1) +
-      SBUtils.__Global.StringOfBytes((byte[])objType) + "\x53" + new string((char)len, 1) + SBUtils.__Global.StringOfBytes(inbuf);
+      new string((char)((short)(len + (len < 0x80 ? 4 : 5) + objType.Length())), 1) + "\x5C" + new string((char)((short)objType.Length()), 1) +
+      SBUtils.__Global.StringOfBytes((byte[])objType) + "\x53" + (len < 0x80 ? "" : "\x81") + new string((char)len, 1) + SBUtils.__Global.StringOfBytes(inbuf);
 
       uint res = SBSCWin.__Global.SCTransmit(hCard, s, ref obuf);
       SBUtils.__Global.SetLength(ref obuf, 0);
