@@ -964,12 +964,13 @@ namespace SBPIVKey
       byte cls = 0;
 
       ushort len = (ushort)SBUtils.__Global.Length(exponent);
+      ushort plen = (ushort)(len > 0 ? len + 2 : 0);
 
-      string _data = "" + new string((char)cls, 1) + "\x47\0" + new string((char)Key, 1) + new string((char)((short)(len + 5)), 1) + "\xAC" +
-      new string((char)((short)(len + 3)), 1) + "\x80\x01" + new string((char)CMID, 1);
+      string _data = "" + new string((char)cls, 1) + "\x47\0" + new string((char)Key, 1) + new string((char)((short)(plen + 5)), 1) + "\xAC" +
+      new string((char)((short)(plen + 3)), 1) + "\x80\x01" + new string((char)CMID, 1);
 
-      if (exponent != null)
-        _data = _data + "\x81" + SBUtils.__Global.StringOfBytes(exponent);
+      if (len > 0)
+        _data = _data + "\x81" + new string((char)len, 1) + SBUtils.__Global.StringOfBytes(exponent);
 
       _data += '\0';
 
