@@ -139,10 +139,11 @@ namespace SBCryptoProvBuiltInHash
 			{
 				if (FUseHMAC)
 				{
-					// Block sizes follow the underlying hash: 128 for SHA-384/512, the Keccak rate
-					// for SHA3 (144, 136, 104, 72 for 224, 256, 384, 512), and 64 for everything
-					// else, including the BLAKE2 HMAC variants.
-					if ((FAlgorithm == SB_ALGORITHM_DGST_SHA384_HMAC) || (FAlgorithm == SB_ALGORITHM_DGST_SHA512_HMAC))
+					// Block sizes follow the underlying hash: 128 for SHA-384/512 and BLAKE2b, the
+					// Keccak rate for SHA3 (144, 136, 104, 72 for 224, 256, 384, 512), and 64 for
+					// everything else, including the BLAKE2s HMAC variants.
+					if ((FAlgorithm == SB_ALGORITHM_DGST_SHA384_HMAC) || (FAlgorithm == SB_ALGORITHM_DGST_SHA512_HMAC)
+						|| ((FAlgorithm >= SB_ALGORITHM_DGST_BLAKE2B_160_HMAC) && (FAlgorithm <= SB_ALGORITHM_DGST_BLAKE2B_512_HMAC)))
 						FHMACBlockSize = 128;
 					else if (FAlgorithm == SB_ALGORITHM_DGST_SHA3_224_HMAC)
 						FHMACBlockSize = 144;
@@ -179,9 +180,23 @@ namespace SBCryptoProvBuiltInHash
 							case     SB_ALGORITHM_DGST_SHA512_HMAC: Key = DigestToByteArray512(HashSHA512(Key, 0, (uint)Key.Length)); break;
 							case     SB_ALGORITHM_DGST_SHA3_512_HMAC: Key = HashSHA3(Key, 0, (uint)Key.Length, 64); break;
 							case     SB_ALGORITHM_DGST_RIPEMD160_HMAC: Key = DigestToByteArray160(HashRMD160(Key, (uint)Key.Length)); break;
-							// Only the listed hashes can shorten an over-long key. A BLAKE2 HMAC
-							// key longer than 64 bytes therefore throws here instead of being
-							// hashed.
+							// BLAKE2 keys are hashed unkeyed, to the variant's own digest length.
+							case     SB_ALGORITHM_DGST_BLAKE2S_128_HMAC:
+							case     SB_ALGORITHM_DGST_BLAKE2S_160_HMAC:
+							case     SB_ALGORITHM_DGST_BLAKE2S_224_HMAC:
+							case     SB_ALGORITHM_DGST_BLAKE2S_256_HMAC:
+								InitializeBlake2S(ref FCtxBlake2S, GetDigestSizeBits(FAlgorithm) >> 3, EmptyArray());
+								HashBlake2S(ref FCtxBlake2S, Key, 0, (uint)Key.Length);
+								Key = FinalizeBlake2S(ref FCtxBlake2S);
+								break;
+							case     SB_ALGORITHM_DGST_BLAKE2B_160_HMAC:
+							case     SB_ALGORITHM_DGST_BLAKE2B_256_HMAC:
+							case     SB_ALGORITHM_DGST_BLAKE2B_384_HMAC:
+							case     SB_ALGORITHM_DGST_BLAKE2B_512_HMAC:
+								InitializeBlake2B(ref FCtxBlake2B, GetDigestSizeBits(FAlgorithm) >> 3, EmptyArray());
+								HashBlake2B(ref FCtxBlake2B, Key, 0, (ulong)Key.Length);
+								Key = FinalizeBlake2B(ref FCtxBlake2B);
+								break;
 							default: throw new EElHashFunctionUnsupportedError(SB_ERROR_HF_UNSUPPORTED_ALGORITHM, "Unsupported algorithm ({0})", FAlgorithm);
 						}
 						// FKeyMaterial.Value is replaced with the shortened key, so a second Reset
@@ -281,39 +296,38 @@ namespace SBCryptoProvBuiltInHash
 						InitializeSHA3(ref FCtxSHA3, 64);
 						HashSHA3(ref FCtxSHA3, KeyMaterial, 0, (uint)FHMACBlockSize);
 						break;
-					// BLAKE2 HMAC variants also pass the key into the BLAKE2 initializer, so the
-					// inner hash is keyed twice. FinalizeDigest re-initializes the outer hash with
-					// an empty key, so the two halves differ in keying.
+					// BLAKE2 HMAC variants start an unkeyed BLAKE2, like the outer hash in
+					// FinalizeDigest; the key enters only through the pads.
 					case          SB_ALGORITHM_DGST_BLAKE2S_128_HMAC:
-						InitializeBlake2S(ref FCtxBlake2S, 16, Key);
+						InitializeBlake2S(ref FCtxBlake2S, 16, EmptyArray());
 						HashBlake2S(ref FCtxBlake2S, KeyMaterial, 0, (uint)FHMACBlockSize);
 						break;
 					case          SB_ALGORITHM_DGST_BLAKE2S_160_HMAC:
-						InitializeBlake2S(ref FCtxBlake2S, 20, Key);
+						InitializeBlake2S(ref FCtxBlake2S, 20, EmptyArray());
 						HashBlake2S(ref FCtxBlake2S, KeyMaterial, 0, (uint)FHMACBlockSize);
 						break;
 					case          SB_ALGORITHM_DGST_BLAKE2S_224_HMAC:
-						InitializeBlake2S(ref FCtxBlake2S, 28, Key);
+						InitializeBlake2S(ref FCtxBlake2S, 28, EmptyArray());
 						HashBlake2S(ref FCtxBlake2S, KeyMaterial, 0, (uint)FHMACBlockSize);
 						break;
 					case          SB_ALGORITHM_DGST_BLAKE2S_256_HMAC:
-						InitializeBlake2S(ref FCtxBlake2S, 32, Key);
+						InitializeBlake2S(ref FCtxBlake2S, 32, EmptyArray());
 						HashBlake2S(ref FCtxBlake2S, KeyMaterial, 0, (uint)FHMACBlockSize);
 						break;
 					case          SB_ALGORITHM_DGST_BLAKE2B_160_HMAC:
-						InitializeBlake2B(ref FCtxBlake2B, 20, Key);
+						InitializeBlake2B(ref FCtxBlake2B, 20, EmptyArray());
 						HashBlake2B(ref FCtxBlake2B, KeyMaterial, 0, (ulong)FHMACBlockSize);
 						break;
 					case          SB_ALGORITHM_DGST_BLAKE2B_256_HMAC:
-						InitializeBlake2B(ref FCtxBlake2B, 32, Key);
+						InitializeBlake2B(ref FCtxBlake2B, 32, EmptyArray());
 						HashBlake2B(ref FCtxBlake2B, KeyMaterial, 0, (ulong)FHMACBlockSize);
 						break;
 					case          SB_ALGORITHM_DGST_BLAKE2B_384_HMAC:
-						InitializeBlake2B(ref FCtxBlake2B, 48, Key);
+						InitializeBlake2B(ref FCtxBlake2B, 48, EmptyArray());
 						HashBlake2B(ref FCtxBlake2B, KeyMaterial, 0, (ulong)FHMACBlockSize);
 						break;
 					case          SB_ALGORITHM_DGST_BLAKE2B_512_HMAC:
-						InitializeBlake2B(ref FCtxBlake2B, 64, Key);
+						InitializeBlake2B(ref FCtxBlake2B, 64, EmptyArray());
 						HashBlake2B(ref FCtxBlake2B, KeyMaterial, 0, (ulong)FHMACBlockSize);
 						break;
 
