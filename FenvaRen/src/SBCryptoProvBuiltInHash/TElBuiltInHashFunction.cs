@@ -962,10 +962,13 @@ namespace SBCryptoProvBuiltInHash
 			InitializeSHA512(ref result.FCtxSHA512);
 			InitializeSHA384(ref result.FCtxSHA512);
 			// The SHA3 and BLAKE2 targets are sized from the source's own hash lengths so their
-			// buffers and state arrays match before copying.
+			// buffers and state arrays match before copying; a BLAKE2 context the source never
+			// started (hash length 0) is left unstarted, as BLAKE2 rejects that length.
 			InitializeSHA3(ref result.FCtxSHA3, FCtxSHA3.HashLength);
-			InitializeBlake2S(ref result.FCtxBlake2S, FCtxBlake2S.HashLength, EmptyArray());
-			InitializeBlake2B(ref result.FCtxBlake2B, FCtxBlake2B.HashLength, EmptyArray());
+			if (FCtxBlake2S.H != null)
+				InitializeBlake2S(ref result.FCtxBlake2S, FCtxBlake2S.HashLength, EmptyArray());
+			if (FCtxBlake2B.H != null)
+				InitializeBlake2B(ref result.FCtxBlake2B, FCtxBlake2B.HashLength, EmptyArray());
 			InitializeRMD160(ref result.FCtxRMD160);
 			result.FCtxMD2.Size = FCtxMD2.Size;
 			if (FCtxMD2.Buffer != null)
