@@ -1087,8 +1087,8 @@ namespace SBCryptoProvBuiltInHash
 				SBMove(FCtxWhirlpool.BitsHashed, 0, result.FCtxWhirlpool.BitsHashed,
 				    0, FCtxWhirlpool.BitsHashed.Length);
 				SBMove(FCtxWhirlpool.Buffer, 0, result.FCtxWhirlpool.Buffer, 0, FCtxWhirlpool.Buffer.Length);
-				// Whirlpool state is 64-bit words, so the byte count is the word count times 8.
-				SBMove(FCtxWhirlpool.State, 0, result.FCtxWhirlpool.State, 0, FCtxWhirlpool.State.Length * 8);
+				// Whirlpool state is 64-bit words; SBMove of a ulong array counts words.
+				SBMove(FCtxWhirlpool.State, 0, result.FCtxWhirlpool.State, 0, FCtxWhirlpool.State.Length);
 			}
 			result.FCtxWhirlpool.BufferSize = FCtxWhirlpool.BufferSize;
 			if (FPoly1305Data != null)
