@@ -952,6 +952,8 @@ namespace SBCryptoProvBuiltInHash
 			result.FAlgorithm = FAlgorithm;
 			result.FUseHMAC = FUseHMAC;
 			result.FHMACBlockSize = FHMACBlockSize;
+			result.FCRC32 = FCRC32;
+			result.FShakeOutputLength = FShakeOutputLength;
 			// All contexts are initialized, not only the active one, so the copies below always
 			// have target buffers of the right size.
 			InitializeMD2(ref result.FCtxMD2);
