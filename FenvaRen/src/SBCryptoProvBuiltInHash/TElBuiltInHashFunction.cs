@@ -378,10 +378,11 @@ namespace SBCryptoProvBuiltInHash
 						break;
 					case          SB_ALGORITHM_DGST_GOSTR3411_1994:
 						// The GOST digest object is kept across Reset, so substitution parameters
-						// set through SetHashFunctionProp survive; its running state is not
+						// set through SetHashFunctionProp survive; only its running state is
 						// restarted here.
 						if (FCtxGOST == null)
 							FCtxGOST = new TElGOSTMD();
+						FCtxGOST.Reset();
 						break;
 					case          SB_ALGORITHM_MAC_GOST_28147_89:
 						if (FCtxGOST == null)
