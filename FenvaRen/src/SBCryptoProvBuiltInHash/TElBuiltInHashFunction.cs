@@ -123,6 +123,7 @@ namespace SBCryptoProvBuiltInHash
 		private byte[] FDigest;
 		
 		private TElCustomCryptoKey FKeyMaterial;
+		private byte[] FHMACKey;
 		private bool FUseHMAC;
 		private int FHMACBlockSize;
 		private int FShakeOutputLength;
@@ -162,8 +163,8 @@ namespace SBCryptoProvBuiltInHash
 					Key = FKeyMaterial.Value;
 					// A key longer than the HMAC block is first hashed down to one digest, e.g. a
 					// 100-byte key under SHA-256 HMAC becomes 32 bytes. The shortened key is
-					// written back to FKeyMaterial.Value so FinalizeDigest builds its outer pad
-					// from the same bytes as the inner pad.
+					// kept in FHMACKey so FinalizeDigest builds its outer pad from the same bytes
+					// as the inner pad; the caller's key object is left unchanged.
 					if ((Key != null) && (Key.Length > FHMACBlockSize))
 					{
 						Key = CloneArray(FKeyMaterial.Value);
@@ -199,12 +200,10 @@ namespace SBCryptoProvBuiltInHash
 								break;
 							default: throw new EElHashFunctionUnsupportedError(SB_ERROR_HF_UNSUPPORTED_ALGORITHM, "Unsupported algorithm ({0})", FAlgorithm);
 						}
-						// FKeyMaterial.Value is replaced with the shortened key, so a second Reset
-						// sees a key no longer than the block and skips this branch.
-						FKeyMaterial.Value = CloneArray(Key);
 					}
 					else
 						Key = CloneArray(FKeyMaterial.Value);
+					FHMACKey = CloneArray(Key);
 					// The inner pad is the key XORed into a block of 0x36 bytes, zero-extended to
 					// FHMACBlockSize. It is absorbed right after initialization, so later Update
 					// data follows it.
@@ -511,14 +510,13 @@ namespace SBCryptoProvBuiltInHash
 			{
 				if (FUseHMAC)
 				{
-					// The outer pad is the key XORed into 0x5C bytes. It reads FKeyMaterial.Value,
-					// which InitializeDigest already shortened if the key was longer than the
-					// block.
+					// The outer pad is the key XORed into 0x5C bytes. It reads FHMACKey, the key
+					// InitializeDigest already shortened if it was longer than the block.
 					SetLength(ref KeyMaterial, FHMACBlockSize);
 					FillChar(KeyMaterial, FHMACBlockSize, 0x5C, 0);
-					int I = (FKeyMaterial.Value != null ? FKeyMaterial.Value.Length : 0) - 1;
+					int I = (FHMACKey != null ? FHMACKey.Length : 0) - 1;
 					for (int J = 0; J <= I; J++)
-						KeyMaterial[J] ^= FKeyMaterial.Value[J];
+						KeyMaterial[J] ^= FHMACKey[J];
 				}
 				switch (FAlgorithm)
 				{
@@ -869,6 +867,7 @@ namespace SBCryptoProvBuiltInHash
 			}
 			
 			ReleaseArray(ref FDigest);
+			ReleaseArray(ref FHMACKey);
 			FKeyMaterial = null;
 			
             base.Destroy();
