@@ -390,9 +390,9 @@ namespace SBCryptoProvBuiltInHash
 						(FCtxGOST as TElGOST).Key = FKeyMaterial.Value;
 						FCtxGOST.Reset();
 						break;
-					// The CRC starts at zero; CRC32 carries the running value between Update
-					// calls.
-					case     SB_ALGORITHM_DGST_CRC32: FCRC32 = 0; break;
+					// The CRC register starts with all bits set; CRC32 carries the running value
+					// between Update calls, and FinalizeDigest inverts it.
+					case     SB_ALGORITHM_DGST_CRC32: FCRC32 = 0xFFFFFFFF; break;
 					// Poly1305 gathers the whole message; the tag is produced in FinalizeDigest.
 					case     SB_ALGORITHM_MAC_POLY1305: FPoly1305Data = new MemoryStream(); break;
 					default: throw new EElHashFunctionUnsupportedError(SB_ERROR_HF_UNSUPPORTED_ALGORITHM, "Unsupported algorithm ({0})", FAlgorithm);
@@ -733,12 +733,13 @@ namespace SBCryptoProvBuiltInHash
 						FDigest = CloneArray(KeyMaterial);
 						break;
 					case     SB_ALGORITHM_DGST_CRC32:
-						// The CRC is stored little-endian: 0x11223344 becomes bytes 44 33 22 11.
+						// The inverted register is the CRC, stored little-endian: 0x11223344 becomes
+						// bytes 44 33 22 11.
 						SetLength(ref FDigest, 4);
-						FDigest[3] = (byte)(FCRC32 >> 24);
-						FDigest[2] = (byte)(FCRC32 >> 16);
-						FDigest[1] = (byte)(FCRC32 >> 8);
-						FDigest[0] = (byte)(FCRC32);
+						FDigest[3] = (byte)(~FCRC32 >> 24);
+						FDigest[2] = (byte)(~FCRC32 >> 16);
+						FDigest[1] = (byte)(~FCRC32 >> 8);
+						FDigest[0] = (byte)(~FCRC32);
 						break;
 					case SB_ALGORITHM_MAC_POLY1305: FDigest = GeneratePoly1305(FKeyMaterial.Value, FPoly1305Data.ToArray()); break;
 					default: throw new EElHashFunctionUnsupportedError(SB_ERROR_HF_UNSUPPORTED_ALGORITHM, "Unsupported algorithm ({0})", FAlgorithm);
