@@ -123,6 +123,7 @@ namespace SBCryptoProvBuiltInHash
 		private byte[] FDigest;
 		
 		private TElCustomCryptoKey FKeyMaterial;
+		private byte[] FHMACKey;
 		private bool FUseHMAC;
 		private int FHMACBlockSize;
 		private int FShakeOutputLength;
@@ -139,10 +140,11 @@ namespace SBCryptoProvBuiltInHash
 			{
 				if (FUseHMAC)
 				{
-					// Block sizes follow the underlying hash: 128 for SHA-384/512, the Keccak rate
-					// for SHA3 (144, 136, 104, 72 for 224, 256, 384, 512), and 64 for everything
-					// else, including the BLAKE2 HMAC variants.
-					if ((FAlgorithm == SB_ALGORITHM_DGST_SHA384_HMAC) || (FAlgorithm == SB_ALGORITHM_DGST_SHA512_HMAC))
+					// Block sizes follow the underlying hash: 128 for SHA-384/512 and BLAKE2b, the
+					// Keccak rate for SHA3 (144, 136, 104, 72 for 224, 256, 384, 512), and 64 for
+					// everything else, including the BLAKE2s HMAC variants.
+					if ((FAlgorithm == SB_ALGORITHM_DGST_SHA384_HMAC) || (FAlgorithm == SB_ALGORITHM_DGST_SHA512_HMAC)
+						|| ((FAlgorithm >= SB_ALGORITHM_DGST_BLAKE2B_160_HMAC) && (FAlgorithm <= SB_ALGORITHM_DGST_BLAKE2B_512_HMAC)))
 						FHMACBlockSize = 128;
 					else if (FAlgorithm == SB_ALGORITHM_DGST_SHA3_224_HMAC)
 						FHMACBlockSize = 144;
@@ -161,8 +163,8 @@ namespace SBCryptoProvBuiltInHash
 					Key = FKeyMaterial.Value;
 					// A key longer than the HMAC block is first hashed down to one digest, e.g. a
 					// 100-byte key under SHA-256 HMAC becomes 32 bytes. The shortened key is
-					// written back to FKeyMaterial.Value so FinalizeDigest builds its outer pad
-					// from the same bytes as the inner pad.
+					// kept in FHMACKey so FinalizeDigest builds its outer pad from the same bytes
+					// as the inner pad; the caller's key object is left unchanged.
 					if ((Key != null) && (Key.Length > FHMACBlockSize))
 					{
 						Key = CloneArray(FKeyMaterial.Value);
@@ -179,17 +181,29 @@ namespace SBCryptoProvBuiltInHash
 							case     SB_ALGORITHM_DGST_SHA512_HMAC: Key = DigestToByteArray512(HashSHA512(Key, 0, (uint)Key.Length)); break;
 							case     SB_ALGORITHM_DGST_SHA3_512_HMAC: Key = HashSHA3(Key, 0, (uint)Key.Length, 64); break;
 							case     SB_ALGORITHM_DGST_RIPEMD160_HMAC: Key = DigestToByteArray160(HashRMD160(Key, (uint)Key.Length)); break;
-							// Only the listed hashes can shorten an over-long key. A BLAKE2 HMAC
-							// key longer than 64 bytes therefore throws here instead of being
-							// hashed.
+							// BLAKE2 keys are hashed unkeyed, to the variant's own digest length.
+							case     SB_ALGORITHM_DGST_BLAKE2S_128_HMAC:
+							case     SB_ALGORITHM_DGST_BLAKE2S_160_HMAC:
+							case     SB_ALGORITHM_DGST_BLAKE2S_224_HMAC:
+							case     SB_ALGORITHM_DGST_BLAKE2S_256_HMAC:
+								InitializeBlake2S(ref FCtxBlake2S, GetDigestSizeBits(FAlgorithm) >> 3, EmptyArray());
+								HashBlake2S(ref FCtxBlake2S, Key, 0, (uint)Key.Length);
+								Key = FinalizeBlake2S(ref FCtxBlake2S);
+								break;
+							case     SB_ALGORITHM_DGST_BLAKE2B_160_HMAC:
+							case     SB_ALGORITHM_DGST_BLAKE2B_256_HMAC:
+							case     SB_ALGORITHM_DGST_BLAKE2B_384_HMAC:
+							case     SB_ALGORITHM_DGST_BLAKE2B_512_HMAC:
+								InitializeBlake2B(ref FCtxBlake2B, GetDigestSizeBits(FAlgorithm) >> 3, EmptyArray());
+								HashBlake2B(ref FCtxBlake2B, Key, 0, (ulong)Key.Length);
+								Key = FinalizeBlake2B(ref FCtxBlake2B);
+								break;
 							default: throw new EElHashFunctionUnsupportedError(SB_ERROR_HF_UNSUPPORTED_ALGORITHM, "Unsupported algorithm ({0})", FAlgorithm);
 						}
-						// FKeyMaterial.Value is replaced with the shortened key, so a second Reset
-						// sees a key no longer than the block and skips this branch.
-						FKeyMaterial.Value = CloneArray(Key);
 					}
 					else
 						Key = CloneArray(FKeyMaterial.Value);
+					FHMACKey = CloneArray(Key);
 					// The inner pad is the key XORed into a block of 0x36 bytes, zero-extended to
 					// FHMACBlockSize. It is absorbed right after initialization, so later Update
 					// data follows it.
@@ -281,39 +295,38 @@ namespace SBCryptoProvBuiltInHash
 						InitializeSHA3(ref FCtxSHA3, 64);
 						HashSHA3(ref FCtxSHA3, KeyMaterial, 0, (uint)FHMACBlockSize);
 						break;
-					// BLAKE2 HMAC variants also pass the key into the BLAKE2 initializer, so the
-					// inner hash is keyed twice. FinalizeDigest re-initializes the outer hash with
-					// an empty key, so the two halves differ in keying.
+					// BLAKE2 HMAC variants start an unkeyed BLAKE2, like the outer hash in
+					// FinalizeDigest; the key enters only through the pads.
 					case          SB_ALGORITHM_DGST_BLAKE2S_128_HMAC:
-						InitializeBlake2S(ref FCtxBlake2S, 16, Key);
+						InitializeBlake2S(ref FCtxBlake2S, 16, EmptyArray());
 						HashBlake2S(ref FCtxBlake2S, KeyMaterial, 0, (uint)FHMACBlockSize);
 						break;
 					case          SB_ALGORITHM_DGST_BLAKE2S_160_HMAC:
-						InitializeBlake2S(ref FCtxBlake2S, 20, Key);
+						InitializeBlake2S(ref FCtxBlake2S, 20, EmptyArray());
 						HashBlake2S(ref FCtxBlake2S, KeyMaterial, 0, (uint)FHMACBlockSize);
 						break;
 					case          SB_ALGORITHM_DGST_BLAKE2S_224_HMAC:
-						InitializeBlake2S(ref FCtxBlake2S, 28, Key);
+						InitializeBlake2S(ref FCtxBlake2S, 28, EmptyArray());
 						HashBlake2S(ref FCtxBlake2S, KeyMaterial, 0, (uint)FHMACBlockSize);
 						break;
 					case          SB_ALGORITHM_DGST_BLAKE2S_256_HMAC:
-						InitializeBlake2S(ref FCtxBlake2S, 32, Key);
+						InitializeBlake2S(ref FCtxBlake2S, 32, EmptyArray());
 						HashBlake2S(ref FCtxBlake2S, KeyMaterial, 0, (uint)FHMACBlockSize);
 						break;
 					case          SB_ALGORITHM_DGST_BLAKE2B_160_HMAC:
-						InitializeBlake2B(ref FCtxBlake2B, 20, Key);
+						InitializeBlake2B(ref FCtxBlake2B, 20, EmptyArray());
 						HashBlake2B(ref FCtxBlake2B, KeyMaterial, 0, (ulong)FHMACBlockSize);
 						break;
 					case          SB_ALGORITHM_DGST_BLAKE2B_256_HMAC:
-						InitializeBlake2B(ref FCtxBlake2B, 32, Key);
+						InitializeBlake2B(ref FCtxBlake2B, 32, EmptyArray());
 						HashBlake2B(ref FCtxBlake2B, KeyMaterial, 0, (ulong)FHMACBlockSize);
 						break;
 					case          SB_ALGORITHM_DGST_BLAKE2B_384_HMAC:
-						InitializeBlake2B(ref FCtxBlake2B, 48, Key);
+						InitializeBlake2B(ref FCtxBlake2B, 48, EmptyArray());
 						HashBlake2B(ref FCtxBlake2B, KeyMaterial, 0, (ulong)FHMACBlockSize);
 						break;
 					case          SB_ALGORITHM_DGST_BLAKE2B_512_HMAC:
-						InitializeBlake2B(ref FCtxBlake2B, 64, Key);
+						InitializeBlake2B(ref FCtxBlake2B, 64, EmptyArray());
 						HashBlake2B(ref FCtxBlake2B, KeyMaterial, 0, (ulong)FHMACBlockSize);
 						break;
 
@@ -364,10 +377,11 @@ namespace SBCryptoProvBuiltInHash
 						break;
 					case          SB_ALGORITHM_DGST_GOSTR3411_1994:
 						// The GOST digest object is kept across Reset, so substitution parameters
-						// set through SetHashFunctionProp survive; its running state is not
+						// set through SetHashFunctionProp survive; only its running state is
 						// restarted here.
 						if (FCtxGOST == null)
 							FCtxGOST = new TElGOSTMD();
+						FCtxGOST.Reset();
 						break;
 					case          SB_ALGORITHM_MAC_GOST_28147_89:
 						if (FCtxGOST == null)
@@ -376,9 +390,9 @@ namespace SBCryptoProvBuiltInHash
 						(FCtxGOST as TElGOST).Key = FKeyMaterial.Value;
 						FCtxGOST.Reset();
 						break;
-					// The CRC starts at zero; CRC32 carries the running value between Update
-					// calls.
-					case     SB_ALGORITHM_DGST_CRC32: FCRC32 = 0; break;
+					// The CRC register starts with all bits set; CRC32 carries the running value
+					// between Update calls, and FinalizeDigest inverts it.
+					case     SB_ALGORITHM_DGST_CRC32: FCRC32 = 0xFFFFFFFF; break;
 					// Poly1305 gathers the whole message; the tag is produced in FinalizeDigest.
 					case     SB_ALGORITHM_MAC_POLY1305: FPoly1305Data = new MemoryStream(); break;
 					default: throw new EElHashFunctionUnsupportedError(SB_ERROR_HF_UNSUPPORTED_ALGORITHM, "Unsupported algorithm ({0})", FAlgorithm);
@@ -496,14 +510,13 @@ namespace SBCryptoProvBuiltInHash
 			{
 				if (FUseHMAC)
 				{
-					// The outer pad is the key XORed into 0x5C bytes. It reads FKeyMaterial.Value,
-					// which InitializeDigest already shortened if the key was longer than the
-					// block.
+					// The outer pad is the key XORed into 0x5C bytes. It reads FHMACKey, the key
+					// InitializeDigest already shortened if it was longer than the block.
 					SetLength(ref KeyMaterial, FHMACBlockSize);
 					FillChar(KeyMaterial, FHMACBlockSize, 0x5C, 0);
-					int I = (FKeyMaterial.Value != null ? FKeyMaterial.Value.Length : 0) - 1;
+					int I = (FHMACKey != null ? FHMACKey.Length : 0) - 1;
 					for (int J = 0; J <= I; J++)
-						KeyMaterial[J] ^= FKeyMaterial.Value[J];
+						KeyMaterial[J] ^= FHMACKey[J];
 				}
 				switch (FAlgorithm)
 				{
@@ -720,12 +733,13 @@ namespace SBCryptoProvBuiltInHash
 						FDigest = CloneArray(KeyMaterial);
 						break;
 					case     SB_ALGORITHM_DGST_CRC32:
-						// The CRC is stored little-endian: 0x11223344 becomes bytes 44 33 22 11.
+						// The inverted register is the CRC, stored little-endian: 0x11223344 becomes
+						// bytes 44 33 22 11.
 						SetLength(ref FDigest, 4);
-						FDigest[3] = (byte)(FCRC32 >> 24);
-						FDigest[2] = (byte)(FCRC32 >> 16);
-						FDigest[1] = (byte)(FCRC32 >> 8);
-						FDigest[0] = (byte)(FCRC32);
+						FDigest[3] = (byte)(~FCRC32 >> 24);
+						FDigest[2] = (byte)(~FCRC32 >> 16);
+						FDigest[1] = (byte)(~FCRC32 >> 8);
+						FDigest[0] = (byte)(~FCRC32);
 						break;
 					case SB_ALGORITHM_MAC_POLY1305: FDigest = GeneratePoly1305(FKeyMaterial.Value, FPoly1305Data.ToArray()); break;
 					default: throw new EElHashFunctionUnsupportedError(SB_ERROR_HF_UNSUPPORTED_ALGORITHM, "Unsupported algorithm ({0})", FAlgorithm);
@@ -854,6 +868,7 @@ namespace SBCryptoProvBuiltInHash
 			}
 			
 			ReleaseArray(ref FDigest);
+			ReleaseArray(ref FHMACKey);
 			FKeyMaterial = null;
 			
             base.Destroy();
@@ -938,6 +953,8 @@ namespace SBCryptoProvBuiltInHash
 			result.FAlgorithm = FAlgorithm;
 			result.FUseHMAC = FUseHMAC;
 			result.FHMACBlockSize = FHMACBlockSize;
+			result.FCRC32 = FCRC32;
+			result.FShakeOutputLength = FShakeOutputLength;
 			// All contexts are initialized, not only the active one, so the copies below always
 			// have target buffers of the right size.
 			InitializeMD2(ref result.FCtxMD2);
@@ -948,10 +965,13 @@ namespace SBCryptoProvBuiltInHash
 			InitializeSHA512(ref result.FCtxSHA512);
 			InitializeSHA384(ref result.FCtxSHA512);
 			// The SHA3 and BLAKE2 targets are sized from the source's own hash lengths so their
-			// buffers and state arrays match before copying.
+			// buffers and state arrays match before copying; a BLAKE2 context the source never
+			// started (hash length 0) is left unstarted, as BLAKE2 rejects that length.
 			InitializeSHA3(ref result.FCtxSHA3, FCtxSHA3.HashLength);
-			InitializeBlake2S(ref result.FCtxBlake2S, FCtxBlake2S.HashLength, EmptyArray());
-			InitializeBlake2B(ref result.FCtxBlake2B, FCtxBlake2B.HashLength, EmptyArray());
+			if (FCtxBlake2S.H != null)
+				InitializeBlake2S(ref result.FCtxBlake2S, FCtxBlake2S.HashLength, EmptyArray());
+			if (FCtxBlake2B.H != null)
+				InitializeBlake2B(ref result.FCtxBlake2B, FCtxBlake2B.HashLength, EmptyArray());
 			InitializeRMD160(ref result.FCtxRMD160);
 			result.FCtxMD2.Size = FCtxMD2.Size;
 			if (FCtxMD2.Buffer != null)
@@ -1070,8 +1090,8 @@ namespace SBCryptoProvBuiltInHash
 				SBMove(FCtxWhirlpool.BitsHashed, 0, result.FCtxWhirlpool.BitsHashed,
 				    0, FCtxWhirlpool.BitsHashed.Length);
 				SBMove(FCtxWhirlpool.Buffer, 0, result.FCtxWhirlpool.Buffer, 0, FCtxWhirlpool.Buffer.Length);
-				// Whirlpool state is 64-bit words, so the byte count is the word count times 8.
-				SBMove(FCtxWhirlpool.State, 0, result.FCtxWhirlpool.State, 0, FCtxWhirlpool.State.Length * 8);
+				// Whirlpool state is 64-bit words; SBMove of a ulong array counts words.
+				SBMove(FCtxWhirlpool.State, 0, result.FCtxWhirlpool.State, 0, FCtxWhirlpool.State.Length);
 			}
 			result.FCtxWhirlpool.BufferSize = FCtxWhirlpool.BufferSize;
 			if (FPoly1305Data != null)

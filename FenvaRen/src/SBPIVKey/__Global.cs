@@ -681,7 +681,7 @@ namespace SBPIVKey
       SBUtils.__Global.SetLength(ref obuf, 10);
       for (int i = 0; i <= 9; i++)
         obuf[i] = (byte)i;
-      return PivPutData(hCard, PIV_OID_KEY_04, obuf);
+      return PivPutData(hCard, PIV_OID_PCRDC, obuf);
     }
 
     [SecuritySafeCritical]
@@ -704,8 +704,8 @@ namespace SBPIVKey
 
       string s = "" +
       new string((char)addlen, 1) + "\xDB\x3F\xFF" +
-      new string((char)((short)(len + 5 + objType.Length())), 1) + "\x5C" + new string((char)((short)(len + 3 + objType.Length())), 1) +
-      SBUtils.__Global.StringOfBytes((byte[])objType) + "\x53" + new string((char)len, 1) + SBUtils.__Global.StringOfBytes(inbuf);
+      new string((char)((short)(len + (len < 0x80 ? 4 : 5) + objType.Length())), 1) + "\x5C" + new string((char)((short)objType.Length()), 1) +
+      SBUtils.__Global.StringOfBytes((byte[])objType) + "\x53" + (len < 0x80 ? "" : "\x81") + new string((char)len, 1) + SBUtils.__Global.StringOfBytes(inbuf);
 
       uint res = SBSCWin.__Global.SCTransmit(hCard, s, ref obuf);
       SBUtils.__Global.SetLength(ref obuf, 0);
@@ -845,7 +845,7 @@ namespace SBPIVKey
 
 	  var __s1 = "" + new string((char)chainingbit, 1) + "\x87" + new string((char)alg, 1) + new string((char)Key, 1);
 
-      var __s2 = __s1 + new string((char)((short)SBUtils.__Global.Length(inbuf)), 1) + "\x7C" + new string((char)dataObj, 1) +
+      var __s2 = __s1 + new string((char)((short)(SBUtils.__Global.Length(inbuf) + 2)), 1) + "\x7C" + new string((char)dataObj, 1) +
       SBUtils.__Global.StringOfBytes(inbuf);
 
       uint res = SBSCWin.__Global.SCTransmit(hCard, __s2, ref obuf);
@@ -964,12 +964,13 @@ namespace SBPIVKey
       byte cls = 0;
 
       ushort len = (ushort)SBUtils.__Global.Length(exponent);
+      ushort plen = (ushort)(len > 0 ? len + 2 : 0);
 
-      string _data = "" + new string((char)cls, 1) + "\x47\0" + new string((char)Key, 1) + new string((char)((short)(len + 5)), 1) + "\xAC" +
-      new string((char)((short)(len + 3)), 1) + "\x80\x01" + new string((char)CMID, 1);
+      string _data = "" + new string((char)cls, 1) + "\x47\0" + new string((char)Key, 1) + new string((char)((short)(plen + 5)), 1) + "\xAC" +
+      new string((char)((short)(plen + 3)), 1) + "\x80\x01" + new string((char)CMID, 1);
 
-      if (exponent != null)
-        _data = _data + "\x81" + SBUtils.__Global.StringOfBytes(exponent);
+      if (len > 0)
+        _data = _data + "\x81" + new string((char)len, 1) + SBUtils.__Global.StringOfBytes(exponent);
 
       _data += '\0';
 
