@@ -186,7 +186,7 @@ namespace SBPIVKey
       }
 
       if (SBSCWin.__Global.SCSuccess(res))
-        ExtractDataObject(0x82, rbuf, outbuf);
+        res = ExtractDataObject(0x82, rbuf, outbuf);
 
       SBUtils.__Global.ReleaseArray(ref rbuf);
       SBUtils.__Global.ReleaseArray(ref obuf);
