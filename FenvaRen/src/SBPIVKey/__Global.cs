@@ -913,7 +913,8 @@ namespace SBPIVKey
       string s2 = "\u007C" + new string((char)inlen, 1) + _pac + "\0";
 
       res = SBSCWin.__Global.SCTransmit(hCard, s2, ref obuf);
-      ExtractDataObject(0x82, obuf, outbuf);
+      if (SBSCWin.__Global.SCSuccess(res))
+        res = ExtractDataObject(0x82, obuf, outbuf);
       SBUtils.__Global.SetLength(ref obuf, 0);
 
       return res;
