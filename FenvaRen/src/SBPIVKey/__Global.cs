@@ -845,8 +845,8 @@ namespace SBPIVKey
 
 	  var __s1 = "" + new string((char)chainingbit, 1) + "\x87" + new string((char)alg, 1) + new string((char)Key, 1);
 
-      var __s2 = __s1 + new string((char)((short)(SBUtils.__Global.Length(inbuf) + 2)), 1) + "\x7C" + new string((char)dataObj, 1) +
-      SBUtils.__Global.StringOfBytes(inbuf);
+      var __s2 = __s1 + new string((char)((short)(SBUtils.__Global.Length(inbuf) + 4)), 1) + "\x7C" + new string((char)((short)(SBUtils.__Global.Length(inbuf) + 2)), 1) + new string((char)dataObj, 1) +
+      new string((char)((short)SBUtils.__Global.Length(inbuf)), 1) + SBUtils.__Global.StringOfBytes(inbuf);
 
       uint res = SBSCWin.__Global.SCTransmit(hCard, __s2, ref obuf);
       SBUtils.__Global.SetLength(ref obuf, 0);
