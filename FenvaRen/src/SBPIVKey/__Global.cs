@@ -932,8 +932,9 @@ namespace SBPIVKey
       new string((char)((short)(size + 6)), 1) + "\x7C" + new string((char)((short)(size + 4)), 1) + "\x81" + new string((char)((short)size), 1) + SBUtils.__Global.StringOfBytes(tmpbuf) + "\x82\0" + "\0", ref obuf);
 
       if (SBSCWin.__Global.SCSuccess(res))
-        res = ExtractDataObject(0x82, obuf, inbuf);
+        res = ExtractDataObject(0x82, obuf, tmpbuf);
 
+      SBUtils.__Global.SBMove(tmpbuf, 0, inbuf, index, size);
       SBUtils.__Global.ReleaseString(ref tmpbuf);
       SBUtils.__Global.ReleaseArray(ref obuf);
       return res;
@@ -951,8 +952,9 @@ namespace SBPIVKey
       new string((char)((short)(size + 6)), 1) + "\x7C" + new string((char)((short)(size + 4)), 1) + "\x80" + new string((char)((short)size), 1) + SBUtils.__Global.StringOfBytes(tmpbuf) + "\x82\0" + "\0", ref obuf);
 
       if (SBSCWin.__Global.SCSuccess(res))
-        res = ExtractDataObject(0x82, obuf, inbuf);
+        res = ExtractDataObject(0x82, obuf, tmpbuf);
 
+      SBUtils.__Global.SBMove(tmpbuf, 0, inbuf, index, size);
       SBUtils.__Global.ReleaseString(ref tmpbuf);
       SBUtils.__Global.ReleaseArray(ref obuf);
       return res;
