@@ -169,7 +169,7 @@ namespace SBPIVKey
       new string((char)((short)(SBUtils.__Global.Length(obuf) + 6)), 1) + "\x82\0" + "\x81\x82" +
       new string((char)((short)(SBUtils.__Global.Length(obuf) >> 8)), 1) + new string((char)((short)SBUtils.__Global.Length(obuf)), 1);
 
-      string s = "" + new string((char)((short)hKey), 1) + "\xFF" + strbuf;
+      string s = "\x10\x87\x07" + new string((char)((short)hKey), 1) + "\xFF" + strbuf;
 
       SBUtils.__Global.SetLength(ref obufs, 255 - SBStrUtils.__Global.SBLength(strbuf));
 
