@@ -200,10 +200,7 @@ namespace FenvaRen.Schedule {
                 prune_files(logs, maxmod);
 
                 try {
-                    // This delete is not filtered by group. Each group's pass removes every run
-                    // older than its own cutoff, so in effect the shortest period wins for run
-                    // records.
-                    ScheduleStore.Store.ExecNonQuery("DELETE from ROBO311_RUN WHERE ended < @p1", maxmod);
+                    ScheduleStore.Store.ExecNonQuery("DELETE from ROBO311_RUN WHERE ended < @p1 AND JOB_GROUP = @p2", maxmod, vals.Key);
                 }
                 catch(Exception e1) {
                     log.Error("Could not prune old runs", e1);
