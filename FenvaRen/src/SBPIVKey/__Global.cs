@@ -169,7 +169,7 @@ namespace SBPIVKey
       new string((char)((short)(SBUtils.__Global.Length(obuf) + 6)), 1) + "\x82\0" + "\x81\x82" +
       new string((char)((short)(SBUtils.__Global.Length(obuf) >> 8)), 1) + new string((char)((short)SBUtils.__Global.Length(obuf)), 1);
 
-      string s = "" + new string((char)((short)hKey), 1) + "\xFF" + strbuf;
+      string s = "\x10\x87\x07" + new string((char)((short)hKey), 1) + "\xFF" + strbuf;
 
       SBUtils.__Global.SetLength(ref obufs, 255 - SBStrUtils.__Global.SBLength(strbuf));
 
@@ -186,7 +186,7 @@ namespace SBPIVKey
       }
 
       if (SBSCWin.__Global.SCSuccess(res))
-        ExtractDataObject(0x82, rbuf, outbuf);
+        res = ExtractDataObject(0x82, rbuf, outbuf);
 
       SBUtils.__Global.ReleaseArray(ref rbuf);
       SBUtils.__Global.ReleaseArray(ref obuf);
@@ -845,8 +845,8 @@ namespace SBPIVKey
 
 	  var __s1 = "" + new string((char)chainingbit, 1) + "\x87" + new string((char)alg, 1) + new string((char)Key, 1);
 
-      var __s2 = __s1 + new string((char)((short)(SBUtils.__Global.Length(inbuf) + 2)), 1) + "\x7C" + new string((char)dataObj, 1) +
-      SBUtils.__Global.StringOfBytes(inbuf);
+      var __s2 = __s1 + new string((char)((short)(SBUtils.__Global.Length(inbuf) + 4)), 1) + "\x7C" + new string((char)((short)(SBUtils.__Global.Length(inbuf) + 2)), 1) + new string((char)dataObj, 1) +
+      new string((char)((short)SBUtils.__Global.Length(inbuf)), 1) + SBUtils.__Global.StringOfBytes(inbuf);
 
       uint res = SBSCWin.__Global.SCTransmit(hCard, __s2, ref obuf);
       SBUtils.__Global.SetLength(ref obuf, 0);
@@ -913,7 +913,8 @@ namespace SBPIVKey
       string s2 = "\u007C" + new string((char)inlen, 1) + _pac + "\0";
 
       res = SBSCWin.__Global.SCTransmit(hCard, s2, ref obuf);
-      ExtractDataObject(0x82, obuf, outbuf);
+      if (SBSCWin.__Global.SCSuccess(res))
+        res = ExtractDataObject(0x82, obuf, outbuf);
       SBUtils.__Global.SetLength(ref obuf, 0);
 
       return res;
@@ -931,8 +932,9 @@ namespace SBPIVKey
       new string((char)((short)(size + 6)), 1) + "\x7C" + new string((char)((short)(size + 4)), 1) + "\x81" + new string((char)((short)size), 1) + SBUtils.__Global.StringOfBytes(tmpbuf) + "\x82\0" + "\0", ref obuf);
 
       if (SBSCWin.__Global.SCSuccess(res))
-        res = ExtractDataObject(0x82, obuf, inbuf);
+        res = ExtractDataObject(0x82, obuf, tmpbuf);
 
+      SBUtils.__Global.SBMove(tmpbuf, 0, inbuf, index, size);
       SBUtils.__Global.ReleaseString(ref tmpbuf);
       SBUtils.__Global.ReleaseArray(ref obuf);
       return res;
@@ -950,8 +952,9 @@ namespace SBPIVKey
       new string((char)((short)(size + 6)), 1) + "\x7C" + new string((char)((short)(size + 4)), 1) + "\x80" + new string((char)((short)size), 1) + SBUtils.__Global.StringOfBytes(tmpbuf) + "\x82\0" + "\0", ref obuf);
 
       if (SBSCWin.__Global.SCSuccess(res))
-        res = ExtractDataObject(0x82, obuf, inbuf);
+        res = ExtractDataObject(0x82, obuf, tmpbuf);
 
+      SBUtils.__Global.SBMove(tmpbuf, 0, inbuf, index, size);
       SBUtils.__Global.ReleaseString(ref tmpbuf);
       SBUtils.__Global.ReleaseArray(ref obuf);
       return res;
